@@ -79,6 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (frm.Run() == -5)
                 {
                     UIManager.ShowWaitProgress(MsgResources.SendingMessage);
+                    try
                     {
                         if (engine.DataSource.IsBrarovan)
                         {
@@ -100,7 +101,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             }
                         }
                     }
-                    UIManager.HideWaitProgress();
+                    finally
+                    {
+                        UIManager.HideWaitProgress();
+                    }
                     UIManager.ShowValidationMessage(MsgResources.MessageSent);
                 }
             }
