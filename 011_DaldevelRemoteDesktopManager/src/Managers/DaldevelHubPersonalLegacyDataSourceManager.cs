@@ -421,7 +421,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static Hub.Lucid.Clients.EncryptionContext GetLucidEncryptionContext(HubPersonalConnectionDataSource dataSource)
 		{
-			var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(dataSource.WebAuthentication));
+			using var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(dataSource.WebAuthentication));
 			var lucidClient = new Hub.Lucid.Clients.LucidClient(Business.LucidAuthentication.LucidAuthenticationConstants.GetAuthority(!dataSource.IsProd), httpClient);
 			// Sending the device key ID, or null when there is none, lets the server return the
 			// private key wrapped for this device.
