@@ -21,7 +21,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Returns a copy, so callers can enumerate it while a reload changes the list.
         /// </summary>
-        public static PamTypeDescriptor[] Descriptors => descriptors.ToArray();
+        public static PamTypeDescriptor[] Descriptors
+        {
+            get
+            {
+                lock (descriptors)
+                    return descriptors.ToArray();
+            }
+        }
 
         /// <summary>
         /// The ID of a PAM kind: the entry type, the PAM type, the subtype and the provider template, e.g.
@@ -37,11 +44,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static void ReloadDescriptor(AnyIdentityPamProviderTypeDescriptor[] anyIdentityPamProviderDescriptors)
         {
-            descriptors.Clear();
-            Load();
-            foreach (var anyIdentityPamProviderDescriptor in anyIdentityPamProviderDescriptors)
+            lock (descriptors)
             {
-                descriptors.Add(new AnyIdentityPamDescriptor(anyIdentityPamProviderDescriptor));
+                descriptors.Clear();
+                Load();
+                foreach (var anyIdentityPamProviderDescriptor in anyIdentityPamProviderDescriptors)
+                {
+                    descriptors.Add(new AnyIdentityPamDescriptor(anyIdentityPamProviderDescriptor));
+                }
             }
         }
 
