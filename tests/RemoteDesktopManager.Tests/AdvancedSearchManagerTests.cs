@@ -21,4 +21,12 @@ public class AdvancedSearchManagerTests
 
         Assert.True(AdvancedSearchManager.Execute(condition, parameters, new Connection { Name = "web01" }, condition.Select(c => c.ToString()).ToList()));
     }
+
+    [Fact]
+    public void AnIncompleteRegularExpressionMatchesNothing()
+    {
+        var data = new SearchItemData { SearchItemType = SearchItemType.Name, ExpressionOption = SearchItemText.RegularExpression, Value = "web[" };
+
+        Assert.False(new SearchNameDescriptor().IsIncluded(data, new Connection { Name = "web01" }));
+    }
 }
