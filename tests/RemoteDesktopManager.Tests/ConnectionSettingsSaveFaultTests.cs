@@ -60,4 +60,17 @@ public class ConnectionSettingsSaveFaultTests
         Assert.True(loaded.AllowAccessWindowsRDM);
         Assert.True(loaded.AllowDatabaseCleanUp);
     }
+
+    public class Credentials
+    {
+        public string UserName { get; set; }
+    }
+
+    [Fact]
+    public void CredentialsTextWithNamespaceDeclarationsLoads()
+    {
+        var xml = "<Credentials xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><UserName>bob</UserName></Credentials>";
+
+        Assert.Equal("bob", SerializationManager.LoadObjectFromString<Credentials>(xml, false).UserName);
+    }
 }
