@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager
 						// both must appear in the name.
 						if (matches.Length < i)
 						{
-							if (filteredConnections.Count == 0)
+							if (i == 1)
 							{
 								filteredConnections = serverSideSearchConnections.Where(x => x.Name.ToLowerInvariant().Contains(commands[i]) &&
 									x.Name.ToLowerInvariant().Contains(commands[i - 1])).ToList();
@@ -258,7 +258,7 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							// The first pass requires both neighbouring terms. Later passes only
 							// narrow the list already built.
-							if (filteredConnections.Count == 0)
+							if (i == 1)
 							{
 								filteredConnections = serverSideSearchConnections.Where(x => x.Name.ToLowerInvariant().Contains(commands[i]) &&
 									x.Name.ToLowerInvariant().Contains(commands[i - 1])).ToList();
@@ -273,7 +273,7 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							// "?" acts as OR. On the first pass a name matching either term is
 							// kept.
-							if (filteredConnections.Count == 0)
+							if (i == 1)
 							{
 								filteredConnections = serverSideSearchConnections.Where(x => x.Name.ToLowerInvariant().Contains(commands[i]) ||
 									x.Name.ToLowerInvariant().Contains(commands[i - 1])).ToList();
