@@ -203,10 +203,9 @@ namespace Daldevel.RemoteDesktopManager
 						// second.
 						if (valuesToFilter.Count < i)
 						{
-							// An empty result means either the first pass or that every earlier
-							// filter removed everything. In both cases the pair is matched again
-							// against the full list.
-							if (connectionToShows.Count == 0)
+							// Only the first pass matches the pair against the full list; later
+							// passes narrow the running result, even when it is empty.
+							if (i == 1)
 							{
 								connectionToShows = connectionsByName.Where(cnx => cnx.Name.ToLowerInvariant().Contains(valuesToSearch[i]) && cnx.Name.ToLowerInvariant().Contains(valuesToSearch[i - 1])).ToList();
 							}
@@ -217,7 +216,7 @@ namespace Daldevel.RemoteDesktopManager
 						}
 						else if (valuesToFilter[i - 1] == "{")
 						{
-							if (connectionToShows.Count == 0)
+							if (i == 1)
 							{
 								connectionToShows = connectionsByName.Where(cnx => cnx.Name.ToLowerInvariant().Contains(valuesToSearch[i]) && cnx.Name.ToLowerInvariant().Contains(valuesToSearch[i - 1])).ToList();
 							}
@@ -230,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager
 						}
 						else if (valuesToFilter[i - 1] == "…")
 						{
-							if (connectionToShows.Count == 0)
+							if (i == 1)
 							{
 								connectionToShows =
 									connectionsByName.Where(cnx => cnx.Name.ToLowerInvariant().Contains(valuesToSearch[i - 1]) || cnx.Name.ToLowerInvariant().Contains(valuesToSearch[i]))
