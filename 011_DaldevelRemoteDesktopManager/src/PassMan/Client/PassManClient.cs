@@ -851,6 +851,7 @@ namespace PassMan.Client
 		public void Dispose()
 		{
 			_headers = null;
+			_password?.Dispose();
 		}
 
 		#endregion IDisposable Support
