@@ -73,4 +73,19 @@ public class ConnectionSettingsSaveFaultTests
 
         Assert.Equal("bob", SerializationManager.LoadObjectFromString<Credentials>(xml, false).UserName);
     }
+
+    [Fact]
+    public void SophosVpnOtpSettingsAtTheirDeclaredDefaultAreTheSameAfterSaveAndLoad()
+    {
+        var configuration = new global::RemoteDesktopManager.AddOn.SophosVPNConfiguration
+        {
+            OTPSource = OpenVPNOTPSource.Fixed,
+            TwoFactorAuthenticatorType = OpenVPNTwoFactorAuthenticatorType.Soft,
+        };
+
+        var loaded = global::RemoteDesktopManager.AddOn.SophosVPNConfiguration.FromXml(configuration.ToXml());
+
+        Assert.Equal(OpenVPNOTPSource.Fixed, loaded.OTPSource);
+        Assert.Equal(OpenVPNTwoFactorAuthenticatorType.Soft, loaded.TwoFactorAuthenticatorType);
+    }
 }
