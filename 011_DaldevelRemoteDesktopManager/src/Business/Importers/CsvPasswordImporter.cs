@@ -393,6 +393,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                     }
 
                     conn.Credentials.PasswordList = conn.Credentials.PasswordList.AddToArray(pwdRaw);
+                    this.ParseCount++;
                 }
                 catch (Exception ex)
                 {
