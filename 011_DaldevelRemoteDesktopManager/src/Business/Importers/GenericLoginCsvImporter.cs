@@ -166,24 +166,23 @@ public class GenericLoginCsvImporter : CsvPasswordImporter
         foreach (var header in headers.Where(x => !string.IsNullOrWhiteSpace(x)))
         {
             string strFind = header.ToLower();
-            // The test is reversed from MapNameToStandardField: the header must be a substring of
-            // an alias. "Pass" matches through "password", but "Web Password" matches nothing.
-            // When several headers match, the last one wins.
-            desc = Descriptions.Any(x => x.Contains(strFind)) ? header : desc;
-            group = Groups.Any(x => x.Contains(strFind)) ? header : group;
-            name = Names.Any(x => x.Contains(strFind)) ? header : name;
+            // A header matches only when it equals an alias, ignoring case. When several headers
+            // match, the last one wins.
+            desc = Descriptions.Contains(strFind) ? header : desc;
+            group = Groups.Contains(strFind) ? header : group;
+            name = Names.Contains(strFind) ? header : name;
             // "name" is a substring of "username" and "user name", so without this check a plain
             // Name column would become the user name.
-            username = UserNames.Any(x => x.Contains(strFind)) && header.ToLower() != "name" &&
+            username = UserNames.Contains(strFind) && header.ToLower() != "name" &&
                        !hostAndUrls.Contains(strFind) ? header : username;
-            domain = Domains.Any(x => x.Contains(strFind)) ? header : domain;
-            password = Passwords.Any(x => x.Contains(strFind)) && !hostAndUrls.Contains(strFind) ? header : password;
+            domain = Domains.Contains(strFind) ? header : domain;
+            password = Passwords.Contains(strFind) && !hostAndUrls.Contains(strFind) ? header : password;
             // The same guard applies because "name" is contained in "machinename" and "machine
             // name".
-            host = hostAndUrls.Any(x => x.Contains(strFind)) && header.ToLower() != "name" ? header : host;
-            entryType = EntryTypes.Any(x => x.Contains(strFind)) ? header : entryType;
-            entrySubType = EntrySubTypes.Any(x => x.Contains(strFind)) ? header : entrySubType;
-            tags = Tags.Any(x => x.Contains(strFind)) ? header : tags;
+            host = hostAndUrls.Contains(strFind) && header.ToLower() != "name" ? header : host;
+            entryType = EntryTypes.Contains(strFind) ? header : entryType;
+            entrySubType = EntrySubTypes.Contains(strFind) ? header : entrySubType;
+            tags = Tags.Contains(strFind) ? header : tags;
         }
 
         mappings.Add(new Managers.CsvImportManager.CsvImportMapping
