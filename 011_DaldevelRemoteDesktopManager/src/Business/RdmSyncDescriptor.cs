@@ -22,13 +22,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Reads one file and appends its entries to connections. Errors are logged and shown
         /// unless the sync is silent, and are never rethrown, so a bad file adds nothing and the
-        /// caller carries on.
+        /// caller carries on. Returns false when the file failed.
         /// </summary>
-        public static void ImportFromRdm(ConnectionEngine engine, string fileName, Connection connection, List<Connection> connections)
+        public static bool ImportFromRdm(ConnectionEngine engine, string fileName, Connection connection, List<Connection> connections)
         {
             if (engine == null || connection == null)
             {
-                return;
+                return false;
             }
 
             try
@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 if (ArrayUtils.IsNullOrEmpty(list))
                 {
-                    return;
+                    return true;
                 }
 
                 BaseConnectionDataSource ds = engine.DataSource;
@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             .WeAreUnableToSynchronizingTheseEntriesDueToTheIDsAlreadyExisting);
                     }
 
-                    return;
+                    return false;
                 }
 
                 ds.BeginBatch();
@@ -94,7 +94,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     UIManager.ShowErrorMessage(Properties.MsgResources.AnUnexpectedErrorHasOccuredPleaseCheckTheExecutionLog);
                 }
+
+                return false;
             }
+
+            return true;
         }
 
         public override (Connection[] connections, bool error) CreateConnections(ConnectionEngine engine, Connection syncConnection)
@@ -122,13 +126,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             try
             {
-                // Only files directly in the folder that match *.rdm are read. A file is listed as
-                // processed before its import runs, so it is still moved or deleted even when its
-                // import failed.
+                // Only files directly in the folder that match *.rdm are read. Only files imported
+                // without error are moved or deleted.
                 foreach (string file in Directory.GetFiles(path, "*.rdm"))
                 {
-                    oldConnectionFiles.Add(file);
-                    ImportFromRdm(engine, file, syncConnection, connections);
+                    if (ImportFromRdm(engine, file, syncConnection, connections))
+                    {
+                        oldConnectionFiles.Add(file);
+                    }
                 }
             }
             catch (Exception err)
