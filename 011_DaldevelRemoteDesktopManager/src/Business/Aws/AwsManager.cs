@@ -213,7 +213,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
                 connectionInstance.HostPort = 22;
                 connectionInstance.HostUserName = "ec2-user";
             }
-            else if (string.Compare(awsInstance.Platform, "windows", StringComparison.OrdinalIgnoreCase) != 0)
+            else if (awsInstance.Platform != "" && string.Compare(awsInstance.Platform, "windows", StringComparison.OrdinalIgnoreCase) != 0)
             {
                 Managers.LogManager.LogSilentError("Received unknown platform from AWS EC2");
                 return;
@@ -1088,7 +1088,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
                 // The property name goes into the pattern without escaping. That works because C#
                 // identifiers contain no regex metacharacters. The surrounding dollar signs are
                 // escaped so they are matched literally.
-                input = Regex.Replace(input, $"\\${propertyInfo.Name}\\$", replacement, RegexOptions.IgnoreCase);
+                input = Regex.Replace(input, $"\\${propertyInfo.Name}\\$", match => replacement, RegexOptions.IgnoreCase);
             }
             return input;
         }
