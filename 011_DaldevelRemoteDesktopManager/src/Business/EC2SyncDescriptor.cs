@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                     SyncTypeDescriptor.SetPuttyLoginName(connection, fieldsToSync, GetOptionValue(awsInstance, syncConnection.Sync.ImportUsername, "ec2-user", syncConnection.Sync.CustomImportUsername));
                 }
-                else if (string.Compare(awsInstance.Platform, "windows", StringComparison.OrdinalIgnoreCase) != 0)
+                else if (awsInstance.Platform != "" && string.Compare(awsInstance.Platform, "windows", StringComparison.OrdinalIgnoreCase) != 0)
                 {
                     LogManager.LogSilentError("Received unknown platform from AWS EC2", true);
                     return null;
