@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // A FromPort of -1 is shown as the "all" label rather than as a range, e.g. 22
                     // and 22 show as "22 - 22".
-                    if (AwsIpPermission.FromPort != -1)
+                    if (AwsIpPermission.FromPort.GetValueOrDefault(-1) != -1)
                     {
                         return $"{AwsIpPermission.FromPort} - {AwsIpPermission.ToPort}";
                     }
