@@ -227,7 +227,7 @@ namespace Daldevel.RemoteDesktopManager
 			[Export ("ports")]
 			string Ports {
 				get {
-					if (AwsIpPermission.FromPort != -1) {
+					if (AwsIpPermission.FromPort.GetValueOrDefault (-1) != -1) {
 						return string.Format ("{0}-{1}", AwsIpPermission.FromPort, AwsIpPermission.ToPort);
 					}
 					return Properties.UIResources.lblAll;
