@@ -1,3 +1,4 @@
+using System.Text;
 using Avalonia.Controls.Pdf.Core;
 using Avalonia.Controls.Pdf.Native;
 using Avalonia.Headless.XUnit;
@@ -178,6 +179,17 @@ public class PdfiumAdapterTests
         }
         await Assert.ThrowsAsync<ArgumentException>(() => PdfExportHelper.ExportPdfBytesAsync(new ForeignDocument()));
         document.Dispose();
+    }
+
+    [Fact]
+    public void Parse_reports_a_truncated_object_or_a_huge_stream_length_as_a_format_error()
+    {
+        Assert.Throws<PdfException2>(() => PdfObjectParser.ParseIndirectObject("12"u8, 0));
+        Assert.Throws<PdfException2>(() => PdfObjectParser.ParseIndirectObject("12"u8, 2));
+
+        var parsed = PdfObjectParser.ParseIndirectObject("1 0 obj\n<< /Length 2147483647 >>\nstream\nabc\nendstream\nendobj"u8, 0);
+        var stream = Assert.IsType<PdfStream>(parsed.Value);
+        Assert.Equal(3, stream.StreamEnd - stream.ContentStart);
     }
 
     private sealed class ForeignDocument : IPdfDocument
