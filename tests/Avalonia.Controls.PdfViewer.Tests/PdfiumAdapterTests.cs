@@ -192,6 +192,16 @@ public class PdfiumAdapterTests
         Assert.Equal(3, stream.StreamEnd - stream.ContentStart);
     }
 
+    [Fact]
+    public void Save_writes_a_name_above_latin1_as_utf8_and_keeps_a_parsed_latin1_name()
+    {
+        using var output = new MemoryStream();
+        var writer = new PdfObjectWriter(output, ReadOnlyMemory<byte>.Empty);
+        writer.WriteValue(new PdfName { Value = "A\u03A9" });
+        writer.WriteValue(new PdfName { Value = "Caf\u00E9" });
+        Assert.Equal("/A#CE#A9/Caf#E9", Encoding.ASCII.GetString(output.ToArray()));
+    }
+
     private sealed class ForeignDocument : IPdfDocument
     {
         public int PageCount => 0;
