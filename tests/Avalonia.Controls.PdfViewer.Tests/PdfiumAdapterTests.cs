@@ -202,6 +202,25 @@ public class PdfiumAdapterTests
         Assert.Equal("/A#CE#A9/Caf#E9", Encoding.ASCII.GetString(output.ToArray()));
     }
 
+    [Fact]
+    public void The_native_gate_stays_held_while_its_holder_takes_and_releases_another_lock()
+    {
+        var gate = new AsyncLock();
+        var other = new AsyncLock();
+        gate.Acquire();
+        try
+        {
+            other.Acquire();
+            Assert.True(gate.IsHeld);
+            other.Release();
+            Assert.True(gate.IsHeld);
+        }
+        finally
+        {
+            gate.Release();
+        }
+    }
+
     private sealed class ForeignDocument : IPdfDocument
     {
         public int PageCount => 0;
