@@ -221,6 +221,26 @@ public class PdfiumAdapterTests
         }
     }
 
+    [Fact]
+    public void A_font_whose_table_offset_and_length_overflow_is_not_loaded()
+    {
+        var font = new byte[70];
+        font[1] = 1;
+        font[5] = 3;
+        void Entry(int i, string tag, uint offset, uint length)
+        {
+            Encoding.ASCII.GetBytes(tag).CopyTo(font, 12 + i * 16);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(font.AsSpan(12 + i * 16 + 8), offset);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(font.AsSpan(12 + i * 16 + 12), length);
+        }
+        Entry(0, "cmap", 0x7FFFFFF0, 0x7FFFFFF0);
+        Entry(1, "hmtx", 60, 4);
+        Entry(2, "maxp", 64, 6);
+        font[69] = 1;
+
+        Assert.Null(TrueTypeFont.Load(font));
+    }
+
     private sealed class ForeignDocument : IPdfDocument
     {
         public int PageCount => 0;
