@@ -37,4 +37,26 @@ public class PdfViewerTests
         var licence = Assert.IsType<LicenseException>(refusal.InnerException);
         Assert.Equal(CynoNor.Licensing.Strings.CommercialControlNoLicense, licence.Message);
     }
+
+    [Fact]
+    public void Scrolling_in_the_middle_of_a_continuous_document_turns_no_page()
+    {
+        var gestures = new PdfGestureController
+        {
+            ScrollOffset = new Vector(0, 1000),
+            ViewportSize = new Size(800, 600),
+            ExtentSize = new Size(800, 3000),
+        };
+        var turns = new List<int>();
+        gestures.PageNavigationRequested += turns.Add;
+
+        for (var i = 0; i < 3; i++)
+            gestures.HandleScroll(new Avalonia.Input.ScrollGestureEventArgs(1, new Vector(0, -20)), PdfViewMode.Continuous, () => true);
+        Assert.Empty(turns);
+
+        gestures.ScrollOffset = new Vector(0, 2400);
+        for (var i = 0; i < 2; i++)
+            gestures.HandleScroll(new Avalonia.Input.ScrollGestureEventArgs(1, new Vector(0, -20)), PdfViewMode.Continuous, () => true);
+        Assert.Equal([1], turns);
+    }
 }
