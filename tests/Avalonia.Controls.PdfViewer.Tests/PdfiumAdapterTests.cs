@@ -123,6 +123,27 @@ public class PdfiumAdapterTests
     }
 
     [Fact]
+    public async Task A_redrawn_free_text_box_keeps_its_new_font_size_and_colour()
+    {
+        var (_, document) = await OpenAsync(Pdf);
+        var rect = new FloatRect { Left = 100, Bottom = 500, Right = 300, Top = 400 };
+        var red = new PdfAnnotationColor(255, 0, 0, 255);
+        using (var page = (PdfiumPage)document.GetPage(0))
+        {
+            var info = PdfiumAdapter.RunGated(() =>
+            {
+                int index = PdfAnnotationHelper.CreateFreeTextAnnotation(page.PageHandle, 0, rect, "Note", "Helvetica", 12f, FontAttributes.None, new PdfAnnotationColor(0, 0, 0, 255));
+                PdfAnnotationHelper.WriteMultilineText(page, index, rect, "Note", [("Note", 40f)], "Courier", 20f, FontAttributes.None, TextAnnotationAlignment.Left, red, null, null, 0f);
+                return PdfAnnotationHelper.LoadAnnotations(page.PageHandle, 0).Single(a => a.AnnotationIndex == index);
+            });
+            Assert.Equal(20f, info.FontSize);
+            Assert.Equal("Courier", info.FontName);
+            Assert.Equal(red, info.TextColor);
+        }
+        document.Dispose();
+    }
+
+    [Fact]
     public async Task Redact_removes_the_text_under_the_area_and_keeps_the_rest()
     {
         var (adapter, document) = await OpenAsync(Pdf);
