@@ -1,3 +1,4 @@
+using System.Text;
 using Avalonia.Controls.Pdf.Core;
 using Avalonia.Controls.Pdf.Native;
 using Avalonia.Headless.XUnit;
@@ -122,6 +123,27 @@ public class PdfiumAdapterTests
     }
 
     [Fact]
+    public async Task A_redrawn_free_text_box_keeps_its_new_font_size_and_colour()
+    {
+        var (_, document) = await OpenAsync(Pdf);
+        var rect = new FloatRect { Left = 100, Bottom = 500, Right = 300, Top = 400 };
+        var red = new PdfAnnotationColor(255, 0, 0, 255);
+        using (var page = (PdfiumPage)document.GetPage(0))
+        {
+            var info = PdfiumAdapter.RunGated(() =>
+            {
+                int index = PdfAnnotationHelper.CreateFreeTextAnnotation(page.PageHandle, 0, rect, "Note", "Helvetica", 12f, FontAttributes.None, new PdfAnnotationColor(0, 0, 0, 255));
+                PdfAnnotationHelper.WriteMultilineText(page, index, rect, "Note", [("Note", 40f)], "Courier", 20f, FontAttributes.None, TextAnnotationAlignment.Left, red, null, null, 0f);
+                return PdfAnnotationHelper.LoadAnnotations(page.PageHandle, 0).Single(a => a.AnnotationIndex == index);
+            });
+            Assert.Equal(20f, info.FontSize);
+            Assert.Equal("Courier", info.FontName);
+            Assert.Equal(red, info.TextColor);
+        }
+        document.Dispose();
+    }
+
+    [Fact]
     public async Task Redact_removes_the_text_under_the_area_and_keeps_the_rest()
     {
         var (adapter, document) = await OpenAsync(Pdf);
@@ -178,6 +200,66 @@ public class PdfiumAdapterTests
         }
         await Assert.ThrowsAsync<ArgumentException>(() => PdfExportHelper.ExportPdfBytesAsync(new ForeignDocument()));
         document.Dispose();
+    }
+
+    [Fact]
+    public void Parse_reports_a_truncated_object_or_a_huge_stream_length_as_a_format_error()
+    {
+        Assert.Throws<PdfException2>(() => PdfObjectParser.ParseIndirectObject("12"u8, 0));
+        Assert.Throws<PdfException2>(() => PdfObjectParser.ParseIndirectObject("12"u8, 2));
+
+        var parsed = PdfObjectParser.ParseIndirectObject("1 0 obj\n<< /Length 2147483647 >>\nstream\nabc\nendstream\nendobj"u8, 0);
+        var stream = Assert.IsType<PdfStream>(parsed.Value);
+        Assert.Equal(3, stream.StreamEnd - stream.ContentStart);
+    }
+
+    [Fact]
+    public void Save_writes_a_name_above_latin1_as_utf8_and_keeps_a_parsed_latin1_name()
+    {
+        using var output = new MemoryStream();
+        var writer = new PdfObjectWriter(output, ReadOnlyMemory<byte>.Empty);
+        writer.WriteValue(new PdfName { Value = "A\u03A9" });
+        writer.WriteValue(new PdfName { Value = "Caf\u00E9" });
+        Assert.Equal("/A#CE#A9/Caf#E9", Encoding.ASCII.GetString(output.ToArray()));
+    }
+
+    [Fact]
+    public void The_native_gate_stays_held_while_its_holder_takes_and_releases_another_lock()
+    {
+        var gate = new AsyncLock();
+        var other = new AsyncLock();
+        gate.Acquire();
+        try
+        {
+            other.Acquire();
+            Assert.True(gate.IsHeld);
+            other.Release();
+            Assert.True(gate.IsHeld);
+        }
+        finally
+        {
+            gate.Release();
+        }
+    }
+
+    [Fact]
+    public void A_font_whose_table_offset_and_length_overflow_is_not_loaded()
+    {
+        var font = new byte[70];
+        font[1] = 1;
+        font[5] = 3;
+        void Entry(int i, string tag, uint offset, uint length)
+        {
+            Encoding.ASCII.GetBytes(tag).CopyTo(font, 12 + i * 16);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(font.AsSpan(12 + i * 16 + 8), offset);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(font.AsSpan(12 + i * 16 + 12), length);
+        }
+        Entry(0, "cmap", 0x7FFFFFF0, 0x7FFFFFF0);
+        Entry(1, "hmtx", 60, 4);
+        Entry(2, "maxp", 64, 6);
+        font[69] = 1;
+
+        Assert.Null(TrueTypeFont.Load(font));
     }
 
     private sealed class ForeignDocument : IPdfDocument

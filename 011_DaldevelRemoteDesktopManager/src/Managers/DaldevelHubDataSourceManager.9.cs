@@ -197,7 +197,7 @@ public static partial class DaldevelHubDataSourceManager
             FromName = userHistories.TryGetValue(hubMessage.Audit.CreatedBy, out var userHistory) ? userHistory.Name : UIResources.lblUnknown,
             SentOn = hubMessage.Audit.CreatedDate,
             IsRead = hubMessage.IsRead,
-            IsReadLabel = hubMessage.IsRead ? string.Empty : "✓",
+            IsReadLabel = hubMessage.IsRead ? "✓" : string.Empty,
             ExpiresOn = hubMessage.IsTemporary ? hubMessage.ExpirationDate : null,
             Connections = sourcePortableEntries.Select(entry => ConvertEntryToConnection(dataSourceID, entry.SourceVaultId, entry.Entry, entries.ToDictionary(e => e.Id))).ToList(),
             Priority = hubMessage.IsHighPriority ? SecureMessagePriority.High : SecureMessagePriority.Normal,
@@ -238,7 +238,7 @@ public static partial class DaldevelHubDataSourceManager
         {
             Id = Guid.Parse(configuration.ID),
             Name = configuration.Name,
-            MinPasswordLength = configuration.Length,
+            MaxPasswordLength = configuration.Length,
             LowercaseCharUsage = configuration.IncludeLowerCase,
             MinLowercaseLetterCount = configuration.IncludeLowerCase ? configuration.LowerCaseMin : null,
             UppercaseCharUsage = configuration.IncludeUpperCase,
@@ -251,6 +251,7 @@ public static partial class DaldevelHubDataSourceManager
             SymbolCharUsage = configuration.IncludeSpecialChar,
             CustomCharUsage = configuration.CustomCharactersMin > 0,
             ExcludedChars = configuration.CustomExcludeCharacters,
+            PasswordGeneratorMode = configuration.Mode,
         };
 
         if (template.PasswordGeneratorMode == PasswordGeneratorMode.Passphrase)
