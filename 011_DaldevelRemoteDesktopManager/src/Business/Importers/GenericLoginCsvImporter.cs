@@ -171,14 +171,12 @@ public class GenericLoginCsvImporter : CsvPasswordImporter
             desc = Descriptions.Contains(strFind) ? header : desc;
             group = Groups.Contains(strFind) ? header : group;
             name = Names.Contains(strFind) ? header : name;
-            // "name" is a substring of "username" and "user name", so without this check a plain
-            // Name column would become the user name.
+            // A plain Name column is never taken as the user name.
             username = UserNames.Contains(strFind) && header.ToLower() != "name" &&
                        !hostAndUrls.Contains(strFind) ? header : username;
             domain = Domains.Contains(strFind) ? header : domain;
             password = Passwords.Contains(strFind) && !hostAndUrls.Contains(strFind) ? header : password;
-            // The same guard applies because "name" is contained in "machinename" and "machine
-            // name".
+            // Nor is it taken as the host.
             host = hostAndUrls.Contains(strFind) && header.ToLower() != "name" ? header : host;
             entryType = EntryTypes.Contains(strFind) ? header : entryType;
             entrySubType = EntrySubTypes.Contains(strFind) ? header : entrySubType;
