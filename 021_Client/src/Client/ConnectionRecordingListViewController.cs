@@ -394,7 +394,9 @@ namespace Client
 						return;
 					}
 
-					DialogHelper.ShowSavePanel(new[] { record.extension }, connectionName, false, true,(file) =>
+					string defaultName = connectionName;
+					connectionName = string.Empty;
+					DialogHelper.ShowSavePanel(new[] { record.extension }, defaultName, false, true,(file) =>
 					{
 						if (!string.IsNullOrEmpty(file))
 						{
@@ -419,6 +421,7 @@ namespace Client
 				catch (Exception ex)
 				{
 					LogManager.LogSilentError(ex, true);
+					UIService.ShowErrorMessage(ex.Message);
 				}
 			}
 		}
