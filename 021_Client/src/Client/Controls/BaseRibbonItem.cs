@@ -146,9 +146,9 @@ namespace Client.Controls
             get => _state;
             set
             {
-                WillChangeValue("State");
+                WillChangeValue("state");
                 _state = value;
-                DidChangeValue("State");
+                DidChangeValue("state");
             }
         }
 
