@@ -97,7 +97,7 @@ public class BaseWKNavigationDelegate : WKNavigationDelegate
                 {
                     // Any other scheme is handed to the macOS "open" command, with the URL as one
                     // argument and no shell parsing. Its stderr text is shown to the user.
-                    var p = new Process
+                    using var p = new Process
                     {
                         StartInfo = {
                             FileName = "open",
