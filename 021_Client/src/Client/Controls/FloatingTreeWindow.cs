@@ -102,7 +102,7 @@ namespace Client.Controls
             // Minimum and maximum heights both equal the view height, so the panel cannot be
             // resized vertically.
             this.MaxSize = new CGSize(this.MaxSize.Width, this.underlyingView.Frame.Height);
-            this.MinSize = new CGSize(this.MaxSize.Width, this.underlyingView.Frame.Height);
+            this.MinSize = new CGSize(this.MinSize.Width, this.underlyingView.Frame.Height);
 
             this.SetFrame(new CGRect(this.parent.Frame.X, this.parent.Frame.Y + r.Y, w, this.underlyingView.Frame.Height), this.IsVisible);
             this.DidAdjustPosition?.Invoke(this, EventArgs.Empty);
