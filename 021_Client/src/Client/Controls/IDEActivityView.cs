@@ -56,14 +56,16 @@ namespace Client.Controls
         void ApplyMessage (string messageText)
         {
             // The field that is not on screen receives the new text.
-            var nextTextField = CurrentTextField == TextFieldClassic ? TextFieldAnimating : TextFieldClassic;
+            var previousTextField = CurrentTextField;
+            var nextTextField = previousTextField == TextFieldClassic ? TextFieldAnimating : TextFieldClassic;
+            CurrentTextField = nextTextField;
             nextTextField.StringValue = messageText;
             NSAnimationContext.RunAnimation(delegate(NSAnimationContext animationContext) {
                 animationContext.Duration = 0.25;
                 // The outgoing field collapses to zero height at the top edge and fades to 0.2
                 // alpha.
-                CurrentTextField.Animator.Frame = new CGRect (8, Frame.Height, Frame.Width - 16, 0);
-                CurrentTextField.Animator.AlphaValue = 0.2f;
+                previousTextField.Animator.Frame = new CGRect (8, Frame.Height, Frame.Width - 16, 0);
+                previousTextField.Animator.AlphaValue = 0.2f;
 
                 // Frame.Height / 2 - 8 centres the 17-point field. For example, a 40-point panel
                 // puts it at y 12, spanning 12 to 29.
@@ -72,10 +74,11 @@ namespace Client.Controls
             },
             delegate {
                 // Important! Must use actual param and not member to unset the textfield so it persist in this async call
-                CurrentTextField.Frame = new CGRect(8, Frame.Height / 2 - 8, Frame.Width - 16, 0);
-                // The roles swap only once the animation completes. The old field has already been
-                // parked at the centre with zero height, ready to grow in next time.
-                CurrentTextField = nextTextField;
+                if (CurrentTextField != previousTextField) {
+                    previousTextField.Frame = new CGRect(8, Frame.Height / 2 - 8, Frame.Width - 16, 0);
+                }
+                // The roles swapped when the animation started. The old field is parked at the
+                // centre with zero height, ready to grow in next time, unless it is shown again.
             });
         }
 
