@@ -175,7 +175,7 @@ namespace Client.Controls
 
 		private void UpdateView()
 		{
-			if (AvailableEnumValues == null || EnumValues == default(int)) return;
+			if (AvailableEnumValues == null) return;
 
             var values = string.Empty;
 			foreach (var value in AvailableEnumValues)
@@ -211,7 +211,7 @@ namespace Client.Controls
             _viewController.AvailableEnumValues = AvailableEnumValues;
             _viewController.EnumValues = EnumValues;
 
-            _popover.Show(_button.Frame, _button, NSRectEdge.MaxYEdge);
+            _popover.Show(_button.Bounds, _button, NSRectEdge.MaxYEdge);
         }
 
         #endregion
