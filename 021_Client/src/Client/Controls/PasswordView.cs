@@ -257,7 +257,7 @@ namespace Client.Controls
 
             AddConstraint(NSLayoutConstraint.Create((NSObject)_passwordTextField, NSLayoutAttribute.CenterY, NSLayoutRelation.Equal, (NSObject)this, NSLayoutAttribute.CenterY, 1f, 0f));
 
-            AddConstraints(NSLayoutConstraint.FromVisualFormat(("H:|-[_PasswordField]-"), 0, _heightDictionary, _viewDictionnary));
+            AddConstraints(NSLayoutConstraint.FromVisualFormat(("H:|-[_PasswordField]"), 0, _heightDictionary, _viewDictionnary));
     
             var visualFormatConstraint = ("H:|-[_PasswordField]");
     
@@ -369,7 +369,9 @@ namespace Client.Controls
                 // the current data source requires sensitive properties to be resolved.
                 if (DataSourceManager.GetCurrentDataSource().MustResolveSensitiveProperties)
                 {
-                    TextField.StringValue = ActionService.ResolveSensitiveOrPassword(TextField.StringValue);
+                    var resolvedValue = ActionService.ResolveSensitiveOrPassword(TextField.StringValue);
+                    if (resolvedValue != TextField.StringValue)
+                        TextField.StringValue = resolvedValue;
                 }
             }
         }
