@@ -129,9 +129,9 @@ namespace Client.Controls
 		[Obsolete]
 		public override void Bind(string binding, NSObject observable, string keyPath, NSDictionary options)
 		{
-			// Any binding whose name starts with "value" goes to both buttons instead of this
+			// Any binding whose name starts with "enabled" goes to both buttons instead of this
 			// view.
-			if (binding.StartsWith("value"))
+			if (binding.StartsWith("enabled"))
 			{
 				defaultPortButton.Bind(binding, observable, keyPath, options);
 				portGeneratorButton.Bind(binding, observable, keyPath, options);
