@@ -30,6 +30,7 @@ namespace Client.Controls
         /// It lets DrawRect paint the background behind views that are sliding or fading.
         /// </summary>
         private bool isAnimating = false;
+        private int runningAnimations = 0;
         private ProgressIndicatorDrawer progressIndicatorDrawer;
         private bool showProgressIndicator = false;
         private NSMutableDictionary textAttributes;
@@ -306,13 +307,13 @@ namespace Client.Controls
             }
 
             // For example, a text height of 22 gives a spinner allowance of 11 + 4 = 15. With a
-            // dirty height of 200, the text origin is (200 - 22) / 2 - 15 = 74.
+            // bounds height of 200, the text origin is (200 - 22) / 2 - 15 = 74.
             var indicatorHeight = ShowProgressIndicator ? (int)(CalculatedTextBoxRect.Height / 2) + 4 : 0;
-            nfloat heightOfText = (dirtyRect.Height - CalculatedTextBoxRect.Height) / 2 - indicatorHeight;
+            nfloat heightOfText = (Bounds.Height - CalculatedTextBoxRect.Height) / 2 - indicatorHeight;
 
             if (Text != StringHelper.NSStringEmpty)
             {
-                nfloat drawLocationX = (dirtyRect.Width - CalculatedTextBoxRect.Width) / 2;
+                nfloat drawLocationX = (Bounds.Width - CalculatedTextBoxRect.Width) / 2;
                 textBoxRect.Location = new CGPoint(drawLocationX, heightOfText);
                 AttributedText.DrawString(textBoxRect);
             }
@@ -334,6 +335,7 @@ namespace Client.Controls
             if (childViews.Any() == true)
             {
                 NSView childView = childViews.Pop();
+                runningAnimations++;
 
                 isAnimating = true;
                 NSAnimationContext.RunAnimation(delegate (NSAnimationContext context)
@@ -353,7 +355,7 @@ namespace Client.Controls
                 }, 
                 delegate
                 {
-                    isAnimating = false;
+                    isAnimating = --runningAnimations > 0;
                     childView.RemoveFromSuperview();
                     if (onCompletion != null)
                     {
@@ -376,6 +378,7 @@ namespace Client.Controls
         /// </summary>
         public void PushChildView(NSView childView, RDMChildViewAnimationEffect effect, Action onCompletion)
         {
+            runningAnimations++;
             AddSubview(childView);
             childViews.Push(childView);
 
@@ -401,7 +404,7 @@ namespace Client.Controls
             },
             delegate
             {
-                isAnimating = false;
+                isAnimating = --runningAnimations > 0;
                 if (onCompletion != null)
                 {
                     onCompletion();
@@ -439,6 +442,7 @@ namespace Client.Controls
             }
 
             NSView oldChildView = childViews.Pop();
+            runningAnimations++;
             AddSubview(childView);
             childViews.Push(childView);
 
@@ -472,7 +476,7 @@ namespace Client.Controls
             },
             delegate
             {
-                isAnimating = false;
+                isAnimating = --runningAnimations > 0;
                 oldChildView.RemoveFromSuperview();
                 if (onCompletion != null)
                 {
@@ -521,7 +525,7 @@ namespace Client.Controls
         /// <summary>
         /// Returns a frame the size of Bounds, offset for slide effects, and plain Bounds for any
         /// other effect. SlideTop and SlideBottom read Window, so they need the view to be in a
-        /// window. For example, with Frame at X 0 and width 300, SlideRight gives X 300 and
+        /// window. For example, with Bounds at X 0 and width 300, SlideRight gives X 300 and
         /// SlideLeft gives X -300.
         /// </summary>
         private CGRect GetAnimationFrame(NSView view, RDMChildViewAnimationEffect effect)
@@ -530,16 +534,16 @@ namespace Client.Controls
             switch (effect)
             {
                 case RDMChildViewAnimationEffect.SlideTop:
-                    frame.Y = Frame.GetMaxY() - Window.ContentBorderThicknessForEdge(NSRectEdge.MaxYEdge);
+                    frame.Y = Bounds.GetMaxY() - Window.ContentBorderThicknessForEdge(NSRectEdge.MaxYEdge);
                     break;
                 case RDMChildViewAnimationEffect.SlideRight:
-                    frame.X = Frame.GetMaxX();
+                    frame.X = Bounds.GetMaxX();
                     break;
                 case RDMChildViewAnimationEffect.SlideBottom:
-                    frame.Y = Frame.GetMinY() - Frame.Height - Window.ContentBorderThicknessForEdge(NSRectEdge.MinYEdge);
+                    frame.Y = Bounds.GetMinY() - Bounds.Height - Window.ContentBorderThicknessForEdge(NSRectEdge.MinYEdge);
                     break;
                 case RDMChildViewAnimationEffect.SlideLeft:
-                    frame.X = Frame.GetMinX() - Frame.Width;
+                    frame.X = Bounds.GetMinX() - Bounds.Width;
                     break;
             }
             return frame;
