@@ -40,6 +40,7 @@ namespace Client.Controls
 
         public RDMSplitView(IntPtr handle) : base(handle)
         {
+            Initialize();
         }
 
         public RDMSplitView(NSCoder coder) : base(coder)
@@ -167,7 +168,7 @@ namespace Client.Controls
         public void HideToolbar()
         {
             // The body grows by the toolbar height into the space the toolbar leaves.
-            nfloat originY = toolbar.AnchorEdge == RDMSplitViewToolbarEdge.Bottom ? bodyView.Frame.Bottom - toolbar.Height : 0f;
+            nfloat originY = 0f;
             CGRect bodyTarget = new CGRect(bodyView.Frame.Left, originY, bodyView.Frame.Width, bodyView.Frame.Height + toolbar.Height);
             bodyView.Animator.Frame = bodyTarget;
 
