@@ -33,14 +33,15 @@ namespace Client.Controls
             }
             set
             {
+                bool wasTop = anchorEdge == RDMSplitViewToolbarEdge.Top;
                 anchorEdge = value;
                 // Bottom uses a flexible top margin to keep the toolbar at the container's bottom.
                 // Top uses a flexible bottom margin to keep it at the top as the container
                 // resizes.
                 AutoresizingMask = NSViewResizingMask.WidthSizable | (anchorEdge == RDMSplitViewToolbarEdge.Bottom ? NSViewResizingMask.MaxYMargin : NSViewResizingMask.MinYMargin);
-                // Nudges every item up one point. This runs on each assignment of Top, so repeated
-                // assignments shift the items again.
-                if (anchorEdge == RDMSplitViewToolbarEdge.Top)
+                // Nudges every item up one point. This runs only when the edge changes to Top, so
+                // repeated assignments of Top leave the items in place.
+                if (anchorEdge == RDMSplitViewToolbarEdge.Top && !wasTop)
                 {
                     foreach (NSView view in Subviews)
                     {
