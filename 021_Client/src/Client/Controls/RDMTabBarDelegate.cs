@@ -59,10 +59,12 @@ namespace Client.Controls
 				shadow.ShadowBlurRadius = 2;
 				shadow.ShadowColor = NSColor.DarkGray;
 				shadow.Set ();
+				RDMTabBarView.TabBarItemGradient.DrawInRect (frame, -90);
 
 				// Draw right edge (shadow)
 				shadow.ShadowOffset = new CGSize (-1, 0);
 				shadow.Set ();
+				RDMTabBarView.TabBarItemGradient.DrawInRect (frame, -90);
 
 				NSGraphicsContext.CurrentContext.RestoreGraphicsState ();
 			}
