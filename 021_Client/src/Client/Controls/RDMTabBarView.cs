@@ -193,7 +193,11 @@ namespace Client.Controls
 
 					// Falls back to the first tab, or to null when the new list is empty.
 					if (!_Items.Contains (SelectedTabBarItem)) {
-						SelectedTabBarItem = ((_Items.Count > 0) ? _Items[0] : null);
+						if (_Items.Count > 0) {
+							SelectedTabBarItem = _Items[0];
+						} else {
+							_selectedTabBarItem = null;
+						}
 					}
 				}
 			}
@@ -322,9 +326,11 @@ namespace Client.Controls
 
 		protected override void Dispose (bool disposing)
 		{
-			// Detaches the buttons before native teardown. This runs whether or not disposing is
+			// Detaches the buttons before native teardown. This runs only when disposing is
 			// true.
-			ClearSubviews ();
+			if (disposing) {
+				ClearSubviews ();
+			}
 			base.Dispose (disposing);
 		}
 
