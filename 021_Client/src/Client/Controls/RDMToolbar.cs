@@ -108,6 +108,8 @@ namespace Client.Controls
 			}
 			set {
 				this._drawSideBorder = value;
+				this._lastBounds = ObjectHelper.NSZeroRect;
+				this.NeedsDisplay = true;
 			}
 		}
 
@@ -227,6 +229,9 @@ namespace Client.Controls
 			{
 				item.AutoresizingMask |= NSViewResizingMask.MinXMargin;
 			}
+
+			this._lastBounds = ObjectHelper.NSZeroRect;
+			this.NeedsDisplay = true;
 		}
 
 		public void Disable()
@@ -261,7 +266,7 @@ namespace Client.Controls
 			if (this.DrawSideBorder)
 			{
 				NSBezierPath.FromRect(new CGRect(this.Bounds.X, this.Bounds.Y, 1f, this.Bounds.Height)).Fill();
-				NSBezierPath.FromRect(new CGRect(this.Bounds.X + this.Bounds.Width, this.Bounds.Y, 1f, this.Bounds.Height)).Fill();
+				NSBezierPath.FromRect(new CGRect(this.Bounds.X + this.Bounds.Width - 1, this.Bounds.Y, 1f, this.Bounds.Height)).Fill();
 			}
 			// Layout reruns only when the bounds or a horizontal border flag changed since the
 			// last draw. Setters that must force a relayout reset _lastBounds to a zero rect so
