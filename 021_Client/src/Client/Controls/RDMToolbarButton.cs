@@ -197,8 +197,8 @@ namespace Client.Controls
             // Each registration here needs a matching removal in Dispose.
             NSNotificationCenter.DefaultCenter.AddObserver(this, new Selector("enableMe"), new NSString(RDMToolbar.CNSplitViewToolbarItemsEnableNotification), null);
             NSNotificationCenter.DefaultCenter.AddObserver(this, new Selector("disableMe"), new NSString(RDMToolbar.CNSplitViewToolbarItemsDisableNotification), null);
-            NSNotificationCenter.DefaultCenter.AddObserver(this, new Selector("windowStatusChanged:"), new NSString(RDMToolbar.CWindowResizeNotification), null);
-            NSNotificationCenter.DefaultCenter.AddObserver(this, new Selector("windowStatusChanged:"), new NSString(RDMToolbar.CWindowLiveResizeNotification), null);
+            NSNotificationCenter.DefaultCenter.AddObserver(this, new Selector("windowStatusChanged"), new NSString(RDMToolbar.CWindowResizeNotification), null);
+            NSNotificationCenter.DefaultCenter.AddObserver(this, new Selector("windowStatusChanged"), new NSString(RDMToolbar.CWindowLiveResizeNotification), null);
         }
     }
 }
