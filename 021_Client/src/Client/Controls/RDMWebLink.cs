@@ -55,9 +55,9 @@ namespace Client.Controls
             }
             set
             {
-                WillChangeValue("Campaign");
+                WillChangeValue("campaign");
                 campaign = value;
-                DidChangeValue("Campaign");
+                DidChangeValue("campaign");
             }
         }
 
@@ -70,9 +70,9 @@ namespace Client.Controls
             }
             set
             {
-                WillChangeValue("NavigateUrl");
+                WillChangeValue("navigateUrl");
                 navigateUrl = value;
-                DidChangeValue("NavigateUrl");
+                DidChangeValue("navigateUrl");
             }
         }
 
