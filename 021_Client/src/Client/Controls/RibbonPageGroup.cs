@@ -179,7 +179,7 @@ namespace Client.Controls
                     _popover.ContentSize = _popover.ContentViewController.View.Frame.Size;
                     _popover.Animates = true;
                     _popover.Behavior = NSPopoverBehavior.Semitransient;
-                    _popover.Show(button.Frame, button, NSRectEdge.MaxYEdge);
+                    _popover.Show(button.Bounds, button, NSRectEdge.MaxYEdge);
                 }
             };
             AddSubview(button);
@@ -256,7 +256,7 @@ namespace Client.Controls
                     {
                         x.Frame = new CGRect(0, x.Frame.Y, textWidth, x.Frame.Height);
                     });
-                    ContentWidth += textWidth + 6;
+                    ContentWidth += textWidth + 5;
                 }
 
                 if (box != null)
