@@ -126,7 +126,7 @@ namespace Client.Controls
         /// </summary>
         public void SelectPage(string name)
         {
-            if (SelectedPage != null && SelectedPage.Title == name)
+            if (SelectedPage != null && SelectedPage.Title == name && Visible)
                 return;
 
             var tabButton = _tabButtons.FirstOrDefault(b => b.Title == name);
@@ -136,7 +136,7 @@ namespace Client.Controls
 
         public void SelectPage(RibbonPage page)
         {
-            if (SelectedPage == page)
+            if (SelectedPage == page && Visible)
                 return;
 
             var tabButton = _tabButtons.FirstOrDefault(b => b.Title == page.Title);
