@@ -59,7 +59,7 @@ public class SectionedPopupButton : NSPopUpButton
             }
             else
             {
-                menu.GetItem(0);
+                this.SelectItem(menu.GetItem(0));
             }
         }
     }
