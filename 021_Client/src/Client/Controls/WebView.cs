@@ -778,11 +778,11 @@ namespace Client.Controls
                         if (networkCredential != null)
                         {
                             if (!string.IsNullOrWhiteSpace(networkCredential.Domain))
-                                proxyCredential += $"{networkCredential.Domain}\\";
+                                proxyCredential += $"{Uri.EscapeDataString(networkCredential.Domain)}\\";
                             if (!string.IsNullOrWhiteSpace(networkCredential.UserName))
-                                proxyCredential += $"{networkCredential.UserName}";
+                                proxyCredential += $"{Uri.EscapeDataString(networkCredential.UserName)}";
                             if (!string.IsNullOrWhiteSpace(networkCredential.Password))
-                                proxyCredential += $":{networkCredential.Password}";
+                                proxyCredential += $":{Uri.EscapeDataString(networkCredential.Password)}";
                         }
                         
                         var proxyUrl = proxyCredentialUri.Scheme  + "://";
@@ -864,7 +864,7 @@ namespace Client.Controls
 
                 // The returned controller handle is what Next, Previous and Finish act on. Both
                 // word-start options are passed as false.
-                findControllerHandle = webview_search_start(handle, searchText, caseSensitive, forward, true, false, false);
+                findControllerHandle = webview_search_start(handle, searchText, caseSensitive, forward, wrap, false, false);
             }
         }
 
