@@ -147,12 +147,13 @@ namespace Client
 				if (this.ConnectionModel.Credentials.DPSPamUseMyAccountSettings)
 				{
                     DataSourceUserSettings userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.DPSPamSaveLocation);
-					// The check reads DataSourceManager.UserSettings, while the username below
-					// comes from the userSettings loaded above.
-					if (string.IsNullOrEmpty(DataSourceManager.UserSettings.DPSPamUsername))
+					// The check and the username below both read the userSettings loaded above,
+					// which are loaded again after the dialog.
+					if (string.IsNullOrEmpty(userSettings.DPSPamUsername))
 					{
 						if (!UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.BRAROVANPamCredentialProvider))
 							return;
+						userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.DPSPamSaveLocation);
 					}
                     user = userSettings.DPSPamUsername;
 				}
