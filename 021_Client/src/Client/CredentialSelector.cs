@@ -225,11 +225,13 @@ namespace Client
 		{
 			this.Credentials.CredentialSourceMode = infos.CredentialSource;
 			this.Credentials.Username = infos.UserName;
+			this.Credentials.Domain = infos.Domain;
 			this.Credentials.Password = infos.Password;
 			this.Credentials.AlwaysAskForPassword = infos.PromptForCredentials;
-			this.Credentials.PersonalRepositoryDynamicValue = infos.CredentialDynamicValue;
-			this.Credentials.PersonalRepositoryDynamicDescription = infos.CredentialDynamicDescription;
+			this.Credentials.RepositoryDynamicValue = infos.CredentialDynamicValue;
+			this.Credentials.RepositoryDynamicDescription = infos.CredentialDynamicDescription;
 			this.CredentialDynamicConnectionID = infos.CredentialConnectionID;
+			this.Credentials.RepositoryID = Guid.TryParse(infos.CredentialConnectionID, out var repositoryID) ? repositoryID : Guid.Empty;
 			this.Credentials.RepositoryGroup = infos.CredentialConnectionGroup;
 			this.Credentials.PrivateVaultSearchString = infos.PrivateVaultSearchString;
 		}
@@ -253,8 +255,8 @@ namespace Client
 			// are cleared, so they are not saved against a different entry.
 			if (this.CredentialDynamicConnectionID != this.Credentials.RepositoryID.ToString())
 			{
-                this.Credentials.PersonalRepositoryDynamicValue = string.Empty;
-                this.Credentials.PersonalRepositoryDynamicDescription = string.Empty;
+                this.Credentials.RepositoryDynamicValue = string.Empty;
+                this.Credentials.RepositoryDynamicDescription = string.Empty;
 			}
 			if (this.Credentials.RepositoryID != Guid.Empty)
 			{
@@ -276,8 +278,8 @@ namespace Client
 				case CredentialSourceMode.CredentialRepository:
 				case CredentialSourceMode.UserVault:
 					infos.CredentialConnectionID = this.Credentials.RepositoryID.ToString();
-					infos.CredentialDynamicValue = this.Credentials.PersonalRepositoryDynamicValue;
-					infos.CredentialDynamicDescription = this.Credentials.PersonalRepositoryDynamicDescription;
+					infos.CredentialDynamicValue = this.Credentials.RepositoryDynamicValue;
+					infos.CredentialDynamicDescription = this.Credentials.RepositoryDynamicDescription;
 					infos.CredentialConnectionGroup = this.Credentials.RepositoryGroup;
 					break;
 
