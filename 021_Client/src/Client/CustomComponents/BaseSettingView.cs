@@ -47,7 +47,7 @@ public abstract class BaseSettingView : LinearLayout
     }
 
     /// <summary>
-    /// Unlike BaseDaldevelView, this JNI constructor also inflates, so the fields are set on
+    /// Unlike BaseDaldevelView, this JNI constructor also runs InitView, so the fields are set on
     /// every construction path.
     /// </summary>
     protected BaseSettingView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -186,7 +186,10 @@ public abstract class BaseSettingView : LinearLayout
     /// </summary>
     protected virtual void InitView()
     {
-        LayoutInflater.From(this.Context)!.Inflate(this.LayoutResourceId, this, true);
+        if (this.ChildCount == 0)
+        {
+            LayoutInflater.From(this.Context)!.Inflate(this.LayoutResourceId, this, true);
+        }
         this.lblLabel = this.FindViewById<TextView>(Resource.Id.tvName)!;
         this.lblSubtitle = this.FindViewById<TextView>(Resource.Id.tvType)!;
         this.lblHeader = this.FindViewById<TextView>(Resource.Id.tvHeader)!;
