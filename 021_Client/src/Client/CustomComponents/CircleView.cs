@@ -27,10 +27,11 @@ public class CircleView : SKCanvasView
 
         // The radius is half the height, so the circle stays fully inside only when the width is
         // at least the height.
-        canvas.DrawCircle(e.Info.Width * 0.5f, e.Info.Height * 0.5f, (e.Info.Height * 0.5f), new SkiaSharp.SKPaint
+        using var paint = new SkiaSharp.SKPaint
         {
             Style = SkiaSharp.SKPaintStyle.Fill,
             Color = Color.ToSKColor()
-        });
+        };
+        canvas.DrawCircle(e.Info.Width * 0.5f, e.Info.Height * 0.5f, (e.Info.Height * 0.5f), paint);
     }
 }
