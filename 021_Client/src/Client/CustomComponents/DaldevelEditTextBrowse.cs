@@ -17,11 +17,12 @@ namespace Client.CustomComponents
         private ImageButton butBrowse;
 
         /// <summary>
-        /// This constructor does not run InitView, so ButBrowse stays null and the browse icon is
-        /// never set when the view is built from code alone.
+        /// This constructor runs InitView without attributes, so ButBrowse and the browse icon are
+        /// set when the view is built from code alone.
         /// </summary>
-        public DaldevelEditTextBrowse(Context context) : base(context)
+        public DaldevelEditTextBrowse(Context context) : base(context, null!)
         {
+            InitView(context, null!);
         }
 
         public DaldevelEditTextBrowse(Context context, IAttributeSet attrs) : base(context, attrs)
