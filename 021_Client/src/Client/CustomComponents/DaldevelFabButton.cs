@@ -33,6 +33,7 @@ namespace Client.CustomComponents
         private TextView lblAddUsernamePassword = null!;
         private TextView lblPasteSpecial = null!;
         private string text;
+        private bool titleHiding;
         private ViewGroup vgMainBackground = null!;
         private ViewGroup vgMainFab = null!;
         private ViewGroup vgMore = null!;
@@ -54,8 +55,8 @@ namespace Client.CustomComponents
         }
 
         /// <summary>
-        /// InitView also runs on this handle constructor, which inflates the layout and rewires the
-        /// handlers again for the wrapped view.
+        /// InitView also runs on this handle constructor, which rebinds the fields and rewires the
+        /// handlers for the wrapped view without inflating the layout again.
         /// </summary>
         protected DaldevelFabButton(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -189,10 +190,17 @@ namespace Client.CustomComponents
                 return;
             }
 
+            titleHiding = true;
+
             // Posted so the width change is applied on a later pass of the UI thread rather than
             // in the middle of the current one.
             Post(() =>
             {
+                if (!titleHiding)
+                {
+                    return;
+                }
+
                 butAddEntry.Text = string.Empty;
 
                 if (butAddEntry.LayoutParameters != null)
@@ -214,6 +222,8 @@ namespace Client.CustomComponents
         /// </summary>
         public void ShowTitle()
         {
+            titleHiding = false;
+
             if (!string.IsNullOrEmpty(butAddEntry.Text))
             {
                 return;
@@ -249,8 +259,11 @@ namespace Client.CustomComponents
 
         private void InitView()
         {
-            LayoutInflater.From(Context)
-                .Inflate(Resource.Layout.DaldevelFabButton, this, true);
+            if (ChildCount == 0)
+            {
+                LayoutInflater.From(Context)
+                    .Inflate(Resource.Layout.DaldevelFabButton, this, true);
+            }
 
             butAddEntry = FindViewById<Button>(Resource.Id.butAddEntry)!;
             butAddEntry.Text = UIResources.butAddEntry;
