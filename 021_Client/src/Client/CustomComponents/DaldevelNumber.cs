@@ -83,6 +83,8 @@ namespace Client.CustomComponents
             {
                 base.Enabled = value;
                 txtValue.Enabled = value;
+                butAdd.Enabled = value;
+                butRemove.Enabled = value;
             }
         }
 
