@@ -19,6 +19,7 @@ namespace Client.CustomComponents
         private const string BUNDLE_KEY_MAX = "MAX";
         private const string BUNDLE_KEY_MIN = "MIN";
         private const string BUNDLE_KEY_TEXT = "TEXT";
+        private const string BUNDLE_KEY_VALUE = "VALUE";
 
         private const int DEFAULT_MAX = 9999;
         private const int DEFAULT_MIN = 0;
@@ -80,19 +81,19 @@ namespace Client.CustomComponents
             {
 #pragma warning disable XA0002 // API not supported on all versions of Android
                 // SeekBar.Min exists only from API 26 (Android O); below that the limits live in
-                // maxCount/minCount and the slider itself is never told them.
+                // maxCount/minCount and the slider itself is told only the maximum.
                 return Build.VERSION.SdkInt >= BuildVersionCodes.O ? seekBar.Max : maxCount;
 #pragma warning restore XA0002 // API not supported on all versions of Android
             }
             set
             {
 #pragma warning disable XA0002 // API not supported on all versions of Android
-                // On API below 26 only the field changes, so the slider keeps its own default
-                // maximum.
+                // On API below 26 the field and the slider maximum both change.
                 if (Build.VERSION.SdkInt < BuildVersionCodes.O)
 #pragma warning restore XA0002 // API not supported on all versions of Android
                 {
                     maxCount = value;
+                    seekBar.Max = value;
                 }
                 else
                 {
@@ -210,16 +211,16 @@ namespace Client.CustomComponents
         }
 
         /// <summary>
-        /// Text goes back first, then Max and Min; the slider progress is not stored, so Value
-        /// comes back only once the text is applied on focus loss.
+        /// Max and Min go back first, then the slider progress, then the text.
         /// </summary>
         protected override void OnRestoreInstanceState(IParcelable state)
         {
             if (state is Bundle bundle)
             {
-                txtValue.Text = bundle.GetString(BUNDLE_KEY_TEXT, string.Empty);
                 Max = bundle.GetInt(BUNDLE_KEY_MAX, DEFAULT_MAX);
                 Min = bundle.GetInt(BUNDLE_KEY_MIN, DEFAULT_MIN);
+                Value = bundle.GetInt(BUNDLE_KEY_VALUE, Min);
+                txtValue.Text = bundle.GetString(BUNDLE_KEY_TEXT, string.Empty);
 
                 IParcelable superState = bundle.GetParcelable(BUNDLE_KEY_SUPER_STATE) as IParcelable;
 
@@ -235,6 +236,7 @@ namespace Client.CustomComponents
             Bundle bundle = new Bundle();
             bundle.PutParcelable(BUNDLE_KEY_SUPER_STATE, state);
             bundle.PutString(BUNDLE_KEY_TEXT, txtValue.Text);
+            bundle.PutInt(BUNDLE_KEY_VALUE, Value);
             bundle.PutInt(BUNDLE_KEY_MAX, Max);
             bundle.PutInt(BUNDLE_KEY_MIN, Min);
             return bundle;
