@@ -23,10 +23,11 @@ namespace Client.CustomComponents
         private Spinner spinner;
 
         /// <summary>
-        /// This constructor skips InitView, so the inner spinner stays null.
+        /// This constructor has no attributes, so InitView is given none.
         /// </summary>
-        public DaldevelSpinner(Context context) : base(context)
+        public DaldevelSpinner(Context context) : base(context, null)
         {
+            InitView(context, null);
         }
 
         public DaldevelSpinner(Context context, IAttributeSet attrs) : base(context, attrs)
