@@ -96,8 +96,8 @@ namespace Client.CustomComponents {
 				var result = false;
 				var y = (int)motionEvent.GetY();
 				
-				// Actions not listed here, such as secondary pointer events, return false without
-				// reaching the WebView.
+				// Actions not listed here, such as secondary pointer events, are passed straight
+				// to the WebView.
 				switch(motionEvent.ActionMasked)
 				{
 					case MotionEventActions.Down:
@@ -111,9 +111,10 @@ namespace Client.CustomComponents {
 						break;
 						
 					case MotionEventActions.Move:
-						// Measured from the Down point, not from the previous Move. Example: Down
-						// at y=500 and Move at y=440 give deltaY 60.
+						// Measured from the previous Move (or the Down point for the first Move).
+						// Example: previous y=500 and Move at y=440 give deltaY 60.
 						var deltaY = _startY - y;
+						_startY = y;
 
 						// When the parent consumes any part of the distance, the event is
 						// swallowed and the WebView does not scroll for it.
@@ -132,6 +133,10 @@ namespace Client.CustomComponents {
 						// Ends the nested scroll on both Up and Cancel, after the WebView has
 						// handled the release, so the parent is not left mid-gesture.
 						StopNestedScroll();
+						break;
+
+					default:
+						result = base.OnTouchEvent(motionEvent);
 						break;
 				}
 				
