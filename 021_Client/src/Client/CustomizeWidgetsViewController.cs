@@ -33,6 +33,20 @@ namespace Client
 	        [Export("visible")]
 	        public Scaffolds.EnumValueModel Visible
 	        {
+		        get
+		        {
+			        // Return the cached option instance so the popup matches it by identity.
+			        var options = AvailableVisibility;
+			        for (nuint i = 0; i < options.Count; i++)
+			        {
+				        var option = options.GetItem<Scaffolds.EnumValueModel>(i);
+				        if (option != null && (DashboardWidgetVisibility)option.Value == widget.Visibility)
+				        {
+					        return option;
+				        }
+			        }
+			        return null;
+		        }
 		        set
 		        {
 			        // The Will/Did pair brackets the write so bound controls observing "visible"
