@@ -163,19 +163,18 @@ namespace Client
 		public ConnectionModel SelectedAamConnection
 		{
 			// Reading this property can write to the model: when no ID is stored and the list has
-			// entries, the first entry is selected and saved. The getter reads the backing field,
-			// not AamConnections, so that property must be read first or the field is still null
-			// here.
+			// entries, the first entry is selected and saved. The getter reads AamConnections
+			// first, so the backing field is filled before it is used below.
 			get
 			{
-				if (string.IsNullOrEmpty(ConnectionModel.CyberArkDashboard.CyberArkAAMConnectionID) && aamConnections.Count > 0)
+				if (string.IsNullOrEmpty(ConnectionModel.CyberArkDashboard.CyberArkAAMConnectionID) && AamConnections.Count > 0)
 				{
 					SelectedAamConnection = aamConnections.GetItem<ConnectionModel>(0);
 				}
 
 				// IDs are matched as strings; a stored ID with no match in the list yields null,
 				// which OnBeforeOKClick treats as a missing credential in Aam mode.
-				for (nuint i = 0; i < aamConnections.Count; i++)
+				for (nuint i = 0; i < AamConnections.Count; i++)
 				{
 					if (aamConnections.GetItem<ConnectionModel>(i).Connection.ID.ToString() == ConnectionModel.CyberArkDashboard.CyberArkAAMConnectionID)
 					{
