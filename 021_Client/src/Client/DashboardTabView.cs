@@ -39,8 +39,8 @@ namespace Client
 				{
 					return;
 				}
-				// Only this setter applies the page's border colour and calls OnSelected; a button
-				// click stores the index through SetSelectedTabValue alone.
+				// Only this setter applies the page's border colour, shows the page and calls
+				// OnSelected; a button click goes through it too.
 				SetSelectedTabValue(value);
 
 				// An index past the last page is stored, but the colour and callback are left
@@ -50,6 +50,7 @@ namespace Client
 					var currentTab = Tabs[_selectedTab];
 					if (currentTab != null)
 					{
+						_tabView.SelectAt(_selectedTab);
 						_backgroundView.BorderColor = currentTab.BorderColor;
 						if (currentTab.OnSelected != null)
 						{
@@ -91,7 +92,7 @@ namespace Client
 			{
 				if (sender is NSButton btn)
 				{
-					SetSelectedTabValue((int)btn.Tag);
+					SelectedTab = (int)btn.Tag;
 				}
 			};
 			// Each toggle is on only while selectedTab equals its own index; turning it on writes
@@ -235,7 +236,7 @@ namespace Client
 	        #region _tabView
 			_tabView.TabViewType = NSTabViewType.NSNoTabsNoBorder;
 			_tabView.DrawsBackground = false;
-			_tabView.Bind(DeviceSettingsExtension.HiddenProperty, this, "selectedTab", ObjectHelper.NSDictionaryEmpty);
+			_tabView.Hidden = false;
 
 			_tabView.TranslatesAutoresizingMaskIntoConstraints = false;
 			_backgroundView.AddSubview(_tabView);
