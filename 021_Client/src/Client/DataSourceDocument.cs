@@ -60,7 +60,6 @@ namespace Client
 				}
 				OptionManager.Options.DataSourceList.AddRange(dataSources);
 				OptionManager.SaveOptions(false);
-				UIManager.FrmMain.RefreshDataSources();
 
 				// Connect to the first one
 				bool shouldConnect = (reffDataSource != null && ConnectionManager.DataSource.ID != reffDataSource.ID);
