@@ -105,7 +105,7 @@ namespace Client
 			foreach (var key in Values.Keys)
 			{
 				var value = Values[key];
-				message.AppendLine(string.Format("{0}:{1}$", key, value == 0 ? "0" : value.ToString()));
+				message.AppendLine(string.Format("{0}:{1}", key, value == 0 ? "0" : value.ToString()));
 			}
 
 			messageTextView.Editable = true;
@@ -115,7 +115,7 @@ namespace Client
 			headerView.Image = DataSource?.DashboardImageLarge;
 			yourDatabaseHasFailedBasicValidationLabel.StringValue = string.Format(UIResources.lblYourdatabaseHasFailedBasicValidation, SchemaOrDatabase.ToLower());
 			validationFailedProductionWarningLabel.StringValue = string.Format(UIResources.lblValidatonFailedProductionWarning, SchemaOrDatabase.ToLower());
-			validationFailedStagingOrTestLabel.StringValue = string.Format(UIResources.lblValidationFailedStagingOrTest, SchemaOrDatabase.ToLower()) + "##";
+			validationFailedStagingOrTestLabel.StringValue = string.Format(UIResources.lblValidationFailedStagingOrTest, SchemaOrDatabase.ToLower());
 
 			// The host's cancel button becomes the upgrade button. It is shown only when
 			// ShowUpgrade is true, and its click is handled in OnBeforeCancelClick.
