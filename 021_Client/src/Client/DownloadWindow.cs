@@ -178,7 +178,7 @@ namespace Client
 						{
 							try
 							{
-								Process.Start("file:///", "\"" + item.FilePath.Replace("\"", "\\\"") + "\"");
+								NSWorkspace.SharedWorkspace.OpenFile(item.FilePath);
 							}
 							catch
 							{
