@@ -527,7 +527,7 @@ namespace Client
                                 (UseLegacyFavorites && Connection != null && SelectedAccount != null && CyberArkDashboardManager.IsFavorite(Connection.Host, SelectedAccount.CyberArkAccount));
             // Check-in is offered only for an account that someone holds locked.
             CanCheckIn = SelectedAccount != null && !string.IsNullOrEmpty(SelectedAccount.LockedBy);
-            HasMultipleComponents = SelectedAccount != null && SelectedAccount.CyberArkAccount.ConnectionComponents.Length > 1;
+            HasMultipleComponents = SelectedAccount != null && SelectedAccount.CyberArkAccount.ConnectionComponents?.Length > 1;
 
             // The "connect with" submenu is rebuilt for each new selection.
             RefreshPVWAComponentList();
@@ -830,16 +830,16 @@ namespace Client
                         return; // no safes
                     }
 
-                    // For example, a total of 30 lists 5. A total of 4 with 4 returned clamps to
-                    // 3, which is less than 4, so Browse is added.
+                    // For example, a total of 30 lists 5. A total of 4 with 4 returned lists all 4
+                    // and no Browse.
                     int max = total.Value;
                     if (total.Value > 10)
                     {
                         max = 5;
                     }
-                    if (max >= safes.Length)
+                    if (max > safes.Length)
                     {
-                        max = safes.Length - 1;
+                        max = safes.Length;
                     }
 
                     safeComboItems.Clear();
@@ -975,7 +975,7 @@ namespace Client
                             accounts = new List<CyberArkAccountV10>();
                             // Legacy favorites are stored locally as pairs whose second item is
                             // the account ID, and each account is fetched one request at a time.
-                            foreach (var accountID in OptionManager.OptionExtension.CyberArkDashboardFavorites.Select(x => x.Item2))
+                            foreach (var accountID in OptionManager.OptionExtension.CyberArkDashboardFavorites.Where(x => Equals(x.Item1, Connection.Host)).Select(x => x.Item2))
                             {
                                 var account = CyberArkManager.GetAccountExtended(Engine, Context, accountID, Connection.CyberArkDashboard.CyberArkDomainSearchMethod, Connection.CyberArkDashboard.CyberArkDomainField, Connection.CyberArkDashboard.CyberArkDomainCustomField, true, true);
                                 accounts.Add(account);
@@ -1039,7 +1039,7 @@ namespace Client
             tableViewConnectWithMenu.RemoveAllItems();
 
             var account = SelectedAccount?.CyberArkAccount;
-            if (account == null)
+            if (account?.ConnectionComponents == null)
             {
                 return;
             }
