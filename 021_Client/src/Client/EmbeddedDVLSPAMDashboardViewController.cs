@@ -460,7 +460,7 @@ namespace Client {
             // asks the checkout process. It continues only when that process answers
             // ReadSensitiveData, so a policy that still needs a checkout or approval stops the
             // action here.
-            var pam = GetSelectedAccount().Account;
+            var pam = GetSelectedAccount()?.Account;
 
             if (pam is not { Id: { } id } || !pam.Permissions.CanReadSensitiveData)
             {
@@ -496,7 +496,7 @@ namespace Client {
                 return;
             }
 
-            var pam = GetSelectedAccount().Account;
+            var pam = GetSelectedAccount()?.Account;
 
             if (pam is not { Id: { } id } || !pam.Permissions.CanReadSensitiveData)
             {
@@ -914,7 +914,7 @@ namespace Client {
             {
                 var folders = result.Data.ToList();
                 totalPage = result.TotalPage;
-                currentFolderPage = 1;
+                currentFolderPage = 2;
 
                 // Requests the pages that follow the first one until the current page passes the
                 // total. For example, with 3 pages it fetches page 1, then 2 and 3, and stops once
@@ -981,11 +981,11 @@ namespace Client {
             // The server call runs off the UI thread. The finally block always clears isLoading
             // and rebuilds the table on the UI thread, even when the result is null or the call
             // throws, so the dashboard cannot stay stuck in the loading state.
+            isLoading = true;
             _ = Task.Run(() =>
             {
                 try
                 {
-                    isLoading = true;
                     var result = dashboardManager.GetPrivilegedAccounts(accountsParameters);
 
                     if (result == null)
@@ -993,12 +993,16 @@ namespace Client {
                         return;
                     }
 
-                    displayedAccounts.AddRange(result.Data);
+                    ThreadManager.Invoke(() => displayedAccounts.AddRange(result.Data));
 
                     // Takes the page numbers from the server reply rather than the request, so the
                     // next LoadPage sees the server's own view of the last page.
                     currentAccountPage = result.CurrentPage;
                     totalPage = result.TotalPage;
+                }
+                catch (Exception ex)
+                {
+                    BusinessManager.LogService.LogError(ex);
                 }
                 finally
                 {
