@@ -189,7 +189,7 @@ namespace Client
 
             try
             {
-                System.Diagnostics.Process.GetProcessById(pid);
+                System.Diagnostics.Process.GetProcessById(pid).Dispose();
                 return true;
             }
             catch
@@ -224,11 +224,15 @@ namespace Client
         {
             monitorTimer.Stop();
 
-            IsConnected = CheckConnected();
+            var connected = CheckConnected();
             // UI updates are sent to the main thread because this runs on a timer thread.
-            ThreadManager.Invoke(SetControlStates);
+            ThreadManager.Invoke(() =>
+            {
+                IsConnected = connected;
+                SetControlStates();
+            });
 
-            if (IsConnected)
+            if (connected)
             {
                 monitorTimer.Start();
             }
