@@ -198,6 +198,9 @@ namespace Client
 			if (fileName.IsHttp())
 				return WebBrowserService.OpenBrowser(fileName);
 
+			if (exeProcessInfo == null)
+				return null;
+
             var process = Process.Start(exeProcessInfo);
 
             string defaultApp, fileType;
