@@ -24,6 +24,7 @@ namespace Client
         private nfloat baseScale;
         private NSImageView imageView;
         private NSLayoutConstraint[] imgContentConstraints;
+        private NSLayoutConstraint[] imgSizeConstraints;
         private NSScrollView imgScroll;
         private NSTextField zoomLabel;
 
@@ -238,7 +239,13 @@ namespace Client
             // The 40 points subtracted from the height allow for the action bar (20) and the
             // bottom status row (25) taking space from the superview.
             var imgConstraintHeight = NSLayoutConstraint.Create(imageView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, originalImageSize.Height * baseScale - 40);
-            imageView.AddConstraints(imgConstraintWidth, imgConstraintHeight);
+            if (imgSizeConstraints != null)
+            {
+                imageView.RemoveConstraints(imgSizeConstraints);
+            }
+
+            imgSizeConstraints = new[] { imgConstraintWidth, imgConstraintHeight };
+            imageView.AddConstraints(imgSizeConstraints);
 
             // Magnification is enabled only after the image constraints exist, so a pinch never
             // zooms before sizing.
