@@ -77,9 +77,9 @@ namespace Client
 				WillChangeValue("autoRefresh");
 				OptionManager.Options.AutoRefreshWaykDenMachines = value;
 				DidChangeValue("autoRefresh");
-				// The timer only runs while a refresh is allowed, so it stays off while a load is
-				// in flight.
-				this._autoRefreshTimer.Enabled = value ? this._canRefresh : false;
+				// The timer follows the option, as RefreshData does, so turning it on during a
+				// load still arms it.
+				this._autoRefreshTimer.Enabled = value;
 			}
 		}
 
@@ -287,9 +287,9 @@ namespace Client
 					}
                 }
                 ovMachines.ExpandAll();
-				// Re-enables refresh only after the tree has been rebuilt.
-				_canRefresh = true;
             }
+			// Re-enables refresh once the load has finished, even when the tree was not rebuilt.
+			_canRefresh = true;
 		}
 
 		Connection GetConnection(bool newEntry)
