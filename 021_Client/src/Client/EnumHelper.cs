@@ -47,7 +47,7 @@ namespace Client
             var type = typeof(T);
 
             List<EnumValue> list;
-            if (_typeCache.TryGetValue(type, out list))
+            if (labels == null && _typeCache.TryGetValue(type, out list))
             {
                 // ToList returns a new list on each call, so callers' changes to it do not reach
                 // the cached list.
@@ -71,7 +71,7 @@ namespace Client
 
                 list.Add(new EnumValue(type, name, label));
             }
-            _typeCache.Add(type, list);
+            _typeCache.TryAdd(type, list);
             // Tolist to avoid returning iterator after type caching
             return list.Except(list.Where(node => excludedPredicate(node))).ToList();
         }
