@@ -348,7 +348,7 @@ namespace Client
                         if (onRename != null)
                         {
                             // The handler runs before the local name changes. If it throws, the
-                            // name stays as it was and the error is only logged.
+                            // name stays as it was, the error is logged and the old name is shown again.
                             onRename(this, new RenameEventArgs(name));
                         }
 
@@ -364,6 +364,7 @@ namespace Client
             catch (Exception ex)
             {
                 LogManager.LogSilentError(ex);
+                SetName(this.name);
             }
         }
 
