@@ -125,7 +125,7 @@ namespace Client
 
 			// When first and last together overflow, the first is cut to make room for the last.
 			if (lastWord.Length + fistWord.Length > length - 2)
-				return fistWord.Substring(0, length - 2 - lastWord.Length) + @"…" + seperator + lastWord;
+				return fistWord.Substring(0, Math.Max(0, length - 2 - lastWord.Length)) + @"…" + seperator + lastWord;
 
 			// Adds middle segments while they fit; result stays one segment behind, so the segment
 			// that crossed the limit is dropped.
