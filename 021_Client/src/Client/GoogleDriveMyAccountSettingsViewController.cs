@@ -145,6 +145,7 @@ namespace Client
             // An empty or null token shows the not-validated message; otherwise the message is
             // formatted with the email.
             this.AccountStatus = string.IsNullOrEmpty(this.refreshToken) ? MsgResources.TheAccountNotValidatedYet : string.Format(MsgResources.TheAccountHasBeenValidatedShouldWorkProperly, this.Email);
+            this.HasValidRefreshToken = !string.IsNullOrEmpty(this.refreshToken);
         }
 
         protected override MyAccountSettingsSaveLocation LoadSettingsGeneral()
