@@ -165,7 +165,7 @@ namespace Client
 			{
 				if (availableAccessRequestActions == null)
 				{
-					availableAccessRequestActions = UIHelper.GetEnumValues(new[] { AccessRequestAction.Connect, AccessRequestAction.View });
+					availableAccessRequestActions = UIHelper.GetEnumValues(new[] { AccessRequestAction.Connect, AccessRequestAction.View, AccessRequestAction.DelegateWithCredentials });
 				}
 
 				return availableAccessRequestActions;
@@ -768,7 +768,7 @@ namespace Client
 			public HubEntryRole Role { get; }
 
 			[Export("name")]
-			private string Name => Role.Name;
+			private string Name => Role?.Name ?? string.Empty;
 		}
 
 		/// <summary>
