@@ -546,7 +546,7 @@ namespace Client
                 foreach (string filename in urlString)
                 {
                     NSString path = new NSString(filename);
-                    NSUrl url = new NSUrl(path.CreateStringByAddingPercentEscapes(NSStringEncoding.UTF8));
+                    NSUrl url = NSUrl.FromFilename(path.ToString());
                     urls.Add(url);
                 }
 
