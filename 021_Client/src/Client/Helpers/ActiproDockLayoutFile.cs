@@ -34,6 +34,8 @@ internal static class ActiproDockLayoutFile
         typeof(XmlWorkspace)
     ];
 
+    private static XmlSerializer _serializer;
+
     public static XmlDockSiteLayout Read(string xml)
     {
         // Null, empty or whitespace input returns null without logging anything.
@@ -44,7 +46,7 @@ internal static class ActiproDockLayoutFile
 
         try
         {
-            XmlSerializer serializer = new(typeof(XmlDockSiteLayout), NodeTypes);
+            XmlSerializer serializer = _serializer ??= new(typeof(XmlDockSiteLayout), NodeTypes);
             using StringReader reader = new(xml);
 
             return serializer.Deserialize(reader) as XmlDockSiteLayout;
@@ -60,7 +62,7 @@ internal static class ActiproDockLayoutFile
     {
         try
         {
-            XmlSerializer serializer = new(typeof(XmlDockSiteLayout), NodeTypes);
+            XmlSerializer serializer = _serializer ??= new(typeof(XmlDockSiteLayout), NodeTypes);
             using StringWriter writer = new();
 
             serializer.Serialize(writer, layout);
