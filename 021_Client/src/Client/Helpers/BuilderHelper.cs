@@ -328,6 +328,8 @@ public static class BuilderHelper
         var widgetName = widget.Name ?? string.Empty;
 
         bool continueExtracting;
+        addEllipsis = false;
+        convertToLowerCase = false;
 
         // Repeats until no suffix matches, so suffixes combine in either order.
         // "lblOpen_Ellipsis_Lowercase" becomes "lblOpen" with both flags set.
