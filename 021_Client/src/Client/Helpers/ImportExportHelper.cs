@@ -16,13 +16,14 @@ namespace Client.Helpers
             UIManager.ShowWaitProgress(MsgResources.Importing);
 
             // Import files. Updated to work with MacOS. The selecton data do not contain \r.
-            var files = HttpUtility.UrlDecode(Encoding.UTF8.GetString(args.SelectionData.Data)).Split('\n');
+            var files = Uri.UnescapeDataString(Encoding.UTF8.GetString(args.SelectionData.Data)).Split('\n');
             var cFiles = new string[files.Length - 1];
 
             for (var c = 0; c < files.Length - 1; c++)
             {
                 var str = files[c];
-                cFiles[c] = str.Remove(str.IndexOf("file://", StringComparison.Ordinal), "file://".Length).TrimEnd('\r');
+                var idx = str.IndexOf("file://", StringComparison.Ordinal);
+                cFiles[c] = (idx >= 0 ? str.Remove(idx, "file://".Length) : str).TrimEnd('\r');
             }
             
             if (AttachmentManager.IsAttachmentFiles(cFiles))
