@@ -17,7 +17,7 @@ namespace Client.Helpers
 
             if (!string.IsNullOrEmpty(subject))
             {
-                requestURI += "subject=" + Uri.EscapeUriString(subject);
+                requestURI += "subject=" + Uri.EscapeDataString(subject);
             }
 
             if (!string.IsNullOrEmpty(body))
@@ -27,7 +27,7 @@ namespace Client.Helpers
                     requestURI += "&";
                 }
 
-                requestURI += "body=" + Uri.EscapeUriString(body);
+                requestURI += "body=" + Uri.EscapeDataString(body);
             }
 
             var handlerString = $"mailto:{email}?{requestURI}";
