@@ -68,9 +68,8 @@ namespace Client.Helpers
         }
 
         /// <summary>
-        /// A null view returns before any dialog opens. Fields are joined with ", " and are not
-        /// quoted or escaped, so a value that contains a comma or a line break will split across
-        /// columns or rows.
+        /// A null view returns before any dialog opens. Fields are joined with ", " and a value
+        /// that contains a comma, quote or line break is quoted, with inner quotes doubled.
         /// </summary>
         public static void SaveToCsv(DataView dataView)
         {
@@ -84,8 +83,8 @@ namespace Client.Helpers
                     return;
 
                 StreamWriter streamWriter;
-                // If the file cannot be created, the error is logged silently and the export ends
-                // without telling the user.
+                // If the file cannot be created, the error is logged and shown to the user, and the
+                // export ends.
                 try
                 {
                     streamWriter = File.CreateText(fileName);
@@ -93,6 +92,7 @@ namespace Client.Helpers
                 catch (Exception ex)
                 {
                     LogManager.LogSilentError(ex);
+                    UIService.ShowErrorMessage(ex.Message);
                     return;
                 }
 
@@ -108,9 +108,8 @@ namespace Client.Helpers
                         textRow += column.ColumnName + @", ";
                 }
 
-                // Trims the trailing ", " left by the loop. The trim also strips commas and spaces
-                // at the end of the last real value.
-                streamWriter.WriteLine(textRow.TrimEnd(',', ' '));
+                // Removes the trailing ", " left by the loop.
+                streamWriter.WriteLine(textRow.Length >= 2 ? textRow.Substring(0, textRow.Length - 2) : textRow);
 
                 foreach (DataRowView row in dataView)
                 {
@@ -120,12 +119,12 @@ namespace Client.Helpers
                         // Dates use the application's date-time format. Every other value goes
                         // through string concatenation, so DBNull becomes an empty field.
                         if (row[i] is DateTime)
-                            textRow += ((DateTime)row[i]).ToString(FormatManager.GetDateTimeFormat()) + @", ";
+                            textRow += CsvField(((DateTime)row[i]).ToString(FormatManager.GetDateTimeFormat())) + @", ";
                         else
-                            textRow += @"" + row[i] + @", ";
+                            textRow += CsvField(@"" + row[i]) + @", ";
                     }
 
-                    streamWriter.WriteLine(textRow.TrimEnd(',', ' '));
+                    streamWriter.WriteLine(textRow.Length >= 2 ? textRow.Substring(0, textRow.Length - 2) : textRow);
                 }
 
                 streamWriter.Close();
@@ -300,18 +299,22 @@ namespace Client.Helpers
                             else
                             {
                                 // A string model column becomes DateTime only if the renderer's
-                                // current text parses as a date. That text is whatever the
-                                // renderer last drew.
-                                if (treeView.Columns[i].Cells[ii] is CellRendererText && DateTime.TryParse(((CellRendererText)treeView.Columns[i].Cells[ii]).Text, out _))
+                                // current text parses as a date and every value in the model
+                                // column parses as well. That text is whatever the renderer
+                                // last drew.
+                                if (treeView.Columns[i].Cells[ii] is CellRendererText && DateTime.TryParse(((CellRendererText)treeView.Columns[i].Cells[ii]).Text, out _) && AllValuesAreDates(treeView.Model, index))
                                     type = typeof(DateTime);
                                 else
                                     type = typeof(string);
                             }
 
-                            // The column title becomes the DataTable column name. Two view columns
-                            // with the same title make Columns.Add throw.
-                            DataColumn dt = new DataColumn(treeView.Columns[i].Title, type);
-                            dt.ColumnName = treeView.Columns[i].Title;
+                            // The column title becomes the DataTable column name; a repeated title
+                            // gets a number appended so each name stays unique.
+                            var columnName = treeView.Columns[i].Title;
+                            for (var n = 2; columnName != null && dataTable.Columns.Contains(columnName); n++)
+                                columnName = treeView.Columns[i].Title + " " + n;
+                            DataColumn dt = new DataColumn(columnName, type);
+                            dt.ColumnName = columnName;
                             dataTable.Columns.Add(dt);
                             int dtCnt = 0;
                             // The first exported column creates one row per model node. Later
@@ -344,6 +347,28 @@ namespace Client.Helpers
             dataSet.AcceptChanges();
 
             return dataSet;
+        }
+
+        private static bool AllValuesAreDates(ITreeModel model, int column)
+        {
+            var allDates = true;
+            model.Foreach(delegate(ITreeModel m, global::Gtk.TreePath path, TreeIter iter)
+            {
+                if (!DateTime.TryParse(m.GetValue(iter, column) as string, out _))
+                {
+                    allDates = false;
+                    return true;
+                }
+                return false;
+            });
+            return allDates;
+        }
+
+        private static string CsvField(string value)
+        {
+            if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         private static void MnuExportToXmlActivated(object sender, EventArgs args, TreeView treeView)
