@@ -119,13 +119,13 @@ public static class TreeViewExportHelper
                         // Dates use the application's date-time format instead of the current
                         // culture's default. Other values use ToString, so a DBNull writes an
                         // empty field.
-                        line += time.Value.ToString(FormatManager.GetDateTimeFormat(false, true)) + ", ";
+                        line += CsvField(time.Value.ToString(FormatManager.GetDateTimeFormat(false, true))) + ", ";
                     }
                     else
-                        line += rowView[i]?.ToString() + ", ";
+                        line += CsvField(rowView[i]?.ToString()) + ", ";
                 }
 
-                sw.WriteLine(line.TrimEnd(',', ' '));
+                sw.WriteLine(line.Length >= 2 ? line.Substring(0, line.Length - 2) : line);
             }
 
             sw.Close();
@@ -290,7 +290,7 @@ public static class TreeViewExportHelper
                         type = typeof(char);
                     else if (treeView.Columns[i].Cells[cellProp] is CellRendererText &&
                              DateTime.TryParse((treeView.Columns[i].Cells[cellProp] as CellRendererText).Text,
-                                 out _))
+                                 out _) && AllRowsAreDates(treeView, modelColumn))
                         type = typeof(DateTime);
                     else
                         type = typeof(string);
@@ -334,6 +334,24 @@ public static class TreeViewExportHelper
         ds.AcceptChanges();
 
         return ds;
+    }
+
+    private static string CsvField(string value)
+    {
+        if (value == null || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            return value;
+        return "\"" + value.Replace("\"", "\"\"") + "\"";
+    }
+
+    private static bool AllRowsAreDates(TreeView treeView, int modelColumn)
+    {
+        var allDates = true;
+        treeView.Model.Foreach((model, path, iter) =>
+        {
+            allDates = DateTime.TryParse(model.GetValue(iter, modelColumn)?.ToString(), out _);
+            return !allDates;
+        });
+        return allDates;
     }
 
     private static void mnuExportToXmlActivated(object sender, EventArgs args, TreeView treeView)
