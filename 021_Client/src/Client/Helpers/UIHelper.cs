@@ -199,7 +199,7 @@ public static partial class UIHelper
 
         foreach (var c in connections)
         {
-            combo.AppendValues(c.GetNameFull(engine), c);
+            ((ListStore)combo.Model).AppendValues(c.GetNameFull(engine), c);
         }
     }
 
