@@ -94,9 +94,9 @@ namespace Client
 
         protected override void LoadSettings(DataSourceUserSettings userSettings)
         {
-            // Writes the field, not the property, so no change notification fires; a bound field
-            // already on screen does not show the loaded name.
-            this.username = this.isPam ? userSettings.HubPamUsername : userSettings.HubUsername;
+            // Writes the property, so the change notification fires and a bound field already on
+            // screen shows the loaded name.
+            this.Username = this.isPam ? userSettings.HubPamUsername : userSettings.HubUsername;
         }
 
         protected override MyAccountSettingsSaveLocation LoadSettingsGeneral()
