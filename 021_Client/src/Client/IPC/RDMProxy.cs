@@ -131,7 +131,7 @@ namespace Client.IPC
                 }
                 else
                 {
-                    MainForm.RefreshDataSources();
+                    MainForm?.RefreshDataSources();
                 }
             });
         }
@@ -141,7 +141,7 @@ namespace Client.IPC
             ThreadManager.Invoke(() =>
             {
                 RepositoryManager.Refresh(true);
-                MainForm.RefreshRepositories();
+                MainForm?.RefreshRepositories();
             });
         }
 
