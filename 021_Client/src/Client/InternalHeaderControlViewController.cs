@@ -43,9 +43,9 @@ namespace Client
             get { return _Image; }
             set
             {
-                WillChangeValue("Image");
+                WillChangeValue("image");
                 _Image = value;
-                DidChangeValue("Image");
+                DidChangeValue("image");
             }
         }
 
