@@ -32,6 +32,8 @@ namespace Client
 
 		private NSObject privateKeyObserver;
 
+		private NSObject observedPrivateKeyObserver;
+
 
 
 		private bool enabled = true;
@@ -136,17 +138,29 @@ namespace Client
 			// PrivateKeyObserver must be assigned before the nib wakes, because it is dereferenced
 			// here and just below.
 			this.privateKeyObserver.AddObserver(this, "privateKeyCertificateType", NSKeyValueObservingOptions.New, IntPtr.Zero);
+			this.observedPrivateKeyObserver = this.privateKeyObserver;
 
 			// The data key must return a non-null value here. Data that is only whitespace counts
 			// as empty.
 			var isEmpty = string.IsNullOrWhiteSpace(this.privateKeyObserver.ValueForKey(new NSString("privateKeyCertificateData")).ToString());
 
-			// Exactly one view shows: the data view when there is content, the message view
-			// otherwise.
+			// Exactly one view shows: the message view when there is content, so stored data is
+			// not displayed, the data view otherwise.
 			this.svData.Hidden = !isEmpty;
 			this.svMessage.Hidden = isEmpty;
 
 			this.SetControlStates();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && this.observedPrivateKeyObserver != null)
+			{
+				this.observedPrivateKeyObserver.RemoveObserver(this, "privateKeyCertificateType");
+				this.observedPrivateKeyObserver = null;
+			}
+
+			base.Dispose(disposing);
 		}
 
 		public override void ObserveValue(NSString keyPath, NSObject observed, NSDictionary change, nint context)
