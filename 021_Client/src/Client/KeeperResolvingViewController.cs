@@ -152,6 +152,7 @@ namespace Client
                 }
                 catch (Exception e)
                 {
+                    if (token.IsCancellationRequested) return;
                     // DialogResult.None tells the caller the load ended without a vault; it then
                     // reads Exception.
                     Exception = e;
@@ -199,9 +200,16 @@ namespace Client
 
             public void ConfirmAndCloseAllConfirmationViews()
             {
-                while (_confirmationViewControllers.Count > 0)
+                while (true)
                 {
-                    _confirmationViewControllers.Pop().ConfirmAndClose();
+                    KeeperConfirmationViewController cvc;
+                    lock (_confirmationViewControllers)
+                    {
+                        if (_confirmationViewControllers.Count == 0) break;
+                        cvc = _confirmationViewControllers.Pop();
+                    }
+
+                    cvc.ConfirmAndClose();
                 }
             }
 
@@ -222,7 +230,7 @@ namespace Client
                         if (channelInfo != null)
                         {
                             var confirmationViewController = ThreadManager.InvokeAndReturn(() => new KeeperConfirmationViewController(channelInfo));
-                            _confirmationViewControllers.Push(confirmationViewController);
+                            lock (_confirmationViewControllers) _confirmationViewControllers.Push(confirmationViewController);
 
                             try
                             {
@@ -238,6 +246,7 @@ namespace Client
                                 // The stack may already have been emptied by
                                 // ConfirmAndCloseAllConfirmationViews, so only pop when this
                                 // dialog is still on top.
+                                lock (_confirmationViewControllers)
                                 if (_confirmationViewControllers.Count > 0 && _confirmationViewControllers.Peek() == confirmationViewController)
                                 {
                                     var cvc = _confirmationViewControllers.Pop();
@@ -296,7 +305,7 @@ namespace Client
                         {
                             //Confirmation view
                             var confirmationViewController = ThreadManager.InvokeAndReturn(() => new KeeperConfirmationViewController(channelInfo, wasRetryClicked));
-                            _confirmationViewControllers.Push(confirmationViewController);
+                            lock (_confirmationViewControllers) _confirmationViewControllers.Push(confirmationViewController);
                             try
                             {
                                 var dialogResult = ThreadManager.InvokeAndReturn(() => confirmationViewController.ShowDialog());
@@ -334,6 +343,7 @@ namespace Client
                             }
                             finally
                             {
+                                lock (_confirmationViewControllers)
                                 if (_confirmationViewControllers.Count > 0 && _confirmationViewControllers.Peek() == confirmationViewController)
                                 {
                                     var cvc = _confirmationViewControllers.Pop();
@@ -454,7 +464,7 @@ namespace Client
                         {
                             var confirmationViewController =
                                 ThreadManager.InvokeAndReturn(() => new KeeperConfirmationViewController(channelInfo, wasRetryClicked));
-                            _confirmationViewControllers.Push(confirmationViewController);
+                            lock (_confirmationViewControllers) _confirmationViewControllers.Push(confirmationViewController);
                             try
                             {
                                 var dialogResult = ThreadManager.InvokeAndReturn(() => confirmationViewController.ShowDialog());
@@ -489,6 +499,7 @@ namespace Client
                             }
                             finally
                             {
+                                lock (_confirmationViewControllers)
                                 if (_confirmationViewControllers.Count > 0)
                                 {
                                     if (_confirmationViewControllers.Peek() == confirmationViewController)
