@@ -134,6 +134,9 @@ namespace Client
 
         [Export("duration")]
         private EnumValueModel DurationValue {
+            get {
+                return NSArray.FromArray<EnumValueModel>(this.AvailableDurations).FirstOrDefault(m => m != null && Convert.ToInt32(m.Value) == (int)this.duration);
+            }
             set {
                 this.WillChangeValue("duration");
 
@@ -312,9 +315,10 @@ namespace Client
                 // height is grid height plus the 75-point header.
                 _ = System.Threading.Tasks.Task.Delay(50).ContinueWith(_ => ThreadManager.Invoke(() => this.PreferredContentSize = new CGSize(420, this.grid.GetMinimumSize().Height + 75)));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                /* swallow everything and give them a second chance to enter 2FA */
+                /* report the error and give them a second chance to enter 2FA */
+                UIManager.ShowErrorMessage(ex.Message);
             }
         }
 
