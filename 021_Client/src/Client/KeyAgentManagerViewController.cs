@@ -96,10 +96,10 @@ namespace Client
             }
             
             // Start agent
-            this.keyAgentActionBar.AddActionButton(this.StartAgentButtonClicked, NSImage.ImageNamed(NSImageName.StatusAvailable), UIResources.butStartAgent).Bind("hidden", this, "isAgentRunning", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            this.keyAgentActionBar.AddActionButton(this.StartAgentButtonClicked, NSImage.ImageNamed(NSImageName.StatusAvailable), UIResources.butStartAgent).Bind("hidden", this, "isAgentRunning", null);
             
             // Stop Agent
-            this.keyAgentActionBar.AddActionButton(this.StopAgentButtonClicked, Resources.StopServiceTemplate, UIResources.butStopAgent).Bind("hidden", this, "isAgentRunning", null);
+            this.keyAgentActionBar.AddActionButton(this.StopAgentButtonClicked, Resources.StopServiceTemplate, UIResources.butStopAgent).Bind("hidden", this, "isAgentRunning", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
             // Add key
             this.keyAgentActionBar.AddActionButton(this.AddKeyButtonClicked, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.butAddKey).Bind("hidden", this, "isAgentRunning", null);
