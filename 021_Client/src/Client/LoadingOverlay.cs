@@ -150,9 +150,6 @@ namespace Client
 			progressIndicator.IsDisplayedWhenStopped = true;
 
 			spriteFilter.SetDefaults();
-			spriteFilter.SetValueForKey(NSNumber.FromInt32(1), new NSString("inputOpacity"));
-			spriteFilter.SetValueForKey(NSNumber.FromInt32(1), new NSString("inputHue"));
-			spriteFilter.SetValueForKey(NSNumber.FromInt32(1), new NSString("inputVibrance"));
 
 			AddSubview(loadingView);
 			// This runs the Hidden setter, which attaches the filters and starts the spinner as
