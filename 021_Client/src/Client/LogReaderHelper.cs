@@ -64,14 +64,22 @@ namespace Client
                 return result;
             }
 
-            Stream? stream = process.InputStream;
-            if (stream == null)
+            try
             {
-                return result;
-            }
+                Stream? stream = process.InputStream;
+                if (stream == null)
+                {
+                    return result;
+                }
 
-            using var reader = new StreamReader(stream);
-            result += reader.ReadToEnd();
+                using var reader = new StreamReader(stream);
+                result += reader.ReadToEnd();
+                process.WaitFor();
+            }
+            finally
+            {
+                process.Destroy();
+            }
 
 
             return result;
