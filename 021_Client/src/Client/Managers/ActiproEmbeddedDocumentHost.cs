@@ -140,6 +140,11 @@ public sealed class ActiproEmbeddedDocumentHost : IEmbeddedDocumentHost
         // The page must be in both pages and documents before the reorder below, because that step
         // looks up every page in documents.
         pages.Insert(index, page);
+        if (currentPage >= index)
+        {
+            currentPage++;
+        }
+
         documents.Add(page, document);
 
         if (header != null)
@@ -218,6 +223,7 @@ public sealed class ActiproEmbeddedDocumentHost : IEmbeddedDocumentHost
         else
         {
             CurrentPage = Math.Min(index, pages.Count - 1);
+            CurrentPageChanged?.Invoke(this, EventArgs.Empty);
         }
 
         ((IMainForm)UIManager.FrmMain)?.SetControlStates();
