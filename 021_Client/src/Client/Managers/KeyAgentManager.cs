@@ -139,6 +139,11 @@ public static partial class KeyAgentManager
                     var newPassword = UIManager.ShowLoginPassword($"{UIResources.lblEnterPassword} {UIResources.lblFor.ToLower()} {name}",
                         ImageResources.GetSvgSmallImage(SvgNames.Credentials));
 
+                    if (string.IsNullOrEmpty(newPassword))
+                    {
+                        return false;
+                    }
+
                     if (AddKeyFromText(data, name, newPassword))
                     {
                         return true;
@@ -309,7 +314,7 @@ public static partial class KeyAgentManager
 
                     if (privateKey == null)
                     {
-                        return;
+                        continue;
                     }
 
                     // A key file name takes precedence over embedded key data.
