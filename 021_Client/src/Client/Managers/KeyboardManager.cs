@@ -66,7 +66,7 @@ public static class KeyboardManager
 
         EventKeyStruct arg0 = new()
         {
-            state = isDown ? (uint)EventMask.KeyPressMask : (uint)EventMask.KeyReleaseMask,
+            state = Keymap.Default.ModifierState,
             type = isDown ? EventType.KeyPress : EventType.KeyRelease,
             hardware_keycode = (keys.Length > 0) ? (ushort)keys[0].Keycode : (ushort)0,
             keyval = keyValue,
