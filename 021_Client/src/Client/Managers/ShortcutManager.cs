@@ -289,9 +289,9 @@ namespace Client.Managers
                             modifier |= ModifierType.Mod1Mask;
                             break;
                         default:
-                            // This is not caught here or in LoadSavedShortcuts, so it escapes the
-                            // static constructor.
-                            throw new ArgumentOutOfRangeException($"Error when trying to convert this shortcut string to an Accelerator: {parts[i]}");
+                            // An unknown part fails the parse, so the shortcut keeps its default.
+                            modifier = 0;
+                            return false;
                     }
                 }
                 // Enum.TryParse matches Gdk.Key member names and is case-sensitive, so "b" and "B"
