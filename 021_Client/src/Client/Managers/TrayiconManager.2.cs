@@ -37,12 +37,19 @@ namespace Client.Managers
                 {
                     // CreateNew throws if the file appears between the existence check and this
                     // line, so only one writer ever creates it.
-                    using (FileStream fileStream = new FileStream(trayIconPath, FileMode.CreateNew))
+                    try
                     {
-                        iconStream.Seek(0, SeekOrigin.Begin);
-                        iconStream.CopyTo(fileStream);
+                        using (FileStream fileStream = new FileStream(trayIconPath, FileMode.CreateNew))
+                        {
+                            iconStream.Seek(0, SeekOrigin.Begin);
+                            iconStream.CopyTo(fileStream);
 
-                        fileStream.Close();
+                            fileStream.Close();
+                        }
+                    }
+                    catch (IOException ex)
+                    {
+                        LogManager.LogDebug(ex);
                     }
                 }
             }
@@ -74,7 +81,7 @@ namespace Client.Managers
                 switch (OptionManager.Options.TrayiconVisibility)
                 {
                     // Default shows the icon while the main window is not minimized; WhenMinimized
-                    // shows it unless the window is withdrawn.
+                    // shows it only while the window is minimized or withdrawn.
                     case UIElementVisibility.Default:
                         if (!UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Iconified))
                             return IndicatorStatus.Active;
@@ -83,7 +90,8 @@ namespace Client.Managers
                     case UIElementVisibility.Always:
                         return IndicatorStatus.Active;
                     case UIElementVisibility.WhenMinimized:
-                        if (!UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Withdrawn))
+                        if (UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Iconified) ||
+                            UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Withdrawn))
                             return IndicatorStatus.Active;
                         else
                             return IndicatorStatus.Passive;
