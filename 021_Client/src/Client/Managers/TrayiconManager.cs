@@ -35,7 +35,7 @@ public static class TrayiconManager
         if (!File.Exists(iconPath))
         {
             var builtInIconFullName = ResourceHelper.GetFullResourceNameFromQualifiedName("Resources.Images.ApplicationTray.png");
-            var imageStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(builtInIconFullName);
+            using var imageStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(builtInIconFullName);
             if (imageStream != null)
             {
                 using (var destinationStream = new FileStream(iconPath, FileMode.CreateNew))
@@ -76,9 +76,7 @@ public static class TrayiconManager
             switch (OptionManager.Options.TrayiconVisibility)
             {
                 case UIElementVisibility.Always:
-                    if (!UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Iconified))
-                        return IndicatorStatus.Active;
-                    break;
+                    return IndicatorStatus.Active;
                 case UIElementVisibility.Show:
                     return IndicatorStatus.Active;
                 case UIElementVisibility.Minimized:
