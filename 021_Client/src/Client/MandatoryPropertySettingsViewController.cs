@@ -37,9 +37,9 @@ namespace Client
 			{
 				// Key-value notifications let bindings on limitPropertyLength refresh when this
 				// changes.
-				WillChangeValue(nameof(LimitPropertyLength));
+				WillChangeValue("limitPropertyLength");
 				_limitPropertyLength = value;
-				DidChangeValue(nameof(LimitPropertyLength));
+				DidChangeValue("limitPropertyLength");
 			}
 		}
 
