@@ -83,6 +83,8 @@ namespace Client.Menus
             if (lastRefresh.HasValue && DateTime.Now - lastRefresh <= TimeSpan.FromMilliseconds(250)) // 0.25 sec
                 return;
 
+            lastRefresh = DateTime.Now;
+
             RefreshActionButtons(new ConnectionControlStates(Engine, Source));
 
             this.SetSeparatorStates();
