@@ -561,7 +561,10 @@ namespace Client.Menus
                         }
                         break;
                     default:
-                        this.ToRibbonMenu();
+                        if (this.toolbar != null)
+                        {
+                            this.ToRibbonMenu();
+                        }
                         break;
                 }
             }
@@ -654,7 +657,13 @@ namespace Client.Menus
                         // The widgets go back with the ribbon look: vertical box, large image,
                         // wrapped label, popover below. Buttons nested in an inner Box are
                         // restyled through their first MenuButton only.
-                        foreach (Widget item in box.Children)
+                        MenuButton pageButton = this.toolbar.Children.OfType<ToolItem>()
+                            .Select(t => t.GetFirstChildOfType<MenuButton>())
+                            .FirstOrDefault(b => b != null && b.Name == widget.Name);
+                        Box popoverBox = pageButton?.Popover?.GetFirstChildOfType<Box>();
+                        Widget[] items = popoverBox != null ? popoverBox.Children.Concat(box.Children).ToArray() : box.Children;
+
+                        foreach (Widget item in items)
                         {
                             if (item is Container)
                             {
@@ -890,13 +899,15 @@ namespace Client.Menus
                 }
             }
 
-            this.toolbar.Visible = this.Visible;
+            bool wasVisible = base.Visible;
+            this.toolbar.Visible = wasVisible;
 
             // Puts the toolbar where this notebook was in the widget tree. ShowAll runs afterwards
             // because the popover contents and the new tool items were built hidden.
             this.ReplaceBy(this.toolbar, false);
 
             this.toolbar.ShowAll();
+            this.toolbar.Visible = wasVisible;
         }
 
         /// <summary>
