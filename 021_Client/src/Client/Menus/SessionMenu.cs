@@ -797,11 +797,11 @@ namespace Client.Menus
             mnuConnectUsing.Visible = controlStates.IsSessionType && controlStates.IsSingle && HasHost(new[] { controlStates.CurrentConnection })
                                            && !EmbeddedViewManager.ActivePamDashboards.IsNullOrEmpty() && EmbeddedViewManager.ActivePamDashboards.Any(d => d.IsAvailable);
 
-            if (mnuConnectUsing.Visible)
+            if (mnuConnectUsing.Visible && mnuConnectUsing.Submenu is Menu connectUsingSubmenu)
             {
                 // Each dashboard item is hidden when its dashboard is not available, while the
                 // parent item stays visible.
-                foreach (var childMenu in mnuConnectUsing.Children)
+                foreach (var childMenu in connectUsingSubmenu.Children)
                 {
                     if (childMenu is TaggedMenuItem childMenuItem)
                     {
