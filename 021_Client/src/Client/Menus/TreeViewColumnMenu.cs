@@ -102,9 +102,9 @@ public class TreeViewColumnMenu : Gtk.Menu
 
     private void OnBestFitAllClick(object sender, EventArgs args)
     {
-        // This fits every column of the main form's all-connections tree, which need not be
-        // senderTreeView. A tree with no columns is skipped.
-        if (((IMainForm)UIManager.FrmMain).CurrentAllConnectionTree is ConnectionTreeView ctv
+        // This fits every column of senderTreeView, the tree whose header was clicked.
+        // A tree with no columns is skipped.
+        if (this.senderTreeView is ConnectionTreeView ctv
             && !ctv.Columns.IsNullOrEmpty())
         {
             ctv.Columns.ForEach(column => column.BestFitColumn());
