@@ -57,11 +57,11 @@ namespace Client.Model
         }
 
         /// <summary>
-        /// Stores a string, so GetInt on the same key throws InvalidCastException.
+        /// Parses the string and stores it as an int, so GetInt on the same key returns it.
         /// </summary>
         public void PutInt(string key, string value)
         {
-            dico[key] = value;
+            dico[key] = int.Parse(value);
         }
 
         public void PutObject(string key, object value)
