@@ -200,20 +200,30 @@ namespace Client
             // Authentication runs on the calling UI thread before the background task starts; only
             // the hub lookup runs in the background.
             string accessToken = GetAccessToken(username);
+            if (string.IsNullOrEmpty(accessToken))
+                return;
             Task.Run(async () =>
             {
-                // With no token the lookup is skipped, and hubs from an earlier attempt stay in
-                // userHubs.
+                // With no token the lookup is skipped.
+                string lookupError = null;
                 if (!string.IsNullOrEmpty(accessToken))
                 {
                     (this.userHubs, var exception) = 
                         await HubClientUtils.GetPasswordHubUrls(OptionManager.Options.RDMOUrl, this.Username, accessToken);
+                    lookupError = exception?.Message;
                 }
 
                 // UI state and bindings are changed only through ThreadManager.Invoke, since this
                 // code runs on a background task.
                 ThreadManager.Invoke(() =>
                 {
+                    if (!string.IsNullOrEmpty(lookupError))
+                    {
+                        UIManager.ShowErrorMessage(lookupError);
+                        SetControlState();
+                        return;
+                    }
+
                     // An empty or null result keeps the dialog on step one and shows an
                     // information message (a macOS alert has no caption; this runs on the UI thread).
                     if (this.userHubs == null || this.userHubs.Length == 0)
