@@ -530,7 +530,7 @@ namespace Client
         private bool IsNewHubPersonal()
         {
 			var hubConnectionDataSource = (HubConnectionDataSource)ConnectionDataSource;
-			var httpClient = new _Net.Http.HttpClient(new HubClientDelegate(hubConnectionDataSource.WebAuthentication));
+			using var httpClient = new _Net.Http.HttpClient(new HubClientDelegate(hubConnectionDataSource.WebAuthentication));
             var hubClient = new HubClient(hubConnectionDataSource.HubHost, httpClient);
 			var isHubPersonal = false;
 			try {
@@ -738,6 +738,7 @@ namespace Client
 				ConnectionDataSource = new HubConnectionDataSource
 				{
 					Name = StaticResources.HubBusiness,
+					ID = Guid.NewGuid(),
 					UserName = dialog.Username,
 					HubHost = selectedHost.ToLowerInvariant().StartsWith("https://", StringComparison.Ordinal)
 						? selectedHost
