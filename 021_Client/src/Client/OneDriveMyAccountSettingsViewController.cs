@@ -15,8 +15,8 @@ namespace Client
         private string email;
         /// <summary>
         /// Drives both the email field's enabled state and the page's validation state. It is set
-        /// only by butValidate_Activated and is never set during LoadSettings, so after a load the
-        /// field stays editable even when a token is stored.
+        /// by butValidate_Activated, LoadSettings and ClearFields, so it follows whether a token is
+        /// held.
         /// </summary>
         private bool hasValidRefreshToken;
         /// <summary>
@@ -108,9 +108,10 @@ namespace Client
         protected override void ClearFields()
         {
             Email = string.Empty;
-            // AccountStatus is not reset here, so the status text can still say validated after
-            // the fields are cleared.
+            // AccountStatus and the validated flag are reset along with the token.
             refreshToken = string.Empty;
+            AccountStatus = MsgResources.TheAccountNotValidatedYet;
+            HasValidRefreshToken = false;
         }
 
         protected override void ClearSettings(DataSourceUserSettings userSettings)
@@ -128,6 +129,7 @@ namespace Client
             AccountStatus = string.IsNullOrEmpty(refreshToken) ? 
                 MsgResources.TheAccountNotValidatedYet : 
                 string.Format(MsgResources.TheAccountHasBeenValidatedShouldWorkProperly, Email);
+            HasValidRefreshToken = !string.IsNullOrEmpty(refreshToken);
         }
 
         protected override MyAccountSettingsSaveLocation LoadSettingsGeneral()
