@@ -133,13 +133,25 @@ namespace Client
 		}
 
 		/// <summary>
-		/// This property is write-only, and the popup binding pushes the user's choice into it. A
-		/// null value, or one that is not a defined OnePasswordLoginMethod, falls back to
-		/// Credentials, so the visible rows always match a known method.
+		/// The getter returns the list item for the current method, and the popup binding pushes the
+		/// user's choice into the setter. A null value, or one that is not a defined
+		/// OnePasswordLoginMethod, falls back to Credentials, so the visible rows always match a known method.
 		/// </summary>
 		[Export("selectedLoginMethod")]
 		EnumValueModel SelectedLoginMethod
 		{
+			get
+			{
+				for (nuint i = 0; i < AvailableLoginMethods.Count; i++)
+				{
+					EnumValueModel item = AvailableLoginMethods.GetItem<EnumValueModel>(i);
+					if (item != null && (OnePasswordLoginMethod)item.Value == selectedLoginMethod)
+					{
+						return item;
+					}
+				}
+				return null;
+			}
 			set
 			{
 				if (value == null || !Enum.IsDefined(typeof(OnePasswordLoginMethod), value.Value))
@@ -311,7 +323,7 @@ namespace Client
 			userSettings.OnePasswordSecretKey = SecretKey;
 			userSettings.OnePasswordKeepPasswordInMemory = KeepInMemory;
 			userSettings.OnePasswordServiceAccountToken = ConnectionToken;
-			// The backing field is used because SelectedLoginMethod has only a setter.
+			// The backing field is used because it holds the enum value directly.
 			userSettings.OnePasswordLoginMethod = selectedLoginMethod;
 		}
 
