@@ -47,10 +47,10 @@ namespace Client
             ConnectionTree.Model.Foreach(delegate(ITreeModel model, TreePath path, TreeIter iter)
             {
                 // Rows on a selected path are skipped, so collapsing never hides the current
-                // selection; the match is by text, so "0:1" also matches "0:10".
+                // selection; a row matches when it is the selected row or one of its ancestors.
                 foreach (TreePath s in this.ConnectionTree.Selection.GetSelectedRows())
                 {
-                    if (s.ToString().Contains(path.ToString()))
+                    if (s.Compare(path) == 0 || path.IsAncestor(s))
                     {
                         return false;
                     }
