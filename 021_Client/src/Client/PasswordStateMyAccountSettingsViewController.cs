@@ -357,7 +357,7 @@ namespace Client
 					break;
 
 				case CredentialMode.UseConnectionNodeCredentials:
-					userSettings.PasswordstateCredentialID = selectedPopUpCredential.Id;
+					userSettings.PasswordstateCredentialID = selectedPopUpCredential?.Id ?? string.Empty;
 					userSettings.PasswordstateUsername = string.Empty;
 					userSettings.PasswordstateDomain = string.Empty;
 					userSettings.PasswordstatePassword = string.Empty;
