@@ -163,6 +163,7 @@ namespace Client
             WillChangeValue("childrenIsEmpty");
             WillChangeValue("childrenCount");
             WillChangeValue("folders");
+            WillChangeValue("foldersCount");
             try
             {
                 var isPathAccessNotAuthorized = false;
@@ -291,6 +292,7 @@ namespace Client
             }
             finally
             {
+                DidChangeValue("foldersCount");
                 DidChangeValue("folders");
                 DidChangeValue("childrenCount");
                 DidChangeValue("childrenIsEmpty");
