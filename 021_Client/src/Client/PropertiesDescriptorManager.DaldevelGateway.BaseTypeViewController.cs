@@ -120,7 +120,7 @@ namespace Client
         {
             if (!base.Release()) return false;
 
-            butCheckHealth.Activated -= butCheckHealth_Activated;
+            butCheckHealth.NativeButton.Activated -= butCheckHealth_Activated;
 
             return true;
         }
