@@ -40,19 +40,19 @@ namespace Client
 				// The path runs along the left side, rounds the two corners at Y with radius 10,
 				// and returns along the right side. Fill closes it, but Stroke leaves the Height
 				// edge unlined.
-				bezierPath.MoveTo(new CGPoint(dirtyRect.X, dirtyRect.Height));
+				bezierPath.MoveTo(new CGPoint(this.Bounds.X, this.Bounds.Height));
 				// Left bottom up corner
-				var leftTopStartCorner = new CGPoint(dirtyRect.X, dirtyRect.Y);
+				var leftTopStartCorner = new CGPoint(this.Bounds.X, this.Bounds.Y);
 				bezierPath.LineTo(new CGPoint(leftTopStartCorner.X, leftTopStartCorner.Y + curveRadius));
 				bezierPath.CurveTo(new CGPoint(leftTopStartCorner.X + curveRadius, leftTopStartCorner.Y), leftTopStartCorner, leftTopStartCorner);
 
 				// Width is used as the right x coordinate, so the shape matches the button only
-				// when the dirty rect starts at x 0.
-				var rightTopStartCorner = new CGPoint(dirtyRect.Width, dirtyRect.Y);
+				// when the bounds start at x 0.
+				var rightTopStartCorner = new CGPoint(this.Bounds.Width, this.Bounds.Y);
 				bezierPath.LineTo(new CGPoint(rightTopStartCorner.X - curveRadius, rightTopStartCorner.Y));
 				bezierPath.CurveTo(new CGPoint(rightTopStartCorner.X, rightTopStartCorner.Y + curveRadius), rightTopStartCorner, rightTopStartCorner);
 
-				bezierPath.LineTo(new CGPoint(dirtyRect.Width, dirtyRect.Height));
+				bezierPath.LineTo(new CGPoint(this.Bounds.Width, this.Bounds.Height));
 
 				ColorConstants.RibbonTabBackground.SetFill();
 				bezierPath.Fill();
