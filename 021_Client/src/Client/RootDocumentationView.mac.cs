@@ -23,6 +23,8 @@ namespace Client
 
         private UIRow templateRow;
 
+        private bool observingTemplateType;
+
         public RootDocumentationViewController(ConnectionEngine engine)
             : base(engine)
         {
@@ -136,7 +138,24 @@ namespace Client
             // Registered after the stylesheet is loaded so the initial SetControlStates call and
             // later changes share one path.
             this.AddObserver(this, new NSString("self.connectionModel.root.templateType"), NSKeyValueObservingOptions.New, IntPtr.Zero);
+            this.observingTemplateType = true;
             this.SetControlStates();
+        }
+
+        public override bool Release()
+        {
+            if (!base.Release())
+            {
+                return false;
+            }
+
+            if (this.observingTemplateType)
+            {
+                this.observingTemplateType = false;
+                this.RemoveObserver(this, new NSString("self.connectionModel.root.templateType"));
+            }
+
+            return true;
         }
 
         /// <summary>
