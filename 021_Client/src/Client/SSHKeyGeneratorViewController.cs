@@ -262,9 +262,11 @@ namespace Client {
 					selectedKeyType = SSHKeyType.RSA;
 				}
 
-				// Clearing the cache makes the next read rebuild the format list for the new type.
-				// The setter raises the change notice so the bound popup reloads.
+				// Clearing the caches makes the next read rebuild the format and size lists for the new type.
+				// The setters raise the change notices so the bound popups reload.
 				this.AvailableKeyFormats = null;
+				this.AvailableKeySize = null;
+				this.SelectedKeySize = null;
 				DidChangeValue("selectedKeyType");
 			}
 
