@@ -560,9 +560,8 @@ namespace Client.Scaffolds
         public EnumValueModel SelectedAuthorizedAccessDuration {
 			get => AvailableAccessDurations.ToManagedArray<EnumValueModel>().FirstOrDefault(IsSelectedAuthorizedAccessDuration);
 			set {
-				// The notification is sent under the "selectedAccessDuration" key, not this
-				// property's own exported key.
-				WillChangeValue("selectedAccessDuration");
+				// The notification is sent under this property's own exported key.
+				WillChangeValue("selectedAuthorizedAccessDuration");
 
                 // A null model, or a value that is not a defined member, resets the selection to
                 // the enum's default (the zero value) instead of storing an out-of-range enum.
@@ -575,7 +574,7 @@ namespace Client.Scaffolds
                     _selectedAuthorizedAccessDurationLength = (TemporaryAccessDurationLength) value.Value;
                 }
                	
-				DidChangeValue("selectedAccessDuration");
+				DidChangeValue("selectedAuthorizedAccessDuration");
 			}
 		}
 
