@@ -580,6 +580,7 @@ public class ActiveDirectoryConsoleConnectionModel : BaseConnectionModel
                 case "showPrintersOnDashboard":
                 case "showUsersOnDashboard":
                 case "userName":
+                case "domainType":
                 return false;
             }
             return true;
