@@ -160,7 +160,7 @@ namespace Client.Scaffolds
 
 			    // Each node's Tag is cast to Guid. This holds because every entry added above
 			    // carries a Guid. Returns null when the stored group is not in the list.
-			    return (ListItem) this._availableSecurityGroups.ListItemCollection.Nodes.FirstOrDefault(c => (Guid) ((ITagNode) c).Tag == this.AttachmentItem.SecurityGroup);
+			    return (ListItem) this._availableSecurityGroups.ListItemCollection.Nodes.FirstOrDefault(c => (Guid) ((ITagNode) c).Tag == this.AttachmentItem?.SecurityGroup);
 		    }
 		    set
 		    {
