@@ -570,8 +570,7 @@ public class AzureBastionConnectionModel : BaseConnectionModel
     /// <summary>
     /// Each key listed here has a setter that calls WillChangeValue and DidChangeValue itself.
     /// Removing a key from the list makes notifications double; adding a key without manual calls
-    /// silences it. The selected* keys are not listed, so they keep their default behaviour even
-    /// though their setters notify by hand.
+    /// silences it. The selected* keys are listed too, since their setters also notify by hand.
     /// </summary>
     [Foundation.ExportAttribute("automaticallyNotifiesObserversForKey:")]
     public new static bool AutomaticallyNotifiesObserversForKey(string key)
@@ -606,6 +605,9 @@ public class AzureBastionConnectionModel : BaseConnectionModel
                 case "subscriptionID":
                 case "tenantID":
                 case "useMyAccountSettings":
+                case "selectedAzureCloud":
+                case "selectedConnectionMode":
+                case "selectedProxyType":
                 return false;
             }
             return true;
