@@ -281,7 +281,7 @@ namespace Client.Scaffolds
             get
             {
                 // Uses the current culture's short date format, unlike the count strings below.
-                return backupHistory.UtcDate.ToShortDateString();
+                return backupHistory.UtcDate.ToLocalTime().ToShortDateString();
             }
         }
 
