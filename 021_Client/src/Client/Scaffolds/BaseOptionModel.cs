@@ -6775,6 +6775,7 @@ namespace Client.Scaffolds
 				case "daldevelAccountConnectionTimeout":
 				case "daldevelAccountUsername":
 				case "disableAllGravatar":
+				case "disableAIAssistant":
 				case "disableAnalytics":
 				case "disableAutoFocusRDMAfterLogin":
 				case "disableAutoUpdate":
