@@ -2672,7 +2672,7 @@ namespace Client.Scaffolds
         /// listed in the switch returns false because its setter already wraps the write in
         /// WillChangeValue and DidChangeValue. If these keys were set through Key-Value Coding with
         /// automatic notices left on, the runtime would notify as well, and observers would see
-        /// each change twice. A key that is not listed, such as isPowerOnModeNone, eventType or
+        /// each change twice. A key that is not listed, such as isPowerOnModeNone or
         /// canPromptForCommentOnOpen, reaches the default branch and returns true.
         /// </summary>
         [Export("automaticallyNotifiesObserversForKey:")]
@@ -2881,6 +2881,12 @@ namespace Client.Scaffolds
                 case "ticketNumberIsRequiredOnOpen":
                 break;
                 case "warnIfAlreadyOpened":
+                break;
+                case "beforeConnectionPowerOnMode":
+                break;
+                case "eventType":
+                break;
+                case "selectedMessagePromptMode":
                 break;
 
                 // Keys that reach this branch keep the runtime's automatic notification.
