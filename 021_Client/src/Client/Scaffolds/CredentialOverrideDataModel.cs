@@ -466,7 +466,7 @@ namespace Client.Scaffolds
 		public CredentialsConnectionModel Credentials {
 			// Each read builds a new wrapper, so two reads never return the same instance.
 			get {
-				if (this.credentialOverrideData.Credentials != null)
+				if (this.credentialOverrideData != null && this.credentialOverrideData.Credentials != null)
 				{
 					return new Client.Scaffolds.CredentialsConnectionModel(this.credentialOverrideData.Credentials);
 				}
