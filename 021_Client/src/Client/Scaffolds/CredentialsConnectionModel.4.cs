@@ -290,7 +290,7 @@ namespace Client.Scaffolds
 					this.WillChangeValue("dpsPamCredentialID");
 					cc23c438bf8fd003014b7bcac03830f33.DpsPamCredentialID = value;
 					this.DidChangeValue("dpsPamCredentialID");
-					OnPropertyChanged("dpsPamCredentialID");
+					OnPropertyChanged("DpsPamCredentialID");
 				}
 			}
 		}
