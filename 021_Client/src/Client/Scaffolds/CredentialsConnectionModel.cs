@@ -133,7 +133,7 @@ namespace Client.Scaffolds
             set {
                 // Notifications fire only on a real change. Re-assigning the same value stays
                 // silent, which keeps two-way bindings from echoing back and forth.
-                if(_credentialsConnection.APIID != value) {
+                if(_credentialsConnection != null && _credentialsConnection.APIID != value) {
                     // WillChangeValue must come before the assignment and DidChangeValue after it,
                     // with the same key as the Export attribute. Key-value observers read the old
                     // value in between, and a key mismatch leaves bound controls stale.
@@ -165,7 +165,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.APIKey;
             }
             set {
-                if(_credentialsConnection.APIKey != value) {
+                if(_credentialsConnection != null && _credentialsConnection.APIKey != value) {
                     WillChangeValue("aPIKey");
                     _credentialsConnection.APIKey = value;
                     DidChangeValue("aPIKey");
@@ -188,7 +188,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.APIUrl;
             }
             set {
-                if(_credentialsConnection.APIUrl != value) {
+                if(_credentialsConnection != null && _credentialsConnection.APIUrl != value) {
                     WillChangeValue("aPIUrl");
                     _credentialsConnection.APIUrl = value;
                     DidChangeValue("aPIUrl");
@@ -216,7 +216,7 @@ namespace Client.Scaffolds
             set {
                 // A bool has no null state, so the compare is exact. A flip from true to false or
                 // back always notifies, and setting the current value never does.
-                if(_credentialsConnection.AzureKeyVaultAlwaysPromptWithList != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultAlwaysPromptWithList != value) {
                     WillChangeValue("azureKeyVaultAlwaysPromptWithList");
                     _credentialsConnection.AzureKeyVaultAlwaysPromptWithList = value;
                     DidChangeValue("azureKeyVaultAlwaysPromptWithList");
@@ -243,7 +243,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultClientID;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultClientID != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultClientID != value) {
                     WillChangeValue("azureKeyVaultClientID");
                     _credentialsConnection.AzureKeyVaultClientID = value;
                     DidChangeValue("azureKeyVaultClientID");
@@ -270,7 +270,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultClientSecret;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultClientSecret != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultClientSecret != value) {
                     WillChangeValue("azureKeyVaultClientSecret");
                     _credentialsConnection.AzureKeyVaultClientSecret = value;
                     DidChangeValue("azureKeyVaultClientSecret");
@@ -293,7 +293,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultSecretName;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultSecretName != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultSecretName != value) {
                     WillChangeValue("azureKeyVaultSecretName");
                     _credentialsConnection.AzureKeyVaultSecretName = value;
                     DidChangeValue("azureKeyVaultSecretName");
@@ -316,7 +316,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultTenantID;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultTenantID != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultTenantID != value) {
                     WillChangeValue("azureKeyVaultTenantID");
                     _credentialsConnection.AzureKeyVaultTenantID = value;
                     DidChangeValue("azureKeyVaultTenantID");
@@ -339,7 +339,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultURL;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultURL != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultURL != value) {
                     WillChangeValue("azureKeyVaultURL");
                     _credentialsConnection.AzureKeyVaultURL = value;
                     DidChangeValue("azureKeyVaultURL");
@@ -362,7 +362,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultUseMyAccountSettings;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultUseMyAccountSettings != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultUseMyAccountSettings != value) {
                     WillChangeValue("azureKeyVaultUseMyAccountSettings");
                     _credentialsConnection.AzureKeyVaultUseMyAccountSettings = value;
                     DidChangeValue("azureKeyVaultUseMyAccountSettings");
@@ -385,7 +385,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.AzureKeyVaultUsername;
             }
             set {
-                if(_credentialsConnection.AzureKeyVaultUsername != value) {
+                if(_credentialsConnection != null && _credentialsConnection.AzureKeyVaultUsername != value) {
                     WillChangeValue("azureKeyVaultUsername");
                     _credentialsConnection.AzureKeyVaultUsername = value;
                     DidChangeValue("azureKeyVaultUsername");
@@ -412,7 +412,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenAccountId;
             }
             set {
-                if(_credentialsConnection.BitwardenAccountId != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenAccountId != value) {
                     WillChangeValue("bitwardenAccountId");
                     _credentialsConnection.BitwardenAccountId = value;
                     DidChangeValue("bitwardenAccountId");
@@ -435,7 +435,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenAccountName;
             }
             set {
-                if(_credentialsConnection.BitwardenAccountName != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenAccountName != value) {
                     WillChangeValue("bitwardenAccountName");
                     _credentialsConnection.BitwardenAccountName = value;
                     DidChangeValue("bitwardenAccountName");
@@ -455,7 +455,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenAlwaysPromptForPassword;
             }
             set {
-                if(_credentialsConnection.BitwardenAlwaysPromptForPassword != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenAlwaysPromptForPassword != value) {
                     WillChangeValue("bitwardenAlwaysPromptForPassword");
                     _credentialsConnection.BitwardenAlwaysPromptForPassword = value;
                     DidChangeValue("bitwardenAlwaysPromptForPassword");
@@ -475,7 +475,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenAlwaysPromptWithList;
             }
             set {
-                if(_credentialsConnection.BitwardenAlwaysPromptWithList != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenAlwaysPromptWithList != value) {
                     WillChangeValue("bitwardenAlwaysPromptWithList");
                     _credentialsConnection.BitwardenAlwaysPromptWithList = value;
                     DidChangeValue("bitwardenAlwaysPromptWithList");
@@ -498,7 +498,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenCustomUrl;
             }
             set {
-                if(_credentialsConnection.BitwardenCustomUrl != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenCustomUrl != value) {
                     WillChangeValue("bitwardenCustomUrl");
                     _credentialsConnection.BitwardenCustomUrl = value;
                     DidChangeValue("bitwardenCustomUrl");
@@ -521,7 +521,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenEmail;
             }
             set {
-                if(_credentialsConnection.BitwardenEmail != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenEmail != value) {
                     WillChangeValue("bitwardenEmail");
                     _credentialsConnection.BitwardenEmail = value;
                     DidChangeValue("bitwardenEmail");
@@ -548,7 +548,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenPassword;
             }
             set {
-                if(_credentialsConnection.BitwardenPassword != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenPassword != value) {
                     WillChangeValue("bitwardenPassword");
                     _credentialsConnection.BitwardenPassword = value;
                     DidChangeValue("bitwardenPassword");
@@ -568,7 +568,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.BitwardenUseMyAccountSettings;
             }
             set {
-                if(_credentialsConnection.BitwardenUseMyAccountSettings != value) {
+                if(_credentialsConnection != null && _credentialsConnection.BitwardenUseMyAccountSettings != value) {
                     WillChangeValue("bitwardenUseMyAccountSettings");
                     _credentialsConnection.BitwardenUseMyAccountSettings = value;
                     DidChangeValue("bitwardenUseMyAccountSettings");
@@ -592,7 +592,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.CanCopyPassword;
             }
             set {
-                if(_credentialsConnection.CanCopyPassword != value) {
+                if(_credentialsConnection != null && _credentialsConnection.CanCopyPassword != value) {
                     WillChangeValue("canCopyPassword");
                     _credentialsConnection.CanCopyPassword = value;
                     DidChangeValue("canCopyPassword");
@@ -612,7 +612,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.CanUseInsecure;
             }
             set {
-                if(_credentialsConnection.CanUseInsecure != value) {
+                if(_credentialsConnection != null && _credentialsConnection.CanUseInsecure != value) {
                     WillChangeValue("canUseInsecure");
                     _credentialsConnection.CanUseInsecure = value;
                     DidChangeValue("canUseInsecure");
@@ -639,7 +639,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.CentrifyAccountID;
             }
             set {
-                if(_credentialsConnection.CentrifyAccountID != value) {
+                if(_credentialsConnection != null && _credentialsConnection.CentrifyAccountID != value) {
                     WillChangeValue("centrifyAccountID");
                     _credentialsConnection.CentrifyAccountID = value;
                     DidChangeValue("centrifyAccountID");
@@ -662,7 +662,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.CentrifyAccountName;
             }
             set {
-                if(_credentialsConnection.CentrifyAccountName != value) {
+                if(_credentialsConnection != null && _credentialsConnection.CentrifyAccountName != value) {
                     WillChangeValue("centrifyAccountName");
                     _credentialsConnection.CentrifyAccountName = value;
                     DidChangeValue("centrifyAccountName");
@@ -682,7 +682,7 @@ namespace Client.Scaffolds
                 return _credentialsConnection.CentrifyAlwaysPromptWithList;
             }
             set {
-                if(_credentialsConnection.CentrifyAlwaysPromptWithList != value) {
+                if(_credentialsConnection != null && _credentialsConnection.CentrifyAlwaysPromptWithList != value) {
                     WillChangeValue("centrifyAlwaysPromptWithList");
                     _credentialsConnection.CentrifyAlwaysPromptWithList = value;
                     DidChangeValue("centrifyAlwaysPromptWithList");
