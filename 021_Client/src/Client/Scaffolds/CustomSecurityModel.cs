@@ -42,7 +42,10 @@ namespace Client.Scaffolds
 			"denyAddInRoot",
 			"disableSqlUserManagement",
 			"integratedSecurity",
+			"offlineMode",
 			"selectedDayOfWeek",
+			"selectedUserAccessDays",
+			"selectedUserAccessHours",
 			"subDataSource",
 			"timeBasedUsageEndTime",
 			"timeBasedUsageStartTime",
@@ -521,7 +524,7 @@ namespace Client.Scaffolds
 					WillChangeValue("denyAdd");
 					this.CustomSecurity.DenyAdd = value;
 					DidChangeValue("denyAdd");
-					this.OnPropertyChanged("denyAdd");
+					this.OnPropertyChanged("DenyAdd");
 				}
 			}
 		}
@@ -541,7 +544,7 @@ namespace Client.Scaffolds
 					WillChangeValue("denyDelete");
 					this.CustomSecurity.DenyDelete = value;
 					DidChangeValue("denyDelete");
-					this.OnPropertyChanged("denyDelete");
+					this.OnPropertyChanged("DenyDelete");
 				}
 			}
 		}
@@ -561,7 +564,7 @@ namespace Client.Scaffolds
 					WillChangeValue("denyEdit");
 					this.CustomSecurity.DenyEdit = value;
 					DidChangeValue("denyEdit");
-					this.OnPropertyChanged("denyEdit");
+					this.OnPropertyChanged("DenyEdit");
 				}
 			}
 		}
