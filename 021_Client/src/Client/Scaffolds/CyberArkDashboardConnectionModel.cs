@@ -628,6 +628,12 @@ namespace Client.Scaffolds
             case "ticketingSystem":
             case "username":
             case "virtualDirectory":
+            case "cyberArkApiVersion":
+            case "cyberArkAuthenticationMode":
+            case "cyberArkDashboardAuthenticationMode":
+            case "cyberArkDomainFields":
+            case "cyberArkDomainSearchMethods":
+            case "cyberArkUserNameFormat":
 				return false;
 	            default:
 	                return true;
