@@ -47,7 +47,7 @@ namespace Client.Scaffolds
 					this.cyberArkSafe.Description = value;
 					this.DidChangeValue("description");
 				
-					this.OnPropertyChanged(nameof(this.Description));
+					this.OnPropertyChanged(nameof(this.CyberArkSafeDescription));
 				}
 			}		
 		}
