@@ -130,6 +130,7 @@ namespace Client.Scaffolds
             set
             {
                 DataSourceSettings.UserTemplatesArray = new UserInfoTemplate[] { value };
+                c763a08f7ac77ee0f31d71585c94490f5 = value;
             }
         }
 
