@@ -580,7 +580,7 @@ namespace Client.Scaffolds
                     WillChangeValue("FileName");
                     _webConnectionDataSource.FileName = value;
                     DidChangeValue("FileName");
-                    OnPropertyChanged("LocationPath");
+                    OnPropertyChanged("FileName");
                 }
             }
         }
@@ -1148,7 +1148,7 @@ namespace Client.Scaffolds
                     WillChangeValue("RepositoryID");
                     _webConnectionDataSource.RepositoryID = value;
                     DidChangeValue("RepositoryID");
-                    OnPropertyChanged("RepositoryId");
+                    OnPropertyChanged("RepositoryID");
                 }
             }
         }
