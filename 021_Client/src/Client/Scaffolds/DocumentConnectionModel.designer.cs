@@ -504,7 +504,7 @@ namespace Client.Scaffolds
 				{
 					DocumentDataMode[] documentDataModes;
 					
-					if (IsNew || documentConnection.DocumentDataMode == DocumentDataMode.Text || documentConnection.DocumentDataMode == DocumentDataMode.EmbeddedText)
+					if (IsNew || documentConnection.DocumentDataMode == DocumentDataMode.Text)
 					{
 						if (ConnectionService.DataSource != null && ConnectionService.DataSource.Attachment.IsPrivateAttachmentSupported)
 						{
