@@ -102,8 +102,8 @@ namespace Client.Scaffolds
 		[Export ("compare:")]
 		public NSComparisonResult Compare(EnumValueModel value)
 		{
-			var lStr  = new NSString(this.ToString());
-			var rStr  = new NSString(value.ToString());
+			var lStr  = new NSString(this.Text ?? String.Empty);
+			var rStr  = new NSString(value.Text ?? String.Empty);
 			return lStr.Compare(rStr);
 		}
 	}
