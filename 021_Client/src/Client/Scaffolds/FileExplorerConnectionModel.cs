@@ -385,6 +385,11 @@ namespace Client.Scaffolds
 		{
 			set
 			{
+				if (value == null)
+				{
+					return;
+				}
+
 				WillChangeValue("viewStyleValue");
 				// The integer Value is cast straight to FileViewStyle. Only KVO observers of
 				// viewStyleValue are notified here; PropertyChanged is not raised.
