@@ -55,7 +55,7 @@ namespace Client.Scaffolds
 		/// <summary>
 		/// Consulted before the switch below. A key found here disables automatic notification.
 		/// </summary>
-		static readonly string [] _automaticallyNotifiesObserversForKeyExceptions = { nameof (AllowedSuite), nameof (Application), nameof(AvailableAllowedSuites), nameof(AvailableApplications), nameof(AvailableEncryptions), nameof(AvailablePrivateKeyTypes), nameof(AvailableProxyAuthenticationTypes), nameof(AvailableSecurityTypes), nameof(AvailableServerTypes), nameof(IsSession), nameof(IsWinSCP), nameof(PrivateKeyTypeValue), nameof(ProxyAuthentication), nameof(ProxyType), nameof(SecurityType), nameof(SelectedEncryption), nameof(SelectedProtocol), nameof(ServerTypeValue), };
+		static readonly string [] _automaticallyNotifiesObserversForKeyExceptions = { "allowedSuite", "application", "availableAllowedSuites", "availableApplications", "availableEncryptions", "availablePrivateKeyTypes", "availableProxyAuthenticationTypes", "availableSecurityTypes", "availableServerTypes", "isSession", "isWinSCP", "privateKeyType", "proxyAuthentication", "proxyType", "securityType", "selectedEncryption", "selectedProtocol", "serverType", "noPrivateKey", "privateKeyFile", "usePrivateKeyData", };
 
 		[Export("automaticallyNotifiesObserversForKey:")]
 		public static bool AutomaticallyNotifiesObserversForKey (string key)
