@@ -58,7 +58,7 @@ namespace Client.Scaffolds
 			{
 				// Compares the stored value, not the getter's result, so setting "" over a stored
 				// null still notifies even though the property reads blank both times.
-				if (_goToAssistConnection.CompanyId != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.CompanyId != value) {
 					// WillChangeValue must run before the assignment and DidChangeValue after it,
 					// so observers see the old value and then the new one.
 					WillChangeValue("companyId");
@@ -83,7 +83,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if (_goToAssistConnection.CompanyName != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.CompanyName != value) {
 					WillChangeValue("companyName");
 					_goToAssistConnection.CompanyName = value;
 					DidChangeValue("companyName");
@@ -106,7 +106,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if (_goToAssistConnection.Email != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.Email != value) {
 					WillChangeValue("email");
 					_goToAssistConnection.Email = value;
 					DidChangeValue("email");
@@ -129,7 +129,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if (_goToAssistConnection.MachineName != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.MachineName != value) {
 					WillChangeValue("machineName");
 					_goToAssistConnection.MachineName = value;
 					DidChangeValue("machineName");
@@ -152,7 +152,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if (_goToAssistConnection.MachineUuid != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.MachineUuid != value) {
 					WillChangeValue("machineUuid");
 					_goToAssistConnection.MachineUuid = value;
 					DidChangeValue("machineUuid");
@@ -175,7 +175,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if (_goToAssistConnection.Password != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.Password != value) {
 					WillChangeValue("password");
 					_goToAssistConnection.Password = value;
 					DidChangeValue("password");
@@ -198,7 +198,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if (_goToAssistConnection.SafePassword != value) {
+				if (_goToAssistConnection != null && _goToAssistConnection.SafePassword != value) {
 					WillChangeValue("safePassword");
 					_goToAssistConnection.SafePassword = value;
 					DidChangeValue("safePassword");
