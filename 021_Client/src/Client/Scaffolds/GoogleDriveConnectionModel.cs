@@ -738,6 +738,7 @@ namespace Client.Scaffolds
 				case "proxyHost":
 				case "proxyPassword":
 				case "proxyPort":
+				case "proxyType":
 				case "proxyUseCredentialRepository":
 				case "proxyUserName":
 				case "refreshToken":
@@ -758,7 +759,7 @@ namespace Client.Scaffolds
 			}
 
 			// Any key not listed keeps Cocoa's automatic notification. That includes
-			// availableProxyTypes, proxyType and any key inherited from NSObject.
+			// availableProxyTypes and any key inherited from NSObject.
 			return true;
 		}
 		/// <summary>
