@@ -403,6 +403,9 @@ namespace Client.Scaffolds
 				case "safeConnectionString":
 				case "safePassword":
 				case "userName":
+				case "dataProviderType":
+				case "dataSourceType":
+				case "scope":
 					return false;
 			}
 
@@ -431,6 +434,8 @@ namespace Client.Scaffolds
 		{
 			get
 			{
+				if (groupConnection == null)
+					return null;
 				return ConnectionStringService.GetDataProviderDisplayNameFromType (groupConnection.DataProviderType);
 			}
 			set
@@ -457,6 +462,8 @@ namespace Client.Scaffolds
 		{
 			get
 			{
+				if (groupConnection == null)
+					return null;
 				return ConnectionStringService.GetDataSourceDisplayNameFromType(groupConnection.DataSourceType);
 			}
 			set
