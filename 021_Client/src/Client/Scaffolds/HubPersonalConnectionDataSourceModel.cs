@@ -42,8 +42,8 @@ namespace Client.Scaffolds
 
 		/// <summary>
 		/// Set once by a constructor and never reassigned in this class. The getters cope with a
-		/// null here, but the setters and ID dereference it directly. Writing any property or
-		/// reading ID therefore requires a non-null data source.
+		/// null here, but the setters dereference it directly. Writing any property therefore
+		/// requires a non-null data source.
 		/// </summary>
 		private Daldevel.RemoteDesktopManager.Business.DataSources.HubPersonalConnectionDataSource hubPersonalConnectionDataSource;
 
@@ -719,14 +719,14 @@ namespace Client.Scaffolds
 		}
 
 		/// <summary>
-		/// This getter has no null guard and always returns upper-case text. An ID whose ToString()
+		/// This getter returns null when there is no data source, and otherwise upper-case text. An ID whose ToString()
 		/// gives "a1b2-c3" comes back as "A1B2-C3". ToUpper() follows the current culture's casing
 		/// rules, so compare against upper-cased or case-insensitive values.
 		/// </summary>
 		[Export("id")]
 		public string ID
 		{
-			get { return this.hubPersonalConnectionDataSource.ID.ToString().ToUpper(); }
+			get { return this.hubPersonalConnectionDataSource == null ? null : this.hubPersonalConnectionDataSource.ID.ToString().ToUpper(); }
 		}
 
 		[Export("isAccessRequestReady")]
