@@ -59,9 +59,9 @@ public class HyperVConnectionModel : NSObject
 			{
 				// WillChangeValue and DidChangeValue must bracket the assignment so that key-value
 				// observers see the old and new values. PropertyChanged is raised only after both.
-				WillChangeValue("Domain");
+				WillChangeValue("domain");
 				_hyperVConnection.Domain = value;
-				DidChangeValue("Domain");
+				DidChangeValue("domain");
 				OnPropertyChanged("Domain");
 			}
 		}
@@ -75,9 +75,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.Host != value)
 			{
-				WillChangeValue("Host");
+				WillChangeValue("host");
 				_hyperVConnection.Host = value;
-				DidChangeValue("Host");
+				DidChangeValue("host");
 				OnPropertyChanged("Host");
 			}
 		}
@@ -91,9 +91,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.InstanceCount != value)
 			{
-				WillChangeValue("InstanceCount");
+				WillChangeValue("instanceCount");
 				_hyperVConnection.InstanceCount = value;
-				DidChangeValue("InstanceCount");
+				DidChangeValue("instanceCount");
 				OnPropertyChanged("InstanceCount");
 			}
 		}
@@ -107,9 +107,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.MachineID != value)
 			{
-				WillChangeValue("MachineID");
+				WillChangeValue("machineID");
 				_hyperVConnection.MachineID = value;
-				DidChangeValue("MachineID");
+				DidChangeValue("machineID");
 				OnPropertyChanged("MachineID");
 			}
 		}
@@ -123,9 +123,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.MachineName != value)
 			{
-				WillChangeValue("MachineName");
+				WillChangeValue("machineName");
 				_hyperVConnection.MachineName = value;
-				DidChangeValue("MachineName");
+				DidChangeValue("machineName");
 				OnPropertyChanged("MachineName");
 			}
 		}
@@ -139,9 +139,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.MonitorVMCPUResource != value)
 			{
-				WillChangeValue("MonitorVMCPUResource");
+				WillChangeValue("monitorVMCPUResource");
 				_hyperVConnection.MonitorVMCPUResource = value;
-				DidChangeValue("MonitorVMCPUResource");
+				DidChangeValue("monitorVMCPUResource");
 				OnPropertyChanged("MonitorVMCPUResource");
 			}
 		}
@@ -155,9 +155,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.MonitorVMMemoryDemand != value)
 			{
-				WillChangeValue("MonitorVMMemoryDemand");
+				WillChangeValue("monitorVMMemoryDemand");
 				_hyperVConnection.MonitorVMMemoryDemand = value;
-				DidChangeValue("MonitorVMMemoryDemand");
+				DidChangeValue("monitorVMMemoryDemand");
 				OnPropertyChanged("MonitorVMMemoryDemand");
 			}
 		}
@@ -171,9 +171,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.Password != value)
 			{
-				WillChangeValue("Password");
+				WillChangeValue("password");
 				_hyperVConnection.Password = value;
-				DidChangeValue("Password");
+				DidChangeValue("password");
 				OnPropertyChanged("Password");
 			}
 		}
@@ -187,9 +187,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.SafePassword != value)
 			{
-				WillChangeValue("SafePassword");
+				WillChangeValue("safePassword");
 				_hyperVConnection.SafePassword = value;
-				DidChangeValue("SafePassword");
+				DidChangeValue("safePassword");
 				OnPropertyChanged("SafePassword");
 			}
 		}
@@ -203,9 +203,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.TemplateID != value)
 			{
-				WillChangeValue("TemplateID");
+				WillChangeValue("templateID");
 				_hyperVConnection.TemplateID = value;
-				DidChangeValue("TemplateID");
+				DidChangeValue("templateID");
 				OnPropertyChanged("TemplateID");
 			}
 		}
@@ -219,9 +219,9 @@ public class HyperVConnectionModel : NSObject
 		{
 			if (_hyperVConnection.UserName != value)
 			{
-				WillChangeValue("UserName");
+				WillChangeValue("userName");
 				_hyperVConnection.UserName = value;
-				DidChangeValue("UserName");
+				DidChangeValue("userName");
 				OnPropertyChanged("UserName");
 			}
 		}
@@ -239,7 +239,7 @@ public class HyperVConnectionModel : NSObject
 		// These names must match the keys passed to WillChangeValue and DidChangeValue. Returning
 		// false stops Foundation from sending a second, automatic notification for the same
 		// change.
-		var manualNotifKeys = new[] { "Domain", "Host", "InstanceCount", "MachineID", "MachineName", "MonitorVMCPUResource", "MonitorVMMemoryDemand", "Password", "SafePassword", "TemplateID", "UserName" };
+		var manualNotifKeys = new[] { "domain", "host", "instanceCount", "machineID", "machineName", "monitorVMCPUResource", "monitorVMMemoryDemand", "password", "safePassword", "templateID", "userName" };
 		if (manualNotifKeys.Contains(key)) return false;
 		return true;
 	}
