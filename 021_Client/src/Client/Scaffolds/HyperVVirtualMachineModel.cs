@@ -229,9 +229,9 @@ namespace Client.Scaffolds
 					this.WillChangeValue("Description");
 					hyperVVirtualMachine.Description = value;
 					this.DidChangeValue("Description");
-					// This setter raises PropertyChanged under "HyperVDescription", so .NET
+					// This setter raises PropertyChanged under "HyperVVirtualMachineDescription", so .NET
 					// listeners must subscribe to that name.
-					OnPropertyChanged("HyperVDescription");
+					OnPropertyChanged("HyperVVirtualMachineDescription");
 				}
 			}
 		}
@@ -295,6 +295,8 @@ namespace Client.Scaffolds
 				this.WillChangeValue("VMEnabled");
 				this.WillChangeValue("VMDisabled");
 				this.WillChangeValue("CanStart");
+				this.WillChangeValue("CanConnect");
+				this.WillChangeValue("CanRestoreSnapshot");
 
 				// A null selection or a number outside HyperVEnabledState is stored as Unknown
 				// rather than cast, so EnabledState always holds a defined member.
@@ -309,6 +311,8 @@ namespace Client.Scaffolds
 
 				// DidChangeValue runs in the reverse order of the WillChangeValue calls, so each
 				// pair nests inside the one opened before it.
+				this.DidChangeValue("CanRestoreSnapshot");
+				this.DidChangeValue("CanConnect");
 				this.DidChangeValue("CanStart");
 				this.DidChangeValue("VMDisabled");
 				this.DidChangeValue("VMEnabled");
