@@ -193,9 +193,9 @@ namespace Client.Scaffolds
 				}
 			}
 
-			// These four keys are announced by hand in their setters, so Cocoa must not add its
+			// These keys are announced by hand in their setters, so Cocoa must not add its
 			// own notifications. Otherwise observers would hear each change twice.
-			if (key == @"existList" || key == @"group" || key == @"host" || key == @"name")
+			if (key == @"existList" || key == @"group" || key == @"host" || key == @"name" || key == @"selected")
 			{
 				return false;
 			}
