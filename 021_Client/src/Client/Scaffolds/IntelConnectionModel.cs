@@ -89,11 +89,22 @@ namespace Client.Scaffolds
 				case "trackMouseMovement":
 				case "username":
 				case "viewOnly":
+				case "altKeySymbol":
+				case "commandKeySymbol":
+				case "ctrlKeySymbol":
+				case "redirectionType":
+				case "renderingEngine":
+				case "screenColorDepth":
+				case "shiftKeySymbol":
+				case "vncEmbeddedType":
+				case "vncMouseCursorModeValue":
+				case "vncPreferredEncodingValue":
+				case "vncType":
+				case "windowsKeySymbol":
 					return false;
 			}
 
-			// Every key not listed keeps automatic notification, including the picker keys such as
-			// altKeySymbol.
+			// Every key not listed keeps automatic notification.
 			return true;
 		}
 
