@@ -156,6 +156,17 @@ namespace Client.Scaffolds
         [Export("selectedJetsocatListenerMode")]
         public EnumValueModel SelectedJetsocatListenerMode
         {
+            get
+            {
+                var modes = AvailableJetsocatListenerMode;
+                for (nuint i = 0; i < modes.Count; i++)
+                {
+                    var mode = modes.GetItem<EnumValueModel>(i);
+                    if (mode != null && IsSelectedMode(mode))
+                        return mode;
+                }
+                return null;
+            }
             set
             {
                 WillChangeValue("selectedJetsocatListenerMode");
