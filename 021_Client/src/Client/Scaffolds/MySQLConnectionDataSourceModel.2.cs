@@ -29,9 +29,9 @@ namespace Client.Scaffolds
                     // WillChangeValue must come before the write and DidChangeValue after it; KVO
                     // reads the old value in between, and a missing or reversed call leaves
                     // observers with stale or unbalanced change records.
-                    WillChangeValue(nameof(DuoApiHostname));
+                    WillChangeValue("duoApiHostname");
                     c6d9326312e8a5e9e7858000a041ed4e0.DuoApiHostname = value;
-                    DidChangeValue(nameof(DuoApiHostname));
+                    DidChangeValue("duoApiHostname");
                     // Raised after the KVO pair so both Cocoa observers and property-changed
                     // listeners learn of the same single change; the name passed is the property
                     // name, not the lower-case exported key.
@@ -52,9 +52,9 @@ namespace Client.Scaffolds
                 // back as empty), setting it to an empty string still counts as a change.
                 if (c6d9326312e8a5e9e7858000a041ed4e0.DuoIntegrationKey != value)
                 {
-                    WillChangeValue(nameof(DuoIntegrationKey));
+                    WillChangeValue("duoIntegrationKey");
                     c6d9326312e8a5e9e7858000a041ed4e0.DuoIntegrationKey = value;
-                    DidChangeValue(nameof(DuoIntegrationKey));
+                    DidChangeValue("duoIntegrationKey");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.DuoIntegrationKey));
                 }
             }
@@ -70,9 +70,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.DuoSecretKey != value)
                 {
-                    WillChangeValue(nameof(DuoSecretKey));
+                    WillChangeValue("duoSecretKey");
                     c6d9326312e8a5e9e7858000a041ed4e0.DuoSecretKey = value;
-                    DidChangeValue(nameof(DuoSecretKey));
+                    DidChangeValue("duoSecretKey");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.DuoSecretKey));
                 }
             }
@@ -86,9 +86,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.DuoUsername != value)
                 {
-                    WillChangeValue(nameof(DuoUsername));
+                    WillChangeValue("duoUsername");
                     c6d9326312e8a5e9e7858000a041ed4e0.DuoUsername = value;
-                    DidChangeValue(nameof(DuoUsername));
+                    DidChangeValue("duoUsername");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.DuoUsername));
                 }
             }
@@ -114,9 +114,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.GoogleAuthenticator != value)
                 {
-                    WillChangeValue(nameof(GoogleAuthenticator));
+                    WillChangeValue("googleAuthenticator");
                     c6d9326312e8a5e9e7858000a041ed4e0.GoogleAuthenticator = value;
-                    DidChangeValue(nameof(GoogleAuthenticator));
+                    DidChangeValue("googleAuthenticator");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.GoogleAuthenticator));
                 }
             }
@@ -135,9 +135,9 @@ namespace Client.Scaffolds
                 // Only a real change from false to true or back triggers notifications.
                 if (c6d9326312e8a5e9e7858000a041ed4e0.HasPromptedForMasterKey != value)
                 {
-                    WillChangeValue(nameof(HasPromptedForMasterKey));
+                    WillChangeValue("hasPromptedForMasterKey");
                     c6d9326312e8a5e9e7858000a041ed4e0.HasPromptedForMasterKey = value;
-                    DidChangeValue(nameof(HasPromptedForMasterKey));
+                    DidChangeValue("hasPromptedForMasterKey");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.HasPromptedForMasterKey));
                 }
             }
@@ -161,9 +161,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.HasVerifiedPromptForOfflineMode != value)
                 {
-                    WillChangeValue(nameof(HasVerifiedPromptForOfflineMode));
+                    WillChangeValue("hasVerifiedPromptForOfflineMode");
                     c6d9326312e8a5e9e7858000a041ed4e0.HasVerifiedPromptForOfflineMode = value;
-                    DidChangeValue(nameof(HasVerifiedPromptForOfflineMode));
+                    DidChangeValue("hasVerifiedPromptForOfflineMode");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.HasVerifiedPromptForOfflineMode));
                 }
             }
@@ -183,9 +183,9 @@ namespace Client.Scaffolds
                 // and stores null, which still reads back as empty.
                 if (c6d9326312e8a5e9e7858000a041ed4e0.Host != value)
                 {
-                    WillChangeValue(nameof(Host));
+                    WillChangeValue("host");
                     c6d9326312e8a5e9e7858000a041ed4e0.Host = value;
-                    DidChangeValue(nameof(Host));
+                    DidChangeValue("host");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.Host));
                 }
             }
@@ -202,9 +202,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IntegratedSecurity != value)
                 {
-                    WillChangeValue(nameof(IntegratedSecurity));
+                    WillChangeValue("integratedSecurity");
                     c6d9326312e8a5e9e7858000a041ed4e0.IntegratedSecurity = value;
-                    DidChangeValue(nameof(IntegratedSecurity));
+                    DidChangeValue("integratedSecurity");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IntegratedSecurity));
                 }
             }
@@ -308,9 +308,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IsDefault != value)
                 {
-                    WillChangeValue(nameof(IsDefault));
+                    WillChangeValue("isDefault");
                     c6d9326312e8a5e9e7858000a041ed4e0.IsDefault = value;
-                    DidChangeValue(nameof(IsDefault));
+                    DidChangeValue("isDefault");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IsDefault));
                 }
             }
@@ -371,9 +371,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IsGoingOnline != value)
                 {
-                    WillChangeValue(nameof(IsGoingOnline));
+                    WillChangeValue("isGoingOnline");
                     c6d9326312e8a5e9e7858000a041ed4e0.IsGoingOnline = value;
-                    DidChangeValue(nameof(IsGoingOnline));
+                    DidChangeValue("isGoingOnline");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IsGoingOnline));
                 }
             }
@@ -417,9 +417,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IsLogged != value)
                 {
-                    WillChangeValue(nameof(IsLogged));
+                    WillChangeValue("isLogged");
                     c6d9326312e8a5e9e7858000a041ed4e0.IsLogged = value;
-                    DidChangeValue(nameof(IsLogged));
+                    DidChangeValue("isLogged");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IsLogged));
                 }
             }
@@ -437,9 +437,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IsOffline != value)
                 {
-                    WillChangeValue(nameof(IsOffline));
+                    WillChangeValue("isOffline");
                     c6d9326312e8a5e9e7858000a041ed4e0.IsOffline = value;
-                    DidChangeValue(nameof(IsOffline));
+                    DidChangeValue("isOffline");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IsOffline));
                 }
             }
@@ -453,9 +453,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IsOfflineCacheDirty != value)
                 {
-                    WillChangeValue(nameof(IsOfflineCacheDirty));
+                    WillChangeValue("isOfflineCacheDirty");
                     c6d9326312e8a5e9e7858000a041ed4e0.IsOfflineCacheDirty = value;
-                    DidChangeValue(nameof(IsOfflineCacheDirty));
+                    DidChangeValue("isOfflineCacheDirty");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IsOfflineCacheDirty));
                 }
             }
@@ -469,9 +469,9 @@ namespace Client.Scaffolds
             {
                 if (c6d9326312e8a5e9e7858000a041ed4e0.IsOfflineInitialized != value)
                 {
-                    WillChangeValue(nameof(IsOfflineInitialized));
+                    WillChangeValue("isOfflineInitialized");
                     c6d9326312e8a5e9e7858000a041ed4e0.IsOfflineInitialized = value;
-                    DidChangeValue(nameof(IsOfflineInitialized));
+                    DidChangeValue("isOfflineInitialized");
                     OnPropertyChanged(nameof(Client.Scaffolds.MySQLConnectionDataSourceModel.IsOfflineInitialized));
                 }
             }
