@@ -94,7 +94,7 @@ namespace Client.Scaffolds
 				// Compares against the stored value, not what the getter returns. Writing "" over
 				// a stored null counts as a change and sends notifications, although the getter
 				// showed "" both times. Every string setter behaves this way.
-				if (this.dataSource.AdvancedParameters != value) {
+				if (this.dataSource != null && this.dataSource.AdvancedParameters != value) {
 					// Will/DidChangeValue must bracket the write so Cocoa bindings observing this
 					// key can record the old value before it changes. The key string must match
 					// the Export name exactly, or observers of that key hear nothing.
@@ -118,7 +118,7 @@ namespace Client.Scaffolds
 			set {
 				// The equality check stops a binding that writes the same value back from starting
 				// another round of notifications.
-				if (this.dataSource.AllowBetaDatabaseUpgrade != value) {
+				if (this.dataSource != null && this.dataSource.AllowBetaDatabaseUpgrade != value) {
 					this.WillChangeValue("allowBetaDatabaseUpgrade");
 					this.dataSource.AllowBetaDatabaseUpgrade = value;
 					this.DidChangeValue("allowBetaDatabaseUpgrade");
@@ -163,7 +163,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AllowOfflineCaching != value) {
+				if (this.dataSource != null && this.dataSource.AllowOfflineCaching != value) {
 					this.WillChangeValue("allowOfflineCaching");
 					this.dataSource.AllowOfflineCaching = value;
 					this.DidChangeValue("allowOfflineCaching");
@@ -180,7 +180,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AllowOfflineEdit != value) {
+				if (this.dataSource != null && this.dataSource.AllowOfflineEdit != value) {
 					this.WillChangeValue("allowOfflineEdit");
 					this.dataSource.AllowOfflineEdit = value;
 					this.DidChangeValue("allowOfflineEdit");
@@ -197,7 +197,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AllowOfflineMode != value) {
+				if (this.dataSource != null && this.dataSource.AllowOfflineMode != value) {
 					this.WillChangeValue("allowOfflineMode");
 					this.dataSource.AllowOfflineMode = value;
 					this.DidChangeValue("allowOfflineMode");
@@ -214,7 +214,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AlwaysAskForPassword != value) {
+				if (this.dataSource != null && this.dataSource.AlwaysAskForPassword != value) {
 					this.WillChangeValue("alwaysAskForPassword");
 					this.dataSource.AlwaysAskForPassword = value;
 					this.DidChangeValue("alwaysAskForPassword");
@@ -239,7 +239,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AuthAnvilHost != value) {
+				if (this.dataSource != null && this.dataSource.AuthAnvilHost != value) {
 					this.WillChangeValue("authAnvilHost");
 					this.dataSource.AuthAnvilHost = value;
 					this.DidChangeValue("authAnvilHost");
@@ -256,7 +256,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AuthAnvilSiteId != value) {
+				if (this.dataSource != null && this.dataSource.AuthAnvilSiteId != value) {
 					this.WillChangeValue("authAnvilSiteId");
 					this.dataSource.AuthAnvilSiteId = value;
 					this.DidChangeValue("authAnvilSiteId");
@@ -289,7 +289,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AutoDetectServerReachability != value) {
+				if (this.dataSource != null && this.dataSource.AutoDetectServerReachability != value) {
 					this.WillChangeValue("autoDetectServerReachability");
 					this.dataSource.AutoDetectServerReachability = value;
 					this.DidChangeValue("autoDetectServerReachability");
@@ -306,7 +306,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.AutoGoOffline != value) {
+				if (this.dataSource != null && this.dataSource.AutoGoOffline != value) {
 					this.WillChangeValue("autoGoOffline");
 					this.dataSource.AutoGoOffline = value;
 					this.DidChangeValue("autoGoOffline");
@@ -325,7 +325,7 @@ namespace Client.Scaffolds
 			set {
 				// Any int is stored as given, with no range enforced here, so 0 and negative
 				// values reach the store unchanged.
-				if (this.dataSource.AutoRefreshInterval != value) {
+				if (this.dataSource != null && this.dataSource.AutoRefreshInterval != value) {
 					this.WillChangeValue("autoRefreshInterval");
 					this.dataSource.AutoRefreshInterval = value;
 					this.DidChangeValue("autoRefreshInterval");
@@ -342,7 +342,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BackupConfirmed != value) {
+				if (this.dataSource != null && this.dataSource.BackupConfirmed != value) {
 					this.WillChangeValue("backupConfirmed");
 					this.dataSource.BackupConfirmed = value;
 					this.DidChangeValue("backupConfirmed");
@@ -359,7 +359,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BackupDirectory != value) {
+				if (this.dataSource != null && this.dataSource.BackupDirectory != value) {
 					this.WillChangeValue("backupDirectory");
 					this.dataSource.BackupDirectory = value;
 					this.DidChangeValue("backupDirectory");
@@ -384,7 +384,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BackupFileName != value) {
+				if (this.dataSource != null && this.dataSource.BackupFileName != value) {
 					this.WillChangeValue("backupFileName");
 					this.dataSource.BackupFileName = value;
 					this.DidChangeValue("backupFileName");
@@ -401,7 +401,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BackupMasterkey != value) {
+				if (this.dataSource != null && this.dataSource.BackupMasterkey != value) {
 					this.WillChangeValue("backupMasterkey");
 					this.dataSource.BackupMasterkey = value;
 					this.DidChangeValue("backupMasterkey");
@@ -418,7 +418,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BeforeConnectSSHDomain != value) {
+				if (this.dataSource != null && this.dataSource.BeforeConnectSSHDomain != value) {
 					this.WillChangeValue("beforeConnectSSHDomain");
 					this.dataSource.BeforeConnectSSHDomain = value;
 					this.DidChangeValue("beforeConnectSSHDomain");
@@ -435,7 +435,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BeforeConnectSSHFileName != value) {
+				if (this.dataSource != null && this.dataSource.BeforeConnectSSHFileName != value) {
 					this.WillChangeValue("beforeConnectSSHFileName");
 					this.dataSource.BeforeConnectSSHFileName = value;
 					this.DidChangeValue("beforeConnectSSHFileName");
@@ -452,7 +452,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BeforeConnectSSHOverrideCredentials != value) {
+				if (this.dataSource != null && this.dataSource.BeforeConnectSSHOverrideCredentials != value) {
 					this.WillChangeValue("beforeConnectSSHOverrideCredentials");
 					this.dataSource.BeforeConnectSSHOverrideCredentials = value;
 					this.DidChangeValue("beforeConnectSSHOverrideCredentials");
@@ -469,7 +469,7 @@ namespace Client.Scaffolds
 			}
 			
 			set {
-				if (this.dataSource.BeforeConnectSSHPassword != value) {
+				if (this.dataSource != null && this.dataSource.BeforeConnectSSHPassword != value) {
 					this.WillChangeValue("beforeConnectSSHPassword");
 					this.dataSource.BeforeConnectSSHPassword = value;
 					this.DidChangeValue("beforeConnectSSHPassword");
