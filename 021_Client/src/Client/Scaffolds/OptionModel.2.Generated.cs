@@ -30,7 +30,7 @@ namespace Client.Scaffolds
 				// String != compares the text, not the reference. Assigning an equal string leaves
 				// the store untouched and raises no notifications, which keeps observers from
 				// looping on their own writes.
-				if( c243c40e8506061110f9ed0179cedfe3e.RegistrationName != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.RegistrationName != value)
 				{
 					// WillChangeValue must come before the write and DidChangeValue after it.
 					// Key-value observing records the old value in the first call and reports the
@@ -67,7 +67,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.RegistrationSerial != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.RegistrationSerial != value)
 				{
 					this.WillChangeValue(nameof(RegistrationSerial));
 					c243c40e8506061110f9ed0179cedfe3e.RegistrationSerial = value;
@@ -97,7 +97,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.RemoteAssistanceInstallationPath != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.RemoteAssistanceInstallationPath != value)
 				{
 					this.WillChangeValue(nameof(RemoteAssistanceInstallationPath));
 					c243c40e8506061110f9ed0179cedfe3e.RemoteAssistanceInstallationPath = value;
@@ -127,7 +127,7 @@ namespace Client.Scaffolds
 			{
 				// This check stops a binding that writes back the value it just read from raising
 				// change notifications.
-				if( c243c40e8506061110f9ed0179cedfe3e.ReOpenLastDatasource != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ReOpenLastDatasource != value)
 				{
 					this.WillChangeValue(nameof(ReOpenLastDatasource));
 					c243c40e8506061110f9ed0179cedfe3e.ReOpenLastDatasource = value;
@@ -154,7 +154,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ResetFilterSettings != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ResetFilterSettings != value)
 				{
 					this.WillChangeValue(nameof(ResetFilterSettings));
 					c243c40e8506061110f9ed0179cedfe3e.ResetFilterSettings = value;
@@ -177,7 +177,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ResetFormsPlacement != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ResetFormsPlacement != value)
 				{
 					this.WillChangeValue(nameof(ResetFormsPlacement));
 					c243c40e8506061110f9ed0179cedfe3e.ResetFormsPlacement = value;
@@ -200,7 +200,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ResetNavigationPaneLayout != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ResetNavigationPaneLayout != value)
 				{
 					this.WillChangeValue(nameof(ResetNavigationPaneLayout));
 					c243c40e8506061110f9ed0179cedfe3e.ResetNavigationPaneLayout = value;
@@ -223,7 +223,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ResetQuickAccessToolBarLayout != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ResetQuickAccessToolBarLayout != value)
 				{
 					this.WillChangeValue(nameof(ResetQuickAccessToolBarLayout));
 					c243c40e8506061110f9ed0179cedfe3e.ResetQuickAccessToolBarLayout = value;
@@ -246,7 +246,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ResetTreeColumns != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ResetTreeColumns != value)
 				{
 					this.WillChangeValue(nameof(ResetTreeColumns));
 					c243c40e8506061110f9ed0179cedfe3e.ResetTreeColumns = value;
@@ -269,7 +269,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ResetWindowsLayout != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ResetWindowsLayout != value)
 				{
 					this.WillChangeValue(nameof(ResetWindowsLayout));
 					c243c40e8506061110f9ed0179cedfe3e.ResetWindowsLayout = value;
@@ -292,7 +292,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.RibbonExpanded != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.RibbonExpanded != value)
 				{
 					this.WillChangeValue(nameof(RibbonExpanded));
 					c243c40e8506061110f9ed0179cedfe3e.RibbonExpanded = value;
@@ -322,7 +322,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.RoboFormDevideId != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.RoboFormDevideId != value)
 				{
 					this.WillChangeValue(nameof(RoboFormDevideId));
 					c243c40e8506061110f9ed0179cedfe3e.RoboFormDevideId = value;
@@ -348,7 +348,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SafariInstallationPath != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SafariInstallationPath != value)
 				{
 					this.WillChangeValue(nameof(SafariInstallationPath));
 					c243c40e8506061110f9ed0179cedfe3e.SafariInstallationPath = value;
@@ -380,7 +380,7 @@ namespace Client.Scaffolds
 			{
 				// The comparison is ordinal by value, so any difference, including case alone,
 				// counts as a change and raises notifications.
-				if( c243c40e8506061110f9ed0179cedfe3e.SafeDaldevelAccountApplicationPassword != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SafeDaldevelAccountApplicationPassword != value)
 				{
 					this.WillChangeValue(nameof(SafeDaldevelAccountApplicationPassword));
 					c243c40e8506061110f9ed0179cedfe3e.SafeDaldevelAccountApplicationPassword = value;
@@ -403,7 +403,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SaveViewPasswordMaskPasswordState != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SaveViewPasswordMaskPasswordState != value)
 				{
 					this.WillChangeValue(nameof(SaveViewPasswordMaskPasswordState));
 					c243c40e8506061110f9ed0179cedfe3e.SaveViewPasswordMaskPasswordState = value;
@@ -426,7 +426,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ScreenConnectCloseWithKillProcess != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ScreenConnectCloseWithKillProcess != value)
 				{
 					this.WillChangeValue(nameof(ScreenConnectCloseWithKillProcess));
 					c243c40e8506061110f9ed0179cedfe3e.ScreenConnectCloseWithKillProcess = value;
@@ -454,7 +454,7 @@ namespace Client.Scaffolds
 			set
 			{
 				// Integer equality skips the notifications when the same number is written again.
-				if( c243c40e8506061110f9ed0179cedfe3e.ScreenshotJpegQuality != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ScreenshotJpegQuality != value)
 				{
 					this.WillChangeValue(nameof(ScreenshotJpegQuality));
 					c243c40e8506061110f9ed0179cedfe3e.ScreenshotJpegQuality = value;
@@ -477,7 +477,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SearchForSimilarCredentialsOnEmptyPrivateVaultSearchResult != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SearchForSimilarCredentialsOnEmptyPrivateVaultSearchResult != value)
 				{
 					this.WillChangeValue(nameof(SearchForSimilarCredentialsOnEmptyPrivateVaultSearchResult));
 					c243c40e8506061110f9ed0179cedfe3e.SearchForSimilarCredentialsOnEmptyPrivateVaultSearchResult = value;
@@ -500,7 +500,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SecureNoteRenderHtmlInPlaintext != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SecureNoteRenderHtmlInPlaintext != value)
 				{
 					this.WillChangeValue(nameof(SecureNoteRenderHtmlInPlaintext));
 					c243c40e8506061110f9ed0179cedfe3e.SecureNoteRenderHtmlInPlaintext = value;
@@ -526,7 +526,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SelectedNewEntryItem != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SelectedNewEntryItem != value)
 				{
 					this.WillChangeValue(nameof(SelectedNewEntryItem));
 					c243c40e8506061110f9ed0179cedfe3e.SelectedNewEntryItem = value;
@@ -549,7 +549,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ServerRemoteManagementWebBrowserEmbedded != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ServerRemoteManagementWebBrowserEmbedded != value)
 				{
 					this.WillChangeValue(nameof(ServerRemoteManagementWebBrowserEmbedded));
 					c243c40e8506061110f9ed0179cedfe3e.ServerRemoteManagementWebBrowserEmbedded = value;
@@ -576,7 +576,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ServicesSearchTimeout != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ServicesSearchTimeout != value)
 				{
 					this.WillChangeValue(nameof(ServicesSearchTimeout));
 					c243c40e8506061110f9ed0179cedfe3e.ServicesSearchTimeout = value;
@@ -602,7 +602,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SessionLoggingSSHVerboseLevel != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SessionLoggingSSHVerboseLevel != value)
 				{
 					this.WillChangeValue(nameof(SessionLoggingSSHVerboseLevel));
 					c243c40e8506061110f9ed0179cedfe3e.SessionLoggingSSHVerboseLevel = value;
@@ -625,7 +625,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.SessionPanelRightAligned != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.SessionPanelRightAligned != value)
 				{
 					this.WillChangeValue(nameof(SessionPanelRightAligned));
 					c243c40e8506061110f9ed0179cedfe3e.SessionPanelRightAligned = value;
@@ -649,7 +649,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ShareUsageData != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ShareUsageData != value)
 				{
 					this.WillChangeValue(nameof(ShareUsageData));
 					c243c40e8506061110f9ed0179cedfe3e.ShareUsageData = value;
@@ -672,7 +672,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ShowAdvancedPVMEntry != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ShowAdvancedPVMEntry != value)
 				{
 					this.WillChangeValue(nameof(ShowAdvancedPVMEntry));
 					c243c40e8506061110f9ed0179cedfe3e.ShowAdvancedPVMEntry = value;
@@ -717,7 +717,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ShowContactSubConnections != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ShowContactSubConnections != value)
 				{
 					this.WillChangeValue(nameof(ShowContactSubConnections));
 					c243c40e8506061110f9ed0179cedfe3e.ShowContactSubConnections = value;
@@ -740,7 +740,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ShowCredentialInTrayIcon != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ShowCredentialInTrayIcon != value)
 				{
 					this.WillChangeValue(nameof(ShowCredentialInTrayIcon));
 					c243c40e8506061110f9ed0179cedfe3e.ShowCredentialInTrayIcon = value;
@@ -767,7 +767,7 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				if( c243c40e8506061110f9ed0179cedfe3e.ShowCredentialSubConnections != value)
+				if( null != c243c40e8506061110f9ed0179cedfe3e && c243c40e8506061110f9ed0179cedfe3e.ShowCredentialSubConnections != value)
 				{
 					this.WillChangeValue(nameof(ShowCredentialSubConnections));
 					c243c40e8506061110f9ed0179cedfe3e.ShowCredentialSubConnections = value;
