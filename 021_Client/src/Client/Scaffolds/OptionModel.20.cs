@@ -475,6 +475,8 @@ namespace Client.Scaffolds
         {
             // GetFiles throws when this folder is missing.
             var devLogLocation = System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/RDC";
+            if (!System.IO.Directory.Exists(devLogLocation))
+                return;
 
             foreach (var file in System.IO.Directory.GetFiles(devLogLocation, @"*.log"))
             {
