@@ -639,10 +639,22 @@ namespace Client.Scaffolds
 				case "timeout":
 				case "useCredSSP":
 				case "username":
+				case "accountLifecyclePolicyMode":
+				case "awsAccessKeyId":
+				case "checkoutPolicyID":
+				case "checkoutPolicyMode":
+				case "jitElevationAssociatePrivilegeSetsWithEntries":
+				case "jitElevationDelayInSecond":
+				case "jitElevationPrivilegeSetsEnabled":
+				case "jitElevationTemplateAccountCreationLocation":
+				case "jitElevationTemporaryGroupCreationLocation":
+				case "jitElevationTemporaryGroupNamePrefix":
+				case "powershellResolutionMode":
+				case "sshKeyRotationType":
 					return false;
 			}
-			// Keys in the AdditionalProperties region are not listed, so they get automatic
-			// notification in addition to their manual calls.
+			// Keys in the AdditionalProperties region that notify by hand are listed above; any
+			// other key keeps automatic notification.
 			return true;
 		}
 	#region AdditionalProperties
@@ -856,12 +868,12 @@ namespace Client.Scaffolds
 	}
 
 	/// <summary>
-	/// Set-only property: KVO reads through this key have no getter to call, so only writes from
-	/// bindings take effect.
+	/// The enum is exposed as int for bindings; the getter returns 0 when no connection is bound.
 	/// </summary>
 	[Export("powershellResolutionMode")]
 	public int PowershellResolutionMode
 	{
+		get => (int)(pamProviderConnection?.PowershellResolutionMode ?? default);
 		set
 		{
 			if (pamProviderConnection != null && 
@@ -875,11 +887,12 @@ namespace Client.Scaffolds
 	}
 
 	/// <summary>
-	/// Set-only like the one above; the int is cast to SSHKeyType without validation.
+	/// Exposed as int like the one above; the int is cast to SSHKeyType without validation.
 	/// </summary>
 	[Export("sshKeyRotationType")]
 	public int SshKeyRotationType
 	{
+		get => (int)(pamProviderConnection?.SshKeyRotationType ?? default);
 		set
 		{
 			if (pamProviderConnection != null && 
