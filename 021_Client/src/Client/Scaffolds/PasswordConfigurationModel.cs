@@ -92,7 +92,7 @@ namespace Client.Scaffolds
 			{
 				// When the record has no complexity, null goes to the binding and the cached
 				// wrapper is left as it is.
-				if (mPasswordConfiguration.Complexity == null)
+				if (mPasswordConfiguration == null || mPasswordConfiguration.Complexity == null)
 				{
 					return null;
 				}
@@ -999,11 +999,12 @@ namespace Client.Scaffolds
 			{
 				return false;
 			}
-			// Every key here has a setter that notifies manually and only when the value really
-			// changes. A key added to a manual-notifying setter has to be added here too, or it is
-			// announced twice.
+			// Every key here has a setter that notifies manually. A key added to a
+			// manual-notifying setter has to be added here too, or it is announced twice.
 			switch (key)
 			{
+				case "passwordGeneratorMode":
+				case "pronounceableCaseMode":
 				case "bracketsMin":
 				case "customCharacters":
 				case "customCharactersMin":
