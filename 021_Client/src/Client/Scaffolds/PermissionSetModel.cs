@@ -17,7 +17,7 @@ namespace Client.Scaffolds
     /// through the PropertyChanged event. Each boolean property mirrors one right on the wrapped
     /// PermissionSet.
     /// </summary>
-    public class PermissionSetModel : NSObject
+    public class PermissionSetModel : NSObject, INotifyPropertyChanged
     {
         private readonly Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine;
 
@@ -32,8 +32,8 @@ namespace Client.Scaffolds
         }
 
         /// <summary>
-        /// This is the single backing store for every exported property. The image getters read it
-        /// directly, with no null guard.
+        /// This is the single backing store for every exported property. The image getters return
+        /// null when it is null.
         /// </summary>
         protected PermissionSet permissionSet { get; set; }
 
@@ -747,7 +747,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Add);
+                return permissionSet == null ? null : GetImage(permissionSet.Add);
             }
         }
         
@@ -760,7 +760,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Execute);
+                return permissionSet == null ? null : GetImage(permissionSet.Execute);
             }
         }
         
@@ -770,7 +770,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Delete);
+                return permissionSet == null ? null : GetImage(permissionSet.Delete);
             }
         }
         
@@ -783,7 +783,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.EditInformation);
+                return permissionSet == null ? null : GetImage(permissionSet.EditInformation);
             }
         }
         
@@ -793,7 +793,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.EditAttachment);
+                return permissionSet == null ? null : GetImage(permissionSet.EditAttachment);
             }
         }
         
@@ -807,7 +807,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.EditHandbook);
+                return permissionSet == null ? null : GetImage(permissionSet.EditHandbook);
             }
         }
         
@@ -817,7 +817,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Edit);
+                return permissionSet == null ? null : GetImage(permissionSet.Edit);
             }
         }
         
@@ -830,7 +830,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.EditSecurity);
+                return permissionSet == null ? null : GetImage(permissionSet.EditSecurity);
             }
         }
         
@@ -844,7 +844,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.DeleteHandbook);
+                return permissionSet == null ? null : GetImage(permissionSet.DeleteHandbook);
             }
         }
         
@@ -857,7 +857,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.ConnectionHistory);
+                return permissionSet == null ? null : GetImage(permissionSet.ConnectionHistory);
             }
         }
         
@@ -867,7 +867,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Inventory);
+                return permissionSet == null ? null : GetImage(permissionSet.Inventory);
             }
         }
         
@@ -877,7 +877,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Move);
+                return permissionSet == null ? null : GetImage(permissionSet.Move);
             }
         }
         
@@ -887,7 +887,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.PasswordHistory);
+                return permissionSet == null ? null : GetImage(permissionSet.PasswordHistory);
             }
         }
         
@@ -897,7 +897,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.RemoteTools);
+                return permissionSet == null ? null : GetImage(permissionSet.RemoteTools);
             }
         }
         
@@ -910,7 +910,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Attachment);
+                return permissionSet == null ? null : GetImage(permissionSet.Attachment);
             }
         }
         
@@ -920,7 +920,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.Handbook);
+                return permissionSet == null ? null : GetImage(permissionSet.Handbook);
             }
         }
         
@@ -930,7 +930,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.View);
+                return permissionSet == null ? null : GetImage(permissionSet.View);
             }
         }
         
@@ -940,7 +940,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.ViewPassword);
+                return permissionSet == null ? null : GetImage(permissionSet.ViewPassword);
             }
         }
         
@@ -950,7 +950,7 @@ namespace Client.Scaffolds
         {
             get
             { 
-                return GetImage(permissionSet.ViewSensitiveInformation);
+                return permissionSet == null ? null : GetImage(permissionSet.ViewSensitiveInformation);
             }
         }
 
