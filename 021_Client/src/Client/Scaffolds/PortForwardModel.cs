@@ -50,9 +50,9 @@ namespace Client.Scaffolds
                 {
                     // WillChangeValue must come before the assignment and DidChangeValue after it,
                     // so observers can read the old value and then the new one.
-                    WillChangeValue("Description");
+                    WillChangeValue("description");
                     portForward.Description = value;
-                    DidChangeValue("Description");
+                    DidChangeValue("description");
                     // PropertyChanged carries the C# property name, which is not the key passed to
                     // the key-value calls above.
                     OnPropertyChanged("PortForwardDescription");
@@ -78,9 +78,9 @@ namespace Client.Scaffolds
             {
                 if (portForward.Destination != value)
                 {
-                    WillChangeValue("Destination");
+                    WillChangeValue("destination");
                     portForward.Destination = value;
-                    DidChangeValue("Destination");
+                    DidChangeValue("destination");
                     OnPropertyChanged("Destination");
                 }
             }
@@ -106,9 +106,9 @@ namespace Client.Scaffolds
             {
                 if (portForward.DestinationPort != value)
                 {
-                    WillChangeValue("DestinationPort");
+                    WillChangeValue("destinationPort");
                     portForward.DestinationPort = value;
-                    DidChangeValue("DestinationPort");
+                    DidChangeValue("destinationPort");
                     OnPropertyChanged("DestinationPort");
                 }
             }
@@ -134,9 +134,9 @@ namespace Client.Scaffolds
             {
                 if (portForward.ID != value)
                 {
-                    WillChangeValue("ID");
+                    WillChangeValue("iD");
                     portForward.ID = value;
-                    DidChangeValue("ID");
+                    DidChangeValue("iD");
                     OnPropertyChanged("ID");
                 }
             }
@@ -162,9 +162,9 @@ namespace Client.Scaffolds
             {
                 if (portForward.Source != value)
                 {
-                    WillChangeValue("Source");
+                    WillChangeValue("source");
                     portForward.Source = value;
-                    DidChangeValue("Source");
+                    DidChangeValue("source");
                     OnPropertyChanged("Source");
                 }
             }
@@ -189,9 +189,9 @@ namespace Client.Scaffolds
             {
                 if (portForward.SourcePort != value)
                 {
-                    WillChangeValue("SourcePort");
+                    WillChangeValue("sourcePort");
                     portForward.SourcePort = value;
-                    DidChangeValue("SourcePort");
+                    DidChangeValue("sourcePort");
                     OnPropertyChanged("SourcePort");
                 }
             }
@@ -215,12 +215,12 @@ namespace Client.Scaffolds
                 return false;
             }
 
-            if (key == "Description"
-                || key == "Destination"
-                || key == "DestinationPort"
-                || key == "ID"
-                || key == "Source"
-                || key == "SourcePort")
+            if (key == "description"
+                || key == "destination"
+                || key == "destinationPort"
+                || key == "iD"
+                || key == "source"
+                || key == "sourcePort")
             {
                 return false;
             }
