@@ -54,9 +54,9 @@ namespace Client.Scaffolds
 				{
 					// Observers need the will/did pair around the store to see old and new values.
 					// The .NET PropertyChanged event fires only after the change.
-					WillChangeValue(nameof(Port));
+					WillChangeValue("port");
 					_portKnock.Port = value;
-					DidChangeValue(nameof(Port));
+					DidChangeValue("port");
 					OnPropertyChanged(nameof(Port));
 				}
 			}
@@ -78,9 +78,9 @@ namespace Client.Scaffolds
 			{
 				if (_portKnock.SortPriority != value)
 				{
-					WillChangeValue(nameof(SortPriority));
+					WillChangeValue("sortPriority");
 					_portKnock.SortPriority = value;
-					DidChangeValue(nameof(SortPriority));
+					DidChangeValue("sortPriority");
 					OnPropertyChanged(nameof(SortPriority));
 				}
 			}
@@ -102,7 +102,7 @@ namespace Client.Scaffolds
 				}
 			}
 
-			if (key == nameof(Port) || key == nameof(SortPriority))
+			if (key == "port" || key == "sortPriority")
 			{
 				return false;
 			}
@@ -117,9 +117,9 @@ namespace Client.Scaffolds
 
 		public void SetProtocolType(PortKnockProtocolType type)
 		{
-            WillChangeValue("modelProtocolType");
+            WillChangeValue(nameof(protocolType));
             _portKnock.ProtocolType = type;
-            DidChangeValue("modelProtocolType");
+            DidChangeValue(nameof(protocolType));
         }
 	}
 }
