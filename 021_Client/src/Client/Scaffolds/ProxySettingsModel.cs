@@ -103,14 +103,14 @@ namespace Client.Scaffolds
 		{
 			set
 			{
-				this.WillChangeValue("proxySettingsTypeValue");
+				this.WillChangeValue("proxySettingsType");
 				// A null choice, or a number that is not defined in the enum, falls back to None
 				// instead of storing an undefined type.
 				if (value == null || !Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.ProxySettingType), value.Value))
 					this.proxySettings.ProxySettingType = Daldevel.RemoteDesktopManager.ProxySettingType.None;
 				else
 					this.proxySettings.ProxySettingType = (Daldevel.RemoteDesktopManager.ProxySettingType)value.Value;
-				this.DidChangeValue("proxySettingsTypeValue");
+				this.DidChangeValue("proxySettingsType");
 			}
 		}
 
