@@ -295,7 +295,7 @@ namespace Client.Scaffolds
 		{
 			// This list must name every key whose setter calls WillChangeValue and DidChangeValue
 			// itself. Keys not listed here keep automatic notification.
-			var excludedKeys = new string[] { @"host", @"localHost",@"localPort",@"password",@"port",@"proxyHost",@"proxyPort",@"safePassword",@"usedAsProxyWithSSHShell",@"username" };
+			var excludedKeys = new string[] { @"host", @"localHost",@"localPort",@"password",@"port",@"proxyHost",@"proxyPort",@"safePassword",@"usedAsProxyWithSSHShell",@"username",@"proxyType" };
 			if (excludedKeys != null)
 			{
 				if (excludedKeys.Contains<string>(key))
@@ -351,9 +351,9 @@ namespace Client.Scaffolds
 		{
 			// The assignment sits between the KVO change calls, the same way the other setters
 			// handle it.
-			WillChangeValue ("ProxyType");
+			WillChangeValue ("proxyType");
 			m_proxyTunnelConnection.ProxyType = type;
-			DidChangeValue ("ProxyType");
+			DidChangeValue ("proxyType");
 		}
 
 		private bool FindProxyType(EnumValueModel model)
