@@ -70,9 +70,9 @@ namespace Client.Scaffolds
                     // WillChangeValue must come before the store and DidChangeValue after it.
                     // Observers asking for the old value then see the value from before the
                     // assignment.
-                    WillChangeValue("Host");
+                    WillChangeValue("host");
                     this.proxyTunnelConnectionMac.Host = value;
-                    DidChangeValue("Host");
+                    DidChangeValue("host");
                     // Listeners on the .NET PropertyChanged event are told last, after key-value
                     // observers.
                     OnPropertyChanged("Host");
@@ -97,9 +97,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.LocalHost != value)
                 {
-                    WillChangeValue("LocalHost");
+                    WillChangeValue("localHost");
                     this.proxyTunnelConnectionMac.LocalHost = value;
-                    DidChangeValue("LocalHost");
+                    DidChangeValue("localHost");
                     OnPropertyChanged("LocalHost");
                 }
             }
@@ -119,9 +119,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.LocalPort != value)
                 {
-                    WillChangeValue("LocalPort");
+                    WillChangeValue("localPort");
                     this.proxyTunnelConnectionMac.LocalPort = value;
-                    DidChangeValue("LocalPort");
+                    DidChangeValue("localPort");
                     OnPropertyChanged("LocalPort");
                 }
             }
@@ -144,9 +144,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.Password != value)
                 {
-                    WillChangeValue("Password");
+                    WillChangeValue("password");
                     this.proxyTunnelConnectionMac.Password = value;
-                    DidChangeValue("Password");
+                    DidChangeValue("password");
                     OnPropertyChanged("Password");
                 }
             }
@@ -166,9 +166,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.Port != value)
                 {
-                    WillChangeValue("Port");
+                    WillChangeValue("port");
                     this.proxyTunnelConnectionMac.Port = value;
-                    DidChangeValue("Port");
+                    DidChangeValue("port");
                     OnPropertyChanged("Port");
                 }
             }
@@ -191,9 +191,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.ProxyHost != value)
                 {
-                    WillChangeValue("ProxyHost");
+                    WillChangeValue("proxyHost");
                     this.proxyTunnelConnectionMac.ProxyHost = value;
-                    DidChangeValue("ProxyHost");
+                    DidChangeValue("proxyHost");
                     OnPropertyChanged("ProxyHost");
                 }
             }
@@ -213,9 +213,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.ProxyPort != value)
                 {
-                    WillChangeValue("ProxyPort");
+                    WillChangeValue("proxyPort");
                     this.proxyTunnelConnectionMac.ProxyPort = value;
-                    DidChangeValue("ProxyPort");
+                    DidChangeValue("proxyPort");
                     OnPropertyChanged("ProxyPort");
                 }
             }
@@ -238,9 +238,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.SafePassword != value)
                 {
-                    WillChangeValue("SafePassword");
+                    WillChangeValue("safePassword");
                     this.proxyTunnelConnectionMac.SafePassword = value;
-                    DidChangeValue("SafePassword");
+                    DidChangeValue("safePassword");
                     OnPropertyChanged("SafePassword");
                 }
             }
@@ -260,9 +260,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.UsedAsProxyWithSSHShell != value)
                 {
-                    WillChangeValue("UsedAsProxyWithSSHShell");
+                    WillChangeValue("usedAsProxyWithSSHShell");
                     this.proxyTunnelConnectionMac.UsedAsProxyWithSSHShell = value;
-                    DidChangeValue("UsedAsProxyWithSSHShell");
+                    DidChangeValue("usedAsProxyWithSSHShell");
                     OnPropertyChanged("UsedAsProxyWithSSHShell");
                 }
             }
@@ -285,9 +285,9 @@ namespace Client.Scaffolds
             {
                 if (this.proxyTunnelConnectionMac.Username != value)
                 {
-                    WillChangeValue("Username");
+                    WillChangeValue("username");
                     this.proxyTunnelConnectionMac.Username = value;
-                    DidChangeValue("Username");
+                    DidChangeValue("username");
                     OnPropertyChanged("Username");
                 }
             }
@@ -309,14 +309,15 @@ namespace Client.Scaffolds
             // These names match the strings the setters pass to WillChangeValue and
             // DidChangeValue. If a name here and in the setter drift apart, observers get the
             // change twice or not at all.
-            if (new string[] { "Host",
-                               "LocalHost", "LocalPort",
-                               "Password",
-                               "Port",
-                               "ProxyHost", "ProxyPort",
-                               "SafePassword",
-                               "UsedAsProxyWithSSHShell",
-                               "Username"}.Contains(key))
+            if (new string[] { "host",
+                               "localHost", "localPort",
+                               "password",
+                               "port",
+                               "proxyHost", "proxyPort",
+                               "proxyType",
+                               "safePassword",
+                               "usedAsProxyWithSSHShell",
+                               "username"}.Contains(key))
             {
                 return false;
             }
@@ -349,6 +350,20 @@ namespace Client.Scaffolds
         [Export("proxyType")]
         public EnumValueModel ProxyType
         {
+            get
+            {
+                if (this.proxyTunnelConnectionMac == null)
+                    return null;
+
+                for (nuint i = 0; i < this.AvailableProxyTypes.Count; i++)
+                {
+                    EnumValueModel item = this.AvailableProxyTypes.GetItem<EnumValueModel>(i);
+                    if (item != null && this.FindProxyType(item))
+                        return item;
+                }
+
+                return null;
+            }
             // A null selection, or a number with no matching ProxyTunnelType member, is stored as
             // ProxyTunnelType.None.
             set { if (value == null || !Enum.IsDefined(typeof(ProxyTunnelType), value.Value))
@@ -363,9 +378,9 @@ namespace Client.Scaffolds
         /// </summary>
         public void SetProxyType(ProxyTunnelType type)
         {
-            WillChangeValue("ProxyType");
+            WillChangeValue("proxyType");
             this.proxyTunnelConnectionMac.ProxyType = type;
-            DidChangeValue("ProxyType");
+            DidChangeValue("proxyType");
         }
 
         /// <summary>
