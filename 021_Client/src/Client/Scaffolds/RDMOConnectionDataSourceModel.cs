@@ -129,9 +129,9 @@ namespace Client.Scaffolds
             {
                 if (_rdmoConnectionDataSource.AlwaysAskForPassword != value)
                 {
-                    WillChangeValue("AlwaysAskForPassword");
+                    WillChangeValue("alwaysAskForPassword");
                     _rdmoConnectionDataSource.AlwaysAskForPassword = value;
-                    DidChangeValue("AlwaysAskForPassword");
+                    DidChangeValue("alwaysAskForPassword");
                     OnPropertyChanged(nameof(AlwaysAskForPassword));
                 }
             }
@@ -1519,7 +1519,7 @@ namespace Client.Scaffolds
                 case "allowOfflineCaching":
                 case "allowOfflineEdit":
                 case "allowOfflineMode":
-                case "AlwaysAskForPassword":
+                case "alwaysAskForPassword":
                 case "applicationPassword":
                 case "authAnvilHost":
                 case "authAnvilSiteId":
