@@ -12,7 +12,7 @@ namespace Client.Scaffolds
     /// setter sends manual KVO notifications and then PropertyChanged. Numeric and boolean values
     /// reach Objective-C callers of valueForKey: boxed as NSNumber.
     /// </summary>
-    public class RemotePrinterModel : NSObject
+    public class RemotePrinterModel : NSObject, INotifyPropertyChanged
     {
         #region Constructors
 
