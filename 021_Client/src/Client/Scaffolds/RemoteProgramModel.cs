@@ -211,8 +211,8 @@ namespace Client.Scaffolds
 
         /// <summary>
         /// This property is read-only and never raises a notification. The text is rebuilt on each
-        /// read from the wrapped InstallDate, using FormatManager.GetDateFormat(false). It reads
-        /// _remoteProgram with no null check.
+        /// read from the wrapped InstallDate, using FormatManager.GetDateFormat(false). When
+        /// nothing is wrapped, it returns null.
         /// </summary>
         [Export("installDate")]
         public string InstallDate
@@ -221,6 +221,7 @@ namespace Client.Scaffolds
             {
                 // Formatting happens at read time, so a change to the date format shows up on the
                 // next read without any notification.
+                if (_remoteProgram == null) { return null; }
                 var date = _remoteProgram.InstallDate;
                 return date.ToString(FormatManager.GetDateFormat(false));
             }
