@@ -11,7 +11,7 @@ namespace Client.Scaffolds
     /// and .NET code through PropertyChanged. Each exported key is written in lowerCamel form for
     /// Cocoa, and each notice name is the C# property name.
     /// </summary>
-    public class RemoteServiceModel : NSObject
+    public class RemoteServiceModel : NSObject, INotifyPropertyChanged
     {
         /// <summary>
         /// Raised after the record has been updated, so handlers read the new value.
