@@ -58,9 +58,9 @@ namespace Client.Scaffolds
                 {
                     // The will-change call comes before the assignment so observers can still read
                     // the old value.
-                    WillChangeValue(nameof(this.AllowMaximum));
+                    WillChangeValue("allowMaximum");
                     _ds.AllowMaximum = value;
-                    DidChangeValue(nameof(this.AllowMaximum));
+                    DidChangeValue("allowMaximum");
                     // PropertyChanged is raised after the Cocoa notification pair is complete.
                     OnPropertyChanged(nameof(this.AllowMaximum));
                 }
@@ -80,9 +80,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Caption != value)
                 {
-                    WillChangeValue(nameof(this.Caption));
+                    WillChangeValue("caption");
                     _ds.Caption = value;
-                    DidChangeValue(nameof(this.Caption));
+                    DidChangeValue("caption");
                     OnPropertyChanged(nameof(this.Caption));
                 }
             }
@@ -101,9 +101,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Description != value)
                 {
-                    WillChangeValue(nameof(this.RemoteShareDescription));
+                    WillChangeValue("description");
                     _ds.Description = value;
-                    DidChangeValue(nameof(this.RemoteShareDescription));
+                    DidChangeValue("description");
                     OnPropertyChanged(nameof(this.RemoteShareDescription));
                 }
             }
@@ -121,9 +121,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.MaximumAllowed != value)
                 {
-                    WillChangeValue(nameof(this.MaximumAllowed));
+                    WillChangeValue("maximumAllowed");
                     _ds.MaximumAllowed = value;
-                    DidChangeValue(nameof(this.MaximumAllowed));
+                    DidChangeValue("maximumAllowed");
                     OnPropertyChanged(nameof(this.MaximumAllowed));
                 }
             }
@@ -140,9 +140,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Name != value)
                 {
-                    WillChangeValue(nameof(this.Name));
+                    WillChangeValue("name");
                     _ds.Name = value;
-                    DidChangeValue(nameof(this.Name));
+                    DidChangeValue("name");
                     OnPropertyChanged(nameof(this.Name));
                 }
             }
@@ -159,9 +159,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Path != value)
                 {
-                    WillChangeValue(nameof(this.Path));
+                    WillChangeValue("path");
                     _ds.Path = value;
-                    DidChangeValue(nameof(this.Path));
+                    DidChangeValue("path");
                     OnPropertyChanged(nameof(this.Path));
                 }
             }
@@ -178,9 +178,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Status != value)
                 {
-                    WillChangeValue(nameof(this.Status));
+                    WillChangeValue("status");
                     _ds.Status = value;
-                    DidChangeValue(nameof(this.Status));
+                    DidChangeValue("status");
                     OnPropertyChanged(nameof(this.Status));
                 }
             }
@@ -197,9 +197,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Type != value)
                 {
-                    WillChangeValue(nameof(this.Type));
+                    WillChangeValue("type");
                     _ds.Type = value;
-                    DidChangeValue(nameof(this.Type));
+                    DidChangeValue("type");
                     OnPropertyChanged(nameof(this.Type));
                 }
             }
@@ -221,14 +221,14 @@ namespace Client.Scaffolds
 
             switch (key)
             {
-                case nameof(RemoteShareModel.AllowMaximum):
-                case nameof(RemoteShareModel.Caption):
-                case nameof(RemoteShareModel.RemoteShareDescription):
-                case nameof(RemoteShareModel.MaximumAllowed):
-                case nameof(RemoteShareModel.Name):
-                case nameof(RemoteShareModel.Path):
-                case nameof(RemoteShareModel.Status):
-                case nameof(RemoteShareModel.Type):
+                case "allowMaximum":
+                case "caption":
+                case "description":
+                case "maximumAllowed":
+                case "name":
+                case "path":
+                case "status":
+                case "type":
                     return false;
             }
 
