@@ -181,7 +181,7 @@ namespace Client.Scaffolds
 
 			// These keys are announced by hand in their setters, so automatic notification is
 			// turned off for them to keep observers from getting each change twice.
-			if (key == "arguments" || key == "id" || key == "path" || key == "workingDirectory")
+			if (key == "arguments" || key == "id" || key == "path" || key == "workingDirectory" || key == "actionType")
 			{
 				return false;
 			}
@@ -201,6 +201,15 @@ namespace Client.Scaffolds
         [Export("actionType")]
         public Client.Scaffolds.EnumValueModel ActionType
         {
+            get
+            {
+                if (this.remoteTaskAction == null)
+                {
+                    return null;
+                }
+
+                return NSArray.FromArray<EnumValueModel>(this.AvailableActionTypes).FirstOrDefault(ExistActionType);
+            }
             set
             {
                 // Observers are notified on every assignment, even when the type does not change.
