@@ -58,9 +58,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Enabled != value)
                 {
-                    WillChangeValue(nameof(this.Enabled));
+                    WillChangeValue("enabled");
                     _ds.Enabled = value;
-                    DidChangeValue(nameof(this.Enabled));
+                    DidChangeValue("enabled");
                     OnPropertyChanged(nameof(this.Enabled));
                 }
             }
@@ -77,9 +77,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Name != value)
                 {
-                    WillChangeValue(nameof(this.Name));
+                    WillChangeValue("name");
                     _ds.Name = value;
-                    DidChangeValue(nameof(this.Name));
+                    DidChangeValue("name");
                     OnPropertyChanged(nameof(this.Name));
                 }
             }
@@ -96,9 +96,9 @@ namespace Client.Scaffolds
             {
                 if (_ds.Path != value)
                 {
-                    WillChangeValue(nameof(this.Path));
+                    WillChangeValue("path");
                     _ds.Path = value;
-                    DidChangeValue(nameof(this.Path));
+                    DidChangeValue("path");
                     OnPropertyChanged(nameof(this.Path));
                 }
             }
@@ -114,9 +114,10 @@ namespace Client.Scaffolds
             }
 
             switch (key) {
-                case nameof(RemoteTaskModel.Enabled):
-                case nameof(RemoteTaskModel.Name):
-                case nameof(RemoteTaskModel.Path):
+                case "enabled":
+                case "name":
+                case "path":
+                case "location":
                     return false;
             }
 
@@ -175,9 +176,9 @@ namespace Client.Scaffolds
             // Location.
             set
             {
-                WillChangeValue(nameof(this.Location));
+                WillChangeValue("location");
                 _location = value;
-                DidChangeValue(nameof(this.Location));
+                DidChangeValue("location");
             }
         }
 
