@@ -354,6 +354,7 @@ namespace Client.Scaffolds
         [Export("executionTimeLimitUnitOfTime")]
         public EnumValueModel ExecutionTimeLimitUnitOfTime
         {
+            get => NSArray.FromArray<EnumValueModel>(AvailableUnitsOfTime).FirstOrDefault(IsExecutionTimeLimitUnitOfTime);
             set
             {
                 // A null value, or one outside the enum, falls back to HOURS instead of being
@@ -441,6 +442,7 @@ namespace Client.Scaffolds
         [Export("restartIntervalUnitOfTime")]
         public EnumValueModel RestartIntervalUnitOfTime
         {
+            get => NSArray.FromArray<EnumValueModel>(AvailableUnitsOfTime).FirstOrDefault(IsRestartIntervalUnitOfTime);
             set
             {
                 if (value == null || !Enum.IsDefined(typeof(TaskTriggerUnitOfTime), value.Value))
@@ -538,7 +540,7 @@ namespace Client.Scaffolds
                 case TaskTriggerUnitOfTime.HOURS:
                     return $"PT{value}H";
                 case TaskTriggerUnitOfTime.DAYS:
-                    return $"PT{value}D";
+                    return $"P{value}D";
             }
 
             return string.Empty;
@@ -742,8 +744,8 @@ namespace Client.Scaffolds
                 }
                 else
                 {
-                    // The expiry delay is always written in days, so a value of 3 gives "PT3D".
-                    DeleteExpiredTaskAfter = $"PT{DeleteExpiredTaskAfterValue}D";
+                    // The expiry delay is always written in days, so a value of 3 gives "P3D".
+                    DeleteExpiredTaskAfter = $"P{DeleteExpiredTaskAfterValue}D";
                 }
             }
             else
