@@ -492,9 +492,9 @@ namespace Client.Scaffolds
         [Export("vault")]
         public string Vault
         {
-            // VaultName is a string already, so a null name throws here where the vaultName key
-            // would give an empty string.
-            get { return repositoryAccessRequestEntity.VaultName.ToString(); }
+            // VaultName is a string already, so a null name reads as an empty string here, as it
+            // does for the vaultName key.
+            get { return repositoryAccessRequestEntity.VaultName ?? string.Empty; }
         }
 
         private readonly Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine;
