@@ -23,16 +23,16 @@ namespace Client.Scaffolds
         /// Names of the properties whose change notices are raised by hand in their setters.
         /// </summary>
         private static readonly string[] _manuallyKeys = {
-            nameof(AccessKeyId),
-            nameof(EndpointName),
-            nameof(ForcedBucket),
-            nameof(ForcePathStyle),
-            nameof(LocalPath),
-            nameof(SafeSecretAccessKeyID),
-            nameof(SecretAccessKeyID),
-            nameof(ServiceURL),
-            nameof(ShowFilesInTreeView),
-            nameof(ShowLocalFiles),
+            "accessKeyId",
+            "endpointName",
+            "forcedBucket",
+            "forcePathStyle",
+            "localPath",
+            "safeSecretAccessKeyID",
+            "secretAccessKeyID",
+            "serviceURL",
+            "showFilesInTreeView",
+            "showLocalFiles",
         };
 
         private NSArray _availableAmazonRegionEndpoints;
@@ -90,9 +90,9 @@ namespace Client.Scaffolds
                 {
                     // The Will/Did pair must bracket the write so KVO observers can see both the
                     // old and new value. The .NET event follows once the new value is in place.
-                    WillChangeValue(nameof(AccessKeyId));
+                    WillChangeValue("accessKeyId");
                     _s3Connection.AccessKeyId = value;
-                    DidChangeValue(nameof(AccessKeyId));
+                    DidChangeValue("accessKeyId");
                     OnPropertyChanged("AccessKeyId");
                 }
             }
@@ -111,9 +111,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.EndpointName != value)
                 {
-                    WillChangeValue(nameof(EndpointName));
+                    WillChangeValue("endpointName");
                     _s3Connection.EndpointName = value;
-                    DidChangeValue(nameof(EndpointName));
+                    DidChangeValue("endpointName");
                     OnPropertyChanged("EndpointName");
                 }
             }
@@ -132,9 +132,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.ForcedBucket != value)
                 {
-                    WillChangeValue(nameof(ForcedBucket));
+                    WillChangeValue("forcedBucket");
                     _s3Connection.ForcedBucket = value;
-                    DidChangeValue(nameof(ForcedBucket));
+                    DidChangeValue("forcedBucket");
                     OnPropertyChanged("ForcedBucket");
                 }
             }
@@ -153,9 +153,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.ForcePathStyle != value)
                 {
-                    WillChangeValue(nameof(ForcePathStyle));
+                    WillChangeValue("forcePathStyle");
                     _s3Connection.ForcePathStyle = value;
-                    DidChangeValue(nameof(ForcePathStyle));
+                    DidChangeValue("forcePathStyle");
                     OnPropertyChanged("ForcePathStyle");
                 }
             }
@@ -174,9 +174,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.LocalPath != value)
                 {
-                    WillChangeValue(nameof(LocalPath));
+                    WillChangeValue("localPath");
                     _s3Connection.LocalPath = value;
-                    DidChangeValue(nameof(LocalPath));
+                    DidChangeValue("localPath");
                     OnPropertyChanged("LocalPath");
                 }
             }
@@ -195,9 +195,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.SafeSecretAccessKeyID != value)
                 {
-                    WillChangeValue(nameof(SafeSecretAccessKeyID));
+                    WillChangeValue("safeSecretAccessKeyID");
                     _s3Connection.SafeSecretAccessKeyID = value;
-                    DidChangeValue(nameof(SafeSecretAccessKeyID));
+                    DidChangeValue("safeSecretAccessKeyID");
                     OnPropertyChanged("SafeSecretAccessKeyID");
                 }
             }
@@ -216,9 +216,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.SecretAccessKeyID != value)
                 {
-                    WillChangeValue(nameof(SecretAccessKeyID));
+                    WillChangeValue("secretAccessKeyID");
                     _s3Connection.SecretAccessKeyID = value;
-                    DidChangeValue(nameof(SecretAccessKeyID));
+                    DidChangeValue("secretAccessKeyID");
                     OnPropertyChanged("SecretAccessKeyID");
                 }
             }
@@ -237,9 +237,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.ServiceURL != value)
                 {
-                    WillChangeValue(nameof(ServiceURL));
+                    WillChangeValue("serviceURL");
                     _s3Connection.ServiceURL = value;
-                    DidChangeValue(nameof(ServiceURL));
+                    DidChangeValue("serviceURL");
                     OnPropertyChanged("ServiceURL");
                 }
             }
@@ -258,9 +258,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.ShowFilesInTreeView != value)
                 {
-                    WillChangeValue(nameof(ShowFilesInTreeView));
+                    WillChangeValue("showFilesInTreeView");
                     _s3Connection.ShowFilesInTreeView = value;
-                    DidChangeValue(nameof(ShowFilesInTreeView));
+                    DidChangeValue("showFilesInTreeView");
                     OnPropertyChanged("ShowFilesInTreeView");
                 }
             }
@@ -279,9 +279,9 @@ namespace Client.Scaffolds
             {
                 if (_s3Connection.ShowLocalFiles != value)
                 {
-                    WillChangeValue(nameof(ShowLocalFiles));
+                    WillChangeValue("showLocalFiles");
                     _s3Connection.ShowLocalFiles = value;
-                    DidChangeValue(nameof(ShowLocalFiles));
+                    DidChangeValue("showLocalFiles");
                     OnPropertyChanged("ShowLocalFiles");
                 }
             }
@@ -304,16 +304,16 @@ namespace Client.Scaffolds
             // must be added to the other.
             switch (key)
             {
-                case nameof(AccessKeyId):
-                case nameof(EndpointName):
-                case nameof(ForcedBucket):
-                case nameof(ForcePathStyle):
-                case nameof(LocalPath):
-                case nameof(SafeSecretAccessKeyID):
-                case nameof(SecretAccessKeyID):
-                case nameof(ServiceURL):
-                case nameof(ShowFilesInTreeView):
-                case nameof(ShowLocalFiles):
+                case "accessKeyId":
+                case "endpointName":
+                case "forcedBucket":
+                case "forcePathStyle":
+                case "localPath":
+                case "safeSecretAccessKeyID":
+                case "secretAccessKeyID":
+                case "serviceURL":
+                case "showFilesInTreeView":
+                case "showLocalFiles":
                     return false;
                 default:
                     return true;
