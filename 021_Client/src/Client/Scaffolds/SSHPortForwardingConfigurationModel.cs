@@ -188,6 +188,13 @@ namespace Client.Scaffolds
 				return null;
 			}
 
+			// Rewrite the "<4|5>:<L|R|D>:<sourcePort>[:<destination>]" form produced by AsString.
+			if (s.Length > 3 && s[1] == ':' && s[3] == ':')
+			{
+				string[] parts = s.Split(new[] { ':' }, 4);
+				s = parts[0] + parts[1] + parts[2] + (parts.Length > 3 ? "=" + parts[3] : string.Empty);
+			}
+
 			SSHPortForwardingConfigurationModel model = new SSHPortForwardingConfigurationModel();
 			string[] s_split = s.Split('=');
 			model.Protocol = s_split[0][0] == '4' ? SSHPortForwardingProtocol.TCP : SSHPortForwardingProtocol.UDP;
