@@ -292,7 +292,7 @@ namespace Client.Scaffolds
         /// <summary>
         /// Returns false for every key whose setter calls WillChangeValue and DidChangeValue
         /// itself, so observers get one notification per change rather than two. Any key not
-        /// listed, including connectMode, keeps automatic notification.
+        /// listed keeps automatic notification.
         /// </summary>
         [Export("automaticallyNotifiesObserversForKey:")]
         public static bool AutomaticallyNotifiesObserversForKey(string key)
@@ -314,6 +314,7 @@ namespace Client.Scaffolds
                 case "sharedSessionsDirectory":
                 case "userName":
                 case "waitDelay":
+                case "connectMode":
                     return false;
             }
 
@@ -350,6 +351,8 @@ namespace Client.Scaffolds
                 else
                     _secureCRTConfiguration.ConnectMode = 0;    
                 DidChangeValue("connectMode");
+
+                OnPropertyChanged("ConnectModeEnumValueModel");
             }
         }
 
