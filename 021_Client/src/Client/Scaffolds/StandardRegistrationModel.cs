@@ -265,13 +265,16 @@ namespace Client.Scaffolds
 			switch (key)
 			{
 				case "companyName":
+				case "companySize":
 				case "companySizes":
 				case "confirmEmail":
 				case "countries":
+				case "country":
 				case "email":
 				case "firstName":
 				case "keepMeInformed":
 				case "lastName":
+				case "marketType":
 				case "marketTypes":
 					return false;
 			}
