@@ -67,8 +67,9 @@ namespace Client.Scaffolds
                     this.WillChangeValue("description");
                     this.syntaxHighlightingProfile.Description = value;
                     this.DidChangeValue("description");
-                    // Listeners receive the entity's name Description, not this property's name.
+                    // Listeners receive both the entity's name Description and this property's name.
                     this.OnPropertyChanged("Description");
+                    this.OnPropertyChanged(nameof(this.SyntaxHighlightingProfileDescription));
                 }
             }
         }
