@@ -195,7 +195,7 @@ namespace Client.Scaffolds
 			// These keys return false because their setters already send WillChangeValue and
 			// DidChangeValue themselves; automatic notification on top would notify observers
 			// twice per change.
-			if (key == "iD" || key == "password" || key == "promptForPassword" || key == "safePassword" || key == "waitTime")
+			if (key == "iD" || key == "password" || key == "promptForPassword" || key == "safePassword" || key == "waitTime" || key == "connectionType")
 			{
 				return false;
 			}
