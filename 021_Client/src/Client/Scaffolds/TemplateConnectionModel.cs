@@ -264,6 +264,7 @@ namespace Client.Scaffolds
 				case "useInHostEntry":
 				case "useInQuickConnect":
 				case "useInSessionTool":
+				case "selectedPortSource":
 					return false;
 
 				default:
