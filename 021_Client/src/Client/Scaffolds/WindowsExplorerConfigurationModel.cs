@@ -407,7 +407,12 @@ namespace Client.Scaffolds
 			set
 			{
 				// This setter writes on every call, even with an equal value, and raises no
-				// PropertyChanged. A null value throws when .Value is read.
+				// PropertyChanged. A null value leaves the stored style unchanged.
+				if (value == null)
+				{
+					return;
+				}
+
 				this.WillChangeValue("viewStyleValue");
 				_windowsExplorerConfiguration.ViewStyle = (FileViewStyle)value.Value;
 				this.DidChangeValue("viewStyleValue");
