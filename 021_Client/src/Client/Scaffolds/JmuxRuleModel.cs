@@ -60,8 +60,7 @@ namespace Client.Scaffolds
                     WillChangeValue("description");
                     jmuxRule.Description = value;
                     DidChangeValue("description");
-                    // Uses NSObject's Description as the event name, not JmuxRuleDescription.
-                    OnPropertyChanged(nameof(this.Description));
+                    OnPropertyChanged(nameof(this.JmuxRuleDescription));
                 }
             }
         }
