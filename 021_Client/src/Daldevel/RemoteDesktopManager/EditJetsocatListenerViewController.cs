@@ -116,8 +116,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedJetsocatListenerMode")]
         EnumValueModel SelectedJetsocatListenerMode
         {
-            // Write-only, so the popup can only push a selection. Its "selectedObject" binding
-            // gets no current value from here.
+            get { return System.Linq.Enumerable.FirstOrDefault(NSArray.FromArray<EnumValueModel>(AvailableJetsocatListenerMode), IsSelectedMode); }
             set
             {
                 ChangeJetsocatMode((JetsocatListenerMode)value.Value);
