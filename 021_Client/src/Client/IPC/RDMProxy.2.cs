@@ -121,7 +121,7 @@ namespace Client.IPC
 					Daldevel.RemoteDesktopManager.Kernel.LockService.Lock(false);
 					return;
 				}
-				UIManager.FrmMain.RefreshDataSources();
+				UIManager.FrmMain?.RefreshDataSources();
 			});
 		}
 
@@ -130,7 +130,7 @@ namespace Client.IPC
 			ThreadManager.Invoke(() =>
 			{
 				RepositoryManager.Refresh(true);
-				UIManager.FrmMain.RefreshRepositories();
+				UIManager.FrmMain?.RefreshRepositories();
 			});
 		}
 
