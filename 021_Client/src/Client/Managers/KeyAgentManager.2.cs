@@ -107,10 +107,12 @@ namespace Client.Managers
                 {
                     case CompletionCode.BAD_DECRYPTION:
                         // On a bad password the user is asked again and the method calls itself.
-                        // It has no retry limit, so it keeps asking until a password works or the
-                        // nested call fails for another reason. When the inner call fails, the
-                        // outer call then shows its own password error as well.
+                        // A cancelled or empty prompt stops the retries. When the inner call fails,
+                        // the outer call then shows its own password error as well.
                         string newPassword = UIManager.ShowLoginPassword($"{UIResources.lblEnterPassword} {UIResources.lblFor.ToLower()} {name}", ImageResources.RibbonCredentialsSmall);
+
+                        if (string.IsNullOrEmpty(newPassword))
+                            return false;
 
                         if (AddKeyFromText(data, name, newPassword))
                             return true;
@@ -293,10 +295,9 @@ namespace Client.Managers
                     ActionManager.ResolveSensitivesAndPasswords(connection);
 
                     var dataPrivateKey = PrivateKeyManager.ResolvePrivateKey(connection);
-                    // Returns from the whole method, not just this entry: the remaining
-                    // credentials and every saved key file are skipped.
+                    // An entry whose key cannot be resolved is skipped; the others still load.
                     if (dataPrivateKey == null)
-                        return;
+                        continue;
 
                     // A file name wins over inline data. Data is used only for PrivateKeyType.Data
                     // and is not recorded in the options.
