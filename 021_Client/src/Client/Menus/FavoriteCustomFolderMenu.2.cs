@@ -97,6 +97,7 @@ public class FavoriteCustomFolderMenu : Menu, IActionButtonDisplay
 	        return;
         }
         
+        this.lastRefresh = DateTime.Now;
         this.RefreshActionButtons();
         
 		// Separator states are updated after the buttons so they match which items are visible.
