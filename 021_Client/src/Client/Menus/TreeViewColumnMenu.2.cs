@@ -76,9 +76,8 @@ namespace Client.Menus
 
         private void OnBestFitAllClick(object sender, EventArgs args)
         {
-            // Acts on the main form's current connection tree, not on the tree this menu was
-            // opened from; a missing or column-less tree is skipped.
-            if (((IMainForm)UIManager.FrmMain).CurrentAllConnectionTree is ConnectionTreeView tree && !tree.Columns.IsNullOrEmpty())
+            // Acts on the tree this menu was opened from; a missing or column-less tree is skipped.
+            if (senderTreeView is ConnectionTreeView tree && !tree.Columns.IsNullOrEmpty())
             {
                 tree.Columns.ForEach(column => column.BestFitColumn());
             }
