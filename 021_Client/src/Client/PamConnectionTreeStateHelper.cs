@@ -41,9 +41,9 @@ namespace Client
                                    {
                                      foreach (TreePath selectedPath in ConnectionTree.Selection.GetSelectedRows())
                                      {
-                                       // A row whose path text appears inside a selected row's
-                                       // path stays expanded, so the selection stays visible.
-                                       if (selectedPath.ToString().Contains(path.ToString()))
+                                       // A selected row and its ancestors stay expanded, so the
+                                       // selection stays visible.
+                                       if (selectedPath.Compare(path) == 0 || path.IsAncestor(selectedPath))
                                          return false;
                                      }
 
