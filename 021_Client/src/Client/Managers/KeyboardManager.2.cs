@@ -66,7 +66,7 @@ namespace Client.Managers
 
             var nativeKeyEvent = new EventKeyStruct()
             {
-                state = isDown ? (uint)EventMask.KeyPressMask : (uint)EventMask.KeyReleaseMask,
+                state = Keymap.Default.ModifierState,
                 type = isDown ? EventType.KeyPress : EventType.KeyRelease,
                 hardware_keycode = entriesForKeyval.Length == 0 ? (ushort)0 : (ushort)entriesForKeyval[0].Keycode,
                 keyval = gkey,
