@@ -31,19 +31,26 @@ public static class TrayiconManager
 
         var iconPath = FileUtils.Combine(FileManager.ApplicationHomeDirectory, TrayiconFilename);
         // The icon is only written when the file is missing, so an existing file is kept.
-        // FileMode.CreateNew throws if the file appears in the meantime.
+        // FileMode.CreateNew throws if the file appears in the meantime; that is only logged.
         if (!File.Exists(iconPath))
         {
             var builtInIconFullName = ResourceHelper.GetFullResourceNameFromQualifiedName("Resources.Images.ApplicationTray.png");
             using var imageStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(builtInIconFullName);
             if (imageStream != null)
             {
-                using (var destinationStream = new FileStream(iconPath, FileMode.CreateNew))
+                try
                 {
-                    // Rewinds in case the resource stream is not at its start.
-                    imageStream.Seek(0, SeekOrigin.Begin);
-                    imageStream.CopyTo(destinationStream);
-                    destinationStream.Close();
+                    using (var destinationStream = new FileStream(iconPath, FileMode.CreateNew))
+                    {
+                        // Rewinds in case the resource stream is not at its start.
+                        imageStream.Seek(0, SeekOrigin.Begin);
+                        imageStream.CopyTo(destinationStream);
+                        destinationStream.Close();
+                    }
+                }
+                catch (IOException e)
+                {
+                    LogManager.LogDebug(e);
                 }
             }
         }
@@ -80,7 +87,8 @@ public static class TrayiconManager
                 case UIElementVisibility.Show:
                     return IndicatorStatus.Active;
                 case UIElementVisibility.Minimized:
-                    if (!UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Withdrawn))
+                    if (UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Iconified) ||
+                        UIManager.FrmMain.GetMainWindow().State.HasFlag(Gdk.WindowState.Withdrawn))
                         return IndicatorStatus.Active;
                     break;
             }
