@@ -102,20 +102,20 @@ namespace Client
             this.keyAgentActionBar.AddActionButton(this.StopAgentButtonClicked, Resources.StopServiceTemplate, UIResources.butStopAgent).Bind("hidden", this, "isAgentRunning", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
             // Add key
-            this.keyAgentActionBar.AddActionButton(this.AddKeyButtonClicked, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.butAddKey).Bind("hidden", this, "isAgentRunning", null);
+            this.keyAgentActionBar.AddActionButton(this.AddKeyButtonClicked, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.butAddKey).Bind("hidden", this, "isAgentRunning", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
             
             // Remove key
-            this.keyAgentActionBar.AddActionButton(this.RemoveKeyButtonClicked, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemoveKey).Bind("hidden", this, "isKeySelected", null);
+            this.keyAgentActionBar.AddActionButton(this.RemoveKeyButtonClicked, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemoveKey).Bind("hidden", this, "isKeySelected", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
             
             // Remove all keys
             var buttonRemoveAllKeys = this.keyAgentActionBar.AddActionButton(this.RemoveAllKeysButtonClicked, NSImage.ImageNamed(NSImageName.InvalidDataFreestandingTemplate), UIResources.butRemoveAllKeys);
-            buttonRemoveAllKeys.Bind("hidden", this, "isAgentRunning", null);
+            buttonRemoveAllKeys.Bind("hidden", this, "isAgentRunning", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
             
             // Refresh
             var buttonRefresh = this.keyAgentActionBar.AddActionButton(this.RefreshButtonClicked, NSImage.ImageNamed(NSImageName.RefreshFreestandingTemplate), UIResources.butRefresh);
             // This binds the remove-all button a second time; the refresh button itself gets no
             // binding here.
-            buttonRemoveAllKeys.Bind("hidden", this, "isAgentRunning", null);
+            buttonRemoveAllKeys.Bind("hidden", this, "isAgentRunning", new AppKit.NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
             // Re-evaluates the running and selection flags whenever the table selection changes.
             this.ObservingHandler.StartObserving(this.keyAgentArrayController, "selectedObjects", NSKeyValueObservingOptions.New, this.HandleSshKeySelectedSignal);
