@@ -147,7 +147,7 @@ namespace Client
 				}
 				else
 				{
-					UIManager.FrmMain.RefreshDataSources();
+					UIManager.FrmMain?.RefreshDataSources();
 				}
 			}, false, false);
 		}
@@ -158,7 +158,7 @@ namespace Client
 			{
 				RepositoryManager.Refresh(true);
 
-				UIManager.FrmMain.RefreshRepositories();
+				UIManager.FrmMain?.RefreshRepositories();
 			}, false, false);
 		}
 
