@@ -523,9 +523,10 @@ namespace Client.Views.Embedded
 
                     if (showFavorites)
                     {
-                        // Each favourite is stored as a pair; its second item is what gets
-                        // resolved to an account.
+                        // Each favourite is stored as a pair of host and account; the accounts
+                        // of this host are resolved.
                         var favorites = OptionManager.OptionExtension.CyberArkDashboardFavoritesList
+                            .Where(x => x.Item1 == this.Connection.Host)
                             .Select(x => x.Item2);
                         foreach (var favorite in favorites)
                         {
