@@ -93,7 +93,7 @@ namespace Client.Views.Embedded
             {
                 // GetProcessById throws when no process has that id, which is what marks the
                 // tunnel as down.
-                Process.GetProcessById(pid.Value);
+                Process.GetProcessById(pid.Value).Dispose();
                 return true;
             }
             catch

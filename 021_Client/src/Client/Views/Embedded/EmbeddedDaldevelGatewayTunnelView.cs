@@ -127,7 +127,7 @@ public class EmbeddedDaldevelGatewayTunnelView : BaseEmbeddedView
         {
             // GetProcessById throws when no process has this id, and the catch then reports the
             // tunnel as not connected.
-            Process.GetProcessById(pid.Value);
+            Process.GetProcessById(pid.Value).Dispose();
             return true;
         }
         catch
