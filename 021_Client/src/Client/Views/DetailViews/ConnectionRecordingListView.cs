@@ -317,8 +317,9 @@ namespace Client.Views.DetailViews
             }
             catch (Exception exception)
             {
-                // Errors are logged without any message to the user.
+                // Errors are logged and shown to the user.
                 LogManager.LogSilentErrorWithoutErrorHandling(exception);
+                UIManager.ShowErrorMessage(exception.Message);
             }
         }
 
