@@ -576,8 +576,9 @@ namespace Daldevel.RemoteDesktopManager
                     catch (Exception exception)
                     {
                         // Failures while downloading, writing the file or launching it are logged
-                        // without telling the user.
+                        // and shown to the user.
                         LogManager.LogSilentError(exception);
+                        UIService.ShowErrorMessage(exception.Message);
                     }
                 }
             }
