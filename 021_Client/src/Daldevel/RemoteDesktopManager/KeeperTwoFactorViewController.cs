@@ -83,12 +83,13 @@ namespace Daldevel.RemoteDesktopManager
         private NSArray AvailableDurations => _availableDurations ?? (_availableDurations = Client.UIHelper.GetEnumValues<KeeperTwoFactorDuration>(null));
 
         /// <summary>
-        /// Write-only: an unset or unrecognised value falls back to the default duration instead of
-        /// casting an undefined enum value.
+        /// An unset or unrecognised value falls back to the default duration instead of casting an
+        /// undefined enum value.
         /// </summary>
         [Export("duration")]
         private Client.Scaffolds.EnumValueModel SelectedDuration
         {
+            get => NSArray.FromArray<Client.Scaffolds.EnumValueModel>(AvailableDurations).FirstOrDefault(m => (KeeperTwoFactorDuration)m.Value == _duration);
             set
             {
                 WillChangeValue("duration");
