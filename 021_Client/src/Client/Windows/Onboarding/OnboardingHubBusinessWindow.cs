@@ -136,7 +136,14 @@ public class OnboardingHubBusinessWindow : BaseModalDialog
                 return;
             }
 
-            (userHubs, _) = await HubClientUtils.GetPasswordHubUrls(OptionManager.Options.RDMOUrl, Username, token);
+            (userHubs, var exception) = await HubClientUtils.GetPasswordHubUrls(OptionManager.Options.RDMOUrl, Username, token);
+
+            if (exception != null)
+            {
+                userServicesFetched = true;
+                ThreadManager.Invoke(() => UIManager.ShowErrorMessage(exception.Message, null, null));
+                return;
+            }
 
             if(userHubs == null || userHubs.Length == 0)
             {
