@@ -369,7 +369,7 @@ namespace Client.Windows
             if (DaldevelHubPersonalLegacyManager.SupportMigrationToNewHubPersonal)
             {
                 var hubPersonalDataSource = (HubConnectionDataSource)ConnectionDataSource;
-                var httpClient = new HttpClient(new HubClientDelegate(hubPersonalDataSource.WebAuthentication));
+                using var httpClient = new HttpClient(new HubClientDelegate(hubPersonalDataSource.WebAuthentication));
                 var client = new HubClient(hubPersonalDataSource.HubHost, httpClient);
 
                 bool exists = false;
@@ -388,7 +388,7 @@ namespace Client.Windows
             else
             {
                 var hubPersonalDataSource = (HubPersonalConnectionDataSource)ConnectionDataSource;
-                var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(hubPersonalDataSource.WebAuthentication));
+                using var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(hubPersonalDataSource.WebAuthentication));
 
                 var client = new HubPersonalClient(httpClient) { BaseUrl = hubPersonalDataSource.Server };
 
