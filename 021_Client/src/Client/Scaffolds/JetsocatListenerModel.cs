@@ -92,10 +92,7 @@ namespace Client.Scaffolds
                     WillChangeValue("description");
                     jetsocatListener.Description = value;
                     DidChangeValue("description");
-                    // The event name comes from NSObject's Description, not from
-                    // JetsocatListenerDescription, so handlers keyed on the property's own name
-                    // will not match.
-                    OnPropertyChanged(nameof(this.Description));
+                    OnPropertyChanged(nameof(this.JetsocatListenerDescription));
                 }
             }
         }
