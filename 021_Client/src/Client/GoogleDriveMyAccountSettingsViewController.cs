@@ -125,9 +125,12 @@ namespace Client
 
         protected override void ClearFields()
         {
-            // Only the email is blanked here; the refresh token, status text and the flag that
-            // disables the email field keep their values.
+            // The refresh token, status text and the flag that disables the email field are reset
+            // along with the email.
             this.Email = string.Empty;
+            this.refreshToken = string.Empty;
+            this.AccountStatus = MsgResources.TheAccountNotValidatedYet;
+            this.HasValidRefreshToken = false;
         }
 
         protected override void ClearSettings(DataSourceUserSettings userSettings)
