@@ -281,7 +281,7 @@ namespace Client.Controls
 			popoverViewController.Port = this.port;
 			popoverViewController.DefaultPort = this.DefaultPort;
 			popoverViewController.DefaultPortLabel = this.DefaultPortLabel;
-			popover.Show(this.defaultPortButton.Frame, this.defaultPortButton, NSRectEdge.MaxYEdge);
+			popover.Show(this.defaultPortButton.Bounds, this.defaultPortButton, NSRectEdge.MaxYEdge);
 		}
 
 		private void Close(object sender, EventArgs e)
