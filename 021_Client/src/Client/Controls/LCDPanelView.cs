@@ -49,9 +49,9 @@ namespace Client.Controls
                     fillColor = ColorConstants.BorderUnfocused;
                 }
                 fillColor.SetFill ();
-                // This is a 1-point line along the right edge of the dirty rect. Nothing else is
+                // This is a 1-point line along the right edge of the bounds. Nothing else is
                 // filled, so the rest of the panel stays transparent.
-                NSBezierPath.FromRect (new CGRect (dirtyRect.X + dirtyRect.Width - 1, dirtyRect.Y, 1, dirtyRect.Height)).Fill ();
+                NSBezierPath.FromRect (new CGRect (Bounds.X + Bounds.Width - 1, Bounds.Y, 1, Bounds.Height)).Fill ();
             }
         }
 
