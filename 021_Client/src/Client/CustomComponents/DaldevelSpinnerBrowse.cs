@@ -18,6 +18,7 @@ namespace Client.CustomComponents
 
         public DaldevelSpinnerBrowse(Context context) : base(context)
         {
+            InitView(context, null);
         }
 
         public DaldevelSpinnerBrowse(Context context, IAttributeSet attrs) : base(context, attrs)
