@@ -23,7 +23,8 @@ namespace Client.Helpers
 			{
 				var temp = importedFilenameArray[i];
 
-				importedFiles[i] = temp.Remove(temp.IndexOf("file://", StringComparison.Ordinal), "file://".Length).TrimEnd('\r');
+				var index = temp.IndexOf("file://", StringComparison.Ordinal);
+				importedFiles[i] = (index >= 0 ? temp.Remove(index, "file://".Length) : temp).TrimEnd('\r');
 			}
 
 			if (AttachmentManager.IsAttachmentFiles(importedFiles))
