@@ -159,7 +159,7 @@ namespace Client.Helpers
 
             foreach (var s in lstScriptTools)
             {
-                combo.AppendValues(s.GetNameFull(), s);
+                ((ListStore)combo.Model).AppendValues(s.GetNameFull(), s);
             }
         }
 
