@@ -83,9 +83,10 @@ public static class TreeViewExportHelper
             }
             catch (Exception ex)
             {
-                // If the file cannot be created, the error is logged without a message and the
-                // export stops.
+                // If the file cannot be created, the error is logged and shown to the user, and
+                // the export stops.
                 LogManager.LogSilentError(ex);
+                UIService.ShowErrorMessage(ex.Message);
                 return;
             }
 
@@ -295,10 +296,13 @@ public static class TreeViewExportHelper
                     else
                         type = typeof(string);
 
-                    // Columns are named after the view column title, so two exported cells with
-                    // the same title make Columns.Add throw.
-                    var dc = new DataColumn(treeView.Columns[i].Title, type);
-                    dc.ColumnName = treeView.Columns[i].Title;
+                    // Columns are named after the view column title; a repeated title gets a number
+                    // appended so each name stays unique.
+                    var columnName = treeView.Columns[i].Title;
+                    for (var n = 2; columnName != null && dataTable.Columns.Contains(columnName); n++)
+                        columnName = treeView.Columns[i].Title + " " + n;
+                    var dc = new DataColumn(columnName, type);
+                    dc.ColumnName = columnName;
                     dataTable.Columns.Add(dc);
 
                     var index = 0;
