@@ -6,6 +6,9 @@ using Foundation;
 
 namespace Client.Tests;
 
+/// <summary>
+/// Binding models of the Scaffolds folder: what they store, and what their bound views hear.
+/// </summary>
 public class ScaffoldModelFaultTests
 {
     class Observer : NSObject
@@ -48,5 +51,33 @@ public class ScaffoldModelFaultTests
         model.AddObserver(observer, "selectedAccessDuration", 0, IntPtr.Zero);
         model.SelectedAuthorizedAccessDuration = null;
         Assert.Equal(new[] { "selectedAuthorizedAccessDuration" }, observer.Keys);
+    }
+
+    [Fact]
+    public void ATaskDurationInDaysIsAnIsoDuration()
+    {
+        Assert.Equal("P3D", RemoteTaskSettingsModel.GetPeriodOfTime(3, TaskTriggerUnitOfTime.DAYS));
+    }
+
+    [Fact]
+    public void ASavedLocalForwardingRuleLoadsBackAsLocal()
+    {
+        var rule = new SSHPortForwardingConfigurationModel { Protocol = SSHPortForwardingProtocol.TCP, Location = PortForwardMode.Local, SourcePort = "8080", Destination = "db:5432" };
+
+        var loaded = SSHPortForwardingConfigurationModel.FromString(SSHPortForwardingConfigurationModel.AsString(rule));
+
+        Assert.Equal((PortForwardMode.Local, "8080", "db:5432"), (loaded.Location, loaded.SourcePort, loaded.Destination));
+    }
+
+    [Fact]
+    public void AViewBoundToTheExportedKeyHearsAChangeMadeInCode()
+    {
+        var model = new S3ConnectionModel(new Daldevel.RemoteDesktopManager.Business.S3Connection());
+        var observer = new Observer();
+        model.AddObserver(observer, "accessKeyId", NSKeyValueObservingOptions.New, IntPtr.Zero);
+
+        model.AccessKeyId = "AKID";
+
+        Assert.Equal(new[] { "accessKeyId" }, observer.Keys);
     }
 }
