@@ -125,9 +125,12 @@ namespace Client
 
         protected override void ClearFields()
         {
-            // Only the email is blanked here; the refresh token, status text and the flag that
-            // disables the email field keep their values.
+            // The refresh token, status text and the flag that disables the email field are reset
+            // along with the email.
             this.Email = string.Empty;
+            this.refreshToken = string.Empty;
+            this.AccountStatus = MsgResources.TheAccountNotValidatedYet;
+            this.HasValidRefreshToken = false;
         }
 
         protected override void ClearSettings(DataSourceUserSettings userSettings)
@@ -145,6 +148,7 @@ namespace Client
             // An empty or null token shows the not-validated message; otherwise the message is
             // formatted with the email.
             this.AccountStatus = string.IsNullOrEmpty(this.refreshToken) ? MsgResources.TheAccountNotValidatedYet : string.Format(MsgResources.TheAccountHasBeenValidatedShouldWorkProperly, this.Email);
+            this.HasValidRefreshToken = !string.IsNullOrEmpty(this.refreshToken);
         }
 
         protected override MyAccountSettingsSaveLocation LoadSettingsGeneral()

@@ -129,9 +129,9 @@ namespace Client.Controls
 		[Obsolete]
 		public override void Bind(string binding, NSObject observable, string keyPath, NSDictionary options)
 		{
-			// Any binding whose name starts with "value" goes to both buttons instead of this
+			// Any binding whose name starts with "enabled" goes to both buttons instead of this
 			// view.
-			if (binding.StartsWith("value"))
+			if (binding.StartsWith("enabled"))
 			{
 				defaultPortButton.Bind(binding, observable, keyPath, options);
 				portGeneratorButton.Bind(binding, observable, keyPath, options);
@@ -281,7 +281,7 @@ namespace Client.Controls
 			popoverViewController.Port = this.port;
 			popoverViewController.DefaultPort = this.DefaultPort;
 			popoverViewController.DefaultPortLabel = this.DefaultPortLabel;
-			popover.Show(this.defaultPortButton.Frame, this.defaultPortButton, NSRectEdge.MaxYEdge);
+			popover.Show(this.defaultPortButton.Bounds, this.defaultPortButton, NSRectEdge.MaxYEdge);
 		}
 
 		private void Close(object sender, EventArgs e)

@@ -83,9 +83,10 @@ public static class TreeViewExportHelper
             }
             catch (Exception ex)
             {
-                // If the file cannot be created, the error is logged without a message and the
-                // export stops.
+                // If the file cannot be created, the error is logged and shown to the user, and
+                // the export stops.
                 LogManager.LogSilentError(ex);
+                UIService.ShowErrorMessage(ex.Message);
                 return;
             }
 
@@ -119,13 +120,13 @@ public static class TreeViewExportHelper
                         // Dates use the application's date-time format instead of the current
                         // culture's default. Other values use ToString, so a DBNull writes an
                         // empty field.
-                        line += time.Value.ToString(FormatManager.GetDateTimeFormat(false, true)) + ", ";
+                        line += CsvField(time.Value.ToString(FormatManager.GetDateTimeFormat(false, true))) + ", ";
                     }
                     else
-                        line += rowView[i]?.ToString() + ", ";
+                        line += CsvField(rowView[i]?.ToString()) + ", ";
                 }
 
-                sw.WriteLine(line.TrimEnd(',', ' '));
+                sw.WriteLine(line.Length >= 2 ? line.Substring(0, line.Length - 2) : line);
             }
 
             sw.Close();
@@ -290,15 +291,18 @@ public static class TreeViewExportHelper
                         type = typeof(char);
                     else if (treeView.Columns[i].Cells[cellProp] is CellRendererText &&
                              DateTime.TryParse((treeView.Columns[i].Cells[cellProp] as CellRendererText).Text,
-                                 out _))
+                                 out _) && AllRowsAreDates(treeView, modelColumn))
                         type = typeof(DateTime);
                     else
                         type = typeof(string);
 
-                    // Columns are named after the view column title, so two exported cells with
-                    // the same title make Columns.Add throw.
-                    var dc = new DataColumn(treeView.Columns[i].Title, type);
-                    dc.ColumnName = treeView.Columns[i].Title;
+                    // Columns are named after the view column title; a repeated title gets a number
+                    // appended so each name stays unique.
+                    var columnName = treeView.Columns[i].Title;
+                    for (var n = 2; columnName != null && dataTable.Columns.Contains(columnName); n++)
+                        columnName = treeView.Columns[i].Title + " " + n;
+                    var dc = new DataColumn(columnName, type);
+                    dc.ColumnName = columnName;
                     dataTable.Columns.Add(dc);
 
                     var index = 0;
@@ -334,6 +338,24 @@ public static class TreeViewExportHelper
         ds.AcceptChanges();
 
         return ds;
+    }
+
+    private static string CsvField(string value)
+    {
+        if (value == null || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            return value;
+        return "\"" + value.Replace("\"", "\"\"") + "\"";
+    }
+
+    private static bool AllRowsAreDates(TreeView treeView, int modelColumn)
+    {
+        var allDates = true;
+        treeView.Model.Foreach((model, path, iter) =>
+        {
+            allDates = DateTime.TryParse(model.GetValue(iter, modelColumn)?.ToString(), out _);
+            return !allDates;
+        });
+        return allDates;
     }
 
     private static void mnuExportToXmlActivated(object sender, EventArgs args, TreeView treeView)

@@ -92,10 +92,7 @@ namespace Client.Scaffolds
                     WillChangeValue("description");
                     jetsocatListener.Description = value;
                     DidChangeValue("description");
-                    // The event name comes from NSObject's Description, not from
-                    // JetsocatListenerDescription, so handlers keyed on the property's own name
-                    // will not match.
-                    OnPropertyChanged(nameof(this.Description));
+                    OnPropertyChanged(nameof(this.JetsocatListenerDescription));
                 }
             }
         }
@@ -156,6 +153,17 @@ namespace Client.Scaffolds
         [Export("selectedJetsocatListenerMode")]
         public EnumValueModel SelectedJetsocatListenerMode
         {
+            get
+            {
+                var modes = AvailableJetsocatListenerMode;
+                for (nuint i = 0; i < modes.Count; i++)
+                {
+                    var mode = modes.GetItem<EnumValueModel>(i);
+                    if (mode != null && IsSelectedMode(mode))
+                        return mode;
+                }
+                return null;
+            }
             set
             {
                 WillChangeValue("selectedJetsocatListenerMode");
