@@ -108,6 +108,8 @@ namespace CoreImage
 		public override NSObject ValueForKey(NSString key) => IsInput(key) ? inputs.GetValueOrDefault((string)key) : base.ValueForKey(key);
 		public override void SetValueForKey(NSObject value, NSString key) { if (IsInput(key)) inputs[(string)key] = value; else base.SetValueForKey(value, key); }
 		static bool IsInput(NSString key) => ((string)key).StartsWith("input") && (string)key != "inputImage";
+		// The stand-in declares no inputs of its own: the image and the keys set so far.
+		public virtual string[] InputKeys => inputs.Keys.Prepend("inputImage").ToArray();
 	}
 
 	public class CIColorControls : CIFilter

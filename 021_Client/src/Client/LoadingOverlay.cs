@@ -150,6 +150,9 @@ namespace Client
 			progressIndicator.IsDisplayedWhenStopped = true;
 
 			spriteFilter.SetDefaults();
+			if (Array.IndexOf(spriteFilter.InputKeys, "inputOpacity") >= 0) spriteFilter.SetValueForKey(NSNumber.FromInt32(1), new NSString("inputOpacity"));
+			if (Array.IndexOf(spriteFilter.InputKeys, "inputHue") >= 0) spriteFilter.SetValueForKey(NSNumber.FromInt32(1), new NSString("inputHue"));
+			if (Array.IndexOf(spriteFilter.InputKeys, "inputVibrance") >= 0) spriteFilter.SetValueForKey(NSNumber.FromInt32(1), new NSString("inputVibrance"));
 
 			AddSubview(loadingView);
 			// This runs the Hidden setter, which attaches the filters and starts the spinner as
