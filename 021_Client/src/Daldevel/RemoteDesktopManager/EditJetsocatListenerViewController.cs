@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedJetsocatListenerMode")]
         EnumValueModel SelectedJetsocatListenerMode
         {
-            get { return System.Linq.Enumerable.FirstOrDefault(NSArray.FromArray<EnumValueModel>(AvailableJetsocatListenerMode), IsSelectedMode); }
+            get { return NSArray.FromArray<EnumValueModel>(AvailableJetsocatListenerMode).FirstOrDefault(IsSelectedMode); }
             set
             {
                 ChangeJetsocatMode((JetsocatListenerMode)value.Value);
