@@ -158,6 +158,29 @@ namespace Client.Scaffolds
 			case "WebDriverPassword":
 			case "WebDriverUsagePolicy":
 			case "WebDriverUsername":
+			case "acceptResizeRequestsFromServer":
+			case "afterConnectMacroDelay":
+			case "afterConnectMacroEnterAfterCommand":
+			case "allowAgentForwarding":
+			case "alwaysAcceptFingerprint":
+			case "alwaysAskForPassword":
+			case "answerback":
+			case "beforeDisconnectMacroDelay":
+			case "beforeDisconnectMacroEnterAfterCommand":
+			case "closeOnDisconnect":
+			case "colorANSIBlack":
+			case "colorANSIBlackBold":
+			case "colorANSIBlue":
+			case "colorANSIBlueBold":
+			case "colorANSICyan":
+			case "colorANSICyanBold":
+			case "colorANSIGreen":
+			case "colorANSIGreenBold":
+			case "colorANSIMagenta":
+			case "colorANSIMagentaBold":
+			case "colorANSIRed":
+			case "colorANSIRedBold":
+			case "colorANSIWhite":
 				// Every key listed above is manual. Removing one while its setter still sends
 				// notices makes observers hear each change twice. Adding one without those calls
 				// means they hear nothing.

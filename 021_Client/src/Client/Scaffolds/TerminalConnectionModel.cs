@@ -84,9 +84,9 @@ namespace Client.Scaffolds
                     // WillChangeValue must run before the assignment so observers can still read
                     // the old value, and DidChangeValue after it. The two calls must stay paired
                     // around the write, or observation is left unbalanced.
-                    WillChangeValue("AcceptResizeRequestsFromServer");
+                    WillChangeValue("acceptResizeRequestsFromServer");
                     this.terminalConnection.AcceptResizeRequestsFromServer = value;
-                    DidChangeValue("AcceptResizeRequestsFromServer");
+                    DidChangeValue("acceptResizeRequestsFromServer");
                     // Raised last so handlers that read the property back through the getter see
                     // the value already stored.
                     OnPropertyChanged("AcceptResizeRequestsFromServer");
@@ -118,9 +118,9 @@ namespace Client.Scaffolds
                 {
                     // Same ordering as the other setters: Will before the write, Did after it, and
                     // PropertyChanged last.
-                    WillChangeValue("AfterConnectMacroDelay");
+                    WillChangeValue("afterConnectMacroDelay");
                     this.terminalConnection.AfterConnectMacroDelay = value;
-                    DidChangeValue("AfterConnectMacroDelay");
+                    DidChangeValue("afterConnectMacroDelay");
                     OnPropertyChanged("AfterConnectMacroDelay");
                 }
             }
@@ -144,9 +144,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.AfterConnectMacroEnterAfterCommand != value)
                 {
-                    WillChangeValue("AfterConnectMacroEnterAfterCommand");
+                    WillChangeValue("afterConnectMacroEnterAfterCommand");
                     this.terminalConnection.AfterConnectMacroEnterAfterCommand = value;
-                    DidChangeValue("AfterConnectMacroEnterAfterCommand");
+                    DidChangeValue("afterConnectMacroEnterAfterCommand");
                     OnPropertyChanged("AfterConnectMacroEnterAfterCommand");
                 }
             }
@@ -170,9 +170,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.AllowAgentForwarding != value)
                 {
-                    WillChangeValue("AllowAgentForwarding");
+                    WillChangeValue("allowAgentForwarding");
                     this.terminalConnection.AllowAgentForwarding = value;
-                    DidChangeValue("AllowAgentForwarding");
+                    DidChangeValue("allowAgentForwarding");
                     OnPropertyChanged("AllowAgentForwarding");
                 }
             }
@@ -196,9 +196,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.AlwaysAcceptFingerprint != value)
                 {
-                    WillChangeValue("AlwaysAcceptFingerprint");
+                    WillChangeValue("alwaysAcceptFingerprint");
                     this.terminalConnection.AlwaysAcceptFingerprint = value;
-                    DidChangeValue("AlwaysAcceptFingerprint");
+                    DidChangeValue("alwaysAcceptFingerprint");
                     OnPropertyChanged("AlwaysAcceptFingerprint");
                 }
             }
@@ -224,9 +224,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.AlwaysAskForPassword != value)
                 {
-                    WillChangeValue("AlwaysAskForPassword");
+                    WillChangeValue("alwaysAskForPassword");
                     this.terminalConnection.AlwaysAskForPassword = value;
-                    DidChangeValue("AlwaysAskForPassword");
+                    DidChangeValue("alwaysAskForPassword");
                     OnPropertyChanged("AlwaysAskForPassword");
                 }
             }
@@ -257,11 +257,11 @@ namespace Client.Scaffolds
                 // notifications, though the displayed text did not change.
                 if (this.terminalConnection.Answerback != value)
                 {
-                    WillChangeValue("Answerback");
+                    WillChangeValue("answerback");
                     // The incoming value is stored as is, null included. A later read turns a
                     // stored null into String.Empty.
                     this.terminalConnection.Answerback = value;
-                    DidChangeValue("Answerback");
+                    DidChangeValue("answerback");
                     OnPropertyChanged("Answerback");
                 }
             }
@@ -287,9 +287,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.BeforeDisconnectMacroDelay != value)
                 {
-                    WillChangeValue("BeforeDisconnectMacroDelay");
+                    WillChangeValue("beforeDisconnectMacroDelay");
                     this.terminalConnection.BeforeDisconnectMacroDelay = value;
-                    DidChangeValue("BeforeDisconnectMacroDelay");
+                    DidChangeValue("beforeDisconnectMacroDelay");
                     OnPropertyChanged("BeforeDisconnectMacroDelay");
                 }
             }
@@ -313,9 +313,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.BeforeDisconnectMacroEnterAfterCommand != value)
                 {
-                    WillChangeValue("BeforeDisconnectMacroEnterAfterCommand");
+                    WillChangeValue("beforeDisconnectMacroEnterAfterCommand");
                     this.terminalConnection.BeforeDisconnectMacroEnterAfterCommand = value;
-                    DidChangeValue("BeforeDisconnectMacroEnterAfterCommand");
+                    DidChangeValue("beforeDisconnectMacroEnterAfterCommand");
                     OnPropertyChanged("BeforeDisconnectMacroEnterAfterCommand");
                 }
             }
@@ -339,9 +339,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.CloseOnDisconnect != value)
                 {
-                    WillChangeValue("CloseOnDisconnect");
+                    WillChangeValue("closeOnDisconnect");
                     this.terminalConnection.CloseOnDisconnect = value;
-                    DidChangeValue("CloseOnDisconnect");
+                    DidChangeValue("closeOnDisconnect");
                     OnPropertyChanged("CloseOnDisconnect");
                 }
             }
@@ -370,9 +370,9 @@ namespace Client.Scaffolds
                 // raises notifications.
                 if (this.terminalConnection.ColorANSIBlack != value)
                 {
-                    WillChangeValue("ColorANSIBlack");
+                    WillChangeValue("colorANSIBlack");
                     this.terminalConnection.ColorANSIBlack = value;
-                    DidChangeValue("ColorANSIBlack");
+                    DidChangeValue("colorANSIBlack");
                     OnPropertyChanged("ColorANSIBlack");
                 }
             }
@@ -396,9 +396,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIBlackBold != value)
                 {
-                    WillChangeValue("ColorANSIBlackBold");
+                    WillChangeValue("colorANSIBlackBold");
                     this.terminalConnection.ColorANSIBlackBold = value;
-                    DidChangeValue("ColorANSIBlackBold");
+                    DidChangeValue("colorANSIBlackBold");
                     OnPropertyChanged("ColorANSIBlackBold");
                 }
             }
@@ -422,9 +422,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIBlue != value)
                 {
-                    WillChangeValue("ColorANSIBlue");
+                    WillChangeValue("colorANSIBlue");
                     this.terminalConnection.ColorANSIBlue = value;
-                    DidChangeValue("ColorANSIBlue");
+                    DidChangeValue("colorANSIBlue");
                     OnPropertyChanged("ColorANSIBlue");
                 }
             }
@@ -448,9 +448,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIBlueBold != value)
                 {
-                    WillChangeValue("ColorANSIBlueBold");
+                    WillChangeValue("colorANSIBlueBold");
                     this.terminalConnection.ColorANSIBlueBold = value;
-                    DidChangeValue("ColorANSIBlueBold");
+                    DidChangeValue("colorANSIBlueBold");
                     OnPropertyChanged("ColorANSIBlueBold");
                 }
             }
@@ -474,9 +474,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSICyan != value)
                 {
-                    WillChangeValue("ColorANSICyan");
+                    WillChangeValue("colorANSICyan");
                     this.terminalConnection.ColorANSICyan = value;
-                    DidChangeValue("ColorANSICyan");
+                    DidChangeValue("colorANSICyan");
                     OnPropertyChanged("ColorANSICyan");
                 }
             }
@@ -500,9 +500,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSICyanBold != value)
                 {
-                    WillChangeValue("ColorANSICyanBold");
+                    WillChangeValue("colorANSICyanBold");
                     this.terminalConnection.ColorANSICyanBold = value;
-                    DidChangeValue("ColorANSICyanBold");
+                    DidChangeValue("colorANSICyanBold");
                     OnPropertyChanged("ColorANSICyanBold");
                 }
             }
@@ -526,9 +526,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIGreen != value)
                 {
-                    WillChangeValue("ColorANSIGreen");
+                    WillChangeValue("colorANSIGreen");
                     this.terminalConnection.ColorANSIGreen = value;
-                    DidChangeValue("ColorANSIGreen");
+                    DidChangeValue("colorANSIGreen");
                     OnPropertyChanged("ColorANSIGreen");
                 }
             }
@@ -552,9 +552,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIGreenBold != value)
                 {
-                    WillChangeValue("ColorANSIGreenBold");
+                    WillChangeValue("colorANSIGreenBold");
                     this.terminalConnection.ColorANSIGreenBold = value;
-                    DidChangeValue("ColorANSIGreenBold");
+                    DidChangeValue("colorANSIGreenBold");
                     OnPropertyChanged("ColorANSIGreenBold");
                 }
             }
@@ -578,9 +578,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIMagenta != value)
                 {
-                    WillChangeValue("ColorANSIMagenta");
+                    WillChangeValue("colorANSIMagenta");
                     this.terminalConnection.ColorANSIMagenta = value;
-                    DidChangeValue("ColorANSIMagenta");
+                    DidChangeValue("colorANSIMagenta");
                     OnPropertyChanged("ColorANSIMagenta");
                 }
             }
@@ -604,9 +604,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIMagentaBold != value)
                 {
-                    WillChangeValue("ColorANSIMagentaBold");
+                    WillChangeValue("colorANSIMagentaBold");
                     this.terminalConnection.ColorANSIMagentaBold = value;
-                    DidChangeValue("ColorANSIMagentaBold");
+                    DidChangeValue("colorANSIMagentaBold");
                     OnPropertyChanged("ColorANSIMagentaBold");
                 }
             }
@@ -630,9 +630,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIRed != value)
                 {
-                    WillChangeValue("ColorANSIRed");
+                    WillChangeValue("colorANSIRed");
                     this.terminalConnection.ColorANSIRed = value;
-                    DidChangeValue("ColorANSIRed");
+                    DidChangeValue("colorANSIRed");
                     OnPropertyChanged("ColorANSIRed");
                 }
             }
@@ -656,9 +656,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIRedBold != value)
                 {
-                    WillChangeValue("ColorANSIRedBold");
+                    WillChangeValue("colorANSIRedBold");
                     this.terminalConnection.ColorANSIRedBold = value;
-                    DidChangeValue("ColorANSIRedBold");
+                    DidChangeValue("colorANSIRedBold");
                     OnPropertyChanged("ColorANSIRedBold");
                 }
             }
@@ -682,9 +682,9 @@ namespace Client.Scaffolds
             {
                 if (this.terminalConnection.ColorANSIWhite != value)
                 {
-                    WillChangeValue("ColorANSIWhite");
+                    WillChangeValue("colorANSIWhite");
                     this.terminalConnection.ColorANSIWhite = value;
-                    DidChangeValue("ColorANSIWhite");
+                    DidChangeValue("colorANSIWhite");
                     OnPropertyChanged("ColorANSIWhite");
                 }
             }
