@@ -1068,16 +1068,25 @@ namespace Client.Scaffolds
                 case "overrideFont":
                 case "showToolbar":
                 case "smartCardPKCSProviderPathMac":
+                case "syntaxhighlightingDefaultProfileID":
                 case "textSearchIsCaseSensitive":
                 case "x11AuthorityFilePath":
                 case "x11DisplayLocation":
+                case "antialiasText":
+                case "interactiveAuthOnTerminal":
+                case "logOverwriteMode":
+                case "resetScrollOnDisplay":
+                case "backspaceKeyMode":
+                case "cursorBlink":
+                case "cursorType":
+                case "disableKeypadMode":
+                case "keypadMode":
                     // The match is an exact, case-sensitive string comparison. "ColorANSIBlack"
                     // (the C# name) falls through to the default, and only "colorANSIBlack"
                     // matches.
                     return false;
 
-                // This covers every unlisted key, including the enum-backed keys such as
-                // antialiasText and the available... lists.
+                // This covers every unlisted key, including the available... lists.
                 default:
                     return true;
             }
