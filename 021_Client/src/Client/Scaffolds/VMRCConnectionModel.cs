@@ -460,8 +460,9 @@ namespace Client.Scaffolds
             case "vMid": return false;
             case "vMName": return false;
             case "vMPathAndFile": return false;
+            case "consoleType": return false;
             }
-            // Any key not listed, such as consoleType or the read-only keys, keeps Cocoa's
+            // Any key not listed, such as the read-only keys, keeps Cocoa's
             // automatic notification.
             return true;
         }
