@@ -393,9 +393,10 @@ namespace Client.Scaffolds
                 case "server":
                 case "userName":
 				case "useWindowsCredential":
+                case "consoleCategory":
                     return false;
             }
-            // Every other key, including "consoleCategory", keeps the default automatic
+            // Every other key keeps the default automatic
             // notification.
             return true;
         } 
