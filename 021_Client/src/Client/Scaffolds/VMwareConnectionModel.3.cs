@@ -261,6 +261,7 @@ namespace Client.Scaffolds
 				case "server":
 				case "userName":
 				case "useWindowsCredential":
+				case "consoleCategory":
                     return false;
 			}
 
@@ -289,7 +290,7 @@ namespace Client.Scaffolds
 			get
 			{
 				// Returns null when the stored category has no entry in the list.
-				return this.AvailableConsoleCategories.ToManagedArray<EnumValueModel>().FirstOrDefault(i => i.Value == (int)this._vmwareConnection.VMWareCategory);
+				return this._vmwareConnection == null ? null : this.AvailableConsoleCategories.ToManagedArray<EnumValueModel>().FirstOrDefault(i => i.Value == (int)this._vmwareConnection.VMWareCategory);
 			}
 			// Always notifies, even when unchanged, and raises no PropertyChanged for this key.
 			set
