@@ -127,9 +127,9 @@ namespace Client.Scaffolds
 			{
 				if (this._vncConnection.DSM != value)
 				{
-					WillChangeValue("DSM");
+					WillChangeValue("dSM");
 					this._vncConnection.DSM = value;
-					DidChangeValue("DSM");
+					DidChangeValue("dSM");
 					OnPropertyChanged("DSM");
 				}
 			}
@@ -589,7 +589,7 @@ namespace Client.Scaffolds
 				case "configFileName":
 				case "customCompressionLevel":
 				case "disableClipboard":
-				case "DSM":
+				case "dSM":
 				case "embeddedConfiguration":
 				case "embeddedDelayx64Only":
 				case "emulateThreeButton":
