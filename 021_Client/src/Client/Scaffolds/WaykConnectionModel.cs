@@ -535,6 +535,12 @@ namespace Client.Scaffolds
                 case "useWaykDen":
                 case "waykDenConnectionId":
                 case "waykNowVersion":
+                case "useOpenGL":
+                case "authType":
+                case "quality":
+                case "denSource":
+                case "preferredAuthType":
+                case "qualityMode":
                     return false;
                 default:
                     return true;
@@ -593,6 +599,10 @@ namespace Client.Scaffolds
         [Export("useOpenGL")]
         public EnumValueModel UseOpenGL
         {
+            get
+            {
+                return NSArray.FromArray<EnumValueModel>(this.AvailableUseOpenGL).FirstOrDefault(this.compareUseOpenGL);
+            }
             set
             {
                 this.WillChangeValue("useOpenGL");
@@ -616,6 +626,10 @@ namespace Client.Scaffolds
         [Export("authType")]
         public EnumValueModel AuthType
         {
+            get
+            {
+                return NSArray.FromArray<EnumValueModel>(this.AvailablePreferredAuthTypes).FirstOrDefault(this.compareAuthType);
+            }
             set
             {
                 this.WillChangeValue("authType");
@@ -638,6 +652,10 @@ namespace Client.Scaffolds
         [Export("quality")]
         public EnumValueModel Quality
         {
+            get
+            {
+                return NSArray.FromArray<EnumValueModel>(this.AvailableQualityModes).FirstOrDefault(this.compareQualityMode);
+            }
             set
             {
                 this.WillChangeValue("quality");
@@ -693,6 +711,10 @@ namespace Client.Scaffolds
             // Stores only the chosen entry's ID in the connection. Choosing Default stores the ID
             // of the Guid.Empty entry. The value must not be null, because value.ID is read
             // without a check.
+            get
+            {
+                return NSArray.FromArray<ConnectionModel>(this.AvailableDenSources).FirstOrDefault(this.compareDenSourceId);
+            }
             set
             {
                 this.WillChangeValue("denSource");
