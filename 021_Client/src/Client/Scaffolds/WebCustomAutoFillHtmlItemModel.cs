@@ -72,9 +72,9 @@ namespace Client.Scaffolds
                     // WillChangeValue must come before the assignment and DidChangeValue after it,
                     // so observers can read both the old and the new value. The .NET event fires
                     // last, once the new value is stored.
-                    WillChangeValue("FormID");
+                    WillChangeValue("formID");
                     _WebCustomAutoFillHtmlItem.FormID = value;
-                    DidChangeValue("FormID");
+                    DidChangeValue("formID");
                     OnPropertyChanged("FormID");
                 }
             }
@@ -95,9 +95,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.HtmlControlID != value)
                 {
-                    WillChangeValue("HtmlControlID");
+                    WillChangeValue("htmlControlID");
                     _WebCustomAutoFillHtmlItem.HtmlControlID = value;
-                    DidChangeValue("HtmlControlID");
+                    DidChangeValue("htmlControlID");
                     OnPropertyChanged("HtmlControlID");
                 }
             }
@@ -118,9 +118,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.InputType != value)
                 {
-                    WillChangeValue("InputType");
+                    WillChangeValue("inputType");
                     _WebCustomAutoFillHtmlItem.InputType = value;
-                    DidChangeValue("InputType");
+                    DidChangeValue("inputType");
                     OnPropertyChanged("InputType");
                 }
             }
@@ -141,9 +141,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.Name != value)
                 {
-                    WillChangeValue("Name");
+                    WillChangeValue("name");
                     _WebCustomAutoFillHtmlItem.Name = value;
-                    DidChangeValue("Name");
+                    DidChangeValue("name");
                     OnPropertyChanged("Name");
                 }
             }
@@ -163,9 +163,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.Prompt != value)
                 {
-                    WillChangeValue("Prompt");
+                    WillChangeValue("prompt");
                     _WebCustomAutoFillHtmlItem.Prompt = value;
-                    DidChangeValue("Prompt");
+                    DidChangeValue("prompt");
                     OnPropertyChanged("Prompt");
                 }
             }
@@ -184,9 +184,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.Secure != value)
                 {
-                    WillChangeValue("Secure");
+                    WillChangeValue("secure");
                     _WebCustomAutoFillHtmlItem.Secure = value;
-                    DidChangeValue("Secure");
+                    DidChangeValue("secure");
                     OnPropertyChanged("Secure");
                 }
             }
@@ -207,9 +207,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.SecureSafeValue != value)
                 {
-                    WillChangeValue("SecureSafeValue");
+                    WillChangeValue("secureSafeValue");
                     _WebCustomAutoFillHtmlItem.SecureSafeValue = value;
-                    DidChangeValue("SecureSafeValue");
+                    DidChangeValue("secureSafeValue");
                     OnPropertyChanged("SecureSafeValue");
                 }
             }
@@ -230,9 +230,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.SecureValue != value)
                 {
-                    WillChangeValue("SecureValue");
+                    WillChangeValue("secureValue");
                     _WebCustomAutoFillHtmlItem.SecureValue = value;
-                    DidChangeValue("SecureValue");
+                    DidChangeValue("secureValue");
                     OnPropertyChanged("SecureValue");
                 }
             }
@@ -253,9 +253,9 @@ namespace Client.Scaffolds
             {
                 if (_WebCustomAutoFillHtmlItem.Value != value)
                 {
-                    WillChangeValue("Value");
+                    WillChangeValue("value");
                     _WebCustomAutoFillHtmlItem.Value = value;
-                    DidChangeValue("Value");
+                    DidChangeValue("value");
                     OnPropertyChanged("Value");
                 }
             }
@@ -279,15 +279,15 @@ namespace Client.Scaffolds
 
             switch (key)
             {
-                case "FormID":
-                case "HtmlControlID":
-                case "InputType":
-                case "Name":
-                case "Prompt":
-                case "Secure":
-                case "SecureSafeValue":
-                case "SecureValue":
-                case "Value":
+                case "formID":
+                case "htmlControlID":
+                case "inputType":
+                case "name":
+                case "prompt":
+                case "secure":
+                case "secureSafeValue":
+                case "secureValue":
+                case "value":
                     return false;
             }
 
