@@ -2210,13 +2210,13 @@ namespace Client.Scaffolds
         [Export("id")]
         public string ID
         {
-            // Unlike the other getters, this one reads the store without a fallback value.
+            // Like the other string getters, this one returns null when there is no store.
             get
             {
                 // The identifier text is upper-cased so that the key always gives the same casing.
                 // For example, an identifier whose text is "ab12cd" is returned as "AB12CD".
                 // ToUpper uses the current culture.
-                return WebDavConnectionDataSource.ID.ToString().ToUpper();
+                return WebDavConnectionDataSource == null ? null : WebDavConnectionDataSource.ID.ToString().ToUpper();
             }
         }
     }
