@@ -321,7 +321,7 @@ namespace Client.Scaffolds
 		/// <summary>
 		/// Turns off Cocoa's automatic key-value notifications for every key whose setter calls
 		/// WillChangeValue/DidChangeValue itself, so observers get one notice per change, not two.
-		/// Any key not listed, viewStyleValue included, still gets automatic notices on top of the
+		/// Any key not listed still gets automatic notices on top of the
 		/// manual ones.
 		/// </summary>
 		[Export("automaticallyNotifiesObserversForKey:")]
@@ -371,6 +371,10 @@ namespace Client.Scaffolds
 			{
 				return false;
 			}
+			if (key == "viewStyleValue")
+			{
+				return false;
+			}
 			return true;
 		}
 		#endregion
@@ -402,6 +406,9 @@ namespace Client.Scaffolds
 			{
 				// Maps the stored enum to its matching entry. If no entry has that numeric value,
 				// the result is null.
+				if (_windowsExplorerConfiguration == null)
+					return null;
+
 				return AvailableFileViewStyles.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)_windowsExplorerConfiguration.ViewStyle);
 			}
 			set
