@@ -31,9 +31,9 @@ namespace Client.Scaffolds
 				// An equal value skips both notices, so assigning the same text raises nothing.
 				if (_xenServerVirtualMachine.Description != value)
 				{
-					WillChangeValue(nameof(Description));
+					WillChangeValue("description");
 					_xenServerVirtualMachine.Description = value;
-					DidChangeValue(nameof(Description));
+					DidChangeValue("description");
 					OnPropertyChanged(nameof(XenServerVirtualMachineDescription));
 				}
 			}
@@ -55,9 +55,9 @@ namespace Client.Scaffolds
 			{
 				if (_xenServerVirtualMachine.IsTemplate != value)
 				{
-					WillChangeValue(nameof(IsTemplate));
+					WillChangeValue("isTemplate");
 					_xenServerVirtualMachine.IsTemplate = value;
-					DidChangeValue(nameof(IsTemplate));
+					DidChangeValue("isTemplate");
 					OnPropertyChanged(nameof(IsTemplate));
 				}
 			}
@@ -79,9 +79,9 @@ namespace Client.Scaffolds
 			{
 				if (_xenServerVirtualMachine.Name != value)
 				{
-					WillChangeValue(nameof(Name));
+					WillChangeValue("name");
 					_xenServerVirtualMachine.Name = value;
-					DidChangeValue(nameof(Name));
+					DidChangeValue("name");
 					OnPropertyChanged(nameof(Name));
 				}
 			}
@@ -103,9 +103,9 @@ namespace Client.Scaffolds
 			{
 				if (_xenServerVirtualMachine.OsVersion != value)
 				{
-					WillChangeValue(nameof(OsVersion));
+					WillChangeValue("osVersion");
 					_xenServerVirtualMachine.OsVersion = value;
-					DidChangeValue(nameof(OsVersion));
+					DidChangeValue("osVersion");
 					OnPropertyChanged(nameof(OsVersion));
 				}
 			}
@@ -127,9 +127,9 @@ namespace Client.Scaffolds
             {
 				if (_xenServerVirtualMachine.Tags != value)
 				{
-					WillChangeValue(nameof(Tags));
+					WillChangeValue("tags");
 					_xenServerVirtualMachine.Tags = value;
-					DidChangeValue(nameof(Tags));
+					DidChangeValue("tags");
 					OnPropertyChanged(nameof(Tags));
 				}
             }
@@ -225,7 +225,7 @@ namespace Client.Scaffolds
 			}
 		}
 
-		private readonly static string[] _excludedKeyNotify = new string[] { "XenServerVirtualMachineDescription", "IsTemplate", "Name", "OsVersion", "Tags" };
+		private readonly static string[] _excludedKeyNotify = new string[] { "description", "isTemplate", "name", "osVersion", "tags" };
 
 		/// <summary>
 		/// Returning false here turns off automatic KVO for the keys whose setters send
