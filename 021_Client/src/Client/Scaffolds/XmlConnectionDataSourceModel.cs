@@ -128,7 +128,7 @@ namespace Client.Scaffolds
 		/// </summary>
 		[Export ("allowCustomImages")]
 		public bool AllowCustomImages {
-			get { return dataSource.AllowCustomImage == DefaultBoolean.True; }
+			get { return dataSource?.AllowCustomImage == DefaultBoolean.True; }
 			// No equality check and no PropertyChanged here. Every write notifies KVO observers,
 			// even when the checkbox value has not changed.
 			set {
@@ -1303,12 +1303,12 @@ namespace Client.Scaffolds
 
         /// <summary>
         /// Keys whose automatic KVO notification is turned off, because their setters announce
-        /// changes themselves and skip unchanged writes. The list holds the
+        /// changes themselves. The list holds the
         /// WillChangeValue/DidChangeValue key of every equality-guarded setter, in declaration
         /// order. The second string each of those setters passes to OnPropertyChanged is not
         /// listed. A new guarded setter needs its key added here. The keys used by the
-        /// backupConnectionType and allowCustomImages setters are not listed, so those two keep
-        /// automatic notification.
+        /// backupConnectionType and allowCustomImages setters are listed last, since those two
+        /// setters also announce their changes themselves.
         /// </summary>
         private static readonly string[] manuallyNotifiedKeys = new string[]
         {
@@ -1374,7 +1374,9 @@ namespace Client.Scaffolds
 			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(248294),
 			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(248428),
 			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(248482),
-			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(55995)
+			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(55995),
+			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(17884),
+			A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c(348805)
 		};
 
 		/// <summary>
