@@ -207,15 +207,15 @@ namespace Client.Scripting
 								    || !ConnectionManager.CanCloseConnection(target.ConnectionModel.Connection)) { return; }
 
 								NSString key = new NSString("showMessage");
-								bool showMessage = false;
-								// Confirmation is asked when showMessage is absent or false.
-								// Passing true closes the session without a dialog.
+								bool showMessage = true;
+								// Confirmation is asked when showMessage is absent or true.
+								// Passing false closes the session without a dialog.
 								if (command.Arguments.ContainsKey(key))
 								{
 										showMessage = (command.Arguments[key] as NSNumber).BoolValue;
 								}
 
-								if (!showMessage)
+								if (showMessage)
 								{
 										// Backslashes are escaped before quotes so the backslashes
 										// added for quotes are not doubled again. A name a"b
