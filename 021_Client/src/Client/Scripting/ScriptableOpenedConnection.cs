@@ -115,7 +115,7 @@ namespace Client.Scripting
                         if (command.Arguments.ContainsKey(askConfirmationKey))
                             askConfirmation = ((NSNumber)command.Arguments.ValueForKey(askConfirmationKey)).BoolValue;
 
-                        if (!askConfirmation)
+                        if (askConfirmation)
                         {
                             // Title and labels sit inside AppleScript string literals, so an
                             // unescaped quote in a title would end the literal.
