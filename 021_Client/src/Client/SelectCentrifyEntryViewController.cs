@@ -257,6 +257,8 @@ namespace Client
 
             private CredentialNode[] children = new CredentialNode[0];
 
+            private bool loaded;
+
             public RootNode(string vaultName, NSImage image, NSImage childrenImage, SelectCentrifyEntryViewController container, List<CentrifyCredential> centrifyCredentials) : base(vaultName, string.Empty, image, container)
             {
                 this.childrenImage = childrenImage;
@@ -278,9 +280,9 @@ namespace Client
                 {
                     if (CentrifyCredentials != null)
                     {
-                        // A load starts only when no nodes exist yet and none is running, so
+                        // A load starts only when no load has finished yet and none is running, so
                         // repeated reads while loading do not queue more tasks.
-                        if (children.Length == 0 && !Loading)
+                        if (!loaded && !Loading)
                         {
                             Loading = true;
                             // Children are built off the main thread on first request. The Loading
@@ -340,6 +342,7 @@ namespace Client
                     // order of the fetched results.
                     children = CentrifyCredentials.Select(credential => new CredentialNode(credential, childrenImage, Container))
                         .OrderBy(cred => cred.Name).ToArray();
+                    loaded = true;
                 }
                 catch (Exception ex)
                 {
