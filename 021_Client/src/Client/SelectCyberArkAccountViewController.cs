@@ -139,10 +139,16 @@ namespace Client
 			public void DisplayAccounts(string filter)
 			{
 				var displays = new List<InternalAccount>();
+				InternalAccount[] originals;
+				
+				lock (_originals)
+				{
+					originals = _originals.ToArray();
+				}
 				
 				if (string.IsNullOrEmpty(filter))
 				{
-					displays.AddRange(_originals);
+					displays.AddRange(originals);
 					
 					if (!_isComplete)
 					{
@@ -153,7 +159,7 @@ namespace Client
 				}
 				else
 				{
-					foreach (var display in _originals)
+					foreach (var display in originals)
 					{
 						var f = filter.ToLower();
 						
@@ -210,7 +216,12 @@ namespace Client
 			
 			private void AddAccounts(IEnumerable<CyberArkAccountV10> accounts)
 			{
-				_originals.AddRange(accounts.Select(x => new InternalAccount(x)));
+				var added = accounts.Select(x => new InternalAccount(x)).ToList();
+				
+				lock (_originals)
+				{
+					_originals.AddRange(added);
+				}
 			}
 		}
 
@@ -342,6 +353,10 @@ namespace Client
 			{
 				return false;
 			}
+			
+			_timer.Stop();
+			_timer.Elapsed -= DelayedFilterTextChanged;
+			_timer.Dispose();
 			
 			outlineView.Delegate = null;
 			
