@@ -171,8 +171,8 @@ public class SelectCyberArkHostViewController : BaseViewController, INSSearchFie
 			}
 
 			// SelectedNodes returns an empty array rather than null, so with no tree selection
-			// SelectedNodes[0] is reached on an empty array.
-			if (SelectedNodes == null)
+			// the empty array is caught here before SelectedNodes[0] is read.
+			if (SelectedNodes == null || SelectedNodes.Length < 1)
 			{
 				return null;
 			}
