@@ -297,8 +297,8 @@ namespace Client
             {
                 get
                 {
-                    // Both lists stay null until a load succeeds, so a failed load leaves them
-                    // null and the next read retries.
+                    // Both lists stay null until a load ends; a failed load sets an empty list,
+                    // so later reads do not start another fetch.
                     if (HuduCredentials == null && HuduCompanies == null)
                     {
                         // The Loading check keeps repeated reads from starting a second fetch
@@ -378,6 +378,7 @@ namespace Client
                 }
                 catch (Exception ex)
                 {
+                    HuduCredentials = HuduCredentials ?? new List<HuduCredential>();
                     // A failure leaves children empty and shows one error message on the UI
                     // thread.
                     ThreadManager.Invoke(() =>
