@@ -330,6 +330,7 @@ namespace Client
             readonly ITGlueRegion itGlueRegion;
             readonly string organizationID;
             CredentialNode[] children = new CredentialNode[0];
+            bool loadStarted;
 
             List<ITGlueCredential> itGlueCredentials;
             List<ITGlueOrganization> itGlueOrganizations;
@@ -355,13 +356,14 @@ namespace Client
             {
                 get
                 {
-                    // Until a fetch has filled one of the lists, reading the children starts a
-                    // single background load; the Loading flag stops a second load while the first
-                    // is still running.
+                    // Until a fetch has filled one of the lists, the first read of the children
+                    // starts a single background load; the Loading flag stops a second load while
+                    // the first is still running.
                     if (itGlueCredentials == null && itGlueOrganizations == null)
                     {
-                        if (children.Length == 0 && !Loading)
+                        if (children.Length == 0 && !Loading && !loadStarted)
                         {
+                            loadStarted = true;
                             Loading = true;
                             Task.Run(LoadChildren);
                         }
