@@ -297,10 +297,9 @@ namespace Client
                     else
                     {
                         (item.IsRole ? UserGroups : recipients).Add(item.ID);
-                        // This adds the id to recipients whether or not it is a role, so on BRAROVAN a
-                        // role id ends up in both lists. The Contains check stops a user id from
+                        // A role id stays only in UserGroups. The Contains check stops a user id from
                         // being added twice.
-                        if (!recipients.Contains(item.ID))
+                        if (!item.IsRole && !recipients.Contains(item.ID))
                         {
                             recipients.Add(item.ID);
                         }
