@@ -93,12 +93,22 @@ namespace Client
         }
 
         /// <summary>
-        /// Write-only: the pop-up sets the selection, but reading it back through key-value coding
-        /// finds no getter.
+        /// The pop-up sets the selection; reading it back returns the matching entry from the
+        /// available modes.
         /// </summary>
         [Export("ticketingServiceFilterModes")]
         private EnumValueModel TicketingServiceFilterModesValue
         {
+            get
+            {
+                for (nuint i = 0; i < AvailableTicketingServiceFilterModes.Count; i++)
+                {
+                    var item = AvailableTicketingServiceFilterModes.GetItem<EnumValueModel>(i);
+                    if (item != null && Convert.ToInt32(item.Value) == (int) selectedFilterMode)
+                        return item;
+                }
+                return null;
+            }
             set
             {
                 WillChangeValue("ticketingServiceFilterModes");
