@@ -22,7 +22,7 @@ namespace Client
         {
             // The message is wrapped in HTML with a 12px body font; it is inserted as is, without
             // escaping.
-            _message = $@"<html><body style=""font-size: 12px;"">{message}</body></html>";
+            _message = $@"<html><head><meta charset=""utf-8""></head><body style=""font-size: 12px;"">{message}</body></html>";
         }
 
 		new public SilentErrorView View {
@@ -80,7 +80,9 @@ namespace Client
             // The text view is made editable just long enough to set its value, then locked
             // read-only again.
             messageTextView.Editable = true;
-            messageTextView.Value = _message;
+            NSDictionary documentAttributes;
+            var formattedMessage = NSAttributedString.CreateWithHTML(NSData.FromString(_message), out documentAttributes);
+            messageTextView.TextStorage.SetString(formattedMessage);
             messageTextView.Editable = false;
         }
     }
