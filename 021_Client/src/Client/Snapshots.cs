@@ -39,7 +39,7 @@ namespace Client
 
         /// <summary>
         /// Errors are reported only when ErrorCode is non-empty. A null or empty snapshot list
-        /// returns early, so rows from an earlier load stay in the table.
+        /// clears the table and returns early.
         /// </summary>
         public void LoadDataInControls (AwsManager.AwsApiCallInfo awsApiCallInfo)
         {
@@ -57,6 +57,7 @@ namespace Client
 
             if (snapshotsList == null || snapshotsList.Count <= 0)
             {
+                acSnapshots.Content = new NSMutableArray ();
                 return;
             }
 
