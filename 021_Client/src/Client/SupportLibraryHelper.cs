@@ -42,7 +42,7 @@ namespace Client
             var colorIdValue = ContextCompat.GetColor(applicationContext, colorId);
             // The resolved ARGB int is formatted as hex and parsed back, e.g. 0xFF336699 gives
             // "#FF336699".
-            return Color.ParseColor(string.Format(CultureInfo.InvariantCulture, "#{0:X}", colorIdValue));
+            return Color.ParseColor(string.Format(CultureInfo.InvariantCulture, "#{0:X8}", colorIdValue));
         }
 
         /// <summary>
