@@ -55,7 +55,7 @@ namespace Client
 				{
 					case "selectNextTab:":
 					case "selectPreviousTab:":
-						return AttachedSheet == null && SplitableTabContainer.ActiveTabContainer.CanChangeTabs();
+						return AttachedSheet == null && SplitableTabContainer != null && SplitableTabContainer.ActiveTabContainer.CanChangeTabs();
 				}
 			}
 
@@ -97,7 +97,7 @@ namespace Client
 				return true;
 
 			var selector = new ObjCRuntime.Selector("validateMenuItem:");
-			if (Messaging.bool_objc_msgSend_IntPtr(this.Superclass.Handle, new ObjCRuntime.Selector("respondsToSelector:").Handle, selector.Handle))
+			if (Messaging.bool_objc_msgSend_IntPtr(this.Superclass.Handle, new ObjCRuntime.Selector("instancesRespondToSelector:").Handle, selector.Handle))
 				return Messaging.bool_objc_msgSendSuper_IntPtr(base.SuperHandle, selector.Handle, menuItem.Handle);
 
 			return false;
