@@ -82,8 +82,22 @@ namespace Client
         [Export("customKeyMap")]
         public EnumValueModel CustomKeyMap
         {
-            // Write-only: the pop-up pushes its selection here, and the value is kept only in the
-            // mapKey field.
+            // The pop-up pushes its selection here and reads back the matching entry of
+            // availableCustomKeyMaps for the value held in the mapKey field.
+            get
+            {
+                for (nuint i = 0; i < this.AvailableCustomKeyMaps.Count; i++)
+                {
+                    var item = this.AvailableCustomKeyMaps.GetItem<EnumValueModel>(i);
+                    if (item != null && (TerminalCustomKeyMapKey)item.Value == this.mapKey)
+                    {
+                        return item;
+                    }
+                }
+
+                return null;
+            }
+
             set
             {
                 this.WillChangeValue("customKeyMap");
@@ -106,6 +120,20 @@ namespace Client
         [Export("customKeyModifier")]
         public EnumValueModel CustomKeyModifier
         {
+            get
+            {
+                for (nuint i = 0; i < this.AvailableCustomKeyModifiers.Count; i++)
+                {
+                    var item = this.AvailableCustomKeyModifiers.GetItem<EnumValueModel>(i);
+                    if (item != null && (TerminalCustomKeyMapModifier)item.Value == this.mapModifier)
+                    {
+                        return item;
+                    }
+                }
+
+                return null;
+            }
+
             set
             {
                 this.WillChangeValue("customKeyModifier");
@@ -154,8 +182,8 @@ namespace Client
             var keyCell = new UIPopUpButtonCell(200);
             keyCell.NativeButton.Bind("content", this, "self.availableCustomKeyMaps", null);
             keyCell.NativeButton.Bind("contentValues", this, "self.availableCustomKeyMaps.text", null);
-            // The popup binds selectedObject to a property that has only a setter, so the choice
-            // flows from the control into the controller but not back.
+            // The popup binds selectedObject to a read-write property, so the choice flows
+            // from the control into the controller and back.
             keyCell.NativeButton.Bind("selectedObject", this, "self.customKeyMap", null);
             mainBox.CreateStandardRow(new UILabelCell(UIResources.lblKey, 160, true), keyCell);
 
