@@ -558,9 +558,9 @@ namespace Client
 			}
 			set
 			{
-				WillChangeValue("_ribbonLargeImage");
+				WillChangeValue("ribbonLargeImage");
 				_ribbonLargeImage = value;
-				DidChangeValue("_ribbonLargeImage");
+				DidChangeValue("ribbonLargeImage");
 			}
 		}
 
@@ -579,9 +579,9 @@ namespace Client
 			}
 			set
 			{
-				WillChangeValue("_ribbonSmallImage");
+				WillChangeValue("ribbonSmallImage");
 				_ribbonSmallImage = value;
-				DidChangeValue("_ribbonSmallImage");
+				DidChangeValue("ribbonSmallImage");
 			}
 		}
 
@@ -661,9 +661,9 @@ namespace Client
 			}
 			set
 			{
-				WillChangeValue("_textRibbon");
+				WillChangeValue("textRibbon");
 				_textRibbon = value.TrimDots();
-				DidChangeValue("_textRibbon");
+				DidChangeValue("textRibbon");
 			}
 		}
 
