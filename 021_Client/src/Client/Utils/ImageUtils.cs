@@ -38,6 +38,10 @@ namespace Client.Utils
             if (!ArrayUtils.IsNullOrEmpty(bytes))
             {
                 resourceBitmap = BitmapFactory.DecodeByteArray(bytes, default, bytes.Length);
+                if (resourceBitmap == null)
+                {
+                    return null;
+                }
                 var scaledBitmap = Bitmap.CreateScaledBitmap(resourceBitmap, width, height, true);
                 return scaledBitmap;
             }
