@@ -11,20 +11,36 @@ public static class PixbufUtils
     /// </summary>
     public static void SwitchRedAndBlue(ref Pixbuf pixbuf)
     {
+        // A pixbuf without alpha gets one first, so every row holds 4 bytes a pixel.
+        if (!pixbuf.HasAlpha)
+        {
+            var withAlpha = pixbuf.AddAlpha(false, 0, 0, 0);
+            pixbuf.Dispose();
+            pixbuf = withAlpha;
+        }
+
         var byteArray = new byte[pixbuf.ByteLength];
         Marshal.Copy(pixbuf.Pixels, byteArray, 0, byteArray.Length);
 
-        for (var i = 0; i < byteArray.Length; i += pixbuf.NChannels)
-        {
-            // Red and blue are reversed
-            (byteArray[i], byteArray[i + 2]) = (byteArray[i + 2], byteArray[i]);
-        }
-
         var width = pixbuf.Width;
         var height = pixbuf.Height;
+        var rowstride = pixbuf.Rowstride;
+        var packed = new byte[width * height * 4];
+
+        for (var y = 0; y < height; y++)
+        {
+            // Rows are copied without their padding, width * 4 bytes each.
+            Array.Copy(byteArray, y * rowstride, packed, y * width * 4, width * 4);
+        }
+
+        for (var i = 0; i < packed.Length; i += 4)
+        {
+            // Red and blue are reversed
+            (packed[i], packed[i + 2]) = (packed[i + 2], packed[i]);
+        }
 
         pixbuf.Dispose();
         // Always rebuilt as 8-bit RGBA.
-        pixbuf = new Pixbuf(byteArray, Colorspace.Rgb, true, 8, width, height, width * 4);
+        pixbuf = new Pixbuf(packed, Colorspace.Rgb, true, 8, width, height, width * 4);
     }
 }
