@@ -220,10 +220,10 @@ namespace Client.Utils
                             borderWidth = (int) childContainer.BorderWidth;
                         }
                         
-                        // This centers relative to the allocation's own width and adds the child's
-                        // border width. For example, an allocation 800 wide with a max of 400 and
-                        // a border of 6 gives X = 400 - 200 + 6 = 206.
-                        allocation.X = allocation.Width / 2 - maxWidth / 2 + borderWidth;
+                        // This centers within the allocation, keeping its X offset, and adds the
+                        // child's border width. For example, an allocation at X 0, 800 wide, with
+                        // a max of 400 and a border of 6 gives X = 400 - 200 + 6 = 206.
+                        allocation.X = allocation.X + allocation.Width / 2 - maxWidth / 2 + borderWidth;
                     }
 
                     allocation.Width = maxWidth;
@@ -237,7 +237,7 @@ namespace Client.Utils
 
         public static bool Exists<T>(this TreeView tv, Func<T, bool> predicate, int valueIndex)
         {
-            return GetValues<T>(tv, valueIndex).First(predicate) != null;
+            return GetValues<T>(tv, valueIndex).Any(predicate);
         }
 
         public static bool All<T>(this TreeView tv, Func<T, bool> predicate, int valueIndex = 1)
@@ -652,9 +652,7 @@ namespace Client.Utils
                 tag = new StringTag(s);
             }
 
-            tv.AppendValues(root, text, ImageResources.GroupFolderSmall.ToPixbuf(), groupName, tag);
-
-            return TreeIter.Zero;
+            return tv.AppendValues(root, text, ImageResources.GroupFolderSmall.ToPixbuf(), groupName, tag);
         }
 
         public static TreeIter AppendValues(this ComboBox cb, params object[] values)
@@ -1544,7 +1542,7 @@ namespace Client.Utils
                 comboBox.SetActiveIter(iter);
             }
 
-            return iter.Equals(TreeIter.Zero);
+            return !iter.Equals(TreeIter.Zero);
         }
 
         /// <summary>
