@@ -62,7 +62,7 @@ namespace Client
                     // and check if the valid args contains an argument of the correct type
                     foreach (var parameterInfo in parameterInfoArray)
                     {
-                        if (validArgs.Count == args.Length)
+                        if (validArgs.Count(v => v != Type.Missing) == args.Length)
                         {
                             break;
                         }
@@ -71,22 +71,30 @@ namespace Client
                             // Each parameter takes the first unused argument whose runtime type
                             // equals the parameter type exactly; a null argument would throw here,
                             // and a derived type never matches.
-                            var arg = args.FirstOrDefault(arg => !validArgs.Contains(arg) && arg.GetType() == parameterInfo.ParameterType);
+                            var arg = args.FirstOrDefault(arg => validArgs.Count(v => Equals(v, arg)) < args.Count(a => Equals(a, arg)) && arg.GetType() == parameterInfo.ParameterType);
 
                             if (arg != null)
                             {
                                 validArgs.Add(arg);
+                            }
+                            else if (parameterInfo.IsOptional)
+                            {
+                                validArgs.Add(Type.Missing);
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                     }
 
                     // If there are not enough parameters to call the constructor, we check if
                     // the remaining arguments are optional.
-                    if (validArgs.Count < ctor.GetParameters().Length)
+                    if (validArgs.Count <= ctor.GetParameters().Length)
                     {
                         // Binding succeeds only if every parameter after the last filled one is
-                        // optional; a gap in the middle does not count as filled, so the matched
-                        // arguments must occupy the leading parameters.
+                        // optional; an optional gap in the middle is already filled with
+                        // Type.Missing above.
                         if (parameterInfoArray.Skip(validArgs.Count).All(p => p.IsOptional))
                         {
                             // Type.Missing tells Invoke to use each optional parameter's default
