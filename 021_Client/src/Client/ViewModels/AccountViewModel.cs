@@ -40,12 +40,13 @@ public class AccountViewModel : ViewModel
     }
 
     /// <summary>
-    /// The subscription field is replaced on every call, so only the latest load is disposed from
-    /// inside its own callbacks.
+    /// The subscription field is replaced on every call; each load disposes only its own
+    /// subscription from inside its own callbacks.
     /// </summary>
     public void LoadAccountInformation(bool isPrivateVault, Action onCompleted, Action onError = null)
     {
-        subscription = Observable
+        IDisposable current = null;
+        subscription = current = Observable
         .Start(() =>
         {
             AccountModelResult result = SetAccountInformation();
@@ -80,12 +81,12 @@ public class AccountViewModel : ViewModel
         exception =>
         {
             onError?.Invoke();
-            subscription?.Dispose();
+            current?.Dispose();
         },
         () =>
         {
             onCompleted();
-            subscription?.Dispose();
+            current?.Dispose();
         });
     }
 
