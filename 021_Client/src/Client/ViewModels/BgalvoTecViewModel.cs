@@ -34,7 +34,7 @@ namespace Client.ViewModels
         /// </summary>
         public bool LoadComplete()
         {
-            return requestInProgress.Count == 0;
+            lock (requestInProgress) return requestInProgress.Count == 0;
         }
 
         [Deprecated]
@@ -67,12 +67,15 @@ namespace Client.ViewModels
         /// </summary>
         public void LoadData(string tag, Func<object> task, bool allowParallel = false)
         {
-            if (requestInProgress.Contains(tag) && !allowParallel)
+            lock (requestInProgress)
             {
-                return;
-            }
+                if (requestInProgress.Contains(tag) && !allowParallel)
+                {
+                    return;
+                }
 
-            requestInProgress.Add(tag);
+                requestInProgress.Add(tag);
+            }
 
             Task.Run(() =>
             {
@@ -82,7 +85,7 @@ namespace Client.ViewModels
 
                     // The tag is removed before posting, so an observer that calls LoadComplete on
                     // this result sees the job as finished.
-                    requestInProgress.Remove(tag);
+                    lock (requestInProgress) requestInProgress.Remove(tag);
 
                     // PostValue hands the value to the main thread. If several jobs post before it
                     // runs, observers see only the last value.
@@ -95,7 +98,7 @@ namespace Client.ViewModels
                 {
                     LogManager.LogError(ex);
 
-                    requestInProgress.Remove(tag);
+                    lock (requestInProgress) requestInProgress.Remove(tag);
 
                     this.mutableLiveData.PostValue(new JavaObjectWrapper<ViewModelResult>
                     {
@@ -107,12 +110,15 @@ namespace Client.ViewModels
 
         public void LoadDataWithoutResult(string tag, Action task, bool allowParallel = false)
         {
-            if (requestInProgress.Contains(tag) && !allowParallel)
+            lock (requestInProgress)
             {
-                return;
-            }
+                if (requestInProgress.Contains(tag) && !allowParallel)
+                {
+                    return;
+                }
 
-            requestInProgress.Add(tag);
+                requestInProgress.Add(tag);
+            }
 
             Task.Run(() =>
             {
@@ -120,7 +126,7 @@ namespace Client.ViewModels
                 {
                     task();
 
-                    requestInProgress.Remove(tag);
+                    lock (requestInProgress) requestInProgress.Remove(tag);
 
                     this.mutableLiveData.PostValue(new JavaObjectWrapper<ViewModelResult>
                     {
@@ -131,7 +137,7 @@ namespace Client.ViewModels
                 {
                     LogManager.LogError(ex);
 
-                    requestInProgress.Remove(tag);
+                    lock (requestInProgress) requestInProgress.Remove(tag);
 
                     this.mutableLiveData.PostValue(new JavaObjectWrapper<ViewModelResult>
                     {
