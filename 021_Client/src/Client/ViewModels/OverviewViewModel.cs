@@ -58,7 +58,7 @@ public class OverviewViewModel : ViewModel
     public void ExportHTML(Connection connection, Color color)
     {   
         // Created before the task starts so the background PostValue always has a target.
-        htmlOverview ??= new MutableLiveData();
+        MutableLiveData target = htmlOverview ??= new MutableLiveData();
         
         Task.Run(() =>
         {
@@ -96,7 +96,7 @@ body {
 
             // PostValue because this runs on a pool thread; the tuple's bool tells the view the
             // entry is sealed.
-            htmlOverview.PostValue(designImmutable);
+            target.PostValue(designImmutable);
         });
     }
 
