@@ -90,12 +90,12 @@ namespace Client.ViewModels.Sessions
                 return this.commandHistory ?? (this.commandHistory = new List<string>());
             }
 
-            // Puts the index on the last entry, so the first Previous call returns the
-            // second-to-last command; a null value throws here.
+            // Puts the index one past the end, so the first Previous call returns the
+            // last command; a null value throws here.
             set
             {
                 this.commandHistory = value;
-                this.historyIndex = this.commandHistory.Count - 1;
+                this.historyIndex = this.commandHistory.Count;
             }
         }
 
