@@ -142,12 +142,12 @@ namespace Client.Views.BatchEditViews
 
             // A view-start PAM source loads the stored PAM name and ID; any other source loads the
             // private-vault search text. Both go into txtUserVaultSearch, so only one can be
-            // shown. The PAM vault ID is not loaded here, so it stays null until BrowsePAMAccount
-            // sets it.
+            // shown. The PAM vault ID is loaded along with the PAM name and ID.
             if (GetCurrentCredentialSourceMode() == CredentialSourceMode.PAMAccount)
             {
                 PamCredentialName = Connection.PamCredentialName ?? string.Empty;
                 pamCredentialID = Connection.PamCredentialID;
+                pamCredentialVaultID = Connection.PamCredentialVaultID;
             }
             else
             {
@@ -270,15 +270,15 @@ namespace Client.Views.BatchEditViews
 
                 bool connectionSelected = false;
 
-                // Try first with savedPath
-                if (!String.IsNullOrEmpty(Connection.HostConnectionSavedPath))
+                // Try first with savedPath, when value is the connection's own saved host
+                if (!String.IsNullOrEmpty(Connection.HostConnectionSavedPath) && String.Equals(value, Connection.HostConnectionID, StringComparison.OrdinalIgnoreCase))
                 {
-                    // This first pass compares each row's HostConnectionID with the connection's,
-                    // not with value, and column 1 holds the Connection. Returning true ends the
-                    // Foreach at the first match.
+                    // This first pass compares each row's full name with the connection's saved
+                    // path, and column 1 holds the Connection. Returning true ends the Foreach at
+                    // the first match.
                     this.cbHostSession.Model.Foreach((model, path, iter) =>
                     {
-                        if ((this.cbHostSession.Model.GetValue(iter, 1) as Connection)?.HostConnectionID == this.Connection.HostConnectionID)
+                        if ((this.cbHostSession.Model.GetValue(iter, 1) as Connection)?.GetNameFull() == this.Connection.HostConnectionSavedPath)
                         {
                             this.cbHostSession.SetActiveIter(iter);
                             connectionSelected = true;
@@ -740,11 +740,12 @@ namespace Client.Views.BatchEditViews
 
         private void OnBrowseFolder(object sender, EventArgs args)
         {
-            var selectGroupWindow = new SelectGroupWindow(false, false, false, true);
             var sourceList = PrivateConnectionManager.IsCurrent ? PrivateConnectionManager.Connections : ConnectionManager.Connections;
 
             // With no folder row active, the browse window is never shown.
             if (!cbFolderList.GetActiveIter(out var tIter)) return;
+
+            var selectGroupWindow = new SelectGroupWindow(false, false, false, true);
 
             var group = folderStore.GetValue(tIter, 0) as string;
 
@@ -994,11 +995,11 @@ namespace Client.Views.BatchEditViews
             // credential supports dynamic values.
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && credentialDynamicSupported)
             {
-                dynamicValueDisplayed = this.CredentialDynamicDescription;
+                dynamicValueDisplayed = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
                 this.butClearCredentialDynamicValue.Visible = true;
             }
 
-            // The text is put into markup as it is and not escaped; the link target is a
+            // The stored description is escaped before it is put into markup; the link target is a
             // placeholder handled by OnCredentialDynamicParameter.
             this.butCredentialDynamicValue.Markup = "<a href=\"dummy\">" + dynamicValueDisplayed + "</a>";
         }
