@@ -243,17 +243,21 @@ namespace Client.Views
 
         private void OnSelectAllEmptySessions(object sender, EventArgs args)
         {
-            // The iterator is on the base store, so it goes through the filter and then the sort
-            // model to reach the view's model. Returning false keeps the walk going over every
-            // row.
-            storeSessions.Foreach((model, _, iter) =>
+            // The row is on the base store, so its path goes through the filter and then the sort
+            // model to reach the view's model. Rows hidden by the filter are skipped. Returning
+            // false keeps the walk going over every row.
+            storeSessions.Foreach((model, path, iter) =>
             {
                 string sessions = model.GetValue(iter, MODEL_COLUMN_EXISTINGSESSIONS) as string;
 
                 // Rows whose session text is null or empty count as empty.
                 if (sessions is null || string.IsNullOrEmpty(sessions))
                 {
-                    tvSessions.Selection.SelectIter(sortSessions.ConvertChildIterToIter(filterSessions.ConvertChildIterToIter(iter)));
+                    Gtk.TreePath filterPath = filterSessions.ConvertChildPathToPath(path);
+                    if (filterPath != null)
+                    {
+                        tvSessions.Selection.SelectPath(sortSessions.ConvertChildPathToPath(filterPath));
+                    }
                 }
                 return false;
             });
