@@ -48,11 +48,16 @@ namespace Client.Views.Connections.AssetSettings
         #region Base Class Overrides
 
         /// <summary>
-        /// Writes every field unconditionally, even when loading was skipped for lack of rights, so
-        /// empty controls then overwrite stored values.
+        /// Writes every field only when the user may view them; otherwise loading was skipped and
+        /// the stored values are left untouched.
         /// </summary>
         public override bool SaveInConnection(Connection connectionToSave)
         {
+            if (!Engine.Context.CanViewInformations)
+            {
+                return true;
+            }
+
             connectionToSave.MetaInformation.SocketType = txtSocketType.Text;
             connectionToSave.MetaInformation.Manufacturer = txtManufacturer.Text;
             connectionToSave.MetaInformation.ModelInformation = txtModelInformation.Text;
