@@ -160,11 +160,14 @@ namespace Client.Views.Connections.AssetSettings
             List<string> cpuOptions = new List<string>();
             List<string> memoryOptions = new List<string>();
 
-            // Returning here also skips clearing the stores and the FillCpu and FillMemory calls.
-            // The stored CPU and memory text is therefore not shown when the connection list is
-            // null.
+            // Returning here skips clearing the stores, but the stored CPU and memory text is
+            // still shown when the connection list is null.
             if (connections == null)
+            {
+                FillCpu();
+                FillMemory();
                 return;
+            }
 
             var cpuStore = this.cbCpu.Model as Gtk.ListStore;
             cpuStore?.Clear();
