@@ -40,6 +40,9 @@ namespace Client.Views.Connections.AssetSettings
             if (connectionToSave == null)
                 return false;
 
+            if (!Engine.Context.CanViewInformations)
+                return true;
+
             connectionToSave.MetaInformation.Rack = this.txtRack.Text;
             connectionToSave.MetaInformation.RackUnit = this.txtRackUnit.Text;
             // The site text and the link ID are saved independently. The ID is null when no row is
