@@ -88,13 +88,13 @@ namespace Client.Views.Connections.AssetSettings
             // strings, whatever the fields still show.
             connectionToSave.MetaInformation.VirtualMachineName = this.chkIsVirtualMachine.Active ? this.txtVirtualMachineName.Text : string.Empty;
             connectionToSave.MetaInformation.VirtualMachineType = this.chkIsVirtualMachine.Active ? this.txtVirtualMachineType.Text : string.Empty;
-            this.Connection.MetaInformation.NetworkIPRange = this.txtIPRange.Text;
-            this.Connection.MetaInformation.NetworkSubnet = this.txtSubnet.Text;
-            this.Connection.MetaInformation.NetworkVLANID = this.txtVLANID.Text;
-            this.Connection.MetaInformation.NetworkFirewallZone = this.txtFirewallZone.Text;
-            this.Connection.MetaInformation.NetworkGateway = this.txtGateway.Text;
-            this.Connection.MetaInformation.NetworkDHCPServer = this.txtDHCPHost.Text;
-            this.Connection.MetaInformation.NetworkDHCPRange = this.txtDHCPRange.Text;
+            connectionToSave.MetaInformation.NetworkIPRange = this.txtIPRange.Text;
+            connectionToSave.MetaInformation.NetworkSubnet = this.txtSubnet.Text;
+            connectionToSave.MetaInformation.NetworkVLANID = this.txtVLANID.Text;
+            connectionToSave.MetaInformation.NetworkFirewallZone = this.txtFirewallZone.Text;
+            connectionToSave.MetaInformation.NetworkGateway = this.txtGateway.Text;
+            connectionToSave.MetaInformation.NetworkDHCPServer = this.txtDHCPHost.Text;
+            connectionToSave.MetaInformation.NetworkDHCPRange = this.txtDHCPRange.Text;
             // The expander state is only remembered after the mandatory checks have passed.
             OptionManager.OptionExtension.NetworkAdvancedSettingsCollapsed = !expNetworkAdvanced.Expanded;
             
