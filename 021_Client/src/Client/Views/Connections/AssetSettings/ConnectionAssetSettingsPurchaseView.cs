@@ -360,7 +360,7 @@ namespace Client.Views.Connections.AssetSettings
 
             // Truncates to cents rather than rounding: 12.349 becomes 1234.9, floors to 1234, and
             // gives 12.34.
-            cost = Math.Floor(cost * 100) / 100;
+            cost = (double)(Math.Floor((decimal)cost * 100) / 100);
             // Unhooked while reformatting, so setting Text does not run this handler again.
             this.txtCost.TextInserted -= this.OnCostTextInserted;
             this.txtCost.Text = string.Format("{0:C}", cost);
@@ -378,7 +378,7 @@ namespace Client.Views.Connections.AssetSettings
                 return;
             }
 
-            cost = Math.Floor(cost * 100) / 100;
+            cost = (double)(Math.Floor((decimal)cost * 100) / 100);
             this.txtCost.TextInserted -= this.OnCostTextInserted;
             this.txtCost.Text = string.Format("{0:C}", cost);
             this.txtCost.TextInserted += this.OnCostTextInserted;
