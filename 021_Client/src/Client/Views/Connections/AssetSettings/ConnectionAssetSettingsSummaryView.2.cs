@@ -239,18 +239,24 @@ public class ConnectionAssetSettingsSummaryView : BaseConnectionSettingsView
         storeAssetType.AppendValues(null, UIResources.lblOther, false);
         LoadAssetSection(AssetType.Other);
 
-        // Picks the first General entry as the starting selection; the saved AssetSubType is not
-        // used to choose the row here.
+        // Picks the row matching the saved AssetSubType; when none matches, the first General
+        // entry stays as the starting selection.
         storeAssetType.Foreach((model, _, iter) =>
         {
             if (model.GetValue(iter, ASSETTYPE_MODEL_VALUE_COLUMN) is not AssetTypeEntity assetType)
                 return false;
             
-            if(assetType.AssetType != AssetType.General)
+            if (Equals(assetType.AssetSubType, Connection.MetaInformation.AssetSubType))
+            {
+                cbAssetType.SetActiveIter(iter);
+                return true;
+            }
+            
+            if(assetType.AssetType != AssetType.General || cbAssetType.Active >= 0)
                 return false;
             
             cbAssetType.SetActiveIter(iter);
-            return true;
+            return false;
         });
 
         WidgetUtils.PopulateLocalized<HardwareStatus>(cbAssetStatus,
@@ -320,7 +326,7 @@ public class ConnectionAssetSettingsSummaryView : BaseConnectionSettingsView
         };
 
         // In view mode the dialog is shown for reading only, and its result is never applied.
-        if (IsViewMode || contactLinkHistoryWindow.Run() != (int)ResponseType.Ok)
+        if (contactLinkHistoryWindow.Run() != (int)ResponseType.Ok || IsViewMode)
             return;
 
         // Cleared and refilled so that edits made in the window, such as removed entries, replace
