@@ -282,13 +282,14 @@ namespace Client.Views.Connections.AssetSettings
 			storeAssetType.AppendValues(null, UIResources.lblOther, false);
 			LoadAssetSection(AssetType.Other);
 
-			// Activates the first General entity. Header rows have no entity and are skipped.
+			// Activates the entity matching the stored subtype, otherwise the first General entity.
+			// Header rows have no entity and are skipped.
 			storeAssetType.Foreach( (model, _, iter) => {
 				AssetTypeEntity entity = model.GetValue(iter, ASSETTYPE_MODEL_VALUE_COLUMN) as AssetTypeEntity;
 				if (entity == null) return false;
-				if (entity.AssetType != AssetType.General) return false;
-				cbAssetType.SetActiveIter(iter);
-				return true;
+				if (entity.AssetSubType == Connection.MetaInformation.AssetSubType) { cbAssetType.SetActiveIter(iter); return true; }
+				if (entity.AssetType == AssetType.General && cbAssetType.Active < 0) cbAssetType.SetActiveIter(iter);
+				return false;
 			});
 
 			cbAssetStatus.PopulateLocalized<HardwareStatus>(assetStatus => assetStatus == Connection.MetaInformation.HardwareStatus);
@@ -350,9 +351,9 @@ namespace Client.Views.Connections.AssetSettings
 		{
 			using (var window = new ContactLinkHistoryWindow(Connection, this.contactLinkHistoryList.ToArray()) { IsViewMode = this.IsViewMode })
 			{
-				// In view mode the history window is never run. The list is replaced wholesale
+				// In view mode the history window is shown read-only. The list is replaced wholesale
 				// only on OK.
-				if (!this.IsViewMode && window.Run() == (int)ResponseType.Ok)
+				if (window.Run() == (int)ResponseType.Ok && !this.IsViewMode)
 				{
 					this.contactLinkHistoryList.Clear();
 					this.contactLinkHistoryList.AddRange(window.ContactLinkHistoryList);
