@@ -44,7 +44,7 @@ public abstract class BaseGeneralSettingsView : BaseConnectionSettingsView, IOpt
             bkn.Text = isTemplateOrDefaultMode ? UIResources.lblTemplateName : UIResources.lblName;
             // In template or default-settings mode, falls back to the entry name when no template
             // name is set yet.
-            bkm.Text = isTemplateOrDefaultMode ? connection.TemplateName ?? connection.Name : connection.Name;
+            bkm.Text = isTemplateOrDefaultMode ? (string.IsNullOrEmpty(connection.TemplateName) ? connection.Name : connection.TemplateName) : connection.Name;
             
             if (isTemplateOrDefaultMode)
                 bkn.StyleContext.AddClass("greenLabel");
