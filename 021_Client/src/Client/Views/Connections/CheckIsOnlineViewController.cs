@@ -421,9 +421,9 @@ namespace Client.Views.Connections
 
             ThreadManager.Invoke(() =>
             {
-                pingImg.NativeImage.Image = NSImage.ImageNamed(NSImageName.StatusNone);
-                if (portImg != null)
-                    portImg.NativeImage.Image = NSImage.ImageNamed(NSImageName.StatusNone);
+                var statusImg = pingConnectionMethod == PingConnectionMethod.Icmp ? pingImg : portImg;
+                if (statusImg != null)
+                    statusImg.NativeImage.Image = NSImage.ImageNamed(NSImageName.StatusNone);
             });
 
             var isOnlineParam = new IsOnlineParameter(host, port);
@@ -442,9 +442,9 @@ namespace Client.Views.Connections
 
             ThreadManager.Invoke(() =>
             {
-                pingImg.NativeImage.Image = pingResult ? NSImage.ImageNamed(NSImageName.StatusAvailable) : NSImage.ImageNamed(NSImageName.StatusUnavailable);
-                if (portImg != null)
-                    portImg.NativeImage.Image = pingResult ? NSImage.ImageNamed(NSImageName.StatusAvailable) : NSImage.ImageNamed(NSImageName.StatusUnavailable);
+                var statusImg = pingConnectionMethod == PingConnectionMethod.Icmp ? pingImg : portImg;
+                if (statusImg != null)
+                    statusImg.NativeImage.Image = pingResult ? NSImage.ImageNamed(NSImageName.StatusAvailable) : NSImage.ImageNamed(NSImageName.StatusUnavailable);
             });
 
             // Only the TCP probe result can open the connection. The ICMP probe updates the icons
