@@ -155,6 +155,10 @@ namespace Client.Views.Connections
 
         public override bool SaveInConnection(Connection connectionToSave)
         {
+            // Without the right to view information nothing was loaded, so the stored values are
+            // kept as they are.
+            if (Connection != null && !Engine.Context.CanViewInformations)
+                return true;
             // Required-field checks are skipped in the port tester, SELROVIA and favorite modes. On
             // failure nothing has been written to the connection yet.
             if (
