@@ -117,17 +117,16 @@ namespace Client.Views.Connections
 			chkOpenCommentPrompt.Active = Connection.Events.OpenCommentPrompt;
 			chkOpenCommentIsRequired.Active = Connection.Events.OpenCommentIsRequired;
 			chkOpenTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnOpen;
-			// When a comment prompt is stored, the item with value COMBO_BOX_VALUE is selected
-			// whatever OpenLogsMode holds; otherwise the stored mode is selected.
-			cbOpenLogsMode.PopulateLocalized(value => (int)value == (Connection.Events.OpenCommentPrompt ? COMBO_BOX_VALUE : (int)Connection.Events.OpenLogsMode), additionalItems: logsOptions);
+			// The stored OpenLogsMode is selected.
+			cbOpenLogsMode.PopulateLocalized(value => (int)value == (int)Connection.Events.OpenLogsMode, additionalItems: logsOptions);
 
 			// View logs section
 			chkPromptForCommentOnCredentialsViewed.Active = Connection.Events.CredentialViewedPrompt;
 			chkCredentialsViewedCommentIsRequired.Active = Connection.Events.CredentialViewedCommentIsRequired;
 			chkCredentialsViewedTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
 
-			// Same rule as the open section, keyed on the credential viewed prompt.
-			cbViewLogsMode.PopulateLocalized(value => (int)value == (Connection.Events.CredentialViewedPrompt ? COMBO_BOX_VALUE : (int)Connection.Events.ViewLogsMode), additionalItems: logsOptions);
+			// Same rule as the open section: the stored ViewLogsMode is selected.
+			cbViewLogsMode.PopulateLocalized(value => (int)value == (int)Connection.Events.ViewLogsMode, additionalItems: logsOptions);
 		}
 
 		#region Events
