@@ -189,6 +189,7 @@ namespace Client.Views.Connections
             this.imgButton.Pixbuf = (Gdk.Pixbuf)image;
             this.ImageBytes = ImageManager.GetImageBytes(image);
             this.ImageName = string.Empty;
+            this.ImageID = string.Empty;
 
             return true;
         }
@@ -227,6 +228,7 @@ namespace Client.Views.Connections
             this.imgButton.Pixbuf = new Gdk.Pixbuf(image);
             this.ImageBytes = image;
             this.ImageName = string.Empty;
+            this.ImageID = string.Empty;
         }
 
         public void ClearImage()
