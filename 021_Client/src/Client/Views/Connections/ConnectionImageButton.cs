@@ -192,6 +192,7 @@ namespace Client.Views.Connections
 			imgButton.Pixbuf = (Pixbuf)image;
 			ImageBytes = ImageManager.GetImageBytes(image);
 			ImageName = string.Empty;
+			ImageID = string.Empty;
 			return true;
 		}
 
@@ -230,6 +231,7 @@ namespace Client.Views.Connections
 			this.imgButton.Pixbuf = new Pixbuf(image);
 			this.ImageBytes = image;
 			this.ImageName = string.Empty;
+			this.ImageID = string.Empty;
 		}
 
 		public void ClearImage()
