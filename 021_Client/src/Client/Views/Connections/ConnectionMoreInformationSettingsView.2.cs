@@ -224,10 +224,10 @@ namespace Client.Views.Connections
             // writes the buffer text back unchanged, without the reverse step.
             this.txtHosts.Buffer.Text = this.Connection.AlternateHosts.ReplaceXmlLine();
             
-            // When a template adds a duration, the expiry is recalculated from the current moment
-            // when an existing entry is edited, and the stored expiration is ignored. New,
-            // new-from-template and duplicate entries use the stored value instead.
-            if (this.Connection.Template.ExpirationMode == TemplateExpirationMode.AddDuration && this.ConnectionEditMode is not (ConnectionEditMode.New or ConnectionEditMode.NewFromTemplate or ConnectionEditMode.Duplicate))
+            // When a template adds a duration, the expiry is calculated from the current moment
+            // for new, new-from-template and duplicate entries. Existing entries that are edited
+            // use the stored value instead.
+            if (this.Connection.Template.ExpirationMode == TemplateExpirationMode.AddDuration && this.ConnectionEditMode is ConnectionEditMode.New or ConnectionEditMode.NewFromTemplate or ConnectionEditMode.Duplicate)
             {
                 this.chkExpire.Active = true;
                 // Months are added before days. For example, with 1 month and 3 days on 31
@@ -271,6 +271,11 @@ namespace Client.Views.Connections
             // Sync and playlist entries are excluded even if they also count as session or VPN
             // types.
             bool showAlternateHosts = ((isSession || isVPNType) && !(isSyncType || isPlaylistType));
+
+            foreach (Widget widget in new Widget[] {this.radNone, this.radPromptForSelection, this.radAutoDetectPing, this.radAutoDetectPortScan, this.radManual, this.gridHosts, this.chkOpenVpnBefore})
+            {
+                widget.Visible = showAlternateHosts;
+            }
 
             bool showOtherTab = (isSession || isDataEntry || isCredential || isDocumentEntry || isVPNType || isSessionScriptToolType) && !(isSyncType || isPlaylistType);
 
