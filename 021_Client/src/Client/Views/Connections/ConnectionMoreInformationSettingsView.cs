@@ -120,9 +120,12 @@ namespace Client.Views.Connections
             // An unchecked box always saves null, whatever date the calendar shows.
             connectionToSave.MetaInformation.Expiration = chkExpire.Active ? calExpire.Date : (DateTime?)null;
 
-            connectionToSave.Document.AllowExport = chkAllowExport.Active;
-            
-            connectionToSave.Document.Password = txtPassword.Password;
+            if (Connection.ConnectionType == ConnectionType.Document)
+            {
+                connectionToSave.Document.AllowExport = chkAllowExport.Active;
+
+                connectionToSave.Document.Password = txtPassword.Password;
+            }
 
             // Other entry types keep their stored value, because the checkbox is loaded and saved
             // only for session script tools.
@@ -221,7 +224,7 @@ namespace Client.Views.Connections
                 calExpire.Date = Connection.MetaInformation.Expiration ?? DateTime.Now.AddYears(1);
             }
 
-            if (Connection.ConnectionType == ConnectionType.WebDocument)
+            if (Connection.ConnectionType == ConnectionType.Document)
             {
                 this.chkAllowExport.Active = Connection.Document.AllowExport;
                 txtPassword.Password = Connection.Document.Password;
