@@ -356,7 +356,7 @@ namespace Client.Views.Connections
             var sourceMode = CurrentSourceMode;
             var combineMode = CurrentCombineMode;
 
-            lblSourceInherited.Visible = sourceMode == CredentialSourceMode.UserConnectionProperties;
+            lblSourceInherited.Visible = sourceMode == CredentialSourceMode.Inherited;
             // The inherited-usage hint is shown only while the combine-mode label is visible and
             // Inherited is chosen.
             lblUsageInherited.Visible = lblCombineMode.Visible && combineMode == OTPCombineMode.Inherited;
