@@ -455,12 +455,13 @@ namespace Client.Views.Connections
 
                     // Default and List both resolve to a stored configuration, but only when a
                     // default template is set in the data source. The lookup uses the ID that
-                    // CurrentPasswordComplexity already replaced, and it may return null.
+                    // CurrentPasswordComplexity already replaced, or the data source's default
+                    // template ID when no configuration is selected, and it may return null.
                     if (PasswordComplexityManager.IsPasswordComplexityDefault(passwordComplexity.ID) || PasswordComplexityManager.IsPasswordComplexityList(passwordComplexity.ID))
                     {
                         if (!string.IsNullOrEmpty(ConnectionManager.DataSourceSettings.DefaultPasswordTemplate))
                         {
-                            passwordTemplate = ConnectionManager.DataSourceSettings.PasswordConfigurationTemplates.FirstOrDefault(x => x.ID == passwordComplexity.ID);
+                            passwordTemplate = ConnectionManager.DataSourceSettings.PasswordConfigurationTemplates.FirstOrDefault(x => x.ID == (PasswordComplexityManager.IsPasswordComplexityDefault(passwordComplexity.ID) ? ConnectionManager.DataSourceSettings.DefaultPasswordTemplate : passwordComplexity.ID));
                             inheritedResolved = true;
                             break;
                         }
@@ -521,7 +522,7 @@ namespace Client.Views.Connections
             // final check, and a failure goes to the prompt. When some types failed, the prompt
             // names them.
             return ComplexityValidation(clonedConnection, password, passwordComplexity, inheritedResolved, passwordTemplate) ||
-                   Prompt(passwordComplexity, clonedConnection, connectionNamesList.ToArray(), inheritedResolved, passwordTemplate);
+                   Prompt(passwordComplexity, clonedConnection, password, connectionNamesList.ToArray(), inheritedResolved, passwordTemplate);
         }
 
         private bool ValidatePwned(Connection clonedConnection, string password)
@@ -809,7 +810,7 @@ namespace Client.Views.Connections
             }
         }
 
-        private bool Prompt(PasswordComplexity passwordComplexity, Connection clonedConnection, string[] connectionNamesToValidate, bool inheritedResolved, PasswordConfiguration passwordTemplate)
+        private bool Prompt(PasswordComplexity passwordComplexity, Connection clonedConnection, string password, string[] connectionNamesToValidate, bool inheritedResolved, PasswordConfiguration passwordTemplate)
         {
             var connectionNamesStringToValidate = string.Empty;
             foreach (var item in connectionNamesToValidate)
@@ -823,9 +824,8 @@ namespace Client.Views.Connections
 
             var passwordUsage = PasswordComplexityManager.ResolveInheritedValidation(clonedConnection, CurrentUsage);
 
-            // The details are built from the clone's host password, not from the resolved
-            // credential password that was checked.
-            var warningMessage = inheritedResolved ? PasswordValidationManager.GetWarningDetails(clonedConnection.HostPassword, passwordTemplate) : PasswordValidationManager.GetWarningDetails(clonedConnection.HostPassword, passwordComplexity);
+            // The details are built from the password that was checked.
+            var warningMessage = inheritedResolved ? PasswordValidationManager.GetWarningDetails(password, passwordTemplate) : PasswordValidationManager.GetWarningDetails(password, passwordComplexity);
 
             switch (passwordUsage)
             {
@@ -980,7 +980,7 @@ namespace Client.Views.Connections
                 // The List entry offers the template picker and starts on the first configuration.
                 default:
                     this.cbTemplateList.Visible = true;
-                    var list = ConnectionManager.DataSourceSettings.PasswordConfigurationTemplates.FirstOrDefault();
+                    var list = ConnectionManager.DataSourceSettings.PasswordConfigurationTemplates.FirstOrDefault(pc => pc.Mode is PasswordGeneratorMode.Default or PasswordGeneratorMode.Custom);
                     CurrentTemplateList = list;
                     LoadTemplateInControl(list);
                     break;
