@@ -164,8 +164,8 @@ namespace Client.Views.Connections
             newPermissions.Users = RemoveDuplicatedUserPermissions(newUsersPermissions);
             newPermissions.Groups = RemoveDuplicatedGroupPermissions(newGroupsPermissions);
 
-            // The view's own Connection is replaced, not the connectionToSave argument.
-            Connection.Hub.HubEntryPermissions = newPermissions;
+            // The permissions of the connectionToSave argument are replaced.
+            connectionToSave.Hub.HubEntryPermissions = newPermissions;
             return true;
         }
     }
