@@ -630,11 +630,14 @@ namespace Client.Views.Connections
 
             if (UIManager.ShowYesNoQuestionMessage(MsgResources.AreYouSureYouWantToRemoveTheSelectedAuthorizers))
             {
-                // Removing rows inside SelectedForeach changes the store while it is being walked.
-                this.tvCurrentAuthorizers.Selection.SelectedForeach((model, path, iter) =>
+                // Rows are removed from last to first so that the remaining selected paths stay valid.
+                foreach (var path in this.tvCurrentAuthorizers.Selection.GetSelectedRows().Reverse())
                 {
-                    this.storeCurrentAuthorizers.Remove(ref iter);
-                });
+                    if (this.storeCurrentAuthorizers.GetIter(out TreeIter iter, path))
+                    {
+                        this.storeCurrentAuthorizers.Remove(ref iter);
+                    }
+                }
             }
         }
 
