@@ -569,7 +569,13 @@ public partial class ConnectionSecuritySettingsView : BaseConnectionSettingsView
         if (UIManager.ShowYesNoQuestionMessage(MsgResources.AreYouSureYouWantToRemoveTheSelectedAuthorizers))
         {
             // Removal happens only after the user confirms, and it removes every selected row.
-            tvCurrentAuthorizers.Selection.SelectedForeach((model, path, iter) => storeCurrentAuthorizers.Remove(ref iter));
+            foreach (var path in tvCurrentAuthorizers.Selection.GetSelectedRows().Reverse())
+            {
+                if (storeCurrentAuthorizers.GetIter(out var iter, path))
+                {
+                    storeCurrentAuthorizers.Remove(ref iter);
+                }
+            }
         }
     }
 
