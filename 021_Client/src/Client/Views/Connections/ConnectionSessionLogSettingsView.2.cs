@@ -89,53 +89,53 @@ namespace Client.Views.Connections
         {
 	        connectionToSave.Events.WarnIfAlreadyOpened = chkWarnIfAlreadyOpened.Active;
 
-	        Connection.Events.OpenLogsMode = CurrentOpenLogsMode;
+	        connectionToSave.Events.OpenLogsMode = CurrentOpenLogsMode;
 	        // In Inherit mode all three open flags are reset to false, so the checkbox states are
 	        // not kept for an inherited entry.
-	        if (Connection.Events.OpenLogsMode == LogsMode.Inherit)
+	        if (connectionToSave.Events.OpenLogsMode == LogsMode.Inherit)
 	        {
-		        Connection.Events.OpenCommentPrompt = false;
-		        Connection.Events.OpenCommentIsRequired = false;
-		        Connection.Events.TicketNumberIsRequiredOnOpen = false;
+		        connectionToSave.Events.OpenCommentPrompt = false;
+		        connectionToSave.Events.OpenCommentIsRequired = false;
+		        connectionToSave.Events.TicketNumberIsRequiredOnOpen = false;
 	        }
 	        else
 	        {
-		        Connection.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
+		        connectionToSave.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
 		        // A required flag is saved only if its checkbox is both checked and sensitive. A
 		        // checked box that is currently disabled saves false.
-		        Connection.Events.OpenCommentIsRequired = chkOpenCommentIsRequired.Active && chkOpenCommentIsRequired.Sensitive;
-		        Connection.Events.TicketNumberIsRequiredOnOpen = chkOpenTicketNumberIsRequired.Active && chkOpenTicketNumberIsRequired.Sensitive;
+		        connectionToSave.Events.OpenCommentIsRequired = chkOpenCommentIsRequired.Active && chkOpenCommentIsRequired.Sensitive;
+		        connectionToSave.Events.TicketNumberIsRequiredOnOpen = chkOpenTicketNumberIsRequired.Active && chkOpenTicketNumberIsRequired.Sensitive;
 	        }
 
-	        Connection.Events.CloseLogsMode = CurrentCloseLogsMode;
-	        if (Connection.Events.CloseLogsMode == LogsMode.Inherit)
+	        connectionToSave.Events.CloseLogsMode = CurrentCloseLogsMode;
+	        if (connectionToSave.Events.CloseLogsMode == LogsMode.Inherit)
 	        {
-		        Connection.Events.CloseCommentPrompt = false;
-		        Connection.Events.CloseCommentIsRequired = false;
-		        Connection.Events.TicketNumberIsRequiredOnClose = false;
+		        connectionToSave.Events.CloseCommentPrompt = false;
+		        connectionToSave.Events.CloseCommentIsRequired = false;
+		        connectionToSave.Events.TicketNumberIsRequiredOnClose = false;
 	        }
 	        else
 	        {
-		        Connection.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
-		        Connection.Events.CloseCommentIsRequired = chkCloseCommentIsRequired.Active && chkCloseCommentIsRequired.Sensitive;
-		        Connection.Events.TicketNumberIsRequiredOnClose = chkCloseTicketNumberIsRequired.Active && chkCloseTicketNumberIsRequired.Sensitive;
+		        connectionToSave.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
+		        connectionToSave.Events.CloseCommentIsRequired = chkCloseCommentIsRequired.Active && chkCloseCommentIsRequired.Sensitive;
+		        connectionToSave.Events.TicketNumberIsRequiredOnClose = chkCloseTicketNumberIsRequired.Active && chkCloseTicketNumberIsRequired.Sensitive;
 	        }
 
-	        Connection.Events.ViewLogsMode = CurrentViewLogsMode;
-	        if (Connection.Events.ViewLogsMode == LogsMode.Inherit)
+	        connectionToSave.Events.ViewLogsMode = CurrentViewLogsMode;
+	        if (connectionToSave.Events.ViewLogsMode == LogsMode.Inherit)
 	        {
-		        Connection.Events.CredentialViewedPrompt = false;
-		        Connection.Events.CredentialViewedCommentIsRequired = false;
-		        Connection.Events.TicketNumberIsRequiredOnCredentialViewed = false;
+		        connectionToSave.Events.CredentialViewedPrompt = false;
+		        connectionToSave.Events.CredentialViewedCommentIsRequired = false;
+		        connectionToSave.Events.TicketNumberIsRequiredOnCredentialViewed = false;
 	        }
 	        else
 	        {
-		        Connection.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
+		        connectionToSave.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
 		        // Unlike open and close, these required flags depend on the prompt checkbox being
 		        // checked, not on their own sensitivity. Unchecking the prompt saves both as
 		        // false.
-		        Connection.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
-		        Connection.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+		        connectionToSave.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+		        connectionToSave.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
 	        }
 
 	        // Always reports success, since no input here is rejected.
