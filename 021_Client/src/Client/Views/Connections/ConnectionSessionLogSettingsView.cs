@@ -100,57 +100,57 @@ namespace Client.Views.Connections
         {
             connectionToSave.Events.WarnIfAlreadyOpened = chkWarnIfAlreadyOpened.Active;
 
-            Connection.Events.OpenLogsMode = CurrentOpenLogsMode;
+            connectionToSave.Events.OpenLogsMode = CurrentOpenLogsMode;
 
             // Inherited clears all three prompt flags so no local requirement lingers under an
             // inherited mode. LoadSettings relies on this: a true prompt flag would show the combo
             // as Always.
-            if (Connection.Events.OpenLogsMode == LogsMode.Inherited)
+            if (connectionToSave.Events.OpenLogsMode == LogsMode.Inherited)
             {
-                Connection.Events.OpenCommentPrompt = false;
-                Connection.Events.OpenCommentIsRequired = false;
-                Connection.Events.TicketNumberIsRequiredOnOpen = false;
+                connectionToSave.Events.OpenCommentPrompt = false;
+                connectionToSave.Events.OpenCommentIsRequired = false;
+                connectionToSave.Events.TicketNumberIsRequiredOnOpen = false;
             }
             else
             {
-                Connection.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
+                connectionToSave.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
                 // A box that is checked but insensitive is saved as false, so a requirement greyed
                 // out in the UI never reaches the connection.
-                Connection.Events.OpenCommentIsRequired = (chkOpenCommentIsRequired.Active) && chkOpenCommentIsRequired.Sensitive;
-                Connection.Events.TicketNumberIsRequiredOnOpen = (chkOpenTicketNumberIsRequired.Active) && chkOpenTicketNumberIsRequired.Sensitive;
+                connectionToSave.Events.OpenCommentIsRequired = (chkOpenCommentIsRequired.Active) && chkOpenCommentIsRequired.Sensitive;
+                connectionToSave.Events.TicketNumberIsRequiredOnOpen = (chkOpenTicketNumberIsRequired.Active) && chkOpenTicketNumberIsRequired.Sensitive;
             }
 
-            Connection.Events.CloseLogsMode = CurrentCloseLogsMode;
+            connectionToSave.Events.CloseLogsMode = CurrentCloseLogsMode;
 
-            if (Connection.Events.CloseLogsMode == LogsMode.Inherited)
+            if (connectionToSave.Events.CloseLogsMode == LogsMode.Inherited)
             {
-                Connection.Events.CloseCommentPrompt = false;
-                Connection.Events.CloseCommentIsRequired = false;
-                Connection.Events.TicketNumberIsRequiredOnClose = false;
-            }
-            else
-            {
-                Connection.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
-                Connection.Events.CloseCommentIsRequired = (chkCloseCommentIsRequired.Active) && chkCloseCommentIsRequired.Sensitive;
-                Connection.Events.TicketNumberIsRequiredOnClose = (chkCloseTicketNumberIsRequired.Active) && chkCloseTicketNumberIsRequired.Sensitive;
-            }
-
-            Connection.Events.ViewLogsMode = CurrentViewLogsMode;
-
-            if (Connection.Events.ViewLogsMode == LogsMode.Inherited)
-            {
-                Connection.Events.CredentialViewedPrompt = false;
-                Connection.Events.CredentialViewedCommentIsRequired = false;
-                Connection.Events.TicketNumberIsRequiredOnCredentialViewed = false;
+                connectionToSave.Events.CloseCommentPrompt = false;
+                connectionToSave.Events.CloseCommentIsRequired = false;
+                connectionToSave.Events.TicketNumberIsRequiredOnClose = false;
             }
             else
             {
-                Connection.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
+                connectionToSave.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
+                connectionToSave.Events.CloseCommentIsRequired = (chkCloseCommentIsRequired.Active) && chkCloseCommentIsRequired.Sensitive;
+                connectionToSave.Events.TicketNumberIsRequiredOnClose = (chkCloseTicketNumberIsRequired.Active) && chkCloseTicketNumberIsRequired.Sensitive;
+            }
+
+            connectionToSave.Events.ViewLogsMode = CurrentViewLogsMode;
+
+            if (connectionToSave.Events.ViewLogsMode == LogsMode.Inherited)
+            {
+                connectionToSave.Events.CredentialViewedPrompt = false;
+                connectionToSave.Events.CredentialViewedCommentIsRequired = false;
+                connectionToSave.Events.TicketNumberIsRequiredOnCredentialViewed = false;
+            }
+            else
+            {
+                connectionToSave.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
                 // Unlike open and close, these two depend on the prompt box being checked, not on
                 // sensitivity. Without the prompt, neither the comment nor the ticket number is
                 // stored as required.
-                Connection.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
-                Connection.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+                connectionToSave.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+                connectionToSave.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
             }
 
             return true;
