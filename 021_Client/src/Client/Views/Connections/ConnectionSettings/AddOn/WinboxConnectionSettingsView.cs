@@ -45,7 +45,7 @@ namespace Client.Views.Connections.ConnectionSettings.AddOn
         {
             // This check comes before any field is written, so a rejected save leaves
             // connectionToSave unchanged.
-            if (string.IsNullOrEmpty(txtHostName.Text)) {
+            if (!UseHostRepository && string.IsNullOrEmpty(txtHostName.Text)) {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheHostIsRequired, txtHostName);
                 return false;
             }
