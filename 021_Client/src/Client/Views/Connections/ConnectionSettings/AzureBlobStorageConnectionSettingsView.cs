@@ -116,7 +116,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 return false;
             }
 
-            if (string.IsNullOrEmpty(txtAccountKey.Password) && ConnectionEditMode == ConnectionEditMode.Create && !UseCredentialRepository)
+            if (string.IsNullOrEmpty(txtAccountKey.Password) && ConnectionEditMode == ConnectionEditMode.Create && !UseCredentialRepository && !ConnectionManager.DataSourceSettings.DisableSharedPassword)
             {
                 UIManager.ShowValidationErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheAccountSharedKeyIsRequired, txtAccountKey);
                 return false;
