@@ -109,8 +109,8 @@ namespace Client.Views.Connections.ConnectionSettings
             this.cbParamType5.Changed += (_, _) => { ChangeParamType(this.cbParamType5, this.txtDefaultValueParam5, this.butViewParameter5, this.butGenerateSensitiveParameter5); };
 
             this.butGenerateSensitiveParameter1.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam1); };
-            this.butGenerateSensitiveParameter2.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam3); };
-            this.butGenerateSensitiveParameter3.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam2); };
+            this.butGenerateSensitiveParameter2.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam2); };
+            this.butGenerateSensitiveParameter3.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam3); };
             this.butGenerateSensitiveParameter4.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam4); };
             this.butGenerateSensitiveParameter5.Clicked += (_, _) => { GenerateParameterValue(this.txtDefaultValueParam5); };
 
@@ -193,14 +193,14 @@ namespace Client.Views.Connections.ConnectionSettings
             }
 
             connectionToSave.Cmd.Parameter2Label = this.txtCustomParamTitle2.Text;
-            connectionToSave.Cmd.Parameter2DefaultValue = this.txtDefaultValueParam3.Password;
+            connectionToSave.Cmd.Parameter2DefaultValue = this.txtDefaultValueParam2.Password;
             if (this.cbParamType2.GetActiveIter(out iter))
             {
                 connectionToSave.Cmd.Parameter2DataType = (CmdParamDataType)this.storeParamType2.GetValue(iter, COMBOBOX_COLUMN_VALUE);
             }
 
             connectionToSave.Cmd.Parameter3Label = this.txtCustomParamTitle3.Text;
-            connectionToSave.Cmd.Parameter3DefaultValue = this.txtDefaultValueParam2.Password;
+            connectionToSave.Cmd.Parameter3DefaultValue = this.txtDefaultValueParam3.Password;
             if (this.cbParamType3.GetActiveIter(out iter))
             {
                 connectionToSave.Cmd.Parameter3DataType = (CmdParamDataType)this.storeParamType3.GetValue(iter, COMBOBOX_COLUMN_VALUE);
@@ -253,11 +253,11 @@ namespace Client.Views.Connections.ConnectionSettings
 
             this.txtCustomParamTitle2.Text = this.Connection.Cmd.Parameter2Label;
             WidgetUtils.PopulateLocalized<CmdParamDataType>(cbParamType2, dataType => dataType == this.Connection.Cmd.Parameter2DataType, forceSecureFields);
-            this.txtDefaultValueParam3.Password = this.Connection.Cmd.Parameter2DefaultValue;
+            this.txtDefaultValueParam2.Password = this.Connection.Cmd.Parameter2DefaultValue;
 
             this.txtCustomParamTitle3.Text = this.Connection.Cmd.Parameter3Label;
             WidgetUtils.PopulateLocalized<CmdParamDataType>(cbParamType3, dataType => dataType == this.Connection.Cmd.Parameter3DataType, forceSecureFields);
-            this.txtDefaultValueParam2.Password = this.Connection.Cmd.Parameter3DefaultValue;
+            this.txtDefaultValueParam3.Password = this.Connection.Cmd.Parameter3DefaultValue;
 
             this.txtCustomParamTitle4.Text = this.Connection.Cmd.Parameter4Label;
             WidgetUtils.PopulateLocalized<CmdParamDataType>(cbParamType4, dataType => dataType == this.Connection.Cmd.Parameter4DataType, forceSecureFields);
