@@ -134,14 +134,14 @@ namespace Client.Views.Connections.ConnectionSettings
 
 				var connectionSelected = false;
 
-				// A saved host path means the entry was linked before; the first pass matches on
-				// the stored HostConnectionID of each listed host, and only if that fails does the
-				// second pass compare IDs with the given value.
-				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath))
+				// A saved host path means the entry was linked before; when the value is the entry's own
+				// saved host, the first pass matches on the full name of each listed host, and only if
+				// that fails does the second pass compare IDs with the given value.
+				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath) && string.Equals(value, this.Connection.HostConnectionID, StringComparison.OrdinalIgnoreCase))
 				{
 					this.cbHostSession.Model.Foreach((model, path, iter) =>
 					                                 {
-						                                 if ((this.cbHostSession.Model.GetValue(iter, 1) as Connection)?.HostConnectionID == this.Connection.HostConnectionID)
+						                                 if ((this.cbHostSession.Model.GetValue(iter, 1) as Connection)?.GetNameFull() == this.Connection.HostConnectionSavedPath)
 						                                 {
 							                                 this.cbHostSession.SetActiveIter(iter);
 
@@ -327,8 +327,8 @@ namespace Client.Views.Connections.ConnectionSettings
 				return false;
 			}
 
-			// The check uses the group the entry had when loaded, not the newly chosen one.
-			if (!this.CanSaveInGroup(this.Connection.Group, this.IsNewButNotDuplicate))
+			// The check uses the newly chosen group.
+			if (!this.CanSaveInGroup(this.CurrentGroup, this.IsNewButNotDuplicate))
 			{
 				return false;
 			}
@@ -674,7 +674,6 @@ namespace Client.Views.Connections.ConnectionSettings
 
 		private void OnBrowseFolder(object sender, EventArgs args)
 		{
-			var browser = new SelectGroupWindow();
 			var availableGroups = EngineCurrencyManager.CurrentUIEngine.Connections;
 
 			if (!this.cbFolderList.GetActiveIter(out TreeIter activeIter))
@@ -683,6 +682,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			}
 
 			var group = this.folderStore.GetValue(activeIter, 0) as string;
+			var browser = new SelectGroupWindow();
 
 			browser.LoadConnectionList(group, ConnectionManager.DataSourceSettings.AllowVirtualGroups ? availableGroups : availableGroups.GetAvailableGroups(this.Connection, this.Engine), true, false);
 
@@ -930,7 +930,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			var text = UIResources.butCredentialDynamicValue;
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && isDynamicAware)
 			{
-				text                                       = this.CredentialDynamicDescription;
+				text                                       = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 
