@@ -108,14 +108,14 @@ namespace Client.Views.Connections.ConnectionSettings
 
                 var connectionSelected = false;
 
-                // When a saved host path exists, the first pass matches rows on this entry's own
-                // HostConnectionID rather than on the value passed in. Returning true from Foreach
+                // When a saved host path exists and the value is the entry's own saved host, the first
+                // pass matches each row's full name against that path. Returning true from Foreach
                 // stops at the first match.
-                if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath))
+                if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath) && string.Equals(value, this.Connection.HostConnectionID, StringComparison.OrdinalIgnoreCase))
                 {
                     cbHostSession.Model.Foreach((model, path, iter) =>
                     {
-                        if ((cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection)?.HostConnectionID != this.Connection.HostConnectionID)
+                        if ((cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection)?.GetNameFull() != this.Connection.HostConnectionSavedPath)
                         {
                             return false;
                         }
@@ -201,7 +201,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 return false;
             }
 
-            if (!this.CanSaveInGroup(this.Connection.Group))
+            if (!this.CanSaveInGroup(this.CurrentGroup))
             {
                 return false;
             }
