@@ -90,6 +90,7 @@ namespace Client.Views.Connections.ConnectionSettings
         {
             if (disposing)
             {
+                OptionChangeManager.UnregisterDispatcher(this);
                 avaloniaWidget?.Dispose();
             }
             base.Dispose(disposing);
