@@ -249,7 +249,7 @@ namespace Client.Views.Connections.ConnectionSettings
             {
                 case CyberArkDashboardAuthenticationMode.UsernameAndPassword:
                     connectionToSave.CyberArkDashboard.Username = this.txtUsername.Text;
-                    connectionToSave.CyberArkDashboard.Password = this.txtPassword.Password;
+                    connectionToSave.CyberArkDashboard.Password = this.chkAlwaysAskPassword.Active ? string.Empty : this.txtPassword.Password;
                     connectionToSave.CyberArkDashboard.CyberArkAppendRSASecurIDCodeToPassword = this.chkAppendRSASecurIDCodeToPassword.Active;
                     // A missing RSA SecurID selection stores an empty string rather than null;
                     // CanSave has already refused an empty selection when appending the code is
@@ -325,10 +325,9 @@ namespace Client.Views.Connections.ConnectionSettings
                 return false;
             }
 
-            // The value is read and discarded; the credential checks below follow the dashboard
-            // credential combo directly.
-            _ = this.AuthenticationMode;
-
+            // The credential checks below follow the dashboard credential combo directly and are
+            // skipped in SAML mode, where those fields are hidden.
+            if (this.AuthenticationMode != CyberArkAuthenticationMode.SAML)
             switch (this.DashboardCredentialMode)
             {
                 case CyberArkDashboardAuthenticationMode.UsernameAndPassword:
@@ -446,7 +445,7 @@ namespace Client.Views.Connections.ConnectionSettings
             var searchMethod = (CyberArkDomainSearchMethod)this.storeDomainSearchMethod.GetValue(searchIter, COMBOBOX_COLUMN_VALUE);
 
             var panelVisible = this.chkAppendRSASecurIDCodeToPassword.Active;
-            this.cbRSASecurIDSource.Sensitive = this.cbRSASecurIDSharedCredential.Sensitive = this.txtAAMUserVaultSearch.Sensitive = panelVisible;
+            this.cbRSASecurIDSource.Sensitive = this.cbRSASecurIDSharedCredential.Sensitive = this.txtRSASecurIDUserVaultSearch.Sensitive = panelVisible;
 
             // This first RSA SecurID visibility pass is overridden further down once a source row
             // is active, and txtAAMUserVaultSearch visibility is reset a few lines later by the
@@ -568,6 +567,11 @@ namespace Client.Views.Connections.ConnectionSettings
             this.cbDomainField.PopulateLocalized<CyberArkDomainField>(v => v == this.Connection.CyberArkDashboard.CyberArkDomainField);
             this.txtDomainCustomField.Text = this.Connection.CyberArkDashboard.CyberArkDomainCustomField;
 
+            // The AAM user vault source is passed as an extra argument only when
+            // PrivateConnectionManager.IsCurrent; otherwise an empty array is passed.
+            this.cbRSASecurIDSource.PopulateLocalized(v => v == this.Connection.CyberArkDashboard.RsaSecurIdCredentialSource,
+                PrivateConnectionManager.IsCurrent ? [CyberArkRSASecurIDCredentialSource.FromCyberArkAAMUserVault] : Array.Empty<CyberArkRSASecurIDCredentialSource>());
+
             switch (this.Connection.CyberArkDashboard.DashboardAuthenticationMode)
             {
                 case CyberArkDashboardAuthenticationMode.UsernameAndPassword:
@@ -575,10 +579,6 @@ namespace Client.Views.Connections.ConnectionSettings
                     this.txtPassword.Password = this.Connection.CyberArkDashboard.Password;
                     this.chkAlwaysAskPassword.Active = this.Connection.CyberArkDashboard.AlwaysAskPassword;
                     this.chkAppendRSASecurIDCodeToPassword.Active = this.Connection.CyberArkDashboard.CyberArkAppendRSASecurIDCodeToPassword;
-                    // The AAM user vault source is passed as an extra argument only when
-                    // PrivateConnectionManager.IsCurrent; otherwise an empty array is passed.
-                    this.cbRSASecurIDSource.PopulateLocalized(v => v == this.Connection.CyberArkDashboard.RsaSecurIdCredentialSource,
-                        PrivateConnectionManager.IsCurrent ? [CyberArkRSASecurIDCredentialSource.FromCyberArkAAMUserVault] : Array.Empty<CyberArkRSASecurIDCredentialSource>());
                     
                     switch (this.Connection.CyberArkDashboard.RsaSecurIdCredentialSource)
                     {
