@@ -170,6 +170,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
             this.lblAccountStatusDescription.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.butClearValidation.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.butValidateGoogleDrive.Sensitive = !this.chkUseMyAccountSettings.Active;
+            this.txtLocalPath.Sensitive = this.chkShowLocalFiles.Active;
         }
 
         #endregion
