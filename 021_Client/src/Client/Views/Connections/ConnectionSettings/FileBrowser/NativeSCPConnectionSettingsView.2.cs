@@ -162,11 +162,12 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
                 this.SetControlStates();
                 break;
             case "UseHostRepository" when option is HostSourceMode credSource:
-                // For the Repository source, the flag is set without refreshing control states,
-                // unlike the other branch.
+                // For the Repository source, the flag is set directly, then control states are
+                // refreshed as in the other branch.
                 if (credSource == HostSourceMode.Repository)
                 {
                     this.UseHostRepository = true;
+                    this.SetControlStates();
                 }
                 else
                 {
