@@ -183,6 +183,7 @@ public class NativeSCPConnectionSettingsView : BaseConnectionSettingsView, IOpti
                 if (hostSourceMode == HostSourceMode.DataSource)
                 {
                     UseHostRepository = true;
+                    SetControlStates();
                 }
                 else
                 {
