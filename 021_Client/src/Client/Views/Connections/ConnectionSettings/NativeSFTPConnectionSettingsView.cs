@@ -383,10 +383,10 @@ namespace Client.Views.Connections.ConnectionSettings
             SavePrivateKey(this.privateKeySettingsView.PrivateKey, connectionToSave);
 
             connectionToSave.Ftp.CommandReplyLogEnabled = this.chkShowLogs.Active;
-            // The verbose level is saved even when logging is off. This lets the load rule,
-            // chkShowLogs on when VerboseLevel > 0, turn logging back on at the next open. For
-            // example, a level of 2 saved with logs off reloads with logs on.
-            connectionToSave.Ftp.VerboseLevel = Convert.ToInt32(this.numVerbose.Value);
+            // The verbose level is saved only when logging is on. With logging off it is stored
+            // as 0, so the load rule, chkShowLogs on when VerboseLevel > 0, keeps logging off at
+            // the next open.
+            connectionToSave.Ftp.VerboseLevel = this.chkShowLogs.Active ? Convert.ToInt32(this.numVerbose.Value) : 0;
             // Logging to a file needs both boxes checked. The path is blanked otherwise, so
             // turning off logs also drops the file path.
             connectionToSave.Ftp.LogToFile = this.chkShowLogs.Active && this.chkLogToFile.Active;
