@@ -519,7 +519,7 @@ namespace Client.Views.Connections.ConnectionSettings
 				{
 					if (!(model.GetValue(iter, COMBOBOX_COLUMN_VALUE) is Connection credential))
 					{
-						return true;
+						return false;
 					}
 
 					// IDs are compared without regard to case, so a GUID stored in upper or lower
@@ -1036,7 +1036,7 @@ namespace Client.Views.Connections.ConnectionSettings
 					var start = txtMoreCommands.Buffer.GetIterAtLine(i);
 					var end = txtMoreCommands.Buffer.GetIterAtLine(i + 1);
 
-					var str2 = txtMoreCommands.Buffer.GetText(start, end, false).Replace("\n", string.Empty);
+					var str2 = txtMoreCommands.Buffer.GetText(start, end, false).Replace("\r", string.Empty).Replace("\n", string.Empty);
 
 					if (!string.IsNullOrEmpty(str2))
 					{
