@@ -429,7 +429,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
             cbPortalCredentialSession.Model.Foreach((model, path, iter) =>
             {
                 if (!(model.GetValue(iter, COMBOBOX_COLUMN_VALUE) is Connection connection))
-                    return true;
+                    return false;
 
                 // IDs are compared upper-cased, so stored IDs match whatever their letter case.
                 if (connection.ID.ToString().ToUpper() != value.ToUpper())
