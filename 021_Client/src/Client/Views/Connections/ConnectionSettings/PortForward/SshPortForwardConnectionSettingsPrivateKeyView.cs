@@ -160,16 +160,16 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
                     // when the text was read from a file and is reset to empty after a paste or a
                     // clear.
                     connectionToSave.Terminal.PrivateKeyFileName = this.privateKeyFileName;
-                    // The buffer text is saved as it stands. After a load it can still be the
-                    // previously-saved placeholder that LoadSettings puts there.
-                    connectionToSave.Terminal.PrivateKeyData = this.txtVwPrivateKey.Buffer.Text;
+                    // The buffer text is saved, except that the previously-saved placeholder that
+                    // LoadSettings puts there is mapped back to the stored data.
+                    connectionToSave.Terminal.PrivateKeyData = this.txtVwPrivateKey.Buffer.Text == MsgResources.PrivateKeyPreviouslySaved ? this.Connection.Terminal.PrivateKeyData : this.txtVwPrivateKey.Buffer.Text;
                     connectionToSave.Terminal.PrivateKeyPassPhrase = this.ckbAlwaysAskPassphrase.Active ? string.Empty : this.txtPassphrase.Password;
                     break;
 
                 case PrivateKeyType.Vault:
                     // The ID comes from the object in the value column of whichever store is the
                     // combo's model at save time.
-                    connectionToSave.PrivateKeyConnectionID = this.CurrentVaultOrRepository.ID.ToString();
+                    connectionToSave.PrivateKeyConnectionID = this.CurrentVaultOrRepository?.ID.ToString() ?? string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
                     connectionToSave.Terminal.PrivateKeyFileName = string.Empty;
                     connectionToSave.Terminal.PrivateKeyData = string.Empty;
@@ -177,7 +177,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
                     break;
 
                 case PrivateKeyType.Repository:
-                    connectionToSave.PrivateKeyConnectionID = this.CurrentVaultOrRepository.ID.ToString();
+                    connectionToSave.PrivateKeyConnectionID = this.CurrentVaultOrRepository?.ID.ToString() ?? string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
                     connectionToSave.Terminal.PrivateKeyFileName = string.Empty;
                     connectionToSave.Terminal.PrivateKeyData = string.Empty;
@@ -226,6 +226,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
             // saves back, so a reload keeps the link to the key's source file.
             this.txtFile.Text = this.privateKeyFileName = this.Connection.Terminal.PrivateKeyFileName;
             this.txtVwPrivateKey.Buffer.Text = this.Connection.Terminal.PrivateKeyData;
+            this.ckbAlwaysAskPassphrase.Active = this.Connection.Terminal.PrivateKeyPromptForPassPhrase;
 
             // The selector selects the saved type. Types excluded by the engine are left out of
             // the list.
