@@ -246,13 +246,13 @@ namespace Client.Views.Connections.ConnectionSettings
 
         private void OnPortGenerator(object sender, EventArgs args)
         {
-            this.port = UIService.GeneratePort(this.Engine, null, null);
-            if (this.port == -1)
+            int generatedPort = UIService.GeneratePort(this.Engine, null, null);
+            if (generatedPort == -1)
             {
                 return;
             }
 
-            this.btnPort.Label = this.port.ToString();
+            this.Port = generatedPort;
         }
 
         private void OnPortSelector(object sender, EventArgs args)
