@@ -125,6 +125,8 @@ namespace Client.Views.Connections.ConnectionSettings
             connectionToSave.PowerShell.NoExit = chkNoExit.Active;
             connectionToSave.PowerShell.NoLogo = chkNoLogo.Active;
             connectionToSave.PowerShell.HideWindow = chkHideWindow.Active;
+            connectionToSave.PowerShell.ResizeWindow = chkResizeWindow.Active;
+            connectionToSave.PowerShell.RunAsAdministrator = chkRunAsAdministrator.Active;
             connectionToSave.PowerShell.NoProfile = chkNoProfile.Active;
             // An unticked working-directory box saves an empty path, and loading treats an empty
             // path as unticked, so the two stay in step.
