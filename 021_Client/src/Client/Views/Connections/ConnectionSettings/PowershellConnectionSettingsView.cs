@@ -151,6 +151,8 @@ namespace Client.Views.Connections.ConnectionSettings
 			connectionToSave.PowerShell.NoExit = chkNoExit.Active;
 			connectionToSave.PowerShell.NoLogo = chkNoLogo.Active;
 			connectionToSave.PowerShell.HideWindow = chkHideWindow.Active;
+			connectionToSave.PowerShell.ResizeWindow = chkResizeWindow.Active;
+			connectionToSave.PowerShell.RunAsAdministrator = chkRunAsAdministrator.Active;
 			connectionToSave.PowerShell.NoProfile = chkNoProfile.Active;
 			// The directory is kept only while the checkbox is on. On load, the checkbox is ticked
 			// again only when the saved directory is non-empty.
@@ -231,7 +233,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			chkRunAsAdministrator.Active = Connection.PowerShell.RunAsAdministrator;
 
 			lblPasswordAgoValue.Text = Connection.PasswordAgoLabel;
-			lblPasswordAgoValue.Visible = !string.IsNullOrEmpty(txtPassword.Password);
+			lblPasswordAgoValue.Visible = !string.IsNullOrEmpty(Connection.PowerShell.Password);
 			txtArguments.Text = Connection.PowerShell.Arguments;
 			chkNoExit.Active = Connection.PowerShell.NoExit;
 			chkNoLogo.Active = Connection.PowerShell.NoLogo;
