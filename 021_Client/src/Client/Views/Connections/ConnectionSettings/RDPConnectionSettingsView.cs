@@ -240,7 +240,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
                 if (cbKeyboard.GetActiveIter(out iter))
                 {
-                    Connection.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(iter, 1);
+                    connectionToSave.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(iter, 1);
                 }
 
                 if (cbSendInputAsUnicode.GetActiveIter(out iter))
@@ -1037,6 +1037,8 @@ namespace Client.Views.Connections.ConnectionSettings
                 port = selectPortDialog.DefaultPort;
                 btnPort.Label = defaultLabel;
             }
+
+            selectPortDialog.Dispose();
         }
 
         /// <summary>
