@@ -85,6 +85,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // Plain macros are loaded first and TerminalMacros after them, matching the order in
             // which they are saved back.
             connection.Terminal.AfterConnectMacros.ForEach((value) => commandStore.AppendValues(value));
+            connection.Terminal.AfterConnectMacrosMore.ForEach((value) => commandStore.AppendValues(value));
             connection.Terminal.AfterConnectTerminalMacros.ForEach((value) => commandStore.AppendValues(value.Macro));
             ckbAutomaticEnter.Active = connection.Terminal.AfterConnectMacroEnterAfterCommand;
             spinDelay.Value = connection.Terminal.AfterConnectMacroDelay;
