@@ -64,6 +64,8 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // combined order.
             connection.Terminal.AfterConnectMacros.ForEach(value => commandStore.AppendValues(value));
 
+            connection.Terminal.AfterConnectMacrosMore.ForEach(value => commandStore.AppendValues(value));
+
             connection.Terminal.AfterConnectTerminalMacros.ForEach(value => commandStore.AppendValues(value.Macro));
 
             ckbAutomaticEnter.Active = connection.Terminal.AfterConnectMacroEnterAfterCommand;
