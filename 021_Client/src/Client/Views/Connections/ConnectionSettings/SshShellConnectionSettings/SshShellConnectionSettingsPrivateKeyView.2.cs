@@ -180,10 +180,6 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
                     break;
             }
 
-            // After a save, toggling the checkbox no longer updates the passphrase widgets'
-            // sensitivity.
-            ckbAlwaysAskPassphrase.Toggled -= OnAlwaysAskPassphraseToggle;
-
             return true;
         }
 
