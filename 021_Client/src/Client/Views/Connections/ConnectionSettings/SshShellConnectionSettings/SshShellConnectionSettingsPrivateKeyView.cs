@@ -183,6 +183,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeyDynamicDescription = string.Empty;
                     connectionToSave.PrivateKeyDynamicValue = string.Empty;
+                    connectionToSave.PrivateKeySearchString = string.Empty;
                     connectionToSave.Terminal.PrivateKeyFileName = privateKey.PrivateKeyFileName;
                     connectionToSave.Terminal.PrivateKeyData = privateKey.PrivateKeyData;
                     connectionToSave.Terminal.PrivateKeyPassPhrase = privateKey.PrivateKeyPassPhrase;
