@@ -378,15 +378,15 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // "9.5", are kept as they are.
             string fontSize = connection.Terminal.FontSize.ToString();
             // Five or more characters keeps the first two, so "10.25" becomes "10" and "12.5" with
-            // trailing digits becomes "12". Four characters keeps only the first, so "9.75"
-            // becomes "9". A four-character whole value such as "1000" would also be cut to "1".
+            // trailing digits becomes "12". Four characters keeps the whole-number part, so "9.75"
+            // becomes "9" and "10.5" becomes "10".
             if (fontSize.Length >= 5)
             {
                 fontSize = fontSize.Substring(0, 2);
             }
             else if (fontSize.Length == 4)
             {
-                fontSize = fontSize.Substring(0, 1);
+                fontSize = ((int)connection.Terminal.FontSize).ToString();
             }
 
             string font = connection.Terminal.Font;
