@@ -317,9 +317,10 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // The checkbox is inverted: checked means the connection does not use the default
             // terminal name.
             connection.Terminal.UseDefaultOverrideTerminalName = !chkOverrideTerminalType.Active;
-            // The entry text is saved even when it came from the global option at load time. So
-            // saving copies the global terminal name into this connection.
-            connection.Terminal.OverrideTerminalName = txtOverrideTerminalType.Text;
+            // The entry text, which may have come from the global option at load time, is saved
+            // only while the box is checked. An unchecked box saves no name, so the session uses
+            // the default terminal type and the box loads unchecked again.
+            connection.Terminal.OverrideTerminalName = chkOverrideTerminalType.Active ? txtOverrideTerminalType.Text : string.Empty;
             // The Current* properties return the enum's zero value when no row is active. So these
             // five settings are overwritten even with no selection, unlike cursor type, blink and
             // scroll reset below.
@@ -362,9 +363,12 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
             // FontDescription.ToString() ends with the size after the last space, so this cuts it
             // off and keeps family and style. For example, "Monospace Bold 12" is saved as
-            // "Monospace Bold". With no space in the string, LastIndexOf returns -1 and Substring
-            // throws.
-            connection.Terminal.Font = fontName.Substring(0, fontName.LastIndexOf(' '));
+            // "Monospace Bold". When the string has no trailing size, it is saved whole.
+            var lastSpace = fontName.LastIndexOf(' ');
+            connection.Terminal.Font = lastSpace > 0 && double.TryParse(fontName.Substring(lastSpace + 1).TrimEnd('p', 'x'),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _)
+                ? fontName.Substring(0, lastSpace)
+                : fontName;
             // Pango sizes are in units of PangoScale (1024 per point), and the cast truncates. For
             // example, 12288 / 1024 gives 12, and 10.5pt (10752) gives 10. Anything above 72 is
             // stored as 72.
