@@ -857,7 +857,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         });
         selectWindow.LoadConnectionList(connections.ToArray());
 
-        if (selectWindow.Run() != (int)ResponseType.Ok) return;
+        if (selectWindow.Run() != (int)ResponseType.Ok || selectWindow.SelectedConnection == null) return;
 
         this.PrivateKeyConnectionID = selectWindow.SelectedConnection.ID.ToString();
     }
