@@ -377,6 +377,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
             var page =  profile == WebBrowserHtmlProfile.Mobile ? "mobile" : "default";
 
             stkForm.VisibleChildName = page;
+            stkDomain.VisibleChildName = page;
             stkLoginButton.VisibleChildName = page;
             stkOTP.VisibleChildName = page;
             stkPassword.VisibleChildName = page;
