@@ -204,6 +204,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
         {
             // Starts from the saved URL. OptionChanged replaces it when the website option is
             // edited, so detection uses the URL currently in the editor.
+            this.Connection = connection;
             this.Url = connection.WebBrowserUrl;
             this.txtFormID.Text = connection.Web.FormId;
             this.txtUsernameID.Text = connection.Web.UserNameControlId;
@@ -560,6 +561,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
             // Must match the child names of the stacks in the UI definition.
             var key = profile == WebBrowserHtmlProfile.Mobile ? "mobile" : "default";
 
+            stkDomain.VisibleChildName = key;
             stkForm.VisibleChildName = key;
             stkLoginButton.VisibleChildName = key;
             stkOTP.VisibleChildName = key;
