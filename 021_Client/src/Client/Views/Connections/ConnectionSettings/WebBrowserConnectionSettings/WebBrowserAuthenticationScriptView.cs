@@ -61,7 +61,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
 
                 default:
                     connectionToSave.Web.CustomJavaScript = string.Empty;
-                    connectionToSave.Web.CustomJavaScriptLinkID = this.cbLinkedScript.GetSelectedValue<Connection>().IDString;
+                    connectionToSave.Web.CustomJavaScriptLinkID = this.cbLinkedScript.GetSelectedValue<Connection>()?.IDString ?? string.Empty;
                     break;
             }
 
