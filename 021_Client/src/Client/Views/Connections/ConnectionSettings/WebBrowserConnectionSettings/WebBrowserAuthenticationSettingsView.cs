@@ -63,7 +63,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
                     this.boxAutoFillDelay.Visible = true;
                     break;
                 case WebBrowserAuthenticationMode.AutoFillOnly:
-                    this.boxAutoFillDelay.Visible = false;
+                    this.boxAutoFillDelay.Visible = true;
                     break;
             }
         }
