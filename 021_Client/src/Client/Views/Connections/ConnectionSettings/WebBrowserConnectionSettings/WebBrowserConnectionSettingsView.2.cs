@@ -145,7 +145,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
             connectionToSave.Web.ForceHttps = chkForceHttps.Active;
             connectionToSave.Web.ShowToolbar = chkShowToolbar.Active;
             connectionToSave.Web.PrivateSessionMode = CurrentPrivateSessionMode;
-            Connection.Web.PrivateSession = false;
+            connectionToSave.Web.PrivateSession = false;
             connectionToSave.Web.AutomaticRefresh = chkAutoRefresh.Active;
             // Unchecked options store 0, and LoadSettings treats a delay of 0 as disabled.
             connectionToSave.Web.AutomaticRefreshTime = chkAutoRefresh.Active ? sbAutoRefreshTime.ValueAsInt : 0;
