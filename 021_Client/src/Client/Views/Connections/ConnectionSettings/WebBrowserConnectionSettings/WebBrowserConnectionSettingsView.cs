@@ -83,7 +83,7 @@ public class WebBrowserConnectionSettingsView : BaseConnectionSettingsView, IOpt
 		connectionToSave.Web.ForceHttps = chkForceHttps.Active;
 		connectionToSave.Web.ShowToolbar = chkShowToolbar.Active;
 		connectionToSave.Web.PrivateSessionMode = CurrentPrivateSessionMode;
-		Connection.Web.PrivateSession = false;
+		connectionToSave.Web.PrivateSession = false;
 
 		connectionToSave.Web.AutomaticRefresh = chkAutoRefresh.Active;
 		// A stored 0 means the timer is off; the same applies to the delayed refresh below.
