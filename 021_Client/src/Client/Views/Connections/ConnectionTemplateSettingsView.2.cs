@@ -205,11 +205,11 @@ namespace Client.Views.Connections
             }
 
             frameTemplateSettings.Visible = (ConnectionEditMode != ConnectionEditMode.DynamicTemplate);
-            cbExpirationMode.Visible = !IsTemplateGroup;
+            cbExpirationMode.Visible = lblExpirationMode.Visible = !IsTemplateGroup;
 
             // A static expiration uses a configured date, so the date button shows only in Static
             // mode.
-            butConfigureDate.Visible = lblExpirationMode.Visible = !IsTemplateGroup && cbExpirationMode.GetSelectedValue<TemplateExpirationMode>(-1) == TemplateExpirationMode.Static;
+            butConfigureDate.Visible = !IsTemplateGroup && cbExpirationMode.GetSelectedValue<TemplateExpirationMode>(-1) == TemplateExpirationMode.Static;
 
             // Day and month counts apply to any mode other than Static, which is the opposite of
             // the date button.
