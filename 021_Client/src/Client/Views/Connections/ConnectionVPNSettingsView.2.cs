@@ -445,11 +445,9 @@ namespace Client.Views.Connections
             }
 
             // Views are registered once per Application and ApplicationSubType pair, so switching
-            // back to a type does not add a duplicate entry. SetControlStates walks this list.
-            if (!vpnFrameList.Exists(view => view.Application == vpnSettingsView.Application && view.ApplicationSubType == vpnSettingsView.ApplicationSubType))
-            {
-                vpnFrameList.Add(vpnSettingsView);
-            }
+            // back to a type replaces the older entry with the new view. SetControlStates walks this list.
+            vpnFrameList.RemoveAll(view => view.Application == vpnSettingsView.Application && view.ApplicationSubType == vpnSettingsView.ApplicationSubType);
+            vpnFrameList.Add(vpnSettingsView);
 
             // Inserted at index 1 so CurrentVPNSettingView, which reads that index, returns this
             // view in the lines that follow.
