@@ -228,7 +228,7 @@ public class ConnectionVPNSettingsView : BaseConnectionSettingsView
         }
 
         connectionToSave.ResetVPN();
-        this.frameCredentialSettings.Save(this.Connection);
+        this.frameCredentialSettings.Save(connectionToSave);
 
         connectionToSave.VPN.Mode = this.CurrentVPNMode;
         connectionToSave.VPN.CloseMode = this.CurrentVPNCloseMode;
