@@ -80,7 +80,7 @@ public class ContactGeneralSettingsView : BaseGeneralSettingsView, IOptionChange
 			return false;
 		}
 
-		if (!CanSaveInGroup(Connection.Group, IsNewButNotDuplicate))
+		if (!CanSaveInGroup(CurrentGroup, IsNewButNotDuplicate))
 		{
 			return false;
 		}
@@ -133,7 +133,7 @@ public class ContactGeneralSettingsView : BaseGeneralSettingsView, IOptionChange
 			foreach (Connection con in GroupConnectionManager.GetAvailableGroups(availableGroups, connection, Engine))
 			{
 				var iter = folderStore.AppendValues(con.Group);
-				if (con.Group == selectedGroup)
+				if (con.Group == (selectedGroup ?? connection.Group))
 				{
 					cbFolderList.SetActiveIter(iter);
 				}
@@ -173,7 +173,7 @@ public class ContactGeneralSettingsView : BaseGeneralSettingsView, IOptionChange
 			}
 		}
 
-		// External is offered only when none of the data entry's connection types supports
+		// External is offered only when one of the data entry's connection types supports
 		// external display; the loop stops at the first type that does.
 		if (!foundSupportedDataEntryConnectionType)
 		{
