@@ -89,10 +89,9 @@ namespace Client.Views.Connections.ContactSettings
                             return false;
                         }
 
-                        this.butConnectionImage.Image = ImageManager.GetDefaultLargeImage(this.ConnectionType.ConnectionType, this.ConnectionType.SubType);
                         if (ImageManager.IsDefaultLargeImage(this.butConnectionImage.Image, string.Empty, ContactTypeManager.Descriptors.ToArray<IConnectionTypeDescriptor>()))
                         {
-                            this.butConnectionImage.Image = ImageManager.GetDefaultLargeImage(this.ConnectionType.ConnectionType, this.ConnectionType.SubType);
+                            this.butConnectionImage.Image = ImageManager.GetDefaultLargeImage(descriptor.ConnectionType, descriptor.SubType);
                         }
 
                         this.cbContactType.SetActiveIter(iter);
@@ -113,7 +112,7 @@ namespace Client.Views.Connections.ContactSettings
                 return false;
             }
 
-            if (!this.CanSaveInGroup(this.Connection.Group))
+            if (!this.CanSaveInGroup(this.CurrentGroup))
             {
                 return false;
             }
@@ -193,7 +192,7 @@ namespace Client.Views.Connections.ContactSettings
                 foreach (Connection treeNode in GroupConnectionManager.GetAvailableGroups(this.Engine, this.Engine.Connections, connection).OrderBy(s => s))
                 {
                     TreeIter iter = this.folderStore.AppendValues(treeNode.Group);
-                    if (treeNode.Group == selectedGroup)
+                    if (treeNode.Group == (selectedGroup ?? connection.Group))
                     {
                         this.cbFolderList.SetActiveIter(iter);
                     }
