@@ -206,9 +206,10 @@ namespace Client.Views.Connections.ContactSettings
             if (connectionToSave == null) return true;
 	        if (shouldSaveBaseInfo)
 	        {
-		        connectionToSave.MetaInformation.Company = txtCompany.Text;
+		        connectionToSave.MetaInformation.Company = isAsset ? txtCompany1.Text : txtCompany.Text;
 		        connectionToSave.MetaInformation.ContactType = ConnectionType.ConnectionType;
 		        connectionToSave.MetaInformation.TeamLinkID = this.ContactTeamLinkID;
+		        connectionToSave.MetaInformation.TeamLinkCustom = this.ContactTeamLinkCustom;
 
 		        // Gender is left unchanged when no row is active, instead of being reset.
 		        if (cbGender.GetActiveIter(out var iter))
