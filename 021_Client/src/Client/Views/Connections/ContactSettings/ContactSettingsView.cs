@@ -155,7 +155,9 @@ namespace Client.Views.Connections.ContactSettings
             if (shouldSaveBaseInfo)
             {
                 connectionToSave.MetaInformation.TeamLinkID = this.ContactTeamLinkID;
+                connectionToSave.MetaInformation.TeamLinkCustom = this.ContactTeamLinkCustom;
                 connectionToSave.MetaInformation.CompanyLinkID = this.CompanyLinkID;
+                connectionToSave.MetaInformation.Company = this.CompanyLinkCustom;
                 connectionToSave.MetaInformation.CustomerNumber = this.txtCustomerNumber.Text;
                 if (this.cbGender.GetActiveIter(out var iter))
                 {
