@@ -188,6 +188,7 @@ namespace Client.Views.Connections.ContactSettings
             txtMiddleName.Text = connectionToLoad?.MetaInformation.MiddleName ?? string.Empty;
             txtLastName.Text = connectionToLoad?.MetaInformation.LastName ?? string.Empty;
             txtTitle.Text = connectionToLoad?.MetaInformation.Title ?? string.Empty;
+            txtPrefix.Text = string.Empty;
             // An empty stored label shows the localized default, matched again on save.
             txtCustomerNumberTitle.Text = string.IsNullOrEmpty(connectionToLoad?.MetaInformation.CustomerNumberLabel) ? UIResources.lblCustomerNumber : connectionToLoad.MetaInformation.CustomerNumberLabel;
             txtCustomerNumber.Text = connectionToLoad?.MetaInformation.CustomerNumber ?? string.Empty;
@@ -196,6 +197,7 @@ namespace Client.Views.Connections.ContactSettings
             txtCity.Text = connectionToLoad?.MetaInformation.City ?? string.Empty;
             txtState.Text = connectionToLoad?.MetaInformation.State ?? string.Empty;
             txtZipCode.Text = connectionToLoad?.MetaInformation.ZipCode ?? string.Empty;
+            txtCountry.Text = string.Empty;
             txtAddress.Buffer.Text = connectionToLoad?.MetaInformation.Address ?? string.Empty;
             txtEmail.Text = connectionToLoad?.MetaInformation.Email ?? string.Empty;
             txtPhone.Text = connectionToLoad?.MetaInformation.Phone ?? string.Empty;
