@@ -112,8 +112,8 @@ namespace Client.Views.Connections.CredentialSettings
                     return;
                 }
 
-                // The username is read from the settings fetched before the dialog, so changes
-                // made in the dialog are not reflected here.
+                // The settings are read again so changes made in the dialog are reflected here.
+                userSettings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.DPSPamSaveLocation, Engine);
                 userName = userSettings.DPSPamUsername;
             }
             else
