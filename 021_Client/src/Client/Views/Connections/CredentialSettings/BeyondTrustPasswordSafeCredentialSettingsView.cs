@@ -226,8 +226,9 @@ namespace Client.Views.Connections.CredentialSettings
             if (account == null) return;
             // The request id is checked before entryId and the name are set, so an empty id keeps
             // the previous entry.
-            this.entryRequestId = reader.GetRequestID(account);
-            if (string.IsNullOrEmpty(this.entryRequestId)) return;
+            var requestId = reader.GetRequestID(account);
+            if (string.IsNullOrEmpty(requestId)) return;
+            this.entryRequestId = requestId;
 
             this.entryId = account.AccountID;
             this.txtEntryName.Text = account.Account;
