@@ -100,7 +100,7 @@ namespace Client.Views.Connections.CredentialSettings
             foreach (var group in GroupConnectionManager.GetAvailableGroups(connectionArray, connection, Engine))
             {
                 var iter = folderStore.AppendValues(group.Group);
-                if (group.Group == selectedGroup)
+                if (group.Group == (selectedGroup ?? connection.Group))
                 {
                     cbFolderList.SetActiveIter(iter);
                 }
@@ -137,7 +137,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
 
             // When department filters exist, empty segments are removed; for example "a;;b;"
-            // becomes ";a;b" because the seed is an empty string.
+            // becomes "a;b".
             if (!ConnectionManager.DataSource.Filters.Departments.IsNullOrEmpty())
             {
                 var groups = currentGroup.Split(';');
