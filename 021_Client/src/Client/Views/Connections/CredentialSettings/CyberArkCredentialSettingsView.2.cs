@@ -249,6 +249,8 @@ namespace Client.Views.Connections.CredentialSettings
                 connectionToSave.Credentials.CyberArkPassword = this.txtPassword.Sensitive ? this.txtPassword.Password : string.Empty;
                 connectionToSave.Credentials.CyberArkAppendRSASecurIDCodeToPassword = this.chkAppendRSACodeToPassword.Sensitive && this.chkAppendRSACodeToPassword.Active;
                 connectionToSave.Credentials.CyberArkRSASecurIDConnectionID = this.RSASecurIDConnection?.ID.ToString() ?? string.Empty;
+                connectionToSave.Credentials.CyberArkRSASecurIDCredentialSource = this.RsaSecurIDCredentialSource;
+                connectionToSave.Credentials.CyberArkRSASecurIDUserVaultSearchString = this.txtRSASecurIDUserVaultSearch.Text;
                 connectionToSave.Credentials.CyberArkAAMConnectionID = string.Empty;
             }
 
@@ -325,6 +327,7 @@ namespace Client.Views.Connections.CredentialSettings
             this.txtWebServiceURL.Text = this.Connection.Credentials.CyberArkUrl;
             this.txtVirtualDirectory.Text = this.Connection.Credentials.CyberArkVirtualDirectoryName;
             this.txtAccount.Text = this.Connection.Credentials.CyberArkKeywords;
+            this.txtRSASecurIDUserVaultSearch.Text = this.Connection.Credentials.CyberArkRSASecurIDUserVaultSearchString;
             this.selectedAccountID = this.Connection.Credentials.CyberArkAccountID;
 
             this.chkAppendRSACodeToPassword.Active = this.Connection.Credentials.CyberArkAppendRSASecurIDCodeToPassword;
