@@ -206,6 +206,8 @@ namespace Client.Views.Connections.CredentialSettings
                 connectionToSave.Credentials.CyberArkPassword = txtPassword.Sensitive ? txtPassword.Password : string.Empty;
                 connectionToSave.Credentials.CyberArkAppendRSASecurIDCodeToPassword = chkAppendRSACodeToPassword.Sensitive && chkAppendRSACodeToPassword.Active;
                 connectionToSave.Credentials.CyberArkRSASecurIDConnectionID = RSASecurIDConnection?.ID.ToString() ?? string.Empty;
+                connectionToSave.Credentials.CyberArkRSASecurIDCredentialSource = RsaSecurIDCredentialSource;
+                connectionToSave.Credentials.CyberArkRSASecurIDUserVaultSearchString = txtRSASecurIDUserVaultSearch.Text;
                 connectionToSave.Credentials.CyberArkAAMConnectionID = string.Empty;
             }
 
@@ -272,6 +274,7 @@ namespace Client.Views.Connections.CredentialSettings
             txtWebServiceURL.Text = Connection.Credentials.CyberArkUrl;
             txtVirtualDirectory.Text = Connection.Credentials.CyberArkVirtualDirectoryName;
             txtAccount.Text = Connection.Credentials.CyberArkKeywords;
+            txtRSASecurIDUserVaultSearch.Text = Connection.Credentials.CyberArkRSASecurIDUserVaultSearchString;
             selectedAccountID = Connection.Credentials.CyberArkAccountID;
 
             chkAppendRSACodeToPassword.Active = Connection.Credentials.CyberArkAppendRSASecurIDCodeToPassword;
