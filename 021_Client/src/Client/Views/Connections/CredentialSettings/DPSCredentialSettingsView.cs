@@ -320,7 +320,7 @@ namespace Client.Views.Connections.CredentialSettings
                 return;
             }
 
-            var ds = this.SetupDataSource();
+            var ds = this.SetupDataSource(true);
             if (ds == null)
             {
                 return;
@@ -331,14 +331,19 @@ namespace Client.Views.Connections.CredentialSettings
                 if (Guid.TryParse(repositoryId, out Guid id))
                 {
                     var win = new SelectDPSCredentialEntryWindow(ds, id);
-                    if (win.Run() == (int)ResponseType.Ok)
+                    try
                     {
-                        this.txtCredential.Text = win.SelectedEntry.Name;
-                        this.selectedConnectionId = win.SelectedEntry.Id.ToString();
+                        if (win.Run() == (int)ResponseType.Ok)
+                        {
+                            this.txtCredential.Text = win.SelectedEntry.Name;
+                            this.selectedConnectionId = win.SelectedEntry.Id.ToString();
+                        }
                     }
-                    // Disposal is skipped if Run throws; the certificate browser below uses
-                    // finally instead.
-                    win.Dispose();
+                    finally
+                    {
+                        // Disposal also happens if Run throws, as in the certificate browser below.
+                        win.Dispose();
+                    }
                 }
             }
             catch (Exception ex1)
