@@ -116,10 +116,10 @@ namespace Client.Views.Connections.CredentialSettings
             if (chkUseMyAccountSettings.Active && ! PolicyManager.Policy.DisableMyAccountSettings)
             {
                 // If no Hub username is stored, the account settings dialog is opened. An empty
-                // result is returned when it reports true, which makes callers stop, so a username
-                // entered there is not used until the next browse.
+                // result is returned when it is cancelled, which makes callers stop; a username
+                // entered there is used right away.
                 if (string.IsNullOrEmpty(DataSourceManager.UserSettings.HubUsername) &&
-                    UIService.ShowMyAccountSettings(MyAccountSettingsType.Hub, this.Engine))
+                    !UIService.ShowMyAccountSettings(MyAccountSettingsType.Hub, this.Engine))
                 {
                     return string.Empty;
                 }
@@ -176,13 +176,13 @@ namespace Client.Views.Connections.CredentialSettings
             }
             SelectDaldevelHubEntryWindow win = new SelectDaldevelHubEntryWindow(Host, username, hubVault, false, false);
             
-            // The window is disposed only after the OK branch finishes. An OK with no selection
-            // returns early before the dispose line.
+            // The window is disposed on every path once the dialog has closed.
             if (win.Run() == (int)Gtk.ResponseType.Ok)
             {
                 var entry = win.SelectedEntry;
                 if (entry == null)
                 {
+                    win.Dispose();
                     return;
                 }
 
@@ -283,6 +283,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
             txtVaultName.Text = result.Repository.Name;
             repositoryID = result.Repository.ID;
+            SetControlStates();
         }
 
         /// <summary>
@@ -306,8 +307,11 @@ namespace Client.Views.Connections.CredentialSettings
                 if (DaldevelHubCredentialManager.GetHubClient(host, username) == null)
                 {
                     HubCredentialWebAuthentication webAuth = new HubCredentialWebAuthentication(host, username);
-                    HttpClient httpClient = new HttpClient();
-                    ServerConfiguration config = new HubClient(webAuth.Host, httpClient).GetServerConfiguration();
+                    ServerConfiguration config;
+                    using (HttpClient httpClient = new HttpClient())
+                    {
+                        config = new HubClient(webAuth.Host, httpClient).GetServerConfiguration();
+                    }
                     webAuth.Login(config, false);
                     
                     // A login that did not complete is treated as a user cancel. The catch
