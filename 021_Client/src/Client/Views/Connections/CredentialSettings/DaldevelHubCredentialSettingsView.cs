@@ -190,6 +190,7 @@ namespace Client.Views.Connections.CredentialSettings
                 // Confirming with no selected entry leaves the current entry untouched.
                 if (selectedEntry == null)
                 {
+                    window.Dispose();
                     return;
                 }
 
@@ -313,7 +314,7 @@ namespace Client.Views.Connections.CredentialSettings
                 if (hubClient is null)
                 {
                     var webAuth = new HubCredentialWebAuthentication(host, username);
-                    var httpClient = new HttpClient();
+                    using var httpClient = new HttpClient();
                     var serverConfiguration = new HubClient(webAuth.Host, httpClient).GetServerConfiguration();
 
                     webAuth.Login(serverConfiguration, false);
