@@ -79,9 +79,9 @@ namespace Client.Views.Connections.CredentialSettings
                 return true;
             }
             
-            // The raw text is checked without trimming, so a username of spaces passes here and is
-            // saved as an empty string after Trim.
-            if (string.IsNullOrEmpty(txtUsername.Text) && !chkUseMyAccountSettings.Active)
+            // A username of only spaces counts as empty, since it would be saved as an empty
+            // string after Trim.
+            if (string.IsNullOrWhiteSpace(txtUsername.Text) && !chkUseMyAccountSettings.Active)
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheUserNameIsRequired, txtUsername);
                 return false;
