@@ -56,7 +56,7 @@ namespace Client.Views.Connections.CredentialSettings
       // Templates and default settings may be incomplete, so validation is skipped for them.
       if (this.IsTemplateOrDefaultSettingsMode)
         return true;
-      if (string.IsNullOrEmpty(this.txtUsername.Text) && !this.chkUseMyAccountSettings.Active)
+      if (string.IsNullOrWhiteSpace(this.txtUsername.Text) && !this.chkUseMyAccountSettings.Active)
       {
         UIManager.ShowValidationErrorMessage(MsgResources.TheUserNameIsRequired, this.txtUsername);
         return false;
@@ -127,7 +127,7 @@ namespace Client.Views.Connections.CredentialSettings
           // An empty server field falls back to the default Hub Personal server.
           string server = string.IsNullOrEmpty(this.txtServer.Text) ? HubConnectionDataSource.HubPersonalServer : this.txtServer.Text;
           HubCredentialWebAuthentication clientAuthenticator = new HubCredentialWebAuthentication(this.Engine, server, username);
-          HttpClient httpClient = new HttpClient((HttpMessageHandler) new HubClientCredentialDelegate(clientAuthenticator));
+          using HttpClient httpClient = new HttpClient((HttpMessageHandler) new HubClientCredentialDelegate(clientAuthenticator));
           HubClient hubClient = new HubClient(clientAuthenticator.Host, httpClient);
           bool flag = true;
           try
