@@ -215,7 +215,7 @@ namespace Client.Views.Connections.CredentialSettings
 
                     HubCredentialWebAuthentication hubCredentialWebAuthentication = new HubCredentialWebAuthentication(server, username);
 
-                    var httpClient = new System.Net.Http.HttpClient(new HubClientCredentialDelegate(hubCredentialWebAuthentication));
+                    using var httpClient = new System.Net.Http.HttpClient(new HubClientCredentialDelegate(hubCredentialWebAuthentication));
 
                     Daldevel.Hub.Clients.HubClient hubClient = new Daldevel.Hub.Clients.HubClient(hubCredentialWebAuthentication.Host, httpClient);
 
@@ -313,6 +313,8 @@ namespace Client.Views.Connections.CredentialSettings
             catch (Exception e)
             {
                 LogManager.LogDebug(e, false, true);
+                if (!(e is UserCancelConnectionException))
+                    UIManager.ShowErrorMessage(e.Message);
             }
         }
 
