@@ -205,10 +205,10 @@ namespace Client.Views.Connections.CredentialSettings
             this.chkAlwaysAskPassword.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtToken.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtUsername.Sensitive = !this.chkUseMyAccountSettings.Active;
-            // The password also stays locked when the data source disables shared passwords, while
-            // its reveal button below does not check that setting.
+            // The password and its reveal button also stay locked when the data source disables
+            // shared passwords.
             this.txtPassword.Sensitive = !this.chkUseMyAccountSettings.Active && !this.chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
-            this.butRevealPassword.Sensitive = !this.chkUseMyAccountSettings.Active && !this.chkAlwaysAskPassword.Active;
+            this.butRevealPassword.Sensitive = !this.chkUseMyAccountSettings.Active && !this.chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
             this.cbAuthenticationMethod.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtMountPath.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtSecret.Sensitive = !this.chkAlwaysPromptWithList.Active;
@@ -252,9 +252,11 @@ namespace Client.Views.Connections.CredentialSettings
                     {
                         return;
                     }
+
+                    userSettings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.HashiCorpVaultSaveLocation, Engine);
                 }
-                // The values come from settings read before the dialog, so changes made in the
-                // dialog are not used by this browse.
+                // The settings are read again after the dialog, so changes made in the dialog are
+                // used by this browse.
                 authenticationMethod = userSettings.HashiCorpVaultAuthenticationMethod;
                 hashiCorpVaultToken = userSettings.HashiCorpVaultToken;
                 hashiCorpVaultUsername = userSettings.HashiCorpVaultUsername;
