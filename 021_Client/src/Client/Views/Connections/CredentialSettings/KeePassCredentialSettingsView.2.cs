@@ -215,12 +215,20 @@ namespace Client.Views.Connections.CredentialSettings
 
         void OnClickedFindDatabase(object sender, EventArgs args)
         {
-            txtDatabase.Text = OpenFileBrowser("kdbx");
+            UIManager.ShowOpenPanel(new[] { "kdbx" }, false, (filenames) =>
+            {
+                if (!filenames.IsNullOrEmpty())
+                    txtDatabase.Text = filenames[0];
+            });
         }
 
         void OnClickedFindKeyFile(object sender, EventArgs args)
         {
-            txtKeyFile.Text = OpenFileBrowser("*");
+            UIManager.ShowOpenPanel(new[] { "*" }, false, (filenames) =>
+            {
+                if (!filenames.IsNullOrEmpty())
+                    txtKeyFile.Text = filenames[0];
+            });
         }
 
         void OnToggledAlwaysAskPassword(object sender, EventArgs args)
@@ -235,9 +243,10 @@ namespace Client.Views.Connections.CredentialSettings
             switch (CurrentMethod)
             {
                 case KeePassMethod.Uuid:
-                    // Switching method reloads txtName from the saved connection, dropping
+                    // Switching method reloads txtName and txtUuid from the saved connection, dropping
                     // anything typed or picked since the view opened.
                     txtName.Text = Connection.Credentials.KeepassName;
+                    txtUuid.Text = Connection.Credentials.KeepassUuid;
                     butFindUuid.Visible = txtUuid.Visible = lblUuid.Visible = lblName.Visible = txtName.Visible = true;
                     txtName.IsEditable = false;
                     lblFilteringMode.Visible = cbFilteringMode.Visible = lblFilteringCaseSentivity.Visible = cbCaseSensitivity.Visible = false;
@@ -265,8 +274,12 @@ namespace Client.Views.Connections.CredentialSettings
                 // With personal defaults and no database file set, the user is sent to those
                 // settings; closing that dialog with a false result aborts the lookup.
                 var userSettings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.KeePassSaveLocation, Engine);
-                if (string.IsNullOrEmpty(userSettings.KeePassFilename) && !Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.KeePass, Engine))
-                    return;
+                if (string.IsNullOrEmpty(userSettings.KeePassFilename))
+                {
+                    if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.KeePass, Engine))
+                        return;
+                    userSettings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.KeePassSaveLocation, Engine);
+                }
 
                 // File paths have variables expanded before use; the server and password values
                 // are passed as stored.
