@@ -229,8 +229,8 @@ namespace Client.Views.Connections.CredentialSettings
             connectionToSave.Credentials.KeeperAlwaysPromptForPassword = chkAlwaysAskPassword.Active && (loginType == KeeperLoginType.Standard || (loginType == KeeperLoginType.Persistent && chkUseMasterPassword.Active));
             connectionToSave.Credentials.KeeperAlwaysPromptWithList = chkAlwaysPromptWithList.Active;
             // This second assignment replaces the one above and is the value that is kept; for Sso
-            // with the master password check box on it is true.
-            connectionToSave.Credentials.KeeperAlwaysPromptForPassword = chkAlwaysAskPassword.Active && (loginType == KeeperLoginType.Standard || chkUseMasterPassword.Active);
+            // it is always false.
+            connectionToSave.Credentials.KeeperAlwaysPromptForPassword = chkAlwaysAskPassword.Active && (loginType == KeeperLoginType.Standard || (loginType == KeeperLoginType.Persistent && chkUseMasterPassword.Active));
             connectionToSave.Credentials.KeeperUseAlternatePassword = chkUseMasterPassword.Active;
             // When the list is prompted at connect time the stored record name and id are cleared,
             // so a stale selection is not reused.
