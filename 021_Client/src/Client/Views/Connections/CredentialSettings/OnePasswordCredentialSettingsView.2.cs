@@ -324,8 +324,8 @@ namespace Client.Views.Connections.CredentialSettings
                     if (settings.OnePasswordLoginMethod == OnePasswordLoginMethod.Email)
                     {
                         if (String.IsNullOrEmpty(settings.OnePasswordUsername) ||
-                            String.IsNullOrEmpty(settings.OnePasswordPassword) ||
-                            (String.IsNullOrEmpty(settings.OnePasswordSecretKey) && !settings.OnePasswordKeepPasswordInMemory))
+                            (String.IsNullOrEmpty(settings.OnePasswordPassword) && !settings.OnePasswordKeepPasswordInMemory) ||
+                            String.IsNullOrEmpty(settings.OnePasswordSecretKey))
                         {
                             // If required account fields are empty, the account settings dialog is
                             // shown. If the user cancels it, browsing stops.
