@@ -148,9 +148,8 @@ namespace Client.Views.Connections.CredentialSettings
                 foreach (var token in availiablePmProTokens)
                 {
                     var iter = list.AppendValues(token.UserName, token);
-                    // The match ignores case. It throws if currentToken is null; the catch below
-                    // then reports the error and the list is left partly filled.
-                    if (token.Token.ToUpper() == currentToken.ToUpper())
+                    // The match ignores case. A null currentToken matches no row.
+                    if (string.Equals(token.Token, currentToken, StringComparison.OrdinalIgnoreCase))
                     {
                         found = true;
                         cbUsername.SetActiveIter(iter);
@@ -184,8 +183,9 @@ namespace Client.Views.Connections.CredentialSettings
                 return false;
             }
 
-            // No message is shown when no token user is selected; the caller just stops.
-            if (cbUsername.GetActiveIter(out _ )== false)
+            // No message is shown when no token user is selected and own account settings are not
+            // used; the caller just stops.
+            if (cbUsername.GetActiveIter(out _ )== false && !chkAlwaysPromptMyAccountSettingsList.Active)
                 return false;
 
             if (string.IsNullOrEmpty(CurrentToken) && !chkAlwaysPromptMyAccountSettingsList.Active)
