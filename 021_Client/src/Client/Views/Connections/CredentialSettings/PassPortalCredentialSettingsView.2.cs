@@ -253,6 +253,7 @@ namespace Client.Views.Connections.CredentialSettings
             chkUseMyAccountSettings.Active = Connection.Credentials.PassPortalUseMyAccountSettings && !PolicyManager.Policy.DisableMyAccountSettings;
 
             this.cbEndpoint.Entry.Text = Connection.Credentials.PassPortalEndPoint;
+            this.txtUrl.Text = Connection.Credentials.PassPortalUrl;
             this.txtEmail.Text = Connection.Credentials.PassPortalUsername;
             this.txtMasterPassword.Password = Connection.Credentials.PassPortalPassword;
 
