@@ -142,7 +142,7 @@ namespace Client.Views.Connections.CredentialSettings
                 return false;
             }
 
-            if (!this.chkUseMyAccountSettings.Active && string.IsNullOrEmpty(this.txtMasterPassword.Password))
+            if (!this.chkUseMyAccountSettings.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword && string.IsNullOrEmpty(this.txtMasterPassword.Password))
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.ThePasswordIsRequired, this.txtMasterPassword);
                 return false;
@@ -252,6 +252,7 @@ namespace Client.Views.Connections.CredentialSettings
             // The same policy forces the checkbox off on load, even if the entry had it set.
             this.chkUseMyAccountSettings.Active = Connection.Credentials.PassPortalUseMyAccountSettings && !PolicyManager.Policy.DisableMyAccountSettings;
             this.cbEndpoint.Entry.Text = Connection.Credentials.PassPortalEndPoint;
+            this.txtUrl.Text = Connection.Credentials.PassPortalUrl;
             this.txtEmail.Text = Connection.Credentials.PassPortalUsername;
             this.txtMasterPassword.Password = Connection.Credentials.PassPortalPassword;
             this.txtPassphrase.Password = Connection.Credentials.PassPortalOrganizationPassphrase;
