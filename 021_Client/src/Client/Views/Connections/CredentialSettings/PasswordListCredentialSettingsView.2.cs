@@ -83,13 +83,20 @@ namespace Client.Views.Connections.CredentialSettings
         {
             var newItems = new List<PasswordListItem>();
             // Rows are read from the view's model after filtering and sorting, so the saved order
-            // follows the current sort and rows hidden by the search are left out of the saved
-            // list.
+            // follows the current sort.
             this.tvPasswordList.Model.Foreach((model, _, iter) =>
             {
                 newItems.Add(model.GetValue(iter, MODEL_ITEM_COLUMN_ID) as PasswordListItem);
                 return false;
             });
+            // Rows hidden by the search follow, in store order.
+            foreach (var hiddenItem in this.passwordsList)
+            {
+                if (!newItems.Contains(hiddenItem))
+                {
+                    newItems.Add(hiddenItem);
+                }
+            }
             connectionToSave.Credentials.PasswordList = newItems.ToArray();
             
             return true;
@@ -233,7 +240,7 @@ namespace Client.Views.Connections.CredentialSettings
                     return;
                 
                 case PasswordListSortPriority.Host:
-                    this.sortedModel.SetSortColumnId(MODEL_USER_COLUMN_ID, SortType.Ascending);
+                    this.sortedModel.SetSortColumnId(MODEL_HOST_COLUMN_ID, SortType.Ascending);
                     return;
                 
                 case PasswordListSortPriority.Description:
