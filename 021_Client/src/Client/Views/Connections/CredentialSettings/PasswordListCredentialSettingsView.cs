@@ -97,6 +97,10 @@ namespace Client.Views.Connections.CredentialSettings
                 passwordList.Add(model.GetValue(iter, MODEL_ITEM_COLUMN_ID) as PasswordListItem);
                 return false;
             });
+            // Rows hidden by the search filter follow, in store order.
+            foreach (var hiddenItem in this.passwordsList)
+                if (!passwordList.Contains(hiddenItem))
+                    passwordList.Add(hiddenItem);
 
             connectionToSave.Credentials.PasswordList = passwordList.ToArray();
 
