@@ -14,7 +14,7 @@ namespace Client.Views.Connections.CredentialSettings
     /// Editor panel that links the connection to one entry in a Password Safe database file.
     /// </summary>
     [EditorForTypeDescriptor(typeof(PasswordSafeCredentialResolverConnectionTypeDescriptor))]
-    public class PasswordSafeCredentialSettingsView : BaseConnectionSettingsView
+    public partial class PasswordSafeCredentialSettingsView : BaseConnectionSettingsView
     {
         #region Variables
 
