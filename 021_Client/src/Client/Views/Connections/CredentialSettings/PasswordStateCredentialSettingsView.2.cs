@@ -184,7 +184,10 @@ namespace Client.Views.Connections.CredentialSettings
 				{
 					var url = $"{this.txtWebURL.Text}:{this.sbPort.ValueAsInt}";
 
-					System.Uri.TryCreate(url, UriKind.RelativeOrAbsolute, out Uri _);
+					if (string.IsNullOrEmpty(this.txtWebURL.Text) || !System.Uri.TryCreate(url, UriKind.RelativeOrAbsolute, out Uri _))
+					{
+						return string.Empty;
+					}
 
 					return url;
 				}
@@ -323,6 +326,7 @@ namespace Client.Views.Connections.CredentialSettings
 				this.passwordstatePasswordID = -1;
 				this.passwordstatePasswordName = string.Empty;
 				this.txtPasswordList.Text = string.Empty;
+				this.txtPassword.Text = string.Empty;
 				this.imgPasswordList.Pixbuf = null;
 				this.imgPasswordList.Visible = false;
 				return;
@@ -372,9 +376,8 @@ namespace Client.Views.Connections.CredentialSettings
 					return this.lastKeyCheckValue;
 				}
 
-				// Clones the connection's saved credentials, not the widget values, while the
-				// cache is keyed on the widget values.
-				this.lastKeyCheckCredential = this.Connection.Credentials.Clone();
+				// Takes the current widget values, on which the cache is keyed.
+				this.lastKeyCheckCredential = this.Credentials;
 
 				RDMAPIKeyType result = new PasswordstateReader(this.lastKeyCheckCredential).GetRDMAPIKeyType();
 
@@ -490,6 +493,7 @@ namespace Client.Views.Connections.CredentialSettings
 			}
 			this.passwordstatePasswordName = string.Empty;
 			this.passwordstatePasswordID = -1;
+			this.txtPassword.Text = string.Empty;
 		}
 
 		private void OnButClearPasswordList(object sender, EventArgs args)
@@ -504,6 +508,11 @@ namespace Client.Views.Connections.CredentialSettings
 			this.passwordstatePasswordListID = -1;
 			this.passwordstatePasswordName = string.Empty;
 			this.passwordstatePasswordID = -1;
+			this.passwordListImage = null;
+			this.txtPasswordList.Text = string.Empty;
+			this.txtPassword.Text = string.Empty;
+			this.imgPasswordList.Pixbuf = null;
+			this.imgPasswordList.Visible = false;
 		}
 
 		private void OnButOpenWebsite(object sender, EventArgs args)
