@@ -140,6 +140,9 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 try
                 {
+                    if (string.IsNullOrEmpty(this.txtWebURL.Text))
+                        return string.Empty;
+
                     var url = $"{this.txtWebURL.Text}:{this.sbPort.ValueAsInt}";
                     Uri.TryCreate(url, UriKind.RelativeOrAbsolute, out _);
                     return url;
@@ -337,7 +340,7 @@ namespace Client.Views.Connections.CredentialSettings
                     return this.lastKeyCheckValue;
                 }
 
-                this.lastKeyCheckCredential = Connection.Credentials.Clone();
+                this.lastKeyCheckCredential = this.Credentials;
                 var keyType = new PasswordstateReader(Engine, lastKeyCheckCredential).GetRDMAPIKeyType();
                 this.lastKeyCheckValue = keyType.IsPasswordListKey;
                 return this.lastKeyCheckValue;
