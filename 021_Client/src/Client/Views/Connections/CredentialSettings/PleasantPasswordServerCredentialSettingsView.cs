@@ -203,32 +203,33 @@ namespace Client.Views.Connections.CredentialSettings
             this.CommitIntoConnection(this.Connection);
             Connection clonedConn = this.Connection.Clone(false, false);
 
-            var reader = new PleasantPasswordServerReader(this.Engine, clonedConn);
-
-            if (reader.Validate())
+            using (var reader = new PleasantPasswordServerReader(this.Engine, clonedConn))
             {
-                if (this.chkUseAccountSettings.Active)
+                if (reader.Validate())
                 {
-                    this.txtUsername.Text = DataSourceService.UserSettings.PleasantPasswordServerUserName;
-                    this.txtPassword.Password = DataSourceService.UserSettings.PleasantPasswordServerPassword;
+                    if (this.chkUseAccountSettings.Active)
+                    {
+                        this.txtUsername.Text = DataSourceService.UserSettings.PleasantPasswordServerUserName;
+                        this.txtPassword.Password = DataSourceService.UserSettings.PleasantPasswordServerPassword;
+                    }
+                    
+                    if (this.chkUseAccountSettingsUrl.Active)
+                    {
+                        this.txtUrl.Text = DataSourceService.UserSettings.PleasantPasswordServerWebUrl;
+                        this.spinPort.Value = (int)DataSourceService.UserSettings.PleasantPasswordServerPort;
+                    }
+                    
+                    if (ValidateSettings())
+                    {
+                        UIService.ShowMessage(MsgResources.ValidationSuccessful);
+                        return;
+                    }
                 }
-                
-                if (this.chkUseAccountSettingsUrl.Active)
-                {
-                    this.txtUrl.Text = DataSourceService.UserSettings.PleasantPasswordServerWebUrl;
-                    this.spinPort.Value = (int)DataSourceService.UserSettings.PleasantPasswordServerPort;
-                }
-                
-                if (ValidateSettings())
-                {
-                    UIService.ShowMessage(MsgResources.ValidationSuccessful);
-                    return;
-                }
-            }
 
-            if (reader.LastError != null)
-            {
-                UIService.ShowErrorMessage(reader.LastError.Message);
+                if (reader.LastError != null)
+                {
+                    UIService.ShowErrorMessage(reader.LastError.Message);
+                }
             }
         }
 
