@@ -54,11 +54,11 @@ namespace Client.Views.Connections.DataEntrySettings
             this.stack.AddNamed(this.markdownEditor, "markdown");
 
             var forceSecureFieldsWhenAvailable = DataSourceManager.CurrentUIDataSource.ForceSecureFieldsWhenAvailable;
-            // The note counts as protected from the start when the entry is flagged or the data
-            // source forces secure fields. This first-load value decides later whether the editor
-            // text may be saved.
-            this.secureNoteIsProtectedFirstLoad = connection.DataEntry.SecureNoteIsProtected || forceSecureFieldsWhenAvailable;
-            this.chkIsSensitive.Active = this.secureNoteIsProtectedFirstLoad;
+            // The sensitive box starts ticked when the entry is flagged or the data source forces
+            // secure fields. Whether the note was stored as protected at first load decides later
+            // whether the editor text may be saved.
+            this.secureNoteIsProtectedFirstLoad = connection.DataEntry.SecureNoteIsProtected;
+            this.chkIsSensitive.Active = this.secureNoteIsProtectedFirstLoad || forceSecureFieldsWhenAvailable;
             // The sensitive flag can be changed only when the data source does not force it, and
             // only by a user who may view sensitive data or when the note is not yet protected.
             this.chkIsSensitive.Sensitive = !forceSecureFieldsWhenAvailable && (canViewSensitive || this.Connection != null && !this.Connection.DataEntry.SecureNoteIsProtected);
