@@ -43,11 +43,11 @@ namespace Client.Views.Connections.DataEntrySettings
 			stack.AddNamed(markdownEditor, "markdown");
 
 			var forceSecureFields = DataSourceManager.CurrentUIDataSource.ForceSecureFieldsWhenAvailable;
-			// The note counts as protected if it is stored protected or the data source forces
-			// secure fields. The bool | evaluates both sides.
-			secureNoteIsProtectedFirstLoad = connection.DataEntry.SecureNoteIsProtected | forceSecureFields;
+			// The first-load flag records whether the stored note is protected. The checkbox also
+			// counts forced secure fields; the bool | evaluates both sides.
+			secureNoteIsProtectedFirstLoad = connection.DataEntry.SecureNoteIsProtected;
 
-			chkIsSensitive.Active = secureNoteIsProtectedFirstLoad;
+			chkIsSensitive.Active = secureNoteIsProtectedFirstLoad | forceSecureFields;
 			// Forced secure fields lock the checkbox. Otherwise it is editable only by a user who
 			// may view sensitive data, or when the stored note is unprotected.
 			chkIsSensitive.Sensitive = !forceSecureFields && (canViewSensitive || Connection != null && !Connection.DataEntry.SecureNoteIsProtected);
