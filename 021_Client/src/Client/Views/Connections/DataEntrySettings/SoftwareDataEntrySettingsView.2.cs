@@ -315,12 +315,12 @@ namespace Client.Views.Connections.DataEntrySettings
                 return;
             }
 
-            foreach (var selectedPath in this.tvContacts.Selection.GetSelectedRows() ?? System.Array.Empty<TreePath>())
+            foreach (var selectedPath in (this.tvContacts.Selection.GetSelectedRows() ?? System.Array.Empty<TreePath>()).Reverse())
             {
                 if (storeContacts.GetIter(out var iter, selectedPath))
                 {
-                    // Removing a row can shift the rows after it, so a later path may now point at
-                    // a different row or at none.
+                    // Removing a row shifts the rows after it, so paths are walked from last to
+                    // first to keep the remaining ones valid.
                     storeContacts.Remove(ref iter);
                 }
             }
