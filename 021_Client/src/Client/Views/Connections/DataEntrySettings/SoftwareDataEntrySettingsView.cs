@@ -342,7 +342,8 @@ public class SoftwareDataEntrySettingsView : BaseConnectionSettingsView
 		}
 
 		// A null selection is treated as empty.
-		foreach (var path in tvContacts.Selection.GetSelectedRows() ?? [])
+		// Rows are removed from the last one up, so the remaining paths stay valid.
+		foreach (var path in Enumerable.Reverse(tvContacts.Selection.GetSelectedRows() ?? []))
 		{
 			if (!storeContacts.GetIter(out var iter, path))
 			{
