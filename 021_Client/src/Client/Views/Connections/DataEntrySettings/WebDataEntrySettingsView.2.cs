@@ -299,7 +299,7 @@ namespace Client.Views.Connections.DataEntrySettings
 					connectionToSave.DataEntry.CredentialDynamicDescription = CredentialDynamicDescription;
 					break;
 				case CredentialSourceMode.MyPrivilegedAccounts:
-					connectionToSave.CredentialConnectionID = "0BCD4B51-1E29-4FCF-9B01-15684E1FA033";
+					connectionToSave.DataEntry.CredentialConnectionID = "0BCD4B51-1E29-4FCF-9B01-15684E1FA033";
 					break;
 			}
 			// Any source mode that stores an identifier makes the inline username, domain and
@@ -478,7 +478,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
 			if (!String.IsNullOrEmpty(CredentialDynamicDescription) && isCredentialTypeMatching)
 			{
-				txtButCredentialDynamicValue = CredentialDynamicDescription;
+				txtButCredentialDynamicValue = GLib.Markup.EscapeText(CredentialDynamicDescription);
 				butClearCredentialDynamicValue.Visible = true;
 			}
 
