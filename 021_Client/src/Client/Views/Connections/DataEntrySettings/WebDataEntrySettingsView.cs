@@ -246,7 +246,7 @@ namespace Client.Views.Connections.DataEntrySettings
                     connectionToSave.DataEntry.CredentialDynamicDescription = CredentialDynamicDescription;
                     break;
                 case CredentialSourceMode.PrivilegedAccount:
-                    connectionToSave.CredentialConnectionID = "0BCD4B51-1E29-4FCF-9B01-15684E1FA033";
+                    connectionToSave.DataEntry.CredentialConnectionID = "0BCD4B51-1E29-4FCF-9B01-15684E1FA033";
                     break;
             }
 
@@ -416,7 +416,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showDynamicValue)
             {
-                str = CredentialDynamicDescription;
+                str = GLib.Markup.EscapeText(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
