@@ -285,7 +285,7 @@ namespace Client.Views.Connections.DocumentSettings
             }
 
             if (ConnectionEditMode == ConnectionEditMode.Template ||
-                (!dataSource.SupportsDocumentTemplatesStoredInDatabase && ConnectionEditMode == ConnectionEditMode.DefaultSettings))
+                (dataSource?.SupportsDocumentTemplatesStoredInDatabase == false && ConnectionEditMode == ConnectionEditMode.DefaultSettings))
             {
                 // The data source does not supports embedded attachments for templates/default settings so we cannot embed data in the cache.
                 hiddenModes.Add(DocumentDataMode.DataInDataSourceCache);
