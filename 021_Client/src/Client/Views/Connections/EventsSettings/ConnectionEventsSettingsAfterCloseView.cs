@@ -18,7 +18,7 @@ namespace Client.Views.Connections.EventsSettings
     /// <summary>
     /// The code-behind class for the ConnectionEventsSettingsAfterClose Gtk 3.24 widget.
     /// </summary>
-    public class ConnectionEventsSettingsAfterCloseView : BaseConnectionSettingsView
+    public partial class ConnectionEventsSettingsAfterCloseView : BaseConnectionSettingsView
     {
         #region Widgets
 
