@@ -691,7 +691,7 @@ namespace Client.Views.Connections.GroupSettings
             string labelValue = UIResources.butCredentialDynamicValue;
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showCredentialDynamicValue)
             {
-                labelValue = this.CredentialDynamicDescription;
+                labelValue = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
