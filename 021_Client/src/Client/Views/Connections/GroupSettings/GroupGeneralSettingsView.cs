@@ -88,7 +88,7 @@ namespace Client.Views.Connections.GroupSettings
             set
             {
                 base.IsDuplicateAndMissingViewPassRights = value;
-                cbFolderList.Sensitive = IsNew && Engine.Role.CanMove(Connection) && !IsDuplicateAndMissingViewPassRights;
+                cbFolderList.Sensitive = butBrowseFolder.Sensitive = IsNew && Engine.Role.CanMove(Connection) && !IsDuplicateAndMissingViewPassRights;
             }
         }
         #endregion
