@@ -156,9 +156,9 @@ public sealed class GroupSettingsAvaloniaView<TViewModel> : BaseConnectionSettin
 					connectionStringPromptViewModel.CurrentDatabaseType = ConnectionDatabaseType.DbServer;
 				}
 
-				// Any nonempty value other than "False" turns on integrated security, so "SSPI" or
+				// Any nonempty value other than "False" (in any case) turns on integrated security, so "SSPI" or
 				// "true" both count; otherwise the credential type keeps its default.
-				if (!string.IsNullOrEmpty(integratedSecurity) && integratedSecurity != bool.FalseString)
+				if (!string.IsNullOrEmpty(integratedSecurity) && !string.Equals(integratedSecurity, bool.FalseString, StringComparison.OrdinalIgnoreCase))
 				{
 					connectionStringPromptViewModel.CurrentCredentialType = CredentialConnectionType.IntegratedSecurity;
 				}
