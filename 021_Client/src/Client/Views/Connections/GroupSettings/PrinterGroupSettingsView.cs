@@ -108,7 +108,7 @@ namespace Client.Views.Connections.GroupSettings
             connectionToSave.GroupDetails.Host = txtHost.Text;
             connectionToSave.GroupDetails.IP = txtIp.Text;
             connectionToSave.HostDomain = txtDomain.Text;
-            connectionToSave.GroupDetails.UserName = txtUsername.Text;
+            connectionToSave.HostUserName = txtUsername.Text;
             connectionToSave.HostPassword = txtPassword.Password;
 
             return true;
