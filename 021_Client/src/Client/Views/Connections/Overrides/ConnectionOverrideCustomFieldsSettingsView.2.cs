@@ -94,7 +94,10 @@ namespace Client.Views.Connections.Overrides
                 this.txtCustomValue3.Sensitive = connectionOverride?.CustomField3Hidden == false;
             }
 
-            this.LoadConnectionInControls(connectionOverride);
+            if (connectionOverride != null)
+            {
+                this.LoadConnectionInControls(connectionOverride);
+            }
             this.SetControlStates();
         }
 
