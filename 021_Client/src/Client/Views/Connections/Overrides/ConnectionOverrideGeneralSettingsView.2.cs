@@ -201,8 +201,8 @@ namespace Client.Views.Connections.Overrides
                 return false;
             }
 
-            // Display values are written only when overridden; OverrideDisplay itself is not set
-            // here.
+            // Display values are written only when overridden.
+            newConnectionOverride.OverrideDisplay = this.chkOverrideDisplay.Active;
             if (this.chkOverrideDisplay.Active)
             {
                 newConnectionOverride.Display = this.DisplayMode;
