@@ -154,6 +154,7 @@ namespace Client.Views.Connections.Overrides
 
             // Display and monitor are written only while overridden. Otherwise the target keeps
             // its previous values.
+            newConnectionOverride.OverrideDisplay = chkOverrideDisplay.Active;
             if (chkOverrideDisplay.Active)
             {
                 newConnectionOverride.Display = DisplayMode;
