@@ -8,7 +8,7 @@ namespace Client.Views.Connections.Overrides
 {
     #nullable enable
 
-    public sealed class CredentialOverrideSettingsView : BaseConnectionOverrideView
+    public sealed partial class CredentialOverrideSettingsView : BaseConnectionOverrideView
     {
     #pragma warning disable CS0169
     #pragma warning disable CS0649
