@@ -109,7 +109,11 @@ namespace Client.Views.Connections.Overrides
 
         public override bool SaveConnectionFromControls(BaseConnectionOverride newConnectionOverride)
         {
-            this.credentialView.SaveConnectionFromControls(newConnectionOverride);
+            newConnectionOverride.OverrideCredential = this.chkOverrideCredential.Active;
+            if (this.chkOverrideCredential.Active)
+            {
+                this.credentialView.SaveConnectionFromControls(newConnectionOverride);
+            }
 
             return true;
         }
