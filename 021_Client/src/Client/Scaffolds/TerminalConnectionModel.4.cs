@@ -40,9 +40,9 @@ namespace Client.Scaffolds
 					// WillChangeValue and DidChangeValue must bracket the write. Observers read
 					// the old value on the first call and the new value on the second, so moving
 					// the assignment outside the pair breaks the change they see.
-					WillChangeValue(nameof(PublicKeyComment));
+					WillChangeValue("publicKeyComment");
 					cd086811d5d8f7c62d7377123c5ff2e40.PublicKeyComment = value;
-					DidChangeValue(nameof(PublicKeyComment));
+					DidChangeValue("publicKeyComment");
 
 					// The managed PropertyChanged event is raised only after the Cocoa
 					// notification has completed. Managed listeners therefore always see the new
@@ -65,9 +65,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.PublicKeyValue != value)
 				{
-					WillChangeValue(nameof(PublicKeyValue));
+					WillChangeValue("publicKeyValue");
 					cd086811d5d8f7c62d7377123c5ff2e40.PublicKeyValue = value;
-					DidChangeValue(nameof(PublicKeyValue));
+					DidChangeValue("publicKeyValue");
 
 					OnPropertyChanged(nameof(PublicKeyValue));
 				}
@@ -90,9 +90,9 @@ namespace Client.Scaffolds
 				// Value-type comparison, so writing the same number again raises no notification.
 				if (cd086811d5d8f7c62d7377123c5ff2e40.ReconnectDelay != value)
 				{
-					WillChangeValue(nameof(ReconnectDelay));
+					WillChangeValue("reconnectDelay");
 					cd086811d5d8f7c62d7377123c5ff2e40.ReconnectDelay = value;
-					DidChangeValue(nameof(ReconnectDelay));
+					DidChangeValue("reconnectDelay");
 
 					OnPropertyChanged(nameof(ReconnectDelay));
 				}
@@ -112,9 +112,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.RemoteCommand != value)
 				{
-					WillChangeValue(nameof(RemoteCommand));
+					WillChangeValue("remoteCommand");
 					cd086811d5d8f7c62d7377123c5ff2e40.RemoteCommand = value;
-					DidChangeValue(nameof(RemoteCommand));
+					DidChangeValue("remoteCommand");
 
 					OnPropertyChanged(nameof(RemoteCommand));
 				}
@@ -134,9 +134,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.RemoteMonitoringInterval != value)
 				{
-					WillChangeValue(nameof(RemoteMonitoringInterval));
+					WillChangeValue("remoteMonitoringInterval");
 					cd086811d5d8f7c62d7377123c5ff2e40.RemoteMonitoringInterval = value;
-					DidChangeValue(nameof(RemoteMonitoringInterval));
+					DidChangeValue("remoteMonitoringInterval");
 
 					OnPropertyChanged(nameof(RemoteMonitoringInterval));
 				}
@@ -161,9 +161,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafePassword != value)
 				{
-					WillChangeValue(nameof(SafePassword));
+					WillChangeValue("safePassword");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafePassword = value;
-					DidChangeValue(nameof(SafePassword));
+					DidChangeValue("safePassword");
 
 					OnPropertyChanged(nameof(SafePassword));
 				}
@@ -187,9 +187,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafePrivateKeyData != value)
 				{
-					WillChangeValue(nameof(SafePrivateKeyData));
+					WillChangeValue("safePrivateKeyData");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafePrivateKeyData = value;
-					DidChangeValue(nameof(SafePrivateKeyData));
+					DidChangeValue("safePrivateKeyData");
 
 					OnPropertyChanged(nameof(SafePrivateKeyData));
 				}
@@ -209,9 +209,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafePrivateKeyPassPhrase != value)
 				{
-					WillChangeValue(nameof(SafePrivateKeyPassPhrase));
+					WillChangeValue("safePrivateKeyPassPhrase");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafePrivateKeyPassPhrase = value;
-					DidChangeValue(nameof(SafePrivateKeyPassPhrase));
+					DidChangeValue("safePrivateKeyPassPhrase");
 
 					OnPropertyChanged(nameof(SafePrivateKeyPassPhrase));
 				}
@@ -231,9 +231,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafeProxyPassword != value)
 				{
-					WillChangeValue(nameof(SafeProxyPassword));
+					WillChangeValue("safeProxyPassword");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafeProxyPassword = value;
-					DidChangeValue(nameof(SafeProxyPassword));
+					DidChangeValue("safeProxyPassword");
 
 					OnPropertyChanged(nameof(SafeProxyPassword));
 				}
@@ -253,9 +253,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafePublicKeyValue != value)
 				{
-					WillChangeValue(nameof(SafePublicKeyValue));
+					WillChangeValue("safePublicKeyValue");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafePublicKeyValue = value;
-					DidChangeValue(nameof(SafePublicKeyValue));
+					DidChangeValue("safePublicKeyValue");
 
 					OnPropertyChanged(nameof(SafePublicKeyValue));
 				}
@@ -275,9 +275,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafeSmartcardPin != value)
 				{
-					WillChangeValue(nameof(SafeSmartcardPin));
+					WillChangeValue("safeSmartcardPin");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafeSmartcardPin = value;
-					DidChangeValue(nameof(SafeSmartcardPin));
+					DidChangeValue("safeSmartcardPin");
 
 					OnPropertyChanged(nameof(SafeSmartcardPin));
 				}
@@ -301,9 +301,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPassword != value)
 				{
-					WillChangeValue(nameof(SafeSSHGatewayPassword));
+					WillChangeValue("safeSSHGatewayPassword");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPassword = value;
-					DidChangeValue(nameof(SafeSSHGatewayPassword));
+					DidChangeValue("safeSSHGatewayPassword");
 
 					OnPropertyChanged(nameof(SafeSSHGatewayPassword));
 				}
@@ -323,9 +323,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPrivateKeyData != value)
 				{
-					WillChangeValue(nameof(SafeSSHGatewayPrivateKeyData));
+					WillChangeValue("safeSSHGatewayPrivateKeyData");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPrivateKeyData = value;
-					DidChangeValue(nameof(SafeSSHGatewayPrivateKeyData));
+					DidChangeValue("safeSSHGatewayPrivateKeyData");
 
 					OnPropertyChanged(nameof(SafeSSHGatewayPrivateKeyData));
 				}
@@ -345,9 +345,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPrivateKeyPassPhrase != value)
 				{
-					WillChangeValue(nameof(SafeSSHGatewayPrivateKeyPassPhrase));
+					WillChangeValue("safeSSHGatewayPrivateKeyPassPhrase");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPrivateKeyPassPhrase = value;
-					DidChangeValue(nameof(SafeSSHGatewayPrivateKeyPassPhrase));
+					DidChangeValue("safeSSHGatewayPrivateKeyPassPhrase");
 
 					OnPropertyChanged(nameof(SafeSSHGatewayPrivateKeyPassPhrase));
 				}
@@ -367,9 +367,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPublicKeyValue != value)
 				{
-					WillChangeValue(nameof(SafeSSHGatewayPublicKeyValue));
+					WillChangeValue("safeSSHGatewayPublicKeyValue");
 					cd086811d5d8f7c62d7377123c5ff2e40.SafeSSHGatewayPublicKeyValue = value;
-					DidChangeValue(nameof(SafeSSHGatewayPublicKeyValue));
+					DidChangeValue("safeSSHGatewayPublicKeyValue");
 
 					OnPropertyChanged(nameof(SafeSSHGatewayPublicKeyValue));
 				}
@@ -393,9 +393,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialDataBits != value)
 				{
-					WillChangeValue(nameof(SerialDataBits));
+					WillChangeValue("serialDataBits");
 					cd086811d5d8f7c62d7377123c5ff2e40.SerialDataBits = value;
-					DidChangeValue(nameof(SerialDataBits));
+					DidChangeValue("serialDataBits");
 
 					OnPropertyChanged(nameof(SerialDataBits));
 				}
@@ -437,9 +437,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialLine != value)
 				{
-					WillChangeValue(nameof(SerialLine));
+					WillChangeValue("serialLine");
 					cd086811d5d8f7c62d7377123c5ff2e40.SerialLine = value;
-					DidChangeValue(nameof(SerialLine));
+					DidChangeValue("serialLine");
 
 					OnPropertyChanged(nameof(SerialLine));
 				}
@@ -463,9 +463,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialSpeed != value)
 				{
-					WillChangeValue(nameof(SerialSpeed));
+					WillChangeValue("serialSpeed");
 					cd086811d5d8f7c62d7377123c5ff2e40.SerialSpeed = value;
-					DidChangeValue(nameof(SerialSpeed));
+					DidChangeValue("serialSpeed");
 
 					OnPropertyChanged(nameof(SerialSpeed));
 				}
@@ -511,9 +511,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialStopBits != value)
 				{
-					WillChangeValue(nameof(SerialStopBits));
+					WillChangeValue("serialStopBits");
 					cd086811d5d8f7c62d7377123c5ff2e40.SerialStopBits = value;
-					DidChangeValue(nameof(SerialStopBits));
+					DidChangeValue("serialStopBits");
 
 					OnPropertyChanged(nameof(SerialStopBits));
 				}
@@ -559,9 +559,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SFTPStartingLocation != value)
 				{
-					WillChangeValue(nameof(SFTPStartingLocation));
+					WillChangeValue("sFTPStartingLocation");
 					cd086811d5d8f7c62d7377123c5ff2e40.SFTPStartingLocation = value;
-					DidChangeValue(nameof(SFTPStartingLocation));
+					DidChangeValue("sFTPStartingLocation");
 
 					OnPropertyChanged(nameof(SFTPStartingLocation));
 				}
@@ -585,9 +585,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.ShowFilesInTreeView != value)
 				{
-					WillChangeValue(nameof(ShowFilesInTreeView));
+					WillChangeValue("showFilesInTreeView");
 					cd086811d5d8f7c62d7377123c5ff2e40.ShowFilesInTreeView = value;
-					DidChangeValue(nameof(ShowFilesInTreeView));
+					DidChangeValue("showFilesInTreeView");
 
 					OnPropertyChanged(nameof(ShowFilesInTreeView));
 				}
@@ -607,9 +607,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.ShowHiddenFiles != value)
 				{
-					WillChangeValue(nameof(ShowHiddenFiles));
+					WillChangeValue("showHiddenFiles");
 					cd086811d5d8f7c62d7377123c5ff2e40.ShowHiddenFiles = value;
-					DidChangeValue(nameof(ShowHiddenFiles));
+					DidChangeValue("showHiddenFiles");
 
 					OnPropertyChanged(nameof(ShowHiddenFiles));
 				}
@@ -629,9 +629,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.ShowLogs != value)
 				{
-					WillChangeValue(nameof(ShowLogs));
+					WillChangeValue("showLogs");
 					cd086811d5d8f7c62d7377123c5ff2e40.ShowLogs = value;
-					DidChangeValue(nameof(ShowLogs));
+					DidChangeValue("showLogs");
 
 					OnPropertyChanged(nameof(ShowLogs));
 				}
@@ -655,9 +655,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SilentMode != value)
 				{
-					WillChangeValue(nameof(SilentMode));
+					WillChangeValue("silentMode");
 					cd086811d5d8f7c62d7377123c5ff2e40.SilentMode = value;
-					DidChangeValue(nameof(SilentMode));
+					DidChangeValue("silentMode");
 
 					OnPropertyChanged(nameof(SilentMode));
 				}
@@ -677,9 +677,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SkipEnvironmentVariableSetup != value)
 				{
-					WillChangeValue(nameof(SkipEnvironmentVariableSetup));
+					WillChangeValue("skipEnvironmentVariableSetup");
 					cd086811d5d8f7c62d7377123c5ff2e40.SkipEnvironmentVariableSetup = value;
-					DidChangeValue(nameof(SkipEnvironmentVariableSetup));
+					DidChangeValue("skipEnvironmentVariableSetup");
 
 					OnPropertyChanged(nameof(SkipEnvironmentVariableSetup));
 				}
@@ -703,9 +703,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SmartcardPin != value)
 				{
-					WillChangeValue(nameof(SmartcardPin));
+					WillChangeValue("smartcardPin");
 					cd086811d5d8f7c62d7377123c5ff2e40.SmartcardPin = value;
-					DidChangeValue(nameof(SmartcardPin));
+					DidChangeValue("smartcardPin");
 
 					OnPropertyChanged(nameof(SmartcardPin));
 				}
@@ -751,9 +751,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SshAlgorithmCipherList != value)
 				{
-					WillChangeValue(nameof(SshAlgorithmCipherList));
+					WillChangeValue("sshAlgorithmCipherList");
 					cd086811d5d8f7c62d7377123c5ff2e40.SshAlgorithmCipherList = value;
-					DidChangeValue(nameof(SshAlgorithmCipherList));
+					DidChangeValue("sshAlgorithmCipherList");
 
 					OnPropertyChanged(nameof(SshAlgorithmCipherList));
 				}
@@ -777,9 +777,9 @@ namespace Client.Scaffolds
 			{
 				if (cd086811d5d8f7c62d7377123c5ff2e40.SshAlgorithmHostKeyList != value)
 				{
-					WillChangeValue(nameof(SshAlgorithmHostKeyList));
+					WillChangeValue("sshAlgorithmHostKeyList");
 					cd086811d5d8f7c62d7377123c5ff2e40.SshAlgorithmHostKeyList = value;
-					DidChangeValue(nameof(SshAlgorithmHostKeyList));
+					DidChangeValue("sshAlgorithmHostKeyList");
 
 					OnPropertyChanged(nameof(SshAlgorithmHostKeyList));
 				}
