@@ -181,6 +181,34 @@ namespace Client.Scaffolds
 			case "colorANSIRed":
 			case "colorANSIRedBold":
 			case "colorANSIWhite":
+			case "publicKeyComment":
+			case "publicKeyValue":
+			case "reconnectDelay":
+			case "remoteCommand":
+			case "remoteMonitoringInterval":
+			case "safePassword":
+			case "safePrivateKeyData":
+			case "safePrivateKeyPassPhrase":
+			case "safeProxyPassword":
+			case "safePublicKeyValue":
+			case "safeSmartcardPin":
+			case "safeSSHGatewayPassword":
+			case "safeSSHGatewayPrivateKeyData":
+			case "safeSSHGatewayPrivateKeyPassPhrase":
+			case "safeSSHGatewayPublicKeyValue":
+			case "serialDataBits":
+			case "serialLine":
+			case "serialSpeed":
+			case "serialStopBits":
+			case "sFTPStartingLocation":
+			case "showFilesInTreeView":
+			case "showHiddenFiles":
+			case "showLogs":
+			case "silentMode":
+			case "skipEnvironmentVariableSetup":
+			case "smartcardPin":
+			case "sshAlgorithmCipherList":
+			case "sshAlgorithmHostKeyList":
 				// Every key listed above is manual. Removing one while its setter still sends
 				// notices makes observers hear each change twice. Adding one without those calls
 				// means they hear nothing.
