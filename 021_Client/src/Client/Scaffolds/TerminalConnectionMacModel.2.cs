@@ -33,12 +33,12 @@ namespace Client.Scaffolds
 					// always paired with the same key. Key-value observing records the old value
 					// on the first call and the new value on the second. Unpaired or reordered
 					// calls give observers the wrong change, or none.
-					WillChangeValue("ColorANSIRedBold"); 
+					WillChangeValue("colorANSIRedBold"); 
 					cd6640f1485045441103803d73dbb1d19.ColorANSIRedBold = value; 
-					DidChangeValue("ColorANSIRedBold"); 
+					DidChangeValue("colorANSIRedBold"); 
 					// This is raised after the Cocoa notification for .NET listeners, which do not
-					// see key-value observing. The string passed here and to WillChangeValue and
-					// DidChangeValue is the C# property name, not the camel-case Export key.
+					// see key-value observing. The string passed here is the C# property name;
+					// WillChangeValue and DidChangeValue take the camel-case Export key.
 					OnPropertyChanged("ColorANSIRedBold"); 
 				} 
 			} 
@@ -58,9 +58,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorANSIWhite != value) { 
-					WillChangeValue("ColorANSIWhite"); 
+					WillChangeValue("colorANSIWhite"); 
 					cd6640f1485045441103803d73dbb1d19.ColorANSIWhite = value; 
-					DidChangeValue("ColorANSIWhite"); 
+					DidChangeValue("colorANSIWhite"); 
 					OnPropertyChanged("ColorANSIWhite"); 
 				} 
 			} 
@@ -76,9 +76,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorANSIWhiteBold != value) { 
-					WillChangeValue("ColorANSIWhiteBold"); 
+					WillChangeValue("colorANSIWhiteBold"); 
 					cd6640f1485045441103803d73dbb1d19.ColorANSIWhiteBold = value; 
-					DidChangeValue("ColorANSIWhiteBold"); 
+					DidChangeValue("colorANSIWhiteBold"); 
 					OnPropertyChanged("ColorANSIWhiteBold"); 
 				} 
 			} 
@@ -94,9 +94,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorANSIYellow != value) { 
-					WillChangeValue("ColorANSIYellow"); 
+					WillChangeValue("colorANSIYellow"); 
 					cd6640f1485045441103803d73dbb1d19.ColorANSIYellow = value; 
-					DidChangeValue("ColorANSIYellow"); 
+					DidChangeValue("colorANSIYellow"); 
 					OnPropertyChanged("ColorANSIYellow"); 
 				} 
 			} 
@@ -112,9 +112,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorANSIYellowBold != value) { 
-					WillChangeValue("ColorANSIYellowBold"); 
+					WillChangeValue("colorANSIYellowBold"); 
 					cd6640f1485045441103803d73dbb1d19.ColorANSIYellowBold = value; 
-					DidChangeValue("ColorANSIYellowBold"); 
+					DidChangeValue("colorANSIYellowBold"); 
 					OnPropertyChanged("ColorANSIYellowBold"); 
 				} 
 			} 
@@ -134,9 +134,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorCursorColor != value) { 
-					WillChangeValue("ColorCursorColor"); 
+					WillChangeValue("colorCursorColor"); 
 					cd6640f1485045441103803d73dbb1d19.ColorCursorColor = value; 
-					DidChangeValue("ColorCursorColor"); 
+					DidChangeValue("colorCursorColor"); 
 					OnPropertyChanged("ColorCursorColor"); 
 				} 
 			} 
@@ -152,9 +152,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorCursorText != value) { 
-					WillChangeValue("ColorCursorText"); 
+					WillChangeValue("colorCursorText"); 
 					cd6640f1485045441103803d73dbb1d19.ColorCursorText = value; 
-					DidChangeValue("ColorCursorText"); 
+					DidChangeValue("colorCursorText"); 
 					OnPropertyChanged("ColorCursorText"); 
 				} 
 			} 
@@ -174,9 +174,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorDefaultBackground != value) { 
-					WillChangeValue("ColorDefaultBackground"); 
+					WillChangeValue("colorDefaultBackground"); 
 					cd6640f1485045441103803d73dbb1d19.ColorDefaultBackground = value; 
-					DidChangeValue("ColorDefaultBackground"); 
+					DidChangeValue("colorDefaultBackground"); 
 					OnPropertyChanged("ColorDefaultBackground"); 
 				} 
 			} 
@@ -192,9 +192,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorDefaultBoldBackground != value) { 
-					WillChangeValue("ColorDefaultBoldBackground"); 
+					WillChangeValue("colorDefaultBoldBackground"); 
 					cd6640f1485045441103803d73dbb1d19.ColorDefaultBoldBackground = value; 
-					DidChangeValue("ColorDefaultBoldBackground"); 
+					DidChangeValue("colorDefaultBoldBackground"); 
 					OnPropertyChanged("ColorDefaultBoldBackground"); 
 				} 
 			} 
@@ -210,9 +210,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorDefaultBoldForeground != value) { 
-					WillChangeValue("ColorDefaultBoldForeground"); 
+					WillChangeValue("colorDefaultBoldForeground"); 
 					cd6640f1485045441103803d73dbb1d19.ColorDefaultBoldForeground = value; 
-					DidChangeValue("ColorDefaultBoldForeground"); 
+					DidChangeValue("colorDefaultBoldForeground"); 
 					OnPropertyChanged("ColorDefaultBoldForeground"); 
 				} 
 			} 
@@ -228,9 +228,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ColorDefaultForeground != value) { 
-					WillChangeValue("ColorDefaultForeground"); 
+					WillChangeValue("colorDefaultForeground"); 
 					cd6640f1485045441103803d73dbb1d19.ColorDefaultForeground = value; 
-					DidChangeValue("ColorDefaultForeground"); 
+					DidChangeValue("colorDefaultForeground"); 
 					OnPropertyChanged("ColorDefaultForeground"); 
 				} 
 			} 
@@ -250,9 +250,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.Domain != value) { 
-					WillChangeValue("Domain"); 
+					WillChangeValue("domain"); 
 					cd6640f1485045441103803d73dbb1d19.Domain = value; 
-					DidChangeValue("Domain"); 
+					DidChangeValue("domain"); 
 					OnPropertyChanged("Domain"); 
 				} 
 			} 
@@ -268,9 +268,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.DoubleClickDelimiters != value) { 
-					WillChangeValue("DoubleClickDelimiters"); 
+					WillChangeValue("doubleClickDelimiters"); 
 					cd6640f1485045441103803d73dbb1d19.DoubleClickDelimiters = value; 
-					DidChangeValue("DoubleClickDelimiters"); 
+					DidChangeValue("doubleClickDelimiters"); 
 					OnPropertyChanged("DoubleClickDelimiters"); 
 				} 
 			} 
@@ -292,9 +292,9 @@ namespace Client.Scaffolds
 				// Notifications fire only when the flag actually flips, so re-checking an already
 				// checked box raises nothing.
 				if (cd6640f1485045441103803d73dbb1d19.EnableLogging != value) { 
-					WillChangeValue("EnableLogging"); 
+					WillChangeValue("enableLogging"); 
 					cd6640f1485045441103803d73dbb1d19.EnableLogging = value; 
-					DidChangeValue("EnableLogging"); 
+					DidChangeValue("enableLogging"); 
 					OnPropertyChanged("EnableLogging"); 
 				} 
 			} 
@@ -310,9 +310,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.EnableTCPKeepalives != value) { 
-					WillChangeValue("EnableTCPKeepalives"); 
+					WillChangeValue("enableTCPKeepalives"); 
 					cd6640f1485045441103803d73dbb1d19.EnableTCPKeepalives = value; 
-					DidChangeValue("EnableTCPKeepalives"); 
+					DidChangeValue("enableTCPKeepalives"); 
 					OnPropertyChanged("EnableTCPKeepalives"); 
 				} 
 			} 
@@ -332,9 +332,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ExpectedPasswordPrompt != value) { 
-					WillChangeValue("ExpectedPasswordPrompt"); 
+					WillChangeValue("expectedPasswordPrompt"); 
 					cd6640f1485045441103803d73dbb1d19.ExpectedPasswordPrompt = value; 
-					DidChangeValue("ExpectedPasswordPrompt"); 
+					DidChangeValue("expectedPasswordPrompt"); 
 					OnPropertyChanged("ExpectedPasswordPrompt"); 
 				} 
 			} 
@@ -350,9 +350,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ExpectedUserPrompt != value) { 
-					WillChangeValue("ExpectedUserPrompt"); 
+					WillChangeValue("expectedUserPrompt"); 
 					cd6640f1485045441103803d73dbb1d19.ExpectedUserPrompt = value; 
-					DidChangeValue("ExpectedUserPrompt"); 
+					DidChangeValue("expectedUserPrompt"); 
 					OnPropertyChanged("ExpectedUserPrompt"); 
 				} 
 			} 
@@ -371,9 +371,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.Font != value) { 
-					WillChangeValue("Font"); 
+					WillChangeValue("font"); 
 					cd6640f1485045441103803d73dbb1d19.Font = value; 
-					DidChangeValue("Font"); 
+					DidChangeValue("font"); 
 					OnPropertyChanged("Font"); 
 				} 
 			} 
@@ -389,9 +389,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.FontIsBold != value) { 
-					WillChangeValue("FontIsBold"); 
+					WillChangeValue("fontIsBold"); 
 					cd6640f1485045441103803d73dbb1d19.FontIsBold = value; 
-					DidChangeValue("FontIsBold"); 
+					DidChangeValue("fontIsBold"); 
 					OnPropertyChanged("FontIsBold"); 
 				} 
 			} 
@@ -407,9 +407,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.FontMac != value) { 
-					WillChangeValue("FontMac"); 
+					WillChangeValue("fontMac"); 
 					cd6640f1485045441103803d73dbb1d19.FontMac = value; 
-					DidChangeValue("FontMac"); 
+					DidChangeValue("fontMac"); 
 					OnPropertyChanged("FontMac"); 
 				} 
 			} 
@@ -429,9 +429,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.FontSize != value) { 
-					WillChangeValue("FontSize"); 
+					WillChangeValue("fontSize"); 
 					cd6640f1485045441103803d73dbb1d19.FontSize = value; 
-					DidChangeValue("FontSize"); 
+					DidChangeValue("fontSize"); 
 					OnPropertyChanged("FontSize"); 
 				} 
 			} 
@@ -450,9 +450,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.FontSizeMac != value) { 
-					WillChangeValue("FontSizeMac"); 
+					WillChangeValue("fontSizeMac"); 
 					cd6640f1485045441103803d73dbb1d19.FontSizeMac = value; 
-					DidChangeValue("FontSizeMac"); 
+					DidChangeValue("fontSizeMac"); 
 					OnPropertyChanged("FontSizeMac"); 
 				} 
 			} 
@@ -471,9 +471,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.ForceNonDestructiveBackspace != value) { 
-					WillChangeValue("ForceNonDestructiveBackspace"); 
+					WillChangeValue("forceNonDestructiveBackspace"); 
 					cd6640f1485045441103803d73dbb1d19.ForceNonDestructiveBackspace = value; 
-					DidChangeValue("ForceNonDestructiveBackspace"); 
+					DidChangeValue("forceNonDestructiveBackspace"); 
 					OnPropertyChanged("ForceNonDestructiveBackspace"); 
 				} 
 			} 
@@ -492,9 +492,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (cd6640f1485045441103803d73dbb1d19.GssApiAuthentication != value) { 
-					WillChangeValue("GssApiAuthentication"); 
+					WillChangeValue("gssApiAuthentication"); 
 					cd6640f1485045441103803d73dbb1d19.GssApiAuthentication = value; 
-					DidChangeValue("GssApiAuthentication"); 
+					DidChangeValue("gssApiAuthentication"); 
 					OnPropertyChanged("GssApiAuthentication"); 
 				} 
 			} 
