@@ -27,12 +27,12 @@ namespace Client.Scaffolds
 					// WillChangeValue must come before the assignment so observers can still read
 					// the old value. Moving it after the write would show them the new value as
 					// the old one.
-					this.WillChangeValue(nameof(SSHGatewayHost));
+					this.WillChangeValue("sSHGatewayHost");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayHost = value;
 					// DidChangeValue pairs with the WillChangeValue above and must follow the
 					// assignment. An unmatched will/did pair leaves key-value observing in an
 					// inconsistent state.
-					this.DidChangeValue(nameof(SSHGatewayHost));
+					this.DidChangeValue("sSHGatewayHost");
 					// The .NET-side notification runs after the key-value observing pair, so
 					// managed listeners see the same completed change as AppKit observers.
 					OnPropertyChanged(nameof(SSHGatewayHost));
@@ -50,9 +50,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPassword != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPassword));
+					this.WillChangeValue("sSHGatewayPassword");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPassword = value;
-					this.DidChangeValue(nameof(SSHGatewayPassword));
+					this.DidChangeValue("sSHGatewayPassword");
 					OnPropertyChanged(nameof(SSHGatewayPassword));
 				}
 			}
@@ -66,9 +66,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPort != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPort));
+					this.WillChangeValue("sSHGatewayPort");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPort = value;
-					this.DidChangeValue(nameof(SSHGatewayPort));
+					this.DidChangeValue("sSHGatewayPort");
 					OnPropertyChanged(nameof(SSHGatewayPort));
 				}
 			}
@@ -82,9 +82,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyConnectionID != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPrivateKeyConnectionID));
+					this.WillChangeValue("sSHGatewayPrivateKeyConnectionID");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyConnectionID = value;
-					this.DidChangeValue(nameof(SSHGatewayPrivateKeyConnectionID));
+					this.DidChangeValue("sSHGatewayPrivateKeyConnectionID");
 					OnPropertyChanged(nameof(SSHGatewayPrivateKeyConnectionID));
 				}
 			}
@@ -98,9 +98,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyData != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPrivateKeyData));
+					this.WillChangeValue("sSHGatewayPrivateKeyData");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyData = value;
-					this.DidChangeValue(nameof(SSHGatewayPrivateKeyData));
+					this.DidChangeValue("sSHGatewayPrivateKeyData");
 					OnPropertyChanged(nameof(SSHGatewayPrivateKeyData));
 				}
 			}
@@ -112,9 +112,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyFileName != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPrivateKeyFileName));
+					this.WillChangeValue("sSHGatewayPrivateKeyFileName");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyFileName = value;
-					this.DidChangeValue(nameof(SSHGatewayPrivateKeyFileName));
+					this.DidChangeValue("sSHGatewayPrivateKeyFileName");
 					OnPropertyChanged(nameof(SSHGatewayPrivateKeyFileName));
 				}
 			}
@@ -126,9 +126,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyPassPhrase != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPrivateKeyPassPhrase));
+					this.WillChangeValue("sSHGatewayPrivateKeyPassPhrase");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyPassPhrase = value;
-					this.DidChangeValue(nameof(SSHGatewayPrivateKeyPassPhrase));
+					this.DidChangeValue("sSHGatewayPrivateKeyPassPhrase");
 					OnPropertyChanged(nameof(SSHGatewayPrivateKeyPassPhrase));
 				}
 			}
@@ -142,9 +142,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyPromptForPassPhrase != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPrivateKeyPromptForPassPhrase));
+					this.WillChangeValue("sSHGatewayPrivateKeyPromptForPassPhrase");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateKeyPromptForPassPhrase = value;
-					this.DidChangeValue(nameof(SSHGatewayPrivateKeyPromptForPassPhrase));
+					this.DidChangeValue("sSHGatewayPrivateKeyPromptForPassPhrase");
 					OnPropertyChanged(nameof(SSHGatewayPrivateKeyPromptForPassPhrase));
 				}
 			}
@@ -156,9 +156,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateVaultString != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPrivateVaultString));
+					this.WillChangeValue("sSHGatewayPrivateVaultString");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPrivateVaultString = value;
-					this.DidChangeValue(nameof(SSHGatewayPrivateVaultString));
+					this.DidChangeValue("sSHGatewayPrivateVaultString");
 					OnPropertyChanged(nameof(SSHGatewayPrivateVaultString));
 				}
 			}
@@ -170,9 +170,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPromptForCredentials != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPromptForCredentials));
+					this.WillChangeValue("sSHGatewayPromptForCredentials");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPromptForCredentials = value;
-					this.DidChangeValue(nameof(SSHGatewayPromptForCredentials));
+					this.DidChangeValue("sSHGatewayPromptForCredentials");
 					OnPropertyChanged(nameof(SSHGatewayPromptForCredentials));
 				}
 			}
@@ -184,9 +184,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPublicKeyComment != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPublicKeyComment));
+					this.WillChangeValue("sSHGatewayPublicKeyComment");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPublicKeyComment = value;
-					this.DidChangeValue(nameof(SSHGatewayPublicKeyComment));
+					this.DidChangeValue("sSHGatewayPublicKeyComment");
 					OnPropertyChanged(nameof(SSHGatewayPublicKeyComment));
 				}
 			}
@@ -198,9 +198,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayPublicKeyValue != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayPublicKeyValue));
+					this.WillChangeValue("sSHGatewayPublicKeyValue");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayPublicKeyValue = value;
-					this.DidChangeValue(nameof(SSHGatewayPublicKeyValue));
+					this.DidChangeValue("sSHGatewayPublicKeyValue");
 					OnPropertyChanged(nameof(SSHGatewayPublicKeyValue));
 				}
 			}
@@ -212,9 +212,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.SSHGatewayUsername != value)
 				{
-					this.WillChangeValue(nameof(SSHGatewayUsername));
+					this.WillChangeValue("sSHGatewayUsername");
 					cd6640f1485045441103803d73dbb1d19.SSHGatewayUsername = value;
-					this.DidChangeValue(nameof(SSHGatewayUsername));
+					this.DidChangeValue("sSHGatewayUsername");
 					OnPropertyChanged(nameof(SSHGatewayUsername));
 				}
 			}
@@ -228,9 +228,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.TCPKeepaliveInterval != value)
 				{
-					this.WillChangeValue(nameof(TCPKeepaliveInterval));
+					this.WillChangeValue("tCPKeepaliveInterval");
 					cd6640f1485045441103803d73dbb1d19.TCPKeepaliveInterval = value;
-					this.DidChangeValue(nameof(TCPKeepaliveInterval));
+					this.DidChangeValue("tCPKeepaliveInterval");
 					OnPropertyChanged(nameof(TCPKeepaliveInterval));
 				}
 			}
@@ -242,9 +242,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.TryAgent != value)
 				{
-					this.WillChangeValue(nameof(TryAgent));
+					this.WillChangeValue("tryAgent");
 					cd6640f1485045441103803d73dbb1d19.TryAgent = value;
-					this.DidChangeValue(nameof(TryAgent));
+					this.DidChangeValue("tryAgent");
 					OnPropertyChanged(nameof(TryAgent));
 				}
 			}
@@ -257,9 +257,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.Username != value)
 				{
-					this.WillChangeValue(nameof(Username));
+					this.WillChangeValue("username");
 					cd6640f1485045441103803d73dbb1d19.Username = value;
-					this.DidChangeValue(nameof(Username));
+					this.DidChangeValue("username");
 					OnPropertyChanged(nameof(Username));
 				}
 			}
@@ -271,9 +271,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.UseServerWindowTitle != value)
 				{
-					this.WillChangeValue(nameof(UseServerWindowTitle));
+					this.WillChangeValue("useServerWindowTitle");
 					cd6640f1485045441103803d73dbb1d19.UseServerWindowTitle = value;
-					this.DidChangeValue(nameof(UseServerWindowTitle));
+					this.DidChangeValue("useServerWindowTitle");
 					OnPropertyChanged(nameof(UseServerWindowTitle));
 				}
 			}
@@ -285,9 +285,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.UseSftpForFileTransfer != value)
 				{
-					this.WillChangeValue(nameof(UseSftpForFileTransfer));
+					this.WillChangeValue("useSftpForFileTransfer");
 					cd6640f1485045441103803d73dbb1d19.UseSftpForFileTransfer = value;
-					this.DidChangeValue(nameof(UseSftpForFileTransfer));
+					this.DidChangeValue("useSftpForFileTransfer");
 					OnPropertyChanged(nameof(UseSftpForFileTransfer));
 				}
 			}
@@ -299,9 +299,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.UseSmartcard != value)
 				{
-					this.WillChangeValue(nameof(UseSmartcard));
+					this.WillChangeValue("useSmartcard");
 					cd6640f1485045441103803d73dbb1d19.UseSmartcard = value;
-					this.DidChangeValue(nameof(UseSmartcard));
+					this.DidChangeValue("useSmartcard");
 					OnPropertyChanged(nameof(UseSmartcard));
 				}
 			}
@@ -313,9 +313,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.UseSSHGateway != value)
 				{
-					this.WillChangeValue(nameof(UseSSHGateway));
+					this.WillChangeValue("useSSHGateway");
 					cd6640f1485045441103803d73dbb1d19.UseSSHGateway = value;
-					this.DidChangeValue(nameof(UseSSHGateway));
+					this.DidChangeValue("useSSHGateway");
 					OnPropertyChanged(nameof(UseSSHGateway));
 				}
 			}
@@ -327,9 +327,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.UseX11Forwarding != value)
 				{
-					this.WillChangeValue(nameof(UseX11Forwarding));
+					this.WillChangeValue("useX11Forwarding");
 					cd6640f1485045441103803d73dbb1d19.UseX11Forwarding = value;
-					this.DidChangeValue(nameof(UseX11Forwarding));
+					this.DidChangeValue("useX11Forwarding");
 					OnPropertyChanged(nameof(UseX11Forwarding));
 				}
 			}
@@ -343,9 +343,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.VerboseLevel != value)
 				{
-					this.WillChangeValue(nameof(VerboseLevel));
+					this.WillChangeValue("verboseLevel");
 					cd6640f1485045441103803d73dbb1d19.VerboseLevel = value;
-					this.DidChangeValue(nameof(VerboseLevel));
+					this.DidChangeValue("verboseLevel");
 					OnPropertyChanged(nameof(VerboseLevel));
 				}
 			}
@@ -359,9 +359,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.VerboseSFTP != value)
 				{
-					this.WillChangeValue(nameof(VerboseSFTP));
+					this.WillChangeValue("verboseSFTP");
 					cd6640f1485045441103803d73dbb1d19.VerboseSFTP = value;
-					this.DidChangeValue(nameof(VerboseSFTP));
+					this.DidChangeValue("verboseSFTP");
 					OnPropertyChanged(nameof(VerboseSFTP));
 				}
 			}
@@ -375,9 +375,9 @@ namespace Client.Scaffolds
 			set {
 				if (cd6640f1485045441103803d73dbb1d19.X11AuthorityFilePath != value)
 				{
-					this.WillChangeValue(nameof(X11AuthorityFilePath));
+					this.WillChangeValue("x11AuthorityFilePath");
 					cd6640f1485045441103803d73dbb1d19.X11AuthorityFilePath = value;
-					this.DidChangeValue(nameof(X11AuthorityFilePath));
+					this.DidChangeValue("x11AuthorityFilePath");
 					OnPropertyChanged(nameof(X11AuthorityFilePath));
 				}
 			}
