@@ -27,9 +27,9 @@ namespace Client.Scaffolds
                 {
                     // The assignment sits between WillChangeValue and DidChangeValue so observers
                     // see the old and new values around it.
-                    WillChangeValue(nameof(X11DisplayLocation));
+                    WillChangeValue("x11DisplayLocation");
                     cd6640f1485045441103803d73dbb1d19.X11DisplayLocation = value;
-                    DidChangeValue(nameof(X11DisplayLocation));
+                    DidChangeValue("x11DisplayLocation");
                     OnPropertyChanged(nameof(X11DisplayLocation));
                 }
             }
