@@ -20,9 +20,9 @@ namespace Client.Scaffolds
             set
             {
                 // The array reference is stored as given, with no copy or null check.
-                WillChangeValue(nameof(AfterConnectMacros));
+                WillChangeValue("afterConnectMacros");
                 cc4156bb52fe9a2f77bc5ed62b4518c06 = value;
-                DidChangeValue(nameof(AfterConnectMacros));
+                DidChangeValue("afterConnectMacros");
             }
         }
 
@@ -97,7 +97,7 @@ namespace Client.Scaffolds
             {
                 // Will and DidChangeValue must bracket the write so bound observers see the change
                 // as one edit.
-                WillChangeValue(nameof(InternetProtocolValue));
+                WillChangeValue("internetProtocol");
 
                 // Null or a number outside the enum's defined members stores 0 instead, so an
                 // invalid pick never reaches the connection.
@@ -113,7 +113,7 @@ namespace Client.Scaffolds
                     cd6640f1485045441103803d73dbb1d19.InternetProtocol = 0;
                 }
 
-                DidChangeValue(nameof(InternetProtocolValue));
+                DidChangeValue("internetProtocol");
             }
         }
 
@@ -155,7 +155,7 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(PrivateKeyTypeValue));
+                WillChangeValue("privateKeyType");
 
                 if ((value != null) && (Enum.IsDefined(typeof(PrivateKeyType), (PrivateKeyType) value.Value)))
                 {
@@ -168,7 +168,7 @@ namespace Client.Scaffolds
                     cd6640f1485045441103803d73dbb1d19.PrivateKeyType = 0;
                 }
 
-                DidChangeValue(nameof(PrivateKeyTypeValue));
+                DidChangeValue("privateKeyType");
 
             }
         }
@@ -179,7 +179,7 @@ namespace Client.Scaffolds
 
             set
             {
-                WillChangeValue(nameof(ProxyDnsLookupType));
+                WillChangeValue("proxyDnsLookupType");
 
                 if ((value != null) && (Enum.IsDefined(typeof(TelnetTerminalDnsLookupType), (TelnetTerminalDnsLookupType) value.Value)))
                 {
@@ -190,7 +190,7 @@ namespace Client.Scaffolds
                     cd6640f1485045441103803d73dbb1d19.ProxyDnsLookupType = 0;
                 }
 
-                DidChangeValue(nameof(ProxyDnsLookupType));
+                DidChangeValue("proxyDnsLookupType");
             }
         }
 
@@ -199,7 +199,7 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(ProxyType));
+                WillChangeValue("proxyType");
 
                 if ((value != null) && (Enum.IsDefined(typeof(TelnetTerminalProxyType), value.Value)))
                 {
@@ -210,7 +210,7 @@ namespace Client.Scaffolds
                     cd6640f1485045441103803d73dbb1d19.ProxyType = 0;
                 }
 
-                DidChangeValue(nameof(ProxyType));
+                DidChangeValue("proxyType");
             }
         }
 
@@ -219,7 +219,7 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(X11Protocol));
+                WillChangeValue("x11Protocol");
                 if((value != null) && (Enum.IsDefined(typeof(X11AuthenticationProtocol), value.Value)))
                 {
                     cd6640f1485045441103803d73dbb1d19.X11Protocol = (X11AuthenticationProtocol)value.Value;
@@ -228,7 +228,7 @@ namespace Client.Scaffolds
                 {
                     cd6640f1485045441103803d73dbb1d19.X11Protocol = 0;
                 }
-                DidChangeValue(nameof(X11Protocol));
+                DidChangeValue("x11Protocol");
             }
         }
 
