@@ -273,9 +273,8 @@ namespace Client.Scaffolds
 		{
 			get 
 			{ 
-				// Upper-cased string form of the source's ID. It reads the wrapped source without
-				// a null check.
-				return this.daldevelOnlineDriveConnectionDataSource.ID.ToString().ToUpper();
+				// Upper-cased string form of the source's ID, or null when no source is wrapped.
+				return this.daldevelOnlineDriveConnectionDataSource == null ? null : this.daldevelOnlineDriveConnectionDataSource.ID.ToString().ToUpper();
 			}
 		}
 
