@@ -167,15 +167,15 @@ namespace Client.Scaffolds {
 		}
 
 		/// <summary>
-		/// The "id" key, unlike the other getters, does not guard against a missing source and
-		/// throws if ftpConnectionDataSource is null.
+		/// The "id" key, like the other getters, answers null when ftpConnectionDataSource is
+		/// null.
 		/// </summary>
 		[Export ("id")]
 		public string ID {
 			get { 
 				// The text form is upper-cased before it is handed out, so "ab12" comes back as
 				// "AB12". Callers comparing IDs should compare against upper-case text.
-				return ftpConnectionDataSource.ID.ToString().ToUpper();
+				return ftpConnectionDataSource == null ? null : ftpConnectionDataSource.ID.ToString().ToUpper();
 			}
 		}
 
