@@ -722,9 +722,8 @@ namespace Client.Scaffolds
         [Export("id")]
         public string ID
         {
-            // Requires a source: unlike the other getters, this one has no null guard and throws
-            // when the model wraps none.
-            get { return this.googleDriveConnectionDataSource.ID.ToString().ToUpper(); }
+            // Like the other getters, this one returns null when the model wraps no source.
+            get { return this.googleDriveConnectionDataSource == null ? null : this.googleDriveConnectionDataSource.ID.ToString().ToUpper(); }
         }
 
         [Export("isAccessRequestReady")]
