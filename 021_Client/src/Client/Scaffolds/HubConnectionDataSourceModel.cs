@@ -59,12 +59,12 @@ namespace Client.Scaffolds
 
 		#region Attributes
 		/// <summary>
-		/// ID has no null guard, unlike the other getters, so it requires a non-null data source.
+		/// Like the other getters, ID returns null when there is no data source.
 		/// ToUpper is culture-sensitive: "ab-12" becomes "AB-12", but under some cultures letters
 		/// such as "i" map differently.
 		/// </summary>
 		[Export("id")]
-		public string ID { get { return this.hubConnectionDataSource.ID.ToString().ToUpper(); } }
+		public string ID { get { return this.hubConnectionDataSource == null ? null : this.hubConnectionDataSource.ID.ToString().ToUpper(); } }
 
 		/// <summary>
 		/// Read-only capability values like this one are read on every access and never announced.
