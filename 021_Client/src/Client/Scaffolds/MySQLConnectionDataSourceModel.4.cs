@@ -189,7 +189,7 @@ namespace Client.Scaffolds
             {
                 // Upper-case text of the data source ID, so the same ID always gives the same
                 // string regardless of how its text form is cased.
-                return this.c6d9326312e8a5e9e7858000a041ed4e0.ID.ToString().ToUpper();
+                return this.c6d9326312e8a5e9e7858000a041ed4e0 == null ? null : this.c6d9326312e8a5e9e7858000a041ed4e0.ID.ToString().ToUpper();
             }
         }
 
