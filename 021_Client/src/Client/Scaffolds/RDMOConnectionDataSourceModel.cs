@@ -697,12 +697,11 @@ namespace Client.Scaffolds
         }
 
         /// <summary>
-        /// Unlike the string properties, this reads the source with no null check, so it throws
-        /// instead of returning null when the source is null. The text is upper-cased, so
-        /// comparisons against it must use upper case or ignore case.
+        /// Like the string properties, this returns null when the source is null. The text is
+        /// upper-cased, so comparisons against it must use upper case or ignore case.
         /// </summary>
         [Export("id")]
-        public string ID => _rdmoConnectionDataSource.ID.ToString().ToUpper();
+        public string ID => _rdmoConnectionDataSource == null ? null : _rdmoConnectionDataSource.ID.ToString().ToUpper();
 
         [Export("isAccessRequestReady")]
         public bool IsAccessRequestReady => _rdmoConnectionDataSource?.IsAccessRequestReady ?? false;
