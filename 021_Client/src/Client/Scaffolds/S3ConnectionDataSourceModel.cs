@@ -61,14 +61,13 @@ namespace Client.Scaffolds
 		[Export("id")]
 		public string ID
 		{
-			// Unlike every other getter, ID has no null guard and throws when no data source is
-			// wrapped.
+			// Like every other getter, ID returns null when no data source is wrapped.
 			get
 			{
 				// The text form is upper-cased, so an ID whose text is "ab12-cd" is exported as
 				// "AB12-CD". Compare values from this key without regard to case, or upper-case
 				// the other side as well.
-				return this.s3ConnectionDataSource.ID.ToString().ToUpper();
+				return this.s3ConnectionDataSource == null ? null : this.s3ConnectionDataSource.ID.ToString().ToUpper();
 			}
 		}
 
