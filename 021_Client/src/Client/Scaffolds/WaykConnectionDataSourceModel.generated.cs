@@ -2477,9 +2477,9 @@ namespace Client.Scaffolds
             {
 				// The identifier is formatted and then upper-cased. For example,
 				// 3f2504e0-4f89-11d3-9a0c-0305e82c3301 becomes
-				// 3F2504E0-4F89-11D3-9A0C-0305E82C3301. Unlike the other getters, this one has no
-				// null check on the data source.
-				return _waykConnectionDataSource.ID.ToString().ToUpper();
+				// 3F2504E0-4F89-11D3-9A0C-0305E82C3301. Like the other getters, this one returns
+				// null when there is no data source.
+				return _waykConnectionDataSource == null ? null : _waykConnectionDataSource.ID.ToString().ToUpper();
 			}
         }
 
