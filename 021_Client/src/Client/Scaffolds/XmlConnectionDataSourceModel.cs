@@ -106,11 +106,11 @@ namespace Client.Scaffolds
 			}
 		}
 		/// <summary>
-		/// The only getter that dereferences dataSource without a null check. ToUpper uses the
+		/// Like the other getters, it answers null for a missing store. ToUpper uses the
 		/// current culture. The result is upper case whatever form ID.ToString() produces.
 		/// </summary>
 		[Export("id")]
-		public string ID { get { return dataSource.ID.ToString().ToUpper(); } }
+		public string ID { get { return dataSource == null ? null : dataSource.ID.ToString().ToUpper(); } }
 		
 
 		/// <summary>
