@@ -357,6 +357,7 @@ namespace Client.Scaffolds
 		        case "showHiddenFiles":
 		        case "useRemote":
 		        case "userName":
+		        case "viewStyleValue":
 		            return false;
 		    }
 			
