@@ -42,7 +42,7 @@ namespace Client
 
         /// <summary>
         /// Same rule as the other panels: an error with an empty ErrorCode is not shown, and a null
-        /// or empty list leaves the table as it was.
+        /// or empty list clears the table.
         /// </summary>
         public void LoadDataInControls (AwsManager.AwsApiCallInfo awsApiCallInfo)
         {
@@ -60,6 +60,7 @@ namespace Client
 
             if (volumeList == null || volumeList.Count <= 0)
             {
+                acVolumes.Content = new NSMutableArray ();
                 return;
             }
 
