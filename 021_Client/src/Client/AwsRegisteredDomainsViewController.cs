@@ -37,8 +37,8 @@ namespace Client {
 		#region Methods
 
 		/// <summary>
-		/// An error, an empty list or a null list all return early, leaving whatever content the
-		/// controller already had.
+		/// An error returns early, leaving whatever content the controller already had; an empty
+		/// or null list clears that content.
 		/// </summary>
 		public void LoadDataInControls(AwsManager.AwsApiCallInfo awsApiCallInfo)
 		{
@@ -52,6 +52,7 @@ namespace Client {
 			}
 
 			if (domains == null || domains.Count <= 0) {
+				acRegisteredDomains.Content = new NSMutableArray();
 				return;
 			}
 			var result = new List<AwsRegisteredDomain>();
