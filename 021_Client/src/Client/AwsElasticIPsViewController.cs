@@ -34,8 +34,7 @@ namespace Client
 
         /// <summary>
         /// An error shows a message only when ErrorCode is non-empty; an error object without a
-        /// code falls through and the list is still used. On an empty or null list the table keeps
-        /// whatever content it had before.
+        /// code falls through and the list is still used. An empty or null list clears the table.
         /// </summary>
         public void LoadDataInControls (AwsManager.AwsApiCallInfo awsApiCallInfo)
         {
@@ -53,6 +52,7 @@ namespace Client
 
             if (addressList == null || addressList.Count <= 0)
             {
+                acAddresses.Content = new NSMutableArray ();
                 return;
             }
 
