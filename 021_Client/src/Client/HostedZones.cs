@@ -39,7 +39,7 @@ namespace Client
 
         /// <summary>
         /// An error with an empty ErrorCode is not reported. A null list, or one with fewer than
-        /// one zone, keeps the earlier table content.
+        /// one zone, clears the table.
         /// </summary>
         public void LoadDataInControls (AwsManager.AwsApiCallInfo awsApiCallInfo)
         {
@@ -57,6 +57,7 @@ namespace Client
 
             if (hostedZonesList == null || hostedZonesList.Count < 1)
             {
+                acHostedZones.Content = new NSMutableArray();
                 return;
             }
 
