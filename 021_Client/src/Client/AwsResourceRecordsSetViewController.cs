@@ -55,10 +55,12 @@ namespace Client
 				}
 			}
 
-			// An empty or missing result leaves the previous tree content in place rather than
-			// clearing it.
+			// An empty or missing result clears the tree.
 			if (domains == null || domains.Count <= 0)
+			{
+				tcRecordSet.Content = new NSMutableArray();
 				return;
+			}
 
 
 			List<RecordSetItemModel> items = new List<RecordSetItemModel>();
