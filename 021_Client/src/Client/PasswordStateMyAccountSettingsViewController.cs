@@ -173,14 +173,26 @@ namespace Client
 		}
 
 		/// <summary>
-		/// This property is write-only and is fed by the popup. A null value, or one that is not a
-		/// defined CredentialMode, becomes NoCredentials. The KVO notifications on this key are
-		/// what trigger SelectedCredentialModeChanged through the observer registered at the end of
-		/// AddAccountSpecificRowsToBox.
+		/// This property is fed by the popup and reads back the matching entry of the available
+		/// modes. A null value, or one that is not a defined CredentialMode, becomes NoCredentials.
+		/// The KVO notifications on this key are what trigger SelectedCredentialModeChanged through
+		/// the observer registered at the end of AddAccountSpecificRowsToBox.
 		/// </summary>
 		[Export("selectedCredentialsMode")]
 		EnumValueModel SelectedCredentialsMode
 		{
+			get
+			{
+				for (nuint i = 0; i < AvailableCredentialsModes.Count; i++)
+				{
+					var item = AvailableCredentialsModes.GetItem<EnumValueModel>(i);
+					if (item != null && item.Value == (int)credentialMode)
+					{
+						return item;
+					}
+				}
+				return null;
+			}
 			set
 			{
 				WillChangeValue("selectedCredentialsMode");
