@@ -82,12 +82,25 @@ public class CyberArkAimMyAccountSettingsViewController : BaseMyAccountSettingsV
 	}
 
 	/// <summary>
-	/// Write-only KVO key fed by the popup's selectedObject binding; a null or undefined enum value
-	/// falls back to Automatic.
+	/// KVO key fed by the popup's selectedObject binding, which reads back the matching entry of
+	/// the available modes; a null or undefined enum value falls back to Automatic.
 	/// </summary>
 	[Export("certificateMode")]
 	private EnumValueModel CertificateMode
 	{
+		get
+		{
+			for (nuint i = 0; i < this.AvailableCertificateModes.Count; i++)
+			{
+				var item = this.AvailableCertificateModes.GetItem<EnumValueModel>(i);
+				if (item != null && item.Value == (int)this.certificateMode)
+				{
+					return item;
+				}
+			}
+
+			return null;
+		}
 		set
 		{
 			if (value == null)
