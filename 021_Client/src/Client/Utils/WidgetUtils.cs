@@ -64,10 +64,10 @@ namespace Client.Utils
                             borderWidth = (int)container.BorderWidth;
                         }
 
-                        // Centers the child by replacing the X offset. For example, width 800, max
-                        // 600 and border 6 give X = 400 - 300 + 6 = 106 and width 600. Each half
-                        // is rounded down separately.
-                        allocation.X = (allocation.Width / 2 - maxWidth / 2) + borderWidth;
+                        // Centers the child within the allocation, keeping its X offset. For example,
+                        // X 0, width 800, max 600 and border 6 give X = 400 - 300 + 6 = 106 and width
+                        // 600. Each half is rounded down separately.
+                        allocation.X += (allocation.Width / 2 - maxWidth / 2) + borderWidth;
                     }
 
                     allocation.Width = maxWidth;
@@ -258,7 +258,7 @@ namespace Client.Utils
         #region TreeView
         public static bool Exists<T>(this TreeView tv, Func<T, bool> predicate, int valueIndex)
         {
-            return tv.GetValues<T>(valueIndex).First(predicate) != null;
+            return tv.GetValues<T>(valueIndex).Any(predicate);
         }
 
         public static bool All<T>(this TreeView tv, Func<T, bool> predicate, int valueIndex = 1)
