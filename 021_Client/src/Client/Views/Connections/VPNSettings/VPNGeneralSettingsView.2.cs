@@ -185,14 +185,14 @@ namespace Client.Views.Connections.VPNSettings
 
 				var connectionSelected = false;
 
-				// When a saved path exists, rows are first matched on their own HostConnectionID
-				// against the entry's, not on the value passed in; only if that finds nothing is
+				// When a saved path exists, rows are first matched on their full name against the
+				// entry's saved path, not on the value passed in; only if that finds nothing is
 				// the ID compared.
 				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath))
 				{
 					this.cbHostSession.Model.Foreach((model, path, iter) =>
 					{
-						if ((this.cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection)?.HostConnectionID == this.Connection.HostConnectionID)
+						if ((this.cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection)?.GetNameFull() == this.Connection.HostConnectionSavedPath)
 						{
 							this.cbHostSession.SetActiveIter(iter);
 							connectionSelected = true;
