@@ -80,14 +80,14 @@ namespace Client.Views.Connections.VPNSettings
                     return;
 
                 bool connectionSelected = false;
-                // When a saved path exists, a first pass matches on the edited entry's stored host
-                // ID and skips the ID search below.
+                // When a saved path exists, a first pass matches each row's full name against that
+                // path and skips the ID search below.
                 if (!string.IsNullOrEmpty(Connection.HostConnectionSavedPath))
                 {
                     cbHostSession.Model.Foreach((model, path, iter) =>
                     {
                         var connection = this.cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection;
-                        if (connection?.HostConnectionID == Connection.HostConnectionID)
+                        if (connection?.GetNameFull() == Connection.HostConnectionSavedPath)
                         {
                             this.cbHostSession.SetActiveIter(iter);
                             connectionSelected = true;
