@@ -548,11 +548,12 @@ namespace Client.Views.Connections.VPNSettings
 
 		private void OnBrowseFolder(object sender, EventArgs args)
 		{
-			var dlg = new SelectGroupWindow(false, false, false, true);
 			var connections = EngineCurrencyManager.CurrentUIEngine.Connections;
 
 			if (!this.cbFolderList.GetActiveIter(out var iter))
 				return;
+
+			var dlg = new SelectGroupWindow(false, false, false, true);
 
 			var xGroup = folderStore.GetValue(iter, 0) as string;
 			dlg.LoadConnectionList(xGroup, ConnectionManager.DataSourceSettings.AllowVirtualGroups ? connections : GroupConnectionManager.GetAvailableGroups(connections, this.Connection, Engine), true, false, true);
