@@ -631,7 +631,7 @@ namespace Client.Views.Controls
             var desc = UIResources.butCredentialDynamicValue;
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && support)
             {
-                desc = CredentialDynamicDescription;
+                desc = GLib.Markup.EscapeText(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
             // The href is a placeholder. The markup only makes the label render as a link, and
