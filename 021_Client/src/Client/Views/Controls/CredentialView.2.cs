@@ -688,12 +688,11 @@ namespace Client.Views.Controls
             // offered, only when the link itself is visible.
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showDynamicParameterButton)
             {
-                label = CredentialDynamicDescription;
+                label = GLib.Markup.EscapeText(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
-            // The text is placed into Pango markup as is, so a description with markup characters
-            // changes how it renders.
+            // The description is escaped before it is placed into Pango markup.
             butCredentialDynamicValue.Markup = "<a href=\"dummy\">" + label + "</a>";
         }
 
