@@ -396,7 +396,7 @@ public class ConnectionAssetSettingsPurchaseView : BaseConnectionSettingsView, I
             return;
         }
 
-        cost = Math.Floor(cost * 100) / 100;
+        cost = (double)(Math.Floor((decimal)cost * 100) / 100);
         // The handler is detached while the text is replaced, because assigning Text would
         // otherwise run this handler again for the new currency string.
         txtCost.TextInserted -= OnCostTextInserted;
@@ -411,7 +411,7 @@ public class ConnectionAssetSettingsPurchaseView : BaseConnectionSettingsView, I
             return;
         }
 
-        cost = Math.Floor(cost * 100) / 100;
+        cost = (double)(Math.Floor((decimal)cost * 100) / 100);
         txtCost.TextInserted -= OnCostTextInserted;
         txtCost.Text = string.Format("{0:C}", cost);
         txtCost.TextInserted += OnCostTextInserted;
