@@ -47,13 +47,18 @@ namespace Client.Views.Connections.AssetSettings
         #region Base Class Overrides
 
         /// <summary>
-        /// A null target is rejected; unlike the other views no rights check is done here.
+        /// A null target is rejected; without view rights nothing was loaded, so nothing is written.
         /// </summary>
         public override bool SaveInConnection(Connection connectionToSave)
         {
             if (connectionToSave == null)
             {
                 return false;
+            }
+
+            if (!Engine.Context.CanViewInformations)
+            {
+                return true;
             }
 
             connectionToSave.MetaInformation.Rack = txtRack.Text;
