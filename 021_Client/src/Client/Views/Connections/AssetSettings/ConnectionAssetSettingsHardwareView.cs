@@ -53,11 +53,14 @@ namespace Client.Views.Connections.AssetSettings
         }
 
         /// <summary>
-        /// This page does no permission check and always reports success. Every field is written,
-        /// including ones LoadSettings left untouched.
+        /// Always reports success. Without view rights LoadSettings filled nothing, so nothing is
+        /// written; otherwise every field is written.
         /// </summary>
         public override bool SaveInConnection(Connection connectionToSave)
         {
+            if (!Engine.Context.CanViewInformations)
+                return true;
+
             connectionToSave.MetaInformation.SocketType = this.txtSocketType.Text;
             connectionToSave.MetaInformation.Manufacturer = this.txtManufacturer.Text;
             connectionToSave.MetaInformation.ModelInformation = this.txtModelInformation.Text;
