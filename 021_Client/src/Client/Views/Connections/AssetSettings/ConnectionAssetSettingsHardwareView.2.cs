@@ -158,9 +158,11 @@ namespace Client.Views.Connections.AssetSettings
             var handledCpuList = new List<string>();
             var handledMemoryList = new List<string>();
 
-            // Without a connection list, even this connection's own CPU and memory are not shown.
+            // Without a connection list, this connection's own CPU and memory are still shown.
             if (connections == null)
             {
+                FillCpu();
+                FillMemory();
                 return;
             }
 
