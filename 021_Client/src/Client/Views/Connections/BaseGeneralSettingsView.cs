@@ -53,8 +53,8 @@ namespace Client.Views.Connections
             if (this.bpe != null && this.bpd != null)
             {
                 this.bpe.Text = isTemplateOrDefaultSettingsMode ? UIResources.lblTemplateName : UIResources.lblName;
-                // Template modes show TemplateName, falling back to Name when it is null.
-                this.bpd.Text = isTemplateOrDefaultSettingsMode ? connection.TemplateName ?? connection.Name : connection.Name;
+                // Template modes show TemplateName, falling back to Name when it is null or empty.
+                this.bpd.Text = isTemplateOrDefaultSettingsMode ? (string.IsNullOrEmpty(connection.TemplateName) ? connection.Name : connection.TemplateName) : connection.Name;
 
                 if (isTemplateOrDefaultSettingsMode)
                 {
