@@ -237,7 +237,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // The checkbox is stored inverted: ticked means "do not use the default terminal
             // name".
             connection.Terminal.UseDefaultOverrideTerminalName = !chkOverrideTerminalType.Active;
-            connection.Terminal.OverrideTerminalName = txtOverrideTerminalType.Text;
+            connection.Terminal.OverrideTerminalName = chkOverrideTerminalType.Active ? txtOverrideTerminalType.Text : string.Empty;
             // The Current* properties return a fixed fallback when their combo has no active row,
             // so these fields are always overwritten, even without a selection.
             connection.Terminal.Encoding = this.CurrentEncoding;
@@ -361,8 +361,8 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             this.txtDoubleClickDelimiters.Text = connection.Terminal.DoubleClickDelimiters;
             this.txtPasswordString.Text = connection.Terminal.ExpectedPasswordPrompt;
             // An empty per-connection name falls back to the global option, so the entry never
-            // starts blank while a global name exists. Saving writes the entry text back, so that
-            // fallback name becomes the connection's own value on the next save.
+            // starts blank while a global name exists. Saving writes the entry text back while the
+            // box is checked, so that fallback name becomes the connection's own value.
             txtOverrideTerminalType.Text = string.IsNullOrEmpty(connection.Terminal.OverrideTerminalName)
                 ? OptionManager.Options.Terminal.OverrideTerminalName
                 : connection.Terminal.OverrideTerminalName;
