@@ -694,7 +694,7 @@ namespace Client.Views.Connections.Overrides
             try
             {
                 var result = selectConnectionView.Run();
-                if (result != (int)ResponseType.Ok)
+                if (result != (int)ResponseType.Ok || selectConnectionView.SelectedConnection == null)
                 {
                     return;
                 }
