@@ -812,7 +812,7 @@ public class PrivateKeySettingsView : BaseView
         win.LoadConnectionList(connections.ToArray());
         using (win)
         {
-            if (win.Run() != (int)Gtk.ResponseType.Ok)
+            if (win.Run() != (int)Gtk.ResponseType.Ok || win.SelectedConnection == null)
             {
                 return;
             }
