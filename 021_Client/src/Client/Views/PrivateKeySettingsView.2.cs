@@ -784,7 +784,7 @@ namespace Client.Views
 
             try
             {
-                if (dialog.Run() != (int)Gtk.ResponseType.Ok)
+                if (dialog.Run() != (int)Gtk.ResponseType.Ok || dialog.SelectedConnection == null)
                 {
                     return;
                 }
