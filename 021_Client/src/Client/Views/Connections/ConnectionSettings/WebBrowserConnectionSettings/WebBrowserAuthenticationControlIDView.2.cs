@@ -65,6 +65,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
 
         public WebBrowserAuthenticationControlIDView(Connection connection) : base(connection)
         {
+            Connection = connection;
             Url = connection.WebBrowserUrl;
 
             txtFormID.Text = connection.Web.FormId;
