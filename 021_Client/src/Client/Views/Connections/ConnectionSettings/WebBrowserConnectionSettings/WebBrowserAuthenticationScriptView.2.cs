@@ -52,7 +52,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
                 default:
                 {
                     connectionToSave.Web.CustomJavaScript = string.Empty;
-                        connectionToSave.Web.CustomJavaScriptLinkID = WidgetUtils.GetSelectedValue<Connection>(cbLinkedScript).IDString;
+                        connectionToSave.Web.CustomJavaScriptLinkID = WidgetUtils.GetSelectedValue<Connection>(cbLinkedScript)?.IDString ?? string.Empty;
                         break;
                 }
             }
