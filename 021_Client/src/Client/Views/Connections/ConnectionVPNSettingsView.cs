@@ -264,13 +264,11 @@ public class ConnectionVPNSettingsView : BaseConnectionSettingsView
             return;
         }
 
-        // The list keeps one page per Application and ApplicationSubType pair. Later pages for a
-        // pair already in the list are not added.
-        if (!this.vpnFrameList.Exists(view => view.Application == this.currentFrame.Application &&
-                                              view.ApplicationSubType == this.currentFrame.ApplicationSubType))
-        {
-            this.vpnFrameList.Add(this.currentFrame);
-        }
+        // The list keeps one page per Application and ApplicationSubType pair. A later page for a
+        // pair already in the list replaces the older one.
+        this.vpnFrameList.RemoveAll(view => view.Application == this.currentFrame.Application &&
+                                            view.ApplicationSubType == this.currentFrame.ApplicationSubType);
+        this.vpnFrameList.Add(this.currentFrame);
 
         // Index 1 is what CurrentVPNSettingView and OnTypeChange rely on.
         this.notebook.InsertPage(this.currentFrame,
