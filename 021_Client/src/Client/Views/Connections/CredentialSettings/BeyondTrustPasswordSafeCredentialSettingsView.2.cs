@@ -231,14 +231,16 @@ namespace Client.Views.Connections.CredentialSettings
 			if (account == null)
 				return;
 
-			// The request ID is read before anything is stored; an empty ID leaves the entry ID
-			// and name unchanged, though the request ID field is already overwritten.
-			this.entryRequestId = beyondTrustConsoleReader.GetRequestID(account);
+			// The request ID is read before anything is stored; an empty ID leaves the request ID,
+			// entry ID and name unchanged.
+			var requestId = beyondTrustConsoleReader.GetRequestID(account);
 
-			if (string.IsNullOrEmpty(this.entryRequestId))
+			if (string.IsNullOrEmpty(requestId))
 			{
 				return;
 			}
+
+			this.entryRequestId = requestId;
 
 			this.entryId = account.AccountID;
 			this.txtEntryName.Text = account.Account;
