@@ -147,6 +147,7 @@ namespace Client.Views.Connections.CredentialSettings
                 {
                     if (!Kernel.UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.DaldevelPasswordServerPAM))
                         return;
+                    userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, engine.Context.UserSettings.DPSPamSaveLocation);
                 }
 
                 username = userSettings.DPSPamUsername;
