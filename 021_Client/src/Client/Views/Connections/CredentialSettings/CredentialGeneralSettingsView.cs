@@ -77,7 +77,7 @@ namespace Client.Views.Connections.CredentialSettings
 				foreach (var p in GroupConnectionManager.GetAvailableGroups(Engine, allConnections, connection).OrderBy(s => s).ToArray())
 				{
 					var iter = this.store.AppendValues(new object[] { p.Group });
-					if (p.Group == selectedGroup)
+					if (p.Group == (selectedGroup ?? connection.Group))
 						this.cbFolderList.SetActiveIter(iter);
 				}
 
