@@ -220,10 +220,10 @@ namespace Client.Views.Connections.CredentialSettings
             this.chkAlwaysAskPassword.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtToken.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtUsername.Sensitive = !this.chkUseMyAccountSettings.Active;
-            // The shared-password setting of the data source also locks the password field. The
-            // reveal button does not follow that setting.
+            // The shared-password setting of the data source also locks the password field and its
+            // reveal button.
             this.txtPassword.Sensitive = !this.chkUseMyAccountSettings.Active && !this.chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
-            this.butRevealPassword.Sensitive = !this.chkUseMyAccountSettings.Active && !this.chkAlwaysAskPassword.Active;
+            this.butRevealPassword.Sensitive = !this.chkUseMyAccountSettings.Active && !this.chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
             this.cbAuthenticationMethod.Sensitive = !this.chkUseMyAccountSettings.Active;
             this.txtMountPath.Sensitive = !this.chkUseMyAccountSettings.Active;
 
@@ -271,6 +271,8 @@ namespace Client.Views.Connections.CredentialSettings
                     {
                         return;
                     }
+
+                    userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.HashiCorpVaultSaveLocation);
                 }
 
                 currentAuthenticationMethod = userSettings.HashiCorpVaultAuthenticationMethod;
