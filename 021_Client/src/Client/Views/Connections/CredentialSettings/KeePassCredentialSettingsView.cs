@@ -217,13 +217,13 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
 
     private void OnClickedFindDatabase(object sender, System.EventArgs args)
     {
-        // A null result from the file browser replaces the current text.
-        txtDatabase.Text = OpenFileBrowser("kdbx");
+        // A null result from the file browser keeps the current text.
+        txtDatabase.Text = OpenFileBrowser("kdbx") ?? txtDatabase.Text;
     }
 
     private void OnClickedFindKeyFile(object sender, System.EventArgs args)
     {
-        txtKeyFile.Text = OpenFileBrowser("*");
+        txtKeyFile.Text = OpenFileBrowser("*") ?? txtKeyFile.Text;
     }
 
     private void OnToggledAlwaysAskPassword(object sender, System.EventArgs args)
@@ -241,9 +241,10 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
         switch (method)
         {
             case KeePassMethod.Uuid:
-                // Switching method reloads txtName from the stored connection, so text typed for
-                // the other method is lost.
+                // Switching method reloads txtName and txtUuid from the stored connection, so text
+                // typed or picked since is lost.
                 txtName.Text = Connection.Credentials.KeepassName;
+                txtUuid.Text = Connection.Credentials.KeepassUuid;
                 lblUuid.Visible = txtUuid.Visible = butFindUuid.Visible = lblName.Visible = txtName.Visible = true;
                 lblFilteringMode.Visible = cbFilteringMode.Visible = false;
                 txtName.IsEditable = lblFilteringCaseSentivity.Visible = cbCaseSensitivity.Visible = false;
@@ -275,6 +276,8 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
             {
                 return;
             }
+
+            userSettings = MyAccountSettingsManager.GetUserSettings(Engine, Engine.Context.UserSettings.KeePassSaveLocation);
 
             // Paths go through variable expansion before the lookup, but the password and server
             // credentials do not.
