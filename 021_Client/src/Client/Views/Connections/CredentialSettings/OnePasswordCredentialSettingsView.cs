@@ -347,16 +347,18 @@ namespace Client.Views.Connections.CredentialSettings
 				if (userSettings.OnePasswordLoginMethod == OnePasswordLoginMethod.UsernamePasswordSecretKey)
 				{
 					// If the stored account settings are incomplete, the account settings dialog
-					// opens and cancelling it aborts the browse. A missing secret key is tolerated
-					// when the password is kept in memory.
+					// opens and cancelling it aborts the browse. A missing password is tolerated
+					// when it is kept in memory.
 					if (String.IsNullOrEmpty(userSettings.OnePasswordUsername) ||
-					    String.IsNullOrEmpty(userSettings.OnePasswordPassword) ||
-					    (String.IsNullOrEmpty(userSettings.OnePasswordSecretKey) && !userSettings.OnePasswordKeepPasswordInMemory))
+					    (String.IsNullOrEmpty(userSettings.OnePasswordPassword) && !userSettings.OnePasswordKeepPasswordInMemory) ||
+					    String.IsNullOrEmpty(userSettings.OnePasswordSecretKey))
 					{
 						if (!UIManager.ShowMyAccountSettings(MyAccountSettingsType.OnePassword, Engine))
 						{
 							return;
 						}
+
+						userSettings = MyAccountSettingsManager.GetUserSettings(Engine, DataSourceManager.UserSettings.OnePasswordSaveLocation);
 					}
 				}
 
