@@ -135,7 +135,7 @@ namespace Client.Views.Connections.CredentialSettings
             pmProResourceID = Connection.Credentials.PMProResourceID;
         }
         /// <summary>
-        /// Matching ignores case through ToUpper, and the last matching token stays selected. If
+        /// Matching ignores case (a null token matches no row), and the last matching token stays selected. If
         /// nothing matches, the first row is chosen. Any exception is shown as a message.
         /// </summary>
         private void LoadCbUsername(string currentToken)
@@ -148,7 +148,7 @@ namespace Client.Views.Connections.CredentialSettings
                 foreach (PMProToken pmpToken in availiablePmProTokens)
                 {
                     TreeIter newIter = model.AppendValues(new object[] { pmpToken.UserName, pmpToken });
-                    if (pmpToken.Token.ToUpper() == currentToken.ToUpper())
+                    if (string.Equals(pmpToken.Token, currentToken, StringComparison.OrdinalIgnoreCase))
                     {
                         selected = true;
                         cbUsername.SetActiveIter(newIter);
@@ -165,9 +165,9 @@ namespace Client.Views.Connections.CredentialSettings
         }
 
         /// <summary>
-        /// partial skips the resource and account check for browsing. With no token row selected it
-        /// returns false without a message. An empty token is accepted only when My Account
-        /// settings are used.
+        /// partial skips the resource and account check for browsing. With no token row selected and
+        /// My Account settings not used it returns false without a message. An empty token is
+        /// accepted only when My Account settings are used.
         /// </summary>
         private bool CanSaveFromControls(bool partial)
         {
@@ -178,7 +178,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
             
             TreeIter iter;
-            if (!cbUsername.GetActiveIter(out iter))
+            if (!cbUsername.GetActiveIter(out iter) && !chkAlwaysPromptMyAccountSettingsList.Active)
             {
                 return false;
             }
