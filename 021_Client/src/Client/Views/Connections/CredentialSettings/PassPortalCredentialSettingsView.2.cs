@@ -153,7 +153,7 @@ namespace Client.Views.Connections.CredentialSettings
                 return false;
             }
 
-            if (!this.chkUseMyAccountSettings.Active && string.IsNullOrEmpty(this.txtMasterPassword.Password))
+            if (!this.chkUseMyAccountSettings.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword && string.IsNullOrEmpty(this.txtMasterPassword.Password))
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.ThePasswordIsRequired, this.txtMasterPassword);
                 return false;
