@@ -286,6 +286,7 @@ namespace Client.Views.Connections.CredentialSettings
                 this.passwordstatePasswordName = string.Empty;
 
                 this.txtPasswordList.Text = string.Empty;
+                this.txtPassword.Text = string.Empty;
                 this.imgPasswordList.Pixbuf = null;
                 this.imgPasswordList.Visible = false;
             }
@@ -449,6 +450,7 @@ namespace Client.Views.Connections.CredentialSettings
 
             this.passwordstatePasswordName = string.Empty;
             this.passwordstatePasswordID = -1;
+            this.txtPassword.Text = string.Empty;
         }
 
         /// <summary>
@@ -467,6 +469,11 @@ namespace Client.Views.Connections.CredentialSettings
 
             this.passwordstatePasswordName = string.Empty;
             this.passwordstatePasswordID = -1;
+            this.passwordListImage = null;
+            this.txtPasswordList.Text = string.Empty;
+            this.txtPassword.Text = string.Empty;
+            this.imgPasswordList.Pixbuf = null;
+            this.imgPasswordList.Visible = false;
         }
 
         private void OnButOpenWebsite(object sender, EventArgs args)
