@@ -235,7 +235,7 @@ namespace Client.Views.Connections.CredentialSettings
 
 			// Validates against a clone, so the reader works on a separate copy of the committed
 			// values.
-			PleasantPasswordServerReader reader = new PleasantPasswordServerReader(Connection.Clone(false, false));
+			using PleasantPasswordServerReader reader = new PleasantPasswordServerReader(Connection.Clone(false, false));
 
 			if (reader.Validate())
 			{
