@@ -288,6 +288,7 @@ namespace Client.Views.Connections.CredentialSettings
 
             txtVaultName.Text = repositorySelectResult.Repository.Name;
             repositoryID = repositorySelectResult.Repository.ID;
+            SetControlStates();
         }
 
         /// <summary>
