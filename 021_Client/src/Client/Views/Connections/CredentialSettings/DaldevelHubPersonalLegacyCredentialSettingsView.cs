@@ -77,7 +77,7 @@ namespace Client.Views.Connections.CredentialSettings
             if (this.IsTemplateOrDefaultSettingsMode)
                 return true;
 
-            if (string.IsNullOrEmpty(this.txtUsername.Text) && !this.chkUseMyAccountSettings.Active)
+            if (string.IsNullOrWhiteSpace(this.txtUsername.Text) && !this.chkUseMyAccountSettings.Active)
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheUserNameIsRequired, this.txtUsername);
                 return false;
@@ -183,9 +183,9 @@ namespace Client.Views.Connections.CredentialSettings
                     return;
                 }
 
-                // This reads the settings object fetched before the dialog, so it may still be
-                // empty if the dialog stored its values elsewhere; the empty check below catches
-                // that case.
+                // The settings are read again, so a username entered in the dialog is used.
+                userAccountSettingsToUse = MyAccountSettingsManager.GetUserSettings(
+                    this.Engine.Context.UserSettings.HubPersonalSaveLocation, this.Engine);
                 username = userAccountSettingsToUse.HubPersonalUsername;
             }
             else
