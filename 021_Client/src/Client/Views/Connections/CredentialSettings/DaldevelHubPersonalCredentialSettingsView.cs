@@ -112,6 +112,7 @@ namespace Client.Views.Connections.CredentialSettings
         // without success the browse stops.
         if (string.IsNullOrEmpty(userSettings.HubPersonalUsername) && !Kernel.UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.HubPersonal))
           return;
+        userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.HubPersonalSaveLocation);
         username = userSettings.HubPersonalUsername;
       }
       else
@@ -157,8 +158,10 @@ namespace Client.Views.Connections.CredentialSettings
         }
         catch (Exception ex)
         {
-          // Any other failure is logged at debug level only and the browse quietly ends.
+          // Any other failure is logged and shown, except a user cancel.
           LogManager.LogDebug(ex, false, true);
+          if (!(ex is UserCancelConnectionException))
+            UIManager.ShowErrorMessage(ex.Message);
         }
       }
     }
