@@ -187,8 +187,9 @@ namespace Client.Views.Connections.CredentialSettings
 					return;
 				}
 
-				// These values are read from userSettings as fetched above, so a change made in
-				// the dialog just shown is not read here.
+				// The settings are read again, so a change made in the dialog just shown is read
+				// here.
+				userSettings = MyAccountSettingsManager.GetUserSettings(DataSourceManager.UserSettings.BeyondTrustPasswordSafeSaveLocation, Engine);
 				username = userSettings.BeyondTrustPasswordSafeUsername;
 				domain = userSettings.BeyondTrustPasswordSafeDomain;
 				password = userSettings.BeyondTrustPasswordSafePassword;
