@@ -183,6 +183,8 @@ namespace Client.Views.Connections.CredentialSettings
                     {
                         return;
                     }
+
+                    settings = MyAccountSettingsManager.GetUserSettings(Engine, DataSourceManager.UserSettings.BeyondTrustPasswordSafeSaveLocation);
                 }
 
                 username = settings.BeyondTrustPasswordSafeUsername;
