@@ -547,11 +547,14 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 var settings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.CyberArkSaveLocation, Engine);
                 // The emptiness check reads DataSourceManager.UserSettings, while the credentials
-                // come from the settings object loaded just above. These may differ, and the
-                // dialog's changes are not reloaded into settings.
+                // come from the settings object loaded just above. These may differ; the dialog's
+                // changes are reloaded into settings.
                 if (string.IsNullOrEmpty(DataSourceManager.UserSettings.CyberArkUsername))
+                {
                     if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.CyberArk, Engine))
                         return;
+                    settings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.CyberArkSaveLocation, Engine);
+                }
                 username = settings.CyberArkUsername;
                 password = settings.CyberArkPassword;
 
