@@ -333,6 +333,8 @@ namespace Client.Views.Connections.CredentialSettings
                             {
                                 return;
                             }
+
+                            settings = MyAccountSettingsManager.GetUserSettings(DataSourceManager.UserSettings.OnePasswordSaveLocation, Engine);
                         }
                     }
 
