@@ -290,10 +290,10 @@ namespace Client.Views.Connections.CredentialSettings
             chkUseMyAccount.Visible = (loginType != KeeperLoginType.Sso && !PolicyManager.Policy.DisableMyAccountSettings);
 
             txtEmail.Sensitive = !chkUseMyAccount.Active;
-            // The data source can forbid shared passwords; the field is then read-only, while the
-            // show button below stays enabled.
+            // The data source can forbid shared passwords; the field and the show button below are
+            // then read-only.
             txtPassword.Sensitive = !chkUseMyAccount.Active && !chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
-            butHidePassword.Sensitive = !chkUseMyAccount.Active && !chkAlwaysAskPassword.Active;
+            butHidePassword.Sensitive = !chkUseMyAccount.Active && !chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
             chkAlwaysAskPassword.Sensitive = !chkUseMyAccount.Active;
             butBrowseCredentials.Sensitive = !chkAlwaysPromptWithList.Active;
 
