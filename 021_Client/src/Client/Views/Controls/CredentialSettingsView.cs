@@ -905,7 +905,7 @@ namespace Client.Views.Controls
 			var text = UIResources.lblCredentialDynamicValue;
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && needDynamicParameter)
 			{
-				text = this.CredentialDynamicDescription;
+				text = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 
