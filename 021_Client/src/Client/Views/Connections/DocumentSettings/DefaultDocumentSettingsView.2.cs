@@ -280,7 +280,7 @@ namespace Client.Views.Connections.DocumentSettings
                 dataMode.Add(DocumentDataMode.Database);
             }
             if (this.ConnectionEditMode == ConnectionEditMode.EditWithCredential
-                || !this.Engine.DataSource.SupportsDocumentTemplatesStoredInDatabase && this.ConnectionEditMode == ConnectionEditMode.Template)
+                || this.Engine.DataSource?.SupportsDocumentTemplatesStoredInDatabase == false && this.ConnectionEditMode == ConnectionEditMode.Template)
             {
                 dataMode.Add(DocumentDataMode.Database);
                 dataMode.Add(DocumentDataMode.Embedded);
