@@ -132,6 +132,10 @@ namespace Client.Views.Connections
 
 		public override bool SaveInConnection(Connection connectionToSave)
 		{
+			// Without the right to view information nothing was loaded, so the stored values are
+			// kept as they are.
+			if (Connection != null && !Engine.Context.CanViewInformations)
+				return true;
 			// Mandatory fields are checked only when editing an existing entry; duplicate,
 			// multi-edit and new connections skip the check.
 			if (ConnectionEditMode != ConnectionEditMode.Duplicate
