@@ -12,8 +12,7 @@ namespace Client.Views.Connections
     public partial class ConnectionDataEntryLogSettingsView : BaseConnectionSettingsView
     {
         /// <summary>
-        /// The column of the combo model that holds the LogsMode value. LoadSettings also uses this
-        /// constant as the LogsMode integer selected whenever a prompt flag is stored as on.
+        /// The column of the combo model that holds the LogsMode value.
         /// </summary>
         private const int COMBO_BOX_VALUE = 1;
 
@@ -126,10 +125,9 @@ namespace Client.Views.Connections
             chkOpenCommentPrompt.Active = Connection.Events.OpenCommentPrompt;
             chkOpenCommentIsRequired.Active = Connection.Events.OpenCommentIsRequired;
             chkOpenTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnOpen;
-            // A stored prompt flag selects the row whose value equals COMBO_BOX_VALUE, whatever
-            // OpenLogsMode holds. Otherwise the stored mode is selected.
+            // The stored OpenLogsMode is selected.
             cbOpenLogsMode.PopulateLocalized<LogsMode>(
-                value => (int)value == (Connection.Events.OpenCommentPrompt ? COMBO_BOX_VALUE : (int)Connection.Events.OpenLogsMode),
+                value => value == Connection.Events.OpenLogsMode,
                 overridenStrings: inheritedTranslationLookup
             );
 
@@ -137,7 +135,7 @@ namespace Client.Views.Connections
             chkCredentialsViewedCommentIsRequired.Active = Connection.Events.CredentialViewedCommentIsRequired;
             chkCredentialsViewedTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
             cbViewLogsMode.PopulateLocalized<LogsMode>(
-                value => (int)value == (Connection.Events.CredentialViewedPrompt ? COMBO_BOX_VALUE : (int)Connection.Events.ViewLogsMode),
+                value => value == Connection.Events.ViewLogsMode,
                 overridenStrings: inheritedTranslationLookup
             );
         }
