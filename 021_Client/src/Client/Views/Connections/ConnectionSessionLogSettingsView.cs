@@ -103,8 +103,7 @@ namespace Client.Views.Connections
             connectionToSave.Events.OpenLogsMode = CurrentOpenLogsMode;
 
             // Inherited clears all three prompt flags so no local requirement lingers under an
-            // inherited mode. LoadSettings relies on this: a true prompt flag would show the combo
-            // as Always.
+            // inherited mode.
             if (connectionToSave.Events.OpenLogsMode == LogsMode.Inherited)
             {
                 connectionToSave.Events.OpenCommentPrompt = false;
@@ -173,21 +172,19 @@ namespace Client.Views.Connections
             chkOpenCommentIsRequired.Active = Connection.Events.OpenCommentIsRequired;
             chkOpenTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnOpen;
 
-            // If a comment prompt was saved, the combo shows Always whatever mode is stored, since
-            // prompting only applies outside Inherited. For example, OpenCommentPrompt true with
-            // OpenLogsMode Inherited loads as Always.
-            cbOpenLogsMode.PopulateLocalized<LogsMode>(openLogsMode => openLogsMode == (Connection.Events.OpenCommentPrompt ? LogsMode.Always : Connection.Events.OpenLogsMode), null, localization);
+            // The stored mode is selected.
+            cbOpenLogsMode.PopulateLocalized<LogsMode>(openLogsMode => openLogsMode == Connection.Events.OpenLogsMode, null, localization);
 
             chkCloseCommentPrompt.Active = Connection.Events.CloseCommentPrompt;
             chkCloseCommentIsRequired.Active = Connection.Events.CloseCommentIsRequired;
             chkCloseTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnClose;
-            cbCloseLogsMode.PopulateLocalized<LogsMode>(closeLogsMode => closeLogsMode == (Connection.Events.CloseCommentPrompt ? LogsMode.Always : Connection.Events.CloseLogsMode), null, localization);
+            cbCloseLogsMode.PopulateLocalized<LogsMode>(closeLogsMode => closeLogsMode == Connection.Events.CloseLogsMode, null, localization);
 
 
             chkPromptForCommentOnCredentialsViewed.Active = Connection.Events.CredentialViewedPrompt;
             chkCredentialsViewedCommentIsRequired.Active = Connection.Events.CredentialViewedCommentIsRequired;
             chkCredentialsViewedTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
-            cbViewLogsMode.PopulateLocalized<LogsMode>(viewLogsMode => viewLogsMode == (Connection.Events.CredentialViewedPrompt ? LogsMode.Always : Connection.Events.ViewLogsMode), null, localization);
+            cbViewLogsMode.PopulateLocalized<LogsMode>(viewLogsMode => viewLogsMode == Connection.Events.ViewLogsMode, null, localization);
 
             // Must stay last, because it reads the check boxes and combos set above.
             SetControlStates();
