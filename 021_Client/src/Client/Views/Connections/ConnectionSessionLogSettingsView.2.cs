@@ -10,9 +10,7 @@ namespace Client.Views.Connections
     public partial class ConnectionSessionLogSettingsView : BaseConnectionSettingsView
     {
         /// <summary>
-        /// Column index in each logs-mode combo model that holds the LogsMode value. LoadSettings
-        /// also compares it against mode values as an integer, so changing it affects both the
-        /// column read and the mode preselected.
+        /// Column index in each logs-mode combo model that holds the LogsMode value.
         /// </summary>
         private const int COMBO_BOX_VALUE = 1;
 
@@ -156,23 +154,20 @@ namespace Client.Views.Connections
             this.chkOpenCommentPrompt.Active = this.Connection.Events.OpenCommentPrompt;
             this.chkOpenCommentIsRequired.Active = this.Connection.Events.OpenCommentIsRequired;
             this.chkOpenTicketNumberIsRequired.Active = this.Connection.Events.TicketNumberIsRequiredOnOpen;
-            // When OpenCommentPrompt is stored as true, the entry whose integer value equals
-            // COMBO_BOX_VALUE is selected, whatever OpenLogsMode holds. Otherwise the stored
-            // OpenLogsMode is selected.
-            this.cbOpenLogsMode.PopulateLocalized<LogsMode>(value => (int)value == (this.Connection.Events.OpenCommentPrompt ? ConnectionSessionLogSettingsView.COMBO_BOX_VALUE : (int)this.Connection.Events.OpenLogsMode), null, inheritLocalization);
+            // The stored OpenLogsMode is selected.
+            this.cbOpenLogsMode.PopulateLocalized<LogsMode>(value => value == this.Connection.Events.OpenLogsMode, null, inheritLocalization);
 
             this.chkCloseCommentPrompt.Active = this.Connection.Events.CloseCommentPrompt;
             this.chkCloseCommentIsRequired.Active = this.Connection.Events.CloseCommentIsRequired;
             this.chkCloseTicketNumberIsRequired.Active = this.Connection.Events.TicketNumberIsRequiredOnClose;
-            // Same selection rule as the open combo, driven by CloseCommentPrompt and
-            // CloseLogsMode.
-            this.cbCloseLogsMode.PopulateLocalized<LogsMode>(value => (int)value == (this.Connection.Events.CloseCommentPrompt ? ConnectionSessionLogSettingsView.COMBO_BOX_VALUE : (int)this.Connection.Events.CloseLogsMode), null, inheritLocalization);
+            // Same selection rule as the open combo, for CloseLogsMode.
+            this.cbCloseLogsMode.PopulateLocalized<LogsMode>(value => value == this.Connection.Events.CloseLogsMode, null, inheritLocalization);
 
             this.chkPromptForCommentOnCredentialsViewed.Active = this.Connection.Events.CredentialViewedPrompt;
             this.chkCredentialsViewedCommentIsRequired.Active = this.Connection.Events.CredentialViewedCommentIsRequired;
             this.chkCredentialsViewedTicketNumberIsRequired.Active = this.Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
-            // Same selection rule, driven by CredentialViewedPrompt and ViewLogsMode.
-            this.cbViewLogsMode.PopulateLocalized<LogsMode>(value => (int)value == (this.Connection.Events.CredentialViewedPrompt ? ConnectionSessionLogSettingsView.COMBO_BOX_VALUE : (int)this.Connection.Events.ViewLogsMode), null, inheritLocalization);
+            // Same selection rule, for ViewLogsMode.
+            this.cbViewLogsMode.PopulateLocalized<LogsMode>(value => value == this.Connection.Events.ViewLogsMode, null, inheritLocalization);
 
             // Runs after every checkbox and combo is filled, so the enabled states match the
             // loaded values, not the defaults.
