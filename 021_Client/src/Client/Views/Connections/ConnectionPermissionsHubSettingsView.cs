@@ -170,7 +170,7 @@ public class ConnectionPermissionsHubSettingsView : BaseConnectionSettingsView
         hubEntryPermissions.Groups = RemoveDuplicatedGroupPermissions(listGroupsPermissions);
 
         // Replaces the entry's permissions wholesale.
-        Connection.Hub.HubEntryPermissions = hubEntryPermissions;
+        connectionToSave.Hub.HubEntryPermissions = hubEntryPermissions;
 
         return true;
     }
