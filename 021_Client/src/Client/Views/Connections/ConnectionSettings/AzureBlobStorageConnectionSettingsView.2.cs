@@ -123,7 +123,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 return false;
             }
 
-            if (string.IsNullOrEmpty(txtAccountKey.Password) && ConnectionEditMode == ConnectionEditMode.Creation && !UseCredentialRepository)
+            if (string.IsNullOrEmpty(txtAccountKey.Password) && ConnectionEditMode == ConnectionEditMode.Creation && !UseCredentialRepository && !ConnectionManager.DataSourceSettings.DisableSharedPassword)
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheAccountSharedKeyIsRequired, txtAccountKey);
                 return false;
