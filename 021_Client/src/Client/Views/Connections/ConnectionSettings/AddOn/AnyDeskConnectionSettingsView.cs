@@ -40,7 +40,7 @@ namespace Client.Views.Connections.ConnectionSettings.AddOn
         {
             // Validation runs before any assignment, so returning false leaves connectionToSave
             // unchanged.
-            if (string.IsNullOrEmpty(this.txtHostName.Text)) {
+            if (!UseHostRepository && string.IsNullOrEmpty(this.txtHostName.Text)) {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheHostIsRequired, this.txtHostName);
                 return false;
             }
