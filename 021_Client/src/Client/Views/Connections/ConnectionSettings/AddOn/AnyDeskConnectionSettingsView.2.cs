@@ -45,7 +45,7 @@ namespace Client.Views.Connections.ConnectionSettings.AddOn
         public override bool SaveInConnection(Connection connectionToSave)
         {
             // An empty host blocks the save; the password may be left empty.
-            if (string.IsNullOrEmpty(txtHostName.Text))
+            if (!UseHostRepository && string.IsNullOrEmpty(txtHostName.Text))
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheHostIsRequired, this.txtHostName);
                 return false;
