@@ -56,7 +56,7 @@ namespace Client.Views.Connections.VPNSettings
         {
             // Checks run in order: host, then file name, then file on disk. The first failure
             // shows one message and returns false before anything is written to the connection.
-            if (string.IsNullOrEmpty(txtHost.Text))
+            if (!UseHostRepository && string.IsNullOrEmpty(txtHost.Text))
             {
                 UIManager.ShowValidationMessage(MsgResources.TheHostIsRequired);
                 return false;
