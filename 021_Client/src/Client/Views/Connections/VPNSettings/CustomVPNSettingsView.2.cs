@@ -70,7 +70,7 @@ namespace Client.Views.Connections.VPNSettings
         {
             // Validation runs before anything is written, so a rejected save leaves the connection
             // untouched.
-            if (string.IsNullOrEmpty(txtHost.Text))
+            if (!UseHostRepository && string.IsNullOrEmpty(txtHost.Text))
             {
                 UIManager.ShowValidationMessage(MsgResources.TheHostIsRequired);
                 return false;
