@@ -656,7 +656,7 @@ namespace Daldevel.RemoteDesktopManager
                 if ((PasswordComplexityManager.IsPasswordComplexityDefault(newPasswordComplexity.ID) || PasswordComplexityManager.IsPasswordComplexityList(newPasswordComplexity.ID))
                     && !string.IsNullOrEmpty(DataSourceManager.DataSourceSettings.DefaultPasswordTemplate))
                 {
-                    inheritedPasswordTemplate = DataSourceManager.DataSourceSettings.PasswordConfigurationTemplates.FirstOrDefault(password_configuration => password_configuration.ID == newPasswordComplexity.ID);
+                    inheritedPasswordTemplate = DataSourceManager.DataSourceSettings.PasswordConfigurationTemplates.FirstOrDefault(password_configuration => password_configuration.ID == (PasswordComplexityManager.IsPasswordComplexityDefault(newPasswordComplexity.ID) ? DataSourceManager.DataSourceSettings.DefaultPasswordTemplate : newPasswordComplexity.ID));
                     hasHostPasswordChecker = true;
                 }
                 else
@@ -714,7 +714,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // invalidDataEntryType may be empty. The prompt then uses the session-level message
             // instead of listing types.
-            return this.AskForForceSave(newPasswordComplexity, connection, invalidDataEntryType.ToArray(), hasHostPasswordChecker, inheritedPasswordTemplate);
+            return this.AskForForceSave(newPasswordComplexity, connection, password, invalidDataEntryType.ToArray(), hasHostPasswordChecker, inheritedPasswordTemplate);
         }
 
         /// <summary>
@@ -846,7 +846,7 @@ namespace Daldevel.RemoteDesktopManager
             return true;
         }
 
-        private bool AskForForceSave(PasswordComplexity passwordComplexity, Connection connection, string[] invalidDataEntryType, bool hasHostPasswordChecker, PasswordConfiguration inheritedPasswordTemplate)
+        private bool AskForForceSave(PasswordComplexity passwordComplexity, Connection connection, string password, string[] invalidDataEntryType, bool hasHostPasswordChecker, PasswordConfiguration inheritedPasswordTemplate)
         {
             string warningDetail = "";
 
@@ -856,13 +856,11 @@ namespace Daldevel.RemoteDesktopManager
 
             if (hasHostPasswordChecker)
             {
-                string passwordOnly = connection.HostPassword;
-
-                warningDetail = Daldevel.Server.Managers.PasswordValidationManager.GetWarningDetails(passwordOnly, inheritedPasswordTemplate);
+                warningDetail = Daldevel.Server.Managers.PasswordValidationManager.GetWarningDetails(password, inheritedPasswordTemplate);
             }
             else if (passwordComplexity != null)
             {
-                warningDetail = Daldevel.Server.Managers.PasswordValidationManager.GetWarningDetails(connection.HostPassword, passwordComplexity);
+                warningDetail = Daldevel.Server.Managers.PasswordValidationManager.GetWarningDetails(password, passwordComplexity);
             }
 
             // The failing type names are joined with spaces into the message. With no failures the
