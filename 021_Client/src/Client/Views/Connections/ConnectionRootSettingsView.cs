@@ -58,7 +58,7 @@ namespace Client.Views.Connections
                 return true;
 
 
-            Connection.Root.Description = txtDescription.Buffer.Text;
+            connectionToSave.Root.Description = txtDescription.Buffer.Text;
             connectionToSave.Root.AllowRTF = chkAllowRTFDescription.Active;
             connectionToSave.Root.AllowClearPasswordHistory = chkAllowClearPasswordHistory.Active;
             connectionToSave.Root.AllowDataEntryMultiSelect = chkAllowDataEntryMultiSelect.Active;
