@@ -50,9 +50,7 @@ namespace Client.Views.Connections
         {
             if (!PrivateConnectionManager.IsCurrent && Engine.IsAdminOrVaultOwner)
             {
-                // The description is written to the loaded Connection, not to connectionToSave
-                // like the flags below.
-                Connection.Root.Description = txtDescription.Buffer.Text;
+                connectionToSave.Root.Description = txtDescription.Buffer.Text;
                 connectionToSave.Root.AllowRTF = chkAllowRTFDescription.Active;
                 connectionToSave.Root.AllowClearPasswordHistory = chkAllowClearPasswordHistory.Active;
                 connectionToSave.Root.AllowDataEntryMultiSelect = chkAllowDataEntryMultiSelect.Active;
