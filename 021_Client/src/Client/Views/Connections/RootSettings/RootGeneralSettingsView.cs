@@ -61,7 +61,7 @@ namespace Client.Views.Connections.RootSettings
             connectionToSave.Group = string.Empty;
             connectionToSave.ConnectionType = ConnectionType.Root;
 
-            frameCredentialSettings.Save(Connection);
+            frameCredentialSettings.Save(connectionToSave);
 
             // When the credential source is not Default, the frame is hidden. The typed
             // credentials are then cleared so they are not stored alongside another source.
@@ -70,9 +70,9 @@ namespace Client.Views.Connections.RootSettings
                 txtPassword.Password = txtDomain.Text = txtUsername.Text = string.Empty;
             }
 
-            Connection.Root.UserName = txtUsername.Text;
-            Connection.Root.Password = txtPassword.Password;
-            Connection.HostDomain = txtDomain.Text;
+            connectionToSave.Root.UserName = txtUsername.Text;
+            connectionToSave.Root.Password = txtPassword.Password;
+            connectionToSave.HostDomain = txtDomain.Text;
 
             return true;
         }
