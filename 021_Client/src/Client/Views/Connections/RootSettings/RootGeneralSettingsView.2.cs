@@ -126,10 +126,9 @@ namespace Client.Views.Connections.RootSettings
                 this.txtPassword.Password = this.txtDomain.Text = this.txtUsername.Text = string.Empty;
             }
 
-            // These write to this view's Connection, not to connectionToSave.
-            Connection.Root.UserName = this.txtUsername.Text;
-            Connection.Root.Password = this.txtPassword.Password;
-            Connection.HostDomain = this.txtDomain.Text;
+            connectionToSave.Root.UserName = this.txtUsername.Text;
+            connectionToSave.Root.Password = this.txtPassword.Password;
+            connectionToSave.HostDomain = this.txtDomain.Text;
 
             return true;
         }
