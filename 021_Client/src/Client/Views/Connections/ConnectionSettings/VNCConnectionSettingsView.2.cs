@@ -156,7 +156,7 @@ namespace Client.Views.Connections.ConnectionSettings
             {
                 // Column 1 of each combo model holds the enum value; with no active row the stored
                 // value is left unchanged.
-                Connection.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(iter, 1);
+                connectionToSave.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(iter, 1);
             }
             if (cbAlt.GetActiveIter(out iter))
             {
