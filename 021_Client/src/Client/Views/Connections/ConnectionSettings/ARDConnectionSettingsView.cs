@@ -160,7 +160,7 @@ namespace Client.Views.Connections.ConnectionSettings
             connectionToSave.VNC.ResolutionQuality = cbResolutionQuality.GetSelectedValue<VNCResolutionQuality>();
 
             if (cbKeyboard.GetActiveIter(out iter))
-                Connection.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(iter, 1);
+                connectionToSave.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(iter, 1);
 
             if (cbAlt.GetActiveIter(out iter))
             {
