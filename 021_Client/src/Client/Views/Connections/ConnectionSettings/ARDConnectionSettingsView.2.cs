@@ -229,7 +229,7 @@ namespace Client.Views.Connections.ConnectionSettings
             {
                 // Unlike the other settings, this writes to the Connection property and not to the
                 // connectionToSave parameter.
-                Connection.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(selectedComboBoxKeyboardHookOption, 1);
+                connectionToSave.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(selectedComboBoxKeyboardHookOption, 1);
             }
 
             // Keyboard - Alt key symbol
