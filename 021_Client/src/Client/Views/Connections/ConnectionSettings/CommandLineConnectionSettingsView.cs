@@ -174,11 +174,11 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
 
         if (!this.chkChangeDefaultWorkingDirectory.Active)
         {
-            Connection.CommandLineWorkingDirectory = string.Empty;
+            connectionToSave.CommandLineWorkingDirectory = string.Empty;
         }
         else
         {
-            Connection.CommandLineWorkingDirectory = this.txtWorkingDirectory.Text;
+            connectionToSave.CommandLineWorkingDirectory = this.txtWorkingDirectory.Text;
         }
 
         // The spin button value is saved as a whole number.
