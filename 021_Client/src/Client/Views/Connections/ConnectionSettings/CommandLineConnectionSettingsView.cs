@@ -201,7 +201,7 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
 
         //Custom Parameter #2
         connectionToSave.Cmd.Parameter2Label = txtCustomParamTitle2.Text;
-        connectionToSave.Cmd.Parameter2DefaultValue = this.txtDefaultValueParam3.Password;
+        connectionToSave.Cmd.Parameter2DefaultValue = this.txtDefaultValueParam2.Password;
         if (this.cbParamType2.GetActiveIter(out Gtk.TreeIter iter2))
         {
             connectionToSave.Cmd.Parameter2DataType = (CmdParamDataType)this.storeParamType2.GetValue(iter2, COMBOBOX_COLUMN_VALUE);
@@ -209,7 +209,7 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
 
         //Custom Parameter #3
         connectionToSave.Cmd.Parameter3Label = txtCustomParamTitle3.Text;
-        connectionToSave.Cmd.Parameter3DefaultValue = this.txtDefaultValueParam2.Password;
+        connectionToSave.Cmd.Parameter3DefaultValue = this.txtDefaultValueParam3.Password;
         if (this.cbParamType3.GetActiveIter(out Gtk.TreeIter iter3))
         {
             connectionToSave.Cmd.Parameter3DataType = (CmdParamDataType)this.storeParamType3.GetValue(iter3, COMBOBOX_COLUMN_VALUE);
@@ -283,11 +283,11 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
         //Custom Parameter #2
         txtCustomParamTitle2.Text = Connection.Cmd.Parameter2Label;
         cbParamType2.PopulateLocalized<CmdParamDataType>(value => value == Connection.Cmd.Parameter2DataType, allowedValues, null);
-        txtDefaultValueParam3.Password = Connection.Cmd.Parameter2DefaultValue;
+        txtDefaultValueParam2.Password = Connection.Cmd.Parameter2DefaultValue;
         //Custom Parameter #3
         txtCustomParamTitle3.Text = Connection.Cmd.Parameter3Label;
         cbParamType3.PopulateLocalized<CmdParamDataType>(value => value == Connection.Cmd.Parameter3DataType, allowedValues, null);
-        txtDefaultValueParam2.Password = Connection.Cmd.Parameter3DefaultValue;
+        txtDefaultValueParam3.Password = Connection.Cmd.Parameter3DefaultValue;
         //Custom Parameter #4
         txtCustomParamTitle4.Text = Connection.Cmd.Parameter4Label;
         cbParamType4.PopulateLocalized<CmdParamDataType>(value => value == Connection.Cmd.Parameter4DataType, allowedValues, null);
