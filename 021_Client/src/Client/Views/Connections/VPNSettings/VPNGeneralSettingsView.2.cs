@@ -185,10 +185,10 @@ namespace Client.Views.Connections.VPNSettings
 
 				var connectionSelected = false;
 
-				// When a saved path exists, rows are first matched on their full name against the
-				// entry's saved path, not on the value passed in; only if that finds nothing is
+				// When a saved path exists and the value is the entry's own saved host, rows are
+				// first matched on their full name against that path; only if that finds nothing is
 				// the ID compared.
-				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath))
+				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath) && string.Equals(value, this.Connection.HostConnectionID, StringComparison.OrdinalIgnoreCase))
 				{
 					this.cbHostSession.Model.Foreach((model, path, iter) =>
 					{
@@ -254,7 +254,7 @@ namespace Client.Views.Connections.VPNSettings
 			if (!base.SaveInConnection(connectionToSave))
 				return false;
 
-			if (!this.CanSaveInGroup(this.Connection.Group, this.IsNewButNotDuplicate))
+			if (!this.CanSaveInGroup(this.CurrentGroup, this.IsNewButNotDuplicate))
 			{
 				return false;
 			}
