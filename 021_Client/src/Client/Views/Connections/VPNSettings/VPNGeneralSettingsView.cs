@@ -80,9 +80,9 @@ namespace Client.Views.Connections.VPNSettings
                     return;
 
                 bool connectionSelected = false;
-                // When a saved path exists, a first pass matches each row's full name against that
-                // path and skips the ID search below.
-                if (!string.IsNullOrEmpty(Connection.HostConnectionSavedPath))
+                // When a saved path exists and the value is the edited entry's own saved host, a
+                // first pass matches on the full name against that path and skips the ID search below.
+                if (!string.IsNullOrEmpty(Connection.HostConnectionSavedPath) && string.Equals(value, Connection.HostConnectionID, StringComparison.OrdinalIgnoreCase))
                 {
                     cbHostSession.Model.Foreach((model, path, iter) =>
                     {
@@ -209,7 +209,7 @@ namespace Client.Views.Connections.VPNSettings
             if (!base.SaveInConnection(connectionToSave))
                 return false;
 
-            if (!this.CanSaveInGroup(this.Connection.Group))
+            if (!this.CanSaveInGroup(this.CurrentGroup))
                 return false;
 
             var group = this.CurrentGroup;
