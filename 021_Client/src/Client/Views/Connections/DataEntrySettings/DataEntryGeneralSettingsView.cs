@@ -55,9 +55,8 @@ namespace Client.Views.Connections.DataEntrySettings
                 return false;
             }
 
-            // This checks the group the entry had when the view opened, not the group chosen in
-            // the combo.
-            if (!CanSaveInGroup(Connection.Group))
+            // This checks the group chosen in the combo.
+            if (!CanSaveInGroup(CurrentGroup))
             {
                 return false;
             }
