@@ -34,7 +34,7 @@ namespace Client.Views.Connections.CredentialSettings
 			if (!base.SaveInConnection(connectionToSave))
 				return false;
 
-			if(!CanSaveInGroup(Connection.Group))
+			if(!CanSaveInGroup(CurrentGroup))
 				return false;
 
 			ImagePanel.SaveConnectionFromControls(connectionToSave);
