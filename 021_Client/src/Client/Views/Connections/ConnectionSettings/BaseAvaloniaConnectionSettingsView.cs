@@ -69,6 +69,7 @@ namespace Client.Views.Connections.ConnectionSettings
         {
             if (disposing)
             {
+                OptionChangeManager.UnregisterDispatcher(this);
                 avaloniaWidget?.Dispose();
             }
 
