@@ -50,6 +50,7 @@ namespace Client.Views.Connections.ConnectionSettings
             // Registers for option-change signals so that a VPN type change made elsewhere in the
             // editor updates the status label here.
             OptionChangeManager.RegisterDispatcher(this, true);
+            Destroyed += (sender, args) => OptionChangeManager.UnregisterDispatcher(this);
         }
 
         /// <summary>
