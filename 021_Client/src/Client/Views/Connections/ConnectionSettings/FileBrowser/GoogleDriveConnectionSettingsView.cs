@@ -173,6 +173,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
             lblAccountStatusDescription.Sensitive = !chkUseMyAccountSettings.Active;
             butClearValidation.Sensitive = !chkUseMyAccountSettings.Active;               
             butValidateGoogleDrive.Sensitive = !chkUseMyAccountSettings.Active;       
+            txtLocalPath.Sensitive = chkShowLocalFiles.Active;
         }
         #endregion
         #endregion
