@@ -346,6 +346,8 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
                         // repository; every other host mode keeps the typed host.
                         UseHostRepository = sourceMode == HostSourceMode.DBSources;
                     }
+
+                    SetControlStates();
                 }
             }
         }
@@ -450,7 +452,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
             // File logging depends on showing logs, so the log path is stored only when both boxes
             // are checked; otherwise it is blank.
             connectionToSave.Ftp.CommandReplyLogEnabled = chkShowLogs.Active;
-            connectionToSave.Ftp.VerboseLevel = System.Convert.ToInt32(numVerbose.Value);
+            connectionToSave.Ftp.VerboseLevel = chkShowLogs.Active ? System.Convert.ToInt32(numVerbose.Value) : 0;
             connectionToSave.Ftp.LogToFile = chkShowLogs.Active && chkLogToFile.Active;
             connectionToSave.Ftp.LogPath = chkShowLogs.Active && chkLogToFile.Active ? txtLogPath.Text : string.Empty;
             connectionToSave.Ftp.UseSshAuthenticationAgent = chkUseSshAuthenticationAgent.Active;
