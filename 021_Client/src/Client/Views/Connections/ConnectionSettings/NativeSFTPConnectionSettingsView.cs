@@ -292,6 +292,8 @@ namespace Client.Views.Connections.ConnectionSettings
                             // Any host mode other than Entry counts as using the host repository.
                             this.UseHostRepository = hostMode != HostSourceMode.Entry;
                         }
+
+                        this.SetControlStates();
                     }
                     break;
             }
