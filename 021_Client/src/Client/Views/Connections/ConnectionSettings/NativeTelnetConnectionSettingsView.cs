@@ -884,7 +884,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
                 // For the last line, GTK returns the buffer end for a line past the end, so the
                 // final line is included.
                 TextIter startOfNextLineIter = this.txtMoreCommands.Buffer.GetIterAtLine(currentLine + 1);
-                string text = this.txtMoreCommands.Buffer.GetText(startOfCurrentLineIter, startOfNextLineIter, false).Replace("\n", string.Empty);
+                string text = this.txtMoreCommands.Buffer.GetText(startOfCurrentLineIter, startOfNextLineIter, false).Replace("\r", string.Empty).Replace("\n", string.Empty);
 
                 if (!(string.IsNullOrEmpty(text)))
                     list.Add(text);
