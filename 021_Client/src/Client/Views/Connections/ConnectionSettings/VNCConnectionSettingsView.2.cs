@@ -150,8 +150,6 @@ namespace Client.Views.Connections.ConnectionSettings
             {
                 connectionToSave.VNC.PreferredEncoding = (VNCEncoding)cbPreferredEncoding.Model.GetValue(iter, 1);
             }
-            // The keyboard hook is written to the edited Connection, not to connectionToSave like
-            // the other fields.
             if (cbKeyboard.GetActiveIter(out iter))
             {
                 // Column 1 of each combo model holds the enum value; with no active row the stored
