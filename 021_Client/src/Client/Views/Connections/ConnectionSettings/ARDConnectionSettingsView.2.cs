@@ -227,8 +227,6 @@ namespace Client.Views.Connections.ConnectionSettings
             // Keyboard hook
             if (cbKeyboard.GetActiveIter(out var selectedComboBoxKeyboardHookOption))
             {
-                // Unlike the other settings, this writes to the Connection property and not to the
-                // connectionToSave parameter.
                 connectionToSave.KeyboardHook = (KeyboardHook)cbKeyboard.Model.GetValue(selectedComboBoxKeyboardHookOption, 1);
             }
 
