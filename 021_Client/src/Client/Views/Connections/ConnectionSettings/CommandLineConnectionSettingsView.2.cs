@@ -167,11 +167,11 @@ namespace Client.Views.Connections.ConnectionSettings
             
             if (!this.chkChangeDefaultWorkingDirectory.Active)
             {
-                this.Connection.CommandLineWorkingDirectory = String.Empty;
+                connectionToSave.CommandLineWorkingDirectory = String.Empty;
             }
             else
             {
-                this.Connection.CommandLineWorkingDirectory = this.txtWorkingDirectory.Text;
+                connectionToSave.CommandLineWorkingDirectory = this.txtWorkingDirectory.Text;
             }
 
             connectionToSave.Cmd.EmbeddedWaitTime = this.sbEmbeddedWaitTime.ValueAsInt;
