@@ -169,10 +169,10 @@ namespace Client.Views.Connections
             }
 
             this.frameTemplateSettings.Visible = this.ConnectionEditMode != ConnectionEditMode.Template;
-            this.cbExpirationMode.Visible = !this.IsTemplateGroup;
-            // The date button and its label show only in Immortal mode, while the day and month
-            // fields show in every other mode. For template groups, all of them are hidden.
-            this.butConfigureDate.Visible = this.lblExpirationMode.Visible =
+            this.cbExpirationMode.Visible = this.lblExpirationMode.Visible = !this.IsTemplateGroup;
+            // The date button shows only in Immortal mode, while the day and month fields show in
+            // every other mode. For template groups, all of them are hidden.
+            this.butConfigureDate.Visible =
                 !IsTemplateGroup &&
                 cbExpirationMode.GetSelectedValue<TemplateExpirationMode>() ==
                 TemplateExpirationMode.Immortal;
