@@ -50,8 +50,8 @@ namespace Client.Views.Connections.CredentialSettings
                 return false;
             }
 
-            // Checks the group the connection had when opened, not the newly selected one.
-            if (!CanSaveInGroup(Connection.Group, IsNewButNotDuplicate))
+            // Checks the newly selected group.
+            if (!CanSaveInGroup(CurrentGroup, IsNewButNotDuplicate))
             {
                 return false;
             }
