@@ -74,8 +74,8 @@ namespace Client.Views.Connections.DataEntrySettings
 			if (!base.SaveInConnection(connectionToSave))
 				return false;
 
-			// Checks the group the entry currently has, not the folder picked in the combo.
-			if (!CanSaveInGroup(Connection.Group, IsNewButNotDuplicate))
+			// Checks the folder picked in the combo.
+			if (!CanSaveInGroup(CurrentGroup, IsNewButNotDuplicate))
 				return false;
 
 			ImagePanel.SaveConnectionFromControls(connectionToSave, false);
