@@ -57,9 +57,9 @@ namespace Client.Scaffolds
 					// WillChangeValue has to come before the assignment so observers can read the
 					// old value, and every call must be paired with DidChangeValue for the same
 					// key.
-					WillChangeValue ("Add"); 
+					WillChangeValue ("add"); 
 					_info.Add = value; 
-					DidChangeValue ("Add");
+					DidChangeValue ("add");
 					OnPropertyChanged("Add"); 
 				} 
 			}
@@ -80,9 +80,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.CreatedByLoggedUserName != value) {
-					WillChangeValue ("CreatedByLoggedUserName"); 
+					WillChangeValue ("createdByLoggedUserName"); 
 					_info.CreatedByLoggedUserName = value; 
-					DidChangeValue ("CreatedByLoggedUserName");
+					DidChangeValue ("createdByLoggedUserName");
 					OnPropertyChanged("CreatedByLoggedUserName"); 
 				} 
 			}
@@ -101,9 +101,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.CreatedByUserName != value) {
-					WillChangeValue ("CreatedByUserName"); 
+					WillChangeValue ("createdByUserName"); 
 					_info.CreatedByUserName = value; 
-					DidChangeValue ("CreatedByUserName");
+					DidChangeValue ("createdByUserName");
 					OnPropertyChanged("CreatedByUserName"); 
 				} 
 			}
@@ -119,11 +119,11 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.Delete != value) {
-					// The notified key is "Delete", not the exported "groupInfoEntityDelete", and
+					// The notified key is the exported "groupInfoEntityDelete", not "Delete", and
 					// must match the switch entry below.
-					WillChangeValue ("Delete"); 
+					WillChangeValue ("groupInfoEntityDelete"); 
 					_info.Delete = value; 
-					DidChangeValue ("Delete");
+					DidChangeValue ("groupInfoEntityDelete");
 					OnPropertyChanged("Delete"); 
 				} 
 			}
@@ -142,12 +142,12 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.Description != value) {
-					// The notified key is the C# property name, not the exported "description"
-					// key, and must stay in step with the case in
+					// The notified key is the exported "description" key, not the C# property
+					// name, and must stay in step with the case in
 					// AutomaticallyNotifiesObserversForKey.
-					WillChangeValue ("GroupInfoEntityDescription"); 
+					WillChangeValue ("description"); 
 					_info.Description = value; 
-					DidChangeValue ("GroupInfoEntityDescription");
+					DidChangeValue ("description");
 					OnPropertyChanged("GroupInfoEntityDescription"); 
 				} 
 			}
@@ -163,9 +163,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.Edit != value) {
-					WillChangeValue ("Edit"); 
+					WillChangeValue ("edit"); 
 					_info.Edit = value; 
-					DidChangeValue ("Edit");
+					DidChangeValue ("edit");
 					OnPropertyChanged("Edit"); 
 				} 
 			}
@@ -184,9 +184,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.ModifiedLoggedUserName != value) {
-					WillChangeValue ("ModifiedLoggedUserName"); 
+					WillChangeValue ("modifiedLoggedUserName"); 
 					_info.ModifiedLoggedUserName = value; 
-					DidChangeValue ("ModifiedLoggedUserName");
+					DidChangeValue ("modifiedLoggedUserName");
 					OnPropertyChanged("ModifiedLoggedUserName"); 
 				} 
 			}
@@ -205,9 +205,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.ModifiedUserName != value) {
-					WillChangeValue ("ModifiedUserName"); 
+					WillChangeValue ("modifiedUserName"); 
 					_info.ModifiedUserName = value; 
-					DidChangeValue ("ModifiedUserName");
+					DidChangeValue ("modifiedUserName");
 					OnPropertyChanged("ModifiedUserName"); 
 				} 
 			}
@@ -226,9 +226,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.Name != value) {
-					WillChangeValue ("Name"); 
+					WillChangeValue ("name"); 
 					_info.Name = value; 
-					DidChangeValue ("Name");
+					DidChangeValue ("name");
 					OnPropertyChanged("Name"); 
 				} 
 			}
@@ -270,9 +270,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.View != value) {
-					WillChangeValue ("View"); 
+					WillChangeValue ("view"); 
 					_info.View = value; 
-					DidChangeValue ("View");
+					DidChangeValue ("view");
 					OnPropertyChanged("View"); 
 				} 
 			}
@@ -281,8 +281,8 @@ namespace Client.Scaffolds
 		/// <summary>
 		/// Keys listed here return false because their setters raise WillChangeValue and
 		/// DidChangeValue themselves; a key that also notified automatically would reach observers
-		/// twice per change. These strings must match the keys passed to WillChangeValue, not the
-		/// exported selector names.
+		/// twice per change. These strings must match the keys passed to WillChangeValue, which are
+		/// the exported key names.
 		/// </summary>
 		[Export ("automaticallyNotifiesObserversForKey:")]
 		public static bool AutomaticallyNotifiesObserversForKey (string key) {
@@ -309,6 +309,26 @@ namespace Client.Scaffolds
 			case "Name":
 				return false;
 			case "View":
+				return false;
+			case "add":
+				return false;
+			case "createdByLoggedUserName":
+				return false;
+			case "createdByUserName":
+				return false;
+			case "groupInfoEntityDelete":
+				return false;
+			case "description":
+				return false;
+			case "edit":
+				return false;
+			case "modifiedLoggedUserName":
+				return false;
+			case "modifiedUserName":
+				return false;
+			case "name":
+				return false;
+			case "view":
 				return false;
 			}
 			return true;
@@ -373,9 +393,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.Data != value) {
-					WillChangeValue ("Data"); 
+					WillChangeValue ("data"); 
 					_info.Data = value; 
-					DidChangeValue ("Data");
+					DidChangeValue ("data");
 					OnPropertyChanged("Data"); 
 				} 
 			}
@@ -394,9 +414,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.ID != value) {
-					WillChangeValue ("ID"); 
+					WillChangeValue ("iD"); 
 					_info.ID = value; 
-					DidChangeValue ("ID");
+					DidChangeValue ("iD");
 					OnPropertyChanged("ID"); 
 				} 
 			}
@@ -415,9 +435,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.Name != value) {
-					WillChangeValue ("Name"); 
+					WillChangeValue ("name"); 
 					_info.Name = value; 
-					DidChangeValue ("Name");
+					DidChangeValue ("name");
 					OnPropertyChanged("Name"); 
 				} 
 			}
@@ -433,9 +453,9 @@ namespace Client.Scaffolds
 			} 
 			set { 
 				if (_info.SortPriority != value) {
-					WillChangeValue ("SortPriority"); 
+					WillChangeValue ("sortPriority"); 
 					_info.SortPriority = value; 
-					DidChangeValue ("SortPriority");
+					DidChangeValue ("sortPriority");
 					OnPropertyChanged("SortPriority"); 
 				} 
 			}
@@ -458,6 +478,14 @@ namespace Client.Scaffolds
 			case "Name":
 				return false;
 			case "SortPriority":
+				return false;
+			case "data":
+				return false;
+			case "iD":
+				return false;
+			case "name":
+				return false;
+			case "sortPriority":
 				return false;
 			}
 			return true;
