@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			// The observer must be removed in Release, or KVO keeps calling a controller that is
 			// already gone.
-			ConnectionModel.AddObserver(this, "SubMode", NSKeyValueObservingOptions.New, IntPtr.Zero);
+			ConnectionModel.AddObserver(this, "subMode", NSKeyValueObservingOptions.New, IntPtr.Zero);
 			SelectViewController(ConnectionModel.SubMode);
 
 		}
@@ -83,7 +83,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (observedObject == ConnectionModel)
 			{
-				if (keyPath == "SubMode")
+				if (keyPath == "subMode")
 				{
 					// A missing or non numeric new value is ignored, and the current child view
 					// stays as it is.
@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			ConnectionModel.RemoveObserver(this, "SubMode", IntPtr.Zero);
+			ConnectionModel.RemoveObserver(this, "subMode", IntPtr.Zero);
 			mViewControllerSource.Values.ForEach(c =>
 			{
 				if (c is BaseSettingsViewController settings)

@@ -41,12 +41,12 @@ namespace Client.Scaffolds
 					// WillChangeValue must come before the assignment so key-value observers can
 					// capture the old value. Moving it after the write would hand them the new
 					// value as both old and new.
-					WillChangeValue("PersonalConnectionID");
+					WillChangeValue("personalConnectionID");
 					c776a41b8682456bb5342249892ced939.PersonalConnectionID = value;
 					// DidChangeValue closes the pair opened above. Every WillChangeValue needs a
 					// matching DidChangeValue for the same key, or observers are left waiting on
 					// an unfinished change.
-					DidChangeValue("PersonalConnectionID");
+					DidChangeValue("personalConnectionID");
 					// The managed property-changed event fires last, after the native observers
 					// have seen the finished change, so both kinds of listeners see the same final
 					// value.
@@ -77,9 +77,9 @@ namespace Client.Scaffolds
 				// number does not cause change events to cascade.
 				if (c776a41b8682456bb5342249892ced939.PingConnectionScanPort != value)
 				{
-					WillChangeValue("PingConnectionScanPort");
+					WillChangeValue("pingConnectionScanPort");
 					c776a41b8682456bb5342249892ced939.PingConnectionScanPort = value;
-					DidChangeValue("PingConnectionScanPort");
+					DidChangeValue("pingConnectionScanPort");
 					this.OnPropertyChanged("PingConnectionScanPort");
 				}
 			}
@@ -119,9 +119,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.PrivateKeyConnectionID != value)
 				{
-					WillChangeValue("PrivateKeyConnectionID");
+					WillChangeValue("privateKeyConnectionID");
 					c776a41b8682456bb5342249892ced939.PrivateKeyConnectionID = value;
-					DidChangeValue("PrivateKeyConnectionID");
+					DidChangeValue("privateKeyConnectionID");
 					this.OnPropertyChanged("PrivateKeyConnectionID");
 				}
 			}
@@ -143,9 +143,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.PrivateKeySearchString != value)
 				{
-					WillChangeValue("PrivateKeySearchString");
+					WillChangeValue("privateKeySearchString");
 					c776a41b8682456bb5342249892ced939.PrivateKeySearchString = value;
-					DidChangeValue("PrivateKeySearchString");
+					DidChangeValue("privateKeySearchString");
 					this.OnPropertyChanged("PrivateKeySearchString");
 				}
 			}
@@ -173,9 +173,9 @@ namespace Client.Scaffolds
 				// notification.
 				if (c776a41b8682456bb5342249892ced939.PromptCredentials != value)
 				{
-					WillChangeValue("PromptCredentials");
+					WillChangeValue("promptCredentials");
 					c776a41b8682456bb5342249892ced939.PromptCredentials = value;
-					DidChangeValue("PromptCredentials");
+					DidChangeValue("promptCredentials");
 					this.OnPropertyChanged("PromptCredentials");
 				}
 			}
@@ -197,9 +197,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.PromptOnConnectionCredentialConnectionID != value)
 				{
-					WillChangeValue("PromptOnConnectionCredentialConnectionID");
+					WillChangeValue("promptOnConnectionCredentialConnectionID");
 					c776a41b8682456bb5342249892ced939.PromptOnConnectionCredentialConnectionID = value;
-					DidChangeValue("PromptOnConnectionCredentialConnectionID");
+					DidChangeValue("promptOnConnectionCredentialConnectionID");
 					this.OnPropertyChanged("PromptOnConnectionCredentialConnectionID");
 				}
 			}
@@ -221,9 +221,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.QuickConnectValue != value)
 				{
-					WillChangeValue("QuickConnectValue");
+					WillChangeValue("quickConnectValue");
 					c776a41b8682456bb5342249892ced939.QuickConnectValue = value;
-					DidChangeValue("QuickConnectValue");
+					DidChangeValue("quickConnectValue");
 					this.OnPropertyChanged("QuickConnectValue");
 				}
 			}
@@ -249,9 +249,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.RDPFileName != value)
 				{
-					WillChangeValue("RDPFileName");
+					WillChangeValue("rDPFileName");
 					c776a41b8682456bb5342249892ced939.RDPFileName = value;
-					DidChangeValue("RDPFileName");
+					DidChangeValue("rDPFileName");
 					this.OnPropertyChanged("RDPFileName");
 				}
 			}
@@ -327,9 +327,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.RepositoryID != value)
 				{
-					WillChangeValue("RepositoryID");
+					WillChangeValue("repositoryID");
 					c776a41b8682456bb5342249892ced939.RepositoryID = value;
-					DidChangeValue("RepositoryID");
+					DidChangeValue("repositoryID");
 					this.OnPropertyChanged("RepositoryID");
 				}
 			}
@@ -369,9 +369,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SecurityGroupInherited != value)
 				{
-					WillChangeValue("SecurityGroupInherited");
+					WillChangeValue("securityGroupInherited");
 					c776a41b8682456bb5342249892ced939.SecurityGroupInherited = value;
-					DidChangeValue("SecurityGroupInherited");
+					DidChangeValue("securityGroupInherited");
 					this.OnPropertyChanged("SecurityGroupInherited");
 				}
 			}
@@ -453,9 +453,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SharedTemplate != value)
 				{
-					WillChangeValue("SharedTemplate");
+					WillChangeValue("sharedTemplate");
 					c776a41b8682456bb5342249892ced939.SharedTemplate = value;
-					DidChangeValue("SharedTemplate");
+					DidChangeValue("sharedTemplate");
 					this.OnPropertyChanged("SharedTemplate");
 				}
 			}
@@ -477,9 +477,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.ShellWorkingDirectory != value)
 				{
-					WillChangeValue("ShellWorkingDirectory");
+					WillChangeValue("shellWorkingDirectory");
 					c776a41b8682456bb5342249892ced939.ShellWorkingDirectory = value;
-					DidChangeValue("ShellWorkingDirectory");
+					DidChangeValue("shellWorkingDirectory");
 					this.OnPropertyChanged("ShellWorkingDirectory");
 				}
 			}
@@ -501,9 +501,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.ShowFooterEmbedded != value)
 				{
-					WillChangeValue("ShowFooterEmbedded");
+					WillChangeValue("showFooterEmbedded");
 					c776a41b8682456bb5342249892ced939.ShowFooterEmbedded = value;
-					DidChangeValue("ShowFooterEmbedded");
+					DidChangeValue("showFooterEmbedded");
 					this.OnPropertyChanged("ShowFooterEmbedded");
 				}
 			}
@@ -525,9 +525,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.ShowInTrayIcon != value)
 				{
-					WillChangeValue("ShowInTrayIcon");
+					WillChangeValue("showInTrayIcon");
 					c776a41b8682456bb5342249892ced939.ShowInTrayIcon = value;
-					DidChangeValue("ShowInTrayIcon");
+					DidChangeValue("showInTrayIcon");
 					this.OnPropertyChanged("ShowInTrayIcon");
 				}
 			}
@@ -553,9 +553,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SortPriority != value)
 				{
-					WillChangeValue("SortPriority");
+					WillChangeValue("sortPriority");
 					c776a41b8682456bb5342249892ced939.SortPriority = value;
-					DidChangeValue("SortPriority");
+					DidChangeValue("sortPriority");
 					this.OnPropertyChanged("SortPriority");
 				}
 			}
@@ -577,9 +577,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.Span != value)
 				{
-					WillChangeValue("Span");
+					WillChangeValue("span");
 					c776a41b8682456bb5342249892ced939.Span = value;
-					DidChangeValue("Span");
+					DidChangeValue("span");
 					this.OnPropertyChanged("Span");
 				}
 			}
@@ -605,9 +605,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.Stamp != value)
 				{
-					WillChangeValue("Stamp");
+					WillChangeValue("stamp");
 					c776a41b8682456bb5342249892ced939.Stamp = value;
-					DidChangeValue("Stamp");
+					DidChangeValue("stamp");
 					this.OnPropertyChanged("Stamp");
 				}
 			}
@@ -629,9 +629,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.Status != value)
 				{
-					WillChangeValue("Status");
+					WillChangeValue("status");
 					c776a41b8682456bb5342249892ced939.Status = value;
-					DidChangeValue("Status");
+					DidChangeValue("status");
 					this.OnPropertyChanged("Status");
 				}
 			}
@@ -653,9 +653,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.StatusLockedBy != value)
 				{
-					WillChangeValue("StatusLockedBy");
+					WillChangeValue("statusLockedBy");
 					c776a41b8682456bb5342249892ced939.StatusLockedBy = value;
-					DidChangeValue("StatusLockedBy");
+					DidChangeValue("statusLockedBy");
 					this.OnPropertyChanged("StatusLockedBy");
 				}
 			}
@@ -677,9 +677,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.StatusMessage != value)
 				{
-					WillChangeValue("StatusMessage");
+					WillChangeValue("statusMessage");
 					c776a41b8682456bb5342249892ced939.StatusMessage = value;
-					DidChangeValue("StatusMessage");
+					DidChangeValue("statusMessage");
 					this.OnPropertyChanged("StatusMessage");
 				}
 			}
@@ -718,9 +718,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SubMode != value)
 				{
-					WillChangeValue("SubMode");
+					WillChangeValue("subMode");
 					c776a41b8682456bb5342249892ced939.SubMode = value;
-					DidChangeValue("SubMode");
+					DidChangeValue("subMode");
 					this.OnPropertyChanged("SubMode");
 				}
 			}
@@ -760,9 +760,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SwitchDataSourceID != value)
 				{
-					WillChangeValue("SwitchDataSourceID");
+					WillChangeValue("switchDataSourceID");
 					c776a41b8682456bb5342249892ced939.SwitchDataSourceID = value;
-					DidChangeValue("SwitchDataSourceID");
+					DidChangeValue("switchDataSourceID");
 					this.OnPropertyChanged("SwitchDataSourceID");
 				}
 			}
@@ -784,9 +784,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SwitchDataSourceName != value)
 				{
-					WillChangeValue("SwitchDataSourceName");
+					WillChangeValue("switchDataSourceName");
 					c776a41b8682456bb5342249892ced939.SwitchDataSourceName = value;
-					DidChangeValue("SwitchDataSourceName");
+					DidChangeValue("switchDataSourceName");
 					this.OnPropertyChanged("SwitchDataSourceName");
 				}
 			}
@@ -808,9 +808,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SwitchRepositoryFolder != value)
 				{
-					WillChangeValue("SwitchRepositoryFolder");
+					WillChangeValue("switchRepositoryFolder");
 					c776a41b8682456bb5342249892ced939.SwitchRepositoryFolder = value;
-					DidChangeValue("SwitchRepositoryFolder");
+					DidChangeValue("switchRepositoryFolder");
 					this.OnPropertyChanged("SwitchRepositoryFolder");
 				}
 			}
@@ -832,9 +832,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SwitchRepositoryID != value)
 				{
-					WillChangeValue("SwitchRepositoryID");
+					WillChangeValue("switchRepositoryID");
 					c776a41b8682456bb5342249892ced939.SwitchRepositoryID = value;
-					DidChangeValue("SwitchRepositoryID");
+					DidChangeValue("switchRepositoryID");
 					this.OnPropertyChanged("SwitchRepositoryID");
 				}
 			}
@@ -856,9 +856,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.SwitchRepositoryName != value)
 				{
-					WillChangeValue("SwitchRepositoryName");
+					WillChangeValue("switchRepositoryName");
 					c776a41b8682456bb5342249892ced939.SwitchRepositoryName = value;
-					DidChangeValue("SwitchRepositoryName");
+					DidChangeValue("switchRepositoryName");
 					this.OnPropertyChanged("SwitchRepositoryName");
 				}
 			}
@@ -884,9 +884,9 @@ namespace Client.Scaffolds
 			{
 				if (c776a41b8682456bb5342249892ced939.TabTitle != value)
 				{
-					WillChangeValue("TabTitle");
+					WillChangeValue("tabTitle");
 					c776a41b8682456bb5342249892ced939.TabTitle = value;
-					DidChangeValue("TabTitle");
+					DidChangeValue("tabTitle");
 					this.OnPropertyChanged("TabTitle");
 				}
 			}
