@@ -82,7 +82,7 @@ namespace Client.Scaffolds {
         public static NSSet KeyPathsForValuesAffectingCredentialGroupName() => new NSSet("CredentialConnection","CredentialSourceMode");
         
         [Export("keyPathsForValuesAffectingEmbeddedCredentialName")]
-        public static NSSet KeyPathsForValuesAffectingEmbeddedCredentialName() => new NSSet("Credentials");
+        public static NSSet KeyPathsForValuesAffectingEmbeddedCredentialName() => new NSSet("credentials");
 
         [Export("keyPathsForValuesAffectingIsDefaultAlternateHostMode")]
         public static NSSet KeyPathsForValuesAffectingIsDefaultAlternateHostMode() => new NSSet("AlternateHostMode");

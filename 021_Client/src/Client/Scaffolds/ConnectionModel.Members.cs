@@ -34,7 +34,7 @@ namespace Client.Scaffolds
 		public string FullName => _connection?.GetNameFull();
 
 		/// <summary>
-		/// Replaced as a whole by ResetCredentialsModel; observers of "Credentials" (and EmbeddedCredentialName, which
+		/// Replaced as a whole by ResetCredentialsModel; observers of "credentials" (and EmbeddedCredentialName, which
 		/// depends on it) are told.
 		/// </summary>
 		[Export("credentials")]
@@ -43,9 +43,9 @@ namespace Client.Scaffolds
 			get => _credentialsModel ??= new CredentialsConnectionModel(_connection.Credentials);
 			set
 			{
-				WillChangeValue("Credentials");
+				WillChangeValue("credentials");
 				_credentialsModel = value;
-				DidChangeValue("Credentials");
+				DidChangeValue("credentials");
 				OnPropertyChanged("Credentials");
 			}
 		}
