@@ -44,9 +44,9 @@ namespace Client.Scaffolds
 					// WillChangeValue must come before the store and DidChangeValue after it.
 					// Key-value observers read the old value in between, and unpaired calls leave
 					// observers in an inconsistent state.
-					this.WillChangeValue(nameof(KeepassServerPassword));
+					this.WillChangeValue("keepassServerPassword");
 					cc23c438bf8fd003014b7bcac03830f33.KeepassServerPassword = value;
-					this.DidChangeValue(nameof(KeepassServerPassword));
+					this.DidChangeValue("keepassServerPassword");
 					// The managed property-changed event fires after the key-value pair has
 					// completed, so managed listeners see the stored value.
 					this.OnPropertyChanged(nameof(KeepassServerPassword));
@@ -70,9 +70,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.KeepassServerUsername != value)
 				{
-					this.WillChangeValue(nameof(KeepassServerUsername));
+					this.WillChangeValue("keepassServerUsername");
 					cc23c438bf8fd003014b7bcac03830f33.KeepassServerUsername = value;
-					this.DidChangeValue(nameof(KeepassServerUsername));
+					this.DidChangeValue("keepassServerUsername");
 					this.OnPropertyChanged(nameof(KeepassServerUsername));
 				}
 			}
@@ -100,9 +100,9 @@ namespace Client.Scaffolds
 				// settings. Keep the four steps together when adding a new setting.
 				if (cc23c438bf8fd003014b7bcac03830f33.KeePassUseMyAccountSettings != value)
 				{
-					this.WillChangeValue(nameof(KeePassUseMyAccountSettings));
+					this.WillChangeValue("keePassUseMyAccountSettings");
 					cc23c438bf8fd003014b7bcac03830f33.KeePassUseMyAccountSettings = value;
-					this.DidChangeValue(nameof(KeePassUseMyAccountSettings));
+					this.DidChangeValue("keePassUseMyAccountSettings");
 					this.OnPropertyChanged(nameof(KeePassUseMyAccountSettings));
 				}
 			}
@@ -128,9 +128,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.KeepassUuid != value)
 				{
-					this.WillChangeValue(nameof(KeepassUuid));
+					this.WillChangeValue("keepassUuid");
 					cc23c438bf8fd003014b7bcac03830f33.KeepassUuid = value;
-					this.DidChangeValue(nameof(KeepassUuid));
+					this.DidChangeValue("keepassUuid");
 					this.OnPropertyChanged(nameof(KeepassUuid));
 				}
 			}
@@ -156,9 +156,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperAccountId != value)
 				{
-					this.WillChangeValue(nameof(KeeperAccountId));
+					this.WillChangeValue("keeperAccountId");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperAccountId = value;
-					this.DidChangeValue(nameof(KeeperAccountId));
+					this.DidChangeValue("keeperAccountId");
 					this.OnPropertyChanged(nameof(KeeperAccountId));
 				}
             }
@@ -180,9 +180,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperAccountName != value)
 				{
-					this.WillChangeValue(nameof(KeeperAccountName));
+					this.WillChangeValue("keeperAccountName");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperAccountName = value;
-					this.DidChangeValue(nameof(KeeperAccountName));
+					this.DidChangeValue("keeperAccountName");
 					this.OnPropertyChanged(nameof(KeeperAccountName));
 				}
             }
@@ -208,9 +208,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperAlwaysPromptForPassword != value)
 				{
-					this.WillChangeValue(nameof(KeeperAlwaysPromptForPassword));
+					this.WillChangeValue("keeperAlwaysPromptForPassword");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperAlwaysPromptForPassword = value;
-					this.DidChangeValue(nameof(KeeperAlwaysPromptForPassword));
+					this.DidChangeValue("keeperAlwaysPromptForPassword");
 					this.OnPropertyChanged(nameof(KeeperAlwaysPromptForPassword));
 				}
             }
@@ -235,9 +235,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperAlwaysPromptWithList != value)
 				{
-					this.WillChangeValue(nameof(KeeperAlwaysPromptWithList));
+					this.WillChangeValue("keeperAlwaysPromptWithList");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperAlwaysPromptWithList = value;
-					this.DidChangeValue(nameof(KeeperAlwaysPromptWithList));
+					this.DidChangeValue("keeperAlwaysPromptWithList");
 					this.OnPropertyChanged(nameof(KeeperAlwaysPromptWithList));
 				}
             }
@@ -259,9 +259,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperEnterpriseDomain != value)
 				{
-					this.WillChangeValue(nameof(KeeperEnterpriseDomain));
+					this.WillChangeValue("keeperEnterpriseDomain");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperEnterpriseDomain = value;
-					this.DidChangeValue(nameof(KeeperEnterpriseDomain));
+					this.DidChangeValue("keeperEnterpriseDomain");
 					this.OnPropertyChanged(nameof(KeeperEnterpriseDomain));
 				}
             }
@@ -287,9 +287,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperPassword != value)
 				{
-					this.WillChangeValue(nameof(KeeperPassword));
+					this.WillChangeValue("keeperPassword");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperPassword = value;
-					this.DidChangeValue(nameof(KeeperPassword));
+					this.DidChangeValue("keeperPassword");
 					this.OnPropertyChanged(nameof(KeeperPassword));
 				}
             }
@@ -315,9 +315,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperUseAlternatePassword != value)
 				{
-					this.WillChangeValue(nameof(KeeperUseAlternatePassword));
+					this.WillChangeValue("keeperUseAlternatePassword");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperUseAlternatePassword = value;
-					this.DidChangeValue(nameof(KeeperUseAlternatePassword));
+					this.DidChangeValue("keeperUseAlternatePassword");
 					this.OnPropertyChanged(nameof(KeeperUseAlternatePassword));
 				}
             }
@@ -343,9 +343,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperUseMyAccountSettings != value)
 				{
-					this.WillChangeValue(nameof(KeeperUseMyAccountSettings));
+					this.WillChangeValue("keeperUseMyAccountSettings");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperUseMyAccountSettings = value;
-					this.DidChangeValue(nameof(KeeperUseMyAccountSettings));
+					this.DidChangeValue("keeperUseMyAccountSettings");
 					this.OnPropertyChanged(nameof(KeeperUseMyAccountSettings));
 				}
             }
@@ -367,9 +367,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeeperUsername != value)
 				{
-					this.WillChangeValue(nameof(KeeperUsername));
+					this.WillChangeValue("keeperUsername");
 					cc23c438bf8fd003014b7bcac03830f33.KeeperUsername = value;
-					this.DidChangeValue(nameof(KeeperUsername));
+					this.DidChangeValue("keeperUsername");
 					this.OnPropertyChanged(nameof(KeeperUsername));
 				}
             }
@@ -395,9 +395,9 @@ namespace Client.Scaffolds
             {
 				if(cc23c438bf8fd003014b7bcac03830f33.KeepMyPersonalCredentialInMemory != value)
 				{
-					this.WillChangeValue(nameof(KeepMyPersonalCredentialInMemory));
+					this.WillChangeValue("keepMyPersonalCredentialInMemory");
 					cc23c438bf8fd003014b7bcac03830f33.KeepMyPersonalCredentialInMemory = value;
-					this.DidChangeValue(nameof(KeepMyPersonalCredentialInMemory));
+					this.DidChangeValue("keepMyPersonalCredentialInMemory");
 					this.OnPropertyChanged(nameof(KeepMyPersonalCredentialInMemory));
 				}
             }
@@ -423,9 +423,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassAccountName != value)
 				{
-					this.WillChangeValue(nameof(LastPassAccountName));
+					this.WillChangeValue("lastPassAccountName");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassAccountName = value;
-					this.DidChangeValue(nameof(LastPassAccountName));
+					this.DidChangeValue("lastPassAccountName");
 					this.OnPropertyChanged(nameof(LastPassAccountName));
 				}
 			}
@@ -447,9 +447,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassAlwaysPromptForPassword != value)
 				{
-					this.WillChangeValue(nameof(LastPassAlwaysPromptForPassword));
+					this.WillChangeValue("lastPassAlwaysPromptForPassword");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassAlwaysPromptForPassword = value;
-					this.DidChangeValue(nameof(LastPassAlwaysPromptForPassword));
+					this.DidChangeValue("lastPassAlwaysPromptForPassword");
 					this.OnPropertyChanged(nameof(LastPassAlwaysPromptForPassword));
 				}
 			}
@@ -471,9 +471,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassAlwaysPromptWithList != value)
 				{
-					this.WillChangeValue(nameof(LastPassAlwaysPromptWithList));
+					this.WillChangeValue("lastPassAlwaysPromptWithList");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassAlwaysPromptWithList = value;
-					this.DidChangeValue(nameof(LastPassAlwaysPromptWithList));
+					this.DidChangeValue("lastPassAlwaysPromptWithList");
 					this.OnPropertyChanged(nameof(LastPassAlwaysPromptWithList));
 				}
 			}
@@ -495,9 +495,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassName != value)
 				{
-					this.WillChangeValue(nameof(LastPassName));
+					this.WillChangeValue("lastPassName");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassName = value;
-					this.DidChangeValue(nameof(LastPassName));
+					this.DidChangeValue("lastPassName");
 					this.OnPropertyChanged(nameof(LastPassName));
 				}
 			}
@@ -523,9 +523,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassPassword != value)
 				{
-					this.WillChangeValue(nameof(LastPassPassword));
+					this.WillChangeValue("lastPassPassword");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassPassword = value;
-					this.DidChangeValue(nameof(LastPassPassword));
+					this.DidChangeValue("lastPassPassword");
 					this.OnPropertyChanged(nameof(LastPassPassword));
 				}
 			}
@@ -551,9 +551,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassSafePassword != value)
 				{
-					this.WillChangeValue(nameof(LastPassSafePassword));
+					this.WillChangeValue("lastPassSafePassword");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassSafePassword = value;
-					this.DidChangeValue(nameof(LastPassSafePassword));
+					this.DidChangeValue("lastPassSafePassword");
 					this.OnPropertyChanged(nameof(LastPassSafePassword));
 				}
 			}
@@ -578,9 +578,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.LastPassUuid != value)
 				{
-					this.WillChangeValue(nameof(LastPassUuid));
+					this.WillChangeValue("lastPassUuid");
 					cc23c438bf8fd003014b7bcac03830f33.LastPassUuid = value;
-					this.DidChangeValue(nameof(LastPassUuid));
+					this.DidChangeValue("lastPassUuid");
 					this.OnPropertyChanged(nameof(LastPassUuid));
 				}
 			}
@@ -606,9 +606,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeAlwaysAskPassword != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafeAlwaysAskPassword));
+					this.WillChangeValue("matesoPasswordSafeAlwaysAskPassword");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeAlwaysAskPassword = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafeAlwaysAskPassword));
+					this.DidChangeValue("matesoPasswordSafeAlwaysAskPassword");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafeAlwaysAskPassword));
 				}
 			}
@@ -630,9 +630,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeAlwaysPromptWithList != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafeAlwaysPromptWithList));
+					this.WillChangeValue("matesoPasswordSafeAlwaysPromptWithList");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeAlwaysPromptWithList = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafeAlwaysPromptWithList));
+					this.DidChangeValue("matesoPasswordSafeAlwaysPromptWithList");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafeAlwaysPromptWithList));
 				}
 			}
@@ -657,9 +657,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeDatabase != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafeDatabase));
+					this.WillChangeValue("matesoPasswordSafeDatabase");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeDatabase = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafeDatabase));
+					this.DidChangeValue("matesoPasswordSafeDatabase");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafeDatabase));
 				}
 			}
@@ -685,9 +685,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeHost != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafeHost));
+					this.WillChangeValue("matesoPasswordSafeHost");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeHost = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafeHost));
+					this.DidChangeValue("matesoPasswordSafeHost");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafeHost));
 				}
 			}
@@ -709,9 +709,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafePassword != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafePassword));
+					this.WillChangeValue("matesoPasswordSafePassword");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafePassword = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafePassword));
+					this.DidChangeValue("matesoPasswordSafePassword");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafePassword));
 				}
 			}
@@ -737,9 +737,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeSelectedPassword != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafeSelectedPassword));
+					this.WillChangeValue("matesoPasswordSafeSelectedPassword");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeSelectedPassword = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafeSelectedPassword));
+					this.DidChangeValue("matesoPasswordSafeSelectedPassword");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafeSelectedPassword));
 				}
 			}
@@ -765,9 +765,9 @@ namespace Client.Scaffolds
 			{
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeSelectedPasswordID != value)
 				{
-					this.WillChangeValue(nameof(MatesoPasswordSafeSelectedPasswordID));
+					this.WillChangeValue("matesoPasswordSafeSelectedPasswordID");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeSelectedPasswordID = value;
-					this.DidChangeValue(nameof(MatesoPasswordSafeSelectedPasswordID));
+					this.DidChangeValue("matesoPasswordSafeSelectedPasswordID");
 					this.OnPropertyChanged(nameof(MatesoPasswordSafeSelectedPasswordID));
 				}
 			}
