@@ -32,13 +32,13 @@ namespace Client.Scaffolds
 					// the same key string in both. Observers read the old value between the two
 					// calls. Reordering them, or writing the field outside this pair, leaves bound
 					// controls showing stale text.
-					WillChangeValue("SecretServerPrivateKeyModePassword");
+					WillChangeValue("secretServerPrivateKeyModePassword");
 					{
 						// The backing entry is updated in place, so the change is visible to every
 						// holder of the same entry. The check above happens before this write.
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerPrivateKeyModePassword = value;
 					}
-					DidChangeValue("SecretServerPrivateKeyModePassword");
+					DidChangeValue("secretServerPrivateKeyModePassword");
 					// "hasSaved" is raised only after DidChangeValue, and only when the value
 					// actually differed. Re-assigning the same value never marks the entry as
 					// changed. Anything keyed on "hasSaved" therefore reacts to real edits only,
@@ -59,11 +59,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerPrivateKeyModeUsername == value))
 				{
-					WillChangeValue("SecretServerPrivateKeyModeUsername");
+					WillChangeValue("secretServerPrivateKeyModeUsername");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerPrivateKeyModeUsername = value;
 					}
-					DidChangeValue("SecretServerPrivateKeyModeUsername");
+					DidChangeValue("secretServerPrivateKeyModeUsername");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -80,11 +80,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerSecretId == value))
 				{
-					WillChangeValue("SecretServerSecretId");
+					WillChangeValue("secretServerSecretId");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerSecretId = value;
 					}
-					DidChangeValue("SecretServerSecretId");
+					DidChangeValue("secretServerSecretId");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -101,11 +101,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerTemplate == value))
 				{
-					WillChangeValue("SecretServerTemplate");
+					WillChangeValue("secretServerTemplate");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerTemplate = value;
 					}
-					DidChangeValue("SecretServerTemplate");
+					DidChangeValue("secretServerTemplate");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -124,11 +124,11 @@ namespace Client.Scaffolds
 				// its stored state raises nothing, and "hasSaved" stays untouched.
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerTrimMachineDomainAfterFirstDot == value))
 				{
-					WillChangeValue("SecretServerTrimMachineDomainAfterFirstDot");
+					WillChangeValue("secretServerTrimMachineDomainAfterFirstDot");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerTrimMachineDomainAfterFirstDot = value;
 					}
-					DidChangeValue("SecretServerTrimMachineDomainAfterFirstDot");
+					DidChangeValue("secretServerTrimMachineDomainAfterFirstDot");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -143,11 +143,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerUseRadiusPassword == value))
 				{
-					WillChangeValue("SecretServerUseRadiusPassword");
+					WillChangeValue("secretServerUseRadiusPassword");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerUseRadiusPassword = value;
 					}
-					DidChangeValue("SecretServerUseRadiusPassword");
+					DidChangeValue("secretServerUseRadiusPassword");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -162,11 +162,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerUsername == value))
 				{
-					WillChangeValue("SecretServerUsername");
+					WillChangeValue("secretServerUsername");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerUsername = value;
 					}
-					DidChangeValue("SecretServerUsername");
+					DidChangeValue("secretServerUsername");
 					// Every setter in this model ends the same way, so one edit raises two
 					// notifications: its own key, then "hasSaved".
 					OnPropertyChanged("hasSaved");
@@ -183,11 +183,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerUsernameField == value))
 				{
-					WillChangeValue("SecretServerUsernameField");
+					WillChangeValue("secretServerUsernameField");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerUsernameField = value;
 					}
-					DidChangeValue("SecretServerUsernameField");
+					DidChangeValue("secretServerUsernameField");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -202,11 +202,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.SecretServerWebUrl == value))
 				{
-					WillChangeValue("SecretServerWebUrl");
+					WillChangeValue("secretServerWebUrl");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.SecretServerWebUrl = value;
 					}
-					DidChangeValue("SecretServerWebUrl");
+					DidChangeValue("secretServerWebUrl");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -223,14 +223,14 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAccountId == value))
 				{
-					WillChangeValue("StickyPasswordAccountId");
+					WillChangeValue("stickyPasswordAccountId");
 					{
 						// The value is written straight through to the backing entry without range
 						// checks. Any long the view supplies, including negatives, is stored as
 						// given.
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAccountId = value;
 					}
-					DidChangeValue("StickyPasswordAccountId");
+					DidChangeValue("stickyPasswordAccountId");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -245,11 +245,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAccountName == value))
 				{
-					WillChangeValue("StickyPasswordAccountName");
+					WillChangeValue("stickyPasswordAccountName");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAccountName = value;
 					}
-					DidChangeValue("StickyPasswordAccountName");
+					DidChangeValue("stickyPasswordAccountName");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -264,11 +264,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAlwaysPromptForPassword == value))
 				{
-					WillChangeValue("StickyPasswordAlwaysPromptForPassword");
+					WillChangeValue("stickyPasswordAlwaysPromptForPassword");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAlwaysPromptForPassword = value;
 					}
-					DidChangeValue("StickyPasswordAlwaysPromptForPassword");
+					DidChangeValue("stickyPasswordAlwaysPromptForPassword");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -283,11 +283,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAlwaysPromptWithList == value))
 				{
-					WillChangeValue("StickyPasswordAlwaysPromptWithList");
+					WillChangeValue("stickyPasswordAlwaysPromptWithList");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordAlwaysPromptWithList = value;
 					}
-					DidChangeValue("StickyPasswordAlwaysPromptWithList");
+					DidChangeValue("stickyPasswordAlwaysPromptWithList");
 					// Boolean setters raise "hasSaved" too, so toggling a checkbox counts as an
 					// edit, the same as typing text.
 					OnPropertyChanged("hasSaved");
@@ -304,11 +304,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordCredentialUsername == value))
 				{
-					WillChangeValue("StickyPasswordCredentialUsername");
+					WillChangeValue("stickyPasswordCredentialUsername");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordCredentialUsername = value;
 					}
-					DidChangeValue("StickyPasswordCredentialUsername");
+					DidChangeValue("stickyPasswordCredentialUsername");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -325,11 +325,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordPassword == value))
 				{
-					WillChangeValue("StickyPasswordPassword");
+					WillChangeValue("stickyPasswordPassword");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordPassword = value;
 					}
-					DidChangeValue("StickyPasswordPassword");
+					DidChangeValue("stickyPasswordPassword");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -346,11 +346,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.StickyPasswordUsername == value))
 				{
-					WillChangeValue("StickyPasswordUsername");
+					WillChangeValue("stickyPasswordUsername");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.StickyPasswordUsername = value;
 					}
-					DidChangeValue("StickyPasswordUsername");
+					DidChangeValue("stickyPasswordUsername");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -365,13 +365,13 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassAccount == value))
 				{
-					WillChangeValue("TeamPassAccount");
+					WillChangeValue("teamPassAccount");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassAccount = value;
 					}
 					// DidChangeValue and "hasSaved" fire after the write, so a handler for
 					// "hasSaved" already sees the new value in the backing entry.
-					DidChangeValue("TeamPassAccount");
+					DidChangeValue("teamPassAccount");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -386,11 +386,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassAccountID == value))
 				{
-					WillChangeValue("TeamPassAccountID");
+					WillChangeValue("teamPassAccountID");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassAccountID = value;
 					}
-					DidChangeValue("TeamPassAccountID");
+					DidChangeValue("teamPassAccountID");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -405,11 +405,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassAlwaysPromptWithList == value))
 				{
-					WillChangeValue("TeamPassAlwaysPromptWithList");
+					WillChangeValue("teamPassAlwaysPromptWithList");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassAlwaysPromptWithList = value;
 					}
-					DidChangeValue("TeamPassAlwaysPromptWithList");
+					DidChangeValue("teamPassAlwaysPromptWithList");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -426,11 +426,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassApiKey == value))
 				{
-					WillChangeValue("TeamPassApiKey");
+					WillChangeValue("teamPassApiKey");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassApiKey = value;
 					}
-					DidChangeValue("TeamPassApiKey");
+					DidChangeValue("teamPassApiKey");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -445,11 +445,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassHost == value))
 				{
-					WillChangeValue("TeamPassHost");
+					WillChangeValue("teamPassHost");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassHost = value;
 					}
-					DidChangeValue("TeamPassHost");
+					DidChangeValue("teamPassHost");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -464,11 +464,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassUsePersonalCredential == value))
 				{
-					WillChangeValue("TeamPassUsePersonalCredential");
+					WillChangeValue("teamPassUsePersonalCredential");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassUsePersonalCredential = value;
 					}
-					DidChangeValue("TeamPassUsePersonalCredential");
+					DidChangeValue("teamPassUsePersonalCredential");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -483,11 +483,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TeamPassUsername == value))
 				{
-					WillChangeValue("TeamPassUsername");
+					WillChangeValue("teamPassUsername");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TeamPassUsername = value;
 					}
-					DidChangeValue("TeamPassUsername");
+					DidChangeValue("teamPassUsername");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -504,11 +504,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TenantID == value))
 				{
-					WillChangeValue("TenantID");
+					WillChangeValue("tenantID");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TenantID = value;
 					}
-					DidChangeValue("TenantID");
+					DidChangeValue("tenantID");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -523,11 +523,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TopicusAlwaysPromptWithList == value))
 				{
-					WillChangeValue("TopicusAlwaysPromptWithList");
+					WillChangeValue("topicusAlwaysPromptWithList");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TopicusAlwaysPromptWithList = value;
 					}
-					DidChangeValue("TopicusAlwaysPromptWithList");
+					DidChangeValue("topicusAlwaysPromptWithList");
 					// The flag reads false when no entry is loaded, and assigning the same value
 					// is a no-op.
 					OnPropertyChanged("hasSaved");
@@ -544,11 +544,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TopicusApplicationID == value))
 				{
-					WillChangeValue("TopicusApplicationID");
+					WillChangeValue("topicusApplicationID");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TopicusApplicationID = value;
 					}
-					DidChangeValue("TopicusApplicationID");
+					DidChangeValue("topicusApplicationID");
 					OnPropertyChanged("hasSaved");
 				}
 			}
@@ -563,11 +563,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TopicusRecordHref == value))
 				{
-					WillChangeValue("TopicusRecordHref");
+					WillChangeValue("topicusRecordHref");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TopicusRecordHref = value;
 					}
-					DidChangeValue("TopicusRecordHref");
+					DidChangeValue("topicusRecordHref");
 					// As with every string here, a change from null to "" counts as an edit and
 					// marks the model changed.
 					OnPropertyChanged("hasSaved");
@@ -584,11 +584,11 @@ namespace Client.Scaffolds
 			set {
 				if (!(cc23c438bf8fd003014b7bcac03830f33.TopicusRecordName == value))
 				{
-					WillChangeValue("TopicusRecordName");
+					WillChangeValue("topicusRecordName");
 					{
 						cc23c438bf8fd003014b7bcac03830f33.TopicusRecordName = value;
 					}
-					DidChangeValue("TopicusRecordName");
+					DidChangeValue("topicusRecordName");
 					OnPropertyChanged("hasSaved");
 				}
 			}
