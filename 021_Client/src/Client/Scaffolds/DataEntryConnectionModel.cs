@@ -27,13 +27,13 @@ namespace Client.Scaffolds
 				{
 					// WillChangeValue must come before the write and DidChangeValue after it.
 					// Cocoa bindings read the old value in the first call and the new one in the
-					// second. The key passed is the C# property name, not the exported
-					// "emailIMAPSSL" key.
-					WillChangeValue(nameof(EmailIMAPSSL));
+					// second. The key passed is the exported "emailIMAPSSL" key, not the C#
+					// property name.
+					WillChangeValue("emailIMAPSSL");
 
 					this._connection.EmailIMAPSSL = value;
 
-					DidChangeValue(nameof(EmailIMAPSSL));
+					DidChangeValue("emailIMAPSSL");
 					// OnPropertyChanged runs after the KVO pair, so managed listeners only ever
 					// see the stored value.
 					OnPropertyChanged(nameof(EmailIMAPSSL));
@@ -60,11 +60,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailIMAPUserName != value)
 				{
-					WillChangeValue(nameof(EmailIMAPUserName));
+					WillChangeValue("emailIMAPUserName");
 
 					this._connection.EmailIMAPUserName = value;
 
-					DidChangeValue(nameof(EmailIMAPUserName));
+					DidChangeValue("emailIMAPUserName");
 					OnPropertyChanged(nameof(EmailIMAPUserName));
 				}
 			}
@@ -95,11 +95,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailPOP3EncryptedPassword != value)
 				{
-					WillChangeValue(nameof(EmailPOP3EncryptedPassword));
+					WillChangeValue("emailPOP3EncryptedPassword");
 
 					this._connection.EmailPOP3EncryptedPassword = value;
 
-					DidChangeValue(nameof(EmailPOP3EncryptedPassword));
+					DidChangeValue("emailPOP3EncryptedPassword");
 					OnPropertyChanged(nameof(EmailPOP3EncryptedPassword));
 				}
 			}
@@ -122,11 +122,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailPOP3HostName != value)
 				{
-					WillChangeValue(nameof(EmailPOP3HostName));
+					WillChangeValue("emailPOP3HostName");
 
 					this._connection.EmailPOP3HostName = value;
 
-					DidChangeValue(nameof(EmailPOP3HostName));
+					DidChangeValue("emailPOP3HostName");
 					OnPropertyChanged(nameof(EmailPOP3HostName));
 				}
 			}
@@ -153,11 +153,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailPOP3Password != value)
 				{
-					WillChangeValue(nameof(EmailPOP3Password));
+					WillChangeValue("emailPOP3Password");
 
 					this._connection.EmailPOP3Password = value;
 
-					DidChangeValue(nameof(EmailPOP3Password));
+					DidChangeValue("emailPOP3Password");
 					OnPropertyChanged(nameof(EmailPOP3Password));
 				}
 			}
@@ -183,11 +183,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailPOP3Port != value)
 				{
-					WillChangeValue(nameof(EmailPOP3Port));
+					WillChangeValue("emailPOP3Port");
 
 					this._connection.EmailPOP3Port = value;
 
-					DidChangeValue(nameof(EmailPOP3Port));
+					DidChangeValue("emailPOP3Port");
 					OnPropertyChanged(nameof(EmailPOP3Port));
 				}
 			}
@@ -212,11 +212,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailPOP3SSL != value)
 				{
-					WillChangeValue(nameof(EmailPOP3SSL));
+					WillChangeValue("emailPOP3SSL");
 
 					this._connection.EmailPOP3SSL = value;
 
-					DidChangeValue(nameof(EmailPOP3SSL));
+					DidChangeValue("emailPOP3SSL");
 					OnPropertyChanged(nameof(EmailPOP3SSL));
 				}
 			}
@@ -239,11 +239,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailPOP3UserName != value)
 				{
-					WillChangeValue(nameof(EmailPOP3UserName));
+					WillChangeValue("emailPOP3UserName");
 
 					this._connection.EmailPOP3UserName = value;
 
-					DidChangeValue(nameof(EmailPOP3UserName));
+					DidChangeValue("emailPOP3UserName");
 					OnPropertyChanged(nameof(EmailPOP3UserName));
 				}
 			}
@@ -266,11 +266,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMIME != value)
 				{
-					WillChangeValue(nameof(EmailSMIME));
+					WillChangeValue("emailSMIME");
 
 					this._connection.EmailSMIME = value;
 
-					DidChangeValue(nameof(EmailSMIME));
+					DidChangeValue("emailSMIME");
 					OnPropertyChanged(nameof(EmailSMIME));
 				}
 			}
@@ -297,11 +297,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPEncryptedPassword != value)
 				{
-					WillChangeValue(nameof(EmailSMTPEncryptedPassword));
+					WillChangeValue("emailSMTPEncryptedPassword");
 
 					this._connection.EmailSMTPEncryptedPassword = value;
 
-					DidChangeValue(nameof(EmailSMTPEncryptedPassword));
+					DidChangeValue("emailSMTPEncryptedPassword");
 					OnPropertyChanged(nameof(EmailSMTPEncryptedPassword));
 				}
 			}
@@ -324,11 +324,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPHostName != value)
 				{
-					WillChangeValue(nameof(EmailSMTPHostName));
+					WillChangeValue("emailSMTPHostName");
 
 					this._connection.EmailSMTPHostName = value;
 
-					DidChangeValue(nameof(EmailSMTPHostName));
+					DidChangeValue("emailSMTPHostName");
 					OnPropertyChanged(nameof(EmailSMTPHostName));
 				}
 			}
@@ -351,11 +351,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPPassword != value)
 				{
-					WillChangeValue(nameof(EmailSMTPPassword));
+					WillChangeValue("emailSMTPPassword");
 
 					this._connection.EmailSMTPPassword = value;
 
-					DidChangeValue(nameof(EmailSMTPPassword));
+					DidChangeValue("emailSMTPPassword");
 					OnPropertyChanged(nameof(EmailSMTPPassword));
 				}
 			}
@@ -382,11 +382,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPPort != value)
 				{
-					WillChangeValue(nameof(EmailSMTPPort));
+					WillChangeValue("emailSMTPPort");
 
 					this._connection.EmailSMTPPort = value;
 
-					DidChangeValue(nameof(EmailSMTPPort));
+					DidChangeValue("emailSMTPPort");
 					OnPropertyChanged(nameof(EmailSMTPPort));
 				}
 			}
@@ -409,11 +409,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPRequiresAuthentication != value)
 				{
-					WillChangeValue(nameof(EmailSMTPRequiresAuthentication));
+					WillChangeValue("emailSMTPRequiresAuthentication");
 
 					this._connection.EmailSMTPRequiresAuthentication = value;
 
-					DidChangeValue(nameof(EmailSMTPRequiresAuthentication));
+					DidChangeValue("emailSMTPRequiresAuthentication");
 					OnPropertyChanged(nameof(EmailSMTPRequiresAuthentication));
 				}
 			}
@@ -436,11 +436,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPSSL != value)
 				{
-					WillChangeValue(nameof(EmailSMTPSSL));
+					WillChangeValue("emailSMTPSSL");
 
 					this._connection.EmailSMTPSSL = value;
 
-					DidChangeValue(nameof(EmailSMTPSSL));
+					DidChangeValue("emailSMTPSSL");
 					OnPropertyChanged(nameof(EmailSMTPSSL));
 				}
 			}
@@ -463,11 +463,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPUserName != value)
 				{
-					WillChangeValue(nameof(EmailSMTPUserName));
+					WillChangeValue("emailSMTPUserName");
 
 					this._connection.EmailSMTPUserName = value;
 
-					DidChangeValue(nameof(EmailSMTPUserName));
+					DidChangeValue("emailSMTPUserName");
 					OnPropertyChanged(nameof(EmailSMTPUserName));
 				}
 			}
@@ -494,11 +494,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailSMTPUseSamesAsIncoming != value)
 				{
-					WillChangeValue(nameof(EmailSMTPUseSamesAsIncoming));
+					WillChangeValue("emailSMTPUseSamesAsIncoming");
 
 					this._connection.EmailSMTPUseSamesAsIncoming = value;
 
-					DidChangeValue(nameof(EmailSMTPUseSamesAsIncoming));
+					DidChangeValue("emailSMTPUseSamesAsIncoming");
 					OnPropertyChanged(nameof(EmailSMTPUseSamesAsIncoming));
 				}
 			}
@@ -521,11 +521,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EmailYourName != value)
 				{
-					WillChangeValue(nameof(EmailYourName));
+					WillChangeValue("emailYourName");
 
 					this._connection.EmailYourName = value;
 
-					DidChangeValue(nameof(EmailYourName));
+					DidChangeValue("emailYourName");
 					OnPropertyChanged(nameof(EmailYourName));
 				}
 			}
@@ -551,11 +551,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.Employee != value)
 				{
-					WillChangeValue(nameof(Employee));
+					WillChangeValue("employee");
 
 					this._connection.Employee = value;
 
-					DidChangeValue(nameof(Employee));
+					DidChangeValue("employee");
 					OnPropertyChanged(nameof(Employee));
 				}
 			}
@@ -580,11 +580,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EnableAutoFillDelay != value)
 				{
-					WillChangeValue(nameof(EnableAutoFillDelay));
+					WillChangeValue("enableAutoFillDelay");
 
 					this._connection.EnableAutoFillDelay = value;
 
-					DidChangeValue(nameof(EnableAutoFillDelay));
+					DidChangeValue("enableAutoFillDelay");
 					OnPropertyChanged(nameof(EnableAutoFillDelay));
 				}
 			}
@@ -607,11 +607,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EnableWebBrowserExtension != value)
 				{
-					WillChangeValue(nameof(EnableWebBrowserExtension));
+					WillChangeValue("enableWebBrowserExtension");
 
 					this._connection.EnableWebBrowserExtension = value;
 
-					DidChangeValue(nameof(EnableWebBrowserExtension));
+					DidChangeValue("enableWebBrowserExtension");
 					OnPropertyChanged(nameof(EnableWebBrowserExtension));
 				}
 			}
@@ -637,11 +637,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.EncryptedSecureNote != value)
 				{
-					WillChangeValue(nameof(EncryptedSecureNote));
+					WillChangeValue("encryptedSecureNote");
 
 					this._connection.EncryptedSecureNote = value;
 
-					DidChangeValue(nameof(EncryptedSecureNote));
+					DidChangeValue("encryptedSecureNote");
 					OnPropertyChanged(nameof(EncryptedSecureNote));
 				}
 			}
@@ -668,11 +668,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.FormId != value)
 				{
-					WillChangeValue(nameof(FormId));
+					WillChangeValue("formId");
 
 					this._connection.FormId = value;
 
-					DidChangeValue(nameof(FormId));
+					DidChangeValue("formId");
 					OnPropertyChanged(nameof(FormId));
 				}
 			}
@@ -697,11 +697,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.Host != value)
 				{
-					WillChangeValue(nameof(Host));
+					WillChangeValue("host");
 
 					this._connection.Host = value;
 
-					DidChangeValue(nameof(Host));
+					DidChangeValue("host");
 					OnPropertyChanged(nameof(Host));
 				}
 			}
@@ -728,11 +728,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.IgnoreCertificateAuthentication != value)
 				{
-					WillChangeValue(nameof(IgnoreCertificateAuthentication));
+					WillChangeValue("ignoreCertificateAuthentication");
 
 					this._connection.IgnoreCertificateAuthentication = value;
 
-					DidChangeValue(nameof(IgnoreCertificateAuthentication));
+					DidChangeValue("ignoreCertificateAuthentication");
 					OnPropertyChanged(nameof(IgnoreCertificateAuthentication));
 				}
 			}
@@ -758,11 +758,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.IgnoreCertificateErrors != value)
 				{
-					WillChangeValue(nameof(IgnoreCertificateErrors));
+					WillChangeValue("ignoreCertificateErrors");
 
 					this._connection.IgnoreCertificateErrors = value;
 
-					DidChangeValue(nameof(IgnoreCertificateErrors));
+					DidChangeValue("ignoreCertificateErrors");
 					OnPropertyChanged(nameof(IgnoreCertificateErrors));
 				}
 			}
@@ -788,11 +788,11 @@ namespace Client.Scaffolds
 			{
 				if (this._connection.Mapping != value)
 				{
-					WillChangeValue(nameof(Mapping));
+					WillChangeValue("mapping");
 
 					this._connection.Mapping = value;
 
-					DidChangeValue(nameof(Mapping));
+					DidChangeValue("mapping");
 					OnPropertyChanged(nameof(Mapping));
 				}
 			}
