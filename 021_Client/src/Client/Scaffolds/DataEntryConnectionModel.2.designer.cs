@@ -14,9 +14,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WebPasswordHtmlElementName != value)
 				{
-					WillChangeValue(nameof(WebPasswordHtmlElementName));
+					WillChangeValue("webPasswordHtmlElementName");
 					c7fefcbe7046d61dcd505bb725d953fbd.WebPasswordHtmlElementName = value; 
-					DidChangeValue(nameof(WebPasswordHtmlElementName));
+					DidChangeValue("webPasswordHtmlElementName");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -30,9 +30,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WebRegularExpression != value)
 				{
-					WillChangeValue(nameof(WebRegularExpression));
+					WillChangeValue("webRegularExpression");
 					c7fefcbe7046d61dcd505bb725d953fbd.WebRegularExpression = value; 
-					DidChangeValue(nameof(WebRegularExpression));
+					DidChangeValue("webRegularExpression");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -46,9 +46,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WebSubmitHtmlElementName != value)
 				{
-					WillChangeValue(nameof(WebSubmitHtmlElementName));
+					WillChangeValue("webSubmitHtmlElementName");
 					c7fefcbe7046d61dcd505bb725d953fbd.WebSubmitHtmlElementName = value; 
-					DidChangeValue(nameof(WebSubmitHtmlElementName));
+					DidChangeValue("webSubmitHtmlElementName");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -62,9 +62,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WebUrlUseRegularExpression != value)
 				{
-					WillChangeValue(nameof(WebUrlUseRegularExpression));
+					WillChangeValue("webUrlUseRegularExpression");
 					c7fefcbe7046d61dcd505bb725d953fbd.WebUrlUseRegularExpression = value; 
-					DidChangeValue(nameof(WebUrlUseRegularExpression));
+					DidChangeValue("webUrlUseRegularExpression");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -78,9 +78,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WebUserName != value)
 				{
-					WillChangeValue(nameof(WebUserName));
+					WillChangeValue("webUserName");
 					c7fefcbe7046d61dcd505bb725d953fbd.WebUserName = value; 
-					DidChangeValue(nameof(WebUserName));
+					DidChangeValue("webUserName");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -94,9 +94,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WebUsernameHtmlElementName != value)
 				{
-					WillChangeValue(nameof(WebUsernameHtmlElementName));
+					WillChangeValue("webUsernameHtmlElementName");
 					c7fefcbe7046d61dcd505bb725d953fbd.WebUsernameHtmlElementName = value; 
-					DidChangeValue(nameof(WebUsernameHtmlElementName));
+					DidChangeValue("webUsernameHtmlElementName");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -110,9 +110,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiAirPortId != value)
 				{
-					WillChangeValue(nameof(WifiAirPortId));
+					WillChangeValue("wifiAirPortId");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiAirPortId = value; 
-					DidChangeValue(nameof(WifiAirPortId));
+					DidChangeValue("wifiAirPortId");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -126,9 +126,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiAttachedStoragePassword != value)
 				{
-					WillChangeValue(nameof(WifiAttachedStoragePassword));
+					WillChangeValue("wifiAttachedStoragePassword");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiAttachedStoragePassword = value; 
-					DidChangeValue(nameof(WifiAttachedStoragePassword));
+					DidChangeValue("wifiAttachedStoragePassword");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -142,9 +142,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiBaseStationName != value)
 				{
-					WillChangeValue(nameof(WifiBaseStationName));
+					WillChangeValue("wifiBaseStationName");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiBaseStationName = value; 
-					DidChangeValue(nameof(WifiBaseStationName));
+					DidChangeValue("wifiBaseStationName");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -158,9 +158,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiBaseStationPassword != value)
 				{
-					WillChangeValue(nameof(WifiBaseStationPassword));
+					WillChangeValue("wifiBaseStationPassword");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiBaseStationPassword = value; 
-					DidChangeValue(nameof(WifiBaseStationPassword));
+					DidChangeValue("wifiBaseStationPassword");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -174,9 +174,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiNetworkName != value)
 				{
-					WillChangeValue(nameof(WifiNetworkName));
+					WillChangeValue("wifiNetworkName");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiNetworkName = value; 
-					DidChangeValue(nameof(WifiNetworkName));
+					DidChangeValue("wifiNetworkName");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -190,9 +190,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiServerIpAddress != value)
 				{
-					WillChangeValue(nameof(WifiServerIpAddress));
+					WillChangeValue("wifiServerIpAddress");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiServerIpAddress = value; 
-					DidChangeValue(nameof(WifiServerIpAddress));
+					DidChangeValue("wifiServerIpAddress");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -206,9 +206,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiSupportPhoneNumber != value)
 				{
-					WillChangeValue(nameof(WifiSupportPhoneNumber));
+					WillChangeValue("wifiSupportPhoneNumber");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiSupportPhoneNumber = value; 
-					DidChangeValue(nameof(WifiSupportPhoneNumber));
+					DidChangeValue("wifiSupportPhoneNumber");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -222,9 +222,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.WifiWirelessNetworkPassword != value)
 				{
-					WillChangeValue(nameof(WifiWirelessNetworkPassword));
+					WillChangeValue("wifiWirelessNetworkPassword");
 					c7fefcbe7046d61dcd505bb725d953fbd.WifiWirelessNetworkPassword = value; 
-					DidChangeValue(nameof(WifiWirelessNetworkPassword));
+					DidChangeValue("wifiWirelessNetworkPassword");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
@@ -238,9 +238,9 @@ namespace Client.Scaffolds
 			{ 
 				if(c7fefcbe7046d61dcd505bb725d953fbd.ZoomFactor != value)
 				{
-					WillChangeValue(nameof(ZoomFactor));
+					WillChangeValue("zoomFactor");
 					c7fefcbe7046d61dcd505bb725d953fbd.ZoomFactor = value; 
-					DidChangeValue(nameof(ZoomFactor));
+					DidChangeValue("zoomFactor");
 					OnPropertyChanged(nameof(DataEntryConnection));
 				}
 			}
