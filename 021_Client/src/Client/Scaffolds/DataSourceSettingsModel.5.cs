@@ -39,9 +39,9 @@ namespace Client.Scaffolds {
                     // WillChangeValue must come before the store and DidChangeValue after it.
                     // Key-value observers then see the old value before the change and the new
                     // value after it.
-                    WillChangeValue("RDMInstallerPath");
+                    WillChangeValue("rDMInstallerPath");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMInstallerPath = value;
-                    DidChangeValue("RDMInstallerPath");
+                    DidChangeValue("rDMInstallerPath");
                     // This raises the second notification channel after the key-value pair has
                     // finished. Observers of either mechanism therefore see the same single
                     // change, and only when the value really differs.
@@ -70,9 +70,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMInstallerPathLinux != value)
                 {
-                    WillChangeValue("RDMInstallerPathLinux");
+                    WillChangeValue("rDMInstallerPathLinux");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMInstallerPathLinux = value;
-                    DidChangeValue("RDMInstallerPathLinux");
+                    DidChangeValue("rDMInstallerPathLinux");
                     OnPropertyChanged("RDMInstallerPathLinux");
                 }
             }
@@ -98,9 +98,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMInstallerPathMac != value)
                 {
-                    WillChangeValue("RDMInstallerPathMac");
+                    WillChangeValue("rDMInstallerPathMac");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMInstallerPathMac = value;
-                    DidChangeValue("RDMInstallerPathMac");
+                    DidChangeValue("rDMInstallerPathMac");
                     OnPropertyChanged("RDMInstallerPathMac");
                 }
             }
@@ -127,9 +127,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMMaximalVersion != value)
                 {
-                    WillChangeValue("RDMMaximalVersion");
+                    WillChangeValue("rDMMaximalVersion");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMMaximalVersion = value;
-                    DidChangeValue("RDMMaximalVersion");
+                    DidChangeValue("rDMMaximalVersion");
                     OnPropertyChanged("RDMMaximalVersion");
                 }
             }
@@ -151,9 +151,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMMaximalVersionLinux != value)
                 {
-                    WillChangeValue("RDMMaximalVersionLinux");
+                    WillChangeValue("rDMMaximalVersionLinux");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMMaximalVersionLinux = value;
-                    DidChangeValue("RDMMaximalVersionLinux");
+                    DidChangeValue("rDMMaximalVersionLinux");
                     OnPropertyChanged("RDMMaximalVersionLinux");
                 }
             }
@@ -175,9 +175,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMMaximalVersionMac != value)
                 {
-                    WillChangeValue("RDMMaximalVersionMac");
+                    WillChangeValue("rDMMaximalVersionMac");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMMaximalVersionMac = value;
-                    DidChangeValue("RDMMaximalVersionMac");
+                    DidChangeValue("rDMMaximalVersionMac");
                     OnPropertyChanged("RDMMaximalVersionMac");
                 }
             }
@@ -203,9 +203,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMMinimalVersion != value)
                 {
-                    WillChangeValue("RDMMinimalVersion");
+                    WillChangeValue("rDMMinimalVersion");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMMinimalVersion = value;
-                    DidChangeValue("RDMMinimalVersion");
+                    DidChangeValue("rDMMinimalVersion");
                     OnPropertyChanged("RDMMinimalVersion");
                 }
             }
@@ -227,9 +227,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMMinimalVersionLinux != value)
                 {
-                    WillChangeValue("RDMMinimalVersionLinux");
+                    WillChangeValue("rDMMinimalVersionLinux");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMMinimalVersionLinux = value;
-                    DidChangeValue("RDMMinimalVersionLinux");
+                    DidChangeValue("rDMMinimalVersionLinux");
                     OnPropertyChanged("RDMMinimalVersionLinux");
                 }
             }
@@ -251,9 +251,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RDMMinimalVersionMac != value)
                 {
-                    WillChangeValue("RDMMinimalVersionMac");
+                    WillChangeValue("rDMMinimalVersionMac");
         	        c638285fe64dc17bf089f4eceb826d2cb.RDMMinimalVersionMac = value;
-                    DidChangeValue("RDMMinimalVersionMac");
+                    DidChangeValue("rDMMinimalVersionMac");
                     OnPropertyChanged("RDMMinimalVersionMac");
                 }
             }
@@ -279,9 +279,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RecordingServerAuthenticationToken != value)
                 {
-                    WillChangeValue("RecordingServerAuthenticationToken");
+                    WillChangeValue("recordingServerAuthenticationToken");
         	        c638285fe64dc17bf089f4eceb826d2cb.RecordingServerAuthenticationToken = value;
-                    DidChangeValue("RecordingServerAuthenticationToken");
+                    DidChangeValue("recordingServerAuthenticationToken");
                     OnPropertyChanged("RecordingServerAuthenticationToken");
                 }
             }
@@ -306,9 +306,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RecordingServerCommunicationPort != value)
                 {
-                    WillChangeValue("RecordingServerCommunicationPort");
+                    WillChangeValue("recordingServerCommunicationPort");
         	        c638285fe64dc17bf089f4eceb826d2cb.RecordingServerCommunicationPort = value;
-                    DidChangeValue("RecordingServerCommunicationPort");
+                    DidChangeValue("recordingServerCommunicationPort");
                     OnPropertyChanged("RecordingServerCommunicationPort");
                 }
             }
@@ -330,9 +330,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RecordingServerEnabled != value)
                 {
-                    WillChangeValue("RecordingServerEnabled");
+                    WillChangeValue("recordingServerEnabled");
         	        c638285fe64dc17bf089f4eceb826d2cb.RecordingServerEnabled = value;
-                    DidChangeValue("RecordingServerEnabled");
+                    DidChangeValue("recordingServerEnabled");
                     OnPropertyChanged("RecordingServerEnabled");
                 }
             }
@@ -358,9 +358,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RecordingServerName != value)
                 {
-                    WillChangeValue("RecordingServerName");
+                    WillChangeValue("recordingServerName");
         	        c638285fe64dc17bf089f4eceb826d2cb.RecordingServerName = value;
-                    DidChangeValue("RecordingServerName");
+                    DidChangeValue("recordingServerName");
                     OnPropertyChanged("RecordingServerName");
                 }
             }
@@ -385,9 +385,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.RecordingStoragePath != value)
                 {
-                    WillChangeValue("RecordingStoragePath");
+                    WillChangeValue("recordingStoragePath");
         	        c638285fe64dc17bf089f4eceb826d2cb.RecordingStoragePath = value;
-                    DidChangeValue("RecordingStoragePath");
+                    DidChangeValue("recordingStoragePath");
                     OnPropertyChanged("RecordingStoragePath");
                 }
             }
@@ -408,9 +408,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.ResolveCredentialsInOverview != value)
                 {
-                    WillChangeValue("ResolveCredentialsInOverview");
+                    WillChangeValue("resolveCredentialsInOverview");
         	        c638285fe64dc17bf089f4eceb826d2cb.ResolveCredentialsInOverview = value;
-                    DidChangeValue("ResolveCredentialsInOverview");
+                    DidChangeValue("resolveCredentialsInOverview");
                     OnPropertyChanged("ResolveCredentialsInOverview");
                 }
             }
@@ -435,9 +435,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.SafeLicenses != value)
                 {
-                    WillChangeValue("SafeLicenses");
+                    WillChangeValue("safeLicenses");
         	        c638285fe64dc17bf089f4eceb826d2cb.SafeLicenses = value;
-                    DidChangeValue("SafeLicenses");
+                    DidChangeValue("safeLicenses");
                     OnPropertyChanged("SafeLicenses");
                 }
             }
@@ -463,9 +463,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.SecurityProviderName != value)
                 {
-                    WillChangeValue("SecurityProviderName");
+                    WillChangeValue("securityProviderName");
         	        c638285fe64dc17bf089f4eceb826d2cb.SecurityProviderName = value;
-                    DidChangeValue("SecurityProviderName");
+                    DidChangeValue("securityProviderName");
                     OnPropertyChanged("SecurityProviderName");
                 }
             }
@@ -490,9 +490,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.SecurityProviderSettings != value)
                 {
-                    WillChangeValue("SecurityProviderSettings");
+                    WillChangeValue("securityProviderSettings");
         	        c638285fe64dc17bf089f4eceb826d2cb.SecurityProviderSettings = value;
-                    DidChangeValue("SecurityProviderSettings");
+                    DidChangeValue("securityProviderSettings");
                     OnPropertyChanged("SecurityProviderSettings");
                 }
             }
@@ -514,9 +514,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.SelectedDayOfWeek != value)
                 {
-                    WillChangeValue("SelectedDayOfWeek");
+                    WillChangeValue("selectedDayOfWeek");
         	        c638285fe64dc17bf089f4eceb826d2cb.SelectedDayOfWeek = value;
-                    DidChangeValue("SelectedDayOfWeek");
+                    DidChangeValue("selectedDayOfWeek");
                     OnPropertyChanged("SelectedDayOfWeek");
                 }
             }
@@ -542,9 +542,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneID != value)
                 {
-                    WillChangeValue("SelectedTimeZoneId");
+                    WillChangeValue("selectedTimeZoneId");
         	        c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneID = value;
-                    DidChangeValue("SelectedTimeZoneId");
+                    DidChangeValue("selectedTimeZoneId");
                     OnPropertyChanged("SelectedTimeZoneId");
                 }
             }
@@ -569,9 +569,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.Serial != value)
                 {
-                    WillChangeValue("Serial");
+                    WillChangeValue("serial");
         	        c638285fe64dc17bf089f4eceb826d2cb.Serial = value;
-                    DidChangeValue("Serial");
+                    DidChangeValue("serial");
                     OnPropertyChanged("Serial");
                 }
             }
@@ -597,9 +597,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.SystemMessage != value)
                 {
-                    WillChangeValue("SystemMessage");
+                    WillChangeValue("systemMessage");
         	        c638285fe64dc17bf089f4eceb826d2cb.SystemMessage = value;
-                    DidChangeValue("SystemMessage");
+                    DidChangeValue("systemMessage");
                     OnPropertyChanged("SystemMessage");
                 }
             }
@@ -625,9 +625,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageEndTime != value)
                 {
-                    WillChangeValue("TimeBasedUsageEndTime");
+                    WillChangeValue("timeBasedUsageEndTime");
         	        c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageEndTime = value;
-                    DidChangeValue("TimeBasedUsageEndTime");
+                    DidChangeValue("timeBasedUsageEndTime");
                     OnPropertyChanged("TimeBasedUsageEndTime");
                 }
             }
@@ -653,9 +653,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageStartTime != value)
                 {
-                    WillChangeValue("TimeBasedUsageStartTime");
+                    WillChangeValue("timeBasedUsageStartTime");
         	        c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageStartTime = value;
-                    DidChangeValue("TimeBasedUsageStartTime");
+                    DidChangeValue("timeBasedUsageStartTime");
                     OnPropertyChanged("TimeBasedUsageStartTime");
                 }
             }
@@ -677,9 +677,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.UseLegacySecurity != value)
                 {
-                    WillChangeValue("UseLegacySecurity");
+                    WillChangeValue("useLegacySecurity");
         	        c638285fe64dc17bf089f4eceb826d2cb.UseLegacySecurity = value;
-                    DidChangeValue("UseLegacySecurity");
+                    DidChangeValue("useLegacySecurity");
                     OnPropertyChanged("UseLegacySecurity");
                 }
             }
@@ -700,9 +700,9 @@ namespace Client.Scaffolds {
             set {
                 if(c638285fe64dc17bf089f4eceb826d2cb.UseRoleSecurity != value)
                 {
-                    WillChangeValue("UseRoleSecurity");
+                    WillChangeValue("useRoleSecurity");
         	        c638285fe64dc17bf089f4eceb826d2cb.UseRoleSecurity = value;
-                    DidChangeValue("UseRoleSecurity");
+                    DidChangeValue("useRoleSecurity");
                     OnPropertyChanged("UseRoleSecurity");
                 }
             }
