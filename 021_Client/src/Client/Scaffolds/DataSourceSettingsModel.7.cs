@@ -28,11 +28,11 @@ namespace Client.Scaffolds
             {
                 // The Will/Did pair brackets the write so that key-value observers and bound
                 // controls refresh.
-                WillChangeValue(nameof(AutoLockOnGoOfflineBool));
+                WillChangeValue("autoLockOnGoOfflineBool");
                 // Stores only True or False, so toggling replaces any other stored value with an
                 // explicit one.
                 DataSourceSettings.AutoLockOnGoOffline = value ? DefaultBoolean.True : DefaultBoolean.False;
-                DidChangeValue(nameof(AutoLockOnGoOfflineBool));
+                DidChangeValue("autoLockOnGoOfflineBool");
             }
         }
 
@@ -45,9 +45,9 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(AutoLockOnIdle));
+                WillChangeValue("autoLockOnIdle");
                 c638285fe64dc17bf089f4eceb826d2cb.AutoLockOnIdle = value ? DefaultBoolean.True : DefaultBoolean.False;
-                DidChangeValue(nameof(AutoLockOnIdle));
+                DidChangeValue("autoLockOnIdle");
             }
         }
 
@@ -60,9 +60,9 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(AutoLockOnMinimize));
+                WillChangeValue("autoLockOnMinimize");
                 c638285fe64dc17bf089f4eceb826d2cb.AutoLockOnMinimize = value ? DefaultBoolean.True : DefaultBoolean.False;
-                DidChangeValue(nameof(AutoLockOnMinimize));
+                DidChangeValue("autoLockOnMinimize");
             }
         }
 
@@ -75,9 +75,9 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(AutoLockOnStandbyBool));
+                WillChangeValue("autoLockOnStandbyBool");
                 DataSourceSettings.AutoLockOnStandby = value ? DefaultBoolean.True : DefaultBoolean.False;
-                DidChangeValue(nameof(AutoLockOnStandbyBool));
+                DidChangeValue("autoLockOnStandbyBool");
             }
         }
 
@@ -90,9 +90,9 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(AutoLockOnWindowsLockBool));
+                WillChangeValue("autoLockOnWindowsLockBool");
                 DataSourceSettings.AutoLockOnWindowsLock = value ? DefaultBoolean.True : DefaultBoolean.False;
-                DidChangeValue(nameof(AutoLockOnWindowsLockBool));
+                DidChangeValue("autoLockOnWindowsLockBool");
             }
         }
 
@@ -256,13 +256,13 @@ namespace Client.Scaffolds
             get => availableDefaultVaultRootLabels.ToManagedArray<EnumValueModel>().FirstOrDefault(hasDefaultPwTemplate);
             set
             {
-                WillChangeValue(nameof(DefaultVaultRootLabelValue));
+                WillChangeValue("defaultVaultRootLabel");
                 // A null value or an undefined numeric value stores None instead of throwing.
                 if (value == null || !Enum.IsDefined(typeof(VaultRootLabel), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.DefaultVaultRootLabel = VaultRootLabel.None;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.DefaultVaultRootLabel = (VaultRootLabel)value.Value;
-                DidChangeValue(nameof(DefaultVaultRootLabelValue));
+                DidChangeValue("defaultVaultRootLabel");
             }
         }
 
@@ -273,12 +273,12 @@ namespace Client.Scaffolds
             get => AvailableOfflineModes.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.OfflineMode);
             set
             {
-                WillChangeValue(nameof(OfflineModeValue));
+                WillChangeValue("offlineMode");
                 if (value == null || !Enum.IsDefined(typeof(OfflineMode), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.OfflineMode = OfflineMode.Disabled;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.OfflineMode = (OfflineMode)value.Value;
-                DidChangeValue(nameof(OfflineModeValue));
+                DidChangeValue("offlineMode");
             }
         }
 
@@ -303,12 +303,12 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(PasswordComplexityUsageValue));
+                WillChangeValue("passwordComplexityUsage");
                 if (value == null || !Enum.IsDefined(typeof(PasswordComplexityUsage), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.PasswordComplexityUsage = PasswordComplexityUsage.None;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.PasswordComplexityUsage = (PasswordComplexityUsage)value.Value;
-                DidChangeValue(nameof(PasswordComplexityUsageValue));
+                DidChangeValue("passwordComplexityUsage");
             }
         }
 
@@ -322,9 +322,9 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(PromptForCredentialsBeforeGoingOffline));
+                WillChangeValue("promptForCredentialsBeforeGoingOffline");
                 DataSourceSettings.PromptForOfflinePassword = value ? PromptForOfflinePassword.True : PromptForOfflinePassword.False;
-                DidChangeValue(nameof(PromptForCredentialsBeforeGoingOffline));
+                DidChangeValue("promptForCredentialsBeforeGoingOffline");
             }
         }
 
@@ -333,12 +333,12 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(SelectedCustomUserPasswordPwnedPasswordCheck));
+                WillChangeValue("selectedCustomUserPasswordPwnedPasswordCheck");
                 if (value == null || !Enum.IsDefined(typeof(PasswordPwnedUsage), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.CustomUserPasswordPwnedUsage = PasswordPwnedUsage.None;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.CustomUserPasswordPwnedUsage = (PasswordPwnedUsage)value.Value;
-                DidChangeValue(nameof(SelectedCustomUserPasswordPwnedPasswordCheck));
+                DidChangeValue("selectedCustomUserPasswordPwnedPasswordCheck");
             }
         }
 
@@ -349,12 +349,12 @@ namespace Client.Scaffolds
             get => AvailableCustomUserPasswordTemplates.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.CustomUserPasswordTemplateUsage);
             set
             {
-                WillChangeValue(nameof(SelectedCustomUserPasswordTemplate));
+                WillChangeValue("selectedCustomUserPasswordTemplate");
                 if (value == null || !Enum.IsDefined(typeof(PasswordComplexityTemplateUsage), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.CustomUserPasswordTemplateUsage = PasswordComplexityTemplateUsage.None;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.CustomUserPasswordTemplateUsage = (PasswordComplexityTemplateUsage)value.Value;
-                DidChangeValue(nameof(SelectedCustomUserPasswordTemplate));
+                DidChangeValue("selectedCustomUserPasswordTemplate");
             }
         }
 
@@ -369,14 +369,14 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(SelectedPasswordTemplateConfiguration));
+                WillChangeValue("selectedPasswordTemplateConfiguration");
                 // Contains accepts only an instance from AvailablePasswordTemplates; any other
                 // object, or null, stores an empty string.
                 if (value == null || !AvailablePasswordTemplates.Contains(value))
                     DefaultPasswordTemplate = string.Empty;
                 else
                     DefaultPasswordTemplate = value.ID;
-                DidChangeValue(nameof(SelectedPasswordTemplateConfiguration));
+                DidChangeValue("selectedPasswordTemplateConfiguration");
             }
         }
 
@@ -385,12 +385,12 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(SelectedPwnedUsage));
+                WillChangeValue("selectedPwnedUsage");
                 if (value == null || !Enum.IsDefined(typeof(PasswordPwnedUsage), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.PasswordPwnedUsage = PasswordPwnedUsage.Default;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.PasswordPwnedUsage = (PasswordPwnedUsage)value.Value;
-                DidChangeValue(nameof(SelectedPwnedUsage));
+                DidChangeValue("selectedPwnedUsage");
             }
         }
 
@@ -401,12 +401,12 @@ namespace Client.Scaffolds
             get => AvailableTimeBasedConnectionUsageDays.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageDays);
             set
             {
-                WillChangeValue(nameof(SelectedTimeBasedUsageDays));
+                WillChangeValue("selectedTimeBasedUsageDays");
                 if (value == null || !Enum.IsDefined(typeof(TimeBasedConnectionUsageDays), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageDays = TimeBasedConnectionUsageDays.None;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageDays = (TimeBasedConnectionUsageDays)value.Value;
-                DidChangeValue(nameof(SelectedTimeBasedUsageDays));
+                DidChangeValue("selectedTimeBasedUsageDays");
             }
         }
 
@@ -417,12 +417,12 @@ namespace Client.Scaffolds
             get => AvailableTimeBasedConnectionUsageHours.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageHours);
             set
             {
-                WillChangeValue(nameof(SelectedTimeBasedUsageHours));
+                WillChangeValue("selectedTimeBasedUsageHours");
                 if (value == null || !Enum.IsDefined(typeof(TimeBasedConnectionUsageHours), value.Value))
                     c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageHours = TimeBasedConnectionUsageHours.None;
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageHours = (TimeBasedConnectionUsageHours)value.Value;
-                DidChangeValue(nameof(SelectedTimeBasedUsageHours));
+                DidChangeValue("selectedTimeBasedUsageHours");
             }
         }
 
@@ -442,7 +442,7 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(SelectedTimeZone));
+                WillChangeValue("selectedTimeZone");
                 if (value == null || value == null)
                 {
                     // A null selection stores the first zone, which matches what the getter shows
@@ -453,7 +453,7 @@ namespace Client.Scaffolds
                 {
                     DataSourceSettings.SelectedTimeZone = value.info;
                 }
-                DidChangeValue(nameof(SelectedTimeZone));
+                DidChangeValue("selectedTimeZone");
             }
         }
 
@@ -462,12 +462,12 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(SelectedUserType));
+                WillChangeValue("selectedUserType");
                 if (value == null || !Enum.IsDefined(typeof(UserType), value.Value))
                     UserInfoTemplate.UserType = UserType.IntegratedSecurity;
                 else
                     UserInfoTemplate.UserType = (UserType)value.Value;
-                DidChangeValue(nameof(SelectedUserType));
+                DidChangeValue("selectedUserType");
             }
         }
 
@@ -481,7 +481,7 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(TimeBasedUsageFriday));
+                WillChangeValue("timeBasedUsageFriday");
                 if (value)
                 {
                     // OR sets only Friday's bit and leaves the other days as they were.
@@ -493,7 +493,7 @@ namespace Client.Scaffolds
                     // becomes Monday.
                     SelectedDayOfWeek = SelectedDayOfWeek & ~(int)Days.Friday;
                 }
-                DidChangeValue(nameof(TimeBasedUsageFriday));
+                DidChangeValue("timeBasedUsageFriday");
             }
         }
 
@@ -506,7 +506,7 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(TimeBasedUsageMonday));
+                WillChangeValue("timeBasedUsageMonday");
                 if (value)
                 {
                     // Sets Monday's bit and leaves the other days untouched.
@@ -517,7 +517,7 @@ namespace Client.Scaffolds
                     // Clears Monday's bit only.
                     SelectedDayOfWeek = SelectedDayOfWeek & ~(int)Days.Monday;
                 }
-                DidChangeValue(nameof(TimeBasedUsageMonday));
+                DidChangeValue("timeBasedUsageMonday");
             }
         }
 
@@ -530,7 +530,7 @@ namespace Client.Scaffolds
             }
             set
             {
-                WillChangeValue(nameof(TimeBasedUsageSaturday));
+                WillChangeValue("timeBasedUsageSaturday");
                 if (value)
                 {
                     // Sets Saturday's bit and leaves the other days untouched.
@@ -541,7 +541,7 @@ namespace Client.Scaffolds
                     // Clears Saturday's bit only.
                     SelectedDayOfWeek = SelectedDayOfWeek & ~(int)Days.Saturday;
                 }
-                DidChangeValue(nameof(TimeBasedUsageSaturday));
+                DidChangeValue("timeBasedUsageSaturday");
             }
         }
 
