@@ -58,9 +58,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AllowOfflineCaching != value)
                 {
-                    WillChangeValue("AllowOfflineCaching");
+                    WillChangeValue("allowOfflineCaching");
                     _webConnectionDataSource.AllowOfflineCaching = value;
-                    DidChangeValue("AllowOfflineCaching");
+                    DidChangeValue("allowOfflineCaching");
                     OnPropertyChanged("AllowOfflineCaching");
                 }
             }
@@ -74,9 +74,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AllowOfflineEdit != value)
                 {
-                    WillChangeValue("AllowOfflineEdit");
+                    WillChangeValue("allowOfflineEdit");
                     _webConnectionDataSource.AllowOfflineEdit = value;
-                    DidChangeValue("AllowOfflineEdit");
+                    DidChangeValue("allowOfflineEdit");
                     OnPropertyChanged("AllowOfflineEdit");
                 }
             }
@@ -90,9 +90,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AllowOfflineMode != value)
                 {
-                    WillChangeValue("AllowOfflineMode");
+                    WillChangeValue("allowOfflineMode");
                     _webConnectionDataSource.AllowOfflineMode = value;
-                    DidChangeValue("AllowOfflineMode");
+                    DidChangeValue("allowOfflineMode");
                     OnPropertyChanged("AllowOfflineMode");
                 }
             }
@@ -106,9 +106,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AlwaysAskForPassword != value)
                 {
-                    WillChangeValue("AlwaysAskForPassword");
+                    WillChangeValue("alwaysAskForPassword");
                     _webConnectionDataSource.AlwaysAskForPassword = value;
-                    DidChangeValue("AlwaysAskForPassword");
+                    DidChangeValue("alwaysAskForPassword");
                     OnPropertyChanged("AlwaysAskForPassword");
                 }
             }
@@ -128,9 +128,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AuthAnvilHost != value)
                 {
-                    WillChangeValue("AuthAnvilHost");
+                    WillChangeValue("authAnvilHost");
                     _webConnectionDataSource.AuthAnvilHost = value;
-                    DidChangeValue("AuthAnvilHost");
+                    DidChangeValue("authAnvilHost");
                     OnPropertyChanged("AuthAnvilHost");
                 }
             }
@@ -144,9 +144,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AuthAnvilSiteId != value)
                 {
-                    WillChangeValue("AuthAnvilSiteId");
+                    WillChangeValue("authAnvilSiteId");
                     _webConnectionDataSource.AuthAnvilSiteId = value;
-                    DidChangeValue("AuthAnvilSiteId");
+                    DidChangeValue("authAnvilSiteId");
                     OnPropertyChanged("AuthAnvilSiteId");
                 }
             }
@@ -172,9 +172,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AutoDetectServerReachability != value)
                 {
-                    WillChangeValue("AutoDetectServerReachability");
+                    WillChangeValue("autoDetectServerReachability");
                     _webConnectionDataSource.AutoDetectServerReachability = value;
-                    DidChangeValue("AutoDetectServerReachability");
+                    DidChangeValue("autoDetectServerReachability");
                     OnPropertyChanged("AutoDetectServerReachability");
                 }
             }
@@ -188,9 +188,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AutoGoOffline != value)
                 {
-                    WillChangeValue("AutoGoOffline");
+                    WillChangeValue("autoGoOffline");
                     _webConnectionDataSource.AutoGoOffline = value;
-                    DidChangeValue("AutoGoOffline");
+                    DidChangeValue("autoGoOffline");
                     OnPropertyChanged("AutoGoOffline");
                 }
             }
@@ -204,9 +204,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.AutoRefreshInterval != value)
                 {
-                    WillChangeValue("AutoRefreshInterval");
+                    WillChangeValue("autoRefreshInterval");
                     _webConnectionDataSource.AutoRefreshInterval = value;
-                    DidChangeValue("AutoRefreshInterval");
+                    DidChangeValue("autoRefreshInterval");
                     OnPropertyChanged("AutoRefreshInterval");
                 }
             }
@@ -220,9 +220,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BackupConfirmed != value)
                 {
-                    WillChangeValue("BackupConfirmed");
+                    WillChangeValue("backupConfirmed");
                     _webConnectionDataSource.BackupConfirmed = value;
-                    DidChangeValue("BackupConfirmed");
+                    DidChangeValue("backupConfirmed");
                     OnPropertyChanged("BackupConfirmed");
                 }
             }
@@ -236,9 +236,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BackupDirectory != value)
                 {
-                    WillChangeValue("BackupDirectory");
+                    WillChangeValue("backupDirectory");
                     _webConnectionDataSource.BackupDirectory = value;
-                    DidChangeValue("BackupDirectory");
+                    DidChangeValue("backupDirectory");
                     OnPropertyChanged("BackupDirectory");
                 }
             }
@@ -258,9 +258,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BackupFileName != value)
                 {
-                    WillChangeValue("BackupFileName");
+                    WillChangeValue("backupFileName");
                     _webConnectionDataSource.BackupFileName = value;
-                    DidChangeValue("BackupFileName");
+                    DidChangeValue("backupFileName");
                     OnPropertyChanged("BackupFileName");
                 }
             }
@@ -274,9 +274,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BackupMasterkey != value)
                 {
-                    WillChangeValue("BackupMasterkey");
+                    WillChangeValue("backupMasterkey");
                     _webConnectionDataSource.BackupMasterkey = value;
-                    DidChangeValue("BackupMasterkey");
+                    DidChangeValue("backupMasterkey");
                     OnPropertyChanged("BackupMasterkey");
                 }
             }
@@ -290,9 +290,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BeforeConnectVPNDomain != value)
                 {
-                    WillChangeValue("BeforeConnectVPNDomain");
+                    WillChangeValue("beforeConnectVPNDomain");
                     _webConnectionDataSource.BeforeConnectVPNDomain = value;
-                    DidChangeValue("BeforeConnectVPNDomain");
+                    DidChangeValue("beforeConnectVPNDomain");
                     OnPropertyChanged("BeforeConnectVPNDomain");
                 }
             }
@@ -306,9 +306,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BeforeConnectVPNFileName != value)
                 {
-                    WillChangeValue("BeforeConnectVPNFileName");
+                    WillChangeValue("beforeConnectVPNFileName");
                     _webConnectionDataSource.BeforeConnectVPNFileName = value;
-                    DidChangeValue("BeforeConnectVPNFileName");
+                    DidChangeValue("beforeConnectVPNFileName");
                     OnPropertyChanged("BeforeConnectVPNFileName");
                 }
             }
@@ -322,9 +322,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BeforeConnectVPNOverrideCredentials != value)
                 {
-                    WillChangeValue("BeforeConnectVPNOverrideCredentials");
+                    WillChangeValue("beforeConnectVPNOverrideCredentials");
                     _webConnectionDataSource.BeforeConnectVPNOverrideCredentials = value;
-                    DidChangeValue("BeforeConnectVPNOverrideCredentials");
+                    DidChangeValue("beforeConnectVPNOverrideCredentials");
                     OnPropertyChanged("BeforeConnectVPNOverrideCredentials");
                 }
             }
@@ -338,9 +338,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BeforeConnectVPNPassword != value)
                 {
-                    WillChangeValue("BeforeConnectVPNPassword");
+                    WillChangeValue("beforeConnectVPNPassword");
                     _webConnectionDataSource.BeforeConnectVPNPassword = value;
-                    DidChangeValue("BeforeConnectVPNPassword");
+                    DidChangeValue("beforeConnectVPNPassword");
                     OnPropertyChanged("BeforeConnectVPNPassword");
                 }
             }
@@ -354,9 +354,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.BeforeConnectVPNUsername != value)
                 {
-                    WillChangeValue("BeforeConnectVPNUsername");
+                    WillChangeValue("beforeConnectVPNUsername");
                     _webConnectionDataSource.BeforeConnectVPNUsername = value;
-                    DidChangeValue("BeforeConnectVPNUsername");
+                    DidChangeValue("beforeConnectVPNUsername");
                     OnPropertyChanged("BeforeConnectVPNUsername");
                 }
             }
@@ -376,9 +376,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.ConnectionCacheID != value)
                 {
-                    WillChangeValue("ConnectionCacheID");
+                    WillChangeValue("connectionCacheID");
                     _webConnectionDataSource.ConnectionCacheID = value;
-                    DidChangeValue("ConnectionCacheID");
+                    DidChangeValue("connectionCacheID");
                     OnPropertyChanged("ConnectionCacheID");
                 }
             }
@@ -403,9 +403,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DBID != value)
                 {
-                    WillChangeValue("DBID");
+                    WillChangeValue("dBID");
                     _webConnectionDataSource.DBID = value;
-                    DidChangeValue("DBID");
+                    DidChangeValue("dBID");
                     OnPropertyChanged("DBID");
                 }
             }
@@ -437,9 +437,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DisableLock != value)
                 {
-                    WillChangeValue("DisableLock");
+                    WillChangeValue("disableLock");
                     _webConnectionDataSource.DisableLock = value;
-                    DidChangeValue("DisableLock");
+                    DidChangeValue("disableLock");
                     OnPropertyChanged("DisableLock");
                 }
             }
@@ -453,9 +453,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DisableRevealPassword != value)
                 {
-                    WillChangeValue("DisableRevealPassword");
+                    WillChangeValue("disableRevealPassword");
                     _webConnectionDataSource.DisableRevealPassword = value;
-                    DidChangeValue("DisableRevealPassword");
+                    DidChangeValue("disableRevealPassword");
                     OnPropertyChanged("DisableRevealPassword");
                 }
             }
@@ -481,9 +481,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.Domain != value)
                 {
-                    WillChangeValue("Domain");
+                    WillChangeValue("domain");
                     _webConnectionDataSource.Domain = value;
-                    DidChangeValue("Domain");
+                    DidChangeValue("domain");
                     OnPropertyChanged("Domain");
                 }
             }
@@ -497,9 +497,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.Duo != value)
                 {
-                    WillChangeValue("Duo");
+                    WillChangeValue("duo");
                     _webConnectionDataSource.Duo = value;
-                    DidChangeValue("Duo");
+                    DidChangeValue("duo");
                     OnPropertyChanged("Duo");
                 }
             }
@@ -513,9 +513,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DuoApiHostname != value)
                 {
-                    WillChangeValue("DuoApiHostname");
+                    WillChangeValue("duoApiHostname");
                     _webConnectionDataSource.DuoApiHostname = value;
-                    DidChangeValue("DuoApiHostname");
+                    DidChangeValue("duoApiHostname");
                     OnPropertyChanged("DuoApiHostname");
                 }
             }
@@ -529,9 +529,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DuoIntegrationKey != value)
                 {
-                    WillChangeValue("DuoIntegrationKey");
+                    WillChangeValue("duoIntegrationKey");
                     _webConnectionDataSource.DuoIntegrationKey = value;
-                    DidChangeValue("DuoIntegrationKey");
+                    DidChangeValue("duoIntegrationKey");
                     OnPropertyChanged("DuoIntegrationKey");
                 }
             }
@@ -545,9 +545,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DuoSecretKey != value)
                 {
-                    WillChangeValue("DuoSecretKey");
+                    WillChangeValue("duoSecretKey");
                     _webConnectionDataSource.DuoSecretKey = value;
-                    DidChangeValue("DuoSecretKey");
+                    DidChangeValue("duoSecretKey");
                     OnPropertyChanged("DuoSecretKey");
                 }
             }
@@ -561,9 +561,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.DuoUsername != value)
                 {
-                    WillChangeValue("DuoUsername");
+                    WillChangeValue("duoUsername");
                     _webConnectionDataSource.DuoUsername = value;
-                    DidChangeValue("DuoUsername");
+                    DidChangeValue("duoUsername");
                     OnPropertyChanged("DuoUsername");
                 }
             }
@@ -577,9 +577,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.FileName != value)
                 {
-                    WillChangeValue("FileName");
+                    WillChangeValue("fileName");
                     _webConnectionDataSource.FileName = value;
-                    DidChangeValue("FileName");
+                    DidChangeValue("fileName");
                     OnPropertyChanged("FileName");
                 }
             }
@@ -599,9 +599,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.GoogleAuthenticator != value)
                 {
-                    WillChangeValue("GoogleAuthenticator");
+                    WillChangeValue("googleAuthenticator");
                     _webConnectionDataSource.GoogleAuthenticator = value;
-                    DidChangeValue("GoogleAuthenticator");
+                    DidChangeValue("googleAuthenticator");
                     OnPropertyChanged("GoogleAuthenticator");
                 }
             }
@@ -615,9 +615,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.HasPromptedForMasterKey != value)
                 {
-                    WillChangeValue("HasPromptedForMasterKey");
+                    WillChangeValue("hasPromptedForMasterKey");
                     _webConnectionDataSource.HasPromptedForMasterKey = value;
-                    DidChangeValue("HasPromptedForMasterKey");
+                    DidChangeValue("hasPromptedForMasterKey");
                     OnPropertyChanged("HasPromptedForMasterKey");
                 }
             }
@@ -637,9 +637,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.HasVerifiedPromptForOfflineMode != value)
                 {
-                    WillChangeValue("HasVerifiedPromptForOfflineMode");
+                    WillChangeValue("hasVerifiedPromptForOfflineMode");
                     _webConnectionDataSource.HasVerifiedPromptForOfflineMode = value;
-                    DidChangeValue("HasVerifiedPromptForOfflineMode");
+                    DidChangeValue("hasVerifiedPromptForOfflineMode");
                     OnPropertyChanged("HasVerifiedPromptForOfflineMode");
                 }
             }
@@ -719,9 +719,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsDefault != value)
                 {
-                    WillChangeValue("IsDefault");
+                    WillChangeValue("isDefault");
                     _webConnectionDataSource.IsDefault = value;
-                    DidChangeValue("IsDefault");
+                    DidChangeValue("isDefault");
                     OnPropertyChanged("IsDefault");
                 }
             }
@@ -771,9 +771,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsGoingOnline != value)
                 {
-                    WillChangeValue("IsGoingOnline");
+                    WillChangeValue("isGoingOnline");
                     _webConnectionDataSource.IsGoingOnline = value;
-                    DidChangeValue("IsGoingOnline");
+                    DidChangeValue("isGoingOnline");
                     OnPropertyChanged("IsGoingOnline");
                 }
             }
@@ -817,9 +817,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsLogged != value)
                 {
-                    WillChangeValue("IsLogged");
+                    WillChangeValue("isLogged");
                     _webConnectionDataSource.IsLogged = value;
-                    DidChangeValue("IsLogged");
+                    DidChangeValue("isLogged");
                     OnPropertyChanged("IsLogged");
                 }
             }
@@ -833,9 +833,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsOffline != value)
                 {
-                    WillChangeValue("IsOffline");
+                    WillChangeValue("isOffline");
                     _webConnectionDataSource.IsOffline = value;
-                    DidChangeValue("IsOffline");
+                    DidChangeValue("isOffline");
                     OnPropertyChanged("IsOffline");
                 }
             }
@@ -849,9 +849,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsOfflineCacheDirty != value)
                 {
-                    WillChangeValue("IsOfflineCacheDirty");
+                    WillChangeValue("isOfflineCacheDirty");
                     _webConnectionDataSource.IsOfflineCacheDirty = value;
-                    DidChangeValue("IsOfflineCacheDirty");
+                    DidChangeValue("isOfflineCacheDirty");
                     OnPropertyChanged("IsOfflineCacheDirty");
                 }
             }
@@ -865,9 +865,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsOfflineInitialized != value)
                 {
-                    WillChangeValue("IsOfflineInitialized");
+                    WillChangeValue("isOfflineInitialized");
                     _webConnectionDataSource.IsOfflineInitialized = value;
-                    DidChangeValue("IsOfflineInitialized");
+                    DidChangeValue("isOfflineInitialized");
                     OnPropertyChanged("IsOfflineInitialized");
                 }
             }
@@ -899,9 +899,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.IsReady != value)
                 {
-                    WillChangeValue("IsReady");
+                    WillChangeValue("isReady");
                     _webConnectionDataSource.IsReady = value;
-                    DidChangeValue("IsReady");
+                    DidChangeValue("isReady");
                     OnPropertyChanged("IsReady");
                 }
             }
@@ -939,9 +939,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.LastSystemMessage != value)
                 {
-                    WillChangeValue("LastSystemMessage");
+                    WillChangeValue("lastSystemMessage");
                     _webConnectionDataSource.LastSystemMessage = value;
-                    DidChangeValue("LastSystemMessage");
+                    DidChangeValue("lastSystemMessage");
                     OnPropertyChanged("LastSystemMessage");
                 }
             }
@@ -955,9 +955,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.LockUICode != value)
                 {
-                    WillChangeValue("LockUICode");
+                    WillChangeValue("lockUICode");
                     _webConnectionDataSource.LockUICode = value;
-                    DidChangeValue("LockUICode");
+                    DidChangeValue("lockUICode");
                     OnPropertyChanged("LockUICode");
                 }
             }
@@ -989,9 +989,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.Name != value)
                 {
-                    WillChangeValue("Name");
+                    WillChangeValue("name");
                     _webConnectionDataSource.Name = value;
-                    DidChangeValue("Name");
+                    DidChangeValue("name");
                     OnPropertyChanged("Name");
                 }
             }
@@ -1011,9 +1011,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.OfflineVersion != value)
                 {
-                    WillChangeValue("OfflineVersion");
+                    WillChangeValue("offlineVersion");
                     _webConnectionDataSource.OfflineVersion = value;
-                    DidChangeValue("OfflineVersion");
+                    DidChangeValue("offlineVersion");
                     OnPropertyChanged("OfflineVersion");
                 }
             }
@@ -1027,9 +1027,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.OnlineBackupDataSourceName != value)
                 {
-                    WillChangeValue("OnlineBackupDataSourceName");
+                    WillChangeValue("onlineBackupDataSourceName");
                     _webConnectionDataSource.OnlineBackupDataSourceName = value;
-                    DidChangeValue("OnlineBackupDataSourceName");
+                    DidChangeValue("onlineBackupDataSourceName");
                     OnPropertyChanged("OnlineBackupDataSourceName");
                 }
             }
@@ -1043,9 +1043,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.Password != value)
                 {
-                    WillChangeValue("Password");
+                    WillChangeValue("password");
                     _webConnectionDataSource.Password = value;
-                    DidChangeValue("Password");
+                    DidChangeValue("password");
                     OnPropertyChanged("Password");
                 }
             }
@@ -1059,9 +1059,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.PrivateVaultFileName != value)
                 {
-                    WillChangeValue("PrivateVaultFileName");
+                    WillChangeValue("privateVaultFileName");
                     _webConnectionDataSource.PrivateVaultFileName = value;
-                    DidChangeValue("PrivateVaultFileName");
+                    DidChangeValue("privateVaultFileName");
                     OnPropertyChanged("PrivateVaultFileName");
                 }
             }
@@ -1075,9 +1075,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.PrivateVaultMasterKeyPassword != value)
                 {
-                    WillChangeValue("PrivateVaultMasterKeyPassword");
+                    WillChangeValue("privateVaultMasterKeyPassword");
                     _webConnectionDataSource.PrivateVaultMasterKeyPassword = value;
-                    DidChangeValue("PrivateVaultMasterKeyPassword");
+                    DidChangeValue("privateVaultMasterKeyPassword");
                     OnPropertyChanged("PrivateVaultMasterKeyPassword");
                 }
             }
@@ -1097,9 +1097,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.PrivateVaultPromptForMasterKeyPassword != value)
                 {
-                    WillChangeValue("PrivateVaultPromptForMasterKeyPassword");
+                    WillChangeValue("privateVaultPromptForMasterKeyPassword");
                     _webConnectionDataSource.PrivateVaultPromptForMasterKeyPassword = value;
-                    DidChangeValue("PrivateVaultPromptForMasterKeyPassword");
+                    DidChangeValue("privateVaultPromptForMasterKeyPassword");
                     OnPropertyChanged("PrivateVaultPromptForMasterKeyPassword");
                 }
             }
@@ -1113,9 +1113,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.PromptForOfflineMode != value)
                 {
-                    WillChangeValue("PromptForOfflineMode");
+                    WillChangeValue("promptForOfflineMode");
                     _webConnectionDataSource.PromptForOfflineMode = value;
-                    DidChangeValue("PromptForOfflineMode");
+                    DidChangeValue("promptForOfflineMode");
                     OnPropertyChanged("PromptForOfflineMode");
                 }
             }
@@ -1129,9 +1129,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.ProtectWithFingerprint != value)
                 {
-                    WillChangeValue("ProtectWithFingerprint");
+                    WillChangeValue("protectWithFingerprint");
                     _webConnectionDataSource.ProtectWithFingerprint = value;
-                    DidChangeValue("ProtectWithFingerprint");
+                    DidChangeValue("protectWithFingerprint");
                     OnPropertyChanged("ProtectWithFingerprint");
                 }
             }
@@ -1145,9 +1145,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.RepositoryID != value)
                 {
-                    WillChangeValue("RepositoryID");
+                    WillChangeValue("repositoryID");
                     _webConnectionDataSource.RepositoryID = value;
-                    DidChangeValue("RepositoryID");
+                    DidChangeValue("repositoryID");
                     OnPropertyChanged("RepositoryID");
                 }
             }
@@ -1161,9 +1161,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.SafeBackupMasterkey != value)
                 {
-                    WillChangeValue("SafeBackupMasterkey");
+                    WillChangeValue("safeBackupMasterkey");
                     _webConnectionDataSource.SafeBackupMasterkey = value;
-                    DidChangeValue("SafeBackupMasterkey");
+                    DidChangeValue("safeBackupMasterkey");
                     OnPropertyChanged("SafeBackupMasterkey");
                 }
             }
@@ -1177,9 +1177,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.SafeBeforeConnectVPNPassword != value)
                 {
-                    WillChangeValue("SafeBeforeConnectVPNPassword");
+                    WillChangeValue("safeBeforeConnectVPNPassword");
                     _webConnectionDataSource.SafeBeforeConnectVPNPassword = value;
-                    DidChangeValue("SafeBeforeConnectVPNPassword");
+                    DidChangeValue("safeBeforeConnectVPNPassword");
                     OnPropertyChanged("SafeBeforeConnectVPNPassword");
                 }
             }
@@ -1193,9 +1193,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.SafeDuoIntegrationKey != value)
                 {
-                    WillChangeValue("SafeDuoIntegrationKey");
+                    WillChangeValue("safeDuoIntegrationKey");
                     _webConnectionDataSource.SafeDuoIntegrationKey = value;
-                    DidChangeValue("SafeDuoIntegrationKey");
+                    DidChangeValue("safeDuoIntegrationKey");
                     OnPropertyChanged("SafeDuoIntegrationKey");
                 }
             }
@@ -1209,9 +1209,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.SafeDuoSecretKey != value)
                 {
-                    WillChangeValue("SafeDuoSecretKey");
+                    WillChangeValue("safeDuoSecretKey");
                     _webConnectionDataSource.SafeDuoSecretKey = value;
-                    DidChangeValue("SafeDuoSecretKey");
+                    DidChangeValue("safeDuoSecretKey");
                     OnPropertyChanged("SafeDuoSecretKey");
                 }
             }
@@ -1225,9 +1225,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.SafePassword != value)
                 {
-                    WillChangeValue("SafePassword");
+                    WillChangeValue("safePassword");
                     _webConnectionDataSource.SafePassword = value;
-                    DidChangeValue("SafePassword");
+                    DidChangeValue("safePassword");
                     OnPropertyChanged("SafePassword");
                 }
             }
@@ -1241,9 +1241,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.SafePrivateVaultMasterKeyPassword != value)
                 {
-                    WillChangeValue("SafePrivateVaultMasterKeyPassword");
+                    WillChangeValue("safePrivateVaultMasterKeyPassword");
                     _webConnectionDataSource.SafePrivateVaultMasterKeyPassword = value;
-                    DidChangeValue("SafePrivateVaultMasterKeyPassword");
+                    DidChangeValue("safePrivateVaultMasterKeyPassword");
                     OnPropertyChanged("SafePrivateVaultMasterKeyPassword");
                 }
             }
@@ -1461,9 +1461,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.UserCancelled != value)
                 {
-                    WillChangeValue("UserCancelled");
+                    WillChangeValue("userCancelled");
                     _webConnectionDataSource.UserCancelled = value;
-                    DidChangeValue("UserCancelled");
+                    DidChangeValue("userCancelled");
                     OnPropertyChanged("UserCancelled");
                 }
             }
@@ -1477,9 +1477,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.UserName != value)
                 {
-                    WillChangeValue("UserName");
+                    WillChangeValue("userName");
                     _webConnectionDataSource.UserName = value;
-                    DidChangeValue("UserName");
+                    DidChangeValue("userName");
                     OnPropertyChanged("UserName");
                 }
             }
@@ -1493,9 +1493,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.VersionStamp != value)
                 {
-                    WillChangeValue("VersionStamp");
+                    WillChangeValue("versionStamp");
                     _webConnectionDataSource.VersionStamp = value;
-                    DidChangeValue("VersionStamp");
+                    DidChangeValue("versionStamp");
                     OnPropertyChanged("VersionStamp");
                 }
             }
@@ -1509,9 +1509,9 @@ namespace Client.Scaffolds
             {
                 if (_webConnectionDataSource.Yubikey != value)
                 {
-                    WillChangeValue("Yubikey");
+                    WillChangeValue("yubikey");
                     _webConnectionDataSource.Yubikey = value;
-                    DidChangeValue("Yubikey");
+                    DidChangeValue("yubikey");
                     OnPropertyChanged("Yubikey");
                 }
             }
@@ -1586,6 +1586,67 @@ namespace Client.Scaffolds
                 case "UserName":
                 case "VersionStamp":
                 case "Yubikey":
+                case "allowOfflineCaching":
+                case "allowOfflineEdit":
+                case "allowOfflineMode":
+                case "alwaysAskForPassword":
+                case "authAnvilHost":
+                case "authAnvilSiteId":
+                case "autoDetectServerReachability":
+                case "autoGoOffline":
+                case "autoRefreshInterval":
+                case "backupConfirmed":
+                case "backupDirectory":
+                case "backupFileName":
+                case "backupMasterkey":
+                case "beforeConnectVPNDomain":
+                case "beforeConnectVPNFileName":
+                case "beforeConnectVPNOverrideCredentials":
+                case "beforeConnectVPNPassword":
+                case "beforeConnectVPNUsername":
+                case "connectionCacheID":
+                case "dBID":
+                case "disableLock":
+                case "disableRevealPassword":
+                case "domain":
+                case "duo":
+                case "duoApiHostname":
+                case "duoIntegrationKey":
+                case "duoSecretKey":
+                case "duoUsername":
+                case "fileName":
+                case "googleAuthenticator":
+                case "hasPromptedForMasterKey":
+                case "hasVerifiedPromptForOfflineMode":
+                case "isDefault":
+                case "isGoingOnline":
+                case "isLogged":
+                case "isOffline":
+                case "isOfflineCacheDirty":
+                case "isOfflineInitialized":
+                case "isReady":
+                case "lastSystemMessage":
+                case "lockUICode":
+                case "name":
+                case "offlineVersion":
+                case "onlineBackupDataSourceName":
+                case "password":
+                case "privateVaultFileName":
+                case "privateVaultMasterKeyPassword":
+                case "privateVaultPromptForMasterKeyPassword":
+                case "promptForOfflineMode":
+                case "protectWithFingerprint":
+                case "repositoryID":
+                case "safeBackupMasterkey":
+                case "safeBeforeConnectVPNPassword":
+                case "safeDuoIntegrationKey":
+                case "safeDuoSecretKey":
+                case "safePassword":
+                case "safePrivateVaultMasterKeyPassword":
+                case "userCancelled":
+                case "userName":
+                case "versionStamp":
+                case "yubikey":
                     return false;
 
                 default:
