@@ -115,9 +115,9 @@ namespace Client.Scaffolds
 						// and the two calls must stay balanced. If the assignment throws, neither
 						// DidChangeValue nor PropertyChanged runs, and the Will call is left
 						// unmatched.
-						WillChangeValue ("AllowOfflineCaching");
+						WillChangeValue ("allowOfflineCaching");
 						dropBoxConnectionDataSource.AllowOfflineCaching = value;
-						DidChangeValue ("AllowOfflineCaching");
+						DidChangeValue ("allowOfflineCaching");
 						// PropertyChanged goes out last, after Cocoa observers have been told. By
 						// then the new value is already stored, so .NET listeners that read it
 						// back see the updated setting.
@@ -137,9 +137,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AllowOfflineEdit != value) {
-						WillChangeValue ("AllowOfflineEdit");
+						WillChangeValue ("allowOfflineEdit");
 						dropBoxConnectionDataSource.AllowOfflineEdit = value;
-						DidChangeValue ("AllowOfflineEdit");
+						DidChangeValue ("allowOfflineEdit");
 						OnPropertyChanged ("AllowOfflineEdit");
 					}
 				}
@@ -156,9 +156,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AllowOfflineMode != value) {
-						WillChangeValue ("AllowOfflineMode");
+						WillChangeValue ("allowOfflineMode");
 						dropBoxConnectionDataSource.AllowOfflineMode = value;
-						DidChangeValue ("AllowOfflineMode");
+						DidChangeValue ("allowOfflineMode");
 						OnPropertyChanged ("AllowOfflineMode");
 					}
 				}
@@ -175,9 +175,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AllowRetry != value) {
-						WillChangeValue ("AllowRetry");
+						WillChangeValue ("allowRetry");
 						dropBoxConnectionDataSource.AllowRetry = value;
-						DidChangeValue ("AllowRetry");
+						DidChangeValue ("allowRetry");
 						OnPropertyChanged ("AllowRetry");
 					}
 				}
@@ -194,9 +194,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AlwaysAskForPassword != value) {
-						WillChangeValue ("AlwaysAskForPassword");
+						WillChangeValue ("alwaysAskForPassword");
 						dropBoxConnectionDataSource.AlwaysAskForPassword = value;
-						DidChangeValue ("AlwaysAskForPassword");
+						DidChangeValue ("alwaysAskForPassword");
 						OnPropertyChanged ("AlwaysAskForPassword");
 					}
 				}
@@ -237,9 +237,9 @@ namespace Client.Scaffolds
 					// getter shows a stored null as "", so writing that "" back replaces the null
 					// with "" and notifies.
 					if (dropBoxConnectionDataSource.AuthAnvilHost != value) {
-						WillChangeValue ("AuthAnvilHost");
+						WillChangeValue ("authAnvilHost");
 						dropBoxConnectionDataSource.AuthAnvilHost = value;
-						DidChangeValue ("AuthAnvilHost");
+						DidChangeValue ("authAnvilHost");
 						OnPropertyChanged ("AuthAnvilHost");
 					}
 				}
@@ -260,9 +260,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AuthAnvilSiteId != value) {
-						WillChangeValue ("AuthAnvilSiteId");
+						WillChangeValue ("authAnvilSiteId");
 						dropBoxConnectionDataSource.AuthAnvilSiteId = value;
-						DidChangeValue ("AuthAnvilSiteId");
+						DidChangeValue ("authAnvilSiteId");
 						OnPropertyChanged ("AuthAnvilSiteId");
 					}
 				}
@@ -301,9 +301,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AutoDetectServerReachability != value) {
-						WillChangeValue ("AutoDetectServerReachability");
+						WillChangeValue ("autoDetectServerReachability");
 						dropBoxConnectionDataSource.AutoDetectServerReachability = value;
-						DidChangeValue ("AutoDetectServerReachability");
+						DidChangeValue ("autoDetectServerReachability");
 						OnPropertyChanged ("AutoDetectServerReachability");
 					}
 				}
@@ -320,9 +320,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AutoGoOffline != value) {
-						WillChangeValue ("AutoGoOffline");
+						WillChangeValue ("autoGoOffline");
 						dropBoxConnectionDataSource.AutoGoOffline = value;
-						DidChangeValue ("AutoGoOffline");
+						DidChangeValue ("autoGoOffline");
 						OnPropertyChanged ("AutoGoOffline");
 					}
 				}
@@ -343,9 +343,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.AutoRefreshInterval != value) {
-						WillChangeValue ("AutoRefreshInterval");
+						WillChangeValue ("autoRefreshInterval");
 						dropBoxConnectionDataSource.AutoRefreshInterval = value;
-						DidChangeValue ("AutoRefreshInterval");
+						DidChangeValue ("autoRefreshInterval");
 						OnPropertyChanged ("AutoRefreshInterval");
 					}
 				}
@@ -362,9 +362,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BackupConfirmed != value) {
-						WillChangeValue ("BackupConfirmed");
+						WillChangeValue ("backupConfirmed");
 						dropBoxConnectionDataSource.BackupConfirmed = value;
-						DidChangeValue ("BackupConfirmed");
+						DidChangeValue ("backupConfirmed");
 						OnPropertyChanged ("BackupConfirmed");
 					}
 				}
@@ -385,9 +385,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BackupDirectory != value) {
-						WillChangeValue ("BackupDirectory");
+						WillChangeValue ("backupDirectory");
 						dropBoxConnectionDataSource.BackupDirectory = value;
-						DidChangeValue ("BackupDirectory");
+						DidChangeValue ("backupDirectory");
 						OnPropertyChanged ("BackupDirectory");
 					}
 				}
@@ -419,9 +419,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BackupFileName != value) {
-						WillChangeValue ("BackupFileName");
+						WillChangeValue ("backupFileName");
 						dropBoxConnectionDataSource.BackupFileName = value;
-						DidChangeValue ("BackupFileName");
+						DidChangeValue ("backupFileName");
 						OnPropertyChanged ("BackupFileName");
 					}
 				}
@@ -442,9 +442,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BackupMasterkey != value) {
-						WillChangeValue ("BackupMasterkey");
+						WillChangeValue ("backupMasterkey");
 						dropBoxConnectionDataSource.BackupMasterkey = value;
-						DidChangeValue ("BackupMasterkey");
+						DidChangeValue ("backupMasterkey");
 						OnPropertyChanged ("BackupMasterkey");
 					}
 				}
@@ -465,9 +465,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BeforeConnectVPNDomain != value) {
-						WillChangeValue ("BeforeConnectVPNDomain");
+						WillChangeValue ("beforeConnectVPNDomain");
 						dropBoxConnectionDataSource.BeforeConnectVPNDomain = value;
-						DidChangeValue ("BeforeConnectVPNDomain");
+						DidChangeValue ("beforeConnectVPNDomain");
 						OnPropertyChanged ("BeforeConnectVPNDomain");
 					}
 				}
@@ -488,9 +488,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BeforeConnectVPNFileName != value) {
-						WillChangeValue ("BeforeConnectVPNFileName");
+						WillChangeValue ("beforeConnectVPNFileName");
 						dropBoxConnectionDataSource.BeforeConnectVPNFileName = value;
-						DidChangeValue ("BeforeConnectVPNFileName");
+						DidChangeValue ("beforeConnectVPNFileName");
 						OnPropertyChanged ("BeforeConnectVPNFileName");
 					}
 				}
@@ -507,9 +507,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BeforeConnectVPNOverrideCredentials != value) {
-						WillChangeValue ("BeforeConnectVPNOverrideCredentials");
+						WillChangeValue ("beforeConnectVPNOverrideCredentials");
 						dropBoxConnectionDataSource.BeforeConnectVPNOverrideCredentials = value;
-						DidChangeValue ("BeforeConnectVPNOverrideCredentials");
+						DidChangeValue ("beforeConnectVPNOverrideCredentials");
 						OnPropertyChanged ("BeforeConnectVPNOverrideCredentials");
 					}
 				}
@@ -530,9 +530,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BeforeConnectVPNPassword != value) {
-						WillChangeValue ("BeforeConnectVPNPassword");
+						WillChangeValue ("beforeConnectVPNPassword");
 						dropBoxConnectionDataSource.BeforeConnectVPNPassword = value;
-						DidChangeValue ("BeforeConnectVPNPassword");
+						DidChangeValue ("beforeConnectVPNPassword");
 						OnPropertyChanged ("BeforeConnectVPNPassword");
 					}
 				}
@@ -553,9 +553,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.BeforeConnectVPNUsername != value) {
-						WillChangeValue ("BeforeConnectVPNUsername");
+						WillChangeValue ("beforeConnectVPNUsername");
 						dropBoxConnectionDataSource.BeforeConnectVPNUsername = value;
-						DidChangeValue ("BeforeConnectVPNUsername");
+						DidChangeValue ("beforeConnectVPNUsername");
 						OnPropertyChanged ("BeforeConnectVPNUsername");
 					}
 				}
@@ -583,9 +583,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.CompressContent != value) {
-						WillChangeValue ("CompressContent");
+						WillChangeValue ("compressContent");
 						dropBoxConnectionDataSource.CompressContent = value;
-						DidChangeValue ("CompressContent");
+						DidChangeValue ("compressContent");
 						OnPropertyChanged ("CompressContent");
 					}
 				}
@@ -606,9 +606,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.ConnectionCacheID != value) {
-						WillChangeValue ("ConnectionCacheID");
+						WillChangeValue ("connectionCacheID");
 						dropBoxConnectionDataSource.ConnectionCacheID = value;
-						DidChangeValue ("ConnectionCacheID");
+						DidChangeValue ("connectionCacheID");
 						OnPropertyChanged ("ConnectionCacheID");
 					}
 				}
@@ -643,9 +643,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DBID != value) {
-						WillChangeValue ("DBID");
+						WillChangeValue ("dBID");
 						dropBoxConnectionDataSource.DBID = value;
-						DidChangeValue ("DBID");
+						DidChangeValue ("dBID");
 						OnPropertyChanged ("DBID");
 					}
 				}
@@ -712,9 +712,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.Directory != value) {
-						WillChangeValue ("Directory");
+						WillChangeValue ("directory");
 						dropBoxConnectionDataSource.Directory = value;
-						DidChangeValue ("Directory");
+						DidChangeValue ("directory");
 						OnPropertyChanged ("Directory");
 					}
 				}
@@ -731,9 +731,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DisableLock != value) {
-						WillChangeValue ("DisableLock");
+						WillChangeValue ("disableLock");
 						dropBoxConnectionDataSource.DisableLock = value;
-						DidChangeValue ("DisableLock");
+						DidChangeValue ("disableLock");
 						OnPropertyChanged ("DisableLock");
 					}
 				}
@@ -750,9 +750,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DisableRevealPassword != value) {
-						WillChangeValue ("DisableRevealPassword");
+						WillChangeValue ("disableRevealPassword");
 						dropBoxConnectionDataSource.DisableRevealPassword = value;
-						DidChangeValue ("DisableRevealPassword");
+						DidChangeValue ("disableRevealPassword");
 						OnPropertyChanged ("DisableRevealPassword");
 					}
 				}
@@ -803,9 +803,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.Duo != value) {
-						WillChangeValue ("Duo");
+						WillChangeValue ("duo");
 						dropBoxConnectionDataSource.Duo = value;
-						DidChangeValue ("Duo");
+						DidChangeValue ("duo");
 						OnPropertyChanged ("Duo");
 					}
 				}
@@ -826,9 +826,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DuoApiHostname != value) {
-						WillChangeValue ("DuoApiHostname");
+						WillChangeValue ("duoApiHostname");
 						dropBoxConnectionDataSource.DuoApiHostname = value;
-						DidChangeValue ("DuoApiHostname");
+						DidChangeValue ("duoApiHostname");
 						OnPropertyChanged ("DuoApiHostname");
 					}
 				}
@@ -849,9 +849,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DuoIntegrationKey != value) {
-						WillChangeValue ("DuoIntegrationKey");
+						WillChangeValue ("duoIntegrationKey");
 						dropBoxConnectionDataSource.DuoIntegrationKey = value;
-						DidChangeValue ("DuoIntegrationKey");
+						DidChangeValue ("duoIntegrationKey");
 						OnPropertyChanged ("DuoIntegrationKey");
 					}
 				}
@@ -872,9 +872,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DuoSecretKey != value) {
-						WillChangeValue ("DuoSecretKey");
+						WillChangeValue ("duoSecretKey");
 						dropBoxConnectionDataSource.DuoSecretKey = value;
-						DidChangeValue ("DuoSecretKey");
+						DidChangeValue ("duoSecretKey");
 						OnPropertyChanged ("DuoSecretKey");
 					}
 				}
@@ -895,9 +895,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.DuoUsername != value) {
-						WillChangeValue ("DuoUsername");
+						WillChangeValue ("duoUsername");
 						dropBoxConnectionDataSource.DuoUsername = value;
-						DidChangeValue ("DuoUsername");
+						DidChangeValue ("duoUsername");
 						OnPropertyChanged ("DuoUsername");
 					}
 				}
@@ -918,9 +918,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.Email != value) {
-						WillChangeValue ("Email");
+						WillChangeValue ("email");
 						dropBoxConnectionDataSource.Email = value;
-						DidChangeValue ("Email");
+						DidChangeValue ("email");
 						OnPropertyChanged ("Email");
 					}
 				}
@@ -941,9 +941,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.FileName != value) {
-						WillChangeValue ("FileName");
+						WillChangeValue ("fileName");
 						dropBoxConnectionDataSource.FileName = value;
-						DidChangeValue ("FileName");
+						DidChangeValue ("fileName");
 						OnPropertyChanged ("FileName");
 					}
 				}
@@ -971,9 +971,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.ForceSsl3 != value) {
-						WillChangeValue ("ForceSsl3");
+						WillChangeValue ("forceSsl3");
 						dropBoxConnectionDataSource.ForceSsl3 = value;
-						DidChangeValue ("ForceSsl3");
+						DidChangeValue ("forceSsl3");
 						OnPropertyChanged ("ForceSsl3");
 					}
 				}
@@ -994,9 +994,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.GoogleAuthenticator != value) {
-						WillChangeValue ("GoogleAuthenticator");
+						WillChangeValue ("googleAuthenticator");
 						dropBoxConnectionDataSource.GoogleAuthenticator = value;
-						DidChangeValue ("GoogleAuthenticator");
+						DidChangeValue ("googleAuthenticator");
 						OnPropertyChanged ("GoogleAuthenticator");
 					}
 				}
@@ -1013,9 +1013,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.HasPromptedForMasterKey != value) {
-						WillChangeValue ("HasPromptedForMasterKey");
+						WillChangeValue ("hasPromptedForMasterKey");
 						dropBoxConnectionDataSource.HasPromptedForMasterKey = value;
-						DidChangeValue ("HasPromptedForMasterKey");
+						DidChangeValue ("hasPromptedForMasterKey");
 						OnPropertyChanged ("HasPromptedForMasterKey");
 					}
 				}
@@ -1043,9 +1043,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.HasVerifiedPromptForOfflineMode != value) {
-						WillChangeValue ("HasVerifiedPromptForOfflineMode");
+						WillChangeValue ("hasVerifiedPromptForOfflineMode");
 						dropBoxConnectionDataSource.HasVerifiedPromptForOfflineMode = value;
-						DidChangeValue ("HasVerifiedPromptForOfflineMode");
+						DidChangeValue ("hasVerifiedPromptForOfflineMode");
 						OnPropertyChanged ("HasVerifiedPromptForOfflineMode");
 					}
 				}
@@ -1176,9 +1176,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsDefault != value) {
-						WillChangeValue ("IsDefault");
+						WillChangeValue ("isDefault");
 						dropBoxConnectionDataSource.IsDefault = value;
-						DidChangeValue ("IsDefault");
+						DidChangeValue ("isDefault");
 						OnPropertyChanged ("IsDefault");
 					}
 				}
@@ -1265,9 +1265,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsGoingOnline != value) {
-						WillChangeValue ("IsGoingOnline");
+						WillChangeValue ("isGoingOnline");
 						dropBoxConnectionDataSource.IsGoingOnline = value;
-						DidChangeValue ("IsGoingOnline");
+						DidChangeValue ("isGoingOnline");
 						OnPropertyChanged ("IsGoingOnline");
 					}
 				}
@@ -1339,9 +1339,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsLogged != value) {
-						WillChangeValue ("IsLogged");
+						WillChangeValue ("isLogged");
 						dropBoxConnectionDataSource.IsLogged = value;
-						DidChangeValue ("IsLogged");
+						DidChangeValue ("isLogged");
 						OnPropertyChanged ("IsLogged");
 					}
 				}
@@ -1363,9 +1363,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsOffline != value) {
-						WillChangeValue ("IsOffline");
+						WillChangeValue ("isOffline");
 						dropBoxConnectionDataSource.IsOffline = value;
-						DidChangeValue ("IsOffline");
+						DidChangeValue ("isOffline");
 						OnPropertyChanged ("IsOffline");
 					}
 				}
@@ -1382,9 +1382,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsOfflineCacheDirty != value) {
-						WillChangeValue ("IsOfflineCacheDirty");
+						WillChangeValue ("isOfflineCacheDirty");
 						dropBoxConnectionDataSource.IsOfflineCacheDirty = value;
-						DidChangeValue ("IsOfflineCacheDirty");
+						DidChangeValue ("isOfflineCacheDirty");
 						OnPropertyChanged ("IsOfflineCacheDirty");
 					}
 				}
@@ -1401,9 +1401,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsOfflineInitialized != value) {
-						WillChangeValue ("IsOfflineInitialized");
+						WillChangeValue ("isOfflineInitialized");
 						dropBoxConnectionDataSource.IsOfflineInitialized = value;
-						DidChangeValue ("IsOfflineInitialized");
+						DidChangeValue ("isOfflineInitialized");
 						OnPropertyChanged ("IsOfflineInitialized");
 					}
 				}
@@ -1446,9 +1446,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsReadOnly != value) {
-						WillChangeValue ("IsReadOnly");
+						WillChangeValue ("isReadOnly");
 						dropBoxConnectionDataSource.IsReadOnly = value;
-						DidChangeValue ("IsReadOnly");
+						DidChangeValue ("isReadOnly");
 						OnPropertyChanged ("IsReadOnly");
 					}
 				}
@@ -1465,9 +1465,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.IsReady != value) {
-						WillChangeValue ("IsReady");
+						WillChangeValue ("isReady");
 						dropBoxConnectionDataSource.IsReady = value;
-						DidChangeValue ("IsReady");
+						DidChangeValue ("isReady");
 						OnPropertyChanged ("IsReady");
 					}
 				}
@@ -1532,9 +1532,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.LastSystemMessage != value) {
-						WillChangeValue ("LastSystemMessage");
+						WillChangeValue ("lastSystemMessage");
 						dropBoxConnectionDataSource.LastSystemMessage = value;
-						DidChangeValue ("LastSystemMessage");
+						DidChangeValue ("lastSystemMessage");
 						OnPropertyChanged ("LastSystemMessage");
 					}
 				}
@@ -1555,9 +1555,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.LocalPath != value) {
-						WillChangeValue ("LocalPath");
+						WillChangeValue ("localPath");
 						dropBoxConnectionDataSource.LocalPath = value;
-						DidChangeValue ("LocalPath");
+						DidChangeValue ("localPath");
 						OnPropertyChanged ("LocalPath");
 					}
 				}
@@ -1578,9 +1578,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.LockUICode != value) {
-						WillChangeValue ("LockUICode");
+						WillChangeValue ("lockUICode");
 						dropBoxConnectionDataSource.LockUICode = value;
-						DidChangeValue ("LockUICode");
+						DidChangeValue ("lockUICode");
 						OnPropertyChanged ("LockUICode");
 					}
 				}
@@ -1597,9 +1597,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.ManualAuthentication != value) {
-						WillChangeValue ("ManualAuthentication");
+						WillChangeValue ("manualAuthentication");
 						dropBoxConnectionDataSource.ManualAuthentication = value;
-						DidChangeValue ("ManualAuthentication");
+						DidChangeValue ("manualAuthentication");
 						OnPropertyChanged ("ManualAuthentication");
 					}
 				}
@@ -1620,9 +1620,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.MasterKeyPassword != value) {
-						WillChangeValue ("MasterKeyPassword");
+						WillChangeValue ("masterKeyPassword");
 						dropBoxConnectionDataSource.MasterKeyPassword = value;
-						DidChangeValue ("MasterKeyPassword");
+						DidChangeValue ("masterKeyPassword");
 						OnPropertyChanged ("MasterKeyPassword");
 					}
 				}
@@ -1676,9 +1676,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.Name != value) {
-						WillChangeValue ("Name");
+						WillChangeValue ("name");
 						dropBoxConnectionDataSource.Name = value;
-						DidChangeValue ("Name");
+						DidChangeValue ("name");
 						OnPropertyChanged ("Name");
 					}
 				}
@@ -1710,9 +1710,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.OfflineVersion != value) {
-						WillChangeValue ("OfflineVersion");
+						WillChangeValue ("offlineVersion");
 						dropBoxConnectionDataSource.OfflineVersion = value;
-						DidChangeValue ("OfflineVersion");
+						DidChangeValue ("offlineVersion");
 						OnPropertyChanged ("OfflineVersion");
 					}
 				}
@@ -1733,9 +1733,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.OnlineBackupDataSourceName != value) {
-						WillChangeValue ("OnlineBackupDataSourceName");
+						WillChangeValue ("onlineBackupDataSourceName");
 						dropBoxConnectionDataSource.OnlineBackupDataSourceName = value;
-						DidChangeValue ("OnlineBackupDataSourceName");
+						DidChangeValue ("onlineBackupDataSourceName");
 						OnPropertyChanged ("OnlineBackupDataSourceName");
 					}
 				}
@@ -1756,9 +1756,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.Password != value) {
-						WillChangeValue ("Password");
+						WillChangeValue ("password");
 						dropBoxConnectionDataSource.Password = value;
-						DidChangeValue ("Password");
+						DidChangeValue ("password");
 						OnPropertyChanged ("Password");
 					}
 				}
@@ -1779,9 +1779,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.PrivateVaultFileName != value) {
-						WillChangeValue ("PrivateVaultFileName");
+						WillChangeValue ("privateVaultFileName");
 						dropBoxConnectionDataSource.PrivateVaultFileName = value;
-						DidChangeValue ("PrivateVaultFileName");
+						DidChangeValue ("privateVaultFileName");
 						OnPropertyChanged ("PrivateVaultFileName");
 					}
 				}
@@ -1802,9 +1802,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.PrivateVaultMasterKeyPassword != value) {
-						WillChangeValue ("PrivateVaultMasterKeyPassword");
+						WillChangeValue ("privateVaultMasterKeyPassword");
 						dropBoxConnectionDataSource.PrivateVaultMasterKeyPassword = value;
-						DidChangeValue ("PrivateVaultMasterKeyPassword");
+						DidChangeValue ("privateVaultMasterKeyPassword");
 						OnPropertyChanged ("PrivateVaultMasterKeyPassword");
 					}
 				}
@@ -1832,9 +1832,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.PrivateVaultPromptForMasterKeyPassword != value) {
-						WillChangeValue ("PrivateVaultPromptForMasterKeyPassword");
+						WillChangeValue ("privateVaultPromptForMasterKeyPassword");
 						dropBoxConnectionDataSource.PrivateVaultPromptForMasterKeyPassword = value;
-						DidChangeValue ("PrivateVaultPromptForMasterKeyPassword");
+						DidChangeValue ("privateVaultPromptForMasterKeyPassword");
 						OnPropertyChanged ("PrivateVaultPromptForMasterKeyPassword");
 					}
 				}
@@ -1851,9 +1851,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.PromptForMasterKeyPassword != value) {
-						WillChangeValue ("PromptForMasterKeyPassword");
+						WillChangeValue ("promptForMasterKeyPassword");
 						dropBoxConnectionDataSource.PromptForMasterKeyPassword = value;
-						DidChangeValue ("PromptForMasterKeyPassword");
+						DidChangeValue ("promptForMasterKeyPassword");
 						OnPropertyChanged ("PromptForMasterKeyPassword");
 					}
 				}
@@ -1870,9 +1870,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.PromptForOfflineMode != value) {
-						WillChangeValue ("PromptForOfflineMode");
+						WillChangeValue ("promptForOfflineMode");
 						dropBoxConnectionDataSource.PromptForOfflineMode = value;
-						DidChangeValue ("PromptForOfflineMode");
+						DidChangeValue ("promptForOfflineMode");
 						OnPropertyChanged ("PromptForOfflineMode");
 					}
 				}
@@ -1889,9 +1889,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.ProtectWithFingerprint != value) {
-						WillChangeValue ("ProtectWithFingerprint");
+						WillChangeValue ("protectWithFingerprint");
 						dropBoxConnectionDataSource.ProtectWithFingerprint = value;
-						DidChangeValue ("ProtectWithFingerprint");
+						DidChangeValue ("protectWithFingerprint");
 						OnPropertyChanged ("ProtectWithFingerprint");
 					}
 				}
@@ -1912,9 +1912,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.RepositoryID != value) {
-						WillChangeValue ("RepositoryID");
+						WillChangeValue ("repositoryID");
 						dropBoxConnectionDataSource.RepositoryID = value;
-						DidChangeValue ("RepositoryID");
+						DidChangeValue ("repositoryID");
 						OnPropertyChanged ("RepositoryID");
 					}
 				}
@@ -1935,9 +1935,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeBackupMasterkey != value) {
-						WillChangeValue ("SafeBackupMasterkey");
+						WillChangeValue ("safeBackupMasterkey");
 						dropBoxConnectionDataSource.SafeBackupMasterkey = value;
-						DidChangeValue ("SafeBackupMasterkey");
+						DidChangeValue ("safeBackupMasterkey");
 						OnPropertyChanged ("SafeBackupMasterkey");
 					}
 				}
@@ -1958,9 +1958,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeBeforeConnectVPNPassword != value) {
-						WillChangeValue ("SafeBeforeConnectVPNPassword");
+						WillChangeValue ("safeBeforeConnectVPNPassword");
 						dropBoxConnectionDataSource.SafeBeforeConnectVPNPassword = value;
-						DidChangeValue ("SafeBeforeConnectVPNPassword");
+						DidChangeValue ("safeBeforeConnectVPNPassword");
 						OnPropertyChanged ("SafeBeforeConnectVPNPassword");
 					}
 				}
@@ -1981,9 +1981,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeDuoIntegrationKey != value) {
-						WillChangeValue ("SafeDuoIntegrationKey");
+						WillChangeValue ("safeDuoIntegrationKey");
 						dropBoxConnectionDataSource.SafeDuoIntegrationKey = value;
-						DidChangeValue ("SafeDuoIntegrationKey");
+						DidChangeValue ("safeDuoIntegrationKey");
 						OnPropertyChanged ("SafeDuoIntegrationKey");
 					}
 				}
@@ -2004,9 +2004,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeDuoSecretKey != value) {
-						WillChangeValue ("SafeDuoSecretKey");
+						WillChangeValue ("safeDuoSecretKey");
 						dropBoxConnectionDataSource.SafeDuoSecretKey = value;
-						DidChangeValue ("SafeDuoSecretKey");
+						DidChangeValue ("safeDuoSecretKey");
 						OnPropertyChanged ("SafeDuoSecretKey");
 					}
 				}
@@ -2027,9 +2027,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeMasterKeyPassword != value) {
-						WillChangeValue ("SafeMasterKeyPassword");
+						WillChangeValue ("safeMasterKeyPassword");
 						dropBoxConnectionDataSource.SafeMasterKeyPassword = value;
-						DidChangeValue ("SafeMasterKeyPassword");
+						DidChangeValue ("safeMasterKeyPassword");
 						OnPropertyChanged ("SafeMasterKeyPassword");
 					}
 				}
@@ -2050,9 +2050,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafePassword != value) {
-						WillChangeValue ("SafePassword");
+						WillChangeValue ("safePassword");
 						dropBoxConnectionDataSource.SafePassword = value;
-						DidChangeValue ("SafePassword");
+						DidChangeValue ("safePassword");
 						OnPropertyChanged ("SafePassword");
 					}
 				}
@@ -2073,9 +2073,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafePrivateVaultMasterKeyPassword != value) {
-						WillChangeValue ("SafePrivateVaultMasterKeyPassword");
+						WillChangeValue ("safePrivateVaultMasterKeyPassword");
 						dropBoxConnectionDataSource.SafePrivateVaultMasterKeyPassword = value;
-						DidChangeValue ("SafePrivateVaultMasterKeyPassword");
+						DidChangeValue ("safePrivateVaultMasterKeyPassword");
 						OnPropertyChanged ("SafePrivateVaultMasterKeyPassword");
 					}
 				}
@@ -2096,9 +2096,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeUserSecret != value) {
-						WillChangeValue ("SafeUserSecret");
+						WillChangeValue ("safeUserSecret");
 						dropBoxConnectionDataSource.SafeUserSecret = value;
-						DidChangeValue ("SafeUserSecret");
+						DidChangeValue ("safeUserSecret");
 						OnPropertyChanged ("SafeUserSecret");
 					}
 				}
@@ -2119,9 +2119,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.SafeUserToken != value) {
-						WillChangeValue ("SafeUserToken");
+						WillChangeValue ("safeUserToken");
 						dropBoxConnectionDataSource.SafeUserToken = value;
-						DidChangeValue ("SafeUserToken");
+						DidChangeValue ("safeUserToken");
 						OnPropertyChanged ("SafeUserToken");
 					}
 				}
@@ -2539,9 +2539,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.UseCurrentDropBoxSession != value) {
-						WillChangeValue ("UseCurrentDropBoxSession");
+						WillChangeValue ("useCurrentDropBoxSession");
 						dropBoxConnectionDataSource.UseCurrentDropBoxSession = value;
-						DidChangeValue ("UseCurrentDropBoxSession");
+						DidChangeValue ("useCurrentDropBoxSession");
 						OnPropertyChanged ("UseCurrentDropBoxSession");
 					}
 				}
@@ -2558,9 +2558,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.UseExpect100Continue != value) {
-						WillChangeValue ("UseExpect100Continue");
+						WillChangeValue ("useExpect100Continue");
 						dropBoxConnectionDataSource.UseExpect100Continue = value;
-						DidChangeValue ("UseExpect100Continue");
+						DidChangeValue ("useExpect100Continue");
 						OnPropertyChanged ("UseExpect100Continue");
 					}
 				}
@@ -2577,9 +2577,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.UserCancelled != value) {
-						WillChangeValue ("UserCancelled");
+						WillChangeValue ("userCancelled");
 						dropBoxConnectionDataSource.UserCancelled = value;
-						DidChangeValue ("UserCancelled");
+						DidChangeValue ("userCancelled");
 						OnPropertyChanged ("UserCancelled");
 					}
 				}
@@ -2600,9 +2600,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.UserSecret != value) {
-						WillChangeValue ("UserSecret");
+						WillChangeValue ("userSecret");
 						dropBoxConnectionDataSource.UserSecret = value;
-						DidChangeValue ("UserSecret");
+						DidChangeValue ("userSecret");
 						OnPropertyChanged ("UserSecret");
 					}
 				}
@@ -2623,9 +2623,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.UserToken != value) {
-						WillChangeValue ("UserToken");
+						WillChangeValue ("userToken");
 						dropBoxConnectionDataSource.UserToken = value;
-						DidChangeValue ("UserToken");
+						DidChangeValue ("userToken");
 						OnPropertyChanged ("UserToken");
 					}
 				}
@@ -2646,9 +2646,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.VersionStamp != value) {
-						WillChangeValue ("VersionStamp");
+						WillChangeValue ("versionStamp");
 						dropBoxConnectionDataSource.VersionStamp = value;
-						DidChangeValue ("VersionStamp");
+						DidChangeValue ("versionStamp");
 						OnPropertyChanged ("VersionStamp");
 					}
 				}
@@ -2669,9 +2669,9 @@ namespace Client.Scaffolds
 				}
 				set {
 					if (dropBoxConnectionDataSource.Yubikey != value) {
-						WillChangeValue ("Yubikey");
+						WillChangeValue ("yubikey");
 						dropBoxConnectionDataSource.Yubikey = value;
-						DidChangeValue ("Yubikey");
+						DidChangeValue ("yubikey");
 						OnPropertyChanged ("Yubikey");
 					}
 				}
@@ -2773,6 +2773,82 @@ namespace Client.Scaffolds
 					case "UserToken": return false;
 					case "VersionStamp": return false;
 					case "Yubikey": return false;
+					case "allowOfflineCaching": return false;
+					case "allowOfflineEdit": return false;
+					case "allowOfflineMode": return false;
+					case "allowRetry": return false;
+					case "alwaysAskForPassword": return false;
+					case "authAnvilHost": return false;
+					case "authAnvilSiteId": return false;
+					case "autoDetectServerReachability": return false;
+					case "autoGoOffline": return false;
+					case "autoRefreshInterval": return false;
+					case "backupConfirmed": return false;
+					case "backupDirectory": return false;
+					case "backupFileName": return false;
+					case "backupMasterkey": return false;
+					case "beforeConnectVPNDomain": return false;
+					case "beforeConnectVPNFileName": return false;
+					case "beforeConnectVPNOverrideCredentials": return false;
+					case "beforeConnectVPNPassword": return false;
+					case "beforeConnectVPNUsername": return false;
+					case "compressContent": return false;
+					case "connectionCacheID": return false;
+					case "dBID": return false;
+					case "directory": return false;
+					case "disableLock": return false;
+					case "disableRevealPassword": return false;
+					case "duo": return false;
+					case "duoApiHostname": return false;
+					case "duoIntegrationKey": return false;
+					case "duoSecretKey": return false;
+					case "duoUsername": return false;
+					case "email": return false;
+					case "fileName": return false;
+					case "forceSsl3": return false;
+					case "googleAuthenticator": return false;
+					case "hasPromptedForMasterKey": return false;
+					case "hasVerifiedPromptForOfflineMode": return false;
+					case "isDefault": return false;
+					case "isGoingOnline": return false;
+					case "isLogged": return false;
+					case "isOffline": return false;
+					case "isOfflineCacheDirty": return false;
+					case "isOfflineInitialized": return false;
+					case "isReadOnly": return false;
+					case "isReady": return false;
+					case "lastSystemMessage": return false;
+					case "localPath": return false;
+					case "lockUICode": return false;
+					case "manualAuthentication": return false;
+					case "masterKeyPassword": return false;
+					case "name": return false;
+					case "offlineVersion": return false;
+					case "onlineBackupDataSourceName": return false;
+					case "password": return false;
+					case "privateVaultFileName": return false;
+					case "privateVaultMasterKeyPassword": return false;
+					case "privateVaultPromptForMasterKeyPassword": return false;
+					case "promptForMasterKeyPassword": return false;
+					case "promptForOfflineMode": return false;
+					case "protectWithFingerprint": return false;
+					case "repositoryID": return false;
+					case "safeBackupMasterkey": return false;
+					case "safeBeforeConnectVPNPassword": return false;
+					case "safeDuoIntegrationKey": return false;
+					case "safeDuoSecretKey": return false;
+					case "safeMasterKeyPassword": return false;
+					case "safePassword": return false;
+					case "safePrivateVaultMasterKeyPassword": return false;
+					case "safeUserSecret": return false;
+					case "safeUserToken": return false;
+					case "useCurrentDropBoxSession": return false;
+					case "useExpect100Continue": return false;
+					case "userCancelled": return false;
+					case "userSecret": return false;
+					case "userToken": return false;
+					case "versionStamp": return false;
+					case "yubikey": return false;
 						
 				}
 				// All other keys keep Cocoa's automatic notification. That includes every
@@ -2828,11 +2904,11 @@ namespace Client.Scaffolds
 				// There is no equality check here. The Will/Did pair fires on every write, even
 				// when the mode is unchanged, and PropertyChanged is not raised. WillChangeValue
 				// comes before the assignment so observers can capture the previous mode.
-				this.WillChangeValue("OfflineMode");
+				this.WillChangeValue("offlineMode");
 				// true stores Enabled and false stores Online. Nothing else can be written through
 				// this property.
 				this.dropBoxConnectionDataSource.OfflineMode = value ? Daldevel.RemoteDesktopManager.OfflineMode.Enabled : Daldevel.RemoteDesktopManager.OfflineMode.Online;
-				this.DidChangeValue("OfflineMode");
+				this.DidChangeValue("offlineMode");
 			}
 		}
 	}
