@@ -34,9 +34,9 @@ namespace Client.Scaffolds
 				{
 					// The notification goes out under this key because automatic notification is
 					// turned off for it below.
-					this.WillChangeValue("AssignedMemory");
+					this.WillChangeValue("assignedMemory");
 					hyperVVirtualMachine.AssignedMemory = value;
-					this.DidChangeValue("AssignedMemory");
+					this.DidChangeValue("assignedMemory");
 					// PropertyChanged is raised after DidChangeValue, so .NET listeners see the
 					// value already stored.
 					OnPropertyChanged("AssignedMemory");
@@ -102,9 +102,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.Caption != value)
 				{
-					this.WillChangeValue("Caption");
+					this.WillChangeValue("caption");
 					hyperVVirtualMachine.Caption = value;
-					this.DidChangeValue("Caption");
+					this.DidChangeValue("caption");
 					OnPropertyChanged("Caption");
 				}
 			}
@@ -125,9 +125,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.CPUUsage != value)
 				{
-					this.WillChangeValue("CPUUsage");
+					this.WillChangeValue("cPUUsage");
 					hyperVVirtualMachine.CPUUsage = value;
-					this.DidChangeValue("CPUUsage");
+					this.DidChangeValue("cPUUsage");
 					OnPropertyChanged("CPUUsage");
 				}
 			}
@@ -177,9 +177,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.CreationClassName != value)
 				{
-					this.WillChangeValue("CreationClassName");
+					this.WillChangeValue("creationClassName");
 					hyperVVirtualMachine.CreationClassName = value;
-					this.DidChangeValue("CreationClassName");
+					this.DidChangeValue("creationClassName");
 					OnPropertyChanged("CreationClassName");
 				}
 			}
@@ -203,9 +203,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.Dedicated != value)
 				{
-					this.WillChangeValue("Dedicated");
+					this.WillChangeValue("dedicated");
 					hyperVVirtualMachine.Dedicated = value;
-					this.DidChangeValue("Dedicated");
+					this.DidChangeValue("dedicated");
 					OnPropertyChanged("Dedicated");
 				}
 			}
@@ -226,9 +226,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.Description != value)
 				{
-					this.WillChangeValue("Description");
+					this.WillChangeValue("description");
 					hyperVVirtualMachine.Description = value;
-					this.DidChangeValue("Description");
+					this.DidChangeValue("description");
 					// This setter raises PropertyChanged under "HyperVVirtualMachineDescription", so .NET
 					// listeners must subscribe to that name.
 					OnPropertyChanged("HyperVVirtualMachineDescription");
@@ -251,9 +251,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.ElementName != value)
 				{
-					this.WillChangeValue("ElementName");
+					this.WillChangeValue("elementName");
 					hyperVVirtualMachine.ElementName = value;
-					this.DidChangeValue("ElementName");
+					this.DidChangeValue("elementName");
 					OnPropertyChanged("ElementName");
 				}
 			}
@@ -274,9 +274,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.EnabledDefault != value)
 				{
-					this.WillChangeValue("EnabledDefault");
+					this.WillChangeValue("enabledDefault");
 					hyperVVirtualMachine.EnabledDefault = value;
-					this.DidChangeValue("EnabledDefault");
+					this.DidChangeValue("enabledDefault");
 					OnPropertyChanged("EnabledDefault");
 				}
 			}
@@ -286,11 +286,11 @@ namespace Client.Scaffolds
 		public EnumValueModel EnabledStateValue
 		{
 			// Setting the state changes what several derived keys report, so those keys are
-			// bracketed along with EnabledState. That way observers re-read CanStart, VMEnabled
+			// bracketed along with enabledState. That way observers re-read CanStart, VMEnabled
 			// and the rest after the new state is in place.
 			set
 			{
-				this.WillChangeValue("EnabledState");
+				this.WillChangeValue("enabledState");
 				this.WillChangeValue("EnabledStateTextColor");
 				this.WillChangeValue("VMEnabled");
 				this.WillChangeValue("VMDisabled");
@@ -317,7 +317,7 @@ namespace Client.Scaffolds
 				this.DidChangeValue("VMDisabled");
 				this.DidChangeValue("VMEnabled");
 				this.DidChangeValue("EnabledStateTextColor");
-				this.DidChangeValue("EnabledState");
+				this.DidChangeValue("enabledState");
 			}
 		}
 
@@ -336,9 +336,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.EnabledStateAsInt32 != value)
 				{
-					this.WillChangeValue("EnabledStateAsInt32");
+					this.WillChangeValue("enabledStateAsInt32");
 					hyperVVirtualMachine.EnabledStateAsInt32 = value;
-					this.DidChangeValue("EnabledStateAsInt32");
+					this.DidChangeValue("enabledStateAsInt32");
 					OnPropertyChanged("EnabledStateAsInt32");
 				}
 			}
@@ -349,7 +349,7 @@ namespace Client.Scaffolds
 		{
 			set
 			{
-				this.WillChangeValue("HealthStates");
+				this.WillChangeValue("healthStates");
 				// A null selection or an undefined number falls back to OK rather than being cast.
 				if (value == null || !Enum.IsDefined(typeof(HyperVHealthState), value.Value))
 				{
@@ -359,7 +359,7 @@ namespace Client.Scaffolds
 				{
 					hyperVVirtualMachine.HealthState = (HyperVHealthState)value.Value;
 				}
-				this.DidChangeValue("HealthStates");
+				this.DidChangeValue("healthStates");
 			}
 		}
 
@@ -378,9 +378,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.HealthStateAsInt32 != value)
 				{
-					this.WillChangeValue("HealthStateAsInt32");
+					this.WillChangeValue("healthStateAsInt32");
 					hyperVVirtualMachine.HealthStateAsInt32 = value;
-					this.DidChangeValue("HealthStateAsInt32");
+					this.DidChangeValue("healthStateAsInt32");
 					OnPropertyChanged("HealthStateAsInt32");
 				}
 			}
@@ -410,9 +410,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.IdentifyingDescriptions != value)
 				{
-					this.WillChangeValue("IdentifyingDescriptions");
+					this.WillChangeValue("identifyingDescriptions");
 					hyperVVirtualMachine.IdentifyingDescriptions = value;
-					this.DidChangeValue("IdentifyingDescriptions");
+					this.DidChangeValue("identifyingDescriptions");
 					OnPropertyChanged("IdentifyingDescriptions");
 				}
 			}
@@ -463,9 +463,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.MemoryDemand != value)
 				{
-					this.WillChangeValue("MemoryDemand");
+					this.WillChangeValue("memoryDemand");
 					hyperVVirtualMachine.MemoryDemand = value;
-					this.DidChangeValue("MemoryDemand");
+					this.DidChangeValue("memoryDemand");
 					OnPropertyChanged("MemoryDemand");
 				}
 			}
@@ -486,9 +486,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.Name != value)
 				{
-					this.WillChangeValue("Name");
+					this.WillChangeValue("name");
 					hyperVVirtualMachine.Name = value;
-					this.DidChangeValue("Name");
+					this.DidChangeValue("name");
 					OnPropertyChanged("Name");
 				}
 			}
@@ -509,9 +509,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.NameFormat != value)
 				{
-					this.WillChangeValue("NameFormat");
+					this.WillChangeValue("nameFormat");
 					hyperVVirtualMachine.NameFormat = value;
-					this.DidChangeValue("NameFormat");
+					this.DidChangeValue("nameFormat");
 					OnPropertyChanged("NameFormat");
 				}
 			}
@@ -532,9 +532,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.OnTimeInMilliseconds != value)
 				{
-					this.WillChangeValue("OnTimeInMilliseconds");
+					this.WillChangeValue("onTimeInMilliseconds");
 					hyperVVirtualMachine.OnTimeInMilliseconds = value;
-					this.DidChangeValue("OnTimeInMilliseconds");
+					this.DidChangeValue("onTimeInMilliseconds");
 					OnPropertyChanged("OnTimeInMilliseconds");
 				}
 			}
@@ -555,9 +555,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.OtherDedicatedDescriptions != value)
 				{
-					this.WillChangeValue("OtherDedicatedDescriptions");
+					this.WillChangeValue("otherDedicatedDescriptions");
 					hyperVVirtualMachine.OtherDedicatedDescriptions = value;
-					this.DidChangeValue("OtherDedicatedDescriptions");
+					this.DidChangeValue("otherDedicatedDescriptions");
 					OnPropertyChanged("OtherDedicatedDescriptions");
 				}
 			}
@@ -578,9 +578,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.OtherEnabledState != value)
 				{
-					this.WillChangeValue("OtherEnabledState");
+					this.WillChangeValue("otherEnabledState");
 					hyperVVirtualMachine.OtherEnabledState = value;
-					this.DidChangeValue("OtherEnabledState");
+					this.DidChangeValue("otherEnabledState");
 					OnPropertyChanged("OtherEnabledState");
 				}
 			}
@@ -601,9 +601,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.OtherIdentifyingInfo != value)
 				{
-					this.WillChangeValue("OtherIdentifyingInfo");
+					this.WillChangeValue("otherIdentifyingInfo");
 					hyperVVirtualMachine.OtherIdentifyingInfo = value;
-					this.DidChangeValue("OtherIdentifyingInfo");
+					this.DidChangeValue("otherIdentifyingInfo");
 					OnPropertyChanged("OtherIdentifyingInfo");
 				}
 			}
@@ -624,9 +624,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.PowerManagementCapabilities != value)
 				{
-					this.WillChangeValue("PowerManagementCapabilities");
+					this.WillChangeValue("powerManagementCapabilities");
 					hyperVVirtualMachine.PowerManagementCapabilities = value;
-					this.DidChangeValue("PowerManagementCapabilities");
+					this.DidChangeValue("powerManagementCapabilities");
 					OnPropertyChanged("PowerManagementCapabilities");
 				}
 			}
@@ -647,9 +647,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.PrimaryOwnerContact != value)
 				{
-					this.WillChangeValue("PrimaryOwnerContact");
+					this.WillChangeValue("primaryOwnerContact");
 					hyperVVirtualMachine.PrimaryOwnerContact = value;
-					this.DidChangeValue("PrimaryOwnerContact");
+					this.DidChangeValue("primaryOwnerContact");
 					OnPropertyChanged("PrimaryOwnerContact");
 				}
 			}
@@ -670,9 +670,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.PrimaryOwnerName != value)
 				{
-					this.WillChangeValue("PrimaryOwnerName");
+					this.WillChangeValue("primaryOwnerName");
 					hyperVVirtualMachine.PrimaryOwnerName = value;
-					this.DidChangeValue("PrimaryOwnerName");
+					this.DidChangeValue("primaryOwnerName");
 					OnPropertyChanged("PrimaryOwnerName");
 				}
 			}
@@ -710,9 +710,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.ProcessID != value)
 				{
-					this.WillChangeValue("ProcessID");
+					this.WillChangeValue("processID");
 					hyperVVirtualMachine.ProcessID = value;
-					this.DidChangeValue("ProcessID");
+					this.DidChangeValue("processID");
 					OnPropertyChanged("ProcessID");
 				}
 			}
@@ -733,9 +733,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.RequestedStateAsInt32 != value)
 				{
-					this.WillChangeValue("RequestedStateAsInt32");
+					this.WillChangeValue("requestedStateAsInt32");
 					hyperVVirtualMachine.RequestedStateAsInt32 = value;
-					this.DidChangeValue("RequestedStateAsInt32");
+					this.DidChangeValue("requestedStateAsInt32");
 					OnPropertyChanged("RequestedStateAsInt32");
 				}
 			}
@@ -756,9 +756,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.ResetCapability != value)
 				{
-					this.WillChangeValue("ResetCapability");
+					this.WillChangeValue("resetCapability");
 					hyperVVirtualMachine.ResetCapability = value;
-					this.DidChangeValue("ResetCapability");
+					this.DidChangeValue("resetCapability");
 					OnPropertyChanged("ResetCapability");
 				}
 			}
@@ -779,9 +779,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.ResolvedIp != value)
 				{
-					this.WillChangeValue("ResolvedIp");
+					this.WillChangeValue("resolvedIp");
 					hyperVVirtualMachine.ResolvedIp = value;
-					this.DidChangeValue("ResolvedIp");
+					this.DidChangeValue("resolvedIp");
 					OnPropertyChanged("ResolvedIp");
 				}
 			}
@@ -802,9 +802,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.Roles != value)
 				{
-					this.WillChangeValue("Roles");
+					this.WillChangeValue("roles");
 					hyperVVirtualMachine.Roles = value;
-					this.DidChangeValue("Roles");
+					this.DidChangeValue("roles");
 					OnPropertyChanged("Roles");
 				}
 			}
@@ -825,9 +825,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.Status != value)
 				{
-					this.WillChangeValue("Status");
+					this.WillChangeValue("status");
 					hyperVVirtualMachine.Status = value;
-					this.DidChangeValue("Status");
+					this.DidChangeValue("status");
 					OnPropertyChanged("Status");
 				}
 			}
@@ -848,9 +848,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.StatusDescriptions != value)
 				{
-					this.WillChangeValue("StatusDescriptions");
+					this.WillChangeValue("statusDescriptions");
 					hyperVVirtualMachine.StatusDescriptions = value;
-					this.DidChangeValue("StatusDescriptions");
+					this.DidChangeValue("statusDescriptions");
 					OnPropertyChanged("StatusDescriptions");
 				}
 			}
@@ -925,9 +925,9 @@ namespace Client.Scaffolds
 			{
 				if (hyperVVirtualMachine.VCPUUsage != value)
 				{
-					this.WillChangeValue("VCPUUsage");
+					this.WillChangeValue("vCPUUsage");
 					hyperVVirtualMachine.VCPUUsage = value;
-					this.DidChangeValue("VCPUUsage");
+					this.DidChangeValue("vCPUUsage");
 					OnPropertyChanged("VCPUUsage");
 				}
 			}
@@ -1058,8 +1058,9 @@ namespace Client.Scaffolds
         [Export("automaticallyNotifiesObserversForKey:")]
         public static new bool AutomaticallyNotifiesObserversForKey(string key)
         {
-            // Any key in NonAttributeKeys opts out at once. "Description" is not in that list and
-            // is caught by the switch below. Any key in neither place is announced automatically.
+            // Any key in NonAttributeKeys opts out at once. "Description" and "description" are not
+            // in that list and are caught by the switch below. Any key in neither place is announced
+            // automatically.
             if (NonAttributeKeys != null && NonAttributeKeys.Contains(key))
             {
                 return false;
@@ -1096,11 +1097,40 @@ namespace Client.Scaffolds
                 case "Status":
                 case "StatusDescriptions":
                 case "VCPUUsage":
+                case "assignedMemory":
+                case "caption":
+                case "cPUUsage":
+                case "creationClassName":
+                case "dedicated":
+                case "description":
+                case "elementName":
+                case "enabledDefault":
+                case "enabledStateAsInt32":
+                case "healthStateAsInt32":
+                case "identifyingDescriptions":
+                case "memoryDemand":
+                case "name":
+                case "nameFormat":
+                case "onTimeInMilliseconds":
+                case "otherDedicatedDescriptions":
+                case "otherEnabledState":
+                case "otherIdentifyingInfo":
+                case "powerManagementCapabilities":
+                case "primaryOwnerContact":
+                case "primaryOwnerName":
+                case "processID":
+                case "requestedStateAsInt32":
+                case "resetCapability":
+                case "resolvedIp":
+                case "roles":
+                case "status":
+                case "statusDescriptions":
+                case "vCPUUsage":
+                case "enabledState":
                     return false;
             }
 
-            // Keys not named above, such as the exported camel-case names, keep the default
-            // automatic notifications.
+            // Keys not named above keep the default automatic notifications.
             return true;
         }
         #endregion
