@@ -292,7 +292,7 @@ namespace Client.Scaffolds
             set
             {
                 // Unlike the other setters, this one notifies even when the mode does not change.
-                WillChangeValue("Mode");
+                WillChangeValue("mode");
                 // A null or undefined value falls back to Local, so IsLocal becomes true.
                 if (value != null && Enum.IsDefined(typeof(PortForwardMode), value.Value))
                 {
@@ -302,7 +302,7 @@ namespace Client.Scaffolds
                 {
                     portForward.Mode = PortForwardMode.Local;
                 }
-                DidChangeValue("Mode");
+                DidChangeValue("mode");
             }
         }
 
