@@ -58,9 +58,9 @@ namespace Client.Scaffolds
                 // AutomaticallyNotifiesObserversForKey.
                 if (RDMODataSourceInfo.AllowAttachments != value)
                 {
-                    WillChangeValue("AllowAttachments");
+                    WillChangeValue("allowAttachments");
                     RDMODataSourceInfo.AllowAttachments = value;
-                    DidChangeValue("AllowAttachments");
+                    DidChangeValue("allowAttachments");
 
                     OnPropertyChanged("AllowAttachments");
                 }
@@ -76,9 +76,9 @@ namespace Client.Scaffolds
             {                
                 if (RDMODataSourceInfo.AllowConnectionLogs != value)
                 {
-                    WillChangeValue("AllowConnectionLogs");
+                    WillChangeValue("allowConnectionLogs");
                     RDMODataSourceInfo.AllowConnectionLogs = value;
-                    DidChangeValue("AllowConnectionLogs");
+                    DidChangeValue("allowConnectionLogs");
 
                     OnPropertyChanged("AllowConnectionLogs");
                 }
@@ -94,9 +94,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.AllowSharing != value)
                 {
-                    WillChangeValue("AllowSharing");
+                    WillChangeValue("allowSharing");
                     RDMODataSourceInfo.AllowSharing = value;
-                    DidChangeValue("AllowSharing");
+                    DidChangeValue("allowSharing");
 
                     OnPropertyChanged("AllowSharing");
                 }
@@ -112,9 +112,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.AttachmentSize != value)
                 {
-                    WillChangeValue("AttachmentSize");
+                    WillChangeValue("attachmentSize");
                     RDMODataSourceInfo.AttachmentSize = value;
-                    DidChangeValue("AttachmentSize");
+                    DidChangeValue("attachmentSize");
 
                     OnPropertyChanged("AttachmentSize");
                 }
@@ -130,9 +130,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.ConnectionCount != value)
                 {
-                    WillChangeValue("ConnectionCount");
+                    WillChangeValue("connectionCount");
                     RDMODataSourceInfo.ConnectionCount = value;
-                    DidChangeValue("ConnectionCount");
+                    DidChangeValue("connectionCount");
 
                     OnPropertyChanged("ConnectionCount");
                 }
@@ -155,9 +155,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.Description != value)
                 {
-                    WillChangeValue("RDMODataSourceInfoDescription");
+                    WillChangeValue("description");
                     RDMODataSourceInfo.Description = value;
-                    DidChangeValue("RDMODataSourceInfoDescription");
+                    DidChangeValue("description");
 
                     OnPropertyChanged("RDMODataSourceInfoDescription");
                 }
@@ -173,9 +173,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.IsDeleted != value)
                 {
-                    WillChangeValue("IsDeleted");
+                    WillChangeValue("isDeleted");
                     RDMODataSourceInfo.IsDeleted = value;
-                    DidChangeValue("IsDeleted");
+                    DidChangeValue("isDeleted");
 
                     OnPropertyChanged("IsDeleted");
                 }
@@ -191,9 +191,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.IsEnabled != value)
                 {
-                    WillChangeValue("IsEnabled");
+                    WillChangeValue("isEnabled");
                     RDMODataSourceInfo.IsEnabled = value;
-                    DidChangeValue("IsEnabled");
+                    DidChangeValue("isEnabled");
 
                     OnPropertyChanged("IsEnabled");
                 }
@@ -220,9 +220,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.IsTrial != value)
                 {
-                    WillChangeValue("IsTrial");
+                    WillChangeValue("isTrial");
                     RDMODataSourceInfo.IsTrial = value;
-                    DidChangeValue("IsTrial");
+                    DidChangeValue("isTrial");
 
                     OnPropertyChanged("IsTrial");
                 }
@@ -238,9 +238,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.License != value)
                 {
-                    WillChangeValue("License");
+                    WillChangeValue("license");
                     RDMODataSourceInfo.License = value;
-                    DidChangeValue("License");
+                    DidChangeValue("license");
 
                     OnPropertyChanged("License");
                 }
@@ -256,9 +256,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.MaxAttachmentSize != value)
                 {
-                    WillChangeValue("MaxAttachmentSize");
+                    WillChangeValue("maxAttachmentSize");
                     RDMODataSourceInfo.MaxAttachmentSize = value;
-                    DidChangeValue("MaxAttachmentSize");
+                    DidChangeValue("maxAttachmentSize");
 
                     OnPropertyChanged("MaxAttachmentSize");
                 }
@@ -274,9 +274,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.MaxConnectionCount != value)
                 {
-                    WillChangeValue("MaxConnectionCount");
+                    WillChangeValue("maxConnectionCount");
                     RDMODataSourceInfo.MaxConnectionCount = value;
-                    DidChangeValue("MaxConnectionCount");
+                    DidChangeValue("maxConnectionCount");
 
                     OnPropertyChanged("MaxConnectionCount");
                 }
@@ -292,9 +292,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.MaxUserCount != value)
                 {
-                    WillChangeValue("MaxUserCount");
+                    WillChangeValue("maxUserCount");
                     RDMODataSourceInfo.MaxUserCount = value;
-                    DidChangeValue("MaxUserCount");
+                    DidChangeValue("maxUserCount");
 
                     OnPropertyChanged("MaxUserCount");
                 }
@@ -310,9 +310,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.Name != value)
                 {
-                    WillChangeValue("Name");
+                    WillChangeValue("name");
                     RDMODataSourceInfo.Name = value;
-                    DidChangeValue("Name");
+                    DidChangeValue("name");
 
                     OnPropertyChanged("Name");
                 }
@@ -328,9 +328,9 @@ namespace Client.Scaffolds
             {
                 if (RDMODataSourceInfo.UserCount != value)
                 {
-                    WillChangeValue("UserCount");
+                    WillChangeValue("userCount");
                     RDMODataSourceInfo.UserCount = value;
-                    DidChangeValue("UserCount");
+                    DidChangeValue("userCount");
 
                     OnPropertyChanged("UserCount");
                 }
@@ -364,6 +364,21 @@ namespace Client.Scaffolds
                 case "MaxUserCount":
 				case "Name":
                 case "UserCount":
+                case "allowAttachments":
+                case "allowConnectionLogs":
+                case "allowSharing":
+                case "attachmentSize":
+                case "connectionCount":
+                case "description":
+                case "isDeleted":
+                case "isEnabled":
+                case "isTrial":
+                case "license":
+                case "maxAttachmentSize":
+                case "maxConnectionCount":
+                case "maxUserCount":
+                case "name":
+                case "userCount":
                     return false;
                 default:
                     return true;
@@ -377,7 +392,7 @@ namespace Client.Scaffolds
 				return RDMODataSourceInfo.ID == Guid.Empty ? string.Empty : RDMODataSourceInfo.ID.ToString();
 			}
 			set {
-                WillChangeValue("ID");
+                WillChangeValue("id");
 
                 Guid id;
 				// A null, empty or unparseable value stores Guid.Empty rather than failing. For
@@ -388,7 +403,7 @@ namespace Client.Scaffolds
                 else
                     RDMODataSourceInfo.ID = id;
 
-                DidChangeValue("ID");
+                DidChangeValue("id");
 			}
 		}
         #endregion
