@@ -30,7 +30,7 @@ namespace Client.Scaffolds
                 // The Will/DidChange pair must surround the option write. This property has no
                 // getter, so these calls are the only key-value notification bound controls
                 // receive for the key.
-                WillChangeValue(nameof(ActivateSandboxing));
+                WillChangeValue("activateSandboxing");
                 // Only a value that is a defined DefaultBoolean and equals False selects
                 // AtStartupAndPeriodicToolWindows. Null, undefined numbers, True and Default all
                 // select None.
@@ -38,7 +38,7 @@ namespace Client.Scaffolds
                     options.RDPApplicationIntegrationMode = ApplicationIntegrationMode.None;
                 else
                     options.RDPApplicationIntegrationMode = ApplicationIntegrationMode.AtStartupAndPeriodicToolWindows;
-                DidChangeValue(nameof(ActivateSandboxing));
+                DidChangeValue("activateSandboxing");
             }
         }
 
@@ -47,14 +47,14 @@ namespace Client.Scaffolds
         {
             set
             {
-                WillChangeValue(nameof(ARDRenderingEngine));
+                WillChangeValue("ardRenderingEngine");
                 // Null or an integer outside RenderingEngine's defined members falls back to Gdi,
                 // so the option never holds an undefined engine value.
                 if (value == null || !Enum.IsDefined(typeof(RenderingEngine), value.Value))
                     options.ARDRenderingEngine = RenderingEngine.Gdi;
                 else
                     options.ARDRenderingEngine = (RenderingEngine)value.Value;
-                DidChangeValue(nameof(ARDRenderingEngine));
+                DidChangeValue("ardRenderingEngine");
             }
         }
 
