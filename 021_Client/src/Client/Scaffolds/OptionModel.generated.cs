@@ -38,15 +38,15 @@ namespace Client.Scaffolds
 					// DidChangeValue after, so key-value observers can capture the old value and
 					// then read the new one. Writing before WillChangeValue would make observers
 					// see the new value as the old one.
-					WillChangeValue(nameof(FilterIgnoreDiacriticalMarks));
+					WillChangeValue("filterIgnoreDiacriticalMarks");
 					// The value is stored directly on the shared options object, so any other
 					// holder of that object sees the change even though only this model raises
 					// notifications.
 					c243c40e8506061110f9ed0179cedfe3e.FilterIgnoreDiacriticalMarks = value;
-					DidChangeValue(nameof(FilterIgnoreDiacriticalMarks));
-					// OnPropertyChanged gets the camelCase exported key, while the key-value calls
-					// above use the PascalCase C# name from nameof. Listeners of each mechanism
-					// must match the key form that mechanism uses.
+					DidChangeValue("filterIgnoreDiacriticalMarks");
+					// OnPropertyChanged gets the camelCase exported key, the same key the key-value
+					// calls above use. Listeners of each mechanism must match the key form that
+					// mechanism uses.
 					OnPropertyChanged("filterIgnoreDiacriticalMarks");
 				}
 			}
@@ -70,9 +70,9 @@ namespace Client.Scaffolds
 				// raises no notifications.
 				if (c243c40e8506061110f9ed0179cedfe3e.FilterInterval != value)
 				{
-					WillChangeValue(nameof(FilterInterval));
+					WillChangeValue("filterInterval");
 					c243c40e8506061110f9ed0179cedfe3e.FilterInterval = value;
-					DidChangeValue(nameof(FilterInterval));
+					DidChangeValue("filterInterval");
 					OnPropertyChanged("filterInterval");
 				}
 			}
@@ -94,9 +94,9 @@ namespace Client.Scaffolds
 				// This model applies no bounds.
 				if (c243c40e8506061110f9ed0179cedfe3e.FilterMaxItem != value)
 				{
-					WillChangeValue(nameof(FilterMaxItem));
+					WillChangeValue("filterMaxItem");
 					c243c40e8506061110f9ed0179cedfe3e.FilterMaxItem = value;
-					DidChangeValue(nameof(FilterMaxItem));
+					DidChangeValue("filterMaxItem");
 					OnPropertyChanged("filterMaxItem");
 				}
 			}
@@ -116,9 +116,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.FilterTreeListOnlyOnEnterKey != value)
 				{
-					WillChangeValue(nameof(FilterTreeListOnlyOnEnterKey));
+					WillChangeValue("filterTreeListOnlyOnEnterKey");
 					c243c40e8506061110f9ed0179cedfe3e.FilterTreeListOnlyOnEnterKey = value;
-					DidChangeValue(nameof(FilterTreeListOnlyOnEnterKey));
+					DidChangeValue("filterTreeListOnlyOnEnterKey");
 					OnPropertyChanged("filterTreeListOnlyOnEnterKey");
 				}
 			}
@@ -138,9 +138,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.FilterTreeListOnlyOnEnterKeySearchOption != value)
 				{
-					WillChangeValue(nameof(FilterTreeListOnlyOnEnterKeySearchOption));
+					WillChangeValue("filterTreeListOnlyOnEnterKeySearchOption");
 					c243c40e8506061110f9ed0179cedfe3e.FilterTreeListOnlyOnEnterKeySearchOption = value;
-					DidChangeValue(nameof(FilterTreeListOnlyOnEnterKeySearchOption));
+					DidChangeValue("filterTreeListOnlyOnEnterKeySearchOption");
 					OnPropertyChanged("filterTreeListOnlyOnEnterKeySearchOption");
 				}
 			}
@@ -160,9 +160,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.FindRDPGatewayInWindowsVault != value)
 				{
-					WillChangeValue(nameof(FindRDPGatewayInWindowsVault));
+					WillChangeValue("findRDPGatewayInWindowsVault");
 					c243c40e8506061110f9ed0179cedfe3e.FindRDPGatewayInWindowsVault = value;
-					DidChangeValue(nameof(FindRDPGatewayInWindowsVault));
+					DidChangeValue("findRDPGatewayInWindowsVault");
 					OnPropertyChanged("findRDPGatewayInWindowsVault");
 				}
 			}
@@ -195,11 +195,11 @@ namespace Client.Scaffolds
 				// change.
 				if (c243c40e8506061110f9ed0179cedfe3e.FirefoxInstallationPath != value)
 				{
-					WillChangeValue(nameof(FirefoxInstallationPath));
+					WillChangeValue("firefoxInstallationPath");
 					// The path is stored exactly as given. No trimming or validation takes place
 					// here, so whitespace or a nonexistent path is kept as entered.
 					c243c40e8506061110f9ed0179cedfe3e.FirefoxInstallationPath = value;
-					DidChangeValue(nameof(FirefoxInstallationPath));
+					DidChangeValue("firefoxInstallationPath");
 					OnPropertyChanged("firefoxInstallationPath");
 				}
 			}
@@ -219,9 +219,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.FocusListByDefault != value)
 				{
-					WillChangeValue(nameof(FocusListByDefault));
+					WillChangeValue("focusListByDefault");
 					c243c40e8506061110f9ed0179cedfe3e.FocusListByDefault = value;
-					DidChangeValue(nameof(FocusListByDefault));
+					DidChangeValue("focusListByDefault");
 					OnPropertyChanged("focusListByDefault");
 				}
 			}
@@ -241,9 +241,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.ForceFullReconnectWithRDPGateway != value)
 				{
-					WillChangeValue(nameof(ForceFullReconnectWithRDPGateway));
+					WillChangeValue("forceFullReconnectWithRDPGateway");
 					c243c40e8506061110f9ed0179cedfe3e.ForceFullReconnectWithRDPGateway = value;
-					DidChangeValue(nameof(ForceFullReconnectWithRDPGateway));
+					DidChangeValue("forceFullReconnectWithRDPGateway");
 					OnPropertyChanged("forceFullReconnectWithRDPGateway");
 				}
 			}
@@ -263,9 +263,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.ForceRestoreWithDesktopShortcut != value)
 				{
-					WillChangeValue(nameof(ForceRestoreWithDesktopShortcut));
+					WillChangeValue("forceRestoreWithDesktopShortcut");
 					c243c40e8506061110f9ed0179cedfe3e.ForceRestoreWithDesktopShortcut = value;
-					DidChangeValue(nameof(ForceRestoreWithDesktopShortcut));
+					DidChangeValue("forceRestoreWithDesktopShortcut");
 					OnPropertyChanged("forceRestoreWithDesktopShortcut");
 				}
 			}
@@ -285,9 +285,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.ForceShowSessionListAtStartup != value)
 				{
-					WillChangeValue(nameof(ForceShowSessionListAtStartup));
+					WillChangeValue("forceShowSessionListAtStartup");
 					c243c40e8506061110f9ed0179cedfe3e.ForceShowSessionListAtStartup = value;
-					DidChangeValue(nameof(ForceShowSessionListAtStartup));
+					DidChangeValue("forceShowSessionListAtStartup");
 					OnPropertyChanged("forceShowSessionListAtStartup");
 				}
 			}
@@ -307,9 +307,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.ForceUpdate != value)
 				{
-					WillChangeValue(nameof(ForceUpdate));
+					WillChangeValue("forceUpdate");
 					c243c40e8506061110f9ed0179cedfe3e.ForceUpdate = value;
-					DidChangeValue(nameof(ForceUpdate));
+					DidChangeValue("forceUpdate");
 					OnPropertyChanged("forceUpdate");
 				}
 			}
@@ -329,9 +329,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.GetFileIconsFromTheirApparentType != value)
 				{
-					WillChangeValue(nameof(GetFileIconsFromTheirApparentType));
+					WillChangeValue("getFileIconsFromTheirApparentType");
 					c243c40e8506061110f9ed0179cedfe3e.GetFileIconsFromTheirApparentType = value;
-					DidChangeValue(nameof(GetFileIconsFromTheirApparentType));
+					DidChangeValue("getFileIconsFromTheirApparentType");
 					OnPropertyChanged("getFileIconsFromTheirApparentType");
 				}
 			}
@@ -358,9 +358,9 @@ namespace Client.Scaffolds
 				// clearing an unset override still raises the notifications once.
 				if (c243c40e8506061110f9ed0179cedfe3e.GoogleAuthenticatorAccountNameOverride != value)
 				{
-					WillChangeValue(nameof(GoogleAuthenticatorAccountNameOverride));
+					WillChangeValue("googleAuthenticatorAccountNameOverride");
 					c243c40e8506061110f9ed0179cedfe3e.GoogleAuthenticatorAccountNameOverride = value;
-					DidChangeValue(nameof(GoogleAuthenticatorAccountNameOverride));
+					DidChangeValue("googleAuthenticatorAccountNameOverride");
 					OnPropertyChanged("googleAuthenticatorAccountNameOverride");
 				}
 			}
@@ -387,9 +387,9 @@ namespace Client.Scaffolds
 				// letter case counts as a new value and is stored and announced.
 				if (c243c40e8506061110f9ed0179cedfe3e.GoogleChromeInstallationPath != value)
 				{
-					WillChangeValue(nameof(GoogleChromeInstallationPath));
+					WillChangeValue("googleChromeInstallationPath");
 					c243c40e8506061110f9ed0179cedfe3e.GoogleChromeInstallationPath = value;
-					DidChangeValue(nameof(GoogleChromeInstallationPath));
+					DidChangeValue("googleChromeInstallationPath");
 					OnPropertyChanged("googleChromeInstallationPath");
 				}
 			}
@@ -409,9 +409,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.GrabInput != value)
 				{
-					WillChangeValue(nameof(GrabInput));
+					WillChangeValue("grabInput");
 					c243c40e8506061110f9ed0179cedfe3e.GrabInput = value;
-					DidChangeValue(nameof(GrabInput));
+					DidChangeValue("grabInput");
 					OnPropertyChanged("grabInput");
 				}
 			}
@@ -435,9 +435,9 @@ namespace Client.Scaffolds
 				// differs from the stored one.
 				if (c243c40e8506061110f9ed0179cedfe3e.GroupDashboardDisplayMax != value)
 				{
-					WillChangeValue(nameof(GroupDashboardDisplayMax));
+					WillChangeValue("groupDashboardDisplayMax");
 					c243c40e8506061110f9ed0179cedfe3e.GroupDashboardDisplayMax = value;
-					DidChangeValue(nameof(GroupDashboardDisplayMax));
+					DidChangeValue("groupDashboardDisplayMax");
 					OnPropertyChanged("groupDashboardDisplayMax");
 				}
 			}
@@ -463,9 +463,9 @@ namespace Client.Scaffolds
 				// attached, or this comparison dereferences null.
 				if (c243c40e8506061110f9ed0179cedfe3e.HDPIForceScaleToolStrip != value)
 				{
-					WillChangeValue(nameof(HDPIForceScaleToolStrip));
+					WillChangeValue("hDPIForceScaleToolStrip");
 					c243c40e8506061110f9ed0179cedfe3e.HDPIForceScaleToolStrip = value;
-					DidChangeValue(nameof(HDPIForceScaleToolStrip));
+					DidChangeValue("hDPIForceScaleToolStrip");
 					OnPropertyChanged("hDPIForceScaleToolStrip");
 				}
 			}
@@ -490,9 +490,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideConnectionInformationPanel != value)
 				{
-					WillChangeValue(nameof(HideConnectionInformationPanel));
+					WillChangeValue("hideConnectionInformationPanel");
 					c243c40e8506061110f9ed0179cedfe3e.HideConnectionInformationPanel = value;
-					DidChangeValue(nameof(HideConnectionInformationPanel));
+					DidChangeValue("hideConnectionInformationPanel");
 					OnPropertyChanged("hideConnectionInformationPanel");
 				}
 			}
@@ -512,9 +512,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideConnectionMacroScriptPanel != value)
 				{
-					WillChangeValue(nameof(HideConnectionMacroScriptPanel));
+					WillChangeValue("hideConnectionMacroScriptPanel");
 					c243c40e8506061110f9ed0179cedfe3e.HideConnectionMacroScriptPanel = value;
-					DidChangeValue(nameof(HideConnectionMacroScriptPanel));
+					DidChangeValue("hideConnectionMacroScriptPanel");
 					OnPropertyChanged("hideConnectionMacroScriptPanel");
 				}
 			}
@@ -534,9 +534,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideConnectionOverviewPanel != value)
 				{
-					WillChangeValue(nameof(HideConnectionOverviewPanel));
+					WillChangeValue("hideConnectionOverviewPanel");
 					c243c40e8506061110f9ed0179cedfe3e.HideConnectionOverviewPanel = value;
-					DidChangeValue(nameof(HideConnectionOverviewPanel));
+					DidChangeValue("hideConnectionOverviewPanel");
 					OnPropertyChanged("hideConnectionOverviewPanel");
 				}
 			}
@@ -556,9 +556,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideConnectionRemoteManagementPanel != value)
 				{
-					WillChangeValue(nameof(HideConnectionRemoteManagementPanel));
+					WillChangeValue("hideConnectionRemoteManagementPanel");
 					c243c40e8506061110f9ed0179cedfe3e.HideConnectionRemoteManagementPanel = value;
-					DidChangeValue(nameof(HideConnectionRemoteManagementPanel));
+					DidChangeValue("hideConnectionRemoteManagementPanel");
 					OnPropertyChanged("hideConnectionRemoteManagementPanel");
 				}
 			}
@@ -578,9 +578,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideDetailsPanel != value)
 				{
-					WillChangeValue(nameof(HideDetailsPanel));
+					WillChangeValue("hideDetailsPanel");
 					c243c40e8506061110f9ed0179cedfe3e.HideDetailsPanel = value;
-					DidChangeValue(nameof(HideDetailsPanel));
+					DidChangeValue("hideDetailsPanel");
 					OnPropertyChanged("hideDetailsPanel");
 				}
 			}
@@ -600,9 +600,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideEntryCountLabel != value)
 				{
-					WillChangeValue(nameof(HideEntryCountLabel));
+					WillChangeValue("hideEntryCountLabel");
 					c243c40e8506061110f9ed0179cedfe3e.HideEntryCountLabel = value;
-					DidChangeValue(nameof(HideEntryCountLabel));
+					DidChangeValue("hideEntryCountLabel");
 					OnPropertyChanged("hideEntryCountLabel");
 				}
 			}
@@ -622,9 +622,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideFollowUs != value)
 				{
-					WillChangeValue(nameof(HideFollowUs));
+					WillChangeValue("hideFollowUs");
 					c243c40e8506061110f9ed0179cedfe3e.HideFollowUs = value;
-					DidChangeValue(nameof(HideFollowUs));
+					DidChangeValue("hideFollowUs");
 					OnPropertyChanged("hideFollowUs");
 				}
 			}
@@ -644,9 +644,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideLastOpenedPlayListInPlayListManagement != value)
 				{
-					WillChangeValue(nameof(HideLastOpenedPlayListInPlayListManagement));
+					WillChangeValue("hideLastOpenedPlayListInPlayListManagement");
 					c243c40e8506061110f9ed0179cedfe3e.HideLastOpenedPlayListInPlayListManagement = value;
-					DidChangeValue(nameof(HideLastOpenedPlayListInPlayListManagement));
+					DidChangeValue("hideLastOpenedPlayListInPlayListManagement");
 					OnPropertyChanged("hideLastOpenedPlayListInPlayListManagement");
 				}
 			}
@@ -666,9 +666,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideMacroScriptToolNode != value)
 				{
-					WillChangeValue(nameof(HideMacroScriptToolNode));
+					WillChangeValue("hideMacroScriptToolNode");
 					c243c40e8506061110f9ed0179cedfe3e.HideMacroScriptToolNode = value;
-					DidChangeValue(nameof(HideMacroScriptToolNode));
+					DidChangeValue("hideMacroScriptToolNode");
 					OnPropertyChanged("hideMacroScriptToolNode");
 				}
 			}
@@ -688,9 +688,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideMdiOverflow != value)
 				{
-					WillChangeValue(nameof(HideMdiOverflow));
+					WillChangeValue("hideMdiOverflow");
 					c243c40e8506061110f9ed0179cedfe3e.HideMdiOverflow = value;
-					DidChangeValue(nameof(HideMdiOverflow));
+					DidChangeValue("hideMdiOverflow");
 					OnPropertyChanged("hideMdiOverflow");
 				}
 			}
@@ -710,9 +710,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideTabStripPageIcons != value)
 				{
-					WillChangeValue(nameof(HideTabStripPageIcons));
+					WillChangeValue("hideTabStripPageIcons");
 					c243c40e8506061110f9ed0179cedfe3e.HideTabStripPageIcons = value;
-					DidChangeValue(nameof(HideTabStripPageIcons));
+					DidChangeValue("hideTabStripPageIcons");
 					OnPropertyChanged("hideTabStripPageIcons");
 				}
 			}
@@ -732,9 +732,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.HideVersionLabel != value)
 				{
-					WillChangeValue(nameof(HideVersionLabel));
+					WillChangeValue("hideVersionLabel");
 					c243c40e8506061110f9ed0179cedfe3e.HideVersionLabel = value;
-					DidChangeValue(nameof(HideVersionLabel));
+					DidChangeValue("hideVersionLabel");
 					OnPropertyChanged("hideVersionLabel");
 				}
 			}
