@@ -41,9 +41,9 @@ namespace Client.Scaffolds
 					// the store so observers can capture the old value, and DidChangeValue after
 					// it so they read the new one. Every Will call needs its matching Did, or
 					// observers stay in a pending-change state.
-					WillChangeValue(nameof(UpdateRepositoryUri));
+					WillChangeValue("updateRepositoryUri");
 					c243c40e8506061110f9ed0179cedfe3e.UpdateRepositoryUri = value;
-					DidChangeValue(nameof(UpdateRepositoryUri));
+					DidChangeValue("updateRepositoryUri");
 					// HasChanges is raised last, after the new value is stored, so anything
 					// recomputing it sees the updated option.
 					OnPropertyChanged(nameof(HasChanges));
@@ -75,9 +75,9 @@ namespace Client.Scaffolds
 				{
 					// Same Will, store, Did, HasChanges order as UpdateRepositoryUri; keep it when
 					// adding options.
-					WillChangeValue(nameof(UseBasicUI));
+					WillChangeValue("useBasicUI");
 					c243c40e8506061110f9ed0179cedfe3e.UseBasicUI = value;
-					DidChangeValue(nameof(UseBasicUI));
+					DidChangeValue("useBasicUI");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -99,9 +99,9 @@ namespace Client.Scaffolds
 				{
 					// Appearance flag; it follows the same notify-then-mark-modified order as the
 					// other options.
-					WillChangeValue(nameof(UseBoldFontInTreeView));
+					WillChangeValue("useBoldFontInTreeView");
 					c243c40e8506061110f9ed0179cedfe3e.UseBoldFontInTreeView = value;
-					DidChangeValue(nameof(UseBoldFontInTreeView));
+					DidChangeValue("useBoldFontInTreeView");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -123,9 +123,9 @@ namespace Client.Scaffolds
 				{
 					// Same order here: announce the change, store it, confirm it, then mark the
 					// settings as modified.
-					WillChangeValue(nameof(UseClassicDashboard));
+					WillChangeValue("useClassicDashboard");
 					c243c40e8506061110f9ed0179cedfe3e.UseClassicDashboard = value;
-					DidChangeValue(nameof(UseClassicDashboard));
+					DidChangeValue("useClassicDashboard");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -147,9 +147,9 @@ namespace Client.Scaffolds
 				{
 					// Kept separate from UseClassicDashboard; each flag is stored and notified on
 					// its own, and setting one never changes the other.
-					WillChangeValue(nameof(UseClassicDashboardOverview));
+					WillChangeValue("useClassicDashboardOverview");
 					c243c40e8506061110f9ed0179cedfe3e.UseClassicDashboardOverview = value;
-					DidChangeValue(nameof(UseClassicDashboardOverview));
+					DidChangeValue("useClassicDashboardOverview");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -169,9 +169,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseClassicTrayIcon != value)
 				{
-					WillChangeValue(nameof(UseClassicTrayIcon));
+					WillChangeValue("useClassicTrayIcon");
 					c243c40e8506061110f9ed0179cedfe3e.UseClassicTrayIcon = value;
-					DidChangeValue(nameof(UseClassicTrayIcon));
+					DidChangeValue("useClassicTrayIcon");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -191,9 +191,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseConnectionColorInTabText != value)
 				{
-					WillChangeValue(nameof(UseConnectionColorInTabText));
+					WillChangeValue("useConnectionColorInTabText");
 					c243c40e8506061110f9ed0179cedfe3e.UseConnectionColorInTabText = value;
-					DidChangeValue(nameof(UseConnectionColorInTabText));
+					DidChangeValue("useConnectionColorInTabText");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -213,9 +213,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseConnectionLoaderManager != value)
 				{
-					WillChangeValue(nameof(UseConnectionLoaderManager));
+					WillChangeValue("useConnectionLoaderManager");
 					c243c40e8506061110f9ed0179cedfe3e.UseConnectionLoaderManager = value;
-					DidChangeValue(nameof(UseConnectionLoaderManager));
+					DidChangeValue("useConnectionLoaderManager");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -237,9 +237,9 @@ namespace Client.Scaffolds
 				{
 					// The three current-directory flags below are independent; changing one raises
 					// notifications only under its own key.
-					WillChangeValue(nameof(UseCurrentDirectoryForFavoriteFolderList));
+					WillChangeValue("useCurrentDirectoryForFavoriteFolderList");
 					c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForFavoriteFolderList = value;
-					DidChangeValue(nameof(UseCurrentDirectoryForFavoriteFolderList));
+					DidChangeValue("useCurrentDirectoryForFavoriteFolderList");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -259,9 +259,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForSelroviaList != value)
 				{
-					WillChangeValue(nameof(UseCurrentDirectoryForSelroviaList));
+					WillChangeValue("useCurrentDirectoryForSelroviaList");
 					c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForSelroviaList = value;
-					DidChangeValue(nameof(UseCurrentDirectoryForSelroviaList));
+					DidChangeValue("useCurrentDirectoryForSelroviaList");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -281,9 +281,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForOffline != value)
 				{
-					WillChangeValue(nameof(UseCurrentDirectoryForOffline));
+					WillChangeValue("useCurrentDirectoryForOffline");
 					c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForOffline = value;
-					DidChangeValue(nameof(UseCurrentDirectoryForOffline));
+					DidChangeValue("useCurrentDirectoryForOffline");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -303,9 +303,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForPlayList != value)
 				{
-					WillChangeValue(nameof(UseCurrentDirectoryForPlayList));
+					WillChangeValue("useCurrentDirectoryForPlayList");
 					c243c40e8506061110f9ed0179cedfe3e.UseCurrentDirectoryForPlayList = value;
-					DidChangeValue(nameof(UseCurrentDirectoryForPlayList));
+					DidChangeValue("useCurrentDirectoryForPlayList");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -327,9 +327,9 @@ namespace Client.Scaffolds
 				{
 					// Only this key is announced; HasChanges is raised separately, after the
 					// store.
-					WillChangeValue(nameof(UseDefaultIgnoredKeyCombinations));
+					WillChangeValue("useDefaultIgnoredKeyCombinations");
 					c243c40e8506061110f9ed0179cedfe3e.UseDefaultIgnoredKeyCombinations = value;
-					DidChangeValue(nameof(UseDefaultIgnoredKeyCombinations));
+					DidChangeValue("useDefaultIgnoredKeyCombinations");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -349,9 +349,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseDefaultRegistration != value)
 				{
-					WillChangeValue(nameof(UseDefaultRegistration));
+					WillChangeValue("useDefaultRegistration");
 					c243c40e8506061110f9ed0179cedfe3e.UseDefaultRegistration = value;
-					DidChangeValue(nameof(UseDefaultRegistration));
+					DidChangeValue("useDefaultRegistration");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -371,9 +371,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseDefaultSort != value)
 				{
-					WillChangeValue(nameof(UseDefaultSort));
+					WillChangeValue("useDefaultSort");
 					c243c40e8506061110f9ed0179cedfe3e.UseDefaultSort = value;
-					DidChangeValue(nameof(UseDefaultSort));
+					DidChangeValue("useDefaultSort");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -395,9 +395,9 @@ namespace Client.Scaffolds
 				{
 					// This flag and UseOpenGLRenderingInVNC are stored independently; nothing here
 					// stops both from being true at once.
-					WillChangeValue(nameof(UseDirectXRenderingInVNC));
+					WillChangeValue("useDirectXRenderingInVNC");
 					c243c40e8506061110f9ed0179cedfe3e.UseDirectXRenderingInVNC = value;
-					DidChangeValue(nameof(UseDirectXRenderingInVNC));
+					DidChangeValue("useDirectXRenderingInVNC");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -417,9 +417,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseLegacyActiveDirectoryComputerLister != value)
 				{
-					WillChangeValue(nameof(UseLegacyActiveDirectoryComputerLister));
+					WillChangeValue("useLegacyActiveDirectoryComputerLister");
 					c243c40e8506061110f9ed0179cedfe3e.UseLegacyActiveDirectoryComputerLister = value;
-					DidChangeValue(nameof(UseLegacyActiveDirectoryComputerLister));
+					DidChangeValue("useLegacyActiveDirectoryComputerLister");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -439,9 +439,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseLegacyFavorites != value)
 				{
-					WillChangeValue(nameof(UseLegacyFavorites));
+					WillChangeValue("useLegacyFavorites");
 					c243c40e8506061110f9ed0179cedfe3e.UseLegacyFavorites = value;
-					DidChangeValue(nameof(UseLegacyFavorites));
+					DidChangeValue("useLegacyFavorites");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -461,9 +461,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseLegacyKeepAlive != value)
 				{
-					WillChangeValue(nameof(UseLegacyKeepAlive));
+					WillChangeValue("useLegacyKeepAlive");
 					c243c40e8506061110f9ed0179cedfe3e.UseLegacyKeepAlive = value;
-					DidChangeValue(nameof(UseLegacyKeepAlive));
+					DidChangeValue("useLegacyKeepAlive");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -483,9 +483,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseLegacyLoginMethod != value)
 				{
-					WillChangeValue(nameof(UseLegacyLoginMethod));
+					WillChangeValue("useLegacyLoginMethod");
 					c243c40e8506061110f9ed0179cedfe3e.UseLegacyLoginMethod = value;
-					DidChangeValue(nameof(UseLegacyLoginMethod));
+					DidChangeValue("useLegacyLoginMethod");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -505,9 +505,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseOldEditContextMenu != value)
 				{
-					WillChangeValue(nameof(UseOldEditContextMenu));
+					WillChangeValue("useOldEditContextMenu");
 					c243c40e8506061110f9ed0179cedfe3e.UseOldEditContextMenu = value;
-					DidChangeValue(nameof(UseOldEditContextMenu));
+					DidChangeValue("useOldEditContextMenu");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -527,9 +527,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseOldPuttyIntegration != value)
 				{
-					WillChangeValue(nameof(UseOldPuttyIntegration));
+					WillChangeValue("useOldPuttyIntegration");
 					c243c40e8506061110f9ed0179cedfe3e.UseOldPuttyIntegration = value;
-					DidChangeValue(nameof(UseOldPuttyIntegration));
+					DidChangeValue("useOldPuttyIntegration");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -549,9 +549,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseOldRibbon != value)
 				{
-					WillChangeValue(nameof(UseOldRibbon));
+					WillChangeValue("useOldRibbon");
 					c243c40e8506061110f9ed0179cedfe3e.UseOldRibbon = value;
-					DidChangeValue(nameof(UseOldRibbon));
+					DidChangeValue("useOldRibbon");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -571,9 +571,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseOldWebBrowserEngine != value)
 				{
-					WillChangeValue(nameof(UseOldWebBrowserEngine));
+					WillChangeValue("useOldWebBrowserEngine");
 					c243c40e8506061110f9ed0179cedfe3e.UseOldWebBrowserEngine = value;
-					DidChangeValue(nameof(UseOldWebBrowserEngine));
+					DidChangeValue("useOldWebBrowserEngine");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -594,9 +594,9 @@ namespace Client.Scaffolds
 				if (c243c40e8506061110f9ed0179cedfe3e.UseOpenGLRenderingInVNC != value)
 				{
 					// See UseDirectXRenderingInVNC; this setter does not clear that flag.
-					WillChangeValue(nameof(UseOpenGLRenderingInVNC));
+					WillChangeValue("useOpenGLRenderingInVNC");
 					c243c40e8506061110f9ed0179cedfe3e.UseOpenGLRenderingInVNC = value;
-					DidChangeValue(nameof(UseOpenGLRenderingInVNC));
+					DidChangeValue("useOpenGLRenderingInVNC");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -616,9 +616,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseOverlappingNavigation != value)
 				{
-					WillChangeValue(nameof(UseOverlappingNavigation));
+					WillChangeValue("useOverlappingNavigation");
 					c243c40e8506061110f9ed0179cedfe3e.UseOverlappingNavigation = value;
-					DidChangeValue(nameof(UseOverlappingNavigation));
+					DidChangeValue("useOverlappingNavigation");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -640,9 +640,9 @@ namespace Client.Scaffolds
 				{
 					// The PuTTY-related flags (this one and UseOldPuttyIntegration) are also
 					// independent of each other.
-					WillChangeValue(nameof(UsePuttyActiveX));
+					WillChangeValue("usePuttyActiveX");
 					c243c40e8506061110f9ed0179cedfe3e.UsePuttyActiveX = value;
-					DidChangeValue(nameof(UsePuttyActiveX));
+					DidChangeValue("usePuttyActiveX");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -664,9 +664,9 @@ namespace Client.Scaffolds
 				{
 					// Gateway and plain RDP credential flags are separate options; setting one
 					// leaves the other unchanged.
-					WillChangeValue(nameof(UseRDPGatewayGenericCredential));
+					WillChangeValue("useRDPGatewayGenericCredential");
 					c243c40e8506061110f9ed0179cedfe3e.UseRDPGatewayGenericCredential = value;
-					DidChangeValue(nameof(UseRDPGatewayGenericCredential));
+					DidChangeValue("useRDPGatewayGenericCredential");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -686,9 +686,9 @@ namespace Client.Scaffolds
 			{
 				if (c243c40e8506061110f9ed0179cedfe3e.UseRDPGenericCredential != value)
 				{
-					WillChangeValue(nameof(UseRDPGenericCredential));
+					WillChangeValue("useRDPGenericCredential");
 					c243c40e8506061110f9ed0179cedfe3e.UseRDPGenericCredential = value;
-					DidChangeValue(nameof(UseRDPGenericCredential));
+					DidChangeValue("useRDPGenericCredential");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
@@ -710,9 +710,9 @@ namespace Client.Scaffolds
 				{
 					// Last option in this file; any option added later should keep the same
 					// equality check and notification order.
-					WillChangeValue(nameof(UseSmartReconnectAction));
+					WillChangeValue("useSmartReconnectAction");
 					c243c40e8506061110f9ed0179cedfe3e.UseSmartReconnectAction = value;
-					DidChangeValue(nameof(UseSmartReconnectAction));
+					DidChangeValue("useSmartReconnectAction");
 					OnPropertyChanged(nameof(HasChanges));
 				}
 			}
