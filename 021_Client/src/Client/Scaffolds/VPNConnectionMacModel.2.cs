@@ -38,9 +38,9 @@ namespace Client.Scaffolds
                     // WillChangeValue must run before the assignment so observers can capture the
                     // old value. DidChangeValue must follow it. The two calls are paired, and
                     // dropping either one leaves key-value observing unbalanced.
-                    this.WillChangeValue("BeforeVPNDisconnectionCommandLine");
+                    this.WillChangeValue("beforeVPNDisconnectionCommandLine");
                     Connection.BeforeVPNDisconnectionCommandLine = value;
-                    this.DidChangeValue("BeforeVPNDisconnectionCommandLine");
+                    this.DidChangeValue("beforeVPNDisconnectionCommandLine");
                     // OnPropertyChanged runs after the Cocoa notifications. It serves listeners
                     // that use the .NET change event rather than key-value observing. Both
                     // channels fire exactly once per real change.
@@ -61,9 +61,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.BeforeVPNDisconnectionPromptMessage != value)
                 {
-                    this.WillChangeValue("BeforeVPNDisconnectionPromptMessage");
+                    this.WillChangeValue("beforeVPNDisconnectionPromptMessage");
                     Connection.BeforeVPNDisconnectionPromptMessage = value;
-                    this.DidChangeValue("BeforeVPNDisconnectionPromptMessage");
+                    this.DidChangeValue("beforeVPNDisconnectionPromptMessage");
                     this.OnPropertyChanged("BeforeVPNDisconnectionPromptMessage");
                 }
 			}
@@ -81,9 +81,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.BeforeVPNDisconnectionScriptFileName != value)
                 {
-                    this.WillChangeValue("BeforeVPNDisconnectionScriptFileName");
+                    this.WillChangeValue("beforeVPNDisconnectionScriptFileName");
                     Connection.BeforeVPNDisconnectionScriptFileName = value;
-                    this.DidChangeValue("BeforeVPNDisconnectionScriptFileName");
+                    this.DidChangeValue("beforeVPNDisconnectionScriptFileName");
                     this.OnPropertyChanged("BeforeVPNDisconnectionScriptFileName");
                 }
 			}
@@ -103,9 +103,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoAcceptContinuePrompt != value)
                 {
-                    this.WillChangeValue("CiscoAcceptContinuePrompt");
+                    this.WillChangeValue("ciscoAcceptContinuePrompt");
                     Connection.CiscoAcceptContinuePrompt = value;
-                    this.DidChangeValue("CiscoAcceptContinuePrompt");
+                    this.DidChangeValue("ciscoAcceptContinuePrompt");
                     this.OnPropertyChanged("CiscoAcceptContinuePrompt");
                 }
 			}
@@ -123,9 +123,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoNoCertPwd != value)
                 {
-                    this.WillChangeValue("CiscoNoCertPwd");
+                    this.WillChangeValue("ciscoNoCertPwd");
                     Connection.CiscoNoCertPwd = value;
-                    this.DidChangeValue("CiscoNoCertPwd");
+                    this.DidChangeValue("ciscoNoCertPwd");
                     this.OnPropertyChanged("CiscoNoCertPwd");
                 }
 			}
@@ -147,9 +147,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoPassword != value)
                 {
-                    this.WillChangeValue("CiscoPassword");
+                    this.WillChangeValue("ciscoPassword");
                     Connection.CiscoPassword = value;
-                    this.DidChangeValue("CiscoPassword");
+                    this.DidChangeValue("ciscoPassword");
                     this.OnPropertyChanged("CiscoPassword");
                 }
 			}
@@ -167,9 +167,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoProfile != value)
                 {
-                    this.WillChangeValue("CiscoProfile");
+                    this.WillChangeValue("ciscoProfile");
                     Connection.CiscoProfile = value;
-                    this.DidChangeValue("CiscoProfile");
+                    this.DidChangeValue("ciscoProfile");
                     this.OnPropertyChanged("CiscoProfile");
                 }
 			}
@@ -187,9 +187,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoPromptForPassword != value)
                 {
-                    this.WillChangeValue("CiscoPromptForPassword");
+                    this.WillChangeValue("ciscoPromptForPassword");
                     Connection.CiscoPromptForPassword = value;
-                    this.DidChangeValue("CiscoPromptForPassword");
+                    this.DidChangeValue("ciscoPromptForPassword");
                     this.OnPropertyChanged("CiscoPromptForPassword");
                 }
 			}
@@ -211,9 +211,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoSafePassword != value)
                 {
-                    this.WillChangeValue("CiscoSafePassword");
+                    this.WillChangeValue("ciscoSafePassword");
                     Connection.CiscoSafePassword = value;
-                    this.DidChangeValue("CiscoSafePassword");
+                    this.DidChangeValue("ciscoSafePassword");
                     this.OnPropertyChanged("CiscoSafePassword");
                 }
 			}
@@ -231,9 +231,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoUserName != value)
                 {
-                    this.WillChangeValue("CiscoUserName");
+                    this.WillChangeValue("ciscoUserName");
                     Connection.CiscoUserName = value;
-                    this.DidChangeValue("CiscoUserName");
+                    this.DidChangeValue("ciscoUserName");
                     this.OnPropertyChanged("CiscoUserName");
                 }
 			}
@@ -251,9 +251,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoWaitForExit != value)
                 {
-                    this.WillChangeValue("CiscoWaitForExit");
+                    this.WillChangeValue("ciscoWaitForExit");
                     Connection.CiscoWaitForExit = value;
-                    this.DidChangeValue("CiscoWaitForExit");
+                    this.DidChangeValue("ciscoWaitForExit");
                     this.OnPropertyChanged("CiscoWaitForExit");
                 }
 			}
@@ -273,9 +273,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CiscoWaitTimeCommand != value)
                 {
-                    this.WillChangeValue("CiscoWaitTimeCommand");
+                    this.WillChangeValue("ciscoWaitTimeCommand");
                     Connection.CiscoWaitTimeCommand = value;
-                    this.DidChangeValue("CiscoWaitTimeCommand");
+                    this.DidChangeValue("ciscoWaitTimeCommand");
                     this.OnPropertyChanged("CiscoWaitTimeCommand");
                 }
 			}
@@ -293,9 +293,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CloseArguments != value)
                 {
-                    this.WillChangeValue("CloseArguments");
+                    this.WillChangeValue("closeArguments");
                     Connection.CloseArguments = value;
-                    this.DidChangeValue("CloseArguments");
+                    this.DidChangeValue("closeArguments");
                     this.OnPropertyChanged("CloseArguments");
                 }
 			}
@@ -315,9 +315,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CloseConnectionAfterTime != value)
                 {
-                    this.WillChangeValue("CloseConnectionAfterTime");
+                    this.WillChangeValue("closeConnectionAfterTime");
                     Connection.CloseConnectionAfterTime = value;
-                    this.DidChangeValue("CloseConnectionAfterTime");
+                    this.DidChangeValue("closeConnectionAfterTime");
                     this.OnPropertyChanged("CloseConnectionAfterTime");
                 }
 			}
@@ -337,9 +337,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CredentialConnectionGroup != value)
                 {
-                    this.WillChangeValue("CredentialConnectionGroup");
+                    this.WillChangeValue("credentialConnectionGroup");
                     Connection.CredentialConnectionGroup = value;
-                    this.DidChangeValue("CredentialConnectionGroup");
+                    this.DidChangeValue("credentialConnectionGroup");
                     this.OnPropertyChanged("CredentialConnectionGroup");
                 }
 			}
@@ -357,9 +357,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CredentialDynamicDescription != value)
                 {
-                    this.WillChangeValue("CredentialDynamicDescription");
+                    this.WillChangeValue("credentialDynamicDescription");
                     Connection.CredentialDynamicDescription = value;
-                    this.DidChangeValue("CredentialDynamicDescription");
+                    this.DidChangeValue("credentialDynamicDescription");
                     this.OnPropertyChanged("CredentialDynamicDescription");
                 }
 			}
@@ -377,9 +377,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CredentialDynamicValue != value)
                 {
-                    this.WillChangeValue("CredentialDynamicValue");
+                    this.WillChangeValue("credentialDynamicValue");
                     Connection.CredentialDynamicValue = value;
-                    this.DidChangeValue("CredentialDynamicValue");
+                    this.DidChangeValue("credentialDynamicValue");
                     this.OnPropertyChanged("CredentialDynamicValue");
                 }
 			}
@@ -397,9 +397,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.CustomWaitForExit != value)
                 {
-                    this.WillChangeValue("CustomWaitForExit");
+                    this.WillChangeValue("customWaitForExit");
                     Connection.CustomWaitForExit = value;
-                    this.DidChangeValue("CustomWaitForExit");
+                    this.DidChangeValue("customWaitForExit");
                     this.OnPropertyChanged("CustomWaitForExit");
                 }
 			}
@@ -417,9 +417,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.DetectNetworkAdapterName != value)
                 {
-                    this.WillChangeValue("DetectNetworkAdapterName");
+                    this.WillChangeValue("detectNetworkAdapterName");
                     Connection.DetectNetworkAdapterName = value;
-                    this.DidChangeValue("DetectNetworkAdapterName");
+                    this.DidChangeValue("detectNetworkAdapterName");
                     this.OnPropertyChanged("DetectNetworkAdapterName");
                 }
 			}
@@ -439,9 +439,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.DaldevelGatewayID != value)
                 {
-                    this.WillChangeValue("DaldevelGatewayID");
+                    this.WillChangeValue("daldevelGatewayID");
                     Connection.DaldevelGatewayID = value;
-                    this.DidChangeValue("DaldevelGatewayID");
+                    this.DidChangeValue("daldevelGatewayID");
                     this.OnPropertyChanged("DaldevelGatewayID");
                 }
 			}
@@ -459,9 +459,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.Domain != value)
                 {
-                    this.WillChangeValue("Domain");
+                    this.WillChangeValue("domain");
                     Connection.Domain = value;
-                    this.DidChangeValue("Domain");
+                    this.DidChangeValue("domain");
                     this.OnPropertyChanged("Domain");
                 }
 			}
@@ -482,9 +482,9 @@ namespace Client.Scaffolds
 			{
                 if (Connection.EmbeddedMicrosoftConfiguration != value)
                 {
-                    this.WillChangeValue("EmbeddedMicrosoftConfiguration");
+                    this.WillChangeValue("embeddedMicrosoftConfiguration");
                     Connection.EmbeddedMicrosoftConfiguration = value;
-                    this.DidChangeValue("EmbeddedMicrosoftConfiguration");
+                    this.DidChangeValue("embeddedMicrosoftConfiguration");
                     this.OnPropertyChanged("EmbeddedMicrosoftConfiguration");
                 }
 			}
