@@ -32,11 +32,11 @@ namespace Client.Scaffolds
 					// WillChangeValue must come before the store and DidChangeValue after it.
 					// Observers read the old value between the two calls, and an unpaired call
 					// leaves observers out of step.
-					WillChangeValue("EmbeddedMicrosoftConfigurationFileName");
+					WillChangeValue("embeddedMicrosoftConfigurationFileName");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.EmbeddedMicrosoftConfigurationFileName = value;
-					DidChangeValue("EmbeddedMicrosoftConfigurationFileName");
-					// OnPropertyChanged gets the camel-case exported name, while the key-value
-					// calls above get the C# property name. Keep each pair as it is when renaming.
+					DidChangeValue("embeddedMicrosoftConfigurationFileName");
+					// OnPropertyChanged gets the camel-case exported name, as do the key-value
+					// calls above. Keep each pair as it is when renaming.
 					OnPropertyChanged("embeddedMicrosoftConfigurationFileName");
 				}
 			}
@@ -59,9 +59,9 @@ namespace Client.Scaffolds
 				// notifications or re-entrant binding updates.
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.Enabled != value)
 				{
-					WillChangeValue("Enabled");
+					WillChangeValue("enabled");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.Enabled = value;
-					DidChangeValue("Enabled");
+					DidChangeValue("enabled");
 					// This event name differs from both the exported key and the property name.
 					// Listeners that filter on the event name must use this exact string.
 					OnPropertyChanged("isEnabled");
@@ -80,9 +80,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.ExecutableFileName != value)
 				{
-					WillChangeValue("ExecutableFileName");
+					WillChangeValue("executableFileName");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.ExecutableFileName = value;
-					DidChangeValue("ExecutableFileName");
+					DidChangeValue("executableFileName");
 					OnPropertyChanged("executableFileName");
 				}
 			}
@@ -99,9 +99,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.ExistingGatewayID != value)
 				{
-					WillChangeValue("ExistingGatewayID");
+					WillChangeValue("existingGatewayID");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.ExistingGatewayID = value;
-					DidChangeValue("ExistingGatewayID");
+					DidChangeValue("existingGatewayID");
 					OnPropertyChanged("existingGatewayID");
 				}
 			}
@@ -118,9 +118,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.ExistingSessionID != value)
 				{
-					WillChangeValue("ExistingSessionID");
+					WillChangeValue("existingSessionID");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.ExistingSessionID = value;
-					DidChangeValue("ExistingSessionID");
+					DidChangeValue("existingSessionID");
 					OnPropertyChanged("existingSessionID");
 				}
 			}
@@ -143,9 +143,9 @@ namespace Client.Scaffolds
 				// a real change, such as 30 to 45, notifies.
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.ExistingSessionWaitTime != value)
 				{
-					WillChangeValue("ExistingSessionWaitTime");
+					WillChangeValue("existingSessionWaitTime");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.ExistingSessionWaitTime = value;
-					DidChangeValue("ExistingSessionWaitTime");
+					DidChangeValue("existingSessionWaitTime");
 					OnPropertyChanged("existingSessionWaitTime");
 				}
 			}
@@ -162,9 +162,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.Force64Bit != value)
 				{
-					WillChangeValue("Force64Bit");
+					WillChangeValue("force64Bit");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.Force64Bit = value;
-					DidChangeValue("Force64Bit");
+					DidChangeValue("force64Bit");
 					OnPropertyChanged("force64Bit");
 				}
 			}
@@ -181,9 +181,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.ForceAllowMultipleConnections != value)
 				{
-					WillChangeValue("ForceAllowMultipleConnections");
+					WillChangeValue("forceAllowMultipleConnections");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.ForceAllowMultipleConnections = value;
-					DidChangeValue("ForceAllowMultipleConnections");
+					DidChangeValue("forceAllowMultipleConnections");
 					OnPropertyChanged("forceAllowMultipleConnections");
 				}
 			}
@@ -200,9 +200,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.ForceBackground != value)
 				{
-					WillChangeValue("ForceBackground");
+					WillChangeValue("forceBackground");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.ForceBackground = value;
-					DidChangeValue("ForceBackground");
+					DidChangeValue("forceBackground");
 					OnPropertyChanged("forceBackground");
 				}
 			}
@@ -219,9 +219,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.GoOfflineOnConnect != value)
 				{
-					WillChangeValue("GoOfflineOnConnect");
+					WillChangeValue("goOfflineOnConnect");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.GoOfflineOnConnect = value;
-					DidChangeValue("GoOfflineOnConnect");
+					DidChangeValue("goOfflineOnConnect");
 					OnPropertyChanged("goOfflineOnConnect");
 				}
 			}
@@ -238,9 +238,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.GoOnlineOnDisconnect != value)
 				{
-					WillChangeValue("GoOnlineOnDisconnect");
+					WillChangeValue("goOnlineOnDisconnect");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.GoOnlineOnDisconnect = value;
-					DidChangeValue("GoOnlineOnDisconnect");
+					DidChangeValue("goOnlineOnDisconnect");
 					OnPropertyChanged("goOnlineOnDisconnect");
 				}
 			}
@@ -261,9 +261,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.GoOnlineOnDisconnectDelay != value)
 				{
-					WillChangeValue("GoOnlineOnDisconnectDelay");
+					WillChangeValue("goOnlineOnDisconnectDelay");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.GoOnlineOnDisconnectDelay = value;
-					DidChangeValue("GoOnlineOnDisconnectDelay");
+					DidChangeValue("goOnlineOnDisconnectDelay");
 					OnPropertyChanged("goOnlineOnDisconnectDelay");
 				}
 			}
@@ -280,9 +280,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.IgnoreErrorCode != value)
 				{
-					WillChangeValue("IgnoreErrorCode");
+					WillChangeValue("ignoreErrorCode");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.IgnoreErrorCode = value;
-					DidChangeValue("IgnoreErrorCode");
+					DidChangeValue("ignoreErrorCode");
 					OnPropertyChanged("ignoreErrorCode");
 				}
 			}
@@ -299,9 +299,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.IsAfterConnectCommandEnabled != value)
 				{
-					WillChangeValue("IsAfterConnectCommandEnabled");
+					WillChangeValue("isAfterConnectCommandEnabled");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.IsAfterConnectCommandEnabled = value;
-					DidChangeValue("IsAfterConnectCommandEnabled");
+					DidChangeValue("isAfterConnectCommandEnabled");
 					OnPropertyChanged("isAfterConnectCommandEnabled");
 				}
 			}
@@ -318,9 +318,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.IsBeforeDisconnectCommandEnabled != value)
 				{
-					WillChangeValue("IsBeforeDisconnectCommandEnabled");
+					WillChangeValue("isBeforeDisconnectCommandEnabled");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.IsBeforeDisconnectCommandEnabled = value;
-					DidChangeValue("IsBeforeDisconnectCommandEnabled");
+					DidChangeValue("isBeforeDisconnectCommandEnabled");
 					OnPropertyChanged("isBeforeDisconnectCommandEnabled");
 				}
 			}
@@ -337,9 +337,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.IsCompressed != value)
 				{
-					WillChangeValue("IsCompressed");
+					WillChangeValue("isCompressed");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.IsCompressed = value;
-					DidChangeValue("IsCompressed");
+					DidChangeValue("isCompressed");
 					OnPropertyChanged("isCompressed");
 				}
 			}
@@ -362,9 +362,9 @@ namespace Client.Scaffolds
 				// it do not refresh on an identical write.
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.MicrosoftVPNPresharedKey != value)
 				{
-					WillChangeValue("MicrosoftVPNPresharedKey");
+					WillChangeValue("microsoftVPNPresharedKey");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.MicrosoftVPNPresharedKey = value;
-					DidChangeValue("MicrosoftVPNPresharedKey");
+					DidChangeValue("microsoftVPNPresharedKey");
 					OnPropertyChanged("microsoftVPNPresharedKey");
 				}
 			}
@@ -385,9 +385,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.MicrosoftVPNSafePresharedKey != value)
 				{
-					WillChangeValue("MicrosoftVPNSafePresharedKey");
+					WillChangeValue("microsoftVPNSafePresharedKey");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.MicrosoftVPNSafePresharedKey = value;
-					DidChangeValue("MicrosoftVPNSafePresharedKey");
+					DidChangeValue("microsoftVPNSafePresharedKey");
 					OnPropertyChanged("microsoftVPNSafePresharedKey");
 				}
 			}
@@ -404,9 +404,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.MicrosoftVPNServerAddress != value)
 				{
-					WillChangeValue("MicrosoftVPNServerAddress");
+					WillChangeValue("microsoftVPNServerAddress");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.MicrosoftVPNServerAddress = value;
-					DidChangeValue("MicrosoftVPNServerAddress");
+					DidChangeValue("microsoftVPNServerAddress");
 					OnPropertyChanged("microsoftVPNServerAddress");
 				}
 			}
@@ -427,9 +427,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.Name != value)
 				{
-					WillChangeValue("Name");
+					WillChangeValue("name");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.Name = value;
-					DidChangeValue("Name");
+					DidChangeValue("name");
 					OnPropertyChanged("name");
 				}
 			}
@@ -446,9 +446,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.OpenArguments != value)
 				{
-					WillChangeValue("OpenArguments");
+					WillChangeValue("openArguments");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.OpenArguments = value;
-					DidChangeValue("OpenArguments");
+					DidChangeValue("openArguments");
 					OnPropertyChanged("openArguments");
 				}
 			}
@@ -469,9 +469,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.OverrideParent != value)
 				{
-					WillChangeValue("OverrideParent");
+					WillChangeValue("overrideParent");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.OverrideParent = value;
-					DidChangeValue("OverrideParent");
+					DidChangeValue("overrideParent");
 					OnPropertyChanged("overrideParent");
 				}
 			}
@@ -488,9 +488,9 @@ namespace Client.Scaffolds
 			{
 				if (c99c100e8a4fcd7ab1ac51bd97262fb0e.OverrideVisibility != value)
 				{
-					WillChangeValue("OverrideVisibility");
+					WillChangeValue("overrideVisibility");
 					c99c100e8a4fcd7ab1ac51bd97262fb0e.OverrideVisibility = value;
-					DidChangeValue("OverrideVisibility");
+					DidChangeValue("overrideVisibility");
 					OnPropertyChanged("overrideVisibility");
 				}
 			}
