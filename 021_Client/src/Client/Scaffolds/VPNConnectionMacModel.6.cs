@@ -77,6 +77,8 @@ namespace Client.Scaffolds
                     return false;
                 case "Port":
                     return false;
+                case "domain":
+                    return false;
                 // Unlisted keys keep automatic notification. A property that also notifies
                 // manually would notify observers twice.
                 default:
