@@ -158,6 +158,57 @@ namespace Client.Scaffolds
 			case "WebDriverPassword":
 			case "WebDriverUsagePolicy":
 			case "WebDriverUsername":
+			case "acceptResizeRequestsFromServer":
+			case "afterConnectMacroDelay":
+			case "afterConnectMacroEnterAfterCommand":
+			case "allowAgentForwarding":
+			case "alwaysAcceptFingerprint":
+			case "alwaysAskForPassword":
+			case "answerback":
+			case "beforeDisconnectMacroDelay":
+			case "beforeDisconnectMacroEnterAfterCommand":
+			case "closeOnDisconnect":
+			case "colorANSIBlack":
+			case "colorANSIBlackBold":
+			case "colorANSIBlue":
+			case "colorANSIBlueBold":
+			case "colorANSICyan":
+			case "colorANSICyanBold":
+			case "colorANSIGreen":
+			case "colorANSIGreenBold":
+			case "colorANSIMagenta":
+			case "colorANSIMagentaBold":
+			case "colorANSIRed":
+			case "colorANSIRedBold":
+			case "colorANSIWhite":
+			case "publicKeyComment":
+			case "publicKeyValue":
+			case "reconnectDelay":
+			case "remoteCommand":
+			case "remoteMonitoringInterval":
+			case "safePassword":
+			case "safePrivateKeyData":
+			case "safePrivateKeyPassPhrase":
+			case "safeProxyPassword":
+			case "safePublicKeyValue":
+			case "safeSmartcardPin":
+			case "safeSSHGatewayPassword":
+			case "safeSSHGatewayPrivateKeyData":
+			case "safeSSHGatewayPrivateKeyPassPhrase":
+			case "safeSSHGatewayPublicKeyValue":
+			case "serialDataBits":
+			case "serialLine":
+			case "serialSpeed":
+			case "serialStopBits":
+			case "sFTPStartingLocation":
+			case "showFilesInTreeView":
+			case "showHiddenFiles":
+			case "showLogs":
+			case "silentMode":
+			case "skipEnvironmentVariableSetup":
+			case "smartcardPin":
+			case "sshAlgorithmCipherList":
+			case "sshAlgorithmHostKeyList":
 				// Every key listed above is manual. Removing one while its setter still sends
 				// notices makes observers hear each change twice. Adding one without those calls
 				// means they hear nothing.

@@ -10,9 +10,7 @@ namespace Client.Views.Connections
     public partial class ConnectionSessionLogSettingsView : BaseConnectionSettingsView
     {
         /// <summary>
-        /// Column index in each logs-mode combo model that holds the LogsMode value. LoadSettings
-        /// also compares it against mode values as an integer, so changing it affects both the
-        /// column read and the mode preselected.
+        /// Column index in each logs-mode combo model that holds the LogsMode value.
         /// </summary>
         private const int COMBO_BOX_VALUE = 1;
 
@@ -89,53 +87,53 @@ namespace Client.Views.Connections
         {
 	        connectionToSave.Events.WarnIfAlreadyOpened = chkWarnIfAlreadyOpened.Active;
 
-	        Connection.Events.OpenLogsMode = CurrentOpenLogsMode;
+	        connectionToSave.Events.OpenLogsMode = CurrentOpenLogsMode;
 	        // In Inherit mode all three open flags are reset to false, so the checkbox states are
 	        // not kept for an inherited entry.
-	        if (Connection.Events.OpenLogsMode == LogsMode.Inherit)
+	        if (connectionToSave.Events.OpenLogsMode == LogsMode.Inherit)
 	        {
-		        Connection.Events.OpenCommentPrompt = false;
-		        Connection.Events.OpenCommentIsRequired = false;
-		        Connection.Events.TicketNumberIsRequiredOnOpen = false;
+		        connectionToSave.Events.OpenCommentPrompt = false;
+		        connectionToSave.Events.OpenCommentIsRequired = false;
+		        connectionToSave.Events.TicketNumberIsRequiredOnOpen = false;
 	        }
 	        else
 	        {
-		        Connection.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
+		        connectionToSave.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
 		        // A required flag is saved only if its checkbox is both checked and sensitive. A
 		        // checked box that is currently disabled saves false.
-		        Connection.Events.OpenCommentIsRequired = chkOpenCommentIsRequired.Active && chkOpenCommentIsRequired.Sensitive;
-		        Connection.Events.TicketNumberIsRequiredOnOpen = chkOpenTicketNumberIsRequired.Active && chkOpenTicketNumberIsRequired.Sensitive;
+		        connectionToSave.Events.OpenCommentIsRequired = chkOpenCommentIsRequired.Active && chkOpenCommentIsRequired.Sensitive;
+		        connectionToSave.Events.TicketNumberIsRequiredOnOpen = chkOpenTicketNumberIsRequired.Active && chkOpenTicketNumberIsRequired.Sensitive;
 	        }
 
-	        Connection.Events.CloseLogsMode = CurrentCloseLogsMode;
-	        if (Connection.Events.CloseLogsMode == LogsMode.Inherit)
+	        connectionToSave.Events.CloseLogsMode = CurrentCloseLogsMode;
+	        if (connectionToSave.Events.CloseLogsMode == LogsMode.Inherit)
 	        {
-		        Connection.Events.CloseCommentPrompt = false;
-		        Connection.Events.CloseCommentIsRequired = false;
-		        Connection.Events.TicketNumberIsRequiredOnClose = false;
+		        connectionToSave.Events.CloseCommentPrompt = false;
+		        connectionToSave.Events.CloseCommentIsRequired = false;
+		        connectionToSave.Events.TicketNumberIsRequiredOnClose = false;
 	        }
 	        else
 	        {
-		        Connection.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
-		        Connection.Events.CloseCommentIsRequired = chkCloseCommentIsRequired.Active && chkCloseCommentIsRequired.Sensitive;
-		        Connection.Events.TicketNumberIsRequiredOnClose = chkCloseTicketNumberIsRequired.Active && chkCloseTicketNumberIsRequired.Sensitive;
+		        connectionToSave.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
+		        connectionToSave.Events.CloseCommentIsRequired = chkCloseCommentIsRequired.Active && chkCloseCommentIsRequired.Sensitive;
+		        connectionToSave.Events.TicketNumberIsRequiredOnClose = chkCloseTicketNumberIsRequired.Active && chkCloseTicketNumberIsRequired.Sensitive;
 	        }
 
-	        Connection.Events.ViewLogsMode = CurrentViewLogsMode;
-	        if (Connection.Events.ViewLogsMode == LogsMode.Inherit)
+	        connectionToSave.Events.ViewLogsMode = CurrentViewLogsMode;
+	        if (connectionToSave.Events.ViewLogsMode == LogsMode.Inherit)
 	        {
-		        Connection.Events.CredentialViewedPrompt = false;
-		        Connection.Events.CredentialViewedCommentIsRequired = false;
-		        Connection.Events.TicketNumberIsRequiredOnCredentialViewed = false;
+		        connectionToSave.Events.CredentialViewedPrompt = false;
+		        connectionToSave.Events.CredentialViewedCommentIsRequired = false;
+		        connectionToSave.Events.TicketNumberIsRequiredOnCredentialViewed = false;
 	        }
 	        else
 	        {
-		        Connection.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
+		        connectionToSave.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
 		        // Unlike open and close, these required flags depend on the prompt checkbox being
 		        // checked, not on their own sensitivity. Unchecking the prompt saves both as
 		        // false.
-		        Connection.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
-		        Connection.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+		        connectionToSave.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+		        connectionToSave.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
 	        }
 
 	        // Always reports success, since no input here is rejected.
@@ -156,23 +154,20 @@ namespace Client.Views.Connections
             this.chkOpenCommentPrompt.Active = this.Connection.Events.OpenCommentPrompt;
             this.chkOpenCommentIsRequired.Active = this.Connection.Events.OpenCommentIsRequired;
             this.chkOpenTicketNumberIsRequired.Active = this.Connection.Events.TicketNumberIsRequiredOnOpen;
-            // When OpenCommentPrompt is stored as true, the entry whose integer value equals
-            // COMBO_BOX_VALUE is selected, whatever OpenLogsMode holds. Otherwise the stored
-            // OpenLogsMode is selected.
-            this.cbOpenLogsMode.PopulateLocalized<LogsMode>(value => (int)value == (this.Connection.Events.OpenCommentPrompt ? ConnectionSessionLogSettingsView.COMBO_BOX_VALUE : (int)this.Connection.Events.OpenLogsMode), null, inheritLocalization);
+            // The stored OpenLogsMode is selected.
+            this.cbOpenLogsMode.PopulateLocalized<LogsMode>(value => value == this.Connection.Events.OpenLogsMode, null, inheritLocalization);
 
             this.chkCloseCommentPrompt.Active = this.Connection.Events.CloseCommentPrompt;
             this.chkCloseCommentIsRequired.Active = this.Connection.Events.CloseCommentIsRequired;
             this.chkCloseTicketNumberIsRequired.Active = this.Connection.Events.TicketNumberIsRequiredOnClose;
-            // Same selection rule as the open combo, driven by CloseCommentPrompt and
-            // CloseLogsMode.
-            this.cbCloseLogsMode.PopulateLocalized<LogsMode>(value => (int)value == (this.Connection.Events.CloseCommentPrompt ? ConnectionSessionLogSettingsView.COMBO_BOX_VALUE : (int)this.Connection.Events.CloseLogsMode), null, inheritLocalization);
+            // Same selection rule as the open combo, for CloseLogsMode.
+            this.cbCloseLogsMode.PopulateLocalized<LogsMode>(value => value == this.Connection.Events.CloseLogsMode, null, inheritLocalization);
 
             this.chkPromptForCommentOnCredentialsViewed.Active = this.Connection.Events.CredentialViewedPrompt;
             this.chkCredentialsViewedCommentIsRequired.Active = this.Connection.Events.CredentialViewedCommentIsRequired;
             this.chkCredentialsViewedTicketNumberIsRequired.Active = this.Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
-            // Same selection rule, driven by CredentialViewedPrompt and ViewLogsMode.
-            this.cbViewLogsMode.PopulateLocalized<LogsMode>(value => (int)value == (this.Connection.Events.CredentialViewedPrompt ? ConnectionSessionLogSettingsView.COMBO_BOX_VALUE : (int)this.Connection.Events.ViewLogsMode), null, inheritLocalization);
+            // Same selection rule, for ViewLogsMode.
+            this.cbViewLogsMode.PopulateLocalized<LogsMode>(value => value == this.Connection.Events.ViewLogsMode, null, inheritLocalization);
 
             // Runs after every checkbox and combo is filled, so the enabled states match the
             // loaded values, not the defaults.

@@ -53,11 +53,14 @@ namespace Client.Views.Connections.AssetSettings
         }
 
         /// <summary>
-        /// This page does no permission check and always reports success. Every field is written,
-        /// including ones LoadSettings left untouched.
+        /// Always reports success. Without view rights LoadSettings filled nothing, so nothing is
+        /// written; otherwise every field is written.
         /// </summary>
         public override bool SaveInConnection(Connection connectionToSave)
         {
+            if (!Engine.Context.CanViewInformations)
+                return true;
+
             connectionToSave.MetaInformation.SocketType = this.txtSocketType.Text;
             connectionToSave.MetaInformation.Manufacturer = this.txtManufacturer.Text;
             connectionToSave.MetaInformation.ModelInformation = this.txtModelInformation.Text;
@@ -160,11 +163,14 @@ namespace Client.Views.Connections.AssetSettings
             List<string> cpuOptions = new List<string>();
             List<string> memoryOptions = new List<string>();
 
-            // Returning here also skips clearing the stores and the FillCpu and FillMemory calls.
-            // The stored CPU and memory text is therefore not shown when the connection list is
-            // null.
+            // Returning here skips clearing the stores, but the stored CPU and memory text is
+            // still shown when the connection list is null.
             if (connections == null)
+            {
+                FillCpu();
+                FillMemory();
                 return;
+            }
 
             var cpuStore = this.cbCpu.Model as Gtk.ListStore;
             cpuStore?.Clear();

@@ -249,6 +249,8 @@ namespace Client.Views.Connections.CredentialSettings
                 connectionToSave.Credentials.CyberArkPassword = this.txtPassword.Sensitive ? this.txtPassword.Password : string.Empty;
                 connectionToSave.Credentials.CyberArkAppendRSASecurIDCodeToPassword = this.chkAppendRSACodeToPassword.Sensitive && this.chkAppendRSACodeToPassword.Active;
                 connectionToSave.Credentials.CyberArkRSASecurIDConnectionID = this.RSASecurIDConnection?.ID.ToString() ?? string.Empty;
+                connectionToSave.Credentials.CyberArkRSASecurIDCredentialSource = this.RsaSecurIDCredentialSource;
+                connectionToSave.Credentials.CyberArkRSASecurIDUserVaultSearchString = this.txtRSASecurIDUserVaultSearch.Text;
                 connectionToSave.Credentials.CyberArkAAMConnectionID = string.Empty;
             }
 
@@ -325,6 +327,7 @@ namespace Client.Views.Connections.CredentialSettings
             this.txtWebServiceURL.Text = this.Connection.Credentials.CyberArkUrl;
             this.txtVirtualDirectory.Text = this.Connection.Credentials.CyberArkVirtualDirectoryName;
             this.txtAccount.Text = this.Connection.Credentials.CyberArkKeywords;
+            this.txtRSASecurIDUserVaultSearch.Text = this.Connection.Credentials.CyberArkRSASecurIDUserVaultSearchString;
             this.selectedAccountID = this.Connection.Credentials.CyberArkAccountID;
 
             this.chkAppendRSACodeToPassword.Active = this.Connection.Credentials.CyberArkAppendRSASecurIDCodeToPassword;
@@ -544,11 +547,14 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 var settings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.CyberArkSaveLocation, Engine);
                 // The emptiness check reads DataSourceManager.UserSettings, while the credentials
-                // come from the settings object loaded just above. These may differ, and the
-                // dialog's changes are not reloaded into settings.
+                // come from the settings object loaded just above. These may differ; the dialog's
+                // changes are reloaded into settings.
                 if (string.IsNullOrEmpty(DataSourceManager.UserSettings.CyberArkUsername))
+                {
                     if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.CyberArk, Engine))
                         return;
+                    settings = MyAccountSettingsManager.GetUserSettings(Engine.Context.UserSettings.CyberArkSaveLocation, Engine);
+                }
                 username = settings.CyberArkUsername;
                 password = settings.CyberArkPassword;
 

@@ -56,7 +56,7 @@ namespace Client.Views.Connections.CredentialSettings
       // Templates and default settings may be incomplete, so validation is skipped for them.
       if (this.IsTemplateOrDefaultSettingsMode)
         return true;
-      if (string.IsNullOrEmpty(this.txtUsername.Text) && !this.chkUseMyAccountSettings.Active)
+      if (string.IsNullOrWhiteSpace(this.txtUsername.Text) && !this.chkUseMyAccountSettings.Active)
       {
         UIManager.ShowValidationErrorMessage(MsgResources.TheUserNameIsRequired, this.txtUsername);
         return false;
@@ -112,6 +112,7 @@ namespace Client.Views.Connections.CredentialSettings
         // without success the browse stops.
         if (string.IsNullOrEmpty(userSettings.HubPersonalUsername) && !Kernel.UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.HubPersonal))
           return;
+        userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.HubPersonalSaveLocation);
         username = userSettings.HubPersonalUsername;
       }
       else
@@ -127,7 +128,7 @@ namespace Client.Views.Connections.CredentialSettings
           // An empty server field falls back to the default Hub Personal server.
           string server = string.IsNullOrEmpty(this.txtServer.Text) ? HubConnectionDataSource.HubPersonalServer : this.txtServer.Text;
           HubCredentialWebAuthentication clientAuthenticator = new HubCredentialWebAuthentication(this.Engine, server, username);
-          HttpClient httpClient = new HttpClient((HttpMessageHandler) new HubClientCredentialDelegate(clientAuthenticator));
+          using HttpClient httpClient = new HttpClient((HttpMessageHandler) new HubClientCredentialDelegate(clientAuthenticator));
           HubClient hubClient = new HubClient(clientAuthenticator.Host, httpClient);
           bool flag = true;
           try
@@ -157,8 +158,10 @@ namespace Client.Views.Connections.CredentialSettings
         }
         catch (Exception ex)
         {
-          // Any other failure is logged at debug level only and the browse quietly ends.
+          // Any other failure is logged and shown, except a user cancel.
           LogManager.LogDebug(ex, false, true);
+          if (!(ex is UserCancelConnectionException))
+            UIManager.ShowErrorMessage(ex.Message);
         }
       }
     }

@@ -229,8 +229,8 @@ namespace Client.Views.Connections.CredentialSettings
             connectionToSave.Credentials.KeeperAlwaysPromptForPassword = chkAlwaysAskPassword.Active && (loginType == KeeperLoginType.Standard || (loginType == KeeperLoginType.Persistent && chkUseMasterPassword.Active));
             connectionToSave.Credentials.KeeperAlwaysPromptWithList = chkAlwaysPromptWithList.Active;
             // This second assignment replaces the one above and is the value that is kept; for Sso
-            // with the master password check box on it is true.
-            connectionToSave.Credentials.KeeperAlwaysPromptForPassword = chkAlwaysAskPassword.Active && (loginType == KeeperLoginType.Standard || chkUseMasterPassword.Active);
+            // it is always false.
+            connectionToSave.Credentials.KeeperAlwaysPromptForPassword = chkAlwaysAskPassword.Active && (loginType == KeeperLoginType.Standard || (loginType == KeeperLoginType.Persistent && chkUseMasterPassword.Active));
             connectionToSave.Credentials.KeeperUseAlternatePassword = chkUseMasterPassword.Active;
             // When the list is prompted at connect time the stored record name and id are cleared,
             // so a stale selection is not reused.
@@ -290,10 +290,10 @@ namespace Client.Views.Connections.CredentialSettings
             chkUseMyAccount.Visible = (loginType != KeeperLoginType.Sso && !PolicyManager.Policy.DisableMyAccountSettings);
 
             txtEmail.Sensitive = !chkUseMyAccount.Active;
-            // The data source can forbid shared passwords; the field is then read-only, while the
-            // show button below stays enabled.
+            // The data source can forbid shared passwords; the field and the show button below are
+            // then read-only.
             txtPassword.Sensitive = !chkUseMyAccount.Active && !chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
-            butHidePassword.Sensitive = !chkUseMyAccount.Active && !chkAlwaysAskPassword.Active;
+            butHidePassword.Sensitive = !chkUseMyAccount.Active && !chkAlwaysAskPassword.Active && !ConnectionManager.DataSourceSettings.DisableSharedPassword;
             chkAlwaysAskPassword.Sensitive = !chkUseMyAccount.Active;
             butBrowseCredentials.Sensitive = !chkAlwaysPromptWithList.Active;
 

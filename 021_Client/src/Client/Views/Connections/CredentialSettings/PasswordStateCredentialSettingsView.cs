@@ -140,6 +140,9 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 try
                 {
+                    if (string.IsNullOrEmpty(this.txtWebURL.Text))
+                        return string.Empty;
+
                     var url = $"{this.txtWebURL.Text}:{this.sbPort.ValueAsInt}";
                     Uri.TryCreate(url, UriKind.RelativeOrAbsolute, out _);
                     return url;
@@ -283,6 +286,7 @@ namespace Client.Views.Connections.CredentialSettings
                 this.passwordstatePasswordName = string.Empty;
 
                 this.txtPasswordList.Text = string.Empty;
+                this.txtPassword.Text = string.Empty;
                 this.imgPasswordList.Pixbuf = null;
                 this.imgPasswordList.Visible = false;
             }
@@ -337,7 +341,7 @@ namespace Client.Views.Connections.CredentialSettings
                     return this.lastKeyCheckValue;
                 }
 
-                this.lastKeyCheckCredential = Connection.Credentials.Clone();
+                this.lastKeyCheckCredential = this.Credentials;
                 var keyType = new PasswordstateReader(Engine, lastKeyCheckCredential).GetRDMAPIKeyType();
                 this.lastKeyCheckValue = keyType.IsPasswordListKey;
                 return this.lastKeyCheckValue;
@@ -446,6 +450,7 @@ namespace Client.Views.Connections.CredentialSettings
 
             this.passwordstatePasswordName = string.Empty;
             this.passwordstatePasswordID = -1;
+            this.txtPassword.Text = string.Empty;
         }
 
         /// <summary>
@@ -464,6 +469,11 @@ namespace Client.Views.Connections.CredentialSettings
 
             this.passwordstatePasswordName = string.Empty;
             this.passwordstatePasswordID = -1;
+            this.passwordListImage = null;
+            this.txtPasswordList.Text = string.Empty;
+            this.txtPassword.Text = string.Empty;
+            this.imgPasswordList.Pixbuf = null;
+            this.imgPasswordList.Visible = false;
         }
 
         private void OnButOpenWebsite(object sender, EventArgs args)

@@ -185,14 +185,14 @@ namespace Client.Views.Connections.VPNSettings
 
 				var connectionSelected = false;
 
-				// When a saved path exists, rows are first matched on their own HostConnectionID
-				// against the entry's, not on the value passed in; only if that finds nothing is
+				// When a saved path exists and the value is the entry's own saved host, rows are
+				// first matched on their full name against that path; only if that finds nothing is
 				// the ID compared.
-				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath))
+				if (!string.IsNullOrEmpty(this.Connection.HostConnectionSavedPath) && string.Equals(value, this.Connection.HostConnectionID, StringComparison.OrdinalIgnoreCase))
 				{
 					this.cbHostSession.Model.Foreach((model, path, iter) =>
 					{
-						if ((this.cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection)?.HostConnectionID == this.Connection.HostConnectionID)
+						if ((this.cbHostSession.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) as Connection)?.GetNameFull() == this.Connection.HostConnectionSavedPath)
 						{
 							this.cbHostSession.SetActiveIter(iter);
 							connectionSelected = true;
@@ -254,7 +254,7 @@ namespace Client.Views.Connections.VPNSettings
 			if (!base.SaveInConnection(connectionToSave))
 				return false;
 
-			if (!this.CanSaveInGroup(this.Connection.Group, this.IsNewButNotDuplicate))
+			if (!this.CanSaveInGroup(this.CurrentGroup, this.IsNewButNotDuplicate))
 			{
 				return false;
 			}
@@ -548,11 +548,12 @@ namespace Client.Views.Connections.VPNSettings
 
 		private void OnBrowseFolder(object sender, EventArgs args)
 		{
-			var dlg = new SelectGroupWindow(false, false, false, true);
 			var connections = EngineCurrencyManager.CurrentUIEngine.Connections;
 
 			if (!this.cbFolderList.GetActiveIter(out var iter))
 				return;
+
+			var dlg = new SelectGroupWindow(false, false, false, true);
 
 			var xGroup = folderStore.GetValue(iter, 0) as string;
 			dlg.LoadConnectionList(xGroup, ConnectionManager.DataSourceSettings.AllowVirtualGroups ? connections : GroupConnectionManager.GetAvailableGroups(connections, this.Connection, Engine), true, false, true);
@@ -748,7 +749,7 @@ namespace Client.Views.Connections.VPNSettings
 			// A stored description replaces the default label and enables clearing it.
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && visibleDynamicCred)
 			{
-				label = this.CredentialDynamicDescription;
+				label = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 

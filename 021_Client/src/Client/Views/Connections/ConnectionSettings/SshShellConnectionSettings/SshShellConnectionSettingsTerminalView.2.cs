@@ -237,7 +237,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // The checkbox is stored inverted: ticked means "do not use the default terminal
             // name".
             connection.Terminal.UseDefaultOverrideTerminalName = !chkOverrideTerminalType.Active;
-            connection.Terminal.OverrideTerminalName = txtOverrideTerminalType.Text;
+            connection.Terminal.OverrideTerminalName = chkOverrideTerminalType.Active ? txtOverrideTerminalType.Text : string.Empty;
             // The Current* properties return a fixed fallback when their combo has no active row,
             // so these fields are always overwritten, even without a selection.
             connection.Terminal.Encoding = this.CurrentEncoding;
@@ -361,8 +361,8 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             this.txtDoubleClickDelimiters.Text = connection.Terminal.DoubleClickDelimiters;
             this.txtPasswordString.Text = connection.Terminal.ExpectedPasswordPrompt;
             // An empty per-connection name falls back to the global option, so the entry never
-            // starts blank while a global name exists. Saving writes the entry text back, so that
-            // fallback name becomes the connection's own value on the next save.
+            // starts blank while a global name exists. Saving writes the entry text back while the
+            // box is checked, so that fallback name becomes the connection's own value.
             txtOverrideTerminalType.Text = string.IsNullOrEmpty(connection.Terminal.OverrideTerminalName)
                 ? OptionManager.Options.Terminal.OverrideTerminalName
                 : connection.Terminal.OverrideTerminalName;
@@ -378,15 +378,15 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             // "9.5", are kept as they are.
             string fontSize = connection.Terminal.FontSize.ToString();
             // Five or more characters keeps the first two, so "10.25" becomes "10" and "12.5" with
-            // trailing digits becomes "12". Four characters keeps only the first, so "9.75"
-            // becomes "9". A four-character whole value such as "1000" would also be cut to "1".
+            // trailing digits becomes "12". Four characters keeps the whole-number part, so "9.75"
+            // becomes "9" and "10.5" becomes "10".
             if (fontSize.Length >= 5)
             {
                 fontSize = fontSize.Substring(0, 2);
             }
             else if (fontSize.Length == 4)
             {
-                fontSize = fontSize.Substring(0, 1);
+                fontSize = ((int)connection.Terminal.FontSize).ToString();
             }
 
             string font = connection.Terminal.Font;

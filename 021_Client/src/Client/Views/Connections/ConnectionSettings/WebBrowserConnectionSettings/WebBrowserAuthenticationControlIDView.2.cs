@@ -65,6 +65,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
 
         public WebBrowserAuthenticationControlIDView(Connection connection) : base(connection)
         {
+            Connection = connection;
             Url = connection.WebBrowserUrl;
 
             txtFormID.Text = connection.Web.FormId;
@@ -377,6 +378,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
             var page =  profile == WebBrowserHtmlProfile.Mobile ? "mobile" : "default";
 
             stkForm.VisibleChildName = page;
+            stkDomain.VisibleChildName = page;
             stkLoginButton.VisibleChildName = page;
             stkOTP.VisibleChildName = page;
             stkPassword.VisibleChildName = page;
