@@ -91,19 +91,17 @@ namespace Client.Views.Connections.CredentialSettings
         }
 
         /// <summary>
-        /// Returns null when the dialog yields no file. The value is read right after ShowOpenPanel
-        /// returns, so a file is returned only if the callback runs before that.
+        /// Hands the chosen file to onFile when the dialog completes; a dialog that yields no file
+        /// calls nothing, so the caller's box keeps its text.
         /// </summary>
-        private string OpenFileBrowser(string ext)
+        private void OpenFileBrowser(string ext, Action<string> onFile)
         {
-            string selectedFile = null;
             UIManager.ShowOpenPanel(new[] { ext }, false, (filenames) =>
             {
                 if (filenames.IsNullOrEmpty())
                     return;
-                selectedFile = filenames[0];
+                onFile(filenames[0]);
             });
-            return selectedFile;
         }
 
         private void SetControlStates()
@@ -215,20 +213,12 @@ namespace Client.Views.Connections.CredentialSettings
 
         void OnClickedFindDatabase(object sender, EventArgs args)
         {
-            UIManager.ShowOpenPanel(new[] { "kdbx" }, false, (filenames) =>
-            {
-                if (!filenames.IsNullOrEmpty())
-                    txtDatabase.Text = filenames[0];
-            });
+            OpenFileBrowser("kdbx", file => txtDatabase.Text = file);
         }
 
         void OnClickedFindKeyFile(object sender, EventArgs args)
         {
-            UIManager.ShowOpenPanel(new[] { "*" }, false, (filenames) =>
-            {
-                if (!filenames.IsNullOrEmpty())
-                    txtKeyFile.Text = filenames[0];
-            });
+            OpenFileBrowser("*", file => txtKeyFile.Text = file);
         }
 
         void OnToggledAlwaysAskPassword(object sender, EventArgs args)
