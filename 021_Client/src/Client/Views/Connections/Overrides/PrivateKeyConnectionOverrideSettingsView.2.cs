@@ -734,6 +734,7 @@ namespace Client.Views.Connections.Overrides
 
                 txtPrivateKeyData.Buffer.Text = generatorWindow.PrivateKeyText;
                 privateKeyData = txtPrivateKeyData.Buffer.Text;
+                privateKeyFileName = string.Empty;
             }
             finally
             {
