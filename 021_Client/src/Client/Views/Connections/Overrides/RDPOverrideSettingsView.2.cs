@@ -131,13 +131,14 @@ namespace Client.Views.Connections.Overrides
             // The gateway credential controls are editable only while the gateway override is
             // checked.
             this.credentialView.Sensitive = this.chkOverrideGateway.Active = connectionOverride.OverrideGateway;
-            this.chkOverrideHardDrives.Active = connectionOverride.UsesHardDrives;
+            this.chkOverrideHardDrives.Active = connectionOverride.OverrideResources;
             this.chkRedirectAll.Active = connectionOverride.RedirectRootMac;
             this.chkRedirectHome.Active = connectionOverride.RedirectHomeMac;
             this.chkRedirectSpecificFolders.Active = connectionOverride.RedirectDrivesMac;
             this.btnBrowseFolders.Sensitive = chkRedirectSpecificFolders.Active;
-            // Appends rather than replaces, so loading twice into the same view would list drives
+            // Replaces the current list, so loading twice into the same view does not list drives
             // twice; a null list counts as empty.
+            this.redirectedDrives.Clear();
             this.redirectedDrives.AddRange(connectionOverride.RedirectedDrives ?? Array.Empty<string>());
             this.chkOverridePrinters.Active = connectionOverride.OverridePrinters;
             this.chkPrinters.Active = connectionOverride.UsesPrinters;
