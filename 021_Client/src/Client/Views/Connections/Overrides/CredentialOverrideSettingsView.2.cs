@@ -107,6 +107,20 @@ namespace Client.Views.Connections.Overrides
 
             return true;
         }
+
+        /// <summary>
+        /// Writes the controls into the data the view was loaded with, not into an override.
+        /// </summary>
+        public bool SaveConnectionFromControls(CredentialOverrideData overrideData)
+        {
+            overrideData.OverrideCredential = this.chkOverrideCredential.Active;
+            if (overrideData.OverrideCredential)
+            {
+                this.credentialView.SaveConnectionFromControls(null);
+            }
+
+            return true;
+        }
         #endregion
 
         #region EventHandler

@@ -124,7 +124,7 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
         chkRedirectSpecificFolders.Active = connectionOverride.RedirectDrivesMac;
         btnBrowseFolders.Sensitive = chkRedirectSpecificFolders.Active;
         // A null folder list is treated as empty.
-        this.redirectedDrives.AddRange(connectionOverride.RedirectedDrives ?? Array.Empty<string>());
+        this.redirectedDrives = new List<string>(connectionOverride.RedirectedDrives ?? Array.Empty<string>());
         chkOverridePrinters.Active = connectionOverride.OverridePrinters;
         chkPrinters.Active = connectionOverride.UsesPrinters;
         chkOverridePorts.Active = connectionOverride.OverridePorts;
@@ -176,7 +176,7 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
         {
             // The subview writes its data first. The gateway fields are then copied out of that
             // data, the reverse of the load order.
-            this.credentialView.SaveConnectionFromControls(connectionOverride);
+            this.credentialView.SaveConnectionFromControls(this.credentialView.CredentialOverrideData);
             connectionOverride.SaveGatewayCredentialFromControls(this.credentialView.CredentialOverrideData);
         }
 
