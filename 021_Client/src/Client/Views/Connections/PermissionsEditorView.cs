@@ -247,7 +247,7 @@ public class PermissionsEditorView : BaseView
     private void RefreshRoleLabel()
     {
         // The formatter gets a copy of the array, so any change it makes does not reach roles.
-        lblRolesUsers.Text = _engine.Context.Role.FormatRoles(roles.Clone() as string[]); 
+        lblRolesUsers.Text = _engine.Context.Role.FormatRoles((roles?.Clone() as string[]) ?? new string[0]); 
     }
 
     private void SetDefaultLabel()
