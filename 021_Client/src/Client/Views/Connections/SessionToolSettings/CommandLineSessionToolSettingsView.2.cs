@@ -110,13 +110,13 @@ namespace Client.Views.Connections.SessionToolSettings
         }
 
         /// <summary>
-        /// The field is the source of truth for the working directory. Edits typed directly into
-        /// txtWorkingDirectory are not read back by this getter, so only the folder picker or
-        /// loading changes the value that gets saved.
+        /// The text box is the source of truth for the working directory. Edits typed directly into
+        /// txtWorkingDirectory are read back by this getter, as are values set by the folder picker
+        /// or by loading.
         /// </summary>
         private string WorkingDirectory
         {
-            get { return this.workingDirectory; }
+            get { return this.txtWorkingDirectory.Text; }
             set
             {
                 this.txtWorkingDirectory.Text = value;
