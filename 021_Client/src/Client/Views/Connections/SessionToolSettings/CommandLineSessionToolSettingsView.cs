@@ -140,12 +140,12 @@ namespace Client.Views.Connections.SessionToolSettings
         }
 
         /// <summary>
-        /// The getter returns the last value assigned through this property, which the folder
-        /// picker also uses. It does not read txtWorkingDirectory.Text.
+        /// The getter returns the current txtWorkingDirectory.Text, whether typed or assigned
+        /// through this property, which the folder picker also uses.
         /// </summary>
         private string WorkingDirectory
         {
-            get { return workingDirectory; }
+            get { return txtWorkingDirectory.Text; }
             set { txtWorkingDirectory.Text = value; workingDirectory = value; }
         }
 
