@@ -11,7 +11,7 @@ namespace Client.Views.Connections.SessionToolSettings
 {
     /// <summary>
     /// Editor page for the command-line session tool entry; fields apply only when the tool type is
-    /// Custom.
+    /// SSHCommandLine.
     /// </summary>
     [EditorForTypeDescriptor(typeof(SSHCommandLineSessionToolConnectionTypeDescriptor))]
     public class SSHCommandLineSessionToolSettingsView : BaseConnectionSettingsView
@@ -44,7 +44,7 @@ namespace Client.Views.Connections.SessionToolSettings
         {
             // Other tool types do not use these fields, so saving skips them and still reports
             // success.
-            if (connectionToSave.Tools.ConnectionType != SessionToolConnectionType.Custom)
+            if (connectionToSave.Tools.ConnectionType != SessionToolConnectionType.SSHCommandLine)
             {
                 return true;
             }
