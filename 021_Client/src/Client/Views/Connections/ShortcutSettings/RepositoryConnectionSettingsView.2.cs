@@ -41,7 +41,7 @@ namespace Client.Views.Connections.ShortcutSettings
             if (!string.IsNullOrEmpty(Connection.SwitchRepositoryID))
             {
                 // vaultEntity stays null when no ID is saved. Save relies on this to detect a
-                // missing vault in Add mode.
+                // missing vault.
                 vaultEntity = dataSource.Security.GetRepository(Connection.SwitchRepositoryID);
                 
             }
@@ -63,9 +63,8 @@ namespace Client.Views.Connections.ShortcutSettings
                 return true;
             }
 
-            // The required-vault check applies only when adding. In edit mode with no vault
-            // loaded, the next line dereferences a null vaultEntity.
-            if (ConnectionEditMode == ConnectionEditMode.Add && vaultEntity == null)
+            // A vault is required in every mode, so vaultEntity is never null past this check.
+            if (vaultEntity == null)
             {
                 UIManager.ShowValidationErrorMessage(MsgResources.TheRepositoryIsRequired, txtVaultID);
                 return false;
