@@ -158,6 +158,7 @@ public class TypeDescriptorSelectionView : ScrolledWindow, ITypeDescriptorSelect
             return;
         }
 
+        muteEvents = true;
         RadioButton radioButton = null;
         for (var i = 0; i < descriptors.Length; i++)
         {
@@ -181,6 +182,8 @@ public class TypeDescriptorSelectionView : ScrolledWindow, ITypeDescriptorSelect
             
             boxDescriptors.Add(entry);
         }
+
+        muteEvents = false;
     }
 
     private void OnSelectedChanged(object sender, EventArgs args)
