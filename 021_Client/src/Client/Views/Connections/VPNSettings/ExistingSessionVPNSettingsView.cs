@@ -290,8 +290,8 @@ namespace Client.Views.Connections.VPNSettings
                 if (IsSSHOnly && conn.ConnectionType != ConnectionType.Putty &&
                     conn.ConnectionType != ConnectionType.Ssh &&
                     conn.ConnectionType != ConnectionType.SSHShell &&
-                    conn.ConnectionType != ConnectionType.VPN &&
-                    conn.VPN.Application != VPNApplication.SSHTunnel)
+                    !(conn.ConnectionType == ConnectionType.VPN &&
+                      conn.VPN.Application == VPNApplication.SSHTunnel))
                 {
                     continue;
                 }
