@@ -170,9 +170,9 @@ namespace Client.Views.Connections.VPNSettings
 
         public override void SaveConnectionFromControls(Daldevel.RemoteDesktopManager.Business.Connection connection)
         {
-            // Jump type is read from the Jump model, not from the VPN model the other fields come
-            // from.
-            connection.VPN.JumpType = ConnectionModel.Jump.JumpConnection.JumpType;
+            // Jump type is read from the entry's VPN settings, which the popup sets through the VPN
+            // model, like the other fields.
+            connection.VPN.JumpType = ConnectionModel.Connection.VPN.JumpType;
             connection.VPN.ExistingSessionID = ConnectionModel.VPN.ExistingSessionID;
             connection.VPN.JumpFilterIsJumpHost = ConnectionModel.VPN.JumpFilterIsJumpHost;
             connection.VPN.JumpPrivateVaultSearchString = ConnectionModel.VPN.JumpPrivateVaultSearchString;
