@@ -34,13 +34,20 @@ public class AdvancedPanedChild : ScrolledWindow
                     (Parent as AdvancedPaned)?.DisableDragAndDrop();
                     Visible = true;
                 };
-                // Dragging the only tab hides this pane; PageAdded shows it again if a tab
-                // returns.
+                // Dragging the only tab hides this pane; DragEnd shows it again if the tab stayed,
+                // and PageAdded shows it again if a tab returns.
                 notebook.DragBegin += (o, args) =>
                 {
                     if (notebook.NPages == 1)
                     {
                         this.Visible = false;
+                    }
+                };
+                notebook.DragEnd += (o, args) =>
+                {
+                    if (notebook.NPages > 0)
+                    {
+                        this.Visible = true;
                     }
                 };
                 break;
