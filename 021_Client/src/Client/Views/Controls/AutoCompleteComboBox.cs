@@ -65,8 +65,9 @@ public class AutoCompleteComboBox : ComboBox
                 Entry.Changed -= this.OnChange;
                 this.SetActiveIter(iter);
                 Entry.Changed += this.OnChange;
+                return true;
             }
-            return true;
+            return false;
         });
         if (contained)
         {
