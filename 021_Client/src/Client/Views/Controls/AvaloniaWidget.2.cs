@@ -164,6 +164,9 @@ public class AvaloniaWidget<TViewModel> : AvaloniaWidget, IEngine where TViewMod
 
 		UpdateBackgroundColor();
 
+		if (BaseView == null)
+			return;
+
 		// A size of 0 or NaN counts as unset. The value then comes from DesiredSize after
 		// measuring with infinite space.
 		bool hasWidth = BaseView.Width != 0 && !double.IsNaN(BaseView.Width);
@@ -473,8 +476,8 @@ public class AvaloniaWidget<TViewModel> : AvaloniaWidget, IEngine where TViewMod
 		var inverseAlpha = 1.0 - alphaMultiplier;
 
 		return global::Avalonia.Media.Color.FromRgb(
-			(byte)int.Clamp((int)(red * alphaMultiplier + AvaloniaColorHelper.DefaultBackgroundColor.R * inverseAlpha), 0, 255),
-			(byte)int.Clamp((int)(green * alphaMultiplier + AvaloniaColorHelper.DefaultBackgroundColor.G * inverseAlpha), 0, 255),
-			(byte)int.Clamp((int)(blue * alphaMultiplier + AvaloniaColorHelper.DefaultBackgroundColor.B * inverseAlpha), 0, 255));
+			(byte)int.Clamp((int)(red + AvaloniaColorHelper.DefaultBackgroundColor.R * inverseAlpha), 0, 255),
+			(byte)int.Clamp((int)(green + AvaloniaColorHelper.DefaultBackgroundColor.G * inverseAlpha), 0, 255),
+			(byte)int.Clamp((int)(blue + AvaloniaColorHelper.DefaultBackgroundColor.B * inverseAlpha), 0, 255));
 	}
 }
