@@ -44,6 +44,16 @@ public class CheckButtonList : Box
 
     public void SelectAll()
     {
+        if (this.chkSelectAll == null)
+        {
+            foreach (var button in this.values.Values)
+            {
+                button.Active = true;
+            }
+
+            return;
+        }
+
         this.chkSelectAll.Active = true;
     }
 
