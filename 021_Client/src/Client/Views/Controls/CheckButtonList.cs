@@ -48,6 +48,16 @@ public class CheckButtonList : Box
 
     public void SelectAll()
     {
+        if (this.chkSelectAll == null)
+        {
+            foreach (CheckButton checkButton in this.values.Values)
+            {
+                checkButton.Active = true;
+            }
+
+            return;
+        }
+
         // Setting Active fires OnSelectAll, which applies the same state to every value.
         this.chkSelectAll.Active = true;
     }
