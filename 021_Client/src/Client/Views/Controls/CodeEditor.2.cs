@@ -105,7 +105,12 @@ public class CodeEditor : CustomBox
 
     private void OnTextInserted(object sender, InsertTextArgs args)
     {
-        this.UpdateLinesCount(args.Pos.Line);
+        while (boxLineNumbers.Children.Length < this.txtEditor.Buffer.LineCount)
+        {
+            this.AddLineNumber(boxLineNumbers.Children.Length + 1);
+        }
+
+        this.UpdateHighlightedLine();
     }
 
     private void UpdateHighlightedLine()
