@@ -155,10 +155,12 @@ public class CodeEditor : BaseView
         int currentIndex = currentPosition + 1;
         int lineCount = txtEditor.Buffer.LineCount;
 
-        // An insertion appends a single label. Its number is the new line count, or the edit
-        // line's index when that exceeds the old count.
+        // An insertion appends one label per added line. Each label's number is its index plus one.
         if (!isDelete)
-            AddLineNumber(currentCount < currentIndex ? currentIndex : lineCount);
+        {
+            for (int n = currentCount + 1; n <= lineCount; n++)
+                AddLineNumber(n);
+        }
         else
         {
             // A deletion removes the label after the edit line, then renumbers every later label
