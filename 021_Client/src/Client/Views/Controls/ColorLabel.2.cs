@@ -21,7 +21,7 @@ public class ColorLabel : Label
 
     public ColorLabel(nint raw) : base(raw)
     {
-        this.text = this.Text;
+        this.text = base.Text;
     }
 
     public static string GenerateMarkup(string text, Color color, bool isBold = false)
