@@ -35,8 +35,9 @@ public class ColorLabel : Label
 
     public static string GenerateMarkup(string text, Color color, bool isBold = false)
     {
-        // The text is inserted unescaped, so characters such as < or & are parsed as markup.
-        string newtext = (isBold) ? $"<b>{text}</b>" : text;
+        // The text is escaped, so characters such as < or & are shown literally.
+        string escaped = System.Security.SecurityElement.Escape(text ?? string.Empty);
+        string newtext = (isBold) ? $"<b>{escaped}</b>" : escaped;
         return $"<span color=\"{ColorTranslator.ToHtml(color)}\">{newtext}</span>";
     }
 
