@@ -342,7 +342,7 @@ namespace Client.Views.Controls
                 return TreeIter.Zero;
             }
 
-            if (ConnectionModelFilter.IterNChildren(parentNode) == 0)
+            if (ConnectionModelFilter.IterNChildren() == 0)
                 return TreeIter.Zero;
 
             do
@@ -814,16 +814,20 @@ namespace Client.Views.Controls
 
             // Finishes a click that was held back in OnButtonPressed: with Ctrl the row is removed
             // from the selection, otherwise it becomes the only selected row.
-            if (!ShiftPressed && isClickWaiting && arg.Event.Button == 1 && Selection.GetSelectedRows().Length > 1)
+            bool wasClickWaiting = isClickWaiting && arg.Event.Button == 1;
+            if (wasClickWaiting)
+            {
+                // Allows selection changes again before the selection is changed below.
+                Selection.SelectFunction = (TreeSelection selection, ITreeModel model, TreePath treePath, bool selected) => true;
+                isClickWaiting = false;
+            }
+
+            if (!ShiftPressed && wasClickWaiting && Selection.GetSelectedRows().Length > 1)
             {
                 GetPathAtPos((int)arg.Event.X, (int)arg.Event.Y, out TreePath clickPath);
 
-                if (Selection.PathIsSelected(clickPath))
+                if (clickPath != null && Selection.PathIsSelected(clickPath))
                 {
-                    // Allows selection changes again before the selection is changed below.
-                    Selection.SelectFunction = (TreeSelection selection, ITreeModel model, TreePath treePath, bool selected) => true;
-                    isClickWaiting = false;
-
                     if (UIService.ControlPressed)
                     {
                         Selection.UnselectPath(clickPath);
