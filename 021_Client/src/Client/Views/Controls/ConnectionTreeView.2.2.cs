@@ -47,10 +47,10 @@ namespace Client.Views.Controls
                     return;
                 }
 
-                // With no saved layout the tree is left with no columns at all, and the finally
-                // block then skips the image and check box renderers because Columns is empty.
+                // With no saved layout the tree shows only the Name column.
                 if (listViewInfo.IsNullOrEmpty())
                 {
+                    this.InitializeNameColumn();
                     return;
                 }
 
@@ -202,7 +202,7 @@ namespace Client.Views.Controls
                 case ConnectionTreeViewColumnID.AlternateHosts:
                     // Carriage returns are turned into newlines first so that "\r\n", "\r" and
                     // "\n" each become a single ", " separator.
-                    return (connection) => connection.AlternateHosts.Replace("\r", "\n").Replace("\n", ", ");
+                    return (connection) => connection.AlternateHosts.Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", ", ");
                 case ConnectionTreeViewColumnID.URL:
                     return (connection) => connection.HostUrl;
                 case ConnectionTreeViewColumnID.Username:
