@@ -178,7 +178,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                     ? connection.GetNameWithParent(Engine)
                     : connection.GetNameFormatted(Engine),
             ConnectionTreeViewColumnID.Host => connection => connection.Host,
-            ConnectionTreeViewColumnID.AlternateHosts => connection => connection.AlternateHosts.Replace("\r", "\n").Replace("\n", ", "),
+            ConnectionTreeViewColumnID.AlternateHosts => connection => connection.AlternateHosts.Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", ", "),
             ConnectionTreeViewColumnID.URL => connection => connection.HostUrl,
             ConnectionTreeViewColumnID.Username => connection => ConnectionTypeManager.GetHostUserName(Engine, connection, false),
             ConnectionTreeViewColumnID.Description => connection => connection.GetDescriptionColumnValue(Engine),
