@@ -276,9 +276,9 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
             return Gtk.TreeIter.Zero;
         }
 
-        // A first top-level row with no children returns Zero at once, even if later roots have
-        // children.
-        if (this.ConnectionModelFilter.IterNChildren(iter) == 0)
+        // A first top-level row with no children is skipped; Zero is returned at once only when
+        // no later root exists.
+        if (this.ConnectionModelFilter.IterNChildren(iter) == 0 && !this.ConnectionModelFilter.IterNext(ref iter))
         {
             return Gtk.TreeIter.Zero;
         }
@@ -305,7 +305,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
             return Gtk.TreeIter.Zero;
         }
 
-        if (this.ConnectionModelFilter.IterNChildren(iter) == 0)
+        if (this.ConnectionModelFilter.IterNChildren(iter) == 0 && !this.ConnectionModelFilter.IterNext(ref iter))
         {
             return Gtk.TreeIter.Zero;
         }
