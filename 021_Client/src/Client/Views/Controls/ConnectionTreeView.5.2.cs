@@ -197,7 +197,7 @@ namespace Client.Views.Controls
 			var treeIter = treeNode;
 			var model = this.ConnectionStore;
 
-			if (model.IterParent(ref treeIter, treeNode))
+			if (model.IterParent(out treeIter, treeNode))
 			{
 				treeNode = treeIter;
 			}
@@ -632,6 +632,9 @@ namespace Client.Views.Controls
 			{
 				if (this.isClickWaiting)
 				{
+					this.Selection.SelectFunction = (selection, model, treePath, selected) => { return true; };
+					this.isClickWaiting = false;
+
 					if (button == 1)
 					{
 						if (this.Selection.GetSelectedRows().Length > 1)
@@ -643,9 +646,6 @@ namespace Client.Views.Controls
 							// from OnButtonPressed.
 							if (this.Selection.PathIsSelected(path))
 							{
-								this.Selection.SelectFunction = (selection, model, treePath, selected) => { return true; };
-								this.isClickWaiting = false;
-
 								if (UIService.ControlPressed)
 								{
 									this.Selection.UnselectPath(path);
