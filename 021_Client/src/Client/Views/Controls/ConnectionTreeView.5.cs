@@ -83,7 +83,7 @@ namespace Client.Views.Controls
             object nodeValue = ConnectionModelFilter.GetValue(nodeParam, 2);
             var connection = nodeValue as Connection;
             // In favorites mode a node matches by entry name, otherwise by its string value.
-            var groupName = FavoriteManager.IsCurrent ? connection?.Name : nodeValue as string;
+            var groupName = FavoriteManager.IsCurrent ? connection?.Name : (nodeValue as StringTag)?.Value;
 
             if (groupName != null && groupName == groupParam)
             {
@@ -654,12 +654,11 @@ namespace Client.Views.Controls
             if (!ShiftPressed && isClickWaiting && btn == 1 && Selection.GetSelectedRows().Length > 1)
             {
                 this.GetPathAtPos((int)x, (int)y, out var path);
+                this.Selection.SelectFunction = delegate (TreeSelection selection, ITreeModel model, TreePath treePath, bool selected) { return true; };
+                isClickWaiting = false;
 
-                if (this.Selection.PathIsSelected(path))
+                if (path != null && this.Selection.PathIsSelected(path))
                 {
-                    this.Selection.SelectFunction = delegate (TreeSelection selection, ITreeModel model, TreePath treePath, bool selected) { return true; };
-                    isClickWaiting = false;
-
                     // With Control held, the clicked row is removed from the selection instead of
                     // becoming the only selected row.
                     if (UIService.ControlPressed)
