@@ -47,7 +47,7 @@ namespace Client.Views.Controls
                 {ConnectionTreeViewColumnID.AttachmentCount, "Attachment Count"},
                 {ConnectionTreeViewColumnID.HandbookCount, "Documentation Count"},
                 {ConnectionTreeViewColumnID.TaskCount, "Task Count"},
-                {ConnectionTreeViewColumnID.Company, "Task Count"},
+                {ConnectionTreeViewColumnID.Company, "Company"},
                 {ConnectionTreeViewColumnID.ConnectionType, "Connection Type"},
                 {ConnectionTreeViewColumnID.CustomField1, "Custom Field 1"},
                 {ConnectionTreeViewColumnID.CustomField2, "Custom Field 2"},
@@ -361,10 +361,9 @@ namespace Client.Views.Controls
                     ICustomConnectionFolder currentCustomFolder = this.CustomFolderManager.Find(connection);
                     currentCustomFolder?.Remove(connection);
 
-                    // Dropping on the first visible row puts the entry at the root. Otherwise the
-                    // drop target must be a folder, because destinationFolder is dereferenced
-                    // without a null check.
-                    if (treeIterUnderCursor.Equals(FirstVisibleItem))
+                    // Dropping on the first visible row, or on a row that is not a favourite
+                    // folder, puts the entry at the root. Otherwise it goes into the drop target.
+                    if (treeIterUnderCursor.Equals(FirstVisibleItem) || destinationFolder == null)
                     {
                         this.CustomFolderManager.AddInRoot(connection);
                     }
