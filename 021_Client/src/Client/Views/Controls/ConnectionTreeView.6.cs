@@ -423,6 +423,10 @@ namespace Client.Views.Controls
         {
           foreach (var groupConnection in connections)
           {
+            var engineID = groupConnection.RepositoryID.ToGuid();
+            alreadyAddedIds.TryAdd(engineID, new HashSet<Guid>());
+            alreadyAddedIds[engineID].Add(groupConnection.ID);
+
             var connectionEngine = withEngines ? EngineCurrencyManager.Engine(Engine.DataSourceID, groupConnection.RepositoryID.ToGuid()) : null;
             yield return (connectionEngine, groupConnection);
           }
