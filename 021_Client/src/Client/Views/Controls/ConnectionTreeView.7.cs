@@ -106,7 +106,7 @@ namespace Client.Views.Controls
             { ConnectionTreeViewColumnID.AttachmentCount, "Attachment Count" },
             { ConnectionTreeViewColumnID.HandbookCount, "Documentation Count" },
             { ConnectionTreeViewColumnID.TaskCount, "Task Count" },
-            { ConnectionTreeViewColumnID.Company, "Task Count" },
+            { ConnectionTreeViewColumnID.Company, "Company" },
             { ConnectionTreeViewColumnID.ConnectionType, "Connection Type" },
             { ConnectionTreeViewColumnID.CustomField1, "Custom Field 1" },
             { ConnectionTreeViewColumnID.CustomField2, "Custom Field 2" },
