@@ -98,7 +98,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource
             // The custom engine falls back to Engine lazily and keeps that value. Engine itself
             // returns CustomEngine in Custom view mode, so the fallback must only run while
             // ViewMode is not Custom, or the two getters call each other without end.
-            return customEngine ?? (customEngine = Engine);
+            return customEngine ?? (ViewMode == Daldevel.RemoteDesktopManager.ConnectionViewMode.Custom ? null : (customEngine = Engine));
         }
         set
         {
@@ -186,7 +186,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource
                     {
                         // Locate entries are left out of the selection except in custom folder
                         // mode.
-                        if (IsCustomFolderMode || connection.ConnectionType != Daldevel.RemoteDesktopManager.ConnectionType.Locate)
+                        if ((IsCustomFolderMode || connection.ConnectionType != Daldevel.RemoteDesktopManager.ConnectionType.Locate) && !result.Exists(c => c == connection))
                         {
                             result.Add(connection);
                         }
