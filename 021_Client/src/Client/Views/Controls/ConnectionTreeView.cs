@@ -164,10 +164,15 @@ namespace Client.Views.Controls
 
             // A theme change redraws the view so theme-derived colours and icons are fetched
             // again.
-            Gtk.Settings.Default.AddNotification("gtk-theme-name", delegate
+            GLib.NotifyHandler themeHandler = delegate
             {
                 this.RefreshView(false);
-            });
+            };
+            Gtk.Settings.Default.AddNotification("gtk-theme-name", themeHandler);
+            this.Destroyed += delegate
+            {
+                Gtk.Settings.Default.RemoveNotification("gtk-theme-name", themeHandler);
+            };
         }
 
         /// <summary>
