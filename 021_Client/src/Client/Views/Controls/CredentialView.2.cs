@@ -324,12 +324,12 @@ namespace Client.Views.Controls
                 lstCredChoices.Add(CredentialSourceMode.InheritReverse);
             }
 
-            if (PrivateConnectionService.IsCurrent || !PrivateConnectionService.IsSupported())
+            if (!PrivateConnectionService.IsCurrent && PrivateConnectionService.IsSupported())
             {
                 lstCredChoices.Add(CredentialSourceMode.Private);
             }
 
-            if (!ShowExistingCredentials || (PrivateConnectionService.IsCurrent && !ConnectionManager.DataSourceSettings.AllowCredentialRepositoryInPrivateVault))
+            if (ShowExistingCredentials && (!PrivateConnectionService.IsCurrent || ConnectionManager.DataSourceSettings.AllowCredentialRepositoryInPrivateVault))
             {
                 lstCredChoices.Add(CredentialSourceMode.Assign);
             }
@@ -339,7 +339,7 @@ namespace Client.Views.Controls
                 lstCredChoices.Add(CredentialSourceMode.PersonalCredential);
             }
 
-            if (PAMManager.ConnectionSupportsPamCredentials(Connection) != PamApplicationContextVerificationResult.Success)
+            if (PAMManager.ConnectionSupportsPamCredentials(Connection) == PamApplicationContextVerificationResult.Success)
 			{
 				lstCredChoices.Add(CredentialSourceMode.PAMCredential);
 			}
@@ -374,6 +374,8 @@ namespace Client.Views.Controls
                     return CredentialSourceMode.EmbeddedCredential;
 
                 case Shared.CredentialsBuiltInIDs.InheritID:
+                    return CredentialSourceMode.Inherit;
+
                 case "E2CC9029-CA3A-4308-BA54-16D5029BC8ED":
                     return CredentialSourceMode.InheritReverse;
 
@@ -539,9 +541,10 @@ namespace Client.Views.Controls
 
             var credentials = mode == CredentialSourceMode.Assign ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
 
-            // Personal entries are matched by id and assigned ones by full name. Each reads from
-            // the connection or from the override data, depending on overrideMode.
-            var defaultSelectionMatch = mode == CredentialSourceMode.PersonalCredential ? new Predicate<Connection>(cred => cred.ID.ToString() == (overrideMode == ConnectionOverrideMode.Connection ? Connection.PersonalConnectionID : CredentialOverrideData.PersonalCredentialConnectionID)) : new Predicate<Connection>(cred => cred.GetNameFull() == (overrideMode == ConnectionOverrideMode.Connection ? Connection.CredentialConnectionSavedPath : CredentialOverrideData.CredentialConnectionID));
+            // Personal entries are matched by id. Assigned ones are matched by full name on the
+            // connection and by id in the override data. Each reads from the connection or from
+            // the override data, depending on overrideMode.
+            var defaultSelectionMatch = mode == CredentialSourceMode.PersonalCredential ? new Predicate<Connection>(cred => cred.ID.ToString() == (overrideMode == ConnectionOverrideMode.Connection ? Connection.PersonalConnectionID : CredentialOverrideData.PersonalCredentialConnectionID)) : new Predicate<Connection>(cred => overrideMode == ConnectionOverrideMode.Connection ? cred.GetNameFull() == Connection.CredentialConnectionSavedPath : cred.ID.ToString() == CredentialOverrideData.CredentialConnectionID);
             bool first = true;
 
             foreach (var connection in credentials)
@@ -688,7 +691,7 @@ namespace Client.Views.Controls
             // offered, only when the link itself is visible.
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showDynamicParameterButton)
             {
-                label = GLib.Markup.EscapeText(CredentialDynamicDescription);
+                label = System.Security.SecurityElement.Escape(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
@@ -780,10 +783,10 @@ namespace Client.Views.Controls
             CredentialOverrideData.UserName = string.Empty;
             CredentialOverrideData.Password = string.Empty;
 
-            // Dynamic values are kept only for the personal-credential case.
+            // Dynamic values are kept only for the personal-credential and assign cases.
             // CredentialConnectionID returns the personal built-in id only in PersonalCredential
             // mode.
-            if (CredentialConnectionID != Shared.CredentialsBuiltInIDs.PersonalCredentialID)
+            if (CredentialConnectionID != Shared.CredentialsBuiltInIDs.PersonalCredentialID && GetCurrentCredentialSourceMode() != CredentialSourceMode.Assign)
             {
                 CredentialDynamicValue = string.Empty;
                 CredentialDynamicDescription = string.Empty;
@@ -952,12 +955,12 @@ namespace Client.Views.Controls
         }
 
         /// <summary>
-        /// A normal view, or an override page that is not sensitive, saves into the connection.
-        /// Only a sensitive override page saves into the override data.
+        /// A normal view saves into the connection. An override page saves into the override
+        /// data.
         /// </summary>
         public bool Save()
         {
-            if (!IsCredentialOverride || !Sensitive)
+            if (!IsCredentialOverride)
             {
                 return SaveInConnection(Connection);
             }
