@@ -494,7 +494,7 @@ namespace Client.Views.Controls
             // connection, otherwise from the override data.
             var selected = mode == CredentialSourceMode.PrivatePersonalCredential ?
                 new Predicate<Connection>(cred => cred.ID.ToString() == (overrideMode == ConnectionOverrideMode.None ? Connection.PersonalConnectionID : CredentialOverrideData.PersonalCredentialConnectionID)) :
-                new Predicate<Connection>(cred => cred.IDString == (overrideMode == ConnectionOverrideMode.None ? Connection.IDString : CredentialOverrideData.CredentialConnectionID));
+                new Predicate<Connection>(cred => cred.IDString == (overrideMode == ConnectionOverrideMode.None ? Connection.CredentialConnectionID : CredentialOverrideData.CredentialConnectionID));
             WidgetUtils.SelectValue(cbCredentials, selected);
         }
 
@@ -631,7 +631,7 @@ namespace Client.Views.Controls
             var desc = UIResources.butCredentialDynamicValue;
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && support)
             {
-                desc = GLib.Markup.EscapeText(CredentialDynamicDescription);
+                desc = System.Security.SecurityElement.Escape(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
             // The href is a placeholder. The markup only makes the label render as a link, and
@@ -723,10 +723,10 @@ namespace Client.Views.Controls
             CredentialOverrideData.Domain = string.Empty;
             CredentialOverrideData.UserName = string.Empty;
             CredentialOverrideData.Password = string.Empty;
-            // Only the PrivatePersonalCredential ID keeps the view's dynamic value and
-            // description. Every other selection clears them here, before the switch below copies
-            // them.
-            if (CredentialConnectionID != "245A4245-48E7-4DF5-9C4C-11861D8E1F81")
+            // Only the PrivatePersonalCredential ID and existing credential entries keep the
+            // view's dynamic value and description. Every other selection clears them here.
+            if (CredentialConnectionID != "245A4245-48E7-4DF5-9C4C-11861D8E1F81" &&
+                GetCurrentCredentialSourceMode() != CredentialSourceMode.ExistingCredentialEntry)
             {
                 CredentialDynamicValue = string.Empty;
                 CredentialDynamicDescription = string.Empty;
