@@ -56,6 +56,8 @@ namespace Client.Views.Controls
         public void SetControlStates(ConnectionEngine engine)
         {
             txtDaldevelEmail.Text = OptionManager.Options.RDMOUserName;
+            chkDaldevelAutoSignIn.Active = OptionManager.Options.RDMOAutomaticSignIn;
+            chkDaldevelKeepMeSignedIn.Active = OptionManager.Options.KeepDaldevelAccountLoggedIn;
 
             // The application password entry shows the stored username only when both a username
             // and an application password are set.
