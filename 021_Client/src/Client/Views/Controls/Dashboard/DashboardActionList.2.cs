@@ -133,9 +133,9 @@ public class DashboardActionList : FlowBox
         {
             bool visible = ActionTypes.Contains(type);
             item.Visible = visible;
-            // Sensitivity can only be kept or cleared here, never turned back on. A sealed entry
+            // Sensitivity is recomputed here on every refresh. A sealed entry
             // disables every item, and a null Source or connection counts as not sealed.
-            item.Sensitive = item.Sensitive && Source?.CurrentConnection?.SealState != SealState.Sealed;
+            item.Sensitive = Source?.CurrentConnection?.SealState != SealState.Sealed;
             // Hidden items skip the state update, so their ActionButton keeps whatever state it
             // had when last visible.
             if (visible)
