@@ -165,10 +165,10 @@ public class DashboardActionList : FlowBox
             bool isVisible = ActionTypes.Contains(t);
             
             item.Visible = isVisible;
-            // This line can only clear sensitivity. It runs before SetControlState below, so it
-            // combines the lock with whatever sensitivity the previous refresh left. A locked seal
+            // This line sets sensitivity from the lock alone. It runs before SetControlState below,
+            // so each refresh starts afresh from the lock. A locked seal
             // on the current connection makes it false for every tile, hidden or not.
-            item.Sensitive = item.Sensitive && Source?.CurrentConnection?.SealState != SealState.locked;
+            item.Sensitive = Source?.CurrentConnection?.SealState != SealState.locked;
 
             if (isVisible)
             {
