@@ -60,9 +60,8 @@ namespace Client.Views.Controls.Editor
 
         public void Redo()
         {
-            // Requires two redo entries because the snapshot restored is the one left on top after
-            // the pop, not the one popped.
-            if (redoPile.Count <= 1)
+            // The popped snapshot returns to the top of undoPile and becomes the shown text.
+            if (redoPile.Count == 0)
             {
                 return;
             }
@@ -73,7 +72,6 @@ namespace Client.Views.Controls.Editor
             var change = redoPile.Pop();
             undoPile.Push(change);
 
-            change = redoPile.Peek();
             Buffer.Text = change.Text;
             Buffer.PlaceCursor(Buffer.GetIterAtOffset(change.OffSet));
 
