@@ -49,6 +49,7 @@ namespace Client.Views.Controls
         BaseConnectionDataSource currentDataSource; // cache; do not use unless you're 100% confident it did not change
         TreeIter currentRepositoryIter = TreeIter.Zero;
         TreeIter previouslySelectedRepositoryIter = TreeIter.Zero;
+        TreeIterCompareFunc repositorySortFunc;
 
         public FavoriteRepositoryMenu(bool isPamVaultMode = false) : this(isPamVaultMode, BuilderHelper.CreateBuilder()) { }
 
@@ -60,7 +61,7 @@ namespace Client.Views.Controls
 
             // Sorts tree store by IsFavorite first in the users favorite order, and then by
             // sort proprity and then alphabetically
-            storeRepository.SetSortFunc(0, (model, iter1, iter2) =>
+            storeRepository.SetSortFunc(0, repositorySortFunc = (model, iter1, iter2) =>
             {
                 // Group header rows hold no object, so a or b is null and sorts as non-favourite,
                 // priority 0 and empty name.
@@ -177,6 +178,8 @@ namespace Client.Views.Controls
                 typeof(Pixbuf),
                 typeof(int),
                 typeof(bool));
+            storeRepository.SetSortFunc(0, repositorySortFunc);
+            storeRepository.SetSortColumnId(0, SortType.Descending);
             tvRepositoryList.Model = storeRepository;
 
             groupNameSortDictionary = new Dictionary<string, TreeIter>();
@@ -222,7 +225,7 @@ namespace Client.Views.Controls
 
             // Load the correct button information
             CurrentRepository = isPAMVaultMode
-                ? new FavoriteVaultEntity(PamVaultManager.TeamFolders[0])
+                ? new FavoriteVaultEntity(PamVaultManager.CurrentTeamFolder)
                 : new FavoriteVaultEntity(RepositoryManager.Repository);
 
             tvRepositoryList.RowActivated += OnRepositoryChanged;
@@ -237,6 +240,7 @@ namespace Client.Views.Controls
             {
                 if (!storeRepository.GetIterFirst(out var defaultIter))
                 {
+                    tvRepositoryList.RowActivated += OnRepositoryChanged;
                     return;
                 }
 
