@@ -54,6 +54,7 @@ namespace Client.Views.Controls
 
         private Dictionary<string, TreeIter> groupNameSortDictionary;
         private BaseConnectionDataSource? currentDataSource;
+        private TreeIterCompareFunc sortRepositoryFunc;
 
         private FavoriteRepositoryMenu(bool isPamVaultMode, Builder builder) : base(builder.GetRawOwnedObject(nameof(FavoriteRepositoryMenu)))
         {
@@ -67,7 +68,7 @@ namespace Client.Views.Controls
             // rows carry no entity, so they count as not favorite, priority 0, empty name. The
             // first two keys are negated when column 0's sort order is not ascending. The name key
             // is always compared as entity2 against entity1.
-            this.storeRepository.SetSortFunc(0, (model, iter1, iter2) =>
+            this.storeRepository.SetSortFunc(0, this.sortRepositoryFunc = (model, iter1, iter2) =>
             {
                 var entity1 = model.GetValue(iter1, REPO_LIST_MODEL_OBJECT) as FavoriteVaultEntity;
                 var entity2 = model.GetValue(iter2, REPO_LIST_MODEL_OBJECT) as FavoriteVaultEntity;
@@ -183,6 +184,8 @@ namespace Client.Views.Controls
             // one.
             this.storeRepository.Dispose();
             this.storeRepository = new TreeStore(typeof(Pixbuf), typeof(string), typeof(GLib.Value), typeof(bool), typeof(Pixbuf), typeof(int), typeof(bool)); // Last params are used to make group name text bold
+            this.storeRepository.SetSortFunc(0, this.sortRepositoryFunc);
+            this.storeRepository.SetSortColumnId(0, SortType.Ascending);
 
             this.tvRepositoryList.Model = this.storeRepository;
 
