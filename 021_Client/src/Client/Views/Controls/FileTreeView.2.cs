@@ -338,17 +338,18 @@ public partial class FileTreeView : TreeView
 
         if (destInfo == null) return;
 
+        // New rows go under the folder row; for a file row that is its parent row.
+        TreeIter destFolderIter = destIter;
+        if (type is FileInfo) Model.IterParent(out destFolderIter, destIter);
+
         foreach (var destDir in DragData ?? []) // Don't accept dropping on the same folder
         {
-            // A dragged row that is itself the drop target is skipped.
-            if (destIter.Equals(loadedFiles[destDir])) continue;
+            // A dragged row that is itself the drop target, or that already moved with a dragged
+            // parent folder, is skipped.
+            if (!loadedFiles.TryGetValue(destDir, out TreeIter fileIter) || destIter.Equals(fileIter)) continue;
 
-            TreeIter fileIter = loadedFiles[destDir];
-            // The old row is removed before the move; if the path no longer exists on disk, the
-            // loop exits and the remaining items are not processed.
-            Model.Remove(ref fileIter);
-            loadedFiles.Remove(destDir);
-
+            // The old row is removed after the move succeeds; if the path no longer exists on disk,
+            // the loop exits and the remaining items are not processed.
             FileSystemInfo file;
             if (System.IO.File.Exists(destDir))
                 file = new FileInfo(destDir);
@@ -357,15 +358,31 @@ public partial class FileTreeView : TreeView
             else
                 return;
 
-            switch (MoveFileTo(file, destInfo))
+            FileSystemInfo movedFile;
+            try
+            {
+                movedFile = MoveFileTo(file, destInfo);
+            }
+            catch (Exception exception)
+            {
+                FileLogger.LogSilentError(exception);
+                continue;
+            }
+
+            Model.Remove(ref fileIter);
+            loadedFiles.Remove(destDir);
+            foreach (var key in loadedFiles.Keys.Where(k => k.StartsWith(destDir + System.IO.Path.DirectorySeparatorChar)).ToList())
+                loadedFiles.Remove(key);
+
+            switch (movedFile)
             {
                 case DirectoryInfo subDirectoryInfo:
                     // The true argument makes the new row keep alphabetical order among the
                     // existing siblings instead of being appended at the end.
-                    LoadDirectory(destIter, subDirectoryInfo, true);
+                    LoadDirectory(destFolderIter, subDirectoryInfo, true);
                     break;
                 case FileInfo fileInfo:
-                    AddFileOrDirectory(destIter, fileInfo, true);
+                    AddFileOrDirectory(destFolderIter, fileInfo, true);
                     break;
             }
         }
@@ -390,6 +407,12 @@ public partial class FileTreeView : TreeView
             // themselves selected are skipped because they are gone.
             foreach (var file in selectedValues)
             {
+                // Already removed together with a selected parent folder.
+                if (!Directory.Exists(file.FullName) && !System.IO.File.Exists(file.FullName))
+                {
+                    continue;
+                }
+
                 var parentDirectoryInfo = Directory.GetParent(file.FullName);
 
                 if (Directory.Exists(file.FullName))
