@@ -295,14 +295,6 @@ namespace Client.Views.Controls
                 {
                     continue;
                 }
-                else
-                {
-                    var sourceIter = loadedFiles[source];
-                    // The old row is removed before the move, and the new row is added afterwards
-                    // under the target.
-                    WidgetUtils.Remove(this.Model, ref sourceIter);
-                    loadedFiles.Remove(source);
-                }
 
                 FileSystemInfo fileInfo;
 
@@ -321,15 +313,36 @@ namespace Client.Views.Controls
                     return;
                 }
 
-                var newFileInfo = MoveFileTo(fileInfo, parentDirectoryInfo);
+                FileSystemInfo newFileInfo;
+                try
+                {
+                    newFileInfo = MoveFileTo(fileInfo, parentDirectoryInfo);
+                }
+                catch (Exception e)
+                {
+                    LogManager.LogSilentError(e, true);
+                    continue;
+                }
+
+                // The old row is removed after the move, and the new row is added afterwards
+                // under the target.
+                var sourceIter = loadedFiles[source];
+                WidgetUtils.Remove(this.Model, ref sourceIter);
+                loadedFiles.Remove(source);
+
+                var targetIter = parentIter;
+                if (parentTreeRow is FileInfo)
+                {
+                    this.Model.IterParent(out targetIter, parentIter);
+                }
 
                 switch (newFileInfo)
                 {
                     case DirectoryInfo directory:
-                        LoadDirectory(parentIter, directory, true); // Load as directory
+                        LoadDirectory(targetIter, directory, true); // Load as directory
                         break;
                     case FileInfo file:
-                        AddFileOrDirectory(parentIter, file, true);
+                        AddFileOrDirectory(targetIter, file, true);
                         break;
                 }
             }
