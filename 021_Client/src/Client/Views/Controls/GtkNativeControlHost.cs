@@ -256,17 +256,16 @@ public sealed class GtkNativeControlHost : NativeControlHost
     /// </summary>
     private void DestroyPlug()
     {
-        if (plug is null)
+        if (plug is not null)
         {
-            return;
+            DetachContent();
+            plug.Mapped -= OnPlugMapped;
+            plug.KeyPressEvent -= OnPlugKeyPressed;
+            plug.Destroy();
+            plug.Dispose();
+            plug = null;
         }
 
-        DetachContent();
-        plug.Mapped -= OnPlugMapped;
-        plug.KeyPressEvent -= OnPlugKeyPressed;
-        plug.Destroy();
-        plug.Dispose();
-        plug = null;
         content.SizeAllocated -= OnContentSizeAllocated;
         if (focusOnVisibility)
         {
