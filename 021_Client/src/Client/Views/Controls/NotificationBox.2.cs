@@ -71,17 +71,20 @@ namespace Client.Views.Controls
 
         private void OnFadeOutTick(object sender, ElapsedEventArgs args)
         {
-            this.Opacity -= 0.1;
-
-            if (this.Opacity == 0)
+            // Timer callbacks run off the UI thread, so the fade and hiding are marshalled through
+            // ThreadManager.
+            ThreadManager.Invoke(() =>
             {
-                this.fadeOutTimer.Stop();
-                this.fadeOutTimer.Close();
+                this.Opacity -= 0.1;
 
-                // Timer callbacks run off the UI thread, so hiding is marshalled through
-                // ThreadManager.
-                ThreadManager.Invoke(this.Hide, false, false);
-            }
+                if (this.Opacity == 0)
+                {
+                    this.fadeOutTimer.Stop();
+                    this.fadeOutTimer.Close();
+
+                    this.Hide();
+                }
+            }, false, false);
         }
 
         /// <summary>
