@@ -62,15 +62,18 @@ namespace Client.Views.Controls
 
         private void OnFadeOutTick(object sender, ElapsedEventArgs args)
         {
-            // Ten steps of 0.1 every 100 ms give about one second of fade.
-            Opacity -= 0.1;
-            if (Opacity == 0)
+            // Elapsed runs on a timer thread, so the opacity change and Hide are sent through ThreadManager.Invoke.
+            ThreadManager.Invoke(new Action(() =>
             {
-                fadeOutTimer.Stop();
-                fadeOutTimer.Close();
-                // Elapsed runs on a timer thread, so Hide is sent through ThreadManager.Invoke.
-                ThreadManager.Invoke(new Action(Hide), false, false);
-            }
+                // Ten steps of 0.1 every 100 ms give about one second of fade.
+                Opacity -= 0.1;
+                if (Opacity == 0)
+                {
+                    fadeOutTimer.Stop();
+                    fadeOutTimer.Close();
+                    Hide();
+                }
+            }), false, false);
         }
 
         private void OnClosed(object sender, EventArgs args)
