@@ -66,7 +66,10 @@ public class NumericEntry : Entry
 
         // Checks the number the text would become after insertion, e.g. inserting "5" at position
         // 1 of "12" tests 152.
-        var value = int.Parse(this.Text.Insert(position, newText));
+        if (!int.TryParse(this.Text.Insert(position, newText), NumberStyles.Integer, CultureInfo.InvariantCulture, out var value))
+        {
+            return;
+        }
             
         // Inserts that would push the value outside the range are rejected, leaving the text
         // unchanged.
