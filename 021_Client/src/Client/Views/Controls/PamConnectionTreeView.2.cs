@@ -585,10 +585,11 @@ namespace Client.Views.Controls
                     LoadConnectionInTreeNode(PamVaultRoot, TreeIter.Zero, connection);
                 }
 
-                // If no saved state was applied, fall back to the root expanded and selected.
+                // If no saved state was applied, fall back to the root expanded; the selection is
+                // restored below.
                 if (!this.PamConnectionTreeStateHelper.LoadState())
                 {
-                    ExpandRoot();
+                    ExpandRoot(false);
                 }
 
                 if (selConnections is { Length: > 0 })
@@ -649,7 +650,7 @@ namespace Client.Views.Controls
             foreach (string group in groups)
             {
                 // An empty group segment stands for the vault root itself.
-                TreeIter item = string.IsNullOrEmpty(group) ? PamVaultRoot : FindItem(group);
+                TreeIter item = string.IsNullOrEmpty(group) ? FirstVisibleItem : FindItem(group);
                 if (!item.Equals(TreeIter.Zero))
                 {
                     Selection.SelectIter(item);
@@ -1140,7 +1141,7 @@ namespace Client.Views.Controls
             if (!ShiftPressed && isClickWaiting && arg.Event.Button == 1u && Selection.GetSelectedRows().Length > 1)
             {
                 GetPathAtPos((int)arg.Event.X, (int)arg.Event.Y, out var path);
-                if (Selection.PathIsSelected(path))
+                if (path != null && Selection.PathIsSelected(path))
                 {
                     // The normal selection function is restored before changing the selection, or
                     // these calls would be rejected. With Ctrl the clicked row is deselected;
@@ -1157,6 +1158,11 @@ namespace Client.Views.Controls
                         Selection.SelectPath(path);
                     }
                 }
+            }
+            if (isClickWaiting && arg.Event.Button == 1u)
+            {
+                Selection.SelectFunction = (selection, model, treePath, selected) => true;
+                isClickWaiting = false;
             }
         }
 
