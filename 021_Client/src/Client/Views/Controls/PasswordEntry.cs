@@ -517,13 +517,13 @@ public partial class PasswordEntry : Entry
         {
             if (Text.Contains(DefaultValueConsts) || Text.Remove(args.Position - args.NewText.Length, args.NewText.Length).Contains(DefaultValueConsts))
             {
-                if (args.Position < (DefaultValueConsts.Length + args.NewTextLength))
+                if (args.Position < (DefaultValueConsts.Length + args.NewText.Length))
                 {
                     TextInserted -= OnTextInserted;
 
                     // The assignment moves args.Position back to the insert start, where the
                     // cursor is then placed.
-                    base.Text = Text.Remove(args.Position = args.Position - args.NewTextLength, args.NewTextLength);
+                    base.Text = Text.Remove(args.Position = args.Position - args.NewText.Length, args.NewText.Length);
 
                     TextInserted += OnTextInserted;
                     Position = args.Position;
