@@ -75,6 +75,9 @@ namespace Client.Views.Controls
             this.CopyClipboard += OnClipboardCopy;
             this.Buffer.Changed += OnChanged;
             this.KeyPressEvent += OnKeyPressEvent;
+            var maskEntry = new Entry(string.Empty) { Visibility = false };
+            this.InvisibleCharacter = maskEntry.InvisibleChar;
+            maskEntry.Dispose();
             // Any edit attempt on a hidden, non-editable password shows a notice instead of
             // silently failing.
             this.Buffer.UserActionBegun += (sender, args) =>
