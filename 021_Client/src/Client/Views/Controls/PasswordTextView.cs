@@ -77,6 +77,9 @@ namespace Client.Views.Controls
         {
             this.Editable = false;
             this.FocusOnClick = true;
+            var maskEntry = new Entry(string.Empty) {Visibility = false};
+            this.InvisibleCharacter = maskEntry.InvisibleChar;
+            maskEntry.Dispose();
             this.CopyClipboard += OnClipboardCopy;
             this.Buffer.Changed += OnChanged;
             this.KeyPressEvent += OnKeyPressEvent;
