@@ -41,7 +41,7 @@ namespace Client.Views.Controls
             }
         }
 
-        public bool IsDefaultPortSelected => Port != DefaultPort;
+        public bool IsDefaultPortSelected => Port == DefaultPort;
 
         public int Port
         {
