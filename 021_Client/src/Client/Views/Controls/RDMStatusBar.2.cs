@@ -168,7 +168,7 @@ namespace Client.Views.Controls
 
         /// <summary>
         /// Every view except Launcher clears the search text on switch; Cards also disables the
-        /// entry. No other code shown here enables it again.
+        /// entry, and Hosts, List, Notes and Tree enable it again.
         /// </summary>
         public void RefreshSearchUI(ViewMode viewMode)
         {
@@ -182,6 +182,7 @@ namespace Client.Views.Controls
                     break;
                 case ViewMode.Hosts:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = true;
                     this.butSearchMenu.Sensitive = true;
                     break;
@@ -191,16 +192,19 @@ namespace Client.Views.Controls
                     break;
                 case ViewMode.List:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = false;
                     this.butSearchMenu.Sensitive = false;
                     break;
                 case ViewMode.Notes:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = true;
                     this.butSearchMenu.Sensitive = true;
                     break;
                 case ViewMode.Tree:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = true;
                     this.butSearchMenu.Sensitive = true;
                     break;
