@@ -232,14 +232,14 @@ namespace Client.Views.Controls
         
         public void RestoreLayout()
         {
-            // Sets both pane toggles to the inverse of the stored options, with handlers detached
+            // Sets both pane toggles to the stored options, with handlers detached
             // so FrmMain is not toggled.
             this.butToggleMenu.Toggled -= this.OnToggleTopPane;
-            this.butToggleMenu.Active = !OptionManager.Options.ShowTopSectionPane;
+            this.butToggleMenu.Active = OptionManager.Options.ShowTopSectionPane;
             this.butToggleMenu.Toggled += this.OnToggleTopPane;
             
             this.butToggleNavigation.Toggled -= this.OnToggleNavigation;
-            this.butToggleNavigation.Active = !OptionManager.Options.ShowSessionSectionPane;
+            this.butToggleNavigation.Active = OptionManager.Options.ShowSessionSectionPane;
             this.butToggleNavigation.Toggled += this.OnToggleNavigation;
         }
 
@@ -488,6 +488,11 @@ namespace Client.Views.Controls
                 return;
             }
             
+            if (this.loadingMessage.HasValue)
+            {
+                Remove(this.loadingMessage.Value.Item1, this.loadingMessage.Value.Item2);
+            }
+
             // The context id is derived from the message text itself.
             uint ctx = GetContextId(message);
             uint messageId = Push(ctx, message);
