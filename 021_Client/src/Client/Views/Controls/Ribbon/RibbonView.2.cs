@@ -23,11 +23,11 @@ namespace Client.Views.Controls.Ribbon {
 
 		/// <summary>
 		/// Index checked against the known page count; a negative CurrentPage, as with no pages,
-		/// would throw.
+		/// gives null.
 		/// </summary>
 		public RibbonPage SelectedPage {
 			get {
-				if (this.pages.Count - 1 >= CurrentPage) {
+				if (CurrentPage >= 0 && this.pages.Count - 1 >= CurrentPage) {
 					return this.pages[CurrentPage] as RibbonPage;
 				} else {
 					return null;
@@ -149,9 +149,9 @@ namespace Client.Views.Controls.Ribbon {
 			if (!TranslateCoordinates(tab_label, (int)args.Event.X, (int)args.Event.Y, out var newX, out var newY))
 				return;
 
-			// Half of the gap between the first two tab labels widens the hit area; this needs at
-			// least two pages.
-			var width = (GetTabLabel(GetNthPage(1)).Allocation.X - GetTabLabel(GetNthPage(0)).Allocation.Right) / 2;
+			// Half of the gap between the first two tab labels widens the hit area; with fewer
+			// than two pages there is no gap.
+			var width = NPages > 1 ? (GetTabLabel(GetNthPage(1)).Allocation.X - GetTabLabel(GetNthPage(0)).Allocation.Right) / 2 : 0;
 			int height = tab_label.Allocation.Y;
 
 			if (((newX + width) <= 0) || (newX >= (tab_label.AllocatedWidth + width)) || (((newY + height) <= 0) || (newY >= (tab_label.AllocatedHeight + height))))
