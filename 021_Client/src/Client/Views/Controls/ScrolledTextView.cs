@@ -17,7 +17,7 @@ namespace Client.Views.Controls
 	public class ScrolledTextView : TextView
 	{
 		private bool scrollLocked = false;
-		private bool isUpdatingScroll = false;
+		private volatile bool isUpdatingScroll = false;
 		private ScrolledWindow scrolledWindow = null;
 		/// <summary>
 		/// -1 means no saved position; OnScroll ignores negative values.
@@ -115,7 +115,7 @@ namespace Client.Views.Controls
 					Thread.Sleep(50);
 				}
 
-				LockScroll = false;
+				Gtk.Application.Invoke((s, e) => LockScroll = false);
 			});
 		}
       
