@@ -144,6 +144,10 @@ namespace Client.Views.Controls.SearchItemTypes
         {
             if (this.selectOnlyComboBox)
             {
+                cbGeneric?.GrabFocus();
+            }
+            else
+            {
                 cbGenericEntry?.GrabFocus();
             }
         }
