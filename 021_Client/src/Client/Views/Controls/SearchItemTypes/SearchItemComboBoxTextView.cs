@@ -141,6 +141,10 @@ namespace Client.Views.Controls.SearchItemTypes
         {
             if (this.selectOnlyComboBox)
             {
+                this.cbGeneric?.GrabFocus();
+            }
+            else
+            {
                 this.txtGenericEntry?.GrabFocus();
             }
         }
@@ -157,7 +161,10 @@ namespace Client.Views.Controls.SearchItemTypes
                 {
                     return;
                 }
-                store.AppendValues(string.Empty);
+                if (store.IterNChildren() == 0)
+                {
+                    store.AppendValues(string.Empty);
+                }
                 this.CurrentGenericEntryValue = string.Empty;
                 this.chkCaseSensitive.Active = false;
                 return;
