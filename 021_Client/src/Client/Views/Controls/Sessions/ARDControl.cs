@@ -183,7 +183,8 @@ public class ARDControl : EventBox
             scrollValue = GetMouseButtonMask(4);
         }
 
-        SendMouseInput(scrollValue, evnt.X, evnt.Y);
+        SendMouseInput(mouseMask | scrollValue, evnt.X, evnt.Y);
+        SendMouseInput(mouseMask, evnt.X, evnt.Y);
         return true;
     }
 
@@ -305,6 +306,7 @@ public class ARDControl : EventBox
         if (ignoreClipboardUpate)
         {
             ignoreClipboardUpate = false;
+            return;
         }
 
         session.SendClipboard(text);
