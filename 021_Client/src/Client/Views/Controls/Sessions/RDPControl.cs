@@ -188,8 +188,8 @@ namespace Client.Views.Controls.Sessions
 
         /// <summary>
         /// The sandboxed session is closed before the running check, so it is closed even when it
-        /// is no longer running. The clipboard listener and the region callback are removed only
-        /// when the session is still running.
+        /// is no longer running. The clipboard listener is always removed; the region callback is
+        /// removed only when the session is still running.
         /// </summary>
         public void Disconnect()
         {
@@ -200,11 +200,12 @@ namespace Client.Views.Controls.Sessions
                     s.Close();
                 }
 
+                ClipboardManager.Listeners -= ClipboardUpdated;
+
                 if (session.IsRunning)
                 {
                     try
                     {
-                        ClipboardManager.Listeners -= ClipboardUpdated;
                         session.OnRegionUpdated = (RegionUpdated)null;
                         session.Disconnect();
                         // Clearing Succesful makes LogOffMacro do nothing once the session is
@@ -420,7 +421,7 @@ namespace Client.Views.Controls.Sessions
                 GatewayUsername = connection.RDP.GatewayUserName,
                 GatewayPassword = connection.RDP.GatewayPassword,
                 GatewayDomain = connection.RDP.GatewayDomain,
-                GatewayBypassLocal = connection.RDP.GatewayUsageMethod !=
+                GatewayBypassLocal = connection.RDP.GatewayUsageMethod ==
                                      RDPGatewayUsageMethod.UseTheseRdsSettingsIfTheRdsServerIsUnavailableBypassGatewayForLocalAddresses,
                 OpenGatewayIfNoPing = connection.RDP.PingForGateway,
                 OptimizeForXRDP = connection.RDP.OptimizeForXRDP,
@@ -470,7 +471,7 @@ namespace Client.Views.Controls.Sessions
             }
 
             // This can change Configuration.Port, so it must run after Configuration is built.
-            Configuration.PreConnectionBlob = GetPreConnectionBlob(connection, Configuration.Port);
+            Configuration.PreConnectionBlob = GetPreConnectionBlob(connection, connection.HostPort);
 
             DisplayStyle = Configuration.ScreenSizingMode == RDPScreenSizingMode.SmartSizingOriginalRatio
                 ? DisplayStyle.Scale
@@ -513,7 +514,7 @@ namespace Client.Views.Controls.Sessions
                     Configuration.GatewayDomain = Configuration.GatewayDomain;
                 }
 
-                Configuration.GatewayBypassLocal= this.connection.RDP.GatewayUsageMethod != RDPGatewayUsageMethod.UseTheseRdsSettingsIfTheRdsServerIsUnavailableBypassGatewayForLocalAddresses;
+                Configuration.GatewayBypassLocal= this.connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.UseTheseRdsSettingsIfTheRdsServerIsUnavailableBypassGatewayForLocalAddresses;
             }
 
             // A connection value that is off defers to the option; if the option is Default,
@@ -548,6 +549,7 @@ namespace Client.Views.Controls.Sessions
 
             // AfterLoginDelay is used as the timer interval, in milliseconds. The timer stays off
             // until PerformAfterConnect turns it on.
+            afterLoginTimer?.Dispose();
             afterLoginTimer = new Timer(Configuration.AfterLoginDelay) {Enabled = false};
             afterLoginTimer.Elapsed += ExecuteAfterLoginProgram;
 
@@ -672,6 +674,7 @@ namespace Client.Views.Controls.Sessions
         {
             base.OnDestroyed();
 
+            ClipboardManager.Listeners -= ClipboardUpdated;
             session?.Disconnect();
         }
 
@@ -815,7 +818,7 @@ namespace Client.Views.Controls.Sessions
 
         /// <summary>
         /// Clipboard text is cut to at most 8500 characters, so a 10000-character copy sends only
-        /// the first 8500. The ignore flag is cleared here, but the text is sent anyway.
+        /// the first 8500. The ignore flag is cleared here, and that update is not sent.
         /// </summary>
         private void ClipboardUpdated(object sender, string text)
         {
@@ -832,6 +835,7 @@ namespace Client.Views.Controls.Sessions
             if (ignoreClipboardUpdate)
             {
                 ignoreClipboardUpdate = false;
+                return;
             }
 
             var truncatedLength = Math.Min(text.Length, 8500);
@@ -1021,14 +1025,17 @@ namespace Client.Views.Controls.Sessions
         /// </summary>
         private nint OnFreeCursor(long id)
         {
-            if (!cursors.ContainsKey(id))
+            lock (cursors)
             {
-                return IntPtr.Zero;
-            }
+                if (!cursors.ContainsKey(id))
+                {
+                    return IntPtr.Zero;
+                }
 
-            var cursor = cursors[id];
-            cursors.Remove(id);
-            return cursor.data;
+                var cursor = cursors[id];
+                cursors.Remove(id);
+                return cursor.data;
+            }
         }
 
         private void OnNewCursor(long id, nint data, uint x, uint y, uint w, uint h, uint hotX, uint hotY)
@@ -1047,7 +1054,10 @@ namespace Client.Views.Controls.Sessions
 
                 cursor.data = data;
                 cursor.cursor = new Gdk.Cursor(Display, pixbuf, (int) hotX, (int) hotY);
-                cursors.Add(id, cursor);
+                lock (cursors)
+                {
+                    cursors.Add(id, cursor);
+                }
             }));
         }
 
@@ -1063,11 +1073,19 @@ namespace Client.Views.Controls.Sessions
         {
             var response = ResponseType.Reject;
 
+            string promptUsername = null;
+            string promptPassword = null;
+            string promptDomain = null;
+
             var prompt = new Client.Windows.RDPCredentialsPromptWindow(connection);
             ThreadManager.Invoke(
                 delegate
                 {
                     response = (ResponseType)prompt.Run();
+                    promptUsername = prompt.Username;
+                    promptPassword = prompt.Password;
+                    promptDomain = prompt.Domain;
+                    prompt.Dispose();
                 }, false, false);
 
             if (response == ResponseType.Cancel || response == ResponseType.Reject)
@@ -1075,9 +1093,9 @@ namespace Client.Views.Controls.Sessions
                 return false;
             }
 
-            username = prompt.Username;
-            password = prompt.Password;
-            domain = prompt.Domain;
+            username = promptUsername;
+            password = promptPassword;
+            domain = promptDomain;
             return true;
         }
 
@@ -1114,16 +1132,22 @@ namespace Client.Views.Controls.Sessions
 
         private void OnSetCursor(long id)
         {
-            if (!cursors.ContainsKey(id))
+            lock (cursors)
             {
-                return;
+                if (!cursors.ContainsKey(id))
+                {
+                    return;
+                }
             }
 
             Kernel.UIService.Invoke(delegate
             {
-                if (this.Window != null)
+                lock (cursors)
                 {
-                    this.Window.Cursor = cursors[id].cursor;
+                    if (this.Window != null && cursors.TryGetValue(id, out var cursor))
+                    {
+                        this.Window.Cursor = cursor.cursor;
+                    }
                 }
             });
         }
