@@ -36,6 +36,10 @@ namespace Client.Views.Controls.Sessions {
         /// </summary>
         private readonly bool[] mouseDowns = new bool[6];
         /// <summary>
+        /// Mask sent when each GDK button 1 to 5 was pressed, so release clears the same bits.
+        /// </summary>
+        private readonly int[] buttonMasks = new int[6];
+        /// <summary>
         /// Keys sent as pressed, so they can be released on the server when focus is lost;
         /// otherwise they would stay held remotely.
         /// </summary>
@@ -221,6 +225,9 @@ namespace Client.Views.Controls.Sessions {
             }
 
             int mask = this.GetMouseButtonMask(evnt.Button);
+            if (evnt.Button > 0 && evnt.Button < 6) {
+                this.buttonMasks[evnt.Button] = mask;
+            }
             // The mask builds up so several held buttons are reported together, and release clears
             // only its own bit.
             this.mouseMask |= mask;
@@ -234,7 +241,7 @@ namespace Client.Views.Controls.Sessions {
                 this.mouseDowns[evnt.Button] = false;
             }
 
-            int mask = this.GetMouseButtonMask(evnt.Button);
+            int mask = evnt.Button > 0 && evnt.Button < 6 ? this.buttonMasks[evnt.Button] : this.GetMouseButtonMask(evnt.Button);
             this.mouseMask &= ~mask;
             this.SendMouseInput(this.mouseMask, evnt.X, evnt.Y);
             return true;
@@ -243,6 +250,7 @@ namespace Client.Views.Controls.Sessions {
         protected override void OnDestroyed() {
 
             base.OnDestroyed();
+            ClipboardManager.Listeners -= this.ClipboardUpdated;
             this.session.Disconnect();
         }
 
