@@ -331,6 +331,7 @@ namespace Client.Views.Controls.Sessions
         protected override void OnDestroyed()
         {
             base.OnDestroyed();
+            ClipboardManager.Listeners -= ClipboardUpdated;
             session.Disconnect();
         }
         #endregion
@@ -587,7 +588,7 @@ namespace Client.Views.Controls.Sessions
                 var certificate = X509CertificateLoader.LoadCertificate(certBytes);
                 CertificateHelper.ResolveHostname(ref certHostname, session, certificate);
 
-                var isValidated = CertificateManager.ValidateCertificate(certificate);
+                var isValidated = CertificateManager.ValidateCertificate(certificate) && certificate.MatchesHostname(certHostname, true, true);
 
                 // check the user certificate store to see if previously added
                 var isUserCert = CertificateManager.FindCertificate(certificate.Thumbprint, StoreName.My, StoreLocation.CurrentUser)?.MatchesHostname(certHostname, true, true) ?? false;
