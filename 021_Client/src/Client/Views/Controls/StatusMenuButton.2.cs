@@ -37,8 +37,8 @@ public class StatusMenuButton : MenuButton, IEngine
     /// When data source settings are present their forced message wins; otherwise vault settings
     /// read the root's forced message and other entries their own.
     /// </summary>
-    public string StatusMessage => dataSourceSettings?.ForceDefaultStatusMessage
-                                   ?? (connection.ConnectionType == ConnectionType.VaultSettings
+    public string StatusMessage => dataSourceSettings is not null ? dataSourceSettings.ForceDefaultStatusMessage
+                                   : (connection.ConnectionType == ConnectionType.VaultSettings
                                        ? connection.Root.ForceDefaultStatusMessage
                                        : connection.StatusMessage);
 
@@ -73,12 +73,12 @@ public class StatusMenuButton : MenuButton, IEngine
         // Only data source settings forbid the inherited choice; vault settings and plain entries
         // keep it.
         bool forbidInherited = !IsVaultSettings && IsSystemOrVaultSettings;
-        string statusId = dataSourceSettings?.ForceDefaultStatus ??
+        string statusId = dataSourceSettings is not null ? dataSourceSettings.ForceDefaultStatus :
                           (connection.ConnectionType == ConnectionType.VaultSettings
                               ? connection.Root.ForceDefaultStatus
                               : connection.Status);
 
-        CurrentStatus = ConnectionStatusManager.FindConnectionStatusDescriptor(statusId);
+        CurrentStatus = statusId == null ? null : ConnectionStatusManager.FindConnectionStatusDescriptor(statusId);
 
         RefreshStatus(CurrentStatus);
 
