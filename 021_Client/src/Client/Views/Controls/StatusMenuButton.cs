@@ -36,11 +36,11 @@ namespace Client.Views.Controls
         public ConnectionEngine Engine { get; private set; }
 
         /// <summary>
-        /// The settings' forced message wins when it is not null. Otherwise a vault entry uses its
+        /// The settings' forced message is used whenever settings are present. Otherwise a vault entry uses its
         /// root's forced message and any other entry uses its own.
         /// </summary>
         public string StatusMessage =>
-            dataSourceSettings?.ForceDefaultStatusMessage ??
+            dataSourceSettings != null ? dataSourceSettings.ForceDefaultStatusMessage :
             (connection.ConnectionType != ConnectionType.Vault ?
                 connection.StatusMessage :
                 connection.Root.ForceDefaultStatusMessage);
@@ -81,9 +81,9 @@ namespace Client.Views.Controls
             // Only data source settings offer the do-not-enforce choice; vault entries are
             // excluded.
             bool doNotEnforce = !IsVaultSettings && IsSystemOrVaultSettings;
-            string status = dataSourceSettings?.ForceDefaultStatus ??
+            string status = dataSourceSettings != null ? dataSourceSettings.ForceDefaultStatus :
                 (connection.ConnectionType == ConnectionType.Vault ? connection.Root.ForceDefaultStatus : connection.Status);
-            CurrentStatus = ConnectionStatusManager.FindConnectionStatusDescriptor(status);
+            CurrentStatus = status == null ? null : ConnectionStatusManager.FindConnectionStatusDescriptor(status);
             RefreshStatus(CurrentStatus);
 
             Visible = true;
