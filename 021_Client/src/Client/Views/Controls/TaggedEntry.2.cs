@@ -59,10 +59,10 @@ public class TaggedEntry<T> : BaseView
     }
 
     /// <summary>
-    /// Counts split pieces of the text, so trailing separators add an empty piece: "a; b; " counts
-    /// as 3.
+    /// Counts non-empty split pieces of the text, so trailing separators add nothing: "a; b; "
+    /// counts as 2.
     /// </summary>
-    public bool MaxTokenReached => this.MaxTokenCount != -1 && this.GetTokenList().Count >= this.MaxTokenCount;
+    public bool MaxTokenReached => this.MaxTokenCount != -1 && this.GetTokenList().Count(t => t.Length > 0) >= this.MaxTokenCount;
 
     public T[] CurrentlySelectedItems
     {
@@ -128,9 +128,8 @@ public class TaggedEntry<T> : BaseView
 
         token = this.TokenifyName(token);
 
-        // Substring match, so a name contained in an already added token (e.g. "a" inside "ba; ")
-        // is skipped.
-        if (this.txtToken.Buffer.Text.Contains(token))
+        // Whole-token match, so only a name that is already added as its own token is skipped.
+        if (this.IndexOfToken(this.txtToken.Buffer.Text, token) >= 0)
         {
             return;
         }
@@ -145,6 +144,11 @@ public class TaggedEntry<T> : BaseView
         bool previousValue = (bool)this.tvRepositories.Model.GetValue(iter, COMBOBOX_COLUMN_SELECTED);
 
         bool value = !previousValue;
+
+        if (value && this.MaxTokenReached)
+        {
+            return;
+        }
 
         this.tvRepositories.Model.SetValue(iter, COMBOBOX_COLUMN_SELECTED, value);
 
@@ -215,16 +219,27 @@ public class TaggedEntry<T> : BaseView
     {
         string toRemove = this.TokenifyName(token);
 
-        if (!this.txtToken.Buffer.Text.Contains(toRemove))
+        if (this.IndexOfToken(this.txtToken.Buffer.Text, toRemove) < 0)
         {
             return;
         }
 
-        // Removes the first ordinal match, which may sit inside a longer token ending in the same
-        // text.
-        int index = this.txtToken.Buffer.Text.IndexOf(toRemove, StringComparison.Ordinal);
+        // Removes the first ordinal match that starts a whole token.
+        int index = this.IndexOfToken(this.txtToken.Buffer.Text, toRemove);
 
         this.txtToken.Buffer.Text = this.txtToken.Buffer.Text.Remove(index, toRemove.Length);
+    }
+
+    private int IndexOfToken(string text, string token)
+    {
+        int index = text.IndexOf(token, StringComparison.Ordinal);
+
+        while (index > 0 && !text.Substring(0, index).EndsWith($"{this.Separators[0]} ", StringComparison.Ordinal))
+        {
+            index = text.IndexOf(token, index + 1, StringComparison.Ordinal);
+        }
+
+        return index;
     }
 
     private string TokenifyName(string token)
