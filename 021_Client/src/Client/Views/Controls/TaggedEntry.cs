@@ -56,7 +56,7 @@ namespace Client.Views.Controls
         /// <summary>
         /// True if the current entry has reached its max amount of tokens
         /// </summary>
-        public bool MaxTokenReached => MaxTokenCount != -1 && !(GetTokenList().Count < MaxTokenCount);
+        public bool MaxTokenReached => MaxTokenCount != -1 && !(GetTokenList().Count(t => t.Length > 0) < MaxTokenCount);
 
         /// <summary>
         /// Get or set actually selected values based on a predefined list
@@ -140,7 +140,7 @@ namespace Client.Views.Controls
             token = TokenifyName(token);
 
             // Text already present in the entry is not added again.
-            if (txtToken.Buffer.Text.Contains(token))
+            if ((Separators[0] + " " + txtToken.Buffer.Text).Contains(Separators[0] + " " + token))
             {
                 return;
             }
@@ -229,12 +229,12 @@ namespace Client.Views.Controls
         {
             string targetName = TokenifyName(token);
 
-            if (!txtToken.Buffer.Text.Contains(targetName)) {
+            if (!(Separators[0] + " " + txtToken.Buffer.Text).Contains(Separators[0] + " " + targetName)) {
                 return;
             }
 
             // Only the first ordinal match is removed.
-            int index = txtToken.Buffer.Text.IndexOf(targetName, StringComparison.Ordinal);
+            int index = (Separators[0] + " " + txtToken.Buffer.Text).IndexOf(Separators[0] + " " + targetName, StringComparison.Ordinal);
             txtToken.Buffer.Text = txtToken.Buffer.Text.Remove(index, targetName.Length);
         }
 
