@@ -73,7 +73,7 @@ public class VaultSelectorButton : Button, IEngine
     {
         base.OnClicked();
 
-        using SelectRepositoryWindow frmSelectRepo = new (Engine, this.loadedVaults ?? RepositoryManager.Repositories, this.Vault.Repository, false, true);
+        using SelectRepositoryWindow frmSelectRepo = new (Engine, this.loadedVaults ?? RepositoryManager.Repositories, this.Vault?.Repository, false, true);
 
         if (frmSelectRepo.Run() == (int)ResponseType.Ok)
         {
