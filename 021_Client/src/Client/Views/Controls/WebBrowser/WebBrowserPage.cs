@@ -442,7 +442,7 @@ namespace Client.Views.Controls.WebBrowser
 
                     // A navigation caused by our own submit must not clear the submitted state, or
                     // the login would be filled and submitted again.
-                    if (webConnection.AutoFillOnEveryPageNavigation == DefaultBoolean.True && !navigationTriggeredByAutofill)
+                    if (webConnection?.AutoFillOnEveryPageNavigation == DefaultBoolean.True && !navigationTriggeredByAutofill)
                     {
                         alreadySubmitted = false;
                         submittedDate = null;
@@ -452,11 +452,12 @@ namespace Client.Views.Controls.WebBrowser
 
                     // Only the custom-field test depends on alreadyInjected; InjectAutoLoginScript
                     // returns early anyway once injected.
-                    if ((!alreadyInjected && webConnection.CustomAutoFillHtmlItems.Length != 0)
+                    if (webConnection != null
+                        && ((!alreadyInjected && webConnection.CustomAutoFillHtmlItems.Length != 0)
                         || !string.IsNullOrEmpty(webConnection.UserNameControlId)
                         || !string.IsNullOrEmpty(webConnection.PasswordControlId)
                         || !string.IsNullOrEmpty(webConnection.DomainControlId)
-                        || !string.IsNullOrEmpty(webConnection.OTPControlId))
+                        || !string.IsNullOrEmpty(webConnection.OTPControlId)))
                     {
                         InjectAutoLoginScript();
                     }
@@ -533,7 +534,7 @@ namespace Client.Views.Controls.WebBrowser
         {
             var value = WebView.GetJavascriptResultMessage(result);
 
-            if (string.IsNullOrEmpty(value))
+            if (string.IsNullOrEmpty(value) || !IsAutoFillAllowedForCurrentOrigin())
             {
                 return;
             }
@@ -712,11 +713,11 @@ namespace Client.Views.Controls.WebBrowser
                     webView.GrabFocus();
                     KeyboardManager.SendKey(Gdk.Key.Return, true, webView);
                     KeyboardManager.SendKey(Gdk.Key.Return, false, webView);
-                }, false, false);
 
-                // Set on the timer thread, without waiting for the UI-thread keystroke to run.
-                alreadySubmitted = true;
-                submittedDate = DateTime.Now;
+                    // Set on the UI thread, together with the keystroke.
+                    alreadySubmitted = true;
+                    submittedDate = DateTime.Now;
+                }, false, false);
             };
             submitTimer.Start();
         }
