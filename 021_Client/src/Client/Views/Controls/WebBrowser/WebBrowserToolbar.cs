@@ -78,9 +78,10 @@ public class WebBrowserToolbar : Box
 			{
 				// The favicon is fetched off the UI thread and applied via ThreadManager.Invoke,
 				// because Gtk widgets must only be touched on the UI thread.
+				string url = Url;
 				Task.Run(() =>
 				{
-					ImageManager.GetFaviconAsync(Url).ContinueWith(task =>
+					ImageManager.GetFaviconAsync(url).ContinueWith(task =>
 					{
 						ThreadManager.Invoke(() =>
 						{
