@@ -23,11 +23,10 @@ namespace Client.Views.Controls
         static extern IntPtr webkit_uri_response_get_mime_type(IntPtr response);
 
         /// <summary>
-        /// Returned as a managed string by the default marshaller, unlike the other strings here
-        /// which are converted from UTF-8 pointers.
+        /// Returned as a natively owned UTF-8 pointer, converted like the other strings here.
         /// </summary>
         [DllImport("WebView", CallingConvention = CallingConvention.Cdecl)]
-        static extern string webkit_uri_response_get_suggested_filename(IntPtr response);
+        static extern IntPtr webkit_uri_response_get_suggested_filename(IntPtr response);
 
         [DllImport("WebView", CallingConvention = CallingConvention.Cdecl)]
         static extern IntPtr webkit_uri_response_get_http_headers(IntPtr response);
@@ -45,7 +44,7 @@ namespace Client.Views.Controls
 
         public uint StatusCode => webkit_uri_response_get_status_code(this.Handle);
 
-        public string SuggestedFilename => webkit_uri_response_get_suggested_filename(this.Handle);
+        public string SuggestedFilename => Marshaller.Utf8PtrToString(webkit_uri_response_get_suggested_filename(this.Handle));
 
         public string Uri => Marshaller.Utf8PtrToString(webkit_uri_response_get_uri(this.Handle));
     }
