@@ -235,11 +235,14 @@ namespace Client.Views
 					return;
 				}
 
+				var found = false;
+
 				storeCredentialSession.Foreach((model, path, iter) =>
 				{
 					if (((Connection)model.GetValue(iter, COLUMN_CREDENTIAL_SESSION_VALUE)).ID.ToString().ToUpper() == value.ToUpper())
 					{
 						cbCredentialSession.SetActiveIter(iter);
+						found = true;
 						// Returning true stops Foreach at the first match.
 						return true;
 					}
@@ -247,7 +250,10 @@ namespace Client.Views
 					return false;
 				});
 
-				UIManager.ShowValidationMessage(MsgResources.UnableToFindTheCredentialsSessionForTheToolsThisSettingWillBeLost);
+				if (!found)
+				{
+					UIManager.ShowValidationMessage(MsgResources.UnableToFindTheCredentialsSessionForTheToolsThisSettingWillBeLost);
+				}
 			}
 		}
 
@@ -507,7 +513,7 @@ namespace Client.Views
 		/// </summary>
 		protected void BrowseCredentialDynamicParameter(Boolean isPrivate = false)
 		{
-			var browseResult = CredentialTypeManager.BrowseDynamicValue(new Connection(), EngineCurrencyManager.DataSourceEngine.FindConnection(CredentialConnectionID), CredentialDynamicValue, CredentialDynamicDescription);
+			var browseResult = CredentialTypeManager.BrowseDynamicValue(new Connection(), isPrivate ? PrivateConnectionManager.Engine.FindConnection(CredentialConnectionID) : EngineCurrencyManager.DataSourceEngine.FindConnection(CredentialConnectionID), CredentialDynamicValue, CredentialDynamicDescription);
 
 			if (browseResult == null || !browseResult.Result)
 			{
