@@ -462,7 +462,7 @@ namespace Client.Views
 
 			// On cancel or a null result, the current value, description and owning ID are left as
 			// they are.
-			var result = CredentialTypeManager.BrowseDynamicValue(this.Engine, parameters, this.Engine.FindConnection(this.CredentialConnectionID), this.CredentialDynamicValue, this.CredentialDynamicDescription);
+			var result = CredentialTypeManager.BrowseDynamicValue(this.Engine, parameters, (isPrivate ? this.Engine.UserEngine : this.Engine).FindConnection(this.CredentialConnectionID), this.CredentialDynamicValue, this.CredentialDynamicDescription);
 
 			if (result == null || result.Result == false)
 				return;
