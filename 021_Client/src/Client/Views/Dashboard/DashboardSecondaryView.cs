@@ -101,9 +101,11 @@ namespace Client.Views.Dashboard
         /// <summary>
         /// Static, so every dashboard view shares one browser. It is created once and moved into
         /// the calling instance's overview box by SwitchParent. The script and policy handlers are
-        /// attached only when it is created.
+        /// moved to the calling instance along with it.
         /// </summary>
         private static WebView webView = null;
+
+        private static DashboardSecondaryView webViewOwner = null;
 
         #endregion
 
@@ -345,8 +347,18 @@ namespace Client.Views.Dashboard
                 };
 
                 webView.RegisterScriptMessageHandler("nativeListener");
+            }
+
+            if (webViewOwner != this)
+            {
+                if (webViewOwner != null)
+                {
+                    webView.OnScriptMessageReceivedHandler -= webViewOwner.OnMessageReceived;
+                    webView.OnDecidePolicyHandler -= webViewOwner.WebViewOnOnDecidePolicyHandler;
+                }
                 webView.OnScriptMessageReceivedHandler += OnMessageReceived;
                 webView.OnDecidePolicyHandler += WebViewOnOnDecidePolicyHandler;
+                webViewOwner = this;
             }
             
             webView.SwitchParent(boxDashboard);
@@ -948,7 +960,17 @@ namespace Client.Views.Dashboard
             {
                 using (DebugStopwatchManager.Create("PamVaultManager.GenerateRootDashboardOverview"))
                 {
-                    string completeHtml = PamVaultManager.GenerateRootDashboardOverview(Engine);
+                    string completeHtml;
+                    try
+                    {
+                        completeHtml = PamVaultManager.GenerateRootDashboardOverview(Engine);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogManager.LogSilentError(ex, true);
+                        isPAMRootLoading = false;
+                        return;
+                    }
 
                     // The flag is cleared when a connection overview starts loading; in that case
                     // this result is discarded instead of replacing the newer page.
@@ -1002,7 +1024,10 @@ namespace Client.Views.Dashboard
                 uriString = "https://" + uriString;
             }
 
-            Uri uri = new Uri(uriString);
+            if (!Uri.TryCreate(uriString, UriKind.Absolute, out Uri uri))
+            {
+                return false;
+            }
 
             // Internal links are stopped in the browser and handled by the application; returning
             // true marks the decision as handled.
