@@ -117,9 +117,11 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
                 dataSourceSettings.TicketingServiceEnforcement = (TicketingServiceEnforcement)this.storeTicketingEnforcement.GetValue(iter, COMBOBOX_COLUMN_VALUE);
             }
     
-            // With no filter chosen, the stored filter id and name are left as they were.
+            // With no filter chosen, the stored filter id and name are cleared.
             if (!this.cbFilter.GetActiveIter(out var filterIter))
             {
+                dataSourceSettings.TicketingServiceFilterID = string.Empty;
+                dataSourceSettings.TicketingServiceFilterName = string.Empty;
                 return true;
             }
 
