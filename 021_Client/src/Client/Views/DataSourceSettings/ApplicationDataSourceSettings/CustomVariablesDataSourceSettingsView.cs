@@ -169,16 +169,23 @@ public class CustomVariablesDataSourceSettingsView : BgalvoTecSourceSettingsView
 			// The old row is matched by name and value, not by identity, so every row with the
 			// same name and value is removed. The edited variable is then appended at the end,
 			// which changes its position in the list.
+			var matchingIters = new List<TreeIter>();
 			this.storeCustomVariables.Foreach((model, path, iter) => 
 			{
 				if (((DataSourceVariable)model.GetValue(iter, MODEL_VALUE_COLUMN_ID)).Name == customVariable.Name &&
 				    ((DataSourceVariable)model.GetValue(iter, MODEL_VALUE_COLUMN_ID)).Value == customVariable.Value)
 				{
-					this.storeCustomVariables.Remove(ref iter);
+					matchingIters.Add(iter);
 				}
 
 			return false;
 			});
+
+			foreach (var matchingIter in matchingIters)
+			{
+				var rowIter = matchingIter;
+				this.storeCustomVariables.Remove(ref rowIter);
+			}
 
 			this.storeCustomVariables.AppendValues(editDSVWindows.DataSourceVariable.Name, editDSVWindows.DataSourceVariable.Value, editDSVWindows.DataSourceVariable.Description, editDSVWindows.DataSourceVariable);
 			
