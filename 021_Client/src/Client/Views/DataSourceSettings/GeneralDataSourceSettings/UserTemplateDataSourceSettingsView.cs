@@ -161,9 +161,9 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 			template.CustomSecurity.CanViewGlobalLogs = this.chkCanViewGlobalLogs.Active || isOwner;
 			template.CustomSecurity.CanViewInformations = this.chkCanViewInformation.Active || isOwner;
 			template.CustomSecurity.OfflineMode = this.CurrentOfflineMode;
-			// Drag-and-drop is not forced for owners here, although LoadSettings checks and locks
-			// that box for them.
-			template.CustomSecurity.AllowDragAndDrop = this.chkAllowDragAndDrop.Active;
+			// Drag-and-drop is forced for owners as well, matching the box LoadSettings checks and
+			// locks for them.
+			template.CustomSecurity.AllowDragAndDrop = this.chkAllowDragAndDrop.Active || isOwner;
 			template.CustomSecurity.ContainedDatabaseUser = this.chkContainedDatabaseUser.Active;
 			template.HasUserVaultAccess = !this.chkDisableUserVault.Active;
 			// This keeps the array last confirmed in the vault dialog, or the loaded array if the
