@@ -190,9 +190,17 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
                 // "list" becomes "list.pwd".
                 if (!path.EndsWith(".txt", true, null) && !path.EndsWith(".pwd", true, null)) { path += ".pwd"; }
 
-                // This write has no try/catch, unlike the import, so an I/O error propagates from
-                // the handler.
-                File.WriteAllLines(path, GetForbiddenPasswords());
+                // As with the import, an I/O error is logged and shown to the user, and the dialog
+                // is still destroyed below.
+                try
+                {
+                    File.WriteAllLines(path, GetForbiddenPasswords());
+                }
+                catch (Exception e)
+                {
+                    LogManager.LogSilentError(e);
+                    UIManager.ShowErrorMessage(e.Message);
+                }
             }
 
             dialog.Destroy();
