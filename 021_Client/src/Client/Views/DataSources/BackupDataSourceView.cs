@@ -175,15 +175,15 @@ namespace Client.Views.DataSources
                 backupConfirmed = dataSource.BackupConfirmed;
                 BackupName = dataSource.OnlineBackupDataSourceName;
 
+                Folder = dataSource.BackupDirectory;
+                MasterKey = dataSource.BackupMasterkey;
+                Filename = dataSource.BackupFileName;
+
                 if (dataSource.BackupConnectionType == BackupConnectionType.undefined &&
                     string.IsNullOrEmpty(dataSource.BackupFileName))
                 {
                     txtFilename.Text = ConnectionDataSource.Name;
                 }
-
-                Folder = dataSource.BackupDirectory;
-                MasterKey = dataSource.BackupMasterkey;
-                Filename = dataSource.BackupFileName;
 
                 // Online backups use fixed triggers written by SaveDataSource, so the trigger
                 // controls are not loaded.
