@@ -438,6 +438,7 @@ namespace Client.Views.DataSources
         private void OnCreateFreeAccount(object sender, ActivateLinkArgs args)
         {
             ActionManager.CreateRDMOAccount();
+            args.RetVal = true;
         }
 
         private void OnNavigate(object sender, EventArgs args)
