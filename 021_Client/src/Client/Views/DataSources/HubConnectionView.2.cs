@@ -245,6 +245,13 @@ namespace Client.Views.DataSources
                 }
 
                 var dataSources = await HubClientUtils.GetPasswordHubUrls(OptionManager.Options.RDMOUrl, txtUsername.Text, token);
+                // A failed request comes back as the tuple's exception, not as a throw.
+                if (dataSources.exception != null)
+                {
+                    UIManager.ShowErrorMessage(MsgResources.FailedToGetHubUrls);
+                    LogManager.LogSilentErrorWithoutErrorHandling(dataSources.exception);
+                    return;
+                }
 
                 var selectWindow = new Windows.Select.SelectHubDataSourceWindow(dataSources.urls);
 
