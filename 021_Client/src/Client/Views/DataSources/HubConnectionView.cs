@@ -221,6 +221,13 @@ namespace Client.Views.DataSources
                     bearerToken
                 );
                 var hubUrls = tuple.Item1; // we don't need settings (item2) and we are still passing username and Bearer to the API. just use the same access token
+                // A failed request comes back as the tuple's exception, not as a throw.
+                if (tuple.Item2 != null)
+                {
+                    UIManager.ShowErrorMessage(MsgResources.FailedToGetHubUrls);
+                    LogManager.LogSilentErrorWithoutErrorHandling(tuple.Item2);
+                    return;
+                }
 
                 var selectHubDataSource = new SelectHubDataSourceWindow(hubUrls);
                 
