@@ -211,11 +211,11 @@ public class RDMSConnectionView : BgalvoTecSourceView
             UIManager.ShowWarningMessage(MsgResources.HttpConnectionsAreInsecureItWouldCompromiseSecurity);
         }
 
-        // The private vault tab is checked last; on failure the notebook switches to page 2 so the
+        // The private vault tab is checked last; on failure the notebook switches to page 1 so the
         // user sees the failing field.
         if (!privateVaultView.ValidateDataSource())
         {
-            notebook.Page = 2;
+            notebook.Page = 1;
             return false;
         }
         return true;
