@@ -368,8 +368,9 @@ namespace Client.Views.DataSources
 
             using (CreateDatabaseWindow window = new CreateDatabaseWindow(databaseSettings))
             {
-                // Only an explicit Cancel response aborts; any other response goes on.
-                if (window.Run() == (int)ResponseType.Cancel)
+                // Only the Apply response its OK button sends goes on; any other response,
+                // including closing the window, aborts.
+                if (window.Run() != (int)ResponseType.Apply)
                 {
                     return;
                 }
@@ -406,19 +407,24 @@ namespace Client.Views.DataSources
 
                     UIManager.ShowWaitProgress(MsgResources.CreatingDatabase + "...");
 
-                    // This string points at the new database, not at master.
-                    var connectionStringMaster = SqlClientUtils.ChangeConnectionStringDatabase(dataSource.SqlServerConnectionString, databaseName);
-
-                    // At most 90 checks one second apart, about 90 s. The loop ends either when
-                    // the database reports ready or when the tries run out, and creation goes on
-                    // in both cases.
-                    for (int i = 0; i < 90; i++)
+                    try
                     {
-                        if (SqlClientUtils.CheckAzureDatabaseReady(databaseName, connectionStringMaster)) break;
-                        UIManager.Sleep(1000);
-                    }
+                        // This string points at the new database, not at master.
+                        var connectionStringMaster = SqlClientUtils.ChangeConnectionStringDatabase(dataSource.SqlServerConnectionString, databaseName);
 
-                    UIManager.HideWaitProgress();
+                        // At most 90 checks one second apart, about 90 s. The loop ends either when
+                        // the database reports ready or when the tries run out, and creation goes on
+                        // in both cases.
+                        for (int i = 0; i < 90; i++)
+                        {
+                            if (SqlClientUtils.CheckAzureDatabaseReady(databaseName, connectionStringMaster)) break;
+                            UIManager.Sleep(1000);
+                        }
+                    }
+                    finally
+                    {
+                        UIManager.HideWaitProgress();
+                    }
                 }
                 else
                 {
@@ -427,9 +433,11 @@ namespace Client.Views.DataSources
                     UIManager.Sleep(1000);
                 }
 
-                // Saving again puts Database back to the text box value, so the init script and
-                // the upgrade run inside the new database instead of at server level.
+                // Saving again restores the other fields, and Database is set to the expanded name,
+                // so the init script and the upgrade run inside the new database instead of at
+                // server level.
                 SaveDataSource(dataSource, true);
+                dataSource.Database = databaseName;
 
                 SqlClientUtils.ExecuteNonQuery(dataSource.Upgrader.DBScriptInit, dataSource.SqlServerConnectionString);
 
