@@ -320,10 +320,13 @@ namespace Client.Views.DataSources
             // The password controls are usable for a new file, or for an existing protected file
             // once the typed password opens it; an existing unprotected file leaves them disabled.
             lblPassword.Sensitive = txtPassword.Sensitive = ckbAlwaysAskPassword.Sensitive = !ReadOnly && IsPasswordEnabled;
-            // Recomputed on every state refresh, including each database path change, so a loaded
-            // AlwaysAskForPassword value is overwritten here; it ends checked only while the file
-            // does not yet exist and the view is editable.
-            ckbAlwaysAskPassword.Active = IsNew && !ReadOnly && (IsPasswordProtected || PreferSecurityProvider);
+            // Recomputed on every state refresh, including each database path change, only while
+            // the file does not yet exist: it ends checked when the view is editable. An existing
+            // file keeps its loaded AlwaysAskForPassword value.
+            if (IsNew)
+            {
+                ckbAlwaysAskPassword.Active = !ReadOnly && (IsPasswordProtected || PreferSecurityProvider);
+            }
 
             backupView.SetControlStates();
         }
