@@ -262,9 +262,13 @@ namespace Client.Views.DataSources
             lblTwoFactor.Visible = true;
 
             txtPassword.Sensitive = ckbAlwaysAskPassword.Sensitive = lblPassword.Sensitive = !ReadOnly && IsPasswordEnabled;
-            // Set again on every call. Because PreferSecurityProvider is always true when IsNew,
-            // this is only true for a new path in an editable view.
-            ckbAlwaysAskPassword.Active = IsNew && (!ReadOnly && (IsPasswordProtected || PreferSecurityProvider));
+            // Set again on every call for a new path. Because PreferSecurityProvider is always true
+            // when IsNew, this is true for a new path in an editable view; an existing file keeps
+            // its loaded setting.
+            if (IsNew)
+            {
+                ckbAlwaysAskPassword.Active = IsNew && (!ReadOnly && (IsPasswordProtected || PreferSecurityProvider));
+            }
 
             backupView.SetControlStates();
         }
