@@ -72,7 +72,7 @@ namespace Client.Views.DetailViews
         public void LoadDataInControls(AttachmentItem attachmentItem)
         {
             // Null clears the fields but keeps the previously loaded item. The modified-by and
-            // modified-date labels are not cleared on this path.
+            // modified-date labels are cleared on this path as well.
             if (attachmentItem is null)
             {
                 txtFileName.Text = string.Empty;
@@ -82,6 +82,9 @@ namespace Client.Views.DetailViews
                 lblCreatedByValue.Text = string.Empty;
                 lblCreationDateTimeValue.Text = string.Empty;
                 lblFileSizeValue.Text = string.Empty;
+                lblModifiedByValue.Text = string.Empty;
+                lblModifiedByValue.TooltipText = string.Empty;
+                lblModifiedDateValue.Text = string.Empty;
 
                 SetControlStates();
 
