@@ -332,8 +332,9 @@ namespace Client.Views.DetailViews
                 }
                 catch (Exception ex)
                 {
-                    LogManager.LogDebug(ex);
+                    LogManager.LogSilentError(ex);
                     LoadDataInListView(null);
+                    UIManager.ShowErrorMessage(MsgResources.AnUnexpectedErrorHasOccuredPleaseCheckTheApplicationLogForMoreInformation);
                 }
             }
 
@@ -354,9 +355,11 @@ namespace Client.Views.DetailViews
             var attachmentItem = this.CurrentAttachmentItem;
             if (attachmentItem == null)
             {
+                this.attachmentDetailView.Visible = false;
                 return;
             }
             this.attachmentDetailView.LoadDataInControls(attachmentItem);
+            this.attachmentDetailView.Visible = true;
             this.SetControlStates();
         }
 
