@@ -763,36 +763,42 @@ namespace Client.Views.DetailViews
 
             UIManager.ShowWaitProgress(MsgResources.Saving + "...");
 
-            if (tempConnection != null)
+            try
             {
-                tempSelectedPage.Data = GetData();
-
-                var modifiedDate = DateTime.UtcNow;
-
-                foreach (var page in tempHandbookPages)
-                    HandbookManager.UpdatePageModifiedInfo(page, Engine, modifiedDate);
-
-                HandbookManager.SaveHandbookPagesToConnection(tempHandbookPages, tempConnection, Engine.DataSource);
-
-                Modified = false;
-
-                if(tempSelectedPage.DocumentationType == DocumentationType.Html)
-                    wvHtmlTinyMCEEditor.ExecuteJavaScript("window.resetDirtyFlag();");
-                
-                if(tempSelectedPage.DocumentationType ==  DocumentationType.Form)
+                if (tempConnection != null)
                 {
-                    wvFormPreview.ExecuteJavaScript("window.clearChange();");
-                    wvFormEditor.ExecuteJavaScript("window.clearChange();");
+                    if (tempSelectedPage != null)
+                        tempSelectedPage.Data = GetData();
+
+                    var modifiedDate = DateTime.UtcNow;
+
+                    foreach (var page in tempHandbookPages)
+                        HandbookManager.UpdatePageModifiedInfo(page, Engine, modifiedDate);
+
+                    HandbookManager.SaveHandbookPagesToConnection(tempHandbookPages, tempConnection, Engine.DataSource);
+
+                    Modified = false;
+
+                    if(tempSelectedPage?.DocumentationType == DocumentationType.Html)
+                        wvHtmlTinyMCEEditor.ExecuteJavaScript("window.resetDirtyFlag();");
+                    
+                    if(tempSelectedPage?.DocumentationType ==  DocumentationType.Form)
+                    {
+                        wvFormPreview.ExecuteJavaScript("window.clearChange();");
+                        wvFormEditor.ExecuteJavaScript("window.clearChange();");
+                    }
+                    
+                    SetControlStates();
                 }
-                
-                SetControlStates();
+
+                OnHandbookChanged();
             }
+            finally
+            {
+                isSaving = false;
 
-            OnHandbookChanged();
-
-            isSaving = false;
-
-            UIManager.HideWaitProgress();
+                UIManager.HideWaitProgress();
+            }
         }
 
         private void SelectDefault()
@@ -1294,6 +1300,13 @@ namespace Client.Views.DetailViews
                         wvBufferPrint.ExecuteJavaScript("tinymce.activeEditor.execCommand('mcePrint');");
                     break;
 
+                case DocumentationType.Form:
+                    if (notebook.CurrentPageWidget == stkView)
+                        wvFormPreview.ShowPrintPreviewDialog(UIManager.GetCurrentModalWindow());
+                    else
+                        wvFormEditor.ShowPrintPreviewDialog(UIManager.GetCurrentModalWindow());
+                    break;
+
                 default:
                     var wvMarkdownPrint = wvMarkdownPreview;
                     var wvMarkdownBufferPrint = wvMarkdownToastUIEditor;
@@ -1622,7 +1635,8 @@ namespace Client.Views.DetailViews
                     OnMaximizeMinimize(null, EventArgs.Empty);
                     break;
                 case "Save":
-                    selectedPage.Data = GetData();
+                    if (selectedPage != null)
+                        selectedPage.Data = GetData();
                     if (selectedPage?.DocumentationType == DocumentationType.Html || selectedPage?.DocumentationType == DocumentationType.Form)
                     {
                         Modified = true;
