@@ -146,8 +146,8 @@ namespace Client.Views.DetailViews
                 SelectTime = true
             };
 
-            dtsDateMin.Name = UIResources.gbEndDateOnly;
-            dtsDateMax.Name = UIResources.gbStartDateOnly;
+            dtsDateMin.Name = UIResources.gbStartDateOnly;
+            dtsDateMax.Name = UIResources.gbEndDateOnly;
 
             dtsDateMin.OnDateSelected += this.OnDateSelected;
             dtsDateMax.OnDateSelected += this.OnDateSelected;
@@ -159,6 +159,11 @@ namespace Client.Views.DetailViews
 
             this.timerRefresh = new Timer(2000);
             this.timerRefresh.Elapsed += this.TimerRefresh_Tick;
+            this.Destroyed += (s, e) =>
+            {
+                this.timerRefresh.Stop();
+                this.timerRefresh.Dispose();
+            };
 
             this.LoadSettings();
         }
@@ -344,7 +349,7 @@ namespace Client.Views.DetailViews
 
 	        // Remember the current last row before appending, so the view can scroll back to where
 	        // the previous batch ended once the new batch is in.
-	        this.storeLogs.GetIter(out var itr, new TreePath("-1"));
+	        var hasLastRow = this.storeLogs.GetIter(out var itr, new TreePath((this.storeLogs.IterNChildren() - 1).ToString()));
 
             var batchLogs = this.LoadHubBatchLogs();
 
@@ -366,7 +371,10 @@ namespace Client.Views.DetailViews
 	            this.AppendListToView(batchLogs);
             }
 
-            this.tvLogs.ScrollToCell(this.storeLogs.GetPath(itr), null, true, 0.25f, 0);
+            if (hasLastRow)
+            {
+                this.tvLogs.ScrollToCell(this.storeLogs.GetPath(itr), null, true, 0.25f, 0);
+            }
         }
 
         private void OnEditLogEntry(object sender, RowActivatedArgs args)
