@@ -158,8 +158,8 @@ namespace Client.Views.DetailViews
 
             this.dtsDateMin = new DateTimeSelector(builder.GetRawOwnedObject("dtsDateMin")) {SelectTime = true};
             this.dtsDateMax = new DateTimeSelector(builder.GetRawOwnedObject("dtsDateMax")) {SelectTime = true};
-            dtsDateMin.Name = UIResources.gbEndDateOnly;
-            dtsDateMax.Name = UIResources.gbStartDateOnly;
+            dtsDateMin.Name = UIResources.gbStartDateOnly;
+            dtsDateMax.Name = UIResources.gbEndDateOnly;
             dtsDateMin.OnDateSelected += OnDateSelected;
             dtsDateMax.OnDateSelected += OnDateSelected;
 
@@ -311,7 +311,7 @@ namespace Client.Views.DetailViews
             }
 
             // Get current position to scroll to after append new entry
-            storeLogs.GetIter(out TreeIter row, new TreePath("-1"));
+            storeLogs.IterNthChild(out TreeIter row, storeLogs.IterNChildren() - 1);
 
             IEnumerable<ConnectionLogEntity> dataTableEntriesToAppend = LoadHubBatchLogs();
             if (!isHubAllSortedLogsFetched)
@@ -380,7 +380,7 @@ namespace Client.Views.DetailViews
                 tvLogs.HeadersClickable = false;
                 // Rows must stay in the order the batches arrive. So header sorting is turned off
                 // and any sort column chosen earlier is dropped before the store is refilled.
-                storeLogs.SetSortColumnId(-1, SortType.Ascending);
+                storeLogs.SetSortColumnId(-2, SortType.Ascending);
 
                 // Hub Specific if hub log batch is used
                 isHubAllSortedLogsFetched = false;
