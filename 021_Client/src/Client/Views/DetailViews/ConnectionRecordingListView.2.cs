@@ -149,9 +149,9 @@ namespace Client.Views.DetailViews
         {
             try
             {
-                // The selected iter is taken before Clear; after refilling it is reused as is, so
-                // it may point to a different row or none.
-                var hasSelection = this.tvLog.Selection.GetSelected(out var iter);
+                // The selected recording's id is taken before Clear and selected again by id
+                // after refilling.
+                var selectedId = this.CurrentEpisode?.ID;
                 this.storeLog.Clear();
 
                 // A null ConnectionID asks for recordings of all connections.
@@ -171,9 +171,9 @@ namespace Client.Views.DetailViews
                     }
                 }
 
-                if (hasSelection)
+                if (selectedId.HasValue)
                 {
-                    this.tvLog.Selection.SelectIter(iter);
+                    this.SelectRecordingById(selectedId.Value);
                 }
 
                 this.SetControlStates();
@@ -183,6 +183,7 @@ namespace Client.Views.DetailViews
                 // On any failure the list is left empty instead of partially filled.
                 this.storeLog.Clear();
                 LogManager.LogDebug(e);
+                UIManager.ShowErrorMessage(e.Message);
             }
         }
 
@@ -233,13 +234,24 @@ namespace Client.Views.DetailViews
 
             // The session id is the path segment right after "/pull/" up to the next slash, e.g.
             // "/tenant/pull/abc/file" gives "abc"; the +6 skips the six characters of "/pull/". A
-            // URL without "/pull/" or without a slash after the id makes Substring throw, and
-            // nothing here catches it.
-            var sessionId = rawUriDetails.AbsolutePath.Substring(rawUriDetails.AbsolutePath.IndexOf("/pull/", StringComparison.InvariantCulture) + 6);
-            sessionId = sessionId.Substring(0, sessionId.IndexOf('/'));
+            // URL without "/pull/" is reported as unparsable; without a slash after the id the
+            // rest of the path is the id.
+            var pullIndex = rawUriDetails.AbsolutePath.IndexOf("/pull/", StringComparison.InvariantCulture);
+            if (pullIndex < 0)
+            {
+                UIManager.ShowErrorMessage(String.Format(MsgResources.CouldNotParseTheURLX, url));
+                return;
+            }
+
+            var sessionId = rawUriDetails.AbsolutePath.Substring(pullIndex + 6);
+            var slashIndex = sessionId.IndexOf('/');
+            if (slashIndex >= 0)
+            {
+                sessionId = sessionId.Substring(0, slashIndex);
+            }
             // Query drops its leading '?' so the rest can be appended after '&'; an empty query
-            // makes Substring(1) throw.
-            var query = rawUriDetails.Query.Substring(1);
+            // stays empty.
+            var query = rawUriDetails.Query.TrimStart('?');
             // Everything before "/pull/" is kept as the tenant prefix, so the player URL stays
             // under the same base path, e.g. "/tenant/pull/abc/file" keeps "/tenant".
             var tenantName = rawUriDetails.AbsolutePath.Substring(0, rawUriDetails.AbsolutePath.IndexOf("/pull/", StringComparison.InvariantCulture));
@@ -272,9 +284,8 @@ namespace Client.Views.DetailViews
 
             try
             {
-                // The save dialog suggests the name of the main window's current connection, not
-                // necessarily the episode's own connection.
-                var recordingConnectionName = ((IConnectionSource)UIManager.FrmMain).CurrentConnection.Name;
+                // The save dialog suggests the name of the episode's own connection.
+                var recordingConnectionName = entity.ConnectionName;
                 string recordingUrl;
                 string recordingFileExt;
                 RecordingSessionType recordingFileType;
@@ -380,6 +391,7 @@ namespace Client.Views.DetailViews
             catch (Exception ex)
             {
                 LogManager.LogSilentErrorWithoutErrorHandling(ex);
+                UIManager.ShowErrorMessage(ex.Message);
             }
         }
 
