@@ -72,10 +72,11 @@ public class ElevatedAsPopover : Gtk.Popover
         // The list is cleared first, so a new load replaces the previous groups.
         checkButtonList.Clear();
         checkButtonList.LoadValues(mappedPamGroups);
-        // Each row adds 27 to the parent's height request, starting from its current value, up to
+        // Each row adds 27 to the parent's height request, starting from 0, up to
         // a cap of 6 rows = 162. Starting from 0, four rows give 108, and eight rows stop at 162.
         int nSize = 27;
         int height = nSize * 6;
+        viewPort.Parent.HeightRequest = 0;
         foreach (var _ in checkButtonList.Children)
         {
             if (viewPort.Parent.HeightRequest < height)
