@@ -50,7 +50,7 @@ public abstract class BaseEmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView wh
 		this.Vexpand = true;
 		this.VexpandSet = true;
 		this.Expand = true;
-		this.Valign = Gtk.Align.Start;
+		this.Valign = Gtk.Align.Fill;
 		
 		this.Add(this.avaloniaWidget);
 		this.IsDetached = false;
