@@ -42,7 +42,7 @@ namespace Client.Views.Embedded
 		#region Constructors
 
 		/// <summary>
-		/// Only this constructor resolves the engine; the parameterless path leaves Engine unset.
+		/// Both constructors resolve the engine when a connection result is given.
 		/// </summary>
 		protected BaseEmbeddedView(EmbeddedConnectionResult result, IntPtr raw):base(raw)
 		{
@@ -64,6 +64,7 @@ namespace Client.Views.Embedded
 			if (result != null)
 			{
 				Connection = result.Connection;
+				Engine = EngineCurrencyManager.EngineOrDefault(Connection);
 			}
 
 			Initialize();
@@ -337,12 +338,16 @@ namespace Client.Views.Embedded
 			if (!WidgetUtils.IsChildFocused(this))
 			{
 				lastThumbnailImage ??= RecorderManager.InsertBlackScreen(width, height);
-				return new ThumbnailInfo(this, lastThumbnailImage.Copy().ScaleSimple(width, height, Gdk.InterpType.Bilinear));
+				var copy = lastThumbnailImage.Copy();
+				var scaled = copy.ScaleSimple(width, height, Gdk.InterpType.Bilinear);
+				copy.Dispose();
+				return new ThumbnailInfo(this, scaled);
 			}
 
 			var image = this.GetPixbuf(width, height);
 			// A copy is kept so the caller may dispose the returned image without affecting the
 			// cache.
+			lastThumbnailImage?.Dispose();
 			lastThumbnailImage = image.Copy();
 			return new ThumbnailInfo(this, image);
 		}
@@ -527,9 +532,9 @@ namespace Client.Views.Embedded
 		{
 			connectTimer?.Stop();
 
-			// A cancelled connect counts as a failure, so the view is closed on the UI thread.
+			// A cancelled or failed connect counts as a failure, so the view is closed on the UI thread.
 			bool connectResult = false;
-			if (!e.Cancelled)
+			if (!e.Cancelled && e.Error == null)
 			{
 				connectResult = OnConnectCompleted();
 			}
