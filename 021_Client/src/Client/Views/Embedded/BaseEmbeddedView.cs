@@ -81,7 +81,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
     public bool IsDetachRequested { get; protected set; }
     public virtual bool IsRDP => false;
     public ConnectionEngine Engine { get; private set; }
-    public void ClearEngine(bool doOnEngineChanged = true) => Engine = ConnectionEngine.Dummy;
+    public void ClearEngine(bool doOnEngineChanged = true) { Engine = ConnectionEngine.Dummy; if (doOnEngineChanged) DoEngineChanged(); }
     public virtual string? Title { get => title ??= !string.IsNullOrEmpty(Connection?.TabTitle) ? Connection!.TabTitle : Connection?.Name ?? string.Empty; protected set { title = value; if (EmbeddedViewManager.IsUndocked(this)) { ((Gtk.Window)Toplevel!).Title = value; this.GetParentOfType<Notebook>()?.SetTabLabelText(this, value); } else if (EmbeddedViewManager.MainTabContainer.Children.Contains(this)) EmbeddedViewManager.MainTabContainer.SetTabLabelText(this, value); } }
     public virtual string CustomTooltip => string.Empty;
     public new int Width => AllocatedWidth;
@@ -253,6 +253,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
 
         Image image = this.GetPixbuf(width, height);
         // The caller gets the captured image and the cache keeps a copy.
+        lastThumbnailImage?.Dispose();
         lastThumbnailImage = image.Copy();
 
 
@@ -453,7 +454,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
 
         bool succeeded = false;
 
-        if (!e.Cancelled)
+        if (!e.Cancelled && e.Error is null)
         {
             succeeded = OnConnectCompleted();
         }
