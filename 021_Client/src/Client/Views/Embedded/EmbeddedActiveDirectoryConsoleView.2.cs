@@ -250,6 +250,11 @@ namespace Client.Views.Embedded
 			// On cancel the previous list stays on screen; the store is rebuilt only from a
 			// completed run, and always on the UI thread.
 			if (e.Cancelled) return;
+			if (e.Error != null)
+			{
+				ThreadManager.Invoke(() => { LoadListViewObjectsInTreeView(null); UIManager.ShowErrorMessage(e.Error.Message); });
+				return;
+			}
 			ThreadManager.Invoke(() => { LoadListViewObjectsInTreeView(listObjects); });
 		}
 
@@ -589,6 +594,8 @@ namespace Client.Views.Embedded
 
 		private void LoadListViewObjectsAsync(object argument)
 		{
+			backgroundWorkerListViewObjects.DoWork -= Background_LoadListViewObjects;
+			backgroundWorkerListViewObjects.RunWorkerCompleted -= Background_LoadListViewObjectsCompleted;
 			backgroundWorkerListViewObjects.DoWork += Background_LoadListViewObjects;
 			backgroundWorkerListViewObjects.RunWorkerCompleted += Background_LoadListViewObjectsCompleted;
 			UIManager.ShowWaitProgress(UIResources.gbWaitProgressActiveDirectoryObjects);
@@ -909,13 +916,13 @@ namespace Client.Views.Embedded
 		private void OnSearchEditingDone(object sender, EventArgs args)
 		{
 			LoadListViewObjectsAsync(txtSearch.Text);
-			// The view's focus-out handler is detached while focus moves to the object list, so
+			// The search box's focus-out handler is detached while focus moves to the object list, so
 			// this move does not run the search a second time.
-			FocusOutEvent -= OnSearchEditingDone;
+			txtSearch.FocusOutEvent -= OnSearchEditingDone;
 
 			if (txtSearch.IsFocus || txtSearch.HasFocus)
 				tvObjects.GrabFocus();
-			FocusOutEvent += OnSearchEditingDone;
+			txtSearch.FocusOutEvent += OnSearchEditingDone;
 		}
 		#endregion
 	}
