@@ -272,6 +272,9 @@ namespace Client.Views.Embedded
             catch (Exception ex)
             {
                 LogManager.LogDebug(ex);
+                storeLogs.Clear();
+                logs = null;
+                UIManager.ShowErrorMessage(ex.Message);
             }
             finally
             {
