@@ -39,6 +39,11 @@ namespace Client.Views.Embedded
         /// </summary>
         private bool reloadPage = false;
 
+        /// <summary>
+        /// Incremented on every load so that only the most recent background result is shown.
+        /// </summary>
+        private int loadGeneration = 0;
+
         private DataSourceSecurityReportDescriptor securityReportDescriptor;
 
         private ReportParameterInfo securityReportParameterInfo;
@@ -111,6 +116,7 @@ namespace Client.Views.Embedded
         {
 			// Both branches build the HTML on a worker thread and post LoadHtml back to the UI
 			// thread without waiting.
+			int generation = ++loadGeneration;
 			if (notebook.CurrentPageWidget == reportBox)
 			{
                 ThreadManager.Execute(() =>
@@ -126,7 +132,8 @@ namespace Client.Views.Embedded
 
                     ThreadManager.Invoke(() =>
                     {
-                        webView.LoadHtml(securityReport);
+                        if (generation == loadGeneration)
+                            webView.LoadHtml(securityReport);
                     }, waitResult: false);
                 });
             }
@@ -138,7 +145,8 @@ namespace Client.Views.Embedded
 
                     ThreadManager.Invoke(() =>
                     {
-                        webView.LoadHtml(defaultHtml);
+                        if (generation == loadGeneration)
+                            webView.LoadHtml(defaultHtml);
                     }, waitResult: false);
                 });
             }
