@@ -345,11 +345,12 @@ namespace Client.Views.Embedded
                     }
                     // Folders download recursively: the listing feeds a nested call with the new
                     // local subfolder as target. This continuation runs off the UI thread and
-                    // result.Result rethrows if listing failed.
+                    // hands the nested call to the UI thread; result.Result rethrows if listing
+                    // failed.
                     GetFileInfos(container, itemPath, false).ContinueWith(result =>
                         {
                             var fileInfos = result.Result;
-                            DownloadSelection(fileInfos, viewMode, CombinePath(downloadLocation, item.Name));
+                            ThreadManager.Invoke(() => DownloadSelection(fileInfos, viewMode, CombinePath(downloadLocation, item.Name)), false);
                         });
                 }
                 else
@@ -729,8 +730,8 @@ namespace Client.Views.Embedded
                     continue;
 
                 // Skips pasting an item into itself or its own subtree, detected by the
-                // destination path containing the source path.
-                if (ToUnixPath(FileUtils.Combine(azureItem.ContainerName, destinationFolder)).Contains(azureItem.FullPath))
+                // destination path containing the source path as whole path segments.
+                if ($"/{ToUnixPath(FileUtils.Combine(azureItem.ContainerName, destinationFolder))}/".Contains($"/{azureItem.FullPath}/", StringComparison.Ordinal))
                     continue;
 
                 var containerName = AzureStorageManager.GetContainerName(destinationFolder);
@@ -742,11 +743,11 @@ namespace Client.Views.Embedded
                 var sourceContainerName = azureItem.ContainerName;
                 var sourcePath = AzureStorageManager.SubstractPath(sourceContainerName, azureItem.FullPath);
 
-                AzureStorageManager.Copy(AccountInfo, sourceContainerName, sourcePath, containerName, destinationName);
+                var copied = AzureStorageManager.Copy(AccountInfo, sourceContainerName, sourcePath, containerName, destinationName);
 
-                // Cut is copy then delete of the source; the delete runs whether or not the copy
-                // succeeded, since Copy's result is not checked.
-                if (transferData.Mode == TransferMode.Cut)
+                // Cut is copy then delete of the source; the delete runs only when the copy
+                // succeeded.
+                if (transferData.Mode == TransferMode.Cut && copied)
                 {
                     var currentFilePath = ToUnixPath(FileUtils.Combine(sourceContainerName, sourcePath));
                     foldersToCut.Add((currentFilePath, GetItemDataFromPath(currentFilePath)));
@@ -769,15 +770,15 @@ namespace Client.Views.Embedded
                     }
                 }
 
-                Refresh(sourceContainerName, destinationPath);
+                Refresh(containerName, destinationPath);
             }
 
             foreach (var folder in foldersToCut)
             {
-                // An entry with no path or node ends the refresh loop for all remaining entries.
+                // An entry with no path or node is skipped.
                 if (string.IsNullOrEmpty(folder.Path) ||
                     folder.Item is null)
-                    return;
+                    continue;
 
                 var root = ToUnixPath(folder.Path).Split('/')[0];
                 var path = GetContainerPath(folder.Item);
@@ -825,9 +826,8 @@ namespace Client.Views.Embedded
                 return;
 
             var fileInfos = await GetFileInfos(containerName, ToUnixPath(System.IO.Path.GetDirectoryName(path)), false).ConfigureAwait(true);
-            // Names in the renamed item's folder; if the listing returned null this line throws
-            // inside the async void handler.
-            var usedNames = fileInfos.Select(x => x.Name).ToArray();
+            // Names in the renamed item's folder; a null listing means no names are taken.
+            var usedNames = fileInfos?.Select(x => x.Name).ToArray() ?? Array.Empty<string>();
 
             var currentName = System.IO.Path.GetFileName(path);
             var newName = PromptForRename(currentName, currentName);
@@ -977,11 +977,10 @@ namespace Client.Views.Embedded
                                     data.Size = newSize;
                                     // The blob name is the item's full path with the container
                                     // prefix removed, e.g. "docs/a/b.txt" with container "docs"
-                                    // gives "a/b.txt". It uses the container listed now, not the
-                                    // item's own container, so the list must still show that
-                                    // container.
-                                    AzureStorageManager.Upload(AccountInfo, currentListContainer, tmpPath,
-                                        data.FullPath.Substring(currentListContainer.Length).TrimStart('/'));
+                                    // gives "a/b.txt". It uses the item's own container.
+                                    var containerName = GetContainerName(data);
+                                    AzureStorageManager.Upload(AccountInfo, containerName, tmpPath,
+                                        data.FullPath.Substring(containerName.Length).TrimStart('/'));
                                 }
                             }
                             catch (Exception e)
@@ -1007,11 +1006,12 @@ namespace Client.Views.Embedded
                             System.Threading.Thread.Sleep(100);
                         }
                         watch = false;
+                        editionProcess?.Dispose();
                     });
                 }
                 else
                 {
-                    System.Diagnostics.Process.Start("xdg-open", new[] { tmpPath });
+                    System.Diagnostics.Process.Start("xdg-open", new[] { tmpPath })?.Dispose();
                 }
             }
             catch (Exception e)
