@@ -556,13 +556,16 @@ namespace Client.Views.Embedded
 
         void OnRefreshTimerTick(object sender, System.Timers.ElapsedEventArgs args)
         {
-            // Auto-refresh needs the checkbox on and an active session.
-            if (!chkAutoRefresh.Active || Token == null) return;
-            (CyberArkSafe safe, bool showAll, bool showFavorites) = GetCurrentSafe();
-            // Auto-refresh only reloads a specific safe or Show All. The Favorites view and an
-            // unresolved Browse entry are left as they are.
-            if (safe == null && !showAll) return;
-            RefreshAccounts(showAll, showFavorites, safe?.SafeName);
+            Gtk.Application.Invoke(delegate
+            {
+                // Auto-refresh needs the checkbox on and an active session.
+                if (!chkAutoRefresh.Active || Token == null) return;
+                (CyberArkSafe safe, bool showAll, bool showFavorites) = GetCurrentSafe();
+                // Auto-refresh only reloads a specific safe or Show All. The Favorites view and an
+                // unresolved Browse entry are left as they are.
+                if (safe == null && !showAll) return;
+                RefreshAccounts(showAll, showFavorites, safe?.SafeName);
+            });
         }
 
         void OnLogin(object sender, EventArgs args)
@@ -611,6 +614,7 @@ namespace Client.Views.Embedded
         void OnConnectUsingPSM(object sender, EventArgs args)
         {
             var menuItem = sender as MenuItem;
+            if (menuItem == null && psmServerComponents == null) return;
             // Opened from a button rather than a menu item, so the user is asked to choose among
             // the configured PSM components. An empty choice cancels.
             var component = menuItem == null ? CyberArkDashboardManager.SelectComponent(psmServerComponents.Select(c => (c, c)).ToArray()) : menuItem.Label;
@@ -653,7 +657,7 @@ namespace Client.Views.Embedded
                     }
 
                     SelectedSafe = window.Safe;
-                    oldSafe = value.Value as CyberArkSafe;
+                    oldSafe = window.Safe;
                     safeName = window.Safe.SafeName;
                     break;
                 }
