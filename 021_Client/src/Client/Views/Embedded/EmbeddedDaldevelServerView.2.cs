@@ -28,11 +28,16 @@ namespace Client.Views.Embedded
         {
             this.dataSource = dataSource;
 
-            // Close is called, but construction still goes on, and the scripts below read
-            // dataSource without a null check.
+            // Close is called; with no data source construction stops here, since the scripts
+            // below read dataSource without a null check.
             if (this.dataSource == null || !this.dataSource.IsReady)
             {
                 base.Close();
+
+                if (this.dataSource == null)
+                {
+                    return;
+                }
             }
 
             this.webView = new WebView()
@@ -71,11 +76,16 @@ document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldeve
 
         public override void Close()
         {
-            this.webView.OnDecidePolicyHandler -= WebViewOnOnDecidePolicyHandler;
-            this.webView.OnDecidePolicyForNewWindowActionHandler -= WebViewOnOnDecideNewWindowPolicyHandler;
-            this.webView.OnScriptMessageReceivedHandler -= WebViewOnOnScriptMessageReceivedHandler;
-            this.webView.UnregisterAllScriptMessageHandlers();
-            this.webView.RemoveAllScripts();
+            // A view built without a data source has no web view.
+            if (this.webView != null)
+            {
+                this.webView.OnDecidePolicyHandler -= WebViewOnOnDecidePolicyHandler;
+                this.webView.OnDecidePolicyForNewWindowActionHandler -= WebViewOnOnDecideNewWindowPolicyHandler;
+                this.webView.OnScriptMessageReceivedHandler -= WebViewOnOnScriptMessageReceivedHandler;
+                this.webView.UnregisterAllScriptMessageHandlers();
+                this.webView.RemoveAllScripts();
+            }
+
             base.Close();
         }
 
@@ -86,13 +96,16 @@ document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldeve
                 return;
             }
 
-            if (!CheckDataSourceLoginState())
+            Task.Run(() => CheckDataSourceLoginState()).ContinueWith(task => ThreadManager.Invoke(() =>
             {
-                ShowError();
-                return;
-            }
+                if (task.Status != TaskStatus.RanToCompletion || !task.Result)
+                {
+                    ShowError();
+                    return;
+                }
 
-            this.webView.Open(urlNav);
+                this.webView.Open(urlNav);
+            }));
         }
 
         private void ShowError()
