@@ -33,9 +33,16 @@ public class EmbeddedDaldevelServerView : BaseEmbeddedView
     {
         this.dataSource = dataSource;
 
+        // A data source that isn't ready still gets its view, whose error page retries. With no
+        // data source construction stops here, since the scripts below read it.
         if (this.dataSource is null || !this.dataSource.IsReady)
         {
             base.Close();
+
+            if (this.dataSource is null)
+            {
+                return;
+            }
         }
 
         this.webView = new WebView(false) { Visible = true, Vexpand = true, Hexpand = true };
@@ -50,7 +57,7 @@ public class EmbeddedDaldevelServerView : BaseEmbeddedView
 
         // Runs at document start so the kiosk and theme classes apply before the page renders. The
         // dark-theme class is added only in the dark theme.
-        this.webView.AddScript("document.documentElement.classList.remove('dark-theme');\ndocument.documentElement.classList.add('kiosk', '" + (ThemeManager.Theme is WindowsUITheme.Dark ? "dark-theme" : string.Empty) + "')",
+        this.webView.AddScript("document.documentElement.classList.remove('dark-theme');\ndocument.documentElement.classList.add('kiosk'" + (ThemeManager.Theme is WindowsUITheme.Dark ? ", 'dark-theme'" : string.Empty) + ")",
             WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME,
             WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
 
@@ -72,13 +79,16 @@ public class EmbeddedDaldevelServerView : BaseEmbeddedView
     public override void Close()
     {
         // Handlers and injected scripts are detached before base.Close so no callback reaches a
-        // closed view.
-        this.webView.OnDecidePolicyHandler -= this.WebViewOnOnDecidePolicyHandler;
-        this.webView.OnDecidePolicyForNewWindowActionHandler -= this.WebViewOnOnDecideNewWindowPolicyHandler;
-        this.webView.OnScriptMessageReceivedHandler -= this.WebViewOnOnScriptMessageReceivedHandler;
+        // closed view. A view built without a data source has no web view.
+        if (this.webView is not null)
+        {
+            this.webView.OnDecidePolicyHandler -= this.WebViewOnOnDecidePolicyHandler;
+            this.webView.OnDecidePolicyForNewWindowActionHandler -= this.WebViewOnOnDecideNewWindowPolicyHandler;
+            this.webView.OnScriptMessageReceivedHandler -= this.WebViewOnOnScriptMessageReceivedHandler;
 
-        this.webView.UnregisterAllScriptMessageHandlers();
-        this.webView.RemoveAllScripts();
+            this.webView.UnregisterAllScriptMessageHandlers();
+            this.webView.RemoveAllScripts();
+        }
 
         base.Close();
     }
