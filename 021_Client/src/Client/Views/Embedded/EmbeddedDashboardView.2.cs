@@ -80,6 +80,11 @@ namespace Client.Views.Embedded
                     return;
                 }
 
+                if (this.actionContainer.Child != null)
+                {
+                    this.actionContainer.Remove(this.actionContainer.Child);
+                }
+
                 this.actionContainer.Add(this.actionList);
                 this.actionList.ShowAll();
             }
