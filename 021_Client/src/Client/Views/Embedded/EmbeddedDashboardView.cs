@@ -80,8 +80,8 @@ public class EmbeddedDashboardView : BaseView
     {
         get => this.currentDashboard;
         // The action list is created once and then reused. Its action types and the allowed
-        // sub-views are reset on every assignment, but it is added to the container only the first
-        // time.
+        // sub-views are reset on every assignment, and it is added to the container only when it is
+        // not already there, replacing any earlier list.
         set
         {
             this.currentDashboard = value;
@@ -98,6 +98,11 @@ public class EmbeddedDashboardView : BaseView
             if (this.actionContainer.Child == this.actionList)
             {
                 return;
+            }
+
+            if (this.actionContainer.Child is not null)
+            {
+                this.actionContainer.Remove(this.actionContainer.Child);
             }
 
             this.actionContainer.Add(this.actionList);
@@ -155,7 +160,7 @@ public class EmbeddedDashboardView : BaseView
             // also counts when nothing is selected and a PAM vault is current.
             if (connection is null || (source.IsConnectionRootSelected && !EmbeddedDashboardView.IsPamRootSelected(connection)))
             {
-                this.SwitchToDashboard(this.rootView);
+                this.SwitchToDashboard(EmbeddedDashboardView.IsPamRootSelected(connection) ? this.pamVaultRootView : this.rootView);
                 return;
             }
 
