@@ -81,7 +81,6 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
         AttachedToVisualTree += OnAttachedToVisualTree;
         DetachedFromVisualTree += OnDetachedFromVisualTree;
         GotFocus += OnGotFocus;
-        sessionContent.SizeChanged += OnSessionContentSizeChanged;
     }
 
     private void OnAttachedToVisualTree(object? sender, VisualTreeAttachmentEventArgs e)
@@ -89,6 +88,7 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
         // The state and window subscriptions exist only while the control is attached, and are
         // undone on detach.
         sessionView.DirectHostStateChanged += OnDirectHostStateChanged;
+        sessionContent.SizeChanged += OnSessionContentSizeChanged;
         hostWindow = TopLevel.GetTopLevel(this) as Window;
         if (hostWindow is not null)
         {
@@ -105,6 +105,7 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
     private void OnDetachedFromVisualTree(object? sender, VisualTreeAttachmentEventArgs e)
     {
         sessionView.DirectHostStateChanged -= OnDirectHostStateChanged;
+        sessionContent.SizeChanged -= OnSessionContentSizeChanged;
         if (hostWindow is not null)
         {
             hostWindow.PropertyChanged -= OnHostWindowPropertyChanged;
