@@ -419,8 +419,8 @@ namespace Client.Views.Embedded
 
         private void OnSendToSupport(object sender, EventArgs args)
         {
-            // This sends the text of the selected entry's detail view, not the report.
-            bool saved = CloudManager.SendSupportMessage(MsgResources.ApplicationLogsReport, this.txtviewLog.Buffer.Text, true, null);
+            // This sends the text of the generated report.
+            bool saved = CloudManager.SendSupportMessage(MsgResources.ApplicationLogsReport, this.txtviewRepport.Buffer.Text, true, null);
             if (saved)
             {
                 UIManager.ShowMessage(MsgResources.YourApplicationLogsReportWasSentToUsThankYou);
@@ -480,6 +480,8 @@ namespace Client.Views.Embedded
                 }
             };
 
+            xdgOpen.EnableRaisingEvents = true;
+            xdgOpen.Exited += (s, e) => xdgOpen.Dispose();
             xdgOpen.Start();
         }
 
