@@ -238,14 +238,14 @@ namespace Client.Views.Embedded
 
             if (Connection != null && Connection.Terminal.HideOnConnect && UIManager.FrmMain != null)
             {
-                Hide();
+                ThreadManager.Invoke(() => Hide());
             }
 
             // Logs stay visible until the first successful connect, so authentication prompts can
             // still be answered.
             if (!Connection.Terminal.ShowLogs && hasConnected)
             {
-                boxTerminal.Visible = false;
+                ThreadManager.Invoke(() => boxTerminal.Visible = false);
             }
         }
 
