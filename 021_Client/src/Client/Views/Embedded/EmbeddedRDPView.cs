@@ -242,14 +242,14 @@ namespace Client.Views.Embedded
 
             try
             {
+                this.Reconnecting = true;
+
                 // During a smart or automatic reconnect the remote session is kept, so there is no
                 // log-off.
                 if (!(this.control.SmartReconnecting || this.control.AttemptingToReconnect))
                 {
                     this.CloseClient();
                 }
-
-                this.Reconnecting = true;
 
                 base.Reconnect();
             }
@@ -306,6 +306,7 @@ namespace Client.Views.Embedded
         protected override void OnConnect()
         {
             this.userInitiatedDisconnect = false;
+            this.disconnecting = false;
             // A non-zero status means the connection failed; DealWithError ignores errors while
             // the status is -1.
             this.status = this.control.Connect();
