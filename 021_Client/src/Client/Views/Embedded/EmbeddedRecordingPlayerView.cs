@@ -71,9 +71,16 @@ namespace Client.Views.Embedded
                     // Cancelling the dialog gives an empty name, and nothing is downloaded.
                     if (string.IsNullOrEmpty(filename))
                         return;
-                    using (var wc = new WebClient())
+                    try
                     {
-                        wc.DownloadFile(uri, filename);
+                        using (var wc = new WebClient())
+                        {
+                            wc.DownloadFile(uri, filename);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        UIManager.ShowErrorMessage(ex.Message);
                     }
                 }, System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"));
         }
