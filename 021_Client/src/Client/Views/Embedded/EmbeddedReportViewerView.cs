@@ -100,7 +100,7 @@ namespace Client.Views.Embedded
             butRefresh.Clicked += (sender, args) => { RefreshContent(); };
             butSave.Clicked += (sender, args) =>
             {
-                var fileName = StringUtils.ToNotNullOrEmpty(string.Empty, ".html");
+                var fileName = ReportDescriptor.Name + ".html";
                 UIManager.ShowSavePanel(FilterConsts.HTML_FILTER, fileName, filePath =>
                 {
                     // A null or empty path writes nothing.
