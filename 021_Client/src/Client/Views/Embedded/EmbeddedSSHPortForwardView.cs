@@ -231,6 +231,7 @@ namespace Client.Views.Embedded
 
         private void TerminalConnected(object sender, EventArgs e)
         {
+            var firstConnect = !hasConnected;
             hasConnected = true;
             reconnectCount = 0;
             ThreadManager.Invoke(() =>
@@ -256,8 +257,11 @@ namespace Client.Views.Embedded
             // terminal box; with 3 forwards the list grows by 60 and the terminal shrinks by 60.
             var h = Connection.Terminal.PortForwards.Length * 20;
 
-            tvPortForward.SetSizeRequest(tvPortForward.AllocatedWidth, tvPortForward.AllocatedHeight + h);
-            boxTerminal.SetSizeRequest(boxTerminal.AllocatedWidth, boxTerminal.AllocatedHeight - h);
+            if (firstConnect)
+            {
+                tvPortForward.SetSizeRequest(tvPortForward.AllocatedWidth, tvPortForward.AllocatedHeight + h);
+                boxTerminal.SetSizeRequest(boxTerminal.AllocatedWidth, boxTerminal.AllocatedHeight - h);
+            }
 
             // This is required for `tvPortForward.AllocatedHeight` to return updated values
             panedView.PositionSet = true;
