@@ -517,7 +517,7 @@ namespace Client.Views.Embedded
                 }
             }
 
-            UpdateCount(logs.Length);
+            UpdateCount(logs.Count(l => l.ConnectionID.HasValue));
             SetControlStates();
         }
 
