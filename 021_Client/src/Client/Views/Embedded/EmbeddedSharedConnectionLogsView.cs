@@ -154,8 +154,8 @@ namespace Client.Views.Embedded
             // duration.
             this.sortLogs.SetSortFunc(9, (model, iter1, iter2) =>
                 {
-                    ConnectionLogEntity data1 = model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionLogEntity;
-                    ConnectionLogEntity data2 = model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionLogEntity;
+                    ConnectionLogEntity data1 = (model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
+                    ConnectionLogEntity data2 = (model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
                     int id1 = data1?.Duration ?? -1;
                     int id2 = data2?.Duration ?? -1;
                     return id1.CompareTo(id2);
@@ -165,8 +165,8 @@ namespace Client.Views.Embedded
             // Active time uses the same numeric ordering, with -1 for a row that has no entity.
             this.sortLogs.SetSortFunc(8, (model, iter1, iter2) =>
             {
-                ConnectionLogEntity data1 = model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionLogEntity;
-                ConnectionLogEntity data2 = model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionLogEntity;
+                ConnectionLogEntity data1 = (model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
+                ConnectionLogEntity data2 = (model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
                 int id1 = data1?.ActiveTime ?? -1;
                 int id2 = data2?.ActiveTime ?? -1;
                 return id1.CompareTo(id2);
@@ -178,8 +178,8 @@ namespace Client.Views.Embedded
             // DateTime.MinValue, first.
             this.sortLogs.SetSortFunc(6, (model, iter1, iter2) =>
             {
-                ConnectionLogEntity data1 = model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionLogEntity;
-                ConnectionLogEntity data2 = model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionLogEntity;
+                ConnectionLogEntity data1 = (model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
+                ConnectionLogEntity data2 = (model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
                 DateTime id1 = data1?.CreationDate ?? DateTime.MinValue;
                 DateTime id2 = data2?.CreationDate ?? DateTime.MinValue;
                 return id1.CompareTo(id2);
@@ -190,8 +190,8 @@ namespace Client.Views.Embedded
             // DateTime.MinValue and sort before ended ones.
             this.sortLogs.SetSortFunc(7, (model, iter1, iter2) =>
             {
-                ConnectionLogEntity data1 = model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionLogEntity;
-                ConnectionLogEntity data2 = model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionLogEntity;
+                ConnectionLogEntity data1 = (model.GetValue(iter1, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
+                ConnectionLogEntity data2 = (model.GetValue(iter2, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity;
                 DateTime id1 = data1?.EndDateTime ?? DateTime.MinValue;
                 DateTime id2 = data2?.EndDateTime ?? DateTime.MinValue;
                 return id1.CompareTo(id2);
@@ -702,7 +702,7 @@ namespace Client.Views.Embedded
             TreeIter iter;
 
             if (!this.tvLogs.Selection.GetSelected(out iter)) return;
-            if (!(this.tvLogs.Model.GetValue(iter, LOGS_TV_VALUE) is ConnectionLogEntity data)) return;
+            if (!((this.tvLogs.Model.GetValue(iter, LOGS_TV_VALUE) as ConnectionActivityLogReportItem)?.ConnectionLogEntity is ConnectionLogEntity data)) return;
             LogActions.ViewLogEntry(Engine, data);
         }
 
