@@ -371,7 +371,7 @@ namespace Client.Views.Embedded
                 splitView.Add1(sftpView);
 
                 // This runs only on the automatic open from ManageSftpConnectionLayout. The panel
-                // honours StartSFTPMinimized, and the button is reset to inactive with the handler
+                // honours StartSFTPMinimized, and the button is set to match the panel with the handler
                 // detached, so the reset does not call ToggleFileTransfer again.
                 if (checkStartSftpMinimized)
                 {
@@ -379,7 +379,7 @@ namespace Client.Views.Embedded
                     sftpView.Visible = !Connection.Terminal.StartSFTPMinimized;
 
                     btnOpenSftp.Toggled -= OnOpenFileTransferToggled;
-                    btnOpenSftp.Active = false;
+                    btnOpenSftp.Active = sftpView.Visible;
                     btnOpenSftp.Toggled += OnOpenFileTransferToggled;
                 }
                 else
@@ -578,7 +578,7 @@ namespace Client.Views.Embedded
 
                 if (!Connection.Terminal.AfterConnectTerminalMacros.IsNullOrEmpty())
                 {
-                    macroQueue.AddRange(Connection.Terminal.AfterConnectTerminalMacros);
+                    foreach (var macro in Connection.Terminal.AfterConnectTerminalMacros) macroQueue.Add(new TerminalMacro(macro.Macro, macro.ExpectedPrompt, macro.Timeout));
                 }
 
                 // Every queued macro gets an optional {ENTER} and always a {DELAY}. The command
