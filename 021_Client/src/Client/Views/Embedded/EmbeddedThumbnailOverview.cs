@@ -25,6 +25,7 @@ namespace Client.Views.Embedded
         //GTK
         [Builder.Object] private readonly FlowBox flowContainer;
         private readonly Timer timerRefresh;
+        private bool disposed;
         public EmbeddedThumbnailOverview() : this(BuilderHelper.CreateBuilder())
         {
 
@@ -43,9 +44,11 @@ namespace Client.Views.Embedded
             ThumbnailManager.CaptureThumbnails = true;
 
             this.timerRefresh = new Timer(3000);
-            // Elapsed fires on a thread-pool thread, so RefreshThumbnails also runs off the GTK
-            // main loop when driven by the timer.
-            this.timerRefresh.Elapsed += (sender, args) => this.RefreshThumbnails();
+            // Elapsed fires on a thread-pool thread, so the refresh is posted to the GTK main loop.
+            this.timerRefresh.Elapsed += (sender, args) => Gtk.Application.Invoke((s, e) =>
+            {
+                if (!this.disposed) this.RefreshThumbnails();
+            });
             this.timerRefresh.Start();
 
             RefreshThumbnails();
@@ -61,6 +64,10 @@ namespace Client.Views.Embedded
                 if (view.HasDetachedControl) view.CancelLivePreview();
             }
             
+            this.disposed = true;
+            this.timerRefresh.Stop();
+            this.timerRefresh.Dispose();
+
             ThumbnailManager.CaptureThumbnails = false;
             ThumbnailManager.OnOpened -= OpenedHandler;
             ThumbnailManager.OnClosed -= ClosedHandler;
