@@ -255,6 +255,31 @@ namespace Client.Views.Embedded
             return base.OnConnectCompleted();
         }
 
+        /// <summary>
+        /// The configured site, its subdomains and the entry's equivalent URLs count as the site.
+        /// </summary>
+        private bool IsOnConfiguredSite()
+        {
+            var configured = Connection.ConnectionType == ConnectionType.ILO ? Connection.ILO.Url : webConnection.WebBrowserUrl;
+            var equivalents = webConnection switch
+            {
+                ILOConnection ilo => ilo.EquivalentUrlItems,
+                IDracConnection iDrac => iDrac.EquivalentUrlItems,
+                WebConnection web => web.EquivalentUrlItems,
+                _ => null,
+            };
+
+            if (!Uri.TryCreate(webView.GetUri(), UriKind.Absolute, out var current))
+            {
+                return false;
+            }
+
+            return new[] { configured }.Concat((equivalents ?? Array.Empty<EquivalentUrlItem>()).Select(item => item.Url)).Any(url =>
+                !string.IsNullOrEmpty(url)
+                && (Uri.TryCreate(url, UriKind.Absolute, out var expected) || Uri.TryCreate("http://" + url, UriKind.Absolute, out expected))
+                && (string.Equals(expected.Host, current.Host, StringComparison.OrdinalIgnoreCase) || current.Host.EndsWith("." + expected.Host, StringComparison.OrdinalIgnoreCase)));
+        }
+
         private static string ToJavaScriptString(string value)
         {
             return JsonConvert.ToString(value ?? string.Empty);
@@ -381,6 +406,11 @@ namespace Client.Views.Embedded
             var completionString = WebView.GetJavascriptResultMessage(result);
 
             if (string.IsNullOrEmpty(completionString))
+            {
+                return;
+            }
+
+            if (!IsOnConfiguredSite())
             {
                 return;
             }
