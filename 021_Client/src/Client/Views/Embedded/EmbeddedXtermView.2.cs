@@ -248,6 +248,7 @@ namespace Client.Views.Embedded
                 if (Terminal == null)
                     return;
 
+                Terminal.NewRecordData -= TerminalOnNewRecordData;
                 Terminal.RecordStop();
             }
             catch (Exception ex)
