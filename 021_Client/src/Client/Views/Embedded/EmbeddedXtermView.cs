@@ -198,7 +198,7 @@ namespace Client.Views.Embedded
 
                 // In Advanced mode the terminal writes the log itself through LogFileName, so
                 // loggingEnabled is turned back off. In other modes delete stays true and any file
-                // at LogPath is always removed.
+                // at the resolved log path is always removed.
                 if (connection.Terminal.LogMode == TerminalLogMode.AllPrintableOutput)
                 {
                     loggingEnabled = false;
@@ -223,9 +223,9 @@ namespace Client.Views.Embedded
                     }
                 }
 
-                if (delete && File.Exists(connection.Terminal.LogPath))
+                if (delete && File.Exists(this.logFile))
                 {
-                    File.Delete(connection.Terminal.LogPath);
+                    File.Delete(this.logFile);
                 }
             }
 
