@@ -61,7 +61,7 @@ namespace Client.Views
         private static extern void app_indicator_set_title(IntPtr self, string title);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_id")]
-        private static extern string app_indicator_get_id(IntPtr self);
+        private static extern IntPtr app_indicator_get_id(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_category")]
         private static extern IndicatorCategory app_indicator_get_category(IntPtr self);
@@ -70,31 +70,31 @@ namespace Client.Views
         private static extern IndicatorStatus app_indicator_get_status(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_icon")]
-        private static extern string app_indicator_get_icon(IntPtr self);
+        private static extern IntPtr app_indicator_get_icon(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_icon_desc")]
-        private static extern string app_indicator_get_icon_desc(IntPtr self);
+        private static extern IntPtr app_indicator_get_icon_desc(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_icon_theme_path")]
-        private static extern string app_indicator_get_icon_theme_path(IntPtr self);
+        private static extern IntPtr app_indicator_get_icon_theme_path(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_attention_icon")]
-        private static extern string app_indicator_get_attention_icon(IntPtr self);
+        private static extern IntPtr app_indicator_get_attention_icon(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_attention_icon_desc")]
-        private static extern string app_indicator_get_attention_icon_desc(IntPtr self);
+        private static extern IntPtr app_indicator_get_attention_icon_desc(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_title")]
-        private static extern string app_indicator_get_title(IntPtr self);
+        private static extern IntPtr app_indicator_get_title(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_menu")]
         private static extern IntPtr app_indicator_get_menu(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_label")]
-        private static extern string app_indicator_get_label(IntPtr self);
+        private static extern IntPtr app_indicator_get_label(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_label_guide")]
-        private static extern string app_indicator_get_label_guide(IntPtr self);
+        private static extern IntPtr app_indicator_get_label_guide(IntPtr self);
 
         [DllImport(LIB_NAME, CallingConvention = CallingConvention.Cdecl, EntryPoint = "app_indicator_get_ordering_index")]
         private static extern uint app_indicator_get_ordering_index(IntPtr self);
@@ -132,7 +132,7 @@ namespace Client.Views
         }
 
 
-        public string Id => app_indicator_get_id(handle);
+        public string Id => GLib.Marshaller.Utf8PtrToString(app_indicator_get_id(handle));
 
         public IndicatorCategory Category => app_indicator_get_category(handle);
 
@@ -144,42 +144,46 @@ namespace Client.Views
 
         public string AttentionIcon
         {
-            get => app_indicator_get_attention_icon(handle);
+            get => GLib.Marshaller.Utf8PtrToString(app_indicator_get_attention_icon(handle));
             set => app_indicator_set_attention_icon(handle, value);
         }
 
-        public string AttentionIconDescription => app_indicator_get_attention_icon_desc(handle);
+        public string AttentionIconDescription => GLib.Marshaller.Utf8PtrToString(app_indicator_get_attention_icon_desc(handle));
 
         public string Icon
         {
-            get => app_indicator_get_icon(handle);
+            get => GLib.Marshaller.Utf8PtrToString(app_indicator_get_icon(handle));
             set => app_indicator_set_icon(handle, value);
         }
 
-        public string IconDescription => app_indicator_get_icon_desc(handle);
+        public string IconDescription => GLib.Marshaller.Utf8PtrToString(app_indicator_get_icon_desc(handle));
 
         public Menu Menu
         {
             // Each get wraps the native pointer in a new Menu object, so two reads give different
             // managed instances.
-            get => new Menu(app_indicator_get_menu(handle));
+            get
+            {
+                IntPtr menu = app_indicator_get_menu(handle);
+                return menu == IntPtr.Zero ? null : new Menu(menu);
+            }
             // A null menu throws here because Handle is read from the value.
             set => app_indicator_set_menu(handle, value.Handle);
         }
 
         public string Label
         {
-            get => app_indicator_get_label(handle);
+            get => GLib.Marshaller.Utf8PtrToString(app_indicator_get_label(handle));
             // The current guide is read back and passed again, so setting the label keeps the
             // existing width guide.
             set => app_indicator_set_label(handle, value, LabelGuide);
         }
 
-        public string LabelGuide => app_indicator_get_label_guide(handle);
+        public string LabelGuide => GLib.Marshaller.Utf8PtrToString(app_indicator_get_label_guide(handle));
 
         public string IconThemePath
         {
-            get => app_indicator_get_icon_theme_path(handle);
+            get => GLib.Marshaller.Utf8PtrToString(app_indicator_get_icon_theme_path(handle));
             set => app_indicator_set_icon_theme_path(handle, value);
         }
         public uint OrderingIndex
@@ -192,14 +196,18 @@ namespace Client.Views
         {
             // The native target is always wrapped as a MenuItem, even though the property type is
             // Widget.
-            get => new MenuItem(app_indicator_get_secondary_activate_target(handle));
+            get
+            {
+                IntPtr target = app_indicator_get_secondary_activate_target(handle);
+                return target == IntPtr.Zero ? null : new MenuItem(target);
+            }
             // A null value throws here because Handle is read from it.
             set => app_indicator_set_secondary_activate_target(handle, value.Handle);
         }
 
         public string Title
         {
-            get => app_indicator_get_title(handle);
+            get => GLib.Marshaller.Utf8PtrToString(app_indicator_get_title(handle));
             set => app_indicator_set_title(handle, value);
         }
 
