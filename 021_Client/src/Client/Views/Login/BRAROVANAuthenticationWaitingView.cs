@@ -63,7 +63,7 @@ namespace Client.Views.Login
 
         private void Timer_Login_Tick(object sender, EventArgs e)
         {
-            this.progressBar.Pulse();
+            Gtk.Application.Invoke((s, a) => this.progressBar.Pulse());
         }
 
         private void OnCancel(object sender, EventArgs e)
