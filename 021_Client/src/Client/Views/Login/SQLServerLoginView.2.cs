@@ -95,6 +95,7 @@ namespace Client.Views.Login
 
 		void OnCancel(object sender, EventArgs args)
 		{
+			this.Cancel = true;
 			this.Respond(ResponseType.Cancel);
 			this.Hide();
 		}
