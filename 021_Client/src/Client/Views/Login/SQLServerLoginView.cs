@@ -114,6 +114,7 @@ public class SQLServerLoginView : BaseModalDialog
 
     private void OnCancel(object sender, EventArgs args)
     {
+        Cancel = true;
         Respond(ResponseType.Cancel);
         // Respond comes before Hide so that a caller blocked in Run gets the response. Hiding
         // keeps the object alive so its properties can still be read.
