@@ -376,10 +376,13 @@ namespace Client.Views.Management.License
 
                 var accountIter = storeUsers.GetIterFromValue(account, MODEL_ITEM_COLUMN_ID);
 
-                // A missing partner row ends the handler before any row is redrawn and before the
-                // counts update, even though this user's IsMember has already flipped.
+                // A missing partner row redraws only this user's row and updates the counts.
                 if (accountIter.Equals(TreeIter.Zero))
+                {
+                    storeUsers.SetValue(iter, MODEL_ASSIGNED_COLUMN_ID, assignment.IsMember);
+                    UpdateCounts();
                     return;
+                }
 
                 account.IsMember = assignment.IsMember;
 
