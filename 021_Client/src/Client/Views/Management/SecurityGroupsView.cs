@@ -136,10 +136,10 @@ namespace Client.Views.Management
                 else
                 {
                     var columnValue = (GroupInfoEntity)model.GetValue(iter, MODEL_ITEM_COLUMN_ID);
-                    // The match ignores case on name or description. A null Description throws
-                    // here.
+                    // The match ignores case on name or description. A null Description matches
+                    // nothing.
                     var isVisible = columnValue.Name.ToUpper().Contains(txtSearch.Text.ToUpper()) ||
-                                    columnValue.Description.ToUpper().Contains(txtSearch.Text.ToUpper());
+                                    (columnValue.Description ?? string.Empty).ToUpper().Contains(txtSearch.Text.ToUpper());
 
                     model.SetValue(iter, MODEL_VISIBLE_COLUMN_ID, isVisible);
                 }
