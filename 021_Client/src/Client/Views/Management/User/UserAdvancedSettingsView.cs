@@ -191,7 +191,7 @@ namespace Client.Views.Management.User
 
                 // A new user still set to Group, when the server offers exactly one type, is
                 // switched to that type.
-                if (isNew && srvUserType.Length == 1 && initialUserType == ServerUserType.Group)
+                if (isNew && srvUserType != null && srvUserType.Length == 1 && initialUserType == ServerUserType.Group)
                 {
                     initialUserType = srvUserType.First();
                 }
