@@ -258,8 +258,8 @@ namespace Client.Views.Management.User
             this.chkSaturday.Active = selectedDays.HasFlag(Days.Saturday);
             this.chkSunday.Active = selectedDays.HasFlag(Days.Sunday);
 
-            // An empty or unparsable stored time fails TryParse and leaves the spin buttons at
-            // 23:59 instead of midnight.
+            // An empty or unparsable stored time fails TryParse and leaves the start at midnight
+            // and the end at 23:59.
             if (DateTime.TryParse(this.customSecurity.TimeBasedUsageStartTime, out var startTime))
             {
                 this.spinStartHour.Value = startTime.Hour;
@@ -267,8 +267,8 @@ namespace Client.Views.Management.User
             }
             else
             {
-                this.spinStartHour.Value = 23;
-                this.spinStartMinute.Value = 59;
+                this.spinStartHour.Value = 0;
+                this.spinStartMinute.Value = 0;
             }
             
             if (DateTime.TryParse(this.customSecurity.TimeBasedUsageEndTime, out var endTime))
