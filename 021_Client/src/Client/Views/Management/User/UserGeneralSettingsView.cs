@@ -336,7 +336,7 @@ public class UserGeneralSettingsView : BaseView, ISettingPage, IEngine
         {
             // A password is required only when a new SQL Server login is being created without
             // integrated security, or for a new Custom user.
-            if ((this.CurrentAuthenticationType == ServerUserType.SQLServer && this.chkCreateDatabaseLoginSlashUser.Active && !this.chkIntegratedSecurity.Active) || (this.CurrentAuthenticationType == ServerUserType.Custom))
+            if ((this.CurrentAuthenticationType == ServerUserType.SQLServer && this.chkCreateDatabaseLoginSlashUser.Active && !this.IntegratedSecurity) || (this.CurrentAuthenticationType == ServerUserType.Custom))
             {
                 UIManager.ShowErrorMessage(MsgResources.ThePasswordIsRequired);
                 return false;
