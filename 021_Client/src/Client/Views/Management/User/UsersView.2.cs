@@ -623,6 +623,8 @@ namespace Client.Views.Management.User
             // construction.
             this.butAssignLicense.Sensitive = nbSelected == 1 && selectedUser != null && !LicenseManager.IsUserlicensed(selectedUser, ApplicationManager.Descriptor.Product, this.licenseCache);
 
+            this.butFixSqlLogin.Visible = this.FixSqlLoginVisible;
+
             this.SetTrueStatesValues();
         }
 
