@@ -431,7 +431,7 @@ public class UsersView : SecurityManagementView
                 LogManager.LogUserAdded(this.Engine, user);
                 break;
             case SaveDataRowResult.NoAccess:
-                LogManager.LogUserEdited(this.Engine, user);
+                UIManager.ShowErrorMessage(MsgResources.UnableToSaveUser);
                 break;
         }
     }
