@@ -121,7 +121,7 @@ public partial class VaultGeneralSettingsView : BaseView, ISettingPage
         // gives 260, which drops back to 250.
         if(txtDescription.Buffer.Text.Length > 256)
         {
-            this.txtDescription.Buffer.Text = this.txtDescription.Buffer.Text.Remove(this.txtDescription.Buffer.CursorPosition - args.NewTextLength, args.NewTextLength);
+            this.txtDescription.Buffer.Text = this.txtDescription.Buffer.Text.Remove(this.txtDescription.Buffer.CursorPosition - args.NewText.Length, args.NewText.Length);
         }
     }
 
