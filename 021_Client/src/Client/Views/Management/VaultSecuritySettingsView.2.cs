@@ -80,6 +80,8 @@ public class VaultSecuritySettingsView : Grid, ISettingPage
                 if (UIService.ShowYesNoWarningMessage(MsgResources.AreYouSureYouWantToRemoveTheVaultMasterPassword) == DialogResult.No)
                 {
                     LoadDataInControls();
+                    masterPasswordChanged = false;
+                    masterPasswordHash = null;
                     return false;
                 }
             }
