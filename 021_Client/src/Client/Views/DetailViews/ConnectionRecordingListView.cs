@@ -122,8 +122,8 @@ namespace Client.Views.DetailViews
         {
             try
             {
-                var iter = TreeIter.Zero;
-                var selectionAvailable = tvLog.Selection.GetSelected(out iter);
+                // The selected recording is remembered by id, since Clear invalidates its iter.
+                var selectedId = CurrentEpisode?.ID;
 
                 storeLog.Clear();
 
@@ -160,9 +160,9 @@ namespace Client.Views.DetailViews
                     }
                 }
 
-                if (selectionAvailable)
+                if (selectedId.HasValue)
                 {
-                    tvLog.Selection.SelectIter(iter);
+                    SelectRecordingById(selectedId.Value);
                 }
 
                 SetControlStates();
@@ -224,7 +224,7 @@ namespace Client.Views.DetailViews
 
             try
             {
-                var defaultFilename = UIManager.FrmMain.CurrentConnection.Name;
+                var defaultFilename = this.connectionInternal?.Name ?? entity.ConnectionName;
                 string recordingUrl;
                 RecordingSessionType type;
                 
@@ -491,11 +491,18 @@ namespace Client.Views.DetailViews
                 return;
             }
 
+            var pullIndex = uri.AbsolutePath.IndexOf("/pull/", StringComparison.InvariantCulture);
+            if (pullIndex < 0 || uri.AbsolutePath.IndexOf('/', pullIndex + 6) < 0 || uri.Query.Length < 2)
+            {
+                UIManager.ShowErrorMessage(String.Format(MsgResources.CouldNotParseTheURLX, recordingUrl));
+                return;
+            }
+
             // Builds the player address from the download address by swapping the
             // "/pull/<session>/…" part for "/play/index.html". For example, path "/a/pull/S/f"
             // with query "?t=1" gives base "/a", session "S" and token text "t=1". The 6 skips the
-            // length of "/pull/". This assumes the path holds "/pull/" followed by a segment that
-            // ends in "/", and that the query is not empty.
+            // length of "/pull/". Addresses whose path lacks "/pull/" followed by a segment that
+            // ends in "/", or whose query is empty, are rejected above.
             var sessionId = uri.AbsolutePath[(uri.AbsolutePath.IndexOf("/pull/", StringComparison.InvariantCulture) + 6)..];
             sessionId = sessionId[..sessionId.IndexOf('/')];
             var tokenQueryString = uri.Query[1..];
