@@ -890,7 +890,17 @@ namespace Client.Views.Dashboard
             {
                 using (DebugStopwatchManager.Create("PamVaultManager.GenerateRootDashboardOverview"))
                 {
-                    var completeHtml = PamVaultManager.GenerateRootDashboardOverview();
+                    string completeHtml;
+                    try
+                    {
+                        completeHtml = PamVaultManager.GenerateRootDashboardOverview();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogManager.LogSilentError(ex);
+                        isPAMRootLoading = false;
+                        return;
+                    }
                     // LoadConnectionOverview clears isPAMRootLoading, so once the user has moved
                     // to an entry overview this late root result is dropped rather than
                     // overwriting the entry page.
@@ -937,7 +947,9 @@ namespace Client.Views.Dashboard
             if (!uri.Contains("://", StringComparison.OrdinalIgnoreCase) && !uri.Contains("about:blank", StringComparison.OrdinalIgnoreCase))
                 uri = "https://" + uri;
 
-            var newUri = new Uri(uri);
+            if (!Uri.TryCreate(uri, UriKind.Absolute, out var newUri))
+                return false;
+
             // External links are not handled here. New-window requests are sent to the system
             // browser, and everything else falls back to WebKit's default.
             if (!NavigationInternalManager.IsInternal(newUri))
