@@ -155,16 +155,17 @@ public class BackupDataSourceView : CustomNotebook
             this.backupConfirmed = connectionDataSource.BackupConfirmed;
             
             this.BackupName = connectionDataSource.OnlineBackupDataSourceName;    
-            // With no type and no file name, the data source name is proposed here, but the
-            // Filename assignment below writes the empty stored value over it.
-            if (connectionDataSource.BackupConnectionType == BackupConnectionType.Unknown && string.IsNullOrEmpty(connectionDataSource.BackupFileName))
-            {
-                this.txtFilename.Text = connectionDataSource.Name;
-            }
 
             this.Folder = connectionDataSource.BackupDirectory;
             this.MasterKey = connectionDataSource.BackupMasterkey;
             this.Filename = connectionDataSource.BackupFileName;
+
+            // With no type and no file name, the data source name is proposed in place of the
+            // empty stored value.
+            if (connectionDataSource.BackupConnectionType == BackupConnectionType.Unknown && string.IsNullOrEmpty(connectionDataSource.BackupFileName))
+            {
+                this.txtFilename.Text = connectionDataSource.Name;
+            }
 
             // Online sources keep the trigger and interval controls as they are, since Online
             // saves its own fixed values for them.
