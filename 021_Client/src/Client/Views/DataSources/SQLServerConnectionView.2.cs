@@ -381,7 +381,8 @@ namespace Client.Views.DataSources
             var createDatabaseSettings = new CreateDatabaseSettings();
             using (var dialog = new CreateDatabaseWindow(createDatabaseSettings))
             {
-                if (dialog.Run() == (int)ResponseType.Cancel)
+                // Only the Apply response its OK button sends goes on; closing the window aborts.
+                if (dialog.Run() != (int)ResponseType.Apply)
                     return;
             }
 
@@ -425,19 +426,24 @@ namespace Client.Views.DataSources
 
                     UIManager.ShowWaitProgress(MsgResources.CreatingDatabase + "...");
 
-                    var databaseConnectionString = SqlClientUtils.ChangeConnectionStringDatabase(dataSourceWithMaster.SqlServerConnectionString, databaseName);
-
-                    for (var timeout = 0; timeout < 90; timeout++)
+                    try
                     {
-                        if (SqlClientUtils.CheckAzureDatabaseReady(databaseName, databaseConnectionString))
+                        var databaseConnectionString = SqlClientUtils.ChangeConnectionStringDatabase(dataSourceWithMaster.SqlServerConnectionString, databaseName);
+
+                        for (var timeout = 0; timeout < 90; timeout++)
                         {
-                            break;
+                            if (SqlClientUtils.CheckAzureDatabaseReady(databaseName, databaseConnectionString))
+                            {
+                                break;
+                            }
+
+                            UIManager.Sleep(1000);
                         }
-
-                        UIManager.Sleep(1000);
                     }
-
-                    UIManager.HideWaitProgress();
+                    finally
+                    {
+                        UIManager.HideWaitProgress();
+                    }
                 }
                 else
                 {
