@@ -102,6 +102,9 @@ namespace Client.Views.DetailViews
                 this.lblCreatedByValue.Text = string.Empty;
                 this.lblCreationDateTimeValue.Text = string.Empty;
                 this.lblFileSizeValue.Text = string.Empty;
+                this.lblModifiedByValue.Text = string.Empty;
+                this.lblModifiedByValue.TooltipText = string.Empty;
+                this.lblModifiedDateValue.Text = string.Empty;
 
                 this.SetControlStates();
                 return;
