@@ -314,10 +314,11 @@ namespace Client.Views.DetailViews
                 }
                 catch (Exception ex)
                 {
-                    // If loading fails, the list is cleared instead of keeping stale tiles. The
-                    // captured ID then matches nothing, so no tile ends up selected.
-                    LogManager.LogDebug(ex, false, true);
+                    // If loading fails, the list is cleared instead of keeping stale tiles, and the
+                    // user is told. The captured ID then matches nothing, so no tile is selected.
+                    LogManager.LogSilentError(ex);
                     this.LoadDataInListView(null);
+                    UIManager.ShowErrorMessage(MsgResources.AnUnexpectedErrorHasOccuredPleaseCheckTheApplicationLogForMoreInformation);
                 }
             }
 
@@ -334,11 +335,15 @@ namespace Client.Views.DetailViews
 
         private void RefreshDetails()
         {
-            // With no selection, the details pane keeps showing the previous item.
+            // With no selection, the details pane is hidden rather than showing the previous item.
             if (this.CurrentAttachmentItem == null)
+            {
+                this.attachmentDetailView.Visible = false;
                 return;
+            }
 
             this.attachmentDetailView.LoadDataInControls(this.CurrentAttachmentItem);
+            this.attachmentDetailView.Visible = true;
             this.SetControlStates();
         }
 
