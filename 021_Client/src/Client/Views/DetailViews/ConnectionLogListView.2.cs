@@ -424,10 +424,10 @@ namespace Client.Views.DetailViews
 	            }
 
 				this.tvLogs.HeadersClickable = false;
-				// Column -1 is the unsorted sort id, which keeps rows in the order the hub returns
+				// Column -2 is the unsorted sort id, which keeps rows in the order the hub returns
 				// them. Header sorting stays off so that later batches appended on scroll stay in
 				// sequence with the rows already shown.
-				this.storeLogs.SetSortColumnId(-1, SortType.Ascending);
+				this.storeLogs.SetSortColumnId(-2, SortType.Ascending);
 	            this.isHubAllSortedLogsFetched = false;
 	            // An empty tick makes the next batch request start from the beginning again, not
 	            // from the position left by the previous filter.
