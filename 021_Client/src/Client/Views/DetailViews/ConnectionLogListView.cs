@@ -172,6 +172,11 @@ namespace Client.Views.DetailViews
             // the timer.
             timerRefresh = new Timer(2000);
             timerRefresh.Elapsed += TimerRefresh_Tick;
+            Destroyed += (_, _) =>
+            {
+                timerRefresh.Stop();
+                timerRefresh.Dispose();
+            };
 
             LoadSettings();
         }
