@@ -344,7 +344,7 @@ namespace Client.Views.Management.User
             // security.
             if (isNew && string.IsNullOrWhiteSpace(txtPassword.Password))
             {
-                if ((CurrentAuthenticationType == ServerUserType.SQLServerAuthenticationRequiringWindows && chkCreateDatabaseLoginSlashUser.Active && !chkIntegratedSecurity.Active)
+                if ((CurrentAuthenticationType == ServerUserType.SQLServerAuthenticationRequiringWindows && chkCreateDatabaseLoginSlashUser.Active && !IntegratedSecurity)
                     || CurrentAuthenticationType == ServerUserType.LocalAccountOrWindows)
                 {
                     UIManager.ShowErrorMessage(MsgResources.ThePasswordIsRequired);
