@@ -614,6 +614,8 @@ public class UsersView : SecurityManagementView
         this.butRemoveMFA.Sensitive = this.butDuplicateUser.Sensitive = this.butUserActivityReport.Sensitive = userCount == 1 && user != null;
 
         this.butAssignLicense.Sensitive = userCount == 1 && user != null && !LicenseManager.IsUserlicensed(user, ApplicationManager.Descriptor.Product, this.licenseCache);
+
+        this.butFixSqlLogin.Visible = this.FixSqlLoginVisible;
         
         // Must follow every button change, since the handlers test the flags, not the buttons.
         this.SetTrueStatesValues();
