@@ -83,7 +83,7 @@ namespace Client.Views.Management
         void OnTextInserted(object sender, InsertTextArgs args)
         {
             if (this.txtDescription.Buffer.Text.Length > 256)
-                this.txtDescription.Buffer.Text = this.txtDescription.Buffer.Text.Remove(this.txtDescription.Buffer.CursorPosition - args.NewTextLength, args.NewTextLength);
+                this.txtDescription.Buffer.Text = this.txtDescription.Buffer.Text.Remove(this.txtDescription.Buffer.CursorPosition - args.NewText.Length, args.NewText.Length);
         }
 
         /// <summary>
