@@ -92,6 +92,8 @@ public class VaultSecuritySettingsView : BaseView, ISettingPage
                 if (this.masterPasswordHash.Length == 0 && UIService.ShowYesNoWarningMessage(MsgResources.AreYouSureYouWantToRemoveTheVaultMasterPassword) == DialogResult.No)
                 {
                     this.LoadDataInControls();
+                    this.masterPasswordChanged = false;
+                    this.masterPasswordHash = null;
                     return false;
                 }
 
