@@ -167,7 +167,7 @@ namespace Client.Views.Management.User
                 initialType = user.UserSecurity.ServerUserType;
                 // A new user with Database type is switched to the only supported type when
                 // exactly one is supported.
-                if (isNew && supportedServerUserTypes.Length == 1 && initialType == ServerUserType.Database)
+                if (isNew && supportedServerUserTypes != null && supportedServerUserTypes.Length == 1 && initialType == ServerUserType.Database)
                 {
                     initialType = supportedServerUserTypes.First();
                 }
