@@ -467,7 +467,7 @@ public class UserGeneralSettingsView : BaseView, ISettingPage, IEngine
 
         imgUser.Pixbuf = user.LargeImage.ToPixbuf();
 
-        var authenticationTypes = DataSource.Security.SupportedServerUserTypes();
+        var authenticationTypes = DataSource.Security.SupportedServerUserTypes() ?? Array.Empty<ServerUserType>();
         // Legacy means the data source offers exactly one type, Database. In that case the stored
         // type is ignored and Database is always selected, and no unsupported type is tracked.
         isLegacy = !authenticationTypes.IsNullOrEmpty() && authenticationTypes.Length == 1 && authenticationTypes[0] == ServerUserType.Database;
