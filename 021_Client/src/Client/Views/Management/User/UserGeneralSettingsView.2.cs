@@ -464,7 +464,7 @@ namespace Client.Views.Management.User
 
             imgUser.Pixbuf = user.LargeImage.ToPixbuf();
 
-            ServerUserType[] supportedServerUserTypes = dataSource.Security.SupportedServerUserTypes();
+            ServerUserType[] supportedServerUserTypes = dataSource.Security.SupportedServerUserTypes() ?? Array.Empty<ServerUserType>();
             // Legacy means the data source offers exactly one type, LocalAccountRequisingWindows.
             // The user's stored type is then overridden below.
             isLegacy = !ArrayUtils.IsNullOrEmpty(supportedServerUserTypes) && supportedServerUserTypes.Length == 1 && supportedServerUserTypes[0] == ServerUserType.LocalAccountRequisingWindows;
