@@ -128,7 +128,7 @@ namespace Client.Views.Connections.RootSettings
 
             connectionToSave.Root.UserName = this.txtUsername.Text;
             connectionToSave.Root.Password = this.txtPassword.Password;
-            connectionToSave.HostDomain = this.txtDomain.Text;
+            connectionToSave.Root.Domain = this.txtDomain.Text;
 
             return true;
         }
