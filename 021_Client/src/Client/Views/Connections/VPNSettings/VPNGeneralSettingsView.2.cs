@@ -477,9 +477,8 @@ namespace Client.Views.Connections.VPNSettings
 
 				foreach (var conn in connections)
 				{
-					// The check uses selectedGroup, not each connection's group, so every
-					// connection passes or none does.
-					var result = Engine.Security.CanAddInGroup(selectedGroup);
+					// The check uses each connection's own group.
+					var result = Engine.Security.CanAddInGroup(conn.Group);
 
 					if (result.Result)
 					{
