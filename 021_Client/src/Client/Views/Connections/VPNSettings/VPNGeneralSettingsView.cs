@@ -218,7 +218,7 @@ namespace Client.Views.Connections.VPNSettings
 
             ImagePanel.SaveConnectionFromControls(connectionToSave, false);
 
-            frameCredentialSettings.Save(this.Connection);
+            frameCredentialSettings.Save(connectionToSave);
 
             connectionToSave.DisplayMode = DisplayMode;
 
