@@ -281,9 +281,9 @@ public class PermissionsEditorView : Grid
 
     private void RefreshRoleLabel()
     {
-        // Formats a copy so the formatter cannot reorder or alter the stored array. This throws if
-        // roles is null.
-        lblRolesUsers.Text = engine.Context.Role.FormatRoles(roles.Clone() as string[]);
+        // Formats a copy so the formatter cannot reorder or alter the stored array. A null list is
+        // formatted as no roles.
+        lblRolesUsers.Text = engine.Context.Role.FormatRoles(roles?.Clone() as string[]);
     }
 
     /// <summary>
