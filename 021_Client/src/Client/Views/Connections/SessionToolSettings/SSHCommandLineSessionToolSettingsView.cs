@@ -48,7 +48,7 @@ namespace Client.Views.Connections.SessionToolSettings
 		public override bool SaveInConnection(Connection connectionToSave)
 		{
             // Other tool types pass without touching the connection.
-            if (connectionToSave.Tools.ConnectionType != SessionToolConnectionType.SSHCommandLineTool)
+            if (connectionToSave.Tools.ConnectionType != SessionToolConnectionType.SSHCommandLine)
                 return true;
 
 			// An empty command is rejected only in New mode. Existing entries may save an empty
