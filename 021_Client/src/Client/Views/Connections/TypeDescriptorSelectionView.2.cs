@@ -143,6 +143,7 @@ public class TypeDescriptorSelectionView : ScrolledWindow, ITypeDescriptorSelect
             return;
         }
 
+        muteEvents = true;
         RadioButton currentRadio = null;
 
         for (var i = 0; i < descriptors.Length; i++)
@@ -162,11 +163,13 @@ public class TypeDescriptorSelectionView : ScrolledWindow, ITypeDescriptorSelect
 
             entry.RadioButton.Toggled += (_, args) => OnSelectedChanged(entry, args);
             
-            // Compares by reference against TypeDescriptor. This is not muted, so matching here
-            // raises SelectedChanged.
+            // Compares by reference against TypeDescriptor. Events are muted, so matching here
+            // does not raise SelectedChanged.
             entry.Selected = descriptors[i] == TypeDescriptor;
             boxDescriptors.Add(entry);
         }
+
+        muteEvents = false;
     }
 
     private void OnSelectedChanged(object sender, EventArgs args)
