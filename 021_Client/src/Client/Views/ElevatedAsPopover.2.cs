@@ -48,11 +48,11 @@ namespace Client.Views
             groups.ForEach(g => dict.Add(g, g.Name));
             checkButtonList.LoadValues(dict);
 
-            // The height grows 27 per row and is capped at six rows (162). The starting
-            // HeightRequest is never reset, so a later load starts from the height left by the
-            // previous one.
+            // The height grows 27 per row from 0 and is capped at six rows (162), so a later load
+            // does not start from the height left by the previous one.
             var controlHeight = 27;
             var viewportMaxHeight = controlHeight * 6;
+            viewPort.Parent.HeightRequest = 0;
 
             foreach (var w in checkButtonList.Children)
             {
@@ -76,6 +76,7 @@ namespace Client.Views
 
             var controlHeight = 27;
             var viewportMaxHeight = controlHeight * 6;
+            viewPort.Parent.HeightRequest = 0;
 
             foreach (var w in checkButtonList.Children)
             {
