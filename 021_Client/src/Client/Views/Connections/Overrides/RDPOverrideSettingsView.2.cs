@@ -127,7 +127,7 @@ namespace Client.Views.Connections.Overrides
             // Gateway credentials are copied into the shared data object first so the credential
             // view loads the gateway values instead of the primary ones.
             connectionOverride.LoadGatewayCredentialInControls(this.credentialView.CredentialOverrideData);
-            this.credentialView.LoadConnectionInControls(connectionOverride);
+            this.credentialView.LoadConnectionInControls(this.credentialView.CredentialOverrideData);
             // The gateway credential controls are editable only while the gateway override is
             // checked.
             this.credentialView.Sensitive = this.chkOverrideGateway.Active = connectionOverride.OverrideGateway;
@@ -185,7 +185,7 @@ namespace Client.Views.Connections.Overrides
             }
             else
             {
-                credentialView.SaveConnectionFromControls(connectionOverride);
+                credentialView.SaveConnectionFromControls(credentialView.CredentialOverrideData);
                 connectionOverride.SaveGatewayCredentialFromControls(credentialView.CredentialOverrideData);
             }
             connectionOverride.OverrideKeyboardHook = chkOverrideKeyboard.Active;
