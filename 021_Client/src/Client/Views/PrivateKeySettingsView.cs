@@ -840,6 +840,7 @@ public class PrivateKeySettingsView : BaseView
             }
             txtPrivateKeyData.Buffer.Text = win.PrivateKeyText;
             privateKeyData = txtPrivateKeyData.Buffer.Text;
+            privateKeyFileName = string.Empty;
         }
     }
 
