@@ -823,6 +823,7 @@ namespace Client.Views
 
                 txtPrivateKeyData.Buffer.Text = dialog.PrivateKeyText;
                 privateKeyData = txtPrivateKeyData.Buffer.Text;
+                privateKeyFileName = string.Empty;
             }
             finally
             {
