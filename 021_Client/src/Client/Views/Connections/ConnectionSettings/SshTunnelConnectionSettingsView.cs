@@ -931,9 +931,10 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         if (window.Run() != (int)ResponseType.Ok) return;
         if (!window.PrivateKeyGenerated) return;
         this.txtPrivateKeyData.Buffer.Text = window.PrivateKeyText;
-        // The generated key replaces the current data without a confirmation and leaves
-        // privateKeyFileName unchanged.
+        // The generated key replaces the current data without a confirmation and, having no
+        // source file, clears privateKeyFileName.
         this.privateKeyData                = this.txtPrivateKeyData.Buffer.Text;
+        this.privateKeyFileName            = string.Empty;
     }
 
     private void OnBrowseProxyLink(object sender, EventArgs args)
