@@ -136,10 +136,9 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
                 return;
             }
 
-            view.SaveConnectionFromControls(newConnectionOverride);
-
             if (view is CredentialOverrideSettingsView v)
             {
+                v.SaveConnectionFromControls(v.CredentialOverrideData);
                 if (v == toolsView)
                 {
                     newConnectionOverride.SaveToolsCredentialFromControls(this.toolsView.CredentialOverrideData);
@@ -148,6 +147,10 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
                 {
                     newConnectionOverride.SaveVPNCredentialFromControls(this.vpnView.CredentialOverrideData);
                 }
+            }
+            else
+            {
+                view.SaveConnectionFromControls(newConnectionOverride);
             }
         }
 
