@@ -616,6 +616,7 @@ namespace Client.Views.Connections.VPNSettings
 		[GLib.ConnectBefore]
 		private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
 		{
+			args.RetVal = true;
 			CredentialDynamicParameterBrowseResult result;
 
 			// The dynamic password identifier means the personal credential is looked up in the
