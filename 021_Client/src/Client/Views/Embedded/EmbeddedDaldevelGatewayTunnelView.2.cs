@@ -156,7 +156,7 @@ namespace Client.Views.Embedded
         {
             this.monitorTimer.Stop();
             this.Connected = this.CheckConnected();
-            this.SetControlStates();
+            ThreadManager.Invoke(this.SetControlStates);
 
             if (this.Connected)
             {
