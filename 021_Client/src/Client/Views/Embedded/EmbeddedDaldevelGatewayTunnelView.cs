@@ -156,7 +156,7 @@ public class EmbeddedDaldevelGatewayTunnelView : BaseEmbeddedView
         // connected, so polling ends at the first failed check.
         this.monitorTimer.Stop();
         this.Connected = this.CheckConnected();
-        this.SetControlStates();
+        ThreadManager.Invoke(() => this.SetControlStates());
 
         if (this.Connected)
         {
