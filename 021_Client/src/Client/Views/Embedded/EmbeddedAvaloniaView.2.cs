@@ -64,9 +64,7 @@ public class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
         Vexpand = true;
         VexpandSet = true;
         Expand = true;
-
-        // Top alignment keeps the re-attached widget at the top of the tab instead of centered.
-        Valign = Gtk.Align.Start;
+        Valign = Gtk.Align.Fill;
 
         Add(avaloniaWidget);
         IsDetached = false;
