@@ -248,7 +248,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
             }
 
             // Callers get a new scaled pixbuf, never the cached one that Terminate disposes.
-            return new ThumbnailInfo(this, lastThumbnailImage.Copy().ScaleSimple(width, height, InterpType.Bilinear));
+            return new ThumbnailInfo(this, lastThumbnailImage.ScaleSimple(width, height, InterpType.Bilinear));
         }
 
         Image image = this.GetPixbuf(width, height);
