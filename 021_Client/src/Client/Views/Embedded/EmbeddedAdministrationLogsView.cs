@@ -266,9 +266,12 @@ namespace Client.Views.Embedded
             }
             catch (Exception ex)
             {
-                // Query and load errors are only logged. The finally block still updates the count
-                // and the button states.
+                // Query and load errors empty the list and are shown. The finally block still
+                // updates the count and the button states.
                 LogManager.LogDebug(ex, false, true);
+                storeLogs.Clear();
+                logs = null;
+                UIManager.ShowErrorMessage(ex.Message);
             }
             finally
             {
