@@ -33,6 +33,11 @@ namespace Client.Views.Embedded
         private readonly WebView webView;
         private bool reloadPage;
 
+        /// <summary>
+        /// Incremented on every load so that only the most recent background result is shown.
+        /// </summary>
+        private int loadGeneration;
+
         private DataSourceSecurityReportDescriptor securityReportDescriptor;
         private ReportParameterInfo securityReportParameterInfo;
 
@@ -111,6 +116,7 @@ namespace Client.Views.Embedded
         /// </summary>
         private void LoadAdministrationDashboardOverviewAsync()
         {
+            int generation = ++loadGeneration;
             if (notebook.CurrentPageWidget == reportBox)
             {
                 ThreadManager.Execute(() =>
@@ -123,7 +129,7 @@ namespace Client.Views.Embedded
 
                     var securityReport = securityReportDescriptor.Generate();
 
-                    ThreadManager.Invoke(()=> webView.LoadHtml(securityReport));
+                    ThreadManager.Invoke(() => { if (generation == loadGeneration) webView.LoadHtml(securityReport); });
                 });
             }
             else
@@ -132,7 +138,7 @@ namespace Client.Views.Embedded
                 {
                     var defaultHtml = AdministrationDashboardOverviewManager.GenerateDashboardHtml();
 
-                    ThreadManager.Invoke(() => webView.LoadHtml(defaultHtml));
+                    ThreadManager.Invoke(() => { if (generation == loadGeneration) webView.LoadHtml(defaultHtml); });
                 });
             }
         }
