@@ -96,9 +96,9 @@ namespace Client.Views.Embedded
             BuilderHelper.Translate(this.menuAccounts);
 
             // 30 000 ms, so the list refreshes every 30 s while auto-refresh is checked.
-            // System.Timers raises Elapsed on a pool thread.
+            // System.Timers raises Elapsed on a pool thread, so the tick is handed to the UI thread.
             this.refreshTimer = new System.Timers.Timer(30_000);
-            this.refreshTimer.Elapsed += this.OnRefreshTimerTick;
+            this.refreshTimer.Elapsed += (o, a) => Gtk.Application.Invoke(delegate { this.OnRefreshTimerTick(o, a); });
 
             // Column 2 is the visible flag (COMBO_BOX_VISIBLE); rows with false are drawn as
             // separators.
@@ -757,6 +757,8 @@ namespace Client.Views.Embedded
 
         private void OnConnectUsingPSM(object sender, EventArgs args)
         {
+            if (sender is not MenuItem && this.psmServerComponents == null)
+                return;
 
             // A menu item supplies its own label. The flow-box button asks the user instead,
             // offering each component name as both id and text.
@@ -815,7 +817,7 @@ namespace Client.Views.Embedded
                         }
 
                         this.SelectedSafe = selectWin.Safe;
-                        this.oldSafe = (item.Value as CyberArkSafe);
+                        this.oldSafe = selectWin.Safe;
                         safeName = selectWin.Safe.SafeName;
                     }
                     break;
