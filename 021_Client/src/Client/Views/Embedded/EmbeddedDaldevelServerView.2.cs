@@ -56,7 +56,7 @@ sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-refresh
 
             // Runs at document start so the kiosk and theme classes are set before the page draws.
             this.webView.AddScript(@$"document.documentElement.classList.remove('dark-theme');
-document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldevel.RemoteDesktopManager.WindowsUITheme.Dark ? "dark-theme" : string.Empty)}')", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
+document.documentElement.classList.add('kiosk'{(ThemeManager.Theme == Daldevel.RemoteDesktopManager.WindowsUITheme.Dark ? ", 'dark-theme'" : string.Empty)})", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
 
             this.webView.OnDecidePolicyHandler += WebViewOnOnDecidePolicyHandler;
             this.webView.OnDecidePolicyForNewWindowActionHandler += WebViewOnOnDecideNewWindowPolicyHandler;
