@@ -100,15 +100,18 @@ public class EmbeddedDaldevelServerView : BaseEmbeddedView
             return;
         }
 
-        // Login is checked before every navigation. When it fails, the error page is shown
-        // instead.
-        if (!this.CheckDataSourceLoginState())
+        // Login is checked before every navigation, off the UI thread. When it fails, the error
+        // page is shown instead.
+        Task.Run(() => this.CheckDataSourceLoginState()).ContinueWith(task => ThreadManager.Invoke(() =>
         {
-            this.ShowError();
-            return;
-        }
+            if (task.Status != TaskStatus.RanToCompletion || !task.Result)
+            {
+                this.ShowError();
+                return;
+            }
 
-        this.webView.Open(urlNav);
+            this.webView.Open(urlNav);
+        }));
     }
 
     private void ShowError()
