@@ -112,8 +112,8 @@ namespace Daldevel.RemoteDesktopManager
                 // Remove first so a dark class left by the page does not survive when the light
                 // theme is active.
                 userContentController.AddUserScript(new WKUserScript("document.documentElement.classList.remove('dark-theme')".ToNSString(), WKUserScriptInjectionTime.AtDocumentEnd, true));
-                // In the light theme the second class is an empty string.
-                userContentController.AddUserScript(new WKUserScript(("document.documentElement.classList.add('kiosk', '" + theme + "')").ToNSString(), WKUserScriptInjectionTime.AtDocumentEnd, true));
+                // The dark-theme class is added only in the dark theme: an empty class makes add throw.
+                userContentController.AddUserScript(new WKUserScript(("document.documentElement.classList.add('kiosk'" + (string.IsNullOrEmpty(theme) ? string.Empty : ", '" + theme + "'") + ")").ToNSString(), WKUserScriptInjectionTime.AtDocumentEnd, true));
             }
 
             var conf = new WKWebViewConfiguration();
