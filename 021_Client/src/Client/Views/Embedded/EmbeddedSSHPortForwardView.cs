@@ -243,14 +243,14 @@ namespace Client.Views.Embedded
 
             if (Connection != null && Connection.Terminal.HideOnConnect && UIManager.FrmMain != null)
             {
-                Hide();
+                ThreadManager.Invoke(() => Hide());
             }
 
             // After a connection succeeds, interactive auth is no longer needed, so ShowLogs alone
             // decides whether the box is shown.
             if (!Connection.Terminal.ShowLogs && hasConnected)
             {
-                boxTerminal.Visible = false;
+                ThreadManager.Invoke(() => boxTerminal.Visible = false);
             }
 
             // Each listed forward adds 20 pixels to the list's requested height, taken from the
