@@ -71,7 +71,7 @@ namespace Client.Views.Embedded
 
             butSave.Clicked += (sender, args) =>
             {
-                var fileName = StringUtils.ToNotNullOrEmpty(string.Empty, ".html");
+                var fileName = ReportDescriptor.Name + ".html";
 
                     UIManager.ShowSavePanel(FilterConsts.HTML_FILTER, fileName, (filePath) =>
                     {
