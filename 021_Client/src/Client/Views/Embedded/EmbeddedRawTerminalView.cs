@@ -301,12 +301,12 @@ namespace Client.Views.Embedded
 
             if (!ArrayUtils.IsNullOrEmpty(Connection.Terminal.AfterConnectTerminalMacros))
             {
-                macros.AddRange(Connection.Terminal.AfterConnectTerminalMacros);
+                macros.AddRange(Connection.Terminal.AfterConnectTerminalMacros.Select(m => new TerminalMacro(m.Macro, m.ExpectedPrompt, m.Timeout)));
             }
 
             // Each macro is suffixed with "{ENTER}" when that option is set, and always with
-            // "{DELAY}". Items from AfterConnectTerminalMacros are modified in place, because
-            // AddRange adds the same objects.
+            // "{DELAY}". Items from AfterConnectTerminalMacros are copies, so the stored macros
+            // keep their text.
             foreach (TerminalMacro macro in macros)
             {
                 if (Connection.Terminal.AfterConnectMacroEnterAfterCommand)
