@@ -154,7 +154,7 @@ public class EmbeddedTelnetTerminalView : EmbeddedXtermView
 
         if (!ArrayUtils.IsNullOrEmpty(Connection.Terminal.AfterConnectTerminalMacros))
         {
-            macros.AddRange(Connection.Terminal.AfterConnectTerminalMacros);
+            macros.AddRange(Connection.Terminal.AfterConnectTerminalMacros.Select(m => new TerminalMacro(m.Macro, m.ExpectedPrompt, m.Timeout)));
         }
 
         // Every macro gets "{DELAY}" appended, plus "{ENTER}" before it when enabled; the script
