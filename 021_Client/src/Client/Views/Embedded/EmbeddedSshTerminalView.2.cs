@@ -255,7 +255,7 @@ public partial class EmbeddedSshTerminalView : EmbeddedXtermView
 
             if (!ArrayUtils.IsNullOrEmpty(Connection.Terminal.AfterConnectTerminalMacros))
             {
-                macros.AddRange(Connection.Terminal.AfterConnectTerminalMacros);
+                macros.AddRange(Connection.Terminal.AfterConnectTerminalMacros.Select(m => new TerminalMacro(m.Macro, m.ExpectedPrompt, m.Timeout)));
             }
 
             // Every macro gets "{DELAY}" appended, plus "{ENTER}" before it when enabled; the
