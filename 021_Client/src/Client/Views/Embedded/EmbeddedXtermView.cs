@@ -285,6 +285,7 @@ namespace Client.Views.Embedded
                 // Terminal is null when the connection type was neither Telnet nor SSH.
                 if (this.Terminal == null) { return; }
 
+                Terminal.NewRecordData -= TerminalOnNewRecordData;
                 Terminal.RecordStop();
             }
             catch (Exception ex)
