@@ -179,6 +179,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     return;
                 }
+                telnetTerminal.TerminalControl.NewRecordData -= TerminalControl_NewRecordData;
                 telnetTerminal.TerminalControl.RecordStop();
             }
             catch (Exception e)
