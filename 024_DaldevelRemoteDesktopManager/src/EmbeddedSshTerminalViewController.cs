@@ -533,6 +533,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             try {
                 if (_terminalControl == null) return;
+                _terminalControl.TerminalControl.NewRecordData -= TerminalControlOnNewRecordData;
                 _terminalControl.TerminalControl.RecordStop();
             }
             catch (Exception ex) {
