@@ -146,6 +146,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (this._telnetTerminal == null)
 					return;
 
+				this._telnetTerminal.TerminalControl.NewRecordData -= this.TelnetSendData;
 				this._telnetTerminal.TerminalControl.RecordStop();
 			}
 			catch (Exception ex)
