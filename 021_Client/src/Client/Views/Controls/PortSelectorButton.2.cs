@@ -48,11 +48,7 @@ namespace Client.Views.Controls
             }
         }
 
-        /// <summary>
-        /// This is true when the port differs from the default, the opposite of what the name says;
-        /// callers depend on the current result.
-        /// </summary>
-        public bool IsDefaultPortSelected => Port != DefaultPort;
+        public bool IsDefaultPortSelected => Port == DefaultPort;
 
         public int Port
         {
