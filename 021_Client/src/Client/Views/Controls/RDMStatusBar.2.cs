@@ -212,18 +212,18 @@ namespace Client.Views.Controls
         }
 
         /// <summary>
-        /// This sets each toggle to the inverse of the saved pane option, with handlers detached so
-        /// no pane is toggled.
+        /// This sets each toggle to the saved pane option, with handlers detached so no pane is
+        /// toggled.
         /// </summary>
         public void RestoreLayout()
         {
             // Restore the visible state if needed.
             this.butToggleMenu.Toggled -= this.OnToggleTopPane;
-            this.butToggleMenu.Active = !OptionManager.Options.ShowTopSectionPane;
+            this.butToggleMenu.Active = OptionManager.Options.ShowTopSectionPane;
             this.butToggleMenu.Toggled += this.OnToggleTopPane;
 
             this.butToggleNavigation.Toggled -= this.OnToggleNavigation;
-            this.butToggleNavigation.Active = !OptionManager.Options.ShowSessionSectionPane;
+            this.butToggleNavigation.Active = OptionManager.Options.ShowSessionSectionPane;
             this.butToggleNavigation.Toggled += this.OnToggleNavigation;
         }
 
@@ -467,8 +467,7 @@ namespace Client.Views.Controls
         }
 
         /// <summary>
-        /// Each call overwrites the stored IDs, so after two calls without a clear, one clear
-        /// removes only the latest message.
+        /// A message still shown from an earlier call is removed before the new one is pushed.
         /// </summary>
         public void ShowLoadingMessage(string message)
         {
@@ -476,6 +475,11 @@ namespace Client.Views.Controls
             {
                 ThreadManager.Invoke(() => ShowLoadingMessage(message));
                 return;
+            }
+
+            if (loadingMessage.HasValue)
+            {
+                Remove(loadingMessage.Value.Item1, loadingMessage.Value.Item2);
             }
 
             var contextId = GetContextId(message);
