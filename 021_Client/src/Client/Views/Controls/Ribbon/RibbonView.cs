@@ -26,10 +26,10 @@ namespace Client.Views.Controls.Ribbon
 		}
 
 		/// <summary>
-		/// Null when CurrentPage is past the end of the list.
+		/// Null when CurrentPage is past the end of the list or negative, as with no pages.
 		/// </summary>
 		public RibbonPage SelectedPage =>
-			this.pages.Count - 1 >= this.CurrentPage
+			this.CurrentPage >= 0 && this.pages.Count - 1 >= this.CurrentPage
 				? this.pages[this.CurrentPage] as RibbonPage
 				: null;
 
@@ -211,8 +211,9 @@ namespace Client.Views.Controls.Ribbon
 			}
 
 			// Hit area widened by half the gap between tab 0 and tab 1. For example, tab 0 ending
-			// at 80 and tab 1 starting at 100 gives 10 px on each side. Needs at least two pages.
-			int midTabWidth = (GetTabLabel(GetNthPage(1)).Allocation.X - GetTabLabel(GetNthPage(0)).Allocation.Right) / 2;
+			// at 80 and tab 1 starting at 100 gives 10 px on each side; with fewer than two pages
+			// there is no gap.
+			int midTabWidth = NPages > 1 ? (GetTabLabel(GetNthPage(1)).Allocation.X - GetTabLabel(GetNthPage(0)).Allocation.Right) / 2 : 0;
 			int midTabHeight = tabWidget.Allocation.Y;
 			//scope: left | right | top | bottom
 			if (hitx + midTabWidth > 0 &&
