@@ -14,7 +14,7 @@ namespace Client.Views.Controls
     public class ScrolledTextView : TextView
     {
         private bool scrollLocked;
-        private bool isUpdatingScroll;
+        private volatile bool isUpdatingScroll;
         private ScrolledWindow scrolledWindow;
         private double lockScrollValue = -1;
 
@@ -106,7 +106,7 @@ namespace Client.Views.Controls
 
         /// <summary>
         /// A background loop waits in 50 ms steps until isUpdatingScroll is cleared, then releases
-        /// the lock.
+        /// the lock on the UI thread.
         /// </summary>
         private void BeginScrollUpdate()
         {
@@ -118,7 +118,7 @@ namespace Client.Views.Controls
                     Thread.Sleep(50);
                 }
 
-                LockScroll = false;
+                Gtk.Application.Invoke((s, e) => LockScroll = false);
             });
         }
 
