@@ -91,8 +91,11 @@ namespace Client.Views.Controls.SearchItemTypes {
 
         public override void FocusSearch() {
 
-            // In select-only mode this focuses the entry, which the constructor does not hide.
             if (this.selectOnlyComboBox) {
+
+                this.cbGeneric?.GrabFocus();
+            }
+            else {
 
                 this.txtGenericEntry?.GrabFocus();
             }
@@ -188,15 +191,17 @@ namespace Client.Views.Controls.SearchItemTypes {
 
             base.LoadDataInControls(data);
 
-            // With null data the entry is reset to blank. Another empty row is appended each time,
-            // so repeated resets accumulate blanks.
+            // With null data the entry is reset to blank; the empty row is added only when the list
+            // has none.
             if (data == null) {
 
                 if (!(this.cbGenericEntry.Model is ListStore store)) {
                     return;
                 }
 
-                _ = store.AppendValues(new string[] { string.Empty });
+                if (store.IterNChildren() == 0) {
+                    _ = store.AppendValues(new string[] { string.Empty });
+                }
                 this.CurrentGenericEntryValue = string.Empty;
                 this.chkCaseSensitive.Active = false;
                 return;
