@@ -156,8 +156,8 @@ namespace Client.Views.Controls.SearchItemTypes
         {
             base.LoadDataInControls(data);
 
-            // With no data, an empty row is appended to the entry store and case sensitivity is
-            // turned off.
+            // With no data, an empty row is added to the entry store when it has none and case
+            // sensitivity is turned off.
             if (data == null)
             {
                 if (!(cbGenericEntry.Model is ListStore store))
@@ -165,7 +165,10 @@ namespace Client.Views.Controls.SearchItemTypes
                     return;
                 }
 
-                store.AppendValues(string.Empty);
+                if (store.IterNChildren() == 0)
+                {
+                    store.AppendValues(string.Empty);
+                }
 
                 chkCaseSensitive.Active = false;
             }
