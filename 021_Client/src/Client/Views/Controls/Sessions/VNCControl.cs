@@ -40,6 +40,10 @@ namespace Client.Views.Controls.Sessions
         /// </summary>
         private readonly bool[] mouseDowns = new bool[5];
         /// <summary>
+        /// Mask sent when each GUI button code was pressed, so release clears the same bits.
+        /// </summary>
+        private readonly int[] buttonMasks = new int[6];
+        /// <summary>
         /// Keysyms sent as down but not yet up. A key held with auto-repeat can appear more than
         /// once; each release removes one entry.
         /// </summary>
@@ -303,6 +307,11 @@ namespace Client.Views.Controls.Sessions
 
             var buttonMask = GetMouseButtonMask(evnt.Button);
 
+            if (evnt.Button < buttonMasks.Length)
+            {
+                buttonMasks[evnt.Button] = buttonMask;
+            }
+
             // The full accumulated mask of held buttons is sent, not just the button just pressed.
             mouseMask |= buttonMask;
 
@@ -318,9 +327,9 @@ namespace Client.Views.Controls.Sessions
                 mouseDowns[evnt.Button] = false;
             }
 
-            var buttonMask = GetMouseButtonMask(evnt.Button);
+            var buttonMask = evnt.Button < buttonMasks.Length ? buttonMasks[evnt.Button] : GetMouseButtonMask(evnt.Button);
 
-            // Clears only this button's bit; other held buttons stay set.
+            // Clears only the bit this button set when pressed; other held buttons stay set.
             mouseMask &= ~buttonMask;
 
             SendMouseInput(mouseMask, evnt.X, evnt.Y);
