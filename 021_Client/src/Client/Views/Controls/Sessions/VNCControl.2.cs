@@ -199,15 +199,15 @@ namespace Client.Views.Controls.Sessions {
             int mask = 0;
             if (evnt.Direction == Gdk.ScrollDirection.Down) {
                 // VNC sends a scroll step as button 4 (up) or 5 (down) being pressed, followed by
-                // a release with an empty mask.
+                // its release; buttons still held stay in both masks.
                 mask = this.GetMouseButtonMask(5);
             }
             else if (evnt.Direction == Gdk.ScrollDirection.Up) {
                 mask = this.GetMouseButtonMask(4);
             }
 
-            this.SendMouseInput(mask, evnt.X, evnt.Y);
-            this.SendMouseInput(0, evnt.X, evnt.Y);
+            this.SendMouseInput(this.mouseMask | mask, evnt.X, evnt.Y);
+            this.SendMouseInput(this.mouseMask, evnt.X, evnt.Y);
             return true;
         }
 
