@@ -269,8 +269,8 @@ namespace Client.Views.Controls.Sessions
         #region Mouse
 
         /// <summary>
-        /// Each wheel step is sent as a press followed at once by a release with mask 0. A
-        /// direction other than up or down sends mask 0 twice.
+        /// Each wheel step is sent as a press followed at once by its release; buttons still held
+        /// stay in both masks. A direction other than up or down sends only the held buttons.
         /// </summary>
         protected override bool OnScrollEvent(EventScroll evnt)
         {
@@ -285,8 +285,8 @@ namespace Client.Views.Controls.Sessions
                 buttonMask = GetMouseButtonMask((uint)GuiToMouseButtonCodes.ScrollUp);
             }
 
-            SendMouseInput(buttonMask, evnt.X, evnt.Y);
-            SendMouseInput(0, evnt.X, evnt.Y);
+            SendMouseInput(mouseMask | buttonMask, evnt.X, evnt.Y);
+            SendMouseInput(mouseMask, evnt.X, evnt.Y);
 
             return true;
         }
