@@ -154,6 +154,12 @@ namespace Client.Views.Controls
 
             // Flip the selected flag of the clicked row.
             bool isChecked = !(bool)tvRepositories.Model.GetValue(iter, COMBOBOX_COLUMN_SELECTED);
+
+            if (isChecked && MaxTokenReached)
+            {
+                return;
+            }
+
             tvRepositories.Model.SetValue(iter, COMBOBOX_COLUMN_SELECTED, isChecked);
 
             string token = tvRepositories.Model.GetValue(iter, COMBOBOX_COLUMN_NAME) as string;
