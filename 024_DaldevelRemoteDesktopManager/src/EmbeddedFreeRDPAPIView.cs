@@ -1368,7 +1368,7 @@ namespace Daldevel.RemoteDesktopManager
                     m_rdpSettings.GatewayDomain = connection.RDP.GatewayDomain;
                 }
 
-                m_rdpSettings.GatewayBypassLocal = !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.BypassRoutersOnLocal);
+                m_rdpSettings.GatewayBypassLocal = connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.BypassRoutersOnLocal;
             }
 
             m_rdpSettings.UseNLA = connection.RDP.NetworkLevelAuthentication;
