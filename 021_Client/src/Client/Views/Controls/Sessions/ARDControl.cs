@@ -141,7 +141,7 @@ public class ARDControl : EventBox
         if (configuration.Password.Length <= 0)
         {
 
-            var credentialsWindow = new VNCCredentialsPromptWindow(connection);
+            using var credentialsWindow = new VNCCredentialsPromptWindow(connection);
 
             if (credentialsWindow.Run() == -6)
             {
