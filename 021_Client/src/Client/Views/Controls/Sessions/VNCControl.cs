@@ -250,7 +250,7 @@ namespace Client.Views.Controls.Sessions
             // Null maps to -1, so both a null and an empty password trigger the prompt.
             if ((password?.Length ?? -1) <= 0)
             {
-                var promptWindow = new VNCCredentialsPromptWindow(connection);
+                using var promptWindow = new VNCCredentialsPromptWindow(connection);
 
                 if (promptWindow.Run() == (int)ResponseType.Cancel)
                 {
