@@ -164,7 +164,7 @@ namespace Client.Views.Controls.Sessions {
             // and no configuration is assigned.
             if (configuration.Password.Length <= 0) {
 
-                VNCCredentialsPromptWindow prompt = new VNCCredentialsPromptWindow(connection);
+                using VNCCredentialsPromptWindow prompt = new VNCCredentialsPromptWindow(connection);
                 if (prompt.Run() == (int)ResponseType.Cancel) {
                     return false;
                 }
