@@ -71,6 +71,8 @@ public class DaldevelAccountPopup : Gtk.PopoverMenu, IActionButtonDisplay
     public void SetControlStates(ConnectionEngine? engine)
     {
         this.txtDaldevelEmail.Text = OptionManager.Options.RDMOUserName;
+        this.chkDaldevelAutoSignIn.Active = OptionManager.Options.RDMOAutomaticSignIn;
+        this.chkDaldevelKeepMeSignedIn.Active = OptionManager.Options.KeepDaldevelAccountLoggedIn;
         
         // The stored username is shown only when both the username and the application password
         // are set; otherwise the generic label is used.
