@@ -235,9 +235,9 @@ namespace Client.Views.Controls
             this.tvRepositoryList.ExpandAll();
 
             // This runs after the loop, so the selection and caption end up on the engine's
-            // repository or the first team folder, replacing whatever the loop selected.
+            // repository or the current team folder, replacing whatever the loop selected.
             if (this.isPAMVaultMode)
-                this.CurrentRepository = new FavoriteVaultEntity(PamVaultManager.TeamFolders(this.Engine).FirstOrDefault());
+                this.CurrentRepository = new FavoriteVaultEntity(PamVaultManager.CurrentTeamFolder);
             else
                 this.CurrentRepository = new FavoriteVaultEntity(this.Engine.Repository);
 
@@ -253,7 +253,10 @@ namespace Client.Views.Controls
                 // With an empty store there is nothing to select. If the first row is a group
                 // header, repoID stays null because the header has no entity.
                 if (!this.storeRepository.GetIterFirst(out TreeIter repositoryIter))
+                {
+                    this.tvRepositoryList.RowActivated += OnRepositoryChanged;
                     return;
+                }
 
                 repoID = (this.storeRepository.GetValue(repositoryIter, REPO_LIST_MODEL_OBJECT) as FavoriteVaultEntity)?.ID;
             }
