@@ -290,8 +290,9 @@ namespace Client.Views.Controls
 
             foreach (var source in this.DragData ?? Array.Empty<string>())
             {
-                // A source that is the drop target row itself is skipped.
-                if (parentIter.Equals(loadedFiles[source]))
+                // A source that is the drop target row itself, or that already moved with a dragged
+                // parent folder, is skipped.
+                if (!loadedFiles.TryGetValue(source, out var sourceIter) || parentIter.Equals(sourceIter))
                 {
                     continue;
                 }
@@ -326,9 +327,12 @@ namespace Client.Views.Controls
 
                 // The old row is removed after the move, and the new row is added afterwards
                 // under the target.
-                var sourceIter = loadedFiles[source];
                 WidgetUtils.Remove(this.Model, ref sourceIter);
                 loadedFiles.Remove(source);
+                foreach (var key in loadedFiles.Keys.Where(k => k.StartsWith(source + System.IO.Path.DirectorySeparatorChar)).ToList())
+                {
+                    loadedFiles.Remove(key);
+                }
 
                 var targetIter = parentIter;
                 if (parentTreeRow is FileInfo)
@@ -365,6 +369,12 @@ namespace Client.Views.Controls
 
                 foreach (var file in fsList)
                 {
+                    // Already removed together with a selected parent folder.
+                    if (!Directory.Exists(file.FullName) && !File.Exists(file.FullName))
+                    {
+                        continue;
+                    }
+
                     var parentDirectoryInfo = Directory.GetParent(file.FullName);
 
                     if (Directory.Exists(file.FullName))
