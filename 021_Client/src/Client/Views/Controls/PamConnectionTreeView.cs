@@ -571,10 +571,11 @@ namespace Client.Views.Controls
                 LoadConnectionInTreeNode(PamVaultRoot, TreeIter.Zero, connection);
             }
 
-            // When no saved expansion state is loaded, the root is expanded.
+            // When no saved expansion state is loaded, the root is expanded; the selection is
+            // restored below.
             if (!PamConnectionTreeStateHelper.LoadState())
             {
-                ExpandRoot();
+                ExpandRoot(false);
             }
 
             if (selectedConnections != null && selectedConnections.Length != 0)
@@ -637,7 +638,7 @@ namespace Client.Views.Controls
             foreach (string item in split)
             {
                 // An empty segment selects the vault root.
-                var target = string.IsNullOrEmpty(item) ? PamVaultRoot : FindItem(item);
+                var target = string.IsNullOrEmpty(item) ? FirstVisibleItem : FindItem(item);
 
                 if (!target.Equals(TreeIter.Zero))
                 {
@@ -1128,7 +1129,7 @@ namespace Client.Views.Controls
             {
                 GetPathAtPos((int)arg.Event.X, (int)arg.Event.Y, out var path);
 
-                if (Selection.PathIsSelected(path))
+                if (path != null && Selection.PathIsSelected(path))
                 {
                     // The normal selection function is restored before changing the selection.
                     // Ctrl removes the clicked row; otherwise only the clicked row stays selected.
@@ -1146,6 +1147,12 @@ namespace Client.Views.Controls
                         Selection.SelectPath(path);
                     }
                 }
+            }
+
+            if (isClickWaiting && arg.Event.Button == 1)
+            {
+                Selection.SelectFunction = (selection, model, treePath, selected) => true;
+                isClickWaiting = false;
             }
         }
 
