@@ -511,12 +511,12 @@ namespace Client.Views.Controls
             // Hidden and still masked: text typed into or right after the mask is taken out again
             // and a notice shown, so the asterisks are not edited and mistaken for the secret.
             if (!isRevealed && base.Text.Contains(args.NewText) && (base.Text.Contains(DefaultValueConsts) ||
-                                                               base.Text.Remove(args.Position - args.NewText.Length, args.NewText.Length).Contains(DefaultValueConsts)) && args.Position < DefaultValueConsts.Length + args.NewTextLength)
+                                                               base.Text.Remove(args.Position - args.NewText.Length, args.NewText.Length).Contains(DefaultValueConsts)) && args.Position < DefaultValueConsts.Length + args.NewText.Length)
             {
                 TextInserted -= OnTextInserted;
                 // The assignment inside the call also moves the insert position back to where the
                 // removed text started, and the cursor is placed there.
-                base.Text = base.Text.Remove(args.Position = args.Position - args.NewTextLength, args.NewTextLength);
+                base.Text = base.Text.Remove(args.Position = args.Position - args.NewText.Length, args.NewText.Length);
                 TextInserted += OnTextInserted;
                 Position = args.Position;
                 UIManager.ShowNotificationMessage(
