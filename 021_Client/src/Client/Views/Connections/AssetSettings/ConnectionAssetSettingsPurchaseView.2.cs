@@ -391,7 +391,7 @@ public class ConnectionAssetSettingsPurchaseView : BaseConnectionSettingsView, I
     {
         if (!TryGetCost(out var cost))
         {
-            txtCost.Text = txtCost.Text.Remove(args.Position - args.NewTextLength, args.NewTextLength);
+            txtCost.Text = txtCost.Text.Remove(args.Position - args.NewText.Length, args.NewText.Length);
             args.RetVal = true;
             return;
         }
