@@ -353,7 +353,7 @@ namespace Client.Views.Connections.AssetSettings
         {
             if (!this.TryGetCost(out var cost))
             {
-                this.txtCost.Text = this.txtCost.Text.Remove(args.Position - args.NewTextLength, args.NewTextLength);
+                this.txtCost.Text = this.txtCost.Text.Remove(args.Position - args.NewText.Length, args.NewText.Length);
                 args.RetVal = true;
                 return;
             }
