@@ -1,0 +1,97 @@
+using Client.Views.Connections.AssetSettings;
+using Client.Views.Controls;
+using Client.Views.Controls.Editor;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Client.Linux.Tests;
+
+public partial class StartTests
+{
+    /// <summary>Runs the action on the GTK thread and returns the errors its signal handlers raised.</summary>
+    List<Exception> HandlerErrors(System.Action action)
+    {
+        var errors = new List<Exception>();
+        GLib.UnhandledExceptionHandler handler = e => { errors.Add((Exception)e.ExceptionObject); e.ExitApplication = false; };
+        GLib.ExceptionManager.UnhandledException += handler;
+        try
+        {
+            gtk.Run(action);
+        }
+        finally
+        {
+            GLib.ExceptionManager.UnhandledException -= handler;
+        }
+
+        return errors;
+    }
+
+    /// <summary>
+    /// A letter of two bytes in UTF-8 typed at the start of a hidden password is taken out again, as an ASCII one is:
+    /// the masked text and the stored password stay as they were.
+    /// </summary>
+    [Fact]
+    public void AnAccentedLetterTypedIntoAHiddenPasswordIsTakenOutAgain()
+    {
+        Start();
+        PasswordEntry entry = null;
+        Gtk.Window host = null;
+        var errors = HandlerErrors(() =>
+        {
+            var builder = new Gtk.Builder();
+            builder.AddFromString("<interface><object class=\"GtkEntry\" id=\"txtPassword\"/></interface>");
+            entry = new PasswordEntry(builder.GetRawOwnedObject("txtPassword")) { Password = "secret" };
+            host = new Gtk.Window("password");
+            host.Add(entry);
+            host.ShowAll();
+            var position = 0;
+            entry.InsertText("é", ref position);
+        });
+
+        Assert.Empty(errors);
+        Assert.Equal((PasswordEntry.DefaultValueConsts, "secret"), gtk.Run(() => (entry.Text, entry.Password)));
+        gtk.Run(host.Destroy);
+    }
+
+    /// <summary>A currency sign (three bytes in UTF-8) typed into an asset's empty cost field is taken out again.</summary>
+    [Fact]
+    public void ACurrencySignTypedIntoAnEmptyCostFieldIsTakenOutAgain()
+    {
+        Start();
+        Gtk.Entry cost = null;
+        ConnectionAssetSettingsPurchaseView page = null;
+        var errors = HandlerErrors(() =>
+        {
+            page = new ConnectionAssetSettingsPurchaseView(EngineCurrencyManager.CurrentUIEngine, new Connection { ConnectionType = ConnectionType.DataEntry });
+            cost = Field<Gtk.Entry>(page, "txtCost");
+            cost.Text = string.Empty;
+            var position = 0;
+            cost.InsertText("€", ref position);
+        });
+
+        Assert.Empty(errors);
+        Assert.Equal(string.Empty, gtk.Run(() => cost.Text));
+        gtk.Run(page.Destroy);
+    }
+
+    /// <summary>Undoing the last edit of the text editor and redoing it brings the edited text back.</summary>
+    [Fact]
+    public void RedoAfterOneUndoBringsTheEditBack()
+    {
+        var (undone, redone) = gtk.Run(() =>
+        {
+            var builder = new Gtk.Builder();
+            builder.AddFromString("<interface><object class=\"GtkScrolledWindow\"><child><object class=\"GtkTextView\" id=\"txtView\"/></child></object></interface>");
+            var view = new UndoRedoTextView(builder.GetRawOwnedObject("txtView"));
+            view.Buffer.InsertAtCursor("Hello");
+            view.Buffer.InsertAtCursor(" world");
+            view.Undo();
+            var undone = view.Buffer.Text;
+            view.Redo();
+            return (undone, view.Buffer.Text);
+        });
+
+        Assert.Equal(("Hello", "Hello world"), (undone, redone));
+    }
+}
