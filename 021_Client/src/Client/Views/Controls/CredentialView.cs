@@ -887,9 +887,9 @@ namespace Client.Views.Controls
 
         public bool Save()
         {
-            // The view writes into the connection unless it is an override page whose override is
-            // switched on (widget sensitive).
-            return (!IsCredentialOverride || !Sensitive) ? SaveInConnection(Connection) : SaveConnectionFromControls(ConnectionOverride);
+            // The view writes into the connection unless it is an override page, which writes
+            // into the override data.
+            return !IsCredentialOverride ? SaveInConnection(Connection) : SaveConnectionFromControls(ConnectionOverride);
         }
     }
 }
