@@ -35,12 +35,20 @@ public class AdvancedPanedChild: ScrolledWindow
                 Visible = true;
             };
 
-            // Dragging out the only tab hides this group so it cannot be dropped onto itself.
+            // Dragging out the only tab hides this group so it cannot be dropped onto itself; it
+            // shows again when the drag ends with the tab still here.
             notebook.DragBegin += (o, args) =>
             {
                 if (notebook.NPages == 1)
                 {
                     Visible = false;
+                }
+            };
+            notebook.DragEnd += (o, args) =>
+            {
+                if (notebook.NPages > 0)
+                {
+                    Visible = true;
                 }
             };
         }
