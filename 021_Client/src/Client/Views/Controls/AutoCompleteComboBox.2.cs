@@ -56,8 +56,8 @@ public class AutoCompleteComboBox : ComboBox
 
         bool contained = false;
 
-        // Foreach stops at the first row returning true, so only the first prefix match is
-        // considered.
+        // Foreach stops at the first row returning true, so it goes on past prefix matches until
+        // the exactly matching row is made active.
         listStore.Foreach(delegate (ITreeModel model, TreePath _, TreeIter iter) {
 
             if (model.GetValue(iter, this.AutoCompletionColumn) is not string label)
@@ -79,10 +79,10 @@ public class AutoCompleteComboBox : ComboBox
                 Entry.Changed -= OnChange;
                 this.SetActiveIter(iter);
                 Entry.Changed += OnChange;
-
+                return true;
             }
 
-            return true;
+            return false;
         });
 
         if (contained)
