@@ -26,9 +26,9 @@ public class ColorLabel : Label
 
     public static string GenerateMarkup(string text, Color color, bool isBold = false)
     {
-        // The text is placed into markup unescaped, so characters such as < or & are read as
-        // markup.
-        string formattedText = isBold ? $"<b>{text}</b>" : text;
+        // The text is escaped, so characters such as < or & are shown as they are.
+        string escaped = System.Security.SecurityElement.Escape(text ?? string.Empty);
+        string formattedText = isBold ? $"<b>{escaped}</b>" : escaped;
         // ToHtml gives a "#RRGGBB" hex string for non-named colours, e.g. "#0000FF".
         return $"<span color=\"{ColorTranslator.ToHtml(color)}\">{formattedText}</span>";
     }
