@@ -324,7 +324,7 @@ namespace Client.Views.Controls
 			{
 				return Gtk.TreeIter.Zero;
 			}
-			else if (ConnectionModelFilter.IterNChildren(iter) is 0)
+			else if (ConnectionModelFilter.IterNChildren() is 0)
 			{
 				return Gtk.TreeIter.Zero;
 			}
@@ -779,7 +779,17 @@ namespace Client.Views.Controls
 				this.OnRightClick?.Invoke(this);
 			}
 
-			if (this.ShiftPressed || !this.isClickWaiting || arg.Event.Button != 1 || this.Selection.GetSelectedRows().Length <= 1)
+			if (!this.isClickWaiting || arg.Event.Button != 1)
+			{
+				return;
+			}
+
+			// Row selection is unblocked before changing the selection, otherwise the calls below
+			// would be refused. With Ctrl the clicked row is removed; otherwise the selection
+			// collapses to it.
+			this.Selection.SelectFunction = (_, _, _, _) => true;
+			this.isClickWaiting = false;
+			if (this.ShiftPressed || this.Selection.GetSelectedRows().Length <= 1)
 			{
 				return;
 			}
@@ -790,11 +800,6 @@ namespace Client.Views.Controls
 				return;
 			}
 
-			// Row selection is unblocked before changing the selection, otherwise the calls below
-			// would be refused. With Ctrl the clicked row is removed; otherwise the selection
-			// collapses to it.
-			this.Selection.SelectFunction = (_, _, _, _) => true;
-			this.isClickWaiting = false;
 			if (Kernel.UIService.ControlPressed)
 			{
 				this.Selection.UnselectPath(clickedPath);
