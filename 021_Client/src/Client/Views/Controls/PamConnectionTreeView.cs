@@ -1128,15 +1128,13 @@ namespace Client.Views.Controls
             if (!ShiftPressed && isClickWaiting && arg.Event.Button == 1 && Selection.GetSelectedRows().Length > 1)
             {
                 GetPathAtPos((int)arg.Event.X, (int)arg.Event.Y, out var path);
+                // The normal selection function is restored before changing the selection.
+                Selection.SelectFunction = (selection, model, treePath, selected) => true;
+                isClickWaiting = false;
 
                 if (path != null && Selection.PathIsSelected(path))
                 {
-                    // The normal selection function is restored before changing the selection.
                     // Ctrl removes the clicked row; otherwise only the clicked row stays selected.
-                    Selection.SelectFunction = (selection, model, treePath, selected) => true;
-
-                    isClickWaiting = false;
-
                     if (Kernel.UIService.ControlPressed)
                     {
                         Selection.UnselectPath(path);
