@@ -47,8 +47,10 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                 return;
             }
 
+            // With no saved layout the tree shows only the Name column.
             if (listViewInfo.IsNullOrEmpty())
             {
+                InitializeNameColumn();
                 return;
             }
 
