@@ -44,8 +44,9 @@ namespace Client.Views.Controls
                 return TreeIter.Zero;
             }
             
-            // Only the first root's child count is checked here.
-            if (ConnectionModelFilter.IterNChildren(parentIter) == 0)
+            // A first root with no children is skipped; Zero is returned at once only when no
+            // later root exists.
+            if (ConnectionModelFilter.IterNChildren(parentIter) == 0 && !ConnectionModelFilter.IterNext(ref parentIter))
             {
                 return TreeIter.Zero;
             }
@@ -71,7 +72,7 @@ namespace Client.Views.Controls
                 return TreeIter.Zero;
             }
 
-            if (ConnectionModelFilter.IterNChildren(parentIter) == 0)
+            if (ConnectionModelFilter.IterNChildren(parentIter) == 0 && !ConnectionModelFilter.IterNext(ref parentIter))
             {
                 return TreeIter.Zero;
             }
