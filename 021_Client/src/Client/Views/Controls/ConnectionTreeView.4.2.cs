@@ -882,7 +882,7 @@ namespace Client.Views.Controls
 			}
 			else
 			{
-				text = value as string;
+				text = (value as StringTag)?.Value;
 			}
 			string text2 = text;
 			if (text2 != null && text2 == groupParam)
