@@ -131,15 +131,15 @@ namespace Client.Views.Controls
                     var oldCustomFolder = CustomFolderManager.Find(cToMove);
                     oldCustomFolder?.Remove(cToMove);
 
-                    // A drop on the first visible row puts the entry at the root. Otherwise it
-                    // goes into the destination only when that row's tag is a custom folder.
-                    if (destinationIter.Equals(this.FirstVisibleItem))
+                    // A drop on the first visible row, or on a row that is not a custom folder,
+                    // puts the entry at the root. Otherwise it goes into the destination.
+                    if (destinationIter.Equals(this.FirstVisibleItem) || destinationFolder == null)
                     {
                         CustomFolderManager.AddInRoot(cToMove);
                     }
                     else
                     {
-                        destinationFolder?.Add(cToMove);
+                        destinationFolder.Add(cToMove);
 
                     }
                 }
