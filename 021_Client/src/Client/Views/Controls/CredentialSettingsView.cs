@@ -277,6 +277,7 @@ namespace Client.Views.Controls
 
 			this.FillCredentialSource(this.cbCredentialSource);
 			var credId = useVPN ? this.Connection.VPN.VPNCredentialConnectionID : this.Connection.CredentialConnectionID;
+			this.CredentialDynamicConnectionID = credId;
 			var repoId = useVPN ? this.Connection.VPN.VPNCredentialRepositoryID : this.Connection.CredentialRepositoryID;
 			var mode = this.GetCredentialSource(credId, repoId);
 			// Vault mode needs the repository button set to the stored repository before any
@@ -293,7 +294,7 @@ namespace Client.Views.Controls
 			// filled with the vault search string.
 			if (!useVPN && this.GetCurrentCredentialSourceMode() == CredentialSourceMode.PAM)
 			{
-				this.PamCredentialName = Connection.PamCredentialName ?? string.Empty;
+				this.pamCredentialName = this.PamCredentialName = Connection.PamCredentialName ?? string.Empty;
 				this.pamCredentialID = Connection.PamCredentialID;
 				this.pamCredentialVaultID = Connection.PamCredentialVaultID;
 				return;
@@ -414,7 +415,7 @@ namespace Client.Views.Controls
 						// Vault mode needs both IDs. The repository ID is what lets
 						// GetCredentialSource tell Vault apart from Share when the choice is read
 						// back.
-						connectionToSave.CredentialRepositoryID = this.butCredentialRepository.Vault.IDString;
+						connectionToSave.CredentialRepositoryID = this.butCredentialRepository.Vault?.IDString ?? string.Empty;
 
 						connectionToSave.CredentialConnectionID = selectedCredentials?.IDString ?? string.Empty;
 						connectionToSave.CredentialConnectionSavedPath = selectedCredentials?.GetNameFull(Engine) ?? string.Empty;
@@ -453,7 +454,7 @@ namespace Client.Views.Controls
 				case CredentialSourceMode.Share:
 					{
 						var selectedCredentials = this.cbCredentials.GetSelectedValue<Connection>(-1);
-						connectionToSave.VPN.VPNCredentialConnectionID = selectedCredentials.IDString;
+						connectionToSave.VPN.VPNCredentialConnectionID = selectedCredentials?.IDString ?? string.Empty;
 						connectionToSave.VPN.CredentialDynamicValue = this.CredentialDynamicValue;
 						connectionToSave.VPN.CredentialDynamicDescription = this.CredentialDynamicDescription;
 						break;
@@ -785,6 +786,7 @@ namespace Client.Views.Controls
 		private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
 		{
 			CredentialDynamicParameterBrowseResult result;
+			args.RetVal = true;
 			// Prompt resolves its credential from the private vault using the personal selection.
 			// Other modes look it up in the data source by credential ID.
 			if (this.CredentialConnectionID == "245A4245-48E7-4DF5-9C4C-11861D8E1F81") // prompt for credentials
@@ -805,7 +807,7 @@ namespace Client.Views.Controls
 
 			this.CredentialDynamicValue = result.Value;
 			this.CredentialDynamicDescription = result.Description;
-			this.Connection.CredentialConnectionID = this.CredentialConnectionID;
+			this.CredentialDynamicConnectionID = this.CredentialConnectionID;
 			this.SetControlStates();
 		}
 
@@ -880,6 +882,7 @@ namespace Client.Views.Controls
 			this.butCredentialSettings.Visible = mode == CredentialSourceMode.Share || mode == CredentialSourceMode.Prompt || mode == CredentialSourceMode.None || mode == CredentialSourceMode.KeeperVault || mode == CredentialSourceMode.PAM || mode == CredentialSourceMode.BeyondTrustPasswordSafe || (mode == CredentialSourceMode.Vault && this.cbCredentials.Visible);
 			this.butCredentialRepository.Visible = mode == CredentialSourceMode.Vault;
 			this.butCredentialDynamicValue.Visible = false;
+			this.butClearCredentialDynamicValue.Visible = false;
 
 			// The container is hidden when none of its child inputs are visible, so no empty space
 			// is left behind.
@@ -905,7 +908,7 @@ namespace Client.Views.Controls
 			var text = UIResources.lblCredentialDynamicValue;
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && needDynamicParameter)
 			{
-				text = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+				text = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 
