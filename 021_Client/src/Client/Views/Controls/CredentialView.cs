@@ -521,6 +521,7 @@ namespace Client.Views.Controls
         [GLib.ConnectBefore()]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult result;
 
             // This is the ID CredentialConnectionID returns for PrivatePersonalCredential. The
