@@ -588,6 +588,7 @@ namespace Client.Views.Controls
         [ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             // WIthin the Personal Vault, we need to load the Dynamic Parameters from private vault too
             var result = CredentialConnectionID == Shared.CredentialsBuiltInIDs.PersonalCredentialID ? CredentialTypeManager.BrowseDynamicValue(Connection, EngineCurrencyManager.PrivateVaultEngine.FindConnection(PersonalCredentialConnectionID), CredentialDynamicValue, CredentialDynamicDescription) : CredentialTypeManager.BrowseDynamicValue(Connection, EngineCurrencyManager.DataSourceEngine.FindConnection(CredentialConnectionID), CredentialDynamicValue, CredentialDynamicDescription);
 
