@@ -816,6 +816,7 @@ namespace Client.Views.BatchEditViews
         [GLib.ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult result;
 
             // The personal-vault credential is looked up in the private vault; every other source
