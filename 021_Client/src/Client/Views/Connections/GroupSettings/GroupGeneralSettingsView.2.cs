@@ -603,6 +603,7 @@ namespace Client.Views.Connections.GroupSettings
         [GLib.ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult browseResult = null;
             // This ID is the private-vault constant, so the selected personal entry is looked up
             // in the private vault engine. Other modes look up their ID in the current engine.
