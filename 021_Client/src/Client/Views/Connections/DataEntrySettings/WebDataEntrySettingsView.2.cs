@@ -547,6 +547,7 @@ namespace Client.Views.Connections.DataEntrySettings
 		[GLib.ConnectBefore]
 		private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
 		{
+			args.RetVal = true;
 			CredentialDynamicParameterBrowseResult result;
 			// For the all-users personal mode, the credential is looked up in the private vault.
 			// Every other mode looks it up in the data source.
