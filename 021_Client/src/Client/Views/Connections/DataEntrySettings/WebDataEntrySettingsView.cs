@@ -482,6 +482,7 @@ namespace Client.Views.Connections.DataEntrySettings
         [ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult result;
             
             // The personal-domain identifier means the credential lives in the private vault, so
