@@ -763,6 +763,7 @@ namespace Client.Views.Connections.ConnectionSettings
 		[GLib.ConnectBefore]
 		private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
 		{
+			args.RetVal = true;
 			CredentialDynamicParameterBrowseResult result;
 
 			// Dynamic mode looks the credential up in the private vault by the personal ID; every
