@@ -996,7 +996,7 @@ namespace Client.Views.BatchEditViews
             // credential supports dynamic values.
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && credentialDynamicSupported)
             {
-                dynamicValueDisplayed = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+                dynamicValueDisplayed = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
                 this.butClearCredentialDynamicValue.Visible = true;
             }
 
