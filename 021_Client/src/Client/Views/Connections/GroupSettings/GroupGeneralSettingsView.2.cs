@@ -692,7 +692,7 @@ namespace Client.Views.Connections.GroupSettings
             string labelValue = UIResources.butCredentialDynamicValue;
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showCredentialDynamicValue)
             {
-                labelValue = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+                labelValue = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
