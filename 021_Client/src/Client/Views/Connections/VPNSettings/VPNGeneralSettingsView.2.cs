@@ -749,7 +749,7 @@ namespace Client.Views.Connections.VPNSettings
 			// A stored description replaces the default label and enables clearing it.
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && visibleDynamicCred)
 			{
-				label = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+				label = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 
