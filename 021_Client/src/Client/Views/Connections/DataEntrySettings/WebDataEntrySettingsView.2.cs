@@ -478,7 +478,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
 			if (!String.IsNullOrEmpty(CredentialDynamicDescription) && isCredentialTypeMatching)
 			{
-				txtButCredentialDynamicValue = GLib.Markup.EscapeText(CredentialDynamicDescription);
+				txtButCredentialDynamicValue = System.Security.SecurityElement.Escape(CredentialDynamicDescription);
 				butClearCredentialDynamicValue.Visible = true;
 			}
 
