@@ -416,7 +416,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showDynamicValue)
             {
-                str = GLib.Markup.EscapeText(CredentialDynamicDescription);
+                str = System.Security.SecurityElement.Escape(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
