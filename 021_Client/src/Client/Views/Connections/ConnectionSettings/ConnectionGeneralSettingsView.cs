@@ -931,7 +931,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			var text = UIResources.butCredentialDynamicValue;
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && isDynamicAware)
 			{
-				text                                       = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+				text                                       = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 
