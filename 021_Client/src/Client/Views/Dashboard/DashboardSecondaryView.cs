@@ -132,7 +132,12 @@ namespace Client.Views.Dashboard
 
             // When the GTK theme changes, the current tab is reloaded through the normal
             // tab-change path so its content is rebuilt under the new theme.
-            Settings.Default.AddNotification("gtk-theme-name", (sender, _) => OnTabChange(sender, new SwitchPageArgs { Args = [notebookViews.CurrentPageWidget, (uint)notebookViews.CurrentPage] }));
+            GLib.NotifyHandler themeHandler = (sender, _) => OnTabChange(sender, new SwitchPageArgs { Args = [notebookViews.CurrentPageWidget, (uint)notebookViews.CurrentPage] });
+            Settings.Default.AddNotification("gtk-theme-name", themeHandler);
+            this.Destroyed += delegate
+            {
+                Settings.Default.RemoveNotification("gtk-theme-name", themeHandler);
+            };
 
             notebookViews.SwitchPage += OnTabChange;
         }
