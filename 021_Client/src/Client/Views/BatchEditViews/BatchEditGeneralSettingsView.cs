@@ -816,6 +816,7 @@ namespace Client.Views.BatchEditViews
         [GLib.ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult result;
 
             // The personal-vault credential is looked up in the private vault; every other source
@@ -995,7 +996,7 @@ namespace Client.Views.BatchEditViews
             // credential supports dynamic values.
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && credentialDynamicSupported)
             {
-                dynamicValueDisplayed = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+                dynamicValueDisplayed = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
                 this.butClearCredentialDynamicValue.Visible = true;
             }
 

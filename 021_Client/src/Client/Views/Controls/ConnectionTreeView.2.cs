@@ -47,8 +47,10 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                 return;
             }
 
+            // With no saved layout the tree shows only the Name column.
             if (listViewInfo.IsNullOrEmpty())
             {
+                InitializeNameColumn();
                 return;
             }
 
@@ -178,7 +180,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                     ? connection.GetNameWithParent(Engine)
                     : connection.GetNameFormatted(Engine),
             ConnectionTreeViewColumnID.Host => connection => connection.Host,
-            ConnectionTreeViewColumnID.AlternateHosts => connection => connection.AlternateHosts.Replace("\r", "\n").Replace("\n", ", "),
+            ConnectionTreeViewColumnID.AlternateHosts => connection => connection.AlternateHosts.Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", ", "),
             ConnectionTreeViewColumnID.URL => connection => connection.HostUrl,
             ConnectionTreeViewColumnID.Username => connection => ConnectionTypeManager.GetHostUserName(Engine, connection, false),
             ConnectionTreeViewColumnID.Description => connection => connection.GetDescriptionColumnValue(Engine),

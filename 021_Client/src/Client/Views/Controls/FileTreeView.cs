@@ -290,18 +290,11 @@ namespace Client.Views.Controls
 
             foreach (var source in this.DragData ?? Array.Empty<string>())
             {
-                // A source that is the drop target row itself is skipped.
-                if (parentIter.Equals(loadedFiles[source]))
+                // A source that is the drop target row itself, or that already moved with a dragged
+                // parent folder, is skipped.
+                if (!loadedFiles.TryGetValue(source, out var sourceIter) || parentIter.Equals(sourceIter))
                 {
                     continue;
-                }
-                else
-                {
-                    var sourceIter = loadedFiles[source];
-                    // The old row is removed before the move, and the new row is added afterwards
-                    // under the target.
-                    WidgetUtils.Remove(this.Model, ref sourceIter);
-                    loadedFiles.Remove(source);
                 }
 
                 FileSystemInfo fileInfo;
@@ -321,15 +314,39 @@ namespace Client.Views.Controls
                     return;
                 }
 
-                var newFileInfo = MoveFileTo(fileInfo, parentDirectoryInfo);
+                FileSystemInfo newFileInfo;
+                try
+                {
+                    newFileInfo = MoveFileTo(fileInfo, parentDirectoryInfo);
+                }
+                catch (Exception e)
+                {
+                    LogManager.LogSilentError(e, true);
+                    continue;
+                }
+
+                // The old row is removed after the move, and the new row is added afterwards
+                // under the target.
+                WidgetUtils.Remove(this.Model, ref sourceIter);
+                loadedFiles.Remove(source);
+                foreach (var key in loadedFiles.Keys.Where(k => k.StartsWith(source + System.IO.Path.DirectorySeparatorChar)).ToList())
+                {
+                    loadedFiles.Remove(key);
+                }
+
+                var targetIter = parentIter;
+                if (parentTreeRow is FileInfo)
+                {
+                    this.Model.IterParent(out targetIter, parentIter);
+                }
 
                 switch (newFileInfo)
                 {
                     case DirectoryInfo directory:
-                        LoadDirectory(parentIter, directory, true); // Load as directory
+                        LoadDirectory(targetIter, directory, true); // Load as directory
                         break;
                     case FileInfo file:
-                        AddFileOrDirectory(parentIter, file, true);
+                        AddFileOrDirectory(targetIter, file, true);
                         break;
                 }
             }
@@ -352,6 +369,12 @@ namespace Client.Views.Controls
 
                 foreach (var file in fsList)
                 {
+                    // Already removed together with a selected parent folder.
+                    if (!Directory.Exists(file.FullName) && !File.Exists(file.FullName))
+                    {
+                        continue;
+                    }
+
                     var parentDirectoryInfo = Directory.GetParent(file.FullName);
 
                     if (Directory.Exists(file.FullName))

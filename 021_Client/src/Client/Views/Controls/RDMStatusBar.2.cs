@@ -168,7 +168,7 @@ namespace Client.Views.Controls
 
         /// <summary>
         /// Every view except Launcher clears the search text on switch; Cards also disables the
-        /// entry. No other code shown here enables it again.
+        /// entry, and Hosts, List, Notes and Tree enable it again.
         /// </summary>
         public void RefreshSearchUI(ViewMode viewMode)
         {
@@ -182,6 +182,7 @@ namespace Client.Views.Controls
                     break;
                 case ViewMode.Hosts:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = true;
                     this.butSearchMenu.Sensitive = true;
                     break;
@@ -191,16 +192,19 @@ namespace Client.Views.Controls
                     break;
                 case ViewMode.List:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = false;
                     this.butSearchMenu.Sensitive = false;
                     break;
                 case ViewMode.Notes:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = true;
                     this.butSearchMenu.Sensitive = true;
                     break;
                 case ViewMode.Tree:
                     this.txtSearchEntry.Text = string.Empty;
+                    this.txtSearchEntry.Sensitive = true;
                     this.butSearchMenu.Visible = true;
                     this.butSearchMenu.Sensitive = true;
                     break;
@@ -208,18 +212,18 @@ namespace Client.Views.Controls
         }
 
         /// <summary>
-        /// This sets each toggle to the inverse of the saved pane option, with handlers detached so
-        /// no pane is toggled.
+        /// This sets each toggle to the saved pane option, with handlers detached so no pane is
+        /// toggled.
         /// </summary>
         public void RestoreLayout()
         {
             // Restore the visible state if needed.
             this.butToggleMenu.Toggled -= this.OnToggleTopPane;
-            this.butToggleMenu.Active = !OptionManager.Options.ShowTopSectionPane;
+            this.butToggleMenu.Active = OptionManager.Options.ShowTopSectionPane;
             this.butToggleMenu.Toggled += this.OnToggleTopPane;
 
             this.butToggleNavigation.Toggled -= this.OnToggleNavigation;
-            this.butToggleNavigation.Active = !OptionManager.Options.ShowSessionSectionPane;
+            this.butToggleNavigation.Active = OptionManager.Options.ShowSessionSectionPane;
             this.butToggleNavigation.Toggled += this.OnToggleNavigation;
         }
 
@@ -463,8 +467,7 @@ namespace Client.Views.Controls
         }
 
         /// <summary>
-        /// Each call overwrites the stored IDs, so after two calls without a clear, one clear
-        /// removes only the latest message.
+        /// A message still shown from an earlier call is removed before the new one is pushed.
         /// </summary>
         public void ShowLoadingMessage(string message)
         {
@@ -472,6 +475,11 @@ namespace Client.Views.Controls
             {
                 ThreadManager.Invoke(() => ShowLoadingMessage(message));
                 return;
+            }
+
+            if (loadingMessage.HasValue)
+            {
+                Remove(loadingMessage.Value.Item1, loadingMessage.Value.Item2);
             }
 
             var contextId = GetContextId(message);

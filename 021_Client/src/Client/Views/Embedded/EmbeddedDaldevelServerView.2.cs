@@ -28,11 +28,16 @@ namespace Client.Views.Embedded
         {
             this.dataSource = dataSource;
 
-            // Close is called, but construction still goes on, and the scripts below read
-            // dataSource without a null check.
+            // Close is called; with no data source construction stops here, since the scripts
+            // below read dataSource without a null check.
             if (this.dataSource == null || !this.dataSource.IsReady)
             {
                 base.Close();
+
+                if (this.dataSource == null)
+                {
+                    return;
+                }
             }
 
             this.webView = new WebView()
@@ -51,7 +56,7 @@ sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-refresh
 
             // Runs at document start so the kiosk and theme classes are set before the page draws.
             this.webView.AddScript(@$"document.documentElement.classList.remove('dark-theme');
-document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldevel.RemoteDesktopManager.WindowsUITheme.Dark ? "dark-theme" : string.Empty)}')", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
+document.documentElement.classList.add('kiosk'{(ThemeManager.Theme == Daldevel.RemoteDesktopManager.WindowsUITheme.Dark ? ", 'dark-theme'" : string.Empty)})", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
 
             this.webView.OnDecidePolicyHandler += WebViewOnOnDecidePolicyHandler;
             this.webView.OnDecidePolicyForNewWindowActionHandler += WebViewOnOnDecideNewWindowPolicyHandler;
@@ -71,11 +76,16 @@ document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldeve
 
         public override void Close()
         {
-            this.webView.OnDecidePolicyHandler -= WebViewOnOnDecidePolicyHandler;
-            this.webView.OnDecidePolicyForNewWindowActionHandler -= WebViewOnOnDecideNewWindowPolicyHandler;
-            this.webView.OnScriptMessageReceivedHandler -= WebViewOnOnScriptMessageReceivedHandler;
-            this.webView.UnregisterAllScriptMessageHandlers();
-            this.webView.RemoveAllScripts();
+            // A view built without a data source has no web view.
+            if (this.webView != null)
+            {
+                this.webView.OnDecidePolicyHandler -= WebViewOnOnDecidePolicyHandler;
+                this.webView.OnDecidePolicyForNewWindowActionHandler -= WebViewOnOnDecideNewWindowPolicyHandler;
+                this.webView.OnScriptMessageReceivedHandler -= WebViewOnOnScriptMessageReceivedHandler;
+                this.webView.UnregisterAllScriptMessageHandlers();
+                this.webView.RemoveAllScripts();
+            }
+
             base.Close();
         }
 
@@ -86,13 +96,16 @@ document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldeve
                 return;
             }
 
-            if (!CheckDataSourceLoginState())
+            Task.Run(() => CheckDataSourceLoginState()).ContinueWith(task => ThreadManager.Invoke(() =>
             {
-                ShowError();
-                return;
-            }
+                if (task.Status != TaskStatus.RanToCompletion || !task.Result)
+                {
+                    ShowError();
+                    return;
+                }
 
-            this.webView.Open(urlNav);
+                this.webView.Open(urlNav);
+            }));
         }
 
         private void ShowError()

@@ -231,6 +231,7 @@ namespace Client.Views.Embedded
 
         private void TerminalConnected(object sender, EventArgs e)
         {
+            var firstConnect = !hasConnected;
             hasConnected = true;
             reconnectCount = 0;
             ThreadManager.Invoke(() =>
@@ -242,22 +243,25 @@ namespace Client.Views.Embedded
 
             if (Connection != null && Connection.Terminal.HideOnConnect && UIManager.FrmMain != null)
             {
-                Hide();
+                ThreadManager.Invoke(() => Hide());
             }
 
             // After a connection succeeds, interactive auth is no longer needed, so ShowLogs alone
             // decides whether the box is shown.
             if (!Connection.Terminal.ShowLogs && hasConnected)
             {
-                boxTerminal.Visible = false;
+                ThreadManager.Invoke(() => boxTerminal.Visible = false);
             }
 
             // Each listed forward adds 20 pixels to the list's requested height, taken from the
             // terminal box; with 3 forwards the list grows by 60 and the terminal shrinks by 60.
             var h = Connection.Terminal.PortForwards.Length * 20;
 
-            tvPortForward.SetSizeRequest(tvPortForward.AllocatedWidth, tvPortForward.AllocatedHeight + h);
-            boxTerminal.SetSizeRequest(boxTerminal.AllocatedWidth, boxTerminal.AllocatedHeight - h);
+            if (firstConnect)
+            {
+                tvPortForward.SetSizeRequest(tvPortForward.AllocatedWidth, tvPortForward.AllocatedHeight + h);
+                boxTerminal.SetSizeRequest(boxTerminal.AllocatedWidth, boxTerminal.AllocatedHeight - h);
+            }
 
             // This is required for `tvPortForward.AllocatedHeight` to return updated values
             panedView.PositionSet = true;

@@ -763,6 +763,7 @@ namespace Client.Views.Connections.ConnectionSettings
 		[GLib.ConnectBefore]
 		private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
 		{
+			args.RetVal = true;
 			CredentialDynamicParameterBrowseResult result;
 
 			// Dynamic mode looks the credential up in the private vault by the personal ID; every
@@ -930,7 +931,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			var text = UIResources.butCredentialDynamicValue;
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && isDynamicAware)
 			{
-				text                                       = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+				text                                       = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 

@@ -416,7 +416,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showDynamicValue)
             {
-                str = GLib.Markup.EscapeText(CredentialDynamicDescription);
+                str = System.Security.SecurityElement.Escape(CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 
@@ -482,6 +482,7 @@ namespace Client.Views.Connections.DataEntrySettings
         [ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult result;
             
             // The personal-domain identifier means the credential lives in the private vault, so

@@ -603,6 +603,7 @@ namespace Client.Views.Connections.GroupSettings
         [GLib.ConnectBefore]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
+            args.RetVal = true;
             CredentialDynamicParameterBrowseResult browseResult = null;
             // This ID is the private-vault constant, so the selected personal entry is looked up
             // in the private vault engine. Other modes look up their ID in the current engine.
@@ -691,7 +692,7 @@ namespace Client.Views.Connections.GroupSettings
             string labelValue = UIResources.butCredentialDynamicValue;
             if (!string.IsNullOrEmpty(CredentialDynamicDescription) && showCredentialDynamicValue)
             {
-                labelValue = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+                labelValue = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
                 butClearCredentialDynamicValue.Visible = true;
             }
 

@@ -477,9 +477,8 @@ namespace Client.Views.Connections.VPNSettings
 
 				foreach (var conn in connections)
 				{
-					// The check uses selectedGroup, not each connection's group, so every
-					// connection passes or none does.
-					var result = Engine.Security.CanAddInGroup(selectedGroup);
+					// The check uses each connection's own group.
+					var result = Engine.Security.CanAddInGroup(conn.Group);
 
 					if (result.Result)
 					{
@@ -617,6 +616,7 @@ namespace Client.Views.Connections.VPNSettings
 		[GLib.ConnectBefore]
 		private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
 		{
+			args.RetVal = true;
 			CredentialDynamicParameterBrowseResult result;
 
 			// The dynamic password identifier means the personal credential is looked up in the
@@ -749,7 +749,7 @@ namespace Client.Views.Connections.VPNSettings
 			// A stored description replaces the default label and enables clearing it.
 			if (!string.IsNullOrEmpty(this.CredentialDynamicDescription) && visibleDynamicCred)
 			{
-				label = GLib.Markup.EscapeText(this.CredentialDynamicDescription);
+				label = System.Security.SecurityElement.Escape(this.CredentialDynamicDescription);
 				this.butClearCredentialDynamicValue.Visible = true;
 			}
 

@@ -40,6 +40,10 @@ namespace Client.Views.Controls.Sessions
         /// </summary>
         private readonly bool[] mouseDowns = new bool[5];
         /// <summary>
+        /// Mask sent when each GUI button code was pressed, so release clears the same bits.
+        /// </summary>
+        private readonly int[] buttonMasks = new int[6];
+        /// <summary>
         /// Keysyms sent as down but not yet up. A key held with auto-repeat can appear more than
         /// once; each release removes one entry.
         /// </summary>
@@ -246,7 +250,7 @@ namespace Client.Views.Controls.Sessions
             // Null maps to -1, so both a null and an empty password trigger the prompt.
             if ((password?.Length ?? -1) <= 0)
             {
-                var promptWindow = new VNCCredentialsPromptWindow(connection);
+                using var promptWindow = new VNCCredentialsPromptWindow(connection);
 
                 if (promptWindow.Run() == (int)ResponseType.Cancel)
                 {
@@ -265,8 +269,8 @@ namespace Client.Views.Controls.Sessions
         #region Mouse
 
         /// <summary>
-        /// Each wheel step is sent as a press followed at once by a release with mask 0. A
-        /// direction other than up or down sends mask 0 twice.
+        /// Each wheel step is sent as a press followed at once by its release; buttons still held
+        /// stay in both masks. A direction other than up or down sends only the held buttons.
         /// </summary>
         protected override bool OnScrollEvent(EventScroll evnt)
         {
@@ -281,8 +285,8 @@ namespace Client.Views.Controls.Sessions
                 buttonMask = GetMouseButtonMask((uint)GuiToMouseButtonCodes.ScrollUp);
             }
 
-            SendMouseInput(buttonMask, evnt.X, evnt.Y);
-            SendMouseInput(0, evnt.X, evnt.Y);
+            SendMouseInput(mouseMask | buttonMask, evnt.X, evnt.Y);
+            SendMouseInput(mouseMask, evnt.X, evnt.Y);
 
             return true;
         }
@@ -303,6 +307,11 @@ namespace Client.Views.Controls.Sessions
 
             var buttonMask = GetMouseButtonMask(evnt.Button);
 
+            if (evnt.Button < buttonMasks.Length)
+            {
+                buttonMasks[evnt.Button] = buttonMask;
+            }
+
             // The full accumulated mask of held buttons is sent, not just the button just pressed.
             mouseMask |= buttonMask;
 
@@ -318,9 +327,9 @@ namespace Client.Views.Controls.Sessions
                 mouseDowns[evnt.Button] = false;
             }
 
-            var buttonMask = GetMouseButtonMask(evnt.Button);
+            var buttonMask = evnt.Button < buttonMasks.Length ? buttonMasks[evnt.Button] : GetMouseButtonMask(evnt.Button);
 
-            // Clears only this button's bit; other held buttons stay set.
+            // Clears only the bit this button set when pressed; other held buttons stay set.
             mouseMask &= ~buttonMask;
 
             SendMouseInput(mouseMask, evnt.X, evnt.Y);
@@ -331,6 +340,7 @@ namespace Client.Views.Controls.Sessions
         protected override void OnDestroyed()
         {
             base.OnDestroyed();
+            ClipboardManager.Listeners -= ClipboardUpdated;
             session.Disconnect();
         }
         #endregion
@@ -587,7 +597,7 @@ namespace Client.Views.Controls.Sessions
                 var certificate = X509CertificateLoader.LoadCertificate(certBytes);
                 CertificateHelper.ResolveHostname(ref certHostname, session, certificate);
 
-                var isValidated = CertificateManager.ValidateCertificate(certificate);
+                var isValidated = CertificateManager.ValidateCertificate(certificate) && certificate.MatchesHostname(certHostname, true, true);
 
                 // check the user certificate store to see if previously added
                 var isUserCert = CertificateManager.FindCertificate(certificate.Thumbprint, StoreName.My, StoreLocation.CurrentUser)?.MatchesHostname(certHostname, true, true) ?? false;
