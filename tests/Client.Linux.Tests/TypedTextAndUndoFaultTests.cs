@@ -9,24 +9,6 @@ namespace Client.Linux.Tests;
 
 public partial class StartTests
 {
-    /// <summary>Runs the action on the GTK thread and returns the errors its signal handlers raised.</summary>
-    List<Exception> HandlerErrors(System.Action action)
-    {
-        var errors = new List<Exception>();
-        GLib.UnhandledExceptionHandler handler = e => { errors.Add((Exception)e.ExceptionObject); e.ExitApplication = false; };
-        GLib.ExceptionManager.UnhandledException += handler;
-        try
-        {
-            gtk.Run(action);
-        }
-        finally
-        {
-            GLib.ExceptionManager.UnhandledException -= handler;
-        }
-
-        return errors;
-    }
-
     /// <summary>
     /// A letter of two bytes in UTF-8 typed at the start of a hidden password is taken out again, as an ASCII one is:
     /// the masked text and the stored password stay as they were.
@@ -37,7 +19,7 @@ public partial class StartTests
         Start();
         PasswordEntry entry = null;
         Gtk.Window host = null;
-        var errors = HandlerErrors(() =>
+        var errors = WhileCaught(() => gtk.Run(() =>
         {
             var builder = new Gtk.Builder();
             builder.AddFromString("<interface><object class=\"GtkEntry\" id=\"txtPassword\"/></interface>");
@@ -47,7 +29,7 @@ public partial class StartTests
             host.ShowAll();
             var position = 0;
             entry.InsertText("é", ref position);
-        });
+        }));
 
         Assert.Empty(errors);
         Assert.Equal((PasswordEntry.DefaultValueConsts, "secret"), gtk.Run(() => (entry.Text, entry.Password)));
@@ -61,14 +43,14 @@ public partial class StartTests
         Start();
         Gtk.Entry cost = null;
         ConnectionAssetSettingsPurchaseView page = null;
-        var errors = HandlerErrors(() =>
+        var errors = WhileCaught(() => gtk.Run(() =>
         {
             page = new ConnectionAssetSettingsPurchaseView(EngineCurrencyManager.CurrentUIEngine, new Connection { ConnectionType = ConnectionType.DataEntry });
             cost = Field<Gtk.Entry>(page, "txtCost");
             cost.Text = string.Empty;
             var position = 0;
             cost.InsertText("€", ref position);
-        });
+        }));
 
         Assert.Empty(errors);
         Assert.Equal(string.Empty, gtk.Run(() => cost.Text));
