@@ -267,7 +267,7 @@ namespace Client.Views.DataSources
             // its loaded setting.
             if (IsNew)
             {
-                ckbAlwaysAskPassword.Active = IsNew && (!ReadOnly && (IsPasswordProtected || PreferSecurityProvider));
+                ckbAlwaysAskPassword.Active = !ReadOnly && (IsPasswordProtected || PreferSecurityProvider);
             }
 
             backupView.SetControlStates();
