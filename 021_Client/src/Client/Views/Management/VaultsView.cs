@@ -368,6 +368,15 @@ public class VaultsView : SecurityManagementView
 
         using var window = new VaultSettingsWindow(newVault, DataSource, true);
         bool engineUser = !DataSource.Engine.Context.IsAdministrator && DataSource.Engine.Role.HasAccess(SecurityRoleDataSourceRight.AddRepository) && DataSource.Engine.Context.User.UserID != null;
+        if (engineUser)
+        {
+            window.AssignToRepository((Guid) DataSource.Engine.Context.User.UserID!);
+        }
+
+        if (window.Run() != (int) ResponseType.Ok)
+        {
+            return;
+        }
 
         SaveDataRowResult result = DataSource.Security.SaveRepository(newVault, window.Template);
         if (ProcessSaveRepository(newVault, result))
