@@ -24,9 +24,9 @@ namespace Client.Views.MyAccountSettings.Connections
         [Builder.Object]
         private readonly Entry txtGoogleUsername;
         [Builder.Object]
-        private readonly Label lblAccountStatusDescription;
+        private readonly Gtk.Label lblAccountStatusDescription;
         [Builder.Object]
-        private readonly Button butValidateGoogleDrive;
+        private readonly Gtk.Button butValidateGoogleDrive;
 
         /// <summary>
         /// Never shown or edited directly; set by loading, clearing or validating, and saved as is.
