@@ -100,7 +100,7 @@ namespace Client.Views.MyAccountSettings.Credentials
             // greyed out.
             this.lblPassword.Sensitive = !this.chkKeepInMemory.Active;
             this.txtPassword.Sensitive = !this.chkKeepInMemory.Active; 
-            this.butRevealPassword.Sensitive = !this.chkKeepInMemory.Active; 
+            this.butRevealPassword.Sensitive = !this.chkKeepInMemory.Active && !PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings; 
             this.txtPasswordStrength.Sensitive = !this.chkKeepInMemory.Active;
             
             // The clear button only appears while a password is held in memory under this field
