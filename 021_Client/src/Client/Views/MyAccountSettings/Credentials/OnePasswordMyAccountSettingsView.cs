@@ -90,6 +90,9 @@ public class OnePasswordMyAccountSettingsView : BaseMyAccountSettingsView
         txtPassword.Password = string.Empty;
         txtSecretKey.Password = string.Empty;
         chkKeepInMemory.Active = false;
+        txtServiceAccountToken.Password = string.Empty;
+        cbLoginMethod.SelectValue(OnePasswordLoginMethod.UsernameAndPassword);
+        SetControlStates();
     }
 
     public override void SetControlStates()
@@ -104,7 +107,7 @@ public class OnePasswordMyAccountSettingsView : BaseMyAccountSettingsView
         // While keep-in-memory is on, the password is not persisted, so its controls are disabled.
         lblPassword.Sensitive = !chkKeepInMemory.Active;
         txtPassword.Sensitive = !chkKeepInMemory.Active;
-        butRevealPassword.Sensitive = !chkKeepInMemory.Active;
+        butRevealPassword.Sensitive = !chkKeepInMemory.Active && !PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings;
         txtPasswordStrength.Sensitive = !chkKeepInMemory.Active;
 
         // Clear shows only while a value is held in memory under this key. OnClear must use the
