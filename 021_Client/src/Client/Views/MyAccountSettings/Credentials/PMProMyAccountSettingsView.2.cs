@@ -10,6 +10,8 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
 using Gtk;
+using Button = Gtk.Button;
+using TreeView = Gtk.TreeView;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Properties;
 
