@@ -34,15 +34,15 @@ namespace Client.Views.MyAccountSettings.Credentials
             
             BuilderHelper.Translate(this);
 
-            // The visibility button is checked before the reveal policy is applied to it, so it is
-            // handed over whenever it is visible as built.
-            var butPasswordVisibility = new PasswordVisibilityButton(builder.GetRawOwnedObject("butPasswordVisibility"));
-            // The reveal policy sets the visibility of the password entry itself, not of the
-            // reveal button.
-            txtPassword = new PasswordEntry(builder.GetRawOwnedObject("txtPassword"), butPasswordVisibility.Visible ? butPasswordVisibility : null)
+            // The reveal policy is applied to the visibility button before it is checked, so it is
+            // handed over only when revealing is allowed.
+            var butPasswordVisibility = new PasswordVisibilityButton(builder.GetRawOwnedObject("butPasswordVisibility"))
             {
                 Visible = !PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings
             };
+            // The reveal policy sets the visibility of the reveal button, not of the
+            // password entry itself.
+            txtPassword = new PasswordEntry(builder.GetRawOwnedObject("txtPassword"), butPasswordVisibility.Visible ? butPasswordVisibility : null);
 
             SetControlStates();
         }
