@@ -100,6 +100,7 @@ internal sealed class MultiVaultSearchResultController : IDisposable
         // is queued.
         if (!engine.DataSource.SupportMultiVaultSearch || engine.Context?.Repositories is not { Length: > 0 })
         {
+            ++loadGeneration;
             viewModel.LoadGridRows(null, keepSelection: true);
             return;
         }
@@ -168,9 +169,15 @@ internal sealed class MultiVaultSearchResultController : IDisposable
         }
         catch (Exception ex)
         {
-            // Logged only in debug mode; the grid is then cleared.
+            // Logged only in debug mode; the grid is then cleared if this is still the newest request.
             IServiceExtensions.Instance.LogSilentError($"All-vault filter search failed: {ex}", logOnlyInDebugMode: true);
-            await Dispatcher.UIThread.InvokeAsync(() => viewModel.LoadGridRows(null, keepSelection: true));
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                if (generation == loadGeneration)
+                {
+                    viewModel.LoadGridRows(null, keepSelection: true);
+                }
+            });
         }
     }
 
