@@ -259,7 +259,7 @@ internal sealed class SELROVIAConnectionSourceAdapter : IConnectionSource, IConn
 
 		// Rows keep the list's own order, not the argument's. Each row is added once even if its
 		// ID repeats, and rows without a connection are skipped.
-		var matchedItems = viewModel.Connections.Where(i => i.Connection is not null && connections.Any(c => c.ID == i.Connection.ID));
+		var matchedItems = viewModel.Connections.Where(i => i.Connection is not null && connections.Any(c => c is not null && c.ID == i.Connection.ID));
 		foreach (var item in matchedItems)
 		{
 			viewModel.SelectedItems.Add(item);
