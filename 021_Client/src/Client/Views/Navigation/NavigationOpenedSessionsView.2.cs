@@ -213,12 +213,11 @@ namespace Client.Views.Navigation
 
         private void LoadLocalOpenedConnections()
         {
-            // With no state information, the state store is cleared and this method returns
+            // With no open session list, the session store is cleared and this method returns
             // without rebuilding the session list.
-            if (ConnectionStateManager.ConnectionStateInformations == null ||
-                ConnectionStateManager.ConnectionStateInformations != null && ConnectionStateManager.ConnectionStateInformations.Length < 1)
+            if (OpenedConnectionManager.OpenedConnections == null)
             {
-                this.storeConnectionStates.Clear();
+                this.storeConnections.Clear();
                 return;
             }
 
@@ -234,11 +233,11 @@ namespace Client.Views.Navigation
 
             foreach (var state in OpenedConnectionManager.OpenedConnections)
             {
-                // Assumes every open session's entry can be found; the result is used without a
-                // null check.
+                // A session whose entry cannot be found in the current engine is listed without
+                // an image.
                 var connection = this.engine.FindConnection(state.ConnectionID);
 
-                this.storeConnections.AppendValues(connection.GetLargeImage().ToPixbuf(), state.Title, state.StartTime.ToString(CultureInfo.InvariantCulture),
+                this.storeConnections.AppendValues(connection?.GetLargeImage().ToPixbuf(), state.Title, state.StartTime.ToString(CultureInfo.InvariantCulture),
                     ImageResources.StatusEmbeddedSmall.ToPixbuf(), 10, state);
             }
 
