@@ -186,9 +186,9 @@ namespace Client.Views.Navigation
         
         private void LoadLocalOpenedConnections()
         {
-            if (ConnectionStateManager.ConnectionStateInformations == null || ConnectionStateManager.ConnectionStateInformations != null && ConnectionStateManager.ConnectionStateInformations.Length < 1)
+            if (OpenedConnectionManager.OpenedConnections == null)
             {
-                storeConnectionStates.Clear();
+                storeConnections.Clear();
                 return;
             }
             
@@ -208,7 +208,7 @@ namespace Client.Views.Navigation
                 var connection = Engine.FindConnection(openConnection.ConnectionID);
                 
                 storeConnections.AppendValues(
-                    connection.GetLargeImage(Engine).ToPixbuf(),
+                    connection?.GetLargeImage(Engine).ToPixbuf(),
                     openConnection.Title,
                     openConnection.StartTime.ToString(CultureInfo.InvariantCulture),
                     ImageResources.GetSvgSmallImage(SvgNames.Embedded, ImagePaletteType.Hidden).ToPixbuf(),
