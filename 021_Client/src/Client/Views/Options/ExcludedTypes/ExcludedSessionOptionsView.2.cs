@@ -107,10 +107,8 @@ namespace Client.Views.Options.ExcludedTypes
             set
             {
                 this.excludedList.Clear();
-                // A null or empty value leaves every type included and, unlike other values, does
-                // not rebuild the rows.
-                if(value.IsNullOrEmpty()) return;
-                this.excludedList.AddRange(value);
+                // A null or empty value leaves every type included.
+                if(!value.IsNullOrEmpty()) this.excludedList.AddRange(value);
                 // Rebuilt so the checkboxes reflect the new exclusions; the search filter is reset
                 // to all visible.
                 LoadList(this.items.ToArray());
