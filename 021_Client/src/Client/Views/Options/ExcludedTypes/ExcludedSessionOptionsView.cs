@@ -96,10 +96,11 @@ namespace Client.Views.Options.ExcludedTypes
             set
             {
                 excludedList.Clear();
-                // Null or empty input clears the exclusions and returns without rebuilding the
-                // rows.
+                // Null or empty input clears the exclusions and rebuilds the rows before
+                // returning.
                 if (ArrayUtils.IsNullOrEmpty(value))
                 {
+                    LoadList(items.ToArray());
                     return;
                 }
 
