@@ -108,7 +108,7 @@ public class PasswordGeneratorAdvancedSettingsView : PasswordGeneratorModeView
     }
 
     /// <summary>
-    /// Loading neither sets the XML switch nor clears ExcludeCharacters; spin sensitivity follows
+    /// Loading sets the XML switch but does not clear ExcludeCharacters; spin sensitivity follows
     /// the switches only through the toggle handlers.
     /// </summary>
     public override void LoadPasswordConfigurationIntoView(PasswordConfiguration passwordConfiguration)
@@ -124,6 +124,7 @@ public class PasswordGeneratorAdvancedSettingsView : PasswordGeneratorModeView
         chkUnderline.Active = passwordConfiguration.IncludeUnderline;
         chkSpace.Active = passwordConfiguration.IncludeSpace;
         chkBrackets.Active = passwordConfiguration.IncludeBrackets;
+        chkXml.Active = passwordConfiguration.XmlCompliant;
 
         txtIncludeChars.Text = passwordConfiguration.CustomCharacters;
         txtExcludeChars.Text = passwordConfiguration.CustomExcludeCharacters;
