@@ -166,6 +166,7 @@ namespace Client.Views.PasswordGenerator
             this.spinUnderline.Value = passwordConfiguration.UnderlineMin;
             this.spinSpecial.Value = passwordConfiguration.SpecialCharMin;
             this.spinIncludeChars.Value = passwordConfiguration.CustomCharactersMin;
+            chkXml.Active = passwordConfiguration.XmlCompliant;
             chkExcludeAmbiguousCharacters.Active = passwordConfiguration.ExcludeAmbiguousCharacters;
         }
 
