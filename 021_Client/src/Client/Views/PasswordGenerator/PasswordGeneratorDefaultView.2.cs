@@ -22,6 +22,7 @@ public class PasswordGeneratorDefaultView : PasswordGeneratorModeView
     {
         builder.Autoconnect(this);
         BuilderHelper.Translate(this);
+        LoadPasswordConfigurationIntoView(passwordConfiguration);
     }
         
     public override void SaveToPasswordConfiguration(PasswordConfiguration newConfiguration)
