@@ -42,13 +42,13 @@ namespace Client.Views
             foreach (var userPermission in this.CurrentRoleUsersPermissions)
             {
                 this.allUsers.TryGetValue(userPermission.UserOrGroupID.ToGuid(), out var user);
-                storeRoles.AppendValues(user.Name, userPermission);
+                storeRoles.AppendValues(user?.Name ?? userPermission.UserOrGroupID.ToGuid().ToString(), userPermission);
             }
 
             foreach (var groupPermission in this.CurrentRoleGroupsPermissions)
             {
                 this.allGroups.TryGetValue(groupPermission.UserOrGroupID.ToGuid(), out var group);
-                storeRoles.AppendValues(group.Name, groupPermission);
+                storeRoles.AppendValues(group?.Name ?? groupPermission.UserOrGroupID.ToGuid().ToString(), groupPermission);
             }
         }
 
