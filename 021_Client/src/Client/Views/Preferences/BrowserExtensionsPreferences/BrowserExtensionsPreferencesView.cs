@@ -156,13 +156,7 @@ namespace Client.Views.Preferences.BrowserExtensionsPreferences {
         private void OnPortGenerator(object sender, EventArgs args) {
             // A result of -1 keeps the current port.
             var port = UIManager.GeneratePort(this.Engine, this.port);
-            this.port = port == -1 ? this.port : port;
-
-            // The label is set here because the field, not the Port property, was written.
-            butPort.Label =
-            this.port == DEFAULT_EXTENSION_PORT
-                ? LocalizationManager.Source.GetTranslationWithNull(butPort.Name, LocalizationManager.UICulture)
-                : this.port.ToString();
+            Port = port == -1 ? this.port : port;
         }
 
         private void OnSelectPort(object sender, EventArgs args) {
