@@ -208,7 +208,7 @@ namespace Client.Views.Preferences.GeneralPreferences
             try
             {
                 ProxySettings proxySettings = GetProxySettingsFromControls();
-                HttpClient webClient = WebBrowserManager.CreateWebClient(false, proxySettings);
+                using HttpClient webClient = WebBrowserManager.CreateWebClient(false, proxySettings);
                 // A short timeout keeps the blocking call from freezing the UI for long.
                 webClient.Timeout = TimeSpan.FromSeconds(3);
                 // .Result blocks the GTK thread until the request finishes; any failure comes back
