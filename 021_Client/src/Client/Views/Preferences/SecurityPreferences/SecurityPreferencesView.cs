@@ -182,9 +182,9 @@ namespace Client.Views.Preferences.SecurityPreferences
 
             if (this.chkRequireDuoAuthentication.Active)
             {
-                // When the string form of duoData is blank, the account name is kept only if both
+                // When the string form of duoData is not blank, the account name is kept only if both
                 // SetSettings and Check report Ok. In every other outcome it is set to empty.
-                if (string.IsNullOrWhiteSpace(this.duoData.ToString()))
+                if (!string.IsNullOrWhiteSpace(this.duoData.ToString()))
                 {
                     if (DuoManager.SetSettings(this.duoData.IntegrationKey, this.duoData.SecretKey,
                            this.duoData.ApiHostname) != DuoManager.InitResult.Ok)
