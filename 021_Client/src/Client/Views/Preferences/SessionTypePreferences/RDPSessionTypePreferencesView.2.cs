@@ -146,6 +146,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
 
         public bool Save()
         {
+            OptionManager.Options.RDPAuthenticationLevel = cbAuthenticationLevel.GetSelectedValue<AuthentificationLevel>(-1);
             OptionManager.Options.FreeRDPGatewayTransport = cbGatewayTransport.GetSelectedValue<FreeRDPGatewayTransport>(-1);
             OptionManager.Options.RDPLogOffMacroType = cbMacroType.GetSelectedValue<RDPLogOffMacroType>(-1);
             OptionManager.Options.FreeRDPCodecLevel = cbCodecLevel.GetSelectedValue<FreeRDPCodecLevel>(-1);
