@@ -141,6 +141,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
         public bool Save()
         {
             // Save never rejects input, so every field below is written and true is returned.
+            OptionManager.Options.RDPAuthenticationLevel = WidgetUtils.GetSelectedValue<AuthentificationLevel>(cbAuthenticationLevel);
             OptionManager.Options.FreeRDPGatewayTransport = WidgetUtils.GetSelectedValue<FreeRDPGatewayTransport>(cbGatewayTransport);
             OptionManager.Options.RDPLogOffMacroType = WidgetUtils.GetSelectedValue<RDPLogOffMacroType>(cbMacroType);
             OptionManager.Options.FreeRDPCodecLevel = WidgetUtils.GetSelectedValue<FreeRDPCodecLevel>(cbCodecLevel);
