@@ -200,6 +200,7 @@ namespace Client.Views.Preferences.UserInterfacePreferences
             shortcut.Mode = selectedMode;
 
             tvShortcuts.Model.SetValue(iter, MODE_TEXT_VALUE, selectedMode.GetEnumText());
+            isModified = true;
         }
 
         void OnAccelEdit(object sender, AccelEditedArgs args)
