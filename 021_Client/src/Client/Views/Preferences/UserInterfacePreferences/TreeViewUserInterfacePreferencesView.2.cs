@@ -82,11 +82,12 @@ namespace Client.Views.Preferences.UserInterfacePreferences
             // The loaded value is remembered so Save can tell whether a refresh is needed.
             chkLoadSubConnectionInTreeView.Active = initialLoadSubConnectionInTreeView = OptionManager.Options.LoadSubConnectionInTreeView;
 
-            // Only the first construction loads the checkbox from options. Later instances leave
-            // it at its default from the UI definition.
+            // Every construction loads the checkbox from options. Only the first one records
+            // the starting navigation style.
+            chkWindowsStyleTreeNavigation.Active = OptionManager.Options.WindowsStyleTreeNavigation;
             if (initialNavigationStyle == null)
             {
-                initialNavigationStyle = chkWindowsStyleTreeNavigation.Active = OptionManager.Options.WindowsStyleTreeNavigation;
+                initialNavigationStyle = chkWindowsStyleTreeNavigation.Active;
             }
 
             chkShowTreeViewHeader.Active = initiaShowTreeViewHeader = OptionManager.Options.ShowHeaderTreeView;
