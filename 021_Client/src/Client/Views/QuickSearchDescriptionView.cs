@@ -104,10 +104,9 @@ namespace Client.Views
             }
             catch (UserCancelConnectionException)
             {
-                // A cancelled extraction returns here. The credential fields and the open button
-                // keep what the previous entry set, although Connection already points to the new
-                // one.
-                return;
+                // A cancelled extraction leaves the credentials empty, so the fields below are
+                // cleared and nothing from the previous entry stays shown.
+                info = new CredentialInfo();
             }
 
             this.txtUsername.Text = supportUsername ? info.UserName ?? string.Empty : string.Empty;
