@@ -263,7 +263,7 @@ namespace Client.Views
                     break;
                 case PrivateKeyType.AttachmentInBase64:
                     dataPrivateKey.PrivateKeyType = PrivateKeyType.AttachmentInBase64;
-                    dataPrivateKey.PrivateKeyConnectionID = string.Empty;
+                    dataPrivateKey.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
                     dataPrivateKey.PrivateKeySearchString = string.Empty;
                     dataPrivateKey.PrivateKeyFileName = string.Empty;
                     dataPrivateKey.PrivateKeyData = string.Empty;
