@@ -72,12 +72,25 @@ namespace Client.Views.Security
 		}
 
 		/// <summary>
-		/// Write-only KVO target for the pop-up's selectedObject. A null or undefined value falls
+		/// KVO target for the pop-up's selectedObject. A null or undefined value falls
 		/// back to WithoutDomainMachineFQDN instead of throwing.
 		/// </summary>
 		[Export("syncUsernameFormat")]
 		Scaffolds.EnumValueModel SyncUsernameFormatValue
 		{
+			get
+			{
+				for (nuint i = 0; i < AvailableSyncUsernameFormats.Count; i++)
+				{
+					var item = AvailableSyncUsernameFormats.GetItem<Scaffolds.EnumValueModel>(i);
+					if (item != null && IsCurrentFormat(item))
+					{
+						return item;
+					}
+				}
+
+				return null;
+			}
 			set
 			{
 				WillChangeValue("syncUsernameFormat");
@@ -101,6 +114,19 @@ namespace Client.Views.Security
 		[Export("syncUsernameSources")]
 		Scaffolds.EnumValueModel SyncUsernameSourcesValue
 		{
+			get
+			{
+				for (nuint i = 0; i < AvailableSyncUsernameSources.Count; i++)
+				{
+					var item = AvailableSyncUsernameSources.GetItem<Scaffolds.EnumValueModel>(i);
+					if (item != null && IsCurrentSource(item))
+					{
+						return item;
+					}
+				}
+
+				return null;
+			}
 			set
 			{
 				WillChangeValue("syncUsernameSources");
