@@ -96,6 +96,7 @@ namespace Client.Views
                 sftpTreeView = null;
             }
             if (fileTreeView != null) {
+                fcbLocalFiles.FileSet -= OnLocalFilesFileSet;
                 fileTreeView.Dispose();
                 fileTreeView = null;
             }
@@ -159,14 +160,16 @@ namespace Client.Views
                 DownloadItemsToDirectoryForDragDrop(sftpTreeView.DragData, destination);
             };
 
-            fcbLocalFiles.FileSet += (sender, args) =>
-            {
-                // Picking a folder in the chooser re-roots the local tree.
-                fileTreeView.RootDirectory = new DirectoryInfo(fcbLocalFiles.Filename);
-            };
+            fcbLocalFiles.FileSet += OnLocalFilesFileSet;
 
             //start with user profil
             ListLocalDirectory(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
+        }
+
+        private void OnLocalFilesFileSet(object sender, EventArgs args)
+        {
+            // Picking a folder in the chooser re-roots the local tree.
+            fileTreeView.RootDirectory = new DirectoryInfo(fcbLocalFiles.Filename);
         }
 
         private void InitializeSFtpConnection()
