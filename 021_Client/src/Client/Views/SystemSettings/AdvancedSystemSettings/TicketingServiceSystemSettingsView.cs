@@ -113,10 +113,12 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
                 dataSourceSettings.TicketingServiceEnforcement = (TicketingServiceEnforcement)this.storeTicketingEnforcement.GetValue(iter, COMBOBOX_COLUMN_VALUE);
             }
 
-            // With no filter selected, or one lacking a name or ID, the filter ID and name in
-            // dataSourceSettings are left as they were.
+            // With no filter selected, the filter ID and name are cleared. A selected entry lacking
+            // a name or ID leaves them as they were.
             if (!this.cbFilter.GetActiveIter(out var filterIter))
             {
+                dataSourceSettings.TicketingServiceFilterID = string.Empty;
+                dataSourceSettings.TicketingServiceFilterName = string.Empty;
                 return true;
             }
 
@@ -197,6 +199,7 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
         /// </summary>
         private void RefreshFilters()
         {
+            var selectedID = this.ticketID;
             this.storeFilter.Clear();
 
             if (string.IsNullOrEmpty(this.txtUsername.Text) || string.IsNullOrEmpty(this.txtPassword.Password) || string.IsNullOrEmpty(this.txtTicketingServerUri.Text))
@@ -210,9 +213,14 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
             if (filters == null)
                 return;
 
+            this.ticketID = selectedID;
             foreach (var filter in filters)
             {
-                this.storeFilter.AppendValues(filter.Name, filter.Id);
+                var filterIter = this.storeFilter.AppendValues(filter.Name, filter.Id);
+                if (filter.Id != null && filter.Id.ToLowerInvariant() == selectedID.ToLowerInvariant())
+                {
+                    this.cbFilter.SetActiveIter(filterIter);
+                }
             }
 
             // The ID comparison ignores case: a saved "ABC" matches a returned "abc". When no
