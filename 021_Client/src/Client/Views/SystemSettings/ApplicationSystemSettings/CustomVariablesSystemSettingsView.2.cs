@@ -152,6 +152,8 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
                 return;
             }
             
+            var rowsToRemove = new List<TreeIter>();
+            
             // Rows are matched by name and value, not by identity, so every row equal to the
             // edited variable is removed. Both fields of the edited row are compared before
             // removal.
@@ -164,11 +166,16 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
                     return false;
                 }
                 
-                this.storeCustomVariables.Remove(ref iter);
+                rowsToRemove.Add(iter);
                 return false;
             }
             
             this.storeCustomVariables.Foreach(RemoveSelectedVariable);
+            foreach (var row in rowsToRemove)
+            {
+                var rowIter = row;
+                this.storeCustomVariables.Remove(ref rowIter);
+            }
             // The edited variable is appended at the end, so editing moves the row to the bottom
             // of the list.
             this.storeCustomVariables.AppendValues(editWindow.DataSourceVariable.Name, editWindow.DataSourceVariable.Value, 
