@@ -144,15 +144,21 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
 
             // Rows are matched by Name and Value, not by reference, so every row equal on both is
             // removed.
+            var rowsToRemove = new List<Gtk.TreeIter>();
             this.storeCustomVariables.Foreach((model, path, iter) =>
             {
                 var dsVar = ((DataSourceVariable)model.GetValue(iter, MODEL_VALUE_COLUMN_ID));
                 if (dsVar.Name == dataSourceVariable.Name && dsVar.Value == dataSourceVariable.Value)
                 {
-                    this.storeCustomVariables.Remove(ref iter);
+                    rowsToRemove.Add(iter);
                 }
                 return false;
             });
+            foreach (var rowToRemove in rowsToRemove)
+            {
+                var removeIter = rowToRemove;
+                this.storeCustomVariables.Remove(ref removeIter);
+            }
 			// The edited variable is appended, so it moves to the end of the list.
 			this.storeCustomVariables.AppendValues(window.DataSourceVariable.Name, window.DataSourceVariable.Value,	window.DataSourceVariable.Description, window.DataSourceVariable);
 			this.SetControlStates();
