@@ -49,9 +49,9 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
             }
             
             // Folds the checkbox back into the stored mode, so LockedByServer round-trips.
-            settings.DashboardConfigurationMode = this.chkDisallowSelectingDifferentDashboard.Active
+            settings.DashboardConfigurationMode = selectedDashboardConfigurationMode == DashboardConfigurationMode.WarnIfLockedByServer && this.chkDisallowSelectingDifferentDashboard.Active
                 ? DashboardConfigurationMode.LockedByServer
-                : DashboardConfigurationMode.WarnIfLockedByServer;
+                : selectedDashboardConfigurationMode;
             
             return true;
         }
