@@ -148,9 +148,9 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
 			colEntryHistory.Title = LocalizationManager.GetEnumText(SecurityRoleRight.ConnectionHistory);
 			colViewAttachment.Title = LocalizationManager.GetEnumText(SecurityRoleRight.Attachment);
 			colAddEditDeleteAttachment.Title = LocalizationManager.GetEnumText(SecurityRoleRight.EditAttachment);
-			colViewHandbook.Title = LocalizationManager.GetEnumText(SecurityRoleRight.EditHandbook);
-			colEditHandbook.Title = LocalizationManager.GetEnumText(SecurityRoleRight.DeleteHandbook);
-			colDeleteHandbook.Title = LocalizationManager.GetEnumText(SecurityRoleRight.UseSSHSessionAgent);
+			colViewHandbook.Title = LocalizationManager.GetEnumText(SecurityRoleRight.Handbook);
+			colEditHandbook.Title = LocalizationManager.GetEnumText(SecurityRoleRight.EditHandbook);
+			colDeleteHandbook.Title = LocalizationManager.GetEnumText(SecurityRoleRight.DeleteHandbook);
 			colEditAsset.Title = LocalizationManager.GetEnumText(SecurityRoleRight.EditInformation);
 			colRemoteTools.Title = LocalizationManager.GetEnumText(SecurityRoleRight.RemoteTools);
 			colInventory.Title = LocalizationManager.GetEnumText(SecurityRoleRight.Inventory);
