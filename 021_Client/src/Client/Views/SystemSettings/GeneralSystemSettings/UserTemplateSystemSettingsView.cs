@@ -133,6 +133,10 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
         {
             bool isAdmin = CurrentUserType == UserType.Admin;
             chkAllowDragAndDrop.Sensitive = !isAdmin;
+            if (isAdmin)
+            {
+                chkAllowDragAndDrop.Active = true;
+            }
 
             if (dataSource == null)
             {
