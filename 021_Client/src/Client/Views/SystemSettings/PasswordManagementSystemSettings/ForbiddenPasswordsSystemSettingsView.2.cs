@@ -181,9 +181,17 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
                     return;
                 }
 
-                // Writes the same filtered list that Save would store, one password per line, so
-                // blank lines are not exported.
-                File.WriteAllLines(selectedFile, this.GetForbiddenPasswords());
+                try
+                {
+                    // Writes the same filtered list that Save would store, one password per line, so
+                    // blank lines are not exported.
+                    File.WriteAllLines(selectedFile, this.GetForbiddenPasswords());
+                }
+                catch (Exception ex)
+                {
+                    LogManager.LogSilentError(ex, true);
+                    UIManager.ShowErrorMessage(ex.Message);
+                }
             });
         }
     }
