@@ -139,8 +139,16 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
                 if (string.IsNullOrEmpty(selectedFile))
                     return;
 
-                // Writes the same cleaned list that Save stores, so blank lines are not exported.
-                File.WriteAllLines(selectedFile, this.GetForbiddenPasswords());
+                try
+                {
+                    // Writes the same cleaned list that Save stores, so blank lines are not exported.
+                    File.WriteAllLines(selectedFile, this.GetForbiddenPasswords());
+                }
+                catch (Exception ex)
+                {
+                    LogManager.LogSilentError(ex, true);
+                    UIManager.ShowErrorMessage(ex.Message);
+                }
             });
         }
     }
