@@ -179,7 +179,7 @@ public class TemplatesView : BaseView
 
             // Walks up from the selected row to the first template group. A folder row or the root
             // gives null.
-            CurrentTree.Selection.GetSelected(out var model, out var iter);
+            CurrentTree.Model.GetIter(out var iter, CurrentTree.Selection.GetSelectedRows()[0]);
             if (CurrentTree.Model.GetValue(iter, TV_LOCAL_TEMPLATE_VALUE) is not Connection connection)
                 return null;
 
@@ -941,6 +941,8 @@ public class TemplatesView : BaseView
         if (connection == null)
         {
             connection = template;
+            if (connection == null)
+                return;
         }
         else
         {
