@@ -137,7 +137,7 @@ public class TerminalPlaybackTRPView : Gtk.Box
     {
         var formattedTimeString = string.Empty;
 
-        if (timespan.Hours > 0)
+        if (timespan.TotalHours >= 1)
         {
             formattedTimeString += ((int)timespan.TotalHours).ToString() + ":";
         }
