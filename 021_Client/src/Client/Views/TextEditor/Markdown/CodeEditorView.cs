@@ -52,7 +52,7 @@ namespace Client.Views.TextEditor.Markdown
         private bool isFullScreen;
         private Dialog window;
         private readonly Timer timer;
-        private bool navigationLockedOut;
+        private volatile bool navigationLockedOut;
 
         private readonly WebView webView;
 
@@ -101,7 +101,7 @@ namespace Client.Views.TextEditor.Markdown
 
             // After a link is handed to xdg-open, further navigation is ignored for one second.
             // The lock is cleared on a timer thread, not on the GTK thread.
-            this.timer = new Timer(1000);
+            this.timer = new Timer(1000) { AutoReset = false };
             this.timer.Elapsed += (_, _) => { this.navigationLockedOut = false; };
 
             // Attachment files must be on disk before the first refresh can resolve image links to
@@ -113,10 +113,10 @@ namespace Client.Views.TextEditor.Markdown
         {
             get
             {
-                // Returns the child's index in the stack, or 0 when no child matches. The setter
-                // instead indexes StackViewList, so both orders must stay the same.
-                for (int i = 0; i < this.stackView.Children.Length; i++)
-                    if (this.stackView.Children[i] == this.stackView.VisibleChild)
+                // Returns the visible child's index in StackViewList, or 0 when no entry matches.
+                // The setter indexes the same list.
+                for (int i = 0; i < StackViewList.Count; i++)
+                    if (StackViewList[i].ViewWidget == this.stackView.VisibleChild)
                         return i;
                 return 0;
             }
