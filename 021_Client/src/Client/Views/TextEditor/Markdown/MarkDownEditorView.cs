@@ -74,7 +74,7 @@ public class MarkDownEditorView : Gtk.Container
 
         // After a link opens externally, further navigations are ignored for one second, so a
         // single click cannot launch the browser repeatedly.
-        this.timer = new SystemTimer(1000);
+        this.timer = new SystemTimer(1000) { AutoReset = false };
         this.timer.Elapsed += (_, _) => { this.navigationLockedOut = false; };
     }
 
@@ -371,7 +371,7 @@ public class MarkDownEditorView : Gtk.Container
 
         if (this.navigationLockedOut)
         {
-            return false;
+            return true;
         }
 
         string uriString = GetDecisionUri(decision);
