@@ -139,7 +139,7 @@ namespace Client.Views.TwoFactor
 
         /// <summary>
         /// async void: exceptions not caught here would be lost, so all are caught. Only
-        /// KeeperApiException shows the error; others leave the dialog open without feedback.
+        /// KeeperApiException shows the invalid-password row; others show an alert with the message.
         /// </summary>
         private async void ButOk_Click(object sender, EventArgs e)
         {
@@ -157,8 +157,13 @@ namespace Client.Views.TwoFactor
                     invalidCodeRow.Visible = true;
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Dispatcher.UIThread.Invoke(() =>
+                {
+                    var alert = new NSAlert { AlertStyle = NSAlertStyle.Warning, MessageText = ex.Message };
+                    alert.RunModal();
+                });
             }
         }
 
