@@ -89,7 +89,7 @@ public class ActiveDirectoryBitLockerFindWindow : BaseModalDialog
         };
         var ouFilter = new LDAPFilter
         {
-            FilterType = LDAPFilterType.BeginsWith, AttributeName = "cn", AttributeValue = $"{{{text}"
+            FilterType = LDAPFilterType.Substrings, AttributeName = "cn", AttributeValue = $"{{{text}"
         };
         var filter = new LDAPFilter {FilterType = LDAPFilterType.And, FilterComponents = new[] {ouFilter, objectFilter}};
 
