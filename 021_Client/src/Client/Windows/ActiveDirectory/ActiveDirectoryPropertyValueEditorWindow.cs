@@ -82,17 +82,17 @@ namespace Client.Windows.ActiveDirectory
                 }
                 this.stkValue.VisibleChild = this.cbActiveDirectoryValueBoolean;
             }
-            else if (this.schemaEntry.Properties["SystemOnly"].First().StringValue == bool.TrueString.ToUpper())
+            else
             {
                 this.stkValue.VisibleChild = this.txtValue;
+            }
+
+            if (this.schemaEntry.Properties["SystemOnly"].First().StringValue == bool.TrueString.ToUpper())
+            {
                 this.butClear.Sensitive = false;
                 this.txtValue.Sensitive = false;
                 this.sbValue.Sensitive = false;
                 this.cbActiveDirectoryValueBoolean.Sensitive = false;
-            }
-            else
-            {
-                this.stkValue.VisibleChild = this.txtValue;
             }
         }
 
