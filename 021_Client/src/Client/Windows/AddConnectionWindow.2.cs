@@ -1538,6 +1538,10 @@ namespace Client.Windows
             if (this.iterDataEntry != null)
             {
                 this.sourceStore.SetValue(this.iterDataEntry.Value, MODEL_COLUMN_VISIBLE, this.AddDataEntryTypes());
+                if (this.iterITAssetEntry != null && this.fbConnectionTypes.Children.Any(w => w is ConnectionTypeEntry entry && entry.DataEntryCategory == Daldevel.RemoteDesktopManager.DataEntryCategory.ItAssetManagement))
+                {
+                    this.sourceStore.SetValue(this.iterITAssetEntry.Value, MODEL_COLUMN_VISIBLE, true);
+                }
             }
             if (this.iterCredentials != null)
             {
