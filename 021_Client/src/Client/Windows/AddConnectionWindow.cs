@@ -1203,7 +1203,7 @@ namespace Client.Windows
         {
             foreach (var child in this.fbConnectionTypes.Children)
             {
-                if (child.IsVisible && child is ConnectionTypeEntry item && item.Id == id)
+                if (child.IsVisible && child.ChildVisible && child is ConnectionTypeEntry item && item.Id == id)
                 {
                     this.fbConnectionTypes.UnselectAll();
                     this.fbConnectionTypes.SelectChild(item);
