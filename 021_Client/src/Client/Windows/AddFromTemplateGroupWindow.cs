@@ -16,7 +16,7 @@ namespace Client.Windows {
             GroupName = group;
 
             chkCreateFolder.Toggled += delegate(object sender, System.EventArgs args) { SetControlStates(); };
-            txtFolderName.TextInserted += delegate(object o, TextInsertedArgs args) { SetControlStates(); };
+            txtFolderName.Changed += delegate(object o, System.EventArgs args) { SetControlStates(); };
 
             // Recomputed from the text just set, keeping the checkbox consistent with a non-empty
             // folder name.
