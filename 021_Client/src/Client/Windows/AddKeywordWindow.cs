@@ -120,9 +120,12 @@ namespace Client.Windows
 
 		private void OnToggle(object sender, ToggledArgs args)
 		{
-			// The toggle path refers to the store itself, and the Keyword object is updated along
-			// with the column so both agree.
-			if (!storeKeywords.GetIterFromString(out TreeIter iter, args.Path) || !(storeKeywords.GetValue(iter, 2) is Keyword data))
+			// The toggle path refers to the filtered view and is converted to the store row, and the
+			// Keyword object is updated along with the column so both agree.
+			if (!filterKeywords.GetIterFromString(out TreeIter filterIter, args.Path))
+				return;
+			TreeIter iter = filterKeywords.ConvertIterToChildIter(filterIter);
+			if (!(storeKeywords.GetValue(iter, 2) is Keyword data))
 				return;
 			data.Enabled = !data.Enabled;
 			storeKeywords.SetValue(iter, 0, data.Enabled);
