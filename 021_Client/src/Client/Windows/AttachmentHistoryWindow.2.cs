@@ -367,15 +367,15 @@ namespace Client.Windows
         {
             this.storeHistory.Clear();
 
-            var histories = this.IsDeleteMode ? ConnectionManager.DataSource.Attachment.GetAttachmentsHistoryDeleted(this.connection.ID)
-                                              : ConnectionManager.DataSource.Attachment.GetAttachmentHistory(this.connection.ID, this.attachmentItem.ID);
+            var histories = this.IsDeleteMode ? ConnectionManager.DataSource.Attachment.GetAttachmentsHistoryDeleted(this.CurrentConnectionID)
+                                              : ConnectionManager.DataSource.Attachment.GetAttachmentHistory(this.CurrentConnectionID, this.attachmentItem.ID);
 
             foreach (var history in histories)
             {
                 // Values must follow the store's column order: the entity goes first at
                 // ATTACHMENTHISTORYENTITY, then the display strings.
-                this.storeHistory.AppendValues(history, HistoryTypeValueToLabel(history.HistoryType), history.Title, history.FileName, history.CreationDate.ToShortTimeString()
-                    , history.ModifiedDate.ToShortTimeString(), history.Username, history.ModifiedLoggedUsername);
+                this.storeHistory.AppendValues(history, HistoryTypeValueToLabel(history.HistoryType), history.Title, history.FileName, history.CreationDate.ToString(FormatManager.GetDateTimeFormat())
+                    , history.ModifiedDate.ToString(FormatManager.GetDateTimeFormat()), history.Username, history.ModifiedLoggedUsername);
             }
 
             this.storeFilter.Refilter();
