@@ -61,6 +61,7 @@ namespace Client.Windows
 
         private bool canViewEmbedded;
         private bool isPDF;
+        private bool isLoaded;
 
         public AttachmentWindow(AttachmentItem attachmentItem, bool isNew, Connection loadedConnection, string fileName = "") : this(attachmentItem, isNew, loadedConnection, fileName, BuilderHelper.CreateBuilder("/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Windows/AttachmentWindow.cs"))
         {
@@ -89,6 +90,7 @@ namespace Client.Windows
 
             RegisterDescriptors();
             LoadData(this.attachmentItem);
+            isLoaded = true;
         }
 
         /// <summary>
@@ -122,6 +124,14 @@ namespace Client.Windows
                 // Embedded viewing is offered only when the type supports both embedded and
                 // external viewing.
                 canViewEmbedded = DocumentTypeDescriptor.SupportEmbedded && DocumentTypeDescriptor.SupportExternal;
+
+                if (isLoaded)
+                {
+                    attachmentItem.Filename = txtFileName.Text;
+                    attachmentItem.Title = txtTitle.Text;
+                    attachmentItem.Description = txtDescription.Buffer.Text;
+                    attachmentItem.Password = txtPasswordEntry.Password;
+                }
             }
 
             LoadData(attachmentItem);
@@ -252,8 +262,8 @@ namespace Client.Windows
                 attachmentItem.Size = Convert.ToInt32((long)Daldevel.Hub.Interoperability.Common.FileUtils.GetFileSize(initialFileName));
                 attachmentItem.CreatedBy = SecurityManager.CurrentWindowsUserName;
 
-                // The string overload returns false in every path, so this branch never returns
-                // and the item's stored type is always applied afterwards.
+                // The string overload returns true when a type matched the extension; otherwise
+                // the item's stored type is applied afterwards.
                 if (SetDocumentType(initialFileName))
                 {
                     return;
@@ -306,7 +316,7 @@ namespace Client.Windows
             if (!found) return false;
 
             SetDocumentType(foundDescriptor.ConnectionType);
-            return false;
+            return true;
         }
 
         private void SetDocumentType(DocumentConnectionType documentType)
@@ -326,7 +336,7 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Checks the item itself, not the widgets: title and file name come from the item, and the
+        /// Checks the widgets: title and file name come from the entries, and the
         /// file must exist only for a new attachment.
         /// </summary>
         private bool ValidateData()
@@ -336,13 +346,13 @@ namespace Client.Windows
                 return false;
             }
 
-            if (string.IsNullOrEmpty(this.attachmentItem.Title))
+            if (string.IsNullOrEmpty(txtTitle.Text))
             {
                 UIService.ShowValidationMessage(MsgResources.TheTitleIsRequired);
                 return false;
             }
 
-            if (isNew && !System.IO.File.Exists(this.attachmentItem.Filename))
+            if (isNew && !System.IO.File.Exists(txtFileName.Text))
             {
                 UIService.ShowValidationMessage(MsgResources.TheFilenameIsRequired);
                 return false;
