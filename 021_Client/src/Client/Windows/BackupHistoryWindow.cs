@@ -58,6 +58,7 @@ namespace Client.Windows
 #pragma warning restore 649
 
 		private readonly LazyLoader<BackupHistory> lazyBackupLoader;
+		private int loadGeneration;
 
 		public BackupHistoryWindow(ConnectionEngine engine, BackupHistoryMode mode) : base(engine)
         {
@@ -80,11 +81,15 @@ namespace Client.Windows
 
 				lazyBackupLoader.BatchLoaded += (sender, args) =>
 				{
+					var generation = loadGeneration;
 					// Store updates are queued on the GTK main loop. Returning false runs the
 					// callback once, so each batch is appended once.
 					GLib.Idle.Add(() =>
 					{
-						LoadBackupInTreeView(args.Items);
+						if (generation == loadGeneration)
+						{
+							LoadBackupInTreeView(args.Items);
+						}
 
 						return false;
 					});
@@ -227,6 +232,7 @@ namespace Client.Windows
 			if (refresh)
 			{
 				lazyBackupLoader?.Reset();
+				loadGeneration++;
 				storeBackup.Clear();
 			}
 
