@@ -49,7 +49,7 @@ namespace Client.Windows
             builder.Autoconnect(this);
             this.Translate();
         }
-        protected BaseWindow(ConnectionEngine engine, IntPtr handle) : this(handle) { }
+        protected BaseWindow(ConnectionEngine engine, IntPtr handle) : this(handle) { LoadEngine(engine ?? EngineCurrencyManager.CurrentUIEngine); }
         protected BaseWindow(IntPtr handle) : base(handle)
         {
             LoadEngine(EngineCurrencyManager.CurrentUIEngine);
