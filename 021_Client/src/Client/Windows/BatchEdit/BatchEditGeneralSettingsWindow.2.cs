@@ -74,8 +74,8 @@ namespace Client.Windows.BatchEdit
                     ? new ConnectionPermissionsHubSettingsView(Connection, ConnectionEditMethod.Multiple)
                     : (BaseConnectionSettingsView)new ConnectionPermissionsSettingsView(Connection, ConnectionEditMethod.Multiple);
 
-                // Unlike the other pages, this image is passed without ToPixbuf.
-                AddPageBoxed(permissionsSettingsView, UIResources.lblPermissions, ImageResources.GetSvgSmallImage(SvgNames.SecurityPermissions, ImagePaletteType.Settings));
+                // Like the other pages, this image is passed through ToPixbuf.
+                AddPageBoxed(permissionsSettingsView, UIResources.lblPermissions, ImageResources.GetSvgSmallImage(SvgNames.SecurityPermissions, ImagePaletteType.Settings).ToPixbuf());
             }
 
             if (ConnectionDefinitionManager.IsSessionType(Connection) || ConnectionDefinitionManager.IsCredentialType(Connection) ||
