@@ -340,7 +340,7 @@ namespace Client.Windows.BatchEdit
 
         private bool CanSaveInGroup(string group, string oldGroup)
         {
-            if (ConnectionEditMode != ConnectionEditMode.Edition || PrivateConnectionManager.IsCurrent)
+            if ((ConnectionEditMode != ConnectionEditMode.Edition && ConnectionEditMode != ConnectionEditMode.Batch) || PrivateConnectionManager.IsCurrent)
             {
                 return true;
             }
@@ -376,7 +376,7 @@ namespace Client.Windows.BatchEdit
             if (!HasGroupChanged(group, oldGroup))
                 return true;
 
-            if (HasGroupChanged(group, oldGroup) && !Engine.Role.CanMove(Connection))
+            if (HasGroupChanged(group, oldGroup) && !Connections.All(c => Engine.Role.CanMove(c)))
             {
                 UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                 return false;
@@ -410,7 +410,7 @@ namespace Client.Windows.BatchEdit
         /// </summary>
         private bool CanSaveInGroupWithShortcuts(string groups, string oldGroup)
         {
-            if (ConnectionEditMode != ConnectionEditMode.Edition || PrivateConnectionManager.IsCurrent)
+            if ((ConnectionEditMode != ConnectionEditMode.Edition && ConnectionEditMode != ConnectionEditMode.Batch) || PrivateConnectionManager.IsCurrent)
             {
                 return true;
             }
@@ -458,8 +458,8 @@ namespace Client.Windows.BatchEdit
                     }
 
                     SaveMode mode = SaveMode.Edition;
-                    // Move rights are checked once per added group, against the first entry.
-                    if (!Engine.Role.CanMove(Connection))
+                    // Move rights are checked once per added group, against every entry.
+                    if (!Connections.All(c => Engine.Role.CanMove(c)))
                     {
                         UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                         return false;
