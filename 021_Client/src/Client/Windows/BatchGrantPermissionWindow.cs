@@ -399,7 +399,13 @@ public class BatchGrantPermissionWindow : BaseGrantPermissionWindow
 
     private void OnPermissionSetChanged(object sender, EventArgs args)
     {
-        // When no set is chosen CurrentPermissionSet is null and these reads would throw.
+        // When no set is chosen CurrentPermissionSet is null and the boxes are left as they are.
+        if (CurrentPermissionSet == null)
+        {
+            SetControlStates();
+            return;
+        }
+
         chkView.Active = CurrentPermissionSet.View;
         chkAdd.Active = CurrentPermissionSet.Add;
         chkEdit.Active = CurrentPermissionSet.Edit;
