@@ -56,12 +56,13 @@ public class BeforeConnectionPromptMessageWindow : BaseModalDialog
     public string PromptInput => txtPasscode.Text;
 
     /// <summary>
-    /// OK does nothing unless the input equals the stored passcode, in every mode; the dialog stays
-    /// open until it matches or is cancelled.
+    /// OK does nothing unless the input equals the stored passcode, except in variable value mode,
+    /// where any input is accepted; otherwise the dialog stays open until it matches or is cancelled.
     /// </summary>
     private void OnOk(object sender, EventArgs args)
     {
-        if (txtPasscode.Text == this.connectionEvents.BeforeConnectionPassCode)
+        if (this.promptMode == EventMessagePromptMode.ConnectionVariableValue
+            || txtPasscode.Text == this.connectionEvents.BeforeConnectionPassCode)
         {
             Respond(ResponseType.Ok);
         }
