@@ -72,6 +72,7 @@ namespace Client.Windows
                         // thread; the background thread does not wait for them.
                         ThreadManager.Invoke(new Action(() =>
                         {
+                            timer.Close();
                             Respond(ResponseType.Ok);
                             this.Hide();
                         }), waitProcessingFinish:false);
@@ -82,7 +83,7 @@ namespace Client.Windows
 
         private void Timer_Login_Tick(object sender, EventArgs e)
         {
-            this.progressBar.Pulse();
+            ThreadManager.Invoke(new Action(() => this.progressBar.Pulse()), waitProcessingFinish:false);
         }
 
         /// <summary>
