@@ -71,25 +71,27 @@ namespace Client.Windows
                 finally
                 {
                     // Completion responds Ok only if cancel has not already set closed.
-                    if (!closed)
+                    // Respond and Hide touch GTK widgets, so they are marshalled to the UI
+                    // thread, where the check on closed is also made.
+                    ThreadManager.Invoke(() =>
                     {
-                        closed = true;
-                        
-                        // Respond and Hide touch GTK widgets, so they are marshalled to the UI
-                        // thread.
-                        ThreadManager.Invoke(() =>
+                        if (!closed)
                         {
+                            closed = true;
+
+                            this.timer.Close();
+
                             this.Respond(ResponseType.Ok);
                             this.Hide();
-                        });        
-                    }
+                        }
+                    });
                 }
             });
         }
 
         private void Timer_Login_Tick(object sender, EventArgs e)
         {
-            progressBar.Pulse();
+            ThreadManager.Invoke(() => progressBar.Pulse());
         }
 
         private void OnCancel(object sender, EventArgs args)
