@@ -95,6 +95,7 @@ namespace Client.Windows
         private void OnMasterKeyChanged(object sender, EventArgs args)
         {
             SetPasswordStrength(txtMasterKey.Text);
+            btnSave.Sensitive = txtMasterKey.Text == txtReEnteredMasterKey.Text;
         }
 
         /// <summary>
