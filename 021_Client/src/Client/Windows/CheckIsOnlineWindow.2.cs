@@ -246,6 +246,9 @@ namespace Client.Windows
                 Thread.Sleep(minimumWaitTimeMilliseconds);
             }
 
+            if (closeRequested)
+                return;
+
             ThreadManager.Invoke(() =>
             {
                 if (pictureBox != null)
@@ -258,6 +261,8 @@ namespace Client.Windows
             {
                 ThreadManager.Invoke(() =>
                 {
+                    if (closeRequested)
+                        return;
                     ConnectionManager.OpenConnection(connection, OpenConnectionMode.Default);
                     Respond(ResponseType.Close);
                 });
@@ -278,6 +283,8 @@ namespace Client.Windows
                 {
                     ThreadManager.Invoke(() =>
                     {
+                        if (closeRequested)
+                            return;
                         ConnectionManager.OpenConnection(connection, OpenConnectionMode.Default);
                         Respond(ResponseType.Close);
                     });
