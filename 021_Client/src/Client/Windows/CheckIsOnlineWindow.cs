@@ -319,6 +319,11 @@ namespace Client.Windows
             {
                 ThreadManager.Invoke(() =>
                 {
+                    if (this.closeRequested)
+                    {
+                        return;
+                    }
+
                     ConnectionManager.OpenConnection(this.Engine, this.connection);
                     this.Respond(ResponseType.Close);
                 });
@@ -336,6 +341,11 @@ namespace Client.Windows
                {
                    ThreadManager.Invoke(() =>
                    {
+                       if (this.closeRequested)
+                       {
+                           return;
+                       }
+
                        ConnectionManager.OpenConnection(this.Engine, this.connection);
                        this.Respond(ResponseType.Close);
                    });
@@ -431,6 +441,11 @@ namespace Client.Windows
 
             this.timer.Stop();
             this.timer.Elapsed -= this.TimerOnElapsed;
+
+            if (this.timerDelayWhenAvailable.Enabled)
+            {
+                UIService.HideWaitProgress();
+            }
 
             this.timerDelayWhenAvailable.Stop();
 
