@@ -64,9 +64,10 @@ namespace Client.Windows
             try
             {
                 if ((ResponseType)securityRoleBrowserWindow.Run() != ResponseType.Ok) return;
-                // Each confirmed pick rebuilds the user list from scratch. Cancelling the browser
-                // keeps the previous list and label.
+                // Each confirmed pick rebuilds the user and group lists from scratch. Cancelling the browser
+                // keeps the previous lists and label.
                 recipients.Clear();
+                userGroups.Clear();
 
                 // An empty selection restores the default label, so OK becomes disabled again.
                 if (securityRoleBrowserWindow.Selection.IsEmpty())
