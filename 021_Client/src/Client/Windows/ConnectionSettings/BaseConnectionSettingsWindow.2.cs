@@ -210,7 +210,7 @@ namespace Client.Windows.ConnectionSettings
                         permissionsView = new ConnectionPermissionsHubSettingsView(connection, connectionEditMethod, IsNew);
                     }
 
-                    this.AddPage(permissionsView, UIResources.lblPermissions, SvgNames.SecurityPermissions.GetSvgSmallImage());
+                    this.AddPage(permissionsView, UIResources.lblPermissions, SvgNames.SecurityPermissions.GetSvgSmallImage().ToPixbuf());
                 }
 
                 if (ConnectionDefinitionManager.IsSessionType(Connection) ||
@@ -874,16 +874,15 @@ namespace Client.Windows.ConnectionSettings
             }
             else
             {
-                // A new entry has no real previous groups. Treating the old list as equal to the
-                // new one makes both loops below find no differences. Every target group is
-                // therefore seen as unchanged here and gets no per-group check.
-                oldGroup = groups;
+                // A new entry has no real previous groups. The old list is treated as empty, so
+                // every target group is seen as newly added and gets its per-group check.
+                oldGroup = string.Empty;
             }
 
             // With StringSplitOptions.None, empty pieces are kept, so "A;;B" yields an empty
             // group. Below, an empty group is checked as the root.
             var saveGroups = groups.Split(new[] { ";" }, StringSplitOptions.None);
-            var addOnGroups = oldGroup.Split(new[] { ";" }, StringSplitOptions.None);
+            var addOnGroups = IsNew ? new string[0] : oldGroup.Split(new[] { ";" }, StringSplitOptions.None);
 
             // Verify rights in all removed groups.
             foreach (var addOnGroup in addOnGroups)
@@ -1092,13 +1091,13 @@ namespace Client.Windows.ConnectionSettings
             {
                 var position = widget.Position;
 
-                // InsertText moves position past the inserted text. Adding text.Length to that
-                // position places the caret even further on.
+                // InsertText moves position past the inserted text, so the caret is placed right
+                // after it.
                 widget.InsertText(text, ref position);
 
                 if (widget is Entry entry)
                 {
-                    entry.Position = position + text.Length;
+                    entry.Position = position;
                 }
             }
             else if (currentWidget is TextView textView)
