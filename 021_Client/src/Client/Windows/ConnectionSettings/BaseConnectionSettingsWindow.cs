@@ -188,7 +188,7 @@ namespace Client.Windows.ConnectionSettings
                     {
                         securitySettingsView = new ConnectionPermissionsHubSettingsView(Engine, connection, connectionEditMethod, this.IsNew);
                     }
-                    this.AddPage(securitySettingsView, UIResources.lblPermissions, ImageResources.GetSvgSmallImage(SvgNames.SecurityPermissions));
+                    this.AddPage(securitySettingsView, UIResources.lblPermissions, Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.SecurityPermissions)));
                 }
 
                 if ((ConnectionDefinitionManager.IsSessionType(Connection) || ConnectionDefinitionManager.IsCredentialType(Connection) || ConnectionDefinitionManager.IsDataEntryType(Connection) || ConnectionDefinitionManager.IsGroupType(Connection)) && !ConnectionDefinitionManager.IsPlaylistType(Connection) && !ConnectionDefinitionManager.IsSyncType(Connection))
@@ -1009,7 +1009,7 @@ namespace Client.Windows.ConnectionSettings
             // StringSplitOptions.None keeps empty segments, so "A;" yields an empty group, which
             // is then checked as the root.
             string[] newGroups = groups.Split([";"], StringSplitOptions.None);
-            string[] oldGroups = oldGroup.Split([";"], StringSplitOptions.None);
+            string[] oldGroups = this.IsNew ? new string[0] : oldGroup.Split([";"], StringSplitOptions.None);
 
             foreach (string group in oldGroups)
             {
@@ -1231,7 +1231,7 @@ namespace Client.Windows.ConnectionSettings
                 editable.InsertText(result, ref p);
                 if (editable is Entry entry)
                 {
-                    entry.Position = p + result.Length;
+                    entry.Position = p;
                 }
             }
             else if (focus is TextView textView)
