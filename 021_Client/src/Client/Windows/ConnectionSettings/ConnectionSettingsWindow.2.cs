@@ -40,9 +40,8 @@ public sealed class ConnectionSettingsWindow : BaseConnectionSettingsWindow
 
     protected override BaseGeneralSettingsView GetGeneralSettings()
     {
-        // When the entry has no group (an empty string), its own name is passed in place of the
-        // group path.
-        return new ConnectionGeneralSettingsView(Connection, ConnectionEditMode, isNew, Connection.Group == String.Empty ? Connection.Name : Connection.Group);
+        // The entry's group path is passed as is, including an empty string for the top level.
+        return new ConnectionGeneralSettingsView(Connection, ConnectionEditMode, isNew, Connection.Group);
     }
 
     protected override ITypeDescriptorSelection GetTypeSelectionForm(IConnectionTypeDescriptor typeDescriptor)
