@@ -275,7 +275,7 @@ namespace Client.Windows
                 // empty.
                 storeHistories.Clear();
 
-                var entities = isDeleteMode ? dataSource.Log.GetHistoryDeleted(EngineCurrencyManager.EngineOrDefault(Connection)) : dataSource.Log.GetHistory(Connection.ID);
+                var entities = isDeleteMode ? dataSource.Log.GetHistoryDeleted(Engine) : dataSource.Log.GetHistory(Connection.ID);
 
                 if (entities == null)
                 {
@@ -659,6 +659,8 @@ namespace Client.Windows
                 catch (Exception ex)
                 {
                     LogManager.LogError(ex);
+                    UIManager.ShowErrorMessage(MsgResources.UnableToResurrectTheSession, null);
+                    RefreshData();
                 }
             }
             finally
