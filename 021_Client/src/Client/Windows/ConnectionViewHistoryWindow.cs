@@ -614,9 +614,11 @@ namespace Client.Windows {
                     }
                     catch (Exception ex)
                     {
-                        // Import errors are only logged. The wait dialog is hidden by the outer
-                        // finally and no message is shown.
+                        // Import errors are logged and reported. The wait dialog is hidden by the
+                        // outer finally.
                         LogManager.LogError(ex);
+                        this.NeedRefresh = true;
+                        UIManager.ShowErrorMessage(MsgResources.UnableToResurrectTheSession);
                     }
                 }
 
