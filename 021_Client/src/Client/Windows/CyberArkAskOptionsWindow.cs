@@ -47,7 +47,7 @@ namespace Client.Windows
             this.prerequisites = prerequisites;
             
             // The label shows "optional" unless a reason is explicitly required.
-            var reasonLabel = this.prerequisites.Reason?.Required == true
+            var reasonLabel = this.prerequisites?.Reason?.Required == true
                 ? UIResources.lblReason
                 : UIResources.lblReasonOptional;
 
