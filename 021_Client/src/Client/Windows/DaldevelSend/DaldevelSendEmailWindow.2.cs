@@ -122,6 +122,12 @@ namespace Client.Windows.DaldevelSend
                             //NOTE: User was not found in Hub Tenant or at all on Daldevel Send, the password will be available to send with a passphrase
                             recipientPublicKey = string.Empty;
                         }
+                        catch (Exception ex)
+                        {
+                            LogManager.LogSilentErrorWithoutErrorHandling(ex);
+                            errorFindingUserPublicKey.Add(recipient);
+                            continue;
+                        }
 
                         // A recipient without a public key can only be reached with a passphrase;
                         // without one they are reported and skipped.
