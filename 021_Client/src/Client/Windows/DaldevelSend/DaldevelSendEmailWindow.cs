@@ -64,6 +64,7 @@ public class DaldevelSendEmailWindow : BaseModalDialog
         // Preselects the last duration saved by OnSend.
         cbDuration.PopulateLocalized((SendLinkDuration) OptionExtension.DaldevelSendDuration);
         cbDuration.Changed += (sender, args) => boxDays.Visible = CurrentDuration == SendLinkDuration.Custom;
+        boxDays.Visible = CurrentDuration == SendLinkDuration.Custom;
 
         if (DataSourceManager.IsHub)
         {
@@ -138,6 +139,12 @@ public class DaldevelSendEmailWindow : BaseModalDialog
                     catch (ApiException ex) when (ex.StatusCode == 404)
                     {
                         recipientKey = string.Empty;
+                    }
+                    catch (Exception exception)
+                    {
+                        LogManager.LogSilentErrorWithoutErrorHandling(exception);
+                        failure.Add(recipient);
+                        continue;
                     }
 
                     // With neither a public key nor a passphrase, this recipient is skipped and
