@@ -75,6 +75,7 @@ public class DaldevelSendShareableLinkWindow : BaseModalDialog
 
     private void OnCreateLink(object sender, EventArgs args)
     {
+        Exception failure = null;
         try
         {
             UIManager.ShowWaitProgress(MsgResources.GeneratingDaldevelSendLink);
@@ -111,11 +112,19 @@ public class DaldevelSendShareableLinkWindow : BaseModalDialog
             // On failure the dialog stays on the first stage; the finally block still hides
             // progress.
             LogManager.LogSilentErrorWithoutErrorHandling(ex);
-            return;
+            failure = ex;
         }
         finally
         {
             UIManager.HideWaitProgress();
+        }
+
+        if (failure != null)
+        {
+            var dialog = new MessageDialog(this, DialogFlags.Modal, MessageType.Error, ButtonsType.Ok, false, "{0}", failure.Message);
+            dialog.Run();
+            dialog.Destroy();
+            return;
         }
 
         // The first-stage widgets are disposed, so the switch to the link view is one-way and
