@@ -157,7 +157,7 @@ namespace Client.Windows.DaldevelSend
             }
 
             // Uses the engine and message passed to LoadConnections.
-            var success = CurrentEngine.DataSource.SaveConnectionsFromMessage(connections, info.Repository.ID, CurrentMessage, string.Empty, null);
+            var success = CurrentEngine?.DataSource.SaveConnectionsFromMessage(connections, info.Repository.ID, CurrentMessage, string.Empty, null) == true;
 
             UIManager.HideWaitProgress();
             UIManager.ShowMessage(success ? MsgResources.EntryHasBeenAdded : MsgResources.AnErrorOccured);
