@@ -264,7 +264,7 @@ namespace Client.Windows
 
 					WidgetUtils.PopulateLocalized(
 						this.cbMaxSize,
-						value => value == AzureDatabaseMaxSize.MaxSize100MB,
+						value => value == AzureDatabaseMaxSize.MaxSize500MB,
 						this.standardMaxSizeExclusion
 					);
 					break;
