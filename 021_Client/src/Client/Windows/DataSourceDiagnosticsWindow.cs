@@ -183,7 +183,7 @@ public partial class DataSourceDiagnosticsWindow : BaseWindow
     /// </summary>
     private static Guid? ReadGuid(object obj)
     {
-        if (obj == null)
+        if (obj == null || obj is DBNull)
         {
             return null;
         }
@@ -460,7 +460,7 @@ public partial class DataSourceDiagnosticsWindow : BaseWindow
 
             if (UIService.ShowOKCancelConfirmationMessage(string.Format(MsgResources.DoYouReallyWantToDeleteX, toDelete.ElementAt(0)["Name"])))
             {
-                ConnectionManager.DeleteConnection(ConnectionManager.DataSource, new Connection() { ID = (Guid)toDelete.ElementAt(0)["ID"] });
+                ConnectionManager.DeleteConnection(ConnectionManager.DataSource, new Connection() { ID = ReadGuid(toDelete.ElementAt(0)["ID"]).Value });
                 // Only the error list is updated. diagnosticData keeps the deleted row.
                 deserializationErrorList.Remove(session);
             }
