@@ -55,6 +55,7 @@ namespace Client.Windows
         /// ReOpenLastDatasource straight into the global options.
         /// </summary>
         private readonly bool originalReOpenDataSource;
+        private readonly bool originalPromptDataSourceOnStartUp;
         private bool modified;
         /// <summary>
         /// Holds the instances edited through OnEdit, so OnOK can report whether the selected row
@@ -95,6 +96,7 @@ namespace Client.Windows
             LoadComboBoxDefaultDataSource();
 
             originalReOpenDataSource = OptionManager.Options.ReOpenLastDatasource;
+            originalPromptDataSourceOnStartUp = OptionManager.Options.PromptDataSourceOnStartUp;
 
             // Maps the two option flags to the combo value: reopen-last is 1, prompt is 2,
             // otherwise 0. Reopen wins if both flags are set.
@@ -287,9 +289,9 @@ namespace Client.Windows
                 }
             }
 
-            // Revert only this flag; PromptDataSourceOnStartUp is set alongside it in
-            // OnStartUpChanged but is not restored here.
+            // Revert both flags set in OnStartUpChanged.
             OptionManager.Options.ReOpenLastDatasource = this.originalReOpenDataSource;
+            OptionManager.Options.PromptDataSourceOnStartUp = this.originalPromptDataSourceOnStartUp;
 
             this.Respond(ResponseType.Cancel);
             this.Dispose();
@@ -386,6 +388,10 @@ namespace Client.Windows
                 if (control.Run() != (int)ResponseType.Ok)
                 {
                     model.SetValue(iter, TREE_COLUMN_DATASOURCE, data);
+                    if (modifiedDataSources.Remove(selectedDataSource))
+                    {
+                        modifiedDataSources.Add(data);
+                    }
                     return;
                 }
             }
@@ -449,8 +455,8 @@ namespace Client.Windows
                 {
                     if (string.IsNullOrEmpty(filePath))
                     {
-                        // An empty path or an import yielding nothing returns from the whole
-                        // callback, skipping remaining files and the combo reload.
+                        // An empty path returns from the whole callback, skipping remaining
+                        // files and the combo reload.
                         return;
                     }
 
@@ -458,7 +464,7 @@ namespace Client.Windows
 
                     if (ArrayUtils.IsNullOrEmpty(dataSources))
                     {
-                        return;
+                        continue;
                     }
 
                     var model = this.dataSourceList.Model as ListStore;
@@ -482,12 +488,12 @@ namespace Client.Windows
                     {
                         this.dataSourceList.Selection.SelectIter(iter);
                     }
+
+                    this.modified = true;
                 }
 
 
                 this.LoadComboBoxDefaultDataSource();
-
-                this.modified = true;
             });
         }
 
