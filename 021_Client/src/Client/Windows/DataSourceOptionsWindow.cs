@@ -395,6 +395,8 @@ namespace Client.Windows
                 if (window.Run() != (int)ResponseType.Ok)
                 {
                     model.SetValue(iter, TREE_COLUMN_DATASOURCE, original);
+                    if (this.modifiedDataSources.Remove(dataSource))
+                        this.modifiedDataSources.Add(original);
                     return;
                 }
             }
@@ -448,12 +450,12 @@ namespace Client.Windows
                 foreach (var fileName in fileNames)
                 {
                     if (string.IsNullOrEmpty(fileName))
-                        return;
+                        continue;
 
                     var dataSources = ImportExportManager.ImportDataSource(fileName);
 
                     if (dataSources.IsNullOrEmpty())
-                        return;
+                        continue;
 
                     ListStore list = this.dataSourceList.Model as ListStore;
                     TreeIter iter = TreeIter.Zero;
@@ -479,11 +481,12 @@ namespace Client.Windows
                     {
                         this.dataSourceList.Selection.SelectIter(iter);
                     }
+
+                    this.modified = true;
                 }
 
 
                 this.LoadComboBoxDefaultDataSource();
-                this.modified = true;
             });
         }
 
