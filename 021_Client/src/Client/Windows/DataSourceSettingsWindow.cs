@@ -270,6 +270,9 @@ namespace Client.Windows
         /// </summary>
         private void OnOk(object sender, EventArgs args)
         {
+            if (dataSource == null)
+                return;
+
             var dsSettings = dataSource.GetEditDataSourceSettings();
             foreach (var obj in stack.Children)
             {
