@@ -164,6 +164,13 @@ namespace Client.Windows.DataSources
 			catch (Exception ex)
 			{
 				LogManager.LogSilentError(ex);
+				currentMigrationStep = MigrationStep.FileSelection;
+				SetControlStates();
+				using (var dialog = new MessageDialog(this, DialogFlags.Modal, MessageType.Error, ButtonsType.Ok, false, "{0}", ex.Message))
+				{
+					dialog.Run();
+					dialog.Destroy();
+				}
 			}
 		}
 		
