@@ -212,9 +212,18 @@ namespace Client.Windows.DataSources
                 }
                 catch (Exception ex)
                 {
-                    // Failures are only logged. The wizard stays on the Migration step, and Next
-                    // stays off until every bar reaches 100.
+                    // Failures are logged, every file that did not finish is reported with the
+                    // error, and the wizard moves on to the Result step.
                     LogManager.LogSilentError(ex);
+                    foreach (var file in files)
+                    {
+                        this.CreateWaitProgess(file);
+                        if (this.progresses[file].Value < 100 && !this.exceptions.ContainsKey(file))
+                        {
+                            this.exceptions[file] = ex;
+                        }
+                    }
+                    this.OnNext(this, EventArgs.Empty);
                 }
             }
 
