@@ -97,9 +97,9 @@ namespace Client.Windows
             // value.
             foreach (string item in value.Split(new [] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                // Splitting on every '=' means a value containing '=' is cut at the first '='. A
+                // Splitting at the first '=' only keeps any '=' inside the value intact. A
                 // line with no value, or a repeated key, makes the Add call below throw.
-                string[] valuePair = item.Split(new [] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] valuePair = item.Split(new [] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries);
                 dictValue.Add(valuePair[0], valuePair[1]);
             }
 
