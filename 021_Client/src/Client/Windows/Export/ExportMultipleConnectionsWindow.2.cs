@@ -66,10 +66,6 @@ namespace Client.Windows.Export
             // the requested type.
             this.chkEncryptSensitiveDataUsingAES.Visible = this.connectionExportType == ConnectionExportType.Html;
 
-            // From here on the type is always Xml, so CustomTranslate and the title always use the
-            // XML texts whatever was requested.
-            this.connectionExportType = ConnectionExportType.Xml;
-
             // Every entry starts out selected.
             foreach (var c in connections)
             {
