@@ -55,7 +55,6 @@ namespace Client.Windows.Export
             this.txtPasswordStrength.PasswordEntry = this.txtPassword;
 
             this.connectionExportType = connectionExportType;
-            this.connectionExportType = ConnectionExportType.Xml;
             this.CustomTranslate();
 
             // Every entry starts checked.
