@@ -154,9 +154,9 @@ public class GatewayCredentialsWindow : BaseModalDialog
             availableCredentials.Add(entry);
         }
 
-        // Entries are matched by Name against the stored credential ID, while the membership check
-        // below goes by an instance built from that ID.
-        Populate(cbRepository, availableCredentials.ToArray(), value => value.Name == Connection.RDP.GatewayCredentialConnectionID, value => ReferenceEquals(value, prompt));
+        // Entries are matched by ID against the stored credential ID, as is the membership check
+        // below.
+        Populate(cbRepository, availableCredentials.ToArray(), value => Guid.TryParse(Connection.RDP.GatewayCredentialConnectionID, out var id) && value.ID == id, value => ReferenceEquals(value, prompt));
 
         if (!string.IsNullOrEmpty(Connection.RDP.GatewayCredentialConnectionID))
         {
@@ -164,9 +164,9 @@ public class GatewayCredentialsWindow : BaseModalDialog
             // Throws if the stored ID is not a valid GUID string.
             credential.ID = new Guid(Connection.RDP.GatewayCredentialConnectionID);
 
-            // Contains relies on the connection type's equality; an ID not in the list falls back
-            // to local-machine mode and the user is warned the link will be lost.
-            if (availableCredentials.Contains(credential))
+            // An ID not in the list falls back to local-machine mode and the user is warned the link
+            // will be lost.
+            if (availableCredentials.Exists(c => c.ID == credential.ID))
             {
                 rbVault.Active = true;
                 StorePasswordCredential = true;
@@ -189,9 +189,8 @@ public class GatewayCredentialsWindow : BaseModalDialog
             StorePasswordDatabase = true;
         }
 
-        // Assigns true to rbDatabase.Active and then to txtDatabase.Sensitive, so the database
-        // option ends up selected whatever branch ran above.
-        txtDatabase.Sensitive = rbDatabase.Active = true;
+        // The database field is editable only when the database option is selected.
+        txtDatabase.Sensitive = rbDatabase.Active;
 
         txtUserName.Text = Connection.RDP.GatewayUserName;
         txtDomain.Text = Connection.RDP.GatewayDomain;
@@ -239,16 +238,24 @@ public class GatewayCredentialsWindow : BaseModalDialog
         Connection.RDP.GatewayUserName = txtUserName.Text;
         // Only the database option keeps the typed password; other modes save an empty one.
         Connection.RDP.GatewayPassword = rbDatabase.Active ? txtDatabase.Text : string.Empty;
+        // Only the vault option keeps a linked credential; other modes save none.
+        Connection.RDP.GatewayCredentialConnectionID = rbVault.Active && cbRepository.GetActiveIter(out var iter) && cbRepository.Model.GetValue(iter, 1) is Connection credential
+            ? credential.ID.ToString()
+            : string.Empty;
         Respond(ResponseType.Apply);
         Hide();
     }
 
     private void RadioGroupChanged(object sender, EventArgs args)
     {
-        // Any change toward local computer or vault forces the database option back on.
+        // The database field is editable only while the database option is selected.
         if (rbLocalComputer.Active || rbVault.Active)
         {
-            rbDatabase.Active = true;
+            txtDatabase.Sensitive = false;
+        }
+        else
+        {
+            txtDatabase.Sensitive = true;
         }
 
         btnClear.Sensitive = rbLocalComputer.Active;
@@ -269,7 +276,7 @@ public class GatewayCredentialsWindow : BaseModalDialog
             return;
         }
 
-        SetPassword(Connection.RDP.GatewayUserName, credentialTarget);
+        SetPassword(txtUserName.Text, credentialTarget);
     }
 
     private void SetPassword(string userName, string targetName)
