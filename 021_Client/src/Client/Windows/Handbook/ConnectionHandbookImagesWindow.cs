@@ -178,6 +178,10 @@ namespace Client.Windows.Handbook
 				catch (Exception ex)
 				{
 					LogManager.LogDebug(ex);
+
+					var errorDialog = new Gtk.MessageDialog(this, Gtk.DialogFlags.Modal, Gtk.MessageType.Error, Gtk.ButtonsType.Ok, false, "{0}", ex.Message);
+					errorDialog.Run();
+					errorDialog.Destroy();
 				}
 			});
 		}
