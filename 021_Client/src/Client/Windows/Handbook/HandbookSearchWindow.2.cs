@@ -153,9 +153,8 @@ namespace Client.Windows.Handbook
             var value = String.Empty;
             if (page != null)
             {
-                // The page text is turned into HTML here and then passed through GenerateMarkdown
-                // again inside LoadString.
-                value = MarkdownHelper.GenerateMarkdown(page.Data, this.GetStyle(), false);
+                // The page text is turned into HTML inside LoadString.
+                value = page.Data;
             }
             
             this.LoadString(value);
