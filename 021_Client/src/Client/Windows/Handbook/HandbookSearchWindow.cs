@@ -146,7 +146,7 @@ namespace Client.Windows.Handbook
 
             if (page != null)
             {
-                html = MarkdownHelper.GenerateMarkdown(page.Data, GetStyle(), false);
+                html = page.Data;
             }
 
             this.LoadString(html);
