@@ -88,8 +88,13 @@ namespace Client.Windows.ImageManagement
 
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName)
         {
-            if (NodeExist(nodeName))
-                return GetNode(nodeName);
+            if (this.storeFolders.IterChildren(out var child, parent))
+                do
+                {
+                    if (this.storeFolders.GetValue(child, TREEFOLDER_COLUMN_NAME) as string == nodeName)
+                        return child;
+                }
+                while (this.storeFolders.IterNext(ref child));
 
             return AddNode(parent, nodeName);
         }
@@ -218,9 +223,11 @@ namespace Client.Windows.ImageManagement
             // buttons.
             var folder = false;
             TreeIter selected = TreeIter.Zero;
+            TreePath selectedPath = null;
             try
             {
-                this.tvFolders.Selection.GetSelected(out selected);
+                if (this.tvFolders.Selection.GetSelected(out selected))
+                    selectedPath = this.storeFolders.GetPath(selected);
 
                 // The handler is detached while the store is rebuilt, so clearing and refilling do
                 // not trigger an image reload; the finally block attaches it again.
@@ -238,31 +245,13 @@ namespace Client.Windows.ImageManagement
 
                     folder = true; //if there any folder show the tree view
 
-                    // Group paths use backslashes: for "A\\B\\C", subGroup is "A" and connName is
-                    // "B\\C".
-                    var subGroup = groupName.Split('\\')[0];
+                    // Group paths use backslashes: "A\\B\\C" is folder C under B under A.
                     var parent = root;
-                    // With no backslash, connName is the whole group name.
-                    var connName = subGroup.Length < groupName.Length ? groupName.Substring(subGroup.Length + 1) : groupName;
-
-                    var filename = FileManager.GetFileName(connName);
                     var groupNames = groupName.Split('\\');
 
                     foreach (var group in groupNames)
                     {
-                        bool isFileName = false;
-
-                        if (group == filename) isFileName = true;
-
-                        if (isFileName && this.NodeExist(filename)) break;
-
                         parent = this.FindOrAddNode(parent, group);
-
-                        //don't show file name as a subfolder
-
-                        if (isFileName) continue;
-
-                        this.AddNode(parent, filename);
                     }
                 }
             }
@@ -274,9 +263,9 @@ namespace Client.Windows.ImageManagement
                 this.butCollapse.Visible = folder;
                 this.butExpand.Visible = folder;
 
-                // The iter saved before Clear is reselected here, though it came from the old
-                // store contents.
-                this.tvFolders.Selection.SelectIter(selected);
+                // The path saved before Clear is reselected here in the rebuilt store.
+                if (selectedPath != null)
+                    this.tvFolders.Selection.SelectPath(selectedPath);
                 this.tvFolders.Selection.Changed += this.OnSelectedFolderChanged;
             }
         }
@@ -414,7 +403,7 @@ namespace Client.Windows.ImageManagement
                 // under folder "B" but not under "A".
                 if (!string.IsNullOrEmpty(folderName) && folderName != UIResources.lblAll)
                 {
-                    var groupNames = item.Group.Split('\\');
+                    var groupNames = (item.Group ?? string.Empty).Split('\\');
 
                     if (groupNames[groupNames.Length - 1] != folderName)
                         continue;
