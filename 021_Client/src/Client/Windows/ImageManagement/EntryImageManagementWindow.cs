@@ -138,9 +138,17 @@ namespace Client.Windows.ImageManagement
 
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName)
         {
-            // The lookup is by name across the whole tree, not only under `parent`, so a name
-            // already present elsewhere reuses that node.
-            return NodeExist(nodeName) ? GetNode(nodeName) : AddNode(parent, nodeName);
+            // The lookup is by name among the children of `parent` only.
+            if (storeFolders.IterChildren(out TreeIter child, parent))
+            {
+                do
+                {
+                    if (storeFolders.GetValue(child, TREEFOLDER_COLUMN_NAME) as string == nodeName) return child;
+                }
+                while (storeFolders.IterNext(ref child));
+            }
+
+            return AddNode(parent, nodeName);
         }
 
         /// <summary>
@@ -259,13 +267,14 @@ namespace Client.Windows.ImageManagement
             bool visible = false;
 
             TreeIter iter = TreeIter.Zero;
+            string selectedName = null;
 
             try
             {
                 // The selection is captured and the change handler is detached, so clearing and
                 // refilling the store does not trigger `OnSelectedFolderChanged` and a reload of
                 // the images.
-                tvFolders.Selection.GetSelected(out iter);
+                selectedName = tvFolders.GetSelectedValue<string>();
                 tvFolders.Selection.Changed -= new EventHandler(OnSelectedFolderChanged);
 
                 storeFolders.Clear();
@@ -283,20 +292,13 @@ namespace Client.Windows.ImageManagement
                     visible = true;
 
                     // Groups are backslash-separated paths, for example "A\B" splits into ["A",
-                    // "B"], and the name passed on is "B".
+                    // "B"], folder B under folder A.
                     string[] folders = group.Split('\\');
-                    string rootName = folders[0];
                     TreeIter parent = root;
-
-                    string folderName = FileManager.GetFileName(rootName.Length < group.Length ? group[(rootName.Length + 1)..] : group);
 
                     foreach (string folder in folders)
                     {
-                        bool last = folder == folderName;
-                        if (last && NodeExist(folderName)) break;
-
                         parent = FindOrAddNode(parent, folder);
-                        if (!last) AddNode(parent, folderName);
                     }
                 }
             }
@@ -309,7 +311,9 @@ namespace Client.Windows.ImageManagement
                 butCollapse.Visible = visible;
                 butExpand.Visible = visible;
 
-                tvFolders.Selection.SelectIter(iter);
+                if (selectedName == UIResources.lblAll) storeFolders.GetIterFirst(out iter);
+                else if (!string.IsNullOrEmpty(selectedName)) iter = GetNode(selectedName);
+                if (!iter.Equals(TreeIter.Zero)) tvFolders.Selection.SelectIter(iter);
                 tvFolders.Selection.Changed += new EventHandler(OnSelectedFolderChanged);
             }
         }
@@ -430,7 +434,7 @@ namespace Client.Windows.ImageManagement
                 {
                     // A folder filter matches only the last segment of the group, so "X\Icons" and
                     // "Y\Icons" both match "Icons".
-                    string[] folders = connection.Group.Split('\\');
+                    string[] folders = (connection.Group ?? string.Empty).Split('\\');
                     string folder = folders[folders.Length - 1];
 
                     if (folder != selectedFolder) continue;
