@@ -501,7 +501,7 @@ namespace Client.Windows.ImageManagement
                     }
                     if (!string.IsNullOrEmpty(group) && group != UIResources.lblAll)
                     {
-                        var t = item.Group.Split('\\');
+                        var t = (item.Group ?? string.Empty).Split('\\');
                         if (t[t.Length - 1] != group)
                         {
                             continue;
@@ -706,8 +706,16 @@ namespace Client.Windows.ImageManagement
             var img = new EntryImageManagementWindow();
             img.Run();
             img.Dispose();
-            // Only the custom page is reloaded after the management window closes.
+            // The custom page, the folder tree and the shared images are reloaded after the
+            // management window closes.
             this.LoadConnectionCustomImages();
+            this.tvSideBar.Selection.SelectIter(this.treemodelfilterSideBar.ConvertChildIterToIter(this.systemIter));
+            while (this.storeSideBar.IterChildren(out var child, this.systemIter))
+            {
+                this.storeSideBar.Remove(ref child);
+            }
+            this.LoadCustomImageFolders();
+            this.OnTvSideBarSelectionChanged(this, EventArgs.Empty);
         }
 
         private void OnShow(object sender, EventArgs args)
@@ -763,12 +771,12 @@ namespace Client.Windows.ImageManagement
             //System images
             if (st.Value == UIResources.lblSystem)
             {
-                var selectedtvSideBar = this.tvSideBar.GetSelectedValue<StringTag>(-1);
+                var selectedtvSideBar = this.tvSideBar.GetSelectedValue<string>(TREESSIDEBAR_COLUMN_NAME);
                 if (selectedtvSideBar != null)
                 {
                     // The System row itself passes an empty group, which loads all images. A
                     // folder row passes its name as the filter.
-                    this.LoadGlobalImages(selectedtvSideBar.Value == UIResources.lblSystem ? string.Empty : selectedtvSideBar.Value);
+                    this.LoadGlobalImages(selectedtvSideBar == UIResources.lblSystem ? string.Empty : selectedtvSideBar);
                 }
             }
 
