@@ -520,7 +520,7 @@ namespace Client.Windows.ImageManagement
                     // group segment equals the selected folder are shown.
                     if (!string.IsNullOrEmpty(group) && group != UIResources.lblAll)
                     {
-                        var groups = globalImage.Group.Split('\\');
+                        var groups = (globalImage.Group ?? string.Empty).Split('\\');
                         if (groups[groups.Length -1] != group)
                         {
                             continue;
@@ -735,8 +735,15 @@ namespace Client.Windows.ImageManagement
             entryImageManagementWindow.Run();
             entryImageManagementWindow.Dispose();
             
-            // Reloads custom images after the management dialog closes so changes appear.
+            // Reloads custom and global images and the folder tree after the management dialog closes so changes appear.
             LoadConnectionCustomImages();
+            tvSideBar.Selection.SelectIter(treemodelfilterSideBar.ConvertChildIterToIter(systemIter));
+            while (storeSideBar.IterChildren(out var childIter, systemIter))
+            {
+                storeSideBar.Remove(ref childIter);
+            }
+            LoadCustomImageFolders();
+            LoadGlobalImages();
         }
 
         private void OnShow(object sender, EventArgs args)
@@ -794,10 +801,10 @@ namespace Client.Windows.ImageManagement
             // folder row filters by its name.
             if (selectedTreeMenuItem.Value == UIResources.lblSystem)
             {
-                var systemCategory = WidgetUtils.GetSelectedValue<StringTag>(tvSideBar, -1);
+                var systemCategory = WidgetUtils.GetSelectedValue<string>(tvSideBar, TREESSIDEBAR_COLUMN_NAME);
                 if (systemCategory != null)
                 {
-                    LoadGlobalImages(systemCategory.Value == UIResources.lblSystem ? string.Empty : systemCategory.Value);
+                    LoadGlobalImages(systemCategory == UIResources.lblSystem ? string.Empty : systemCategory);
                 }
             }
 
