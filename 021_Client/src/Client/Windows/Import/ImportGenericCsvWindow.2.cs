@@ -115,7 +115,7 @@ namespace Client.Windows.Import
 
         /// <summary>
         /// Reading this property has side effects. A changed file path is read again only once, and
-        /// pasted text is copied in on every access. A read failure shows an error and returns
+        /// pasted text is returned directly on every access. A read failure shows an error and returns
         /// empty text, which keeps the wizard on the introduction page.
         /// </summary>
         private string CsvContent
@@ -140,7 +140,7 @@ namespace Client.Windows.Import
                 }
                 else if (radPasteCsvText.Active)
                 {
-                    csvContent = txtCsvText.Buffer.Text;
+                    return txtCsvText.Buffer.Text;
                 }
                 return csvContent;
             }
@@ -296,6 +296,8 @@ namespace Client.Windows.Import
             storeMappings.Clear();
             storeImportProperty.Clear();
 
+            if (string.IsNullOrEmpty(Delimiter)) return;
+
             using (TextReader reader = new StringReader(CsvContent))
             {
                 // The current culture is used so that the default parsing matches the preview. The
@@ -342,6 +344,8 @@ namespace Client.Windows.Import
             {
                 WidgetUtils.PopulateLocalized(cbDelimiter, delimiter => delimiter == CsvDelimiterOption.CommaSeparated);
             }
+
+            if (string.IsNullOrEmpty(Delimiter)) return;
 
             bool isBadRow = false;
             TextReader reader = new StringReader(CsvContent);
