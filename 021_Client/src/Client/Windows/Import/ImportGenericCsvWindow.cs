@@ -386,7 +386,7 @@ namespace Client.Windows.Import
                 }
                 
                 var model = tvPreview.Model as TreeStore;
-                model.AppendValues(row);
+                model.AppendValues(row.Take(tvPreview.Columns.Length).ToArray());
             }
 
         }
