@@ -43,6 +43,7 @@ public class InMemoryCredentialWindow : BaseModalDialog
         this.inMemoryCredentials = inMemoryCredentials;
 
         InitializePanels();
+        SetControlStates(this, EventArgs.Empty);
     }
 
     public List<InMemoryFieldPanel> FieldPanels => fieldPanels ??= new List<InMemoryFieldPanel>();
@@ -92,8 +93,8 @@ public class InMemoryCredentialWindow : BaseModalDialog
     }
 
     /// <summary>
-    /// Runs only on value changes, so the OK button keeps its initial state until the user edits a
-    /// field.
+    /// Runs once after the panels are built and again on each value change, so the OK button
+    /// matches the current field values.
     /// </summary>
     private void SetControlStates(object sender, EventArgs e)
     {
