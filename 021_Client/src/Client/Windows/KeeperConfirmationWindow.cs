@@ -121,8 +121,11 @@ public class KeeperConfirmationWindow : BaseModalDialog
             Thread.Sleep(350);
         }
 
-        // Closing on completion answers Reject; this runs on the worker thread.
-        Respond(ResponseType.Reject);
-        Hide();
+        // Closing on completion answers Reject; this is handed to the GTK main thread.
+        Gtk.Application.Invoke(delegate
+        {
+            Respond(ResponseType.Reject);
+            Hide();
+        });
     }
 }
