@@ -284,8 +284,8 @@ namespace Client.Windows.KeyAgent
 
         void OnPageChanged(object sender, Gtk.SwitchPageArgs args)
         {
-            // Every page switch reloads the data of the newly shown page.
-            Load();
+            // Every page switch reloads the data of the newly shown page, once the switch is done.
+            GLib.Idle.Add(() => { Load(); return false; });
         }
 
         void OnRefreshLocal(object sender, EventArgs args)
@@ -307,9 +307,11 @@ namespace Client.Windows.KeyAgent
 
         void OnViewPublicKey(object sender, EventArgs args)
         {
-            // Dereferences the selection without a null check. It depends on the menu being shown
-            // only when a row is selected.
-            ViewFileWindow window = new ViewFileWindow(UIResources.butViewPublicKey,  ImageResources.GetSvgLargeImage(SvgNames.SSHKey, ImagePaletteType.RdmDark), CurrentLocalSshKey.PublicKeyFullPath);
+            // Nothing is shown when there is no selection or no public key file.
+            var key = CurrentLocalSshKey;
+            if (key == null || !key.HasPublicKey)
+                return;
+            ViewFileWindow window = new ViewFileWindow(UIResources.butViewPublicKey,  ImageResources.GetSvgLargeImage(SvgNames.SSHKey, ImagePaletteType.RdmDark), key.PublicKeyFullPath);
             window.Run();
             window.Destroy();
         }
