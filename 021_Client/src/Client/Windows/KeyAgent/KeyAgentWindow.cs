@@ -340,7 +340,7 @@ namespace Client.Windows.KeyAgent
 
         private void OnPageChanged(object sender, SwitchPageArgs args)
         {
-            Load();
+            GLib.Idle.Add(() => { Load(); return false; });
         }
 
         private void OnRefreshLocal(object sender, EventArgs args)
