@@ -804,7 +804,7 @@ public class MainWindow : BaseWindow, ILinuxMainForm
         else
             ConnectionManager.DataSource = DataSourceManager.GetDefaultDataSource();
 
-        if (OptionManager.Options.RDMOAutomaticSignIn && !SystemService.AllowInternetAccess)
+        if (OptionManager.Options.RDMOAutomaticSignIn && SystemService.AllowInternetAccess)
         {
             // The refresh token may be expired, so going offline is suppressed during this sign-in
             // and always re-enabled afterwards.
@@ -1019,7 +1019,7 @@ public class MainWindow : BaseWindow, ILinuxMainForm
                 case ViewMode.AllConnection:
                     butNavVault.Active = true;
                     OnNavVault();
-                    RefreshAllConnectionView(true, checkOnline, force);
+                    RefreshAllConnectionView(saveState, checkOnline, force);
                     break;
                 case ViewMode.PersonalConnection:
                     butNavMyVault.Active = true;
