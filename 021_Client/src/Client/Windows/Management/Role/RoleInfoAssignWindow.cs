@@ -159,15 +159,17 @@ namespace Client.Windows.Management.Role
 		}
 
         /// <summary>
-        /// The path refers to the underlying store; this assumes the toggle renderer reports paths
-        /// that are valid for storeUserGroups.
+        /// The path refers to the sorted view; it is converted through the filter to the
+        /// underlying store.
         /// </summary>
         private void OnMemberToggle(object sender, ToggledArgs args)
         {
-            if (!this.storeUserGroups.GetIterFromString(out TreeIter current, args.Path))
+            if (!this.sortModel.GetIterFromString(out TreeIter sortIter, args.Path))
             {
                 return;
             }
+
+            TreeIter current = this.filterModel.ConvertIterToChildIter(this.sortModel.ConvertIterToChildIter(sortIter));
 
             if (!(this.storeUserGroups.GetValue(current, MODEL_COLUMN_MEMBER) is bool isMember))
             {
