@@ -180,7 +180,7 @@ namespace Client.Windows
         {
             // With limiting off, both bounds are reset to 0 so that the returned entity carries no
             // limit.
-            if (!this.chkLimitPropertyLength.Active || !this.chkLimitPropertyLength.Active)
+            if (!this.chkLimitPropertyLength.Active || !this.chkLimitPropertyLength.Sensitive)
             {
                 this.sbMinimumLength.Value = 0;
                 this.sbMaximumLength.Value = 0;
