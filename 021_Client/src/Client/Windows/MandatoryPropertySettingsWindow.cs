@@ -189,7 +189,7 @@ namespace Client.Windows
         
         private bool CanSave()
         {
-            if (!this.chkLimitPropertyLength.Active || !this.chkLimitPropertyLength.Active)
+            if (!this.chkLimitPropertyLength.Active || !this.chkLimitPropertyLength.Sensitive)
             {
                 // An unchecked limit is saved as 0/0.
                 this.sbMinimumLength.Value = 0;
