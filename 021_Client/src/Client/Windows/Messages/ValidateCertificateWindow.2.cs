@@ -82,6 +82,7 @@ namespace Client.Windows.Messages
             // Without a friendly name, the file name comes from the text after the first '=' in
             // the issuer name.
             var name = string.IsNullOrWhiteSpace(cert.FriendlyName) ? cert.IssuerName.Name.Split('=')[1] : cert.FriendlyName;
+            name = string.Join("_", name.Split(System.IO.Path.GetInvalidFileNameChars()));
             var tmpPath = System.IO.Path.Combine(FileManager.TempDirectory, $"{name}.pem");
 
             var contents = PemEncoding.Write("CERTIFICATE", cert.RawData);
