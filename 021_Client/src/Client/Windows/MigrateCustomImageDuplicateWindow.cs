@@ -44,6 +44,7 @@ namespace Client.Windows
 
         private MigrateCustomImageDuplicateWindow(Daldevel.Drawing.Image image, string destinationFolder, Builder builder) : base(builder.GetRawOwnedObject(nameof(MigrateCustomImageDuplicateWindow)))
         {
+            builder.Autoconnect(this);
             imgTitle.Pixbuf = (Pixbuf)ImageResources.GetSectionImage(SvgNames.MigrateCustomImages);
             lblTitle.Text = MsgResources.TheFollowingImageAlreadyExistsInTheSystemVault;
             imgImage.Pixbuf = (Pixbuf) image;
