@@ -47,14 +47,14 @@ namespace Client.Windows
             this.isOverride = isOverride;
             loadedConnection = connection;
 
-            // With a null array, CustomFieldEntities stays null and SetControlStates is skipped,
-            // so OnOk would throw on Add and the buttons keep their designer states.
+            CustomFieldEntities = new List<CustomFieldEntity>();
+
+            // With a null array, no editors are loaded and SetControlStates is skipped,
+            // so the buttons keep their designer states.
             if (customFieldEntities == null)
             {
                 return;
             }
-
-            CustomFieldEntities = new List<CustomFieldEntity>();
 
             foreach (CustomFieldEntity customFieldEntity in customFieldEntities)
             {
@@ -108,7 +108,10 @@ namespace Client.Windows
             butAdd.Sensitive = !readOnly;
             // In view mode OK is hidden and Cancel reads Close, since there is nothing to save.
             btnOk.Sensitive = btnOk.Visible = !readOnly;
-            btnCancel.Label = UIResources.lblClose;
+            if (readOnly)
+            {
+                btnCancel.Label = UIResources.lblClose;
+            }
         }
         #endregion
 
