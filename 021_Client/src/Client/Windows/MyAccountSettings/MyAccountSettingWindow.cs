@@ -127,6 +127,7 @@ namespace Client.Windows.MyAccountSettings
                 return;
             }
 
+            var response = ResponseType.Ok;
             try
             {
                 // A null Engine or DataSource also takes this branch. Setting SaveLocation selects
@@ -148,15 +149,16 @@ namespace Client.Windows.MyAccountSettings
             }
             catch (Exception exception)
             {
-                // Only the message is shown. The finally block still responds Ok, so the caller
-                // cannot tell from the response whether the save succeeded.
+                // The message is shown and the finally block responds Cancel, so the caller
+                // can tell from the response that the save did not succeed.
                 UIManager.ShowErrorMessage(exception.Message);
+                response = ResponseType.Cancel;
             }
             finally
             {
-                // Always Ok, even after validation passed but saving threw. Hide keeps the view
+                // Ok when saving succeeded, Cancel when it threw. Hide keeps the view
                 // and its CredentialsConnection reachable after Run returns.
-                this.Respond(ResponseType.Ok);
+                this.Respond(response);
                 this.Hide();
             }
         }
