@@ -133,6 +133,8 @@ public class OnboardingHubBusinessWindow : BaseModalDialog
             string token = ThreadManager.InvokeAndReturn(() => GetAccessToken(Username));
             if (string.IsNullOrEmpty(token))
             {
+                userServicesFetched = true;
+                connecting = false;
                 return;
             }
 
@@ -141,6 +143,7 @@ public class OnboardingHubBusinessWindow : BaseModalDialog
             if (exception != null)
             {
                 userServicesFetched = true;
+                connecting = false;
                 ThreadManager.Invoke(() => UIManager.ShowErrorMessage(exception.Message, null, null));
                 return;
             }
@@ -148,6 +151,7 @@ public class OnboardingHubBusinessWindow : BaseModalDialog
             if(userHubs == null || userHubs.Length == 0)
             {
                 userServicesFetched = true;
+                connecting = false;
                 NoHubAvailableCancel = true;
                 return;
             }
@@ -155,7 +159,10 @@ public class OnboardingHubBusinessWindow : BaseModalDialog
             // With one vault, setting SelectedHub closes the dialog immediately.
             if (userHubs.Length == 1)
             {
-                SelectedHub = userHubs[0].Url;
+                string hubUrl = userHubs[0].Url;
+                ThreadManager.Invoke(() => SelectedHub = hubUrl);
+                connecting = false;
+                return;
             }
 
             if (string.IsNullOrEmpty(SelectedHub))
