@@ -142,11 +142,16 @@ namespace Client.Windows.PAM
 				SelectDate = true
 			};
 			
-			// Visible only when an AD request carries at least one group. An Azure request never
-			// passes this condition, so LoadSettings destroys the group for it.
+			// Visible only when an AD or Azure request carries at least one group. Otherwise
+			// LoadSettings destroys the group.
 			this.elevatedAsGroup = new WidgetGroup(lblElevatedAsGroups, mnuElevatedAs)
 			{
-				Condition = () => (pamCheckout?.JitElevationSettings as PamAdCheckoutJitElevationSettings)?.GroupsRequested?.Length > 0,
+				Condition = () => pamCheckout?.JitElevationSettings switch
+				{
+					PamAdCheckoutJitElevationSettings ad => ad.GroupsRequested?.Length > 0,
+					PamAzureCheckoutJitElevationSettings azure => azure.GroupsRequested?.Length > 0,
+					_ => false
+				},
 				ChangeVisibilityOnToggle = true,
 				ChangeSensitivityOnToggle = false,
 				Visible = false
@@ -186,7 +191,7 @@ namespace Client.Windows.PAM
 			LoadSettings();
 
 			mnuAssignement.Visible = ConnectionManager.DataSource.SupportPamCheckoutReviewers;
-			mnuStartReview.Visible = pamCheckout.ReviewerID.HasValue;
+			mnuStartReview.Visible = !pamCheckout.ReviewerID.HasValue;
 			// Read after LoadSettings, so it reflects whether the elevation condition held.
 			lblElevatedAs.Visible = this.elevatedAsGroup.Visible;
 		}
@@ -209,9 +214,9 @@ namespace Client.Windows.PAM
 		{
 			get
 			{
-				// The branch is decided by the request's stored mode, not by the checkbox. Outside
-				// Hub a Custom request therefore yields 0 even if the approver unticked the box.
-				if (pamDataSource.IsHub || pamCheckout.DurationMode == PamCheckoutDurationMode.FromNow)
+				// The branch is decided by the effective mode, so when approving the checkbox
+				// counts. Outside Hub a Custom mode yields 0.
+				if (pamDataSource.IsHub || DurationMode == PamCheckoutDurationMode.FromNow)
 				{
 					var selectedValue = cbDuration.GetSelectedValue<object>();
 					if (selectedValue is TemporaryAccessDurationLength enumValue)
