@@ -84,9 +84,8 @@ namespace Client.Windows.PAM
             // than taking the entry's setting.
             this.pamPamCheckoutReasonMode = this.pamDataSource.IsCheckoutReasonModeSupported ? checkOutInformation.CheckoutReasonMode : PamCheckoutReasonMode.Required;
             // Splits the default minutes into the two spin buttons, e.g. 90 gives 1 hour and 30
-            // minutes. The division is floating point, so the hour spinner relies on its own
-            // rounding or digits setting to show a whole number.
-            this.sbHours.Value = checkOutInformation.CheckoutDefaultTime / 60.0;
+            // minutes. The hour count is floored so the spinner always holds a whole number.
+            this.sbHours.Value = Math.Floor(checkOutInformation.CheckoutDefaultTime / 60.0);
             this.sbMinutes.Value = checkOutInformation.CheckoutDefaultTime % 60;
             this.checkoutTicketNumberMode = checkOutInformation.CheckoutTicketNumberMode;
             this.boxTicketingServiceChooser.Add(this.ticketingServiceChooserView = new TicketingServiceChooserView(this.dataSourceSettings, true));
