@@ -600,7 +600,7 @@ namespace Client.Windows.PAM
             // Recomputes first, so a stale button state cannot let an incomplete request through.
             this.SetOkButtonState();
 
-            if (!this.butOk.Sensitive)
+            if (!this.butOk.Sensitive || !this.IsCheckoutValid())
             {
                 return;
             }
