@@ -69,8 +69,16 @@ namespace Client.Windows.PasswordGenerator
                 {
                     // A null or empty path means the save panel was dismissed. Export writes the
                     // lines in their current order, unsorted, without empty lines.
-                    if(!string.IsNullOrEmpty(selectedFile))
-                        FileIO.WriteAllLines(selectedFile, this.txtForbidden.Text.Split(new []{Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries));
+                    try
+                    {
+                        if(!string.IsNullOrEmpty(selectedFile))
+                            FileIO.WriteAllLines(selectedFile, this.txtForbidden.Text.Split(new []{Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries));
+                    }
+                    catch (Exception e)
+                    {
+                        LogManager.LogSilentError(e);
+                        UIManager.ShowErrorMessage(e.Message);
+                    }
                 });
         }
 
