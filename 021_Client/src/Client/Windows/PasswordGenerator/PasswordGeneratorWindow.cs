@@ -266,6 +266,7 @@ namespace Client.Windows.PasswordGenerator
                 if (OptionManager.Options.PasswordConfigurationTemplates.Any(passwordConfigurationTemplate => passwordConfigurationTemplate.Name == templateWindow.Value))
                 {
                     UIManager.ShowErrorMessage(MsgResources.DuplicateTemplateName);
+                    templateWindow.Dispose();
                     return;
                 }
 
@@ -495,7 +496,7 @@ namespace Client.Windows.PasswordGenerator
             }
 
             // In the case where we received a password complexity ( with the connection ), we need to add a template "Connection" that will have priority over the default
-            if (this.SelectedPasswordConfiguration != null)
+            if (this.isPasswordComplexityFromConnection)
             {
                 PasswordConfiguration connectionConfiguration = new PasswordConfiguration { Name = BusinessResources.Template_PasswordComplexity };
                 templates.Insert(1, connectionConfiguration);
