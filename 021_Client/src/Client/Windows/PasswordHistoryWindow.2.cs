@@ -200,7 +200,8 @@ namespace Client.Windows
             {
                 if (connection.ConnectionType == ConnectionType.PasswordList && connection.Credentials.CredentialType == CredentialResolverConnectionType.PasswordList)
                 {
-                    SetPasswordListItemId(connection.Credentials.PasswordList.ToList());
+                    SetPasswordListItemId(connection.Credentials.PasswordList.Where(
+                        x => this.Engine.IsAdminOrVaultOwner || x.Roles == null || x.Roles.Length == 0 || this.Engine.Context.Role.UserHasRole(x.Roles, this.Engine.Context.UserInfoID, this.Engine.Context.User.CurrentLoggedUserName)).ToList());
                     histories = this.dataSource.PasswordHistory.GetForPasswordList(connection, this.itemID);
                 }
                 else
@@ -255,7 +256,9 @@ namespace Client.Windows
 				this.dataSource.PasswordHistory.ClearPasswordHistory(this.connection);
 
 				this.storePasswordHistory.Clear();
-				this.FillStore(this.dataSource.PasswordHistory.Get(this.connection));
+				this.FillStore(this.connection.ConnectionType == ConnectionType.PasswordList && this.connection.Credentials.CredentialType == CredentialResolverConnectionType.PasswordList
+					? this.dataSource.PasswordHistory.GetForPasswordList(this.connection, this.itemID)
+					: this.dataSource.PasswordHistory.Get(this.connection));
 			}
 			else
 			{
@@ -342,11 +345,11 @@ namespace Client.Windows
             }
             else if (args.Column == colCopyPassword)
             {
-                // Resolves the stored value before it goes to the clipboard. The object keeps the
-                // resolved password afterwards.
-                currentPasswordHistory.Password = ActionManager.ResolvePasswordHistory(this.connection, currentPasswordHistory);
+                // Resolves the stored value before it goes to the clipboard. The object keeps its
+                // stored password.
+                var resolvedPassword = ActionManager.ResolvePasswordHistory(this.connection, currentPasswordHistory);
 
-                if (ClipboardManager.Copy(currentPasswordHistory.Password, false, false))
+                if (ClipboardManager.Copy(resolvedPassword, false, false))
                 {
                     DataEntryConnectionTypeManager.TouchCopyPassword(this.connection, this.prompt);
 
