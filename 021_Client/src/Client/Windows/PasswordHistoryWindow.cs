@@ -40,6 +40,7 @@ namespace Client.Windows
 
         private readonly Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource;
         private DateTimeSelectorPopover selectorPopover;
+        private PasswordHistory selectedPasswordHistory;
         private Connection connection;
         private OpenSessionComment prompt;
         private string itemID;
@@ -393,7 +394,8 @@ namespace Client.Windows
                             // The refreshed connection is a separate object, so the entry is found
                             // by matching all six of these fields. If any of them changed in the
                             // meantime, nothing matches and the save is reported as failed.
-                            PasswordHistory passwordHistory = connectionToUpdate?.MetaInformation.PasswordHistory.FirstOrDefault(h => h.ItemID == currentPasswordHistory.ItemID && h.Password == currentPasswordHistory.Password && h.ModifiedDateTimeString == currentPasswordHistory.ModifiedDateTimeString && h.PasswordAge == currentPasswordHistory.PasswordAge && h.ModifiedBy == currentPasswordHistory.ModifiedBy && h.LoggedModifiedBy == currentPasswordHistory.LoggedModifiedBy);
+                            PasswordHistory selected = this.selectedPasswordHistory;
+                            PasswordHistory passwordHistory = connectionToUpdate?.MetaInformation.PasswordHistory.FirstOrDefault(h => h.ItemID == selected.ItemID && h.Password == selected.Password && h.ModifiedDateTimeString == selected.ModifiedDateTimeString && h.PasswordAge == selected.PasswordAge && h.ModifiedBy == selected.ModifiedBy && h.LoggedModifiedBy == selected.LoggedModifiedBy);
                             if (passwordHistory == null)
                             {
                                 UIManager.ShowMessage(MsgResources.SaveFailedPleaseTryAgain);
@@ -428,6 +430,8 @@ namespace Client.Windows
                     return;
                 }
 
+                this.selectedPasswordHistory = currentPasswordHistory;
+                this.selectorPopover.DateTime = currentPasswordHistory.PasswordAgeDateTime ?? currentPasswordHistory.ModifiedDateTime;
                 var pointTo = tvPasswordHistory.GetCellArea(args.Path, this.colPasswordAge);
                 // Anchor to the bottom edge of the cell, so the popover opens below the row.
                 pointTo.Y += pointTo.Height;
