@@ -269,6 +269,10 @@ namespace Client.Windows
             this.txtPopDomain.IsEditable = !this.ReadOnly;
             this.txtPopDescription.Editable = !this.ReadOnly;
             this.txtPopPassword.IsEditable = !this.ReadOnly;
+            this.txtKey.IsEditable = !this.ReadOnly;
+            this.chkPopExpire.Sensitive = !this.ReadOnly;
+            this.calPopExpireDate.Sensitive = this.chkPopExpire.Active && !this.ReadOnly;
+            this.sbPopSortPriority.Sensitive = !this.ReadOnly;
         }
 
         private void OnCustomFieldChange(object sender, EventArgs args)
@@ -315,6 +319,7 @@ namespace Client.Windows
             }
 
             this.popCustomValue.RelativeTo = sender as Widget;
+            this.editingCustomValue = false;
             this.SetPopOverCustomValueControls();
             this.popCustomValue.Popup();
         }
@@ -354,17 +359,21 @@ namespace Client.Windows
                     return;
                 }
 
-                // Duplicates are checked against the item's saved properties, not the store, so a
-                // value added in this session and not yet saved is not caught.
-                var customPropertyList = this.PasswordListItem.CustomProperties?.ToList() ?? new List<PasswordListCustomValue>();
+                // Duplicates are checked against the values currently in the store, including those
+                // added or removed in this session.
+                var customPropertyList = this.CustomValues.ToList();
                 var customValue = new PasswordListCustomValue();
 
                 if (this.editingCustomValue)
                 {
-                    // When editing, the saved property whose name matches the entry is updated in
-                    // place. If the name was changed, no match is found and a new object replaces
-                    // the row.
-                    customValue = customPropertyList.Find(value => value.Name == this.txtCustomValueName.Text) ?? new PasswordListCustomValue();
+                    // When editing, a new value replaces the selected row's value; a name already
+                    // used by another value is rejected.
+                    var currentCustomValue = this.CurrentCustomValue;
+                    if (customPropertyList.Exists(value => !ReferenceEquals(value, currentCustomValue) && this.txtCustomValueName.Text.Equals(value.Name, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        GUI.ShowValidationMessage(MsgResources.ThisNameAlreadyExists);
+                        return;
+                    }
                 }
                 else
                 {
@@ -487,7 +496,10 @@ namespace Client.Windows
         private void ShowPasswordGenerator(object sender, EventArgs args)
         {
             var password = GUI.ShowPasswordGenerator(true);
-            this.txtPopPassword.Password = password;
+            if (!string.IsNullOrEmpty(password))
+            {
+                this.txtPopPassword.Password = password;
+            }
         }
 
         /// <summary>
@@ -558,7 +570,7 @@ namespace Client.Windows
             var password = GUI.ShowPasswordGenerator(true);
 
             // A cancelled or empty generator result keeps the current key. ShowPasswordGenerator
-            // on line 426 has no such guard.
+            // uses the same guard.
             if (!string.IsNullOrEmpty(password))
             {
                 this.txtKey.Password = password;
