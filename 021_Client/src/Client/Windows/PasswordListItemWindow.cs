@@ -428,27 +428,24 @@ namespace Client.Windows
 					return;
 				}
 
-				var customValues = this.PasswordListItem.CustomProperties?.ToList() ?? new List<PasswordListCustomValue>();
+				var customValues = this.CustomValues.ToList();
 
 				var passwordListItem = new PasswordListCustomValue();
 				if (this.editingCustomValue)
 				{
-					// The match is exact and case-sensitive on the name in the popover. After a
-					// rename, e.g. "Port" to "port", nothing matches and a new object replaces the
-					// row's object.
-					passwordListItem = customValues.Find(value => value.Name == this.txtCustomValueName.Text) ?? passwordListItem;
+					// A new object replaces the row's object, and the edited row is left out of
+					// the name check below.
+					customValues.Remove(this.CurrentCustomValue);
 				}
-				else
+
+				foreach (var customProperty in customValues)
 				{
-					foreach (var customProperty in customValues)
+					// New names clash case-insensitively, so "Port" and "port" count as the
+					// same name.
+					if (this.txtCustomValueName.Text.Equals(customProperty.Name, StringComparison.OrdinalIgnoreCase))
 					{
-						// New names clash case-insensitively, so "Port" and "port" count as the
-						// same name.
-						if (this.txtCustomValueName.Text.Equals(customProperty.Name, StringComparison.OrdinalIgnoreCase))
-						{
-							UIManager.ShowValidationMessage(MsgResources.ThisNameAlreadyExists);
-							return;
-						}
+						UIManager.ShowValidationMessage(MsgResources.ThisNameAlreadyExists);
+						return;
 					}
 				}
 
