@@ -67,8 +67,8 @@ namespace Client.Windows.Permissions
         }
 
         /// <summary>
-        /// Can be called again to reload another permission. A null permission makes
-        /// SetControlState throw.
+        /// Can be called again to reload another permission. A null permission leaves the
+        /// boxes as they are until one is loaded.
         /// </summary>
         public void LoadUserGroupOrRolePermissionsSet(HubEntryPermission entryPermission, bool isReadOnly = false)
         {
@@ -116,6 +116,8 @@ namespace Client.Windows.Permissions
             this.butApply.Visible = !this.isReadOnly;
 
             this.butClose.Label = UIResources.lblClose;
+
+            if (this.permission == null) return;
             
             this.chkViewEntries.Active = this.permission.ViewEntries;
             this.chkDeleteEntries.Active = this.permission.DeleteEntries;
