@@ -182,7 +182,7 @@ namespace Client.Windows.Permissions
 
         /// <summary>
         /// The guard covers toggles that arrive while no permission is loaded. Edit is forced on
-        /// whether Add was checked or cleared, so clearing Add leaves Edit on but unlocked. Through
+        /// only when Add is checked, so clearing Add leaves Edit as it was but unlocked. Through
         /// the chain, checking Add also ends with attachments, documentation, View password and
         /// View sensitive on.
         /// </summary>
@@ -190,20 +190,20 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.AddEntries = this.chkAddEntries.Active;
-            this.permission.EditEntries = true;
+            this.permission.EditEntries |= this.chkAddEntries.Active;
             this.SetControlState();
         }
 
         /// <summary>
-        /// Attachments and documentation are forced on in both directions, the same as Edit under
-        /// Add.
+        /// Attachments and documentation are forced on only when Edit is checked, the same as Edit
+        /// under Add.
         /// </summary>
         private void OnEditEntriesToggled(object sender, EventArgs args)
         {
             if (this.permission == null) return;
             this.permission.EditEntries = this.chkEditEntries.Active;
-            this.permission.ManageAttachments = true;
-            this.permission.ManageDocumentation = true;
+            this.permission.ManageAttachments |= this.chkEditEntries.Active;
+            this.permission.ManageDocumentation |= this.chkEditEntries.Active;
             this.SetControlState();
         }
 
@@ -228,7 +228,7 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ManageAttachments = this.chkManageAttachments.Active;
-            this.permission.ViewPassword = true;
+            this.permission.ViewPassword |= this.chkManageAttachments.Active;
             this.SetControlState();
         }
 
@@ -264,7 +264,7 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ViewPassword = this.chkViewPassword.Active;
-            this.permission.ViewSensitive = true;
+            this.permission.ViewSensitive |= this.chkViewPassword.Active;
             this.SetControlState();
         }
 
@@ -283,8 +283,8 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ViewSensitiveHistory = this.chkViewSensitiveHistory.Active;
-            this.permission.ViewEntryHistory = true;
-            this.permission.ViewSensitive = true;
+            this.permission.ViewEntryHistory |= this.chkViewSensitiveHistory.Active;
+            this.permission.ViewSensitive |= this.chkViewSensitiveHistory.Active;
             this.SetControlState();
         }
 
@@ -296,8 +296,8 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ViewPasswordHistory = this.chkViewPasswordHistory.Active;
-            this.permission.ViewPassword = true;
-            this.permission.ViewEntryHistory = true;
+            this.permission.ViewPassword |= this.chkViewPasswordHistory.Active;
+            this.permission.ViewEntryHistory |= this.chkViewPasswordHistory.Active;
             this.SetControlState();
         }
 
