@@ -84,6 +84,7 @@ namespace Client.Windows
                             // The category is switched before the inner page so that the requested
                             // page is inside the category now on screen.
                             stkSettingsCategory.SetVisibleChildFull(pagedPreferencesView.Name, StackTransitionType.None);
+                            OnCategoryChange();
                             pagedPreferencesView.PageStack.SetVisibleChildFull(pageChild.Name, StackTransitionType.None);
                             return;
                         }
