@@ -189,6 +189,9 @@ namespace Client.Windows
             this.Hidden += (sender, args) =>
             {
                 ProfileManager.Viewer = null;
+                this.profilerTimer.Stop();
+                this.profilerTimer.Elapsed -= this.ProfilerTimerOnTick;
+                this.profilerTimer.Dispose();
                 this.Dispose();
             };
 
