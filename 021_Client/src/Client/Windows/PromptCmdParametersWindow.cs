@@ -76,12 +76,12 @@ namespace Client.Windows
                 TouchConnection = connection
             };
 
-            txtValueParameter2 = new PasswordEntry(builder.GetRawOwnedObject(nameof(txtValueParameter2)), new PasswordVisibilityButton(butViewParameter3.OwnedHandle))
+            txtValueParameter2 = new PasswordEntry(builder.GetRawOwnedObject(nameof(txtValueParameter2)), new PasswordVisibilityButton(butViewParameter2.OwnedHandle))
             {
                 TouchConnection = connection
             };
 
-            txtValueParameter3 = new PasswordEntry(builder.GetRawOwnedObject(nameof(txtValueParameter3)), new PasswordVisibilityButton(butViewParameter2.OwnedHandle))
+            txtValueParameter3 = new PasswordEntry(builder.GetRawOwnedObject(nameof(txtValueParameter3)), new PasswordVisibilityButton(butViewParameter3.OwnedHandle))
             {
                 TouchConnection = connection
             };
@@ -97,8 +97,8 @@ namespace Client.Windows
             };
 
             butGenerateParameter1.Clicked += (_, _) => GenerateParameterValue(txtValueParameter1);
-            butGenerateParameter2.Clicked += (_, _) => GenerateParameterValue(txtValueParameter3);
-            butGenerateParameter3.Clicked += (_, _) => GenerateParameterValue(txtValueParameter2);
+            butGenerateParameter2.Clicked += (_, _) => GenerateParameterValue(txtValueParameter2);
+            butGenerateParameter3.Clicked += (_, _) => GenerateParameterValue(txtValueParameter3);
             butGenerateParameter4.Clicked += (_, _) => GenerateParameterValue(txtValueParameter4);
             butGenerateParameter5.Clicked += (_, _) => GenerateParameterValue(txtValueParameter5);
 
