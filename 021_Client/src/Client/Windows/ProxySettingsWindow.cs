@@ -64,9 +64,10 @@ public class ProxySettingsWindow : BaseModalDialog
         switch (cbProxyMode.GetSelectedValue<ProxySettingType>())
         {
             case ProxySettingType.NoProxy:
+            case ProxySettingType.SystemProxy:
                 return true;
-            // Only CustomProxy needs an address. SystemProxy continues on to the credential
-            // checks.
+            // Only CustomProxy needs an address and takes credentials; the system proxy's come
+            // from the system.
             case ProxySettingType.CustomProxy when string.IsNullOrEmpty(txtAddress.Text):
                 UIManager.ShowValidationErrorMessage(MsgResources.TheAddressIsRequired, txtAddress);
                 return false;
@@ -154,7 +155,7 @@ public class ProxySettingsWindow : BaseModalDialog
 
     private void SetControlStates()
     {
-        cbCredentialMode.Sensitive = cbProxyMode.GetSelectedValue<ProxySettingType>() != ProxySettingType.NoProxy;
+        cbCredentialMode.Sensitive = cbProxyMode.GetSelectedValue<ProxySettingType>() == ProxySettingType.CustomProxy;
         frameCredentials.Sensitive = cbCredentialMode.Sensitive;
         // Under a forced system proxy, the proxy and bypass fields stay disabled whatever mode is
         // selected.
@@ -187,7 +188,7 @@ public class ProxySettingsWindow : BaseModalDialog
         {
             var proxySettings = GetProxySettingsFromControls();
 
-            var httpClient = WebBrowserManager.CreateWebClient(false, proxySettings);
+            using var httpClient = WebBrowserManager.CreateWebClient(false, proxySettings);
             httpClient.Timeout = TimeSpan.FromSeconds(3);
             // Blocks the UI thread for up to the 3 s timeout. An empty response body shows no
             // message at all.
