@@ -193,7 +193,7 @@ namespace Client.Windows
             OptionManager.SaveOptions();
 
             txtHost.Text = string.Empty;
-            cbHosts.Clear();
+            storeHosts.Clear();
             storeHosts.AppendValues(string.Empty);
         }
 
