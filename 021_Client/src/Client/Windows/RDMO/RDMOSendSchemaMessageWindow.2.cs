@@ -38,7 +38,7 @@ namespace Client.Windows.RDMO
             // A stored company of the form "Company/Name" is split back into its two fields, for
             // example "Acme/Jane" gives company "Acme" and name "Jane". A slash at index 0 is not
             // split.
-            if (this.emailInfo.CompanyName.IndexOf('/') > 0)
+            if (StringUtils.NullToEmpty(this.emailInfo.CompanyName).IndexOf('/') > 0)
             {
                 var companyInfo = this.emailInfo.CompanyName.Split(new[] { '/' }, 2);
 
@@ -47,6 +47,10 @@ namespace Client.Windows.RDMO
             }
             
 
+
+            this.txtEmail.Text = StringUtils.NullToEmpty(this.emailInfo.Email);
+            this.txtName.Text = StringUtils.NullToEmpty(this.emailInfo.Name);
+            this.txtCompany.Text = StringUtils.NullToEmpty(this.emailInfo.CompanyName);
 
             if (!string.IsNullOrEmpty(body))
             {
