@@ -49,11 +49,19 @@ namespace Client.Windows.RDMO
                 this.emailInfo.Name = results[1];
             }
 
-            // An empty body keeps the existing Message and leaves the details box untouched.
+            txtEmail.Text = StringUtils.NullToEmpty(this.emailInfo.Email);
+            txtName.Text = StringUtils.NullToEmpty(this.emailInfo.Name);
+            txtCompany.Text = StringUtils.NullToEmpty(this.emailInfo.CompanyName);
+
+            // An empty body keeps the existing Message and shows it in the details box.
             if (!string.IsNullOrEmpty(body))
             {
                 this.emailInfo.Message = body;
                 txtViewDetails.Buffer.Text = body;
+            }
+            else
+            {
+                txtViewDetails.Buffer.Text = StringUtils.NullToEmpty(this.emailInfo.Message);
             }
 
             lblTitle.Text = UIResources.gbSendDBSchemaMessage;
