@@ -116,7 +116,7 @@ namespace Client.Windows.RDMO
 
            
             // Rebuilds the "name/company" form read in LoadInControls. If both fields are empty,
-            // CompanyName keeps its previous value instead of being cleared.
+            // CompanyName is cleared.
             if (!string.IsNullOrEmpty(this.txtCompanyName.Text) && !string.IsNullOrEmpty(txtName.Text))
             {
                 this.emailInfo.CompanyName = (this.txtName.Text + "/" + this.txtCompanyName.Text).Trim();
@@ -128,6 +128,10 @@ namespace Client.Windows.RDMO
             else if (string.IsNullOrEmpty(txtCompanyName.Text) && !string.IsNullOrEmpty(this.txtName.Text))
             {
                 this.emailInfo.CompanyName = this.txtName.Text.Trim();
+            }
+            else
+            {
+                this.emailInfo.CompanyName = string.Empty;
             }
             // Empty details stay empty; otherwise the text is prefixed with a break and its line
             // endings converted for web display.
