@@ -48,13 +48,13 @@ namespace Client.Windows
         {
             get
             {
-                return this.txtNotes.Editable;
+                return !this.txtNotes.Editable;
             }
             set
             {
-                // Passed straight to Editable, so setting ReadOnly to true makes the text editable
-                // and false locks it; the getter reads it back the same way.
-                this.txtNotes.Editable = value;
+                // Passed inverted to Editable, so setting ReadOnly to true locks the text
+                // and false makes it editable; the getter reads it back the same way.
+                this.txtNotes.Editable = !value;
             }
         }
 
