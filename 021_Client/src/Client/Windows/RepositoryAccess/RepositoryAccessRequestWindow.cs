@@ -177,7 +177,7 @@ namespace Client.Windows.RepositoryAccess
                 ID = Guid.NewGuid().ToString(),
                 VaultName = accessRequestVault.Name,
                 RepositoryID = accessRequestVault.ID.ToString(),
-                AccessRequestType = RepositoryAccessRequestType.ACCES_REQUEST_TYPE_INDIVIDUAL,
+                AccessRequestType = accessRequestType,
                 RequestMessage = message,
                 RequestedDate = startTime,
                 RequestedDuration = chkSetCustomTimeFrame.Active == false ? Convert.ToInt32(TemporaryAccessManager.GetTimeSpanFromEnumValue(cbDuration.GetSelectedValue<TemporaryAccessDurationLength>()).TotalMinutes) : Convert.ToInt32((dtsEndTime.Date?.ToUniversalTime() - startTime)?.TotalMinutes ?? 0),
