@@ -245,7 +245,7 @@ namespace Client.Windows.RepositoryAccess {
 			storeRequestsReceived.Clear();
 
 			foreach (var accessRequest in requestsCache.ToArray()) {
-				if (accessRequest.RequestedUserID == Engine.Context.UserInfoID) {
+				if (string.Equals(accessRequest.RequestedUserID, Engine.Context.UserInfoID, StringComparison.OrdinalIgnoreCase)) {
 					this.storeRequestsSent.AppendValues(
 						LocalizationManager.GetEnumText(accessRequest.Status),
 						accessRequest.VaultName,
