@@ -71,10 +71,10 @@ namespace Client.Windows.Result
             var errorTag = new TextTag("batchActionFailed");
             errorTag.Background = "Red";
             var skipTag = new TextTag("batchActionSkipped");
+            txtMessage.Buffer.TagTable.Add(errorTag);
 
-            // lineIndex counts every non-success result, including those whose connection was not
-            // found and wrote no line, so after such a miss the tag start can point to a later
-            // line than the text just added.
+            // lineIndex counts the lines written, so results whose connection was not found do
+            // not advance it.
             var lineIndex = 0;
 
             foreach (var batchActionResult in BatchActionResults.Results)
@@ -88,19 +88,20 @@ namespace Client.Windows.Result
                 if (connection != null)
                 {
                     var message = connection.Name + ": " + batchActionResult.Message;
+                    // The line is inserted at the end, so earlier lines keep their tags, and the
+                    // start iterator is taken afterwards.
+                    var insertIter = txtMessage.Buffer.EndIter;
+                    txtMessage.Buffer.Insert(ref insertIter, message + Environment.NewLine);
                     var start = txtMessage.Buffer.GetIterAtLine(lineIndex);
-                    // Replacing Text rebuilds the buffer and invalidates the start iterator taken
-                    // above.
-                    txtMessage.Buffer.Text += message + Environment.NewLine;
                     var end = txtMessage.Buffer.EndIter;
 
                     // Only failures get the red background; the skip tag is created but never
                     // applied.
                     if (batchActionResult.Status == BatchActionResultStatus.Failure)
                         txtMessage.Buffer.ApplyTag(errorTag, start, end);
-                }
 
-                lineIndex++;
+                    lineIndex++;
+                }
             }
         }
     }
