@@ -82,6 +82,7 @@ namespace Client.Windows.Result
             this.lblSkipCount.Text = this.BatchActionResults.SkipCount.ToString(CultureInfo.InvariantCulture);
 
             var failureTag = new TextTag("batchActionFailed") { Background = "Red" };
+            this.txtMessage.Buffer.TagTable.Add(failureTag);
             var skippedTag = new TextTag("batchActionSkipped");
             var index = 0;
 
@@ -98,17 +99,18 @@ namespace Client.Windows.Result
                 {
                     var str = $@"{connection.Name}: {result.Message}";
 
+                    var insertIter = this.txtMessage.Buffer.EndIter;
+                    this.txtMessage.Buffer.Insert(ref insertIter, str + Environment.NewLine);
                     var iter = this.txtMessage.Buffer.GetIterAtLine(index);
-                    this.txtMessage.Buffer.Text += str + Environment.NewLine;
                     var iterEnd = this.txtMessage.Buffer.EndIter;
 
                     if (result.Status == BatchActionResultStatus.Failed)
                     {
                         this.txtMessage.Buffer.ApplyTag(failureTag, iter, iterEnd);
                     }
-                }
 
-                index++;
+                    index++;
+                }
             }
         }
     }
