@@ -395,6 +395,7 @@ namespace Client.Windows
 
             txtFingerprint.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Md5);
             txtFingerprint2.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha1);
+            txtFingerprint3.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha256);
 
             // The passphrase fields start empty after a load, so saving needs a new passphrase or
             // the no-passphrase confirmation.
@@ -433,6 +434,7 @@ namespace Client.Windows
 
             txtFingerprint.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Md5);
             txtFingerprint2.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha1);
+            txtFingerprint3.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha256);
 
             txtPassphrase.Text = String.Empty;
             txtConfirmPassphrase.Text = String.Empty;
@@ -561,6 +563,11 @@ namespace Client.Windows
             txtFingerprint.Text = string.Empty;
             txtFingerprint2.Text = string.Empty;
             txtFingerprint3.Text = string.Empty;
+
+            generatedKey = false;
+            loadedPrivateKey = false;
+            loadedPublicKey = false;
+            SetControlStates();
         }
 
         
@@ -653,7 +660,16 @@ namespace Client.Windows
 
                 // Only the first selected file is loaded.
                 var filename = filenames[0];
-                var code = LoadPrivateKey(filename, null);
+                CompletionCode code;
+                try
+                {
+                    code = LoadPrivateKey(filename, null);
+                }
+                catch (Exception e)
+                {
+                    UIManager.ShowErrorMessage(e.Message);
+                    return;
+                }
 
                 while (code != CompletionCode.Success)
                 {
@@ -692,6 +708,11 @@ namespace Client.Windows
                     }
                 }
 
+                loadedPrivateKey = true;
+                generatedKey = false;
+                loadedPublicKey = false;
+                SetControlStates();
+
                 UIManager.ShowMessage(MsgResources.KeyWasSuccessfulyLoaded);
             }, null);
         }
@@ -710,6 +731,11 @@ namespace Client.Windows
                         LogManager.LogSilentError(KeyConverter.GetLogText());
                         return;
                     }
+
+                    loadedPublicKey = true;
+                    generatedKey = false;
+                    loadedPrivateKey = false;
+                    SetControlStates();
 
                     lblAlgorithm.Sensitive = false;
                     cbKeyType.Sensitive = false;
@@ -771,6 +797,8 @@ namespace Client.Windows
                 return;
             }
 
+            var publicText = KeyConverter.GetKeyText();
+
             UIManager.ShowSavePanel(FilterConsts.PUBLIC_KEY_FILTER, null, fileSelected =>
             {
                 try
@@ -780,7 +808,7 @@ namespace Client.Windows
                     if (string.IsNullOrWhiteSpace(fileSelected))
                         return;
 
-                    File.WriteAllText(fileSelected, txtPublicKey.Buffer.Text);
+                    File.WriteAllText(fileSelected, publicText);
 
                     UIManager.ShowMessage(MsgResources.ThePublicKeyWasSuccessfulySaved);
                 }
@@ -833,6 +861,11 @@ namespace Client.Windows
 
         void OnSaveAsEntry(object sender, EventArgs args)
         {
+            if (!ConfirmPassword())
+            {
+                return;
+            }
+
             var format = cbPrivateKeyFormat.GetSelectedValue<SSHKeyFormat>();
 
             // The private text is rebuilt from the current settings and stored together with the
