@@ -329,7 +329,7 @@ namespace Client.Windows.Search
 					.ToList();
 
 			// The loop walks a snapshot of the results, so children and parents added here are not
-			// expanded again. A parent shared by several matches is added once for each of them.
+			// expanded again. A parent is added only when it is not already listed.
 			foreach (var connection in searchResults.ToArray())
 			{
 				if (searchItemParameters.ShowSubConnections
@@ -339,7 +339,8 @@ namespace Client.Windows.Search
 				}
 
 				if (searchItemParameters.ShowParentConnection
-				    && connection.ParentLegacy != null)
+				    && connection.ParentLegacy != null
+				    && !searchResults.Contains(connection.ParentLegacy))
 				{
 					searchResults.Add(connection.ParentLegacy);
 				}
@@ -376,7 +377,7 @@ namespace Client.Windows.Search
 			}
 
 			this.CurrentSubConnectionsOption = 0;
-			this.CurrentConnectionExportType = ConnectionExportType.Json;
+			this.CurrentConnectionExportType = ConnectionExportType.CsvStructured;
 			this.CurrentLogicalOperator = 0;
 		}
 
@@ -512,8 +513,8 @@ namespace Client.Windows.Search
 			this.cbSubConnectionsOption.PopulateLocalized<SearchItemSubConnectionMode>((value) => value == default);
 
 			// JSON, the legacy SQLite format and no-export are left out of the list, and
-			// structured CSV is selected first. ResetCombobox later asks for JSON, which is not
-			// listed, so the selection stays unchanged.
+			// structured CSV is selected first. ResetCombobox later selects structured CSV
+			// again.
 			this.cbConnectionExportType.PopulateLocalized(
 				t => t == ConnectionExportType.CsvStructured,
 				new[] {ConnectionExportType.NoExport, ConnectionExportType.Json,
@@ -577,7 +578,7 @@ namespace Client.Windows.Search
 			{
 				// Entries are taken by position in the dictionary's enumeration order, so the
 				// saved Data order has to match the order in which the combos were added.
-				var (cb, box) = this.combos.ElementAt(i);
+				var (cb, box) = this.combos.ElementAtOrDefault(i);
 				var searchItemType = this.currentSearchItemParameters.Data[i].SearchItemType;
 
 				if (cb == null)
@@ -594,6 +595,7 @@ namespace Client.Windows.Search
 
 			this.CurrentSubConnectionsOption = this.currentSearchItemParameters.SubConnectionMode;
 			this.CurrentConnectionExportType = this.currentSearchItemParameters.ExportType;
+			this.CurrentLogicalOperator = this.currentSearchItemParameters.ExpressionLogicalOperator;
 			this.chkHideDuplicates.Active = this.currentSearchItemParameters.HideDuplicates;
 			this.chkShowSubConnections.Active = this.currentSearchItemParameters.ShowSubConnections;
 			this.chkShowParentConnection.Active = this.currentSearchItemParameters.ShowParentConnection;
@@ -699,7 +701,7 @@ namespace Client.Windows.Search
 			// singular label.
 			this.lblCount.Text = this.resultCount.ToString(CultureInfo.InvariantCulture) + " " + (resultCount > 1 ? UIResources.lblItems : UIResources.lblItem);
 			this.butSelectInNavigationPane.Sensitive = this.ConnectionListView.CurrentSelection != null;
-			this.lblLoadedSearchName.Text = this.currentSearchItemParameters != null ? this.currentSearchItemParameters.Name : string.Empty;
+			this.lblLoadedSearchName.Text = this.currentSearchItemParameters != null ? this.currentSearchItemParameters.Name + (this.modified ? "*" : string.Empty) : string.Empty;
 		}
 
 		private void ShowCurrentSearchName()
