@@ -339,7 +339,7 @@ namespace Client.Windows.Search
             }
 
             CurrentSubConnectionsOption = SearchItemSubConnectionMode.Exclude;
-            CurrentConnectionExportType = ConnectionExportType.Rdm;
+            CurrentConnectionExportType = ConnectionExportType.Json;
             CurrentLogicalOperator = SearchItemLogicalOperator.And;
         }
 
@@ -534,7 +534,7 @@ namespace Client.Windows.Search
 
             for (var index = 0; index < currentSearchItemParameters.Data.Length; index++)
             {
-                var (comboBox, _) = this.combos.ElementAt(index);
+                var (comboBox, _) = this.combos.ElementAtOrDefault(index);
 
                 var newSearchItemType = currentSearchItemParameters.Data[index].SearchItemType;
                 if (comboBox == null)
@@ -552,6 +552,7 @@ namespace Client.Windows.Search
 
             this.CurrentSubConnectionsOption = currentSearchItemParameters.SubConnectionMode;
             this.CurrentConnectionExportType = currentSearchItemParameters.ExportType;
+            this.CurrentLogicalOperator = currentSearchItemParameters.ExpressionLogicalOperator;
 
             this.chkHideDuplicates.Active = currentSearchItemParameters.HideDuplicates;
             this.chkShowSubConnections.Active = currentSearchItemParameters.ShowSubConnections;
