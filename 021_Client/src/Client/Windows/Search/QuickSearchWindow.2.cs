@@ -156,9 +156,9 @@ namespace Client.Windows.Search
                 // Bring ContainerTab to front (point to the current tab)
                 ((CurrentContainer.EmbeddedView as Widget)?.Toplevel as Gtk.Window)?.Present();
 
-                // Focus is moved only when the tab content already reports focus; the tab window
-                // itself is always presented.
-                if (CurrentContainer.EmbeddedView.IsContentFocused())
+                // Focus is moved only when the tab content does not already report focus; the tab
+                // window itself is always presented.
+                if (!CurrentContainer.EmbeddedView.IsContentFocused())
                     CurrentContainer.EmbeddedView.FocusContent();
 
                 Close();
@@ -167,8 +167,8 @@ namespace Client.Windows.Search
 
         /// <summary>
         /// Filter operators apply only to tabs that have a connection, but a title match adds the
-        /// tab regardless. The row still reads tabPage.Connection for its image, so a titled tab
-        /// without a connection is not covered by that check.
+        /// tab regardless. The row reads tabPage.Connection for its image only when the tab has
+        /// a connection.
         /// </summary>
         private void FilterEmbeddedTabs(string text, string caseInsensitiveFilter,
             ref List<QuickSearchItem> result)
@@ -180,8 +180,8 @@ namespace Client.Windows.Search
                     tabPage.Title.Contains(text, StringComparison.OrdinalIgnoreCase))
                     result.Add(new QuickSearchItem(tabPage.Title)
                     {
-                        SvgName = tabPage.Connection.GetSvgName(),
-                        ImagePaletteType = tabPage.Connection.GetImagePaletteType(),
+                        SvgName = tabPage.Connection?.GetSvgName(),
+                        ImagePaletteType = tabPage.Connection?.GetImagePaletteType() ?? default,
                         ItemType = EmbeddedViewManager.IsUndocked(tabPage.EmbeddedView)
                             ? BusinessResources.ConnectionDisplayMode_Undocked
                             : BusinessResources.ConnectionDisplayMode_Embedded,
