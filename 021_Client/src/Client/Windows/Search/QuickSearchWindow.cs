@@ -155,7 +155,7 @@ namespace Client.Windows.Search
                     w.Present();
                 }
 
-                if (this.CurrentContainer.EmbeddedView.IsContentFocused())
+                if (!this.CurrentContainer.EmbeddedView.IsContentFocused())
                 {
                     this.CurrentContainer.EmbeddedView.FocusContent();
                 }
@@ -174,8 +174,8 @@ namespace Client.Windows.Search
                 {
                     result.Add(new(childDisplayManagers.Title, null)
                     {
-                        SvgName = childDisplayManagers.Connection.GetSvgName(this.Engine),
-                        ImagePaletteType = childDisplayManagers.Connection.GetImagePaletteType(),
+                        SvgName = childDisplayManagers.Connection?.GetSvgName(this.Engine),
+                        ImagePaletteType = childDisplayManagers.Connection?.GetImagePaletteType() ?? default,
                         ItemType = EmbeddedViewManager.IsUndocked(childDisplayManagers.EmbeddedView) ? BusinessResources.ConnectionDisplayMode_Undocked : BusinessResources.ConnectionDisplayMode_Embedded,
                         Container = childDisplayManagers
                     });
@@ -479,8 +479,8 @@ namespace Client.Windows.Search
 
         private void OnKeyPress(object sender, KeyPressEventArgs args)
         {
-            // Mod1 is the Alt modifier in GDK.
-            if ((args.Event.State & Gdk.ModifierType.Mod1Mask) != 0 && args.Event.Key == Gdk.Key.R)
+            // ControlMask is the Control modifier in GDK.
+            if ((args.Event.State & Gdk.ModifierType.ControlMask) != 0 && (args.Event.Key == Gdk.Key.R || args.Event.Key == Gdk.Key.r))
             {
                 this.NavigateRoot();
             }
