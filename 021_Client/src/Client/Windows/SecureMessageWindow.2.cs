@@ -396,12 +396,17 @@ namespace Client.Windows
             // original list is put back right after the save.
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.RdmFile || a.Type == SecureAttachmentType.ConnectionObjects).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, personalVaultEngine, true, true);
-
-            // Restoring the full list keeps later handlers and SetControlStates working from every
-            // attachment. If the save throws, this line is skipped and the message keeps the
-            // narrowed list.
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, personalVaultEngine, true, true);
+            }
+            finally
+            {
+                // Restoring the full list keeps later handlers and SetControlStates working from every
+                // attachment. It runs in finally, so the full list is restored even when the save
+                // throws.
+                message.Attachments = attachments;
+            }
 
             Respond(ResponseType.Close);
             Hide();
