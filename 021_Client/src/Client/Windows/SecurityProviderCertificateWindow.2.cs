@@ -78,8 +78,10 @@ namespace Client.Windows
 
         private void OnClickedSelectCertificate(object sender, EventArgs args)
         {
-            // The picker's result always replaces the entry text, whatever it returns.
-            txtThumbprint.Text = UIManager.ShowSelectCertificate(StoreName, StoreLocation);
+            // The picker's result replaces the entry text only when a certificate was chosen.
+            var thumbprint = UIManager.ShowSelectCertificate(StoreName, StoreLocation);
+            if (!string.IsNullOrEmpty(thumbprint))
+                txtThumbprint.Text = thumbprint;
         }
 
         /// <summary>
