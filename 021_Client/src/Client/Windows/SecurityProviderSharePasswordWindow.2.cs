@@ -184,14 +184,15 @@ namespace Client.Windows
             butTest.Sensitive = false;
 
             var watch = new Stopwatch();
+            var password = txtPassphrase.Password;
 
             await Task.Run(() =>
             {
                 byte[] passwordBytes;
 
-                if (!string.IsNullOrEmpty(txtPassphrase.Password))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(txtPassphrase.Password);
+                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(password);
                 }
                 else
                 {
