@@ -205,8 +205,8 @@ namespace Client.Windows
 
         void OnChangedPassword(object sender, System.EventArgs args)
         {
-            // Two empty entries also match, so Ok is enabled.
-            butOk.Sensitive = txtPassphrase.Password == txtConfirmPassphrase.Password;
+            // Ok is enabled only when the entries match and are not empty.
+            butOk.Sensitive = !string.IsNullOrEmpty(txtPassphrase.Password) && txtPassphrase.Password == txtConfirmPassphrase.Password;
         }
     }
 }
