@@ -85,6 +85,8 @@ namespace Client.Views.MyAccountSettings.Credentials
             this.txtPassword.Password = string.Empty;
             this.txtSecretKey.Password = string.Empty;
             this.chkKeepInMemory.Active = false;
+            this.txtServiceAccountToken.Password = string.Empty;
+            this.cbLoginMethod.SelectValue(OnePasswordLoginMethod.Default);
         }
 
         public override void SetControlStates()
