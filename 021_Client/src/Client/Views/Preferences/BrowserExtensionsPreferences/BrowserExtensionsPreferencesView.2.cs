@@ -114,10 +114,7 @@ public class BrowserExtensionsPreferencesView : BasePreferencesView, ISettingPag
     {
         // A result of -1 means no port was generated and the current port is kept.
         var value = UIManager.GeneratePort([this.port]);
-        // This writes the field directly, so the pending-changes notice is not refreshed here,
-        // unlike assignments through Port.
-        this.port = value == -1 ? this.port : value;
-        this.butPort.Label = this.port == DEFAULT_EXTENSION_PORT ? LocalizationManager.Source.GetTranslationWithNull(this.butPort.Name, LocalizationManager.UICulture) : this.port.ToString();
+        this.Port = value == -1 ? this.port : value;
     }
 
     private void OnSelectPort(object sender, Click args)
