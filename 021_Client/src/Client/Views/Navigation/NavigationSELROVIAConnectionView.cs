@@ -148,7 +148,7 @@ namespace Client.Views.Navigation
 			tvDetailsView.Model.Foreach((model, _, iter) =>
 			{
 				var value = model.GetValue(iter, DETAILSVIEW_VALUE_COLUMN); 
-				if (value is SELROVIAConnectionDetail detail && connections.Any(c => c.ID == detail.Connection.ID))
+				if (value is SELROVIAConnectionDetail detail && connections.Any(c => c != null && c.ID == detail.Connection.ID))
 				{
 					tvDetailsView.Selection.SelectIter(iter);
 				}
