@@ -110,7 +110,7 @@ namespace Client.Views.Navigation
             }
 
             foreach (var item in viewModel.Connections.Where(i =>
-                         i.Connection != null && connections.Any(c => c.ID == i.Connection.ID)))
+                         i.Connection != null && connections.Any(c => c != null && c.ID == i.Connection.ID)))
             {
                 viewModel.SelectedItems.Add(item);
             }
