@@ -128,6 +128,7 @@ namespace Client.Windows.Options.ExcludedTypes
 
                 if (value.IsNullOrEmpty())
                 {
+                    LoadList(items.ToArray());
                     return;
                 }
 
