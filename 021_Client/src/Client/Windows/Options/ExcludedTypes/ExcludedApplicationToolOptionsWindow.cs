@@ -78,10 +78,10 @@ namespace Client.Windows.Options.ExcludedTypes
             {
                 excludedList.Clear();
 
-                // A null or empty value leaves the list cleared but does not reload rows, so ticks
-                // from an earlier exclusion list stay shown.
+                // A null or empty value leaves the list cleared and reloads the rows.
                 if (ArrayUtils.IsNullOrEmpty(value))
                 {
+                    LoadList(items.ToArray());
                     return;
                 }
 
