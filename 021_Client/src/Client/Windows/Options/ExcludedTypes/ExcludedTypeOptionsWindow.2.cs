@@ -105,9 +105,7 @@ public class ExcludedTypeOptionsWindow : BaseModalDialog
         {
             excludedList.Clear();
 
-            if (value.IsNullOrEmpty()) return;
-
-            excludedList.AddRange(value);
+            if (!value.IsNullOrEmpty()) excludedList.AddRange(value);
             // Rebuilding after the list changes refreshes every tick mark; rebuilding resets the
             // visible column to true, so a search filter stops applying until the text changes.
             LoadList(items.ToArray());
