@@ -84,14 +84,11 @@ namespace Client.Windows.Options.ExcludedTypes
             {
                 excludedList.Clear();
 
-                // A null or empty value leaves the list empty and returns before the views are
-                // touched.
-                if (value.IsNullOrEmpty())
+                // A null or empty value leaves the list empty, and the views' exclusions too.
+                if (!value.IsNullOrEmpty())
                 {
-                    return;
+                    excludedList.AddRange(value);
                 }
-
-                excludedList.AddRange(value);
 
                 // Each view gets its own array from ToArray, so a view changing its array does not
                 // alter excludedList or another view's copy.
