@@ -59,13 +59,10 @@ public class ExcludedSessionOptionsWindow : BaseModalDialog
         get => excludedList.ToArray();
         set
         {
-            // A null or empty value clears the list but leaves each view holding whatever it was
-            // last given.
+            // A null or empty value clears the list and each view's exclusions.
             excludedList.Clear();
 
-            if (value.IsNullOrEmpty()) return;
-
-            excludedList.AddRange(value);
+            if (!value.IsNullOrEmpty()) excludedList.AddRange(value);
             // Each view gets its own array copy, so a change made inside one view never touches
             // this list or any other view.
             generalView.ExcludedTypes = excludedList.ToArray();
