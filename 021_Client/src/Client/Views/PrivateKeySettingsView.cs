@@ -272,7 +272,7 @@ public class PrivateKeySettingsView : BaseView
         PrivateKeyType privateKeyType = WidgetUtils.GetSelectedValue<PrivateKeyType>(cbPrivateKeyType);
         if (privateKeyType == PrivateKeyType.Manual && string.IsNullOrEmpty(txtPrivateKeyData.Buffer.Text))
         {
-            UIManager.ShowValidationErrorMessage(MsgResources.PrivateKeyDataIsRequired, txtPrivateKeyFilename);
+            UIManager.ShowValidationErrorMessage(MsgResources.PrivateKeyDataIsRequired, txtPrivateKeyData);
             return false;
         }
         if (privateKeyType == PrivateKeyType.File && string.IsNullOrEmpty(txtPrivateKeyFilename.Text))
