@@ -165,9 +165,9 @@ namespace Client.Views.Preferences.SecurityPreferences
             //------------------------------------------------------------------------
             if (chkRequireDuoAuthentication.Active)
             {
-                // Duo settings are only applied and checked here when duoData's text is blank.
-                // When it is not blank, that text is stored directly as the account name.
-                if (string.IsNullOrWhiteSpace(duoData.ToString()))
+                // Duo settings are only applied and checked here when duoData's text is not blank.
+                // When it is blank, that blank text is stored as the account name.
+                if (!string.IsNullOrWhiteSpace(duoData.ToString()))
                 {
                     if (!DuoManager.SetSettings(duoData.IntegrationKey, duoData.SecretKey, duoData.ApiHostname))
                         LockService.DuoAuthenticationAccountName = string.Empty;
