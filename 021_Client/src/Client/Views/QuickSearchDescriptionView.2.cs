@@ -89,9 +89,9 @@ namespace Client.Views
 			}
 			catch (UserCancelConnectionException)
 			{
-				// A cancelled credential prompt leaves the username, domain and password fields
-				// and the open button as they were from the previous entry.
-				return;
+				// A cancelled credential prompt leaves the credentials empty, so the fields below
+				// are cleared and nothing from the previous entry stays shown.
+				info = new global::RemoteDesktopManager.AddOn.CredentialInfo();
 			}
 
 			txtUsername.Text = copyUsernameEnabled ? info.UserName ?? string.Empty : string.Empty;
