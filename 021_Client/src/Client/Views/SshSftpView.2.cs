@@ -95,6 +95,7 @@ namespace Client.Views
 
             if (fileTreeView != null)
             {
+                fcbLocalFiles.FileSet -= OnLocalFilesFileSet;
                 fileTreeView.Dispose();
                 fileTreeView = null;
             }
@@ -132,13 +133,15 @@ namespace Client.Views
             };
 
             //Events
-            fcbLocalFiles.FileSet += (object sender, EventArgs args) =>
-            {
-                this.fileTreeView.RootDirectory = new DirectoryInfo(fcbLocalFiles.Filename);
-            };
+            fcbLocalFiles.FileSet += OnLocalFilesFileSet;
 
             // The local tree starts at the user's profile folder.
             this.ListLocalDirectory(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
+        }
+
+        private void OnLocalFilesFileSet(object sender, EventArgs args)
+        {
+            this.fileTreeView.RootDirectory = new DirectoryInfo(fcbLocalFiles.Filename);
         }
 
         protected void DownloadItemsToDirectoryForDragDrop(EmbeddedFileExplorerGenericView.ItemData[] items, string localPath)
