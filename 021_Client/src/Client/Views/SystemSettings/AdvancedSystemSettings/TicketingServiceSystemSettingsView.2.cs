@@ -138,11 +138,13 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
                 dataSourceSettings.TicketingServiceEnforcement = (TicketingServiceEnforcement)storeTicketingEnforcement.GetValue(iter2, COMBOBOX_COLUMN_VALUE);
             }
 
-            // The filter fields are written only when a row is selected and both its name and
-            // ticketID are non-empty. In every other case they keep whatever dataSourceSettings
-            // already held.
+            // With no row selected the filter fields are cleared. A selected row is written only
+            // when both its name and ticketID are non-empty; otherwise the fields keep whatever
+            // dataSourceSettings already held.
             if (!cbFilter.GetActiveIter(out var iter))
             {
+                dataSourceSettings.TicketingServiceFilterID = string.Empty;
+                dataSourceSettings.TicketingServiceFilterName = string.Empty;
                 return true;
             }
 
@@ -219,10 +221,11 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
 
         /// <summary>
         /// The store is cleared before the credential check. A refresh with missing fields
-        /// therefore still empties the list, and ticketID is left as it was.
+        /// therefore still empties the list, and with it the selection and ticketID.
         /// </summary>
         private void RefreshFilters()
         {
+            var selectedID = ticketID;
             storeFilter.Clear();
 
             if (string.IsNullOrEmpty(txtUsername.Text) || string.IsNullOrEmpty(txtPassword.Password) || string.IsNullOrEmpty(txtTicketingServerUri.Text))
@@ -232,8 +235,7 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
             }
 
             var ticketingSystem = TicketingServiceManager.GetTicketingServiceSystem(txtTicketingServerUri.Text, txtUsername.Text, txtPassword.Password, CurrentTicketingServiceType);
-            // A null system or a null filter list leaves the store empty and ticketID untouched,
-            // with no message shown.
+            // A null system or a null filter list leaves the store empty, with no message shown.
             var filters = ticketingSystem?.GetFilters();
 
             if (filters == null)
@@ -241,9 +243,14 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
                 return;
             }
 
+            ticketID = selectedID;
             foreach (var filter in filters)
             {
-                storeFilter.AppendValues(filter.Name, filter.ID);
+                var filterIter = storeFilter.AppendValues(filter.Name, filter.ID);
+                if (filter.ID != null && filter.ID.ToLowerInvariant() == selectedID.ToLowerInvariant())
+                {
+                    cbFilter.SetActiveIter(filterIter);
+                }
             }
 
             // The comparison ignores case. If the remembered id is missing from the fetched list,
