@@ -154,6 +154,10 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
             var isCentralizedUser = CurrentUserType == UserType.Centralized;
             
             chkAllowDragAndDrop.Sensitive = !isCentralizedUser;
+            if (isCentralizedUser)
+            {
+                this.chkAllowDragAndDrop.Active = true;
+            }
 
             // With no data source only the drag and drop state is set; the feature-specific
             // controls keep their builder visibility.
