@@ -195,6 +195,7 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
 
         private void RefreshFilters()
         {
+            var selectedID = this.ticketID;
             this.storeFilter.Clear();
 
             // The store is already cleared before this check, so a failed refresh leaves the
@@ -207,16 +208,20 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
 
             // Get the list of filters and add them to the store
             TicketingServiceFilter[] filters = TicketingServiceManager.GetTicketingServiceSystem(this.txtTicketingServerUri.Text, this.txtUsername.Text, this.txtPassword.Password, this.CurrentTicketingServiceType)?.GetFilters();
-            // A null result, from either no service system or no filters, leaves the list empty
-            // and keeps the current ticket id.
+            // A null result, from either no service system or no filters, leaves the list empty.
             if (filters == null)
             {
                 return;
             }
 
+            this.ticketID = selectedID;
             foreach (TicketingServiceFilter filter in filters)
             {
-                this.storeFilter.AppendValues(filter.Name, filter.ID);
+                var filterIter = this.storeFilter.AppendValues(filter.Name, filter.ID);
+                if (filter.ID != null && filter.ID.ToLowerInvariant() == selectedID.ToLowerInvariant())
+                {
+                    this.cbFilter.SetActiveIter(filterIter);
+                }
             }
 
             // Ids match ignoring case, so for example "AB12" still matches a saved "ab12".
