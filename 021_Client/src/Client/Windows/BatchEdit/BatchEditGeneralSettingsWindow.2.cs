@@ -222,8 +222,7 @@ namespace Client.Windows.BatchEdit
                         if (widget is BaseGeneralSettingsView genView)
                         {
                             // ConnectionEditMode is always Multiple here, so CanSaveInGroup
-                            // returns true at its first check. In this window the folder rules are
-                            // enforced only by ValidateValues.
+                            // checks the folder rights and the move rights of every entry.
                             if (!this.CanSaveInGroup(genView.CurrentGroup, genView.OldGroup))
                             {
                                 notSaved = true;
@@ -263,7 +262,7 @@ namespace Client.Windows.BatchEdit
 
         private bool CanSaveInGroup(string group, string oldGroup)
         {
-            if (this.ConnectionEditMode != ConnectionEditMode.Single || PrivateConnectionManager.IsCurrent) return true;
+            if ((this.ConnectionEditMode != ConnectionEditMode.Single && this.ConnectionEditMode != ConnectionEditMode.Multiple) || PrivateConnectionManager.IsCurrent) return true;
 
             // A semicolon-separated group lists several folders, the entry plus its shortcuts, and
             // is checked per folder.
@@ -297,7 +296,7 @@ namespace Client.Windows.BatchEdit
             if (!this.HasGroupChanged(group, oldGroup))
                 return true;
 
-            if (this.HasGroupChanged(group, oldGroup) && !Engine.Role.CanMove(this.Connection))
+            if (this.HasGroupChanged(group, oldGroup) && !Connections.All(c => Engine.Role.CanMove(c)))
             {
                 UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                 return false;
@@ -326,7 +325,7 @@ namespace Client.Windows.BatchEdit
 
         private bool CanSaveInGroupWithShortcuts(string groups, string oldGroup)
         {
-            if (this.ConnectionEditMode != ConnectionEditMode.Single || PrivateConnectionManager.IsCurrent)
+            if ((this.ConnectionEditMode != ConnectionEditMode.Single && this.ConnectionEditMode != ConnectionEditMode.Multiple) || PrivateConnectionManager.IsCurrent)
                 return true;
 
             if (!this.HasGroupChanged(groups, oldGroup))
@@ -372,7 +371,7 @@ namespace Client.Windows.BatchEdit
 
                     var saveMode = SaveMode.Move;
 
-                    if (!EngineCurrencyManager.EngineOrDefault(Connection).Role.CanMove(Connection))
+                    if (!Connections.All(c => EngineCurrencyManager.EngineOrDefault(c).Role.CanMove(c)))
                     {
                         UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                         return false;
