@@ -33,9 +33,8 @@ namespace Client.Windows.ConnectionSettings
 
         protected override BaseGeneralSettingsView GetGeneralSettings()
         {
-            // A null or empty group falls back to the entry name. For example, Group "" and Name
-            // "Srv1" give "Srv1", while Group "Prod" gives "Prod".
-            return new ConnectionGeneralSettingsView(Engine, Connection, this.ConnectionEditMode, this.isNew, String.IsNullOrEmpty(Connection.Group) ? Connection.Name : Connection.Group);
+            // The entry's group path is passed as is, including an empty string for the top level.
+            return new ConnectionGeneralSettingsView(Engine, Connection, this.ConnectionEditMode, this.isNew, Connection.Group);
         }
 
         protected override ITypeDescriptorSelection GetTypeSelectionForm(IConnectionTypeDescriptor typeDescriptor)
