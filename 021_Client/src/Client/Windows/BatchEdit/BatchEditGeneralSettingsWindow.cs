@@ -66,9 +66,9 @@ namespace Client.Windows.BatchEdit
                 return;
             }
             Connections = connections;
-            // The label falls back to the name only when the group is exactly the empty string. A
-            // null group is passed through as is.
-            AddPage(new BatchEditGeneralSettingsView(Engine, Connection, Connection.Group == string.Empty ? Connection.Name : Connection.Group),
+            // The first entry's group path is passed as is, including an empty string for the top
+            // level.
+            AddPage(new BatchEditGeneralSettingsView(Engine, Connection, Connection.Group),
                 UIResources.lblGeneral,
                 ImageResources.GetSvgSmallImage(SvgNames.General, ImagePaletteType.Base, ImageEffect.None, null).ToPixbuf());
 
