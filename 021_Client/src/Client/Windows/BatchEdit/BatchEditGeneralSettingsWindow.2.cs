@@ -55,9 +55,9 @@ namespace Client.Windows.BatchEdit
 
             Connections = connections;
 
-            // When the first connection has an empty group, its name is passed in place of the
-            // group.
-            AddPage(new BatchEditGeneralSettingsView(Connection, Connection.Group == string.Empty ? Connection.Name : Connection.Group), UIResources.lblGeneral, ImageResources.GetSvgSmallImage(SvgNames.General, ImagePaletteType.Settings).ToPixbuf());
+            // The first connection's group path is passed as is, including an empty string for the
+            // top level.
+            AddPage(new BatchEditGeneralSettingsView(Connection, Connection.Group), UIResources.lblGeneral, ImageResources.GetSvgSmallImage(SvgNames.General, ImagePaletteType.Settings).ToPixbuf());
             AddPage(new BatchEditConnectionMoreInformationSettingsView(Connection), UIResources.lblDescription, ImageResources.GetSvgSmallImage(SvgNames.Description, ImagePaletteType.Settings).ToPixbuf());
             AddPageBoxed(new ConnectionUserInterfaceSettingsView(Connection), UIResources.lblUserInterface, ImageResources.GetSvgSmallImage(SvgNames.UserInterface, ImagePaletteType.Settings).ToPixbuf());
             AddPageBoxed(new ConnectionCustomFieldsSettingsView(Connection), UIResources.gbCustomFields, ImageResources.GetSvgSmallImage(SvgNames.CustomField, ImagePaletteType.Settings).ToPixbuf());
