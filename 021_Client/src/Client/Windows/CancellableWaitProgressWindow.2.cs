@@ -64,19 +64,18 @@ namespace Client.Windows
                 finally
                 {
                     // The closed flag keeps a late finish from responding a second time after
-                    // OnCancel already answered Cancel.
-                    if (!closed)
+                    // OnCancel already answered Cancel. Respond and Hide touch GTK widgets, so
+                    // they are marshalled to the UI thread, where the flag is also checked; the
+                    // background thread does not wait for them.
+                    ThreadManager.Invoke(new Action(() =>
                     {
+                        if (closed)
+                            return;
                         closed = true;
-                        // Respond and Hide touch GTK widgets, so they are marshalled to the UI
-                        // thread; the background thread does not wait for them.
-                        ThreadManager.Invoke(new Action(() =>
-                        {
-                            timer.Close();
-                            Respond(ResponseType.Ok);
-                            this.Hide();
-                        }), waitProcessingFinish:false);
-                    }
+                        timer.Close();
+                        Respond(ResponseType.Ok);
+                        this.Hide();
+                    }), waitProcessingFinish:false);
                 }
             });
         }
