@@ -366,6 +366,8 @@ namespace Client.Windows
             closeRequested = true;
             timer.Stop();
             timer.Elapsed -= TimerOnElapsed;
+            if (timerDelayWhenAvailable.Enabled)
+                UIService.HideWaitProgress();
             timerDelayWhenAvailable.Stop();
             DisposeHandlers();
         }
