@@ -661,6 +661,7 @@ namespace Client.Windows
                     LogManager.LogError(ex);
                     UIManager.ShowErrorMessage(MsgResources.UnableToResurrectTheSession, null);
                     RefreshData();
+                    NeedRefresh = true;
                 }
             }
             finally
