@@ -619,6 +619,7 @@ namespace Client.Windows {
                         LogManager.LogError(ex);
                         this.NeedRefresh = true;
                         UIManager.ShowErrorMessage(MsgResources.UnableToResurrectTheSession);
+                        this.RefreshData();
                     }
                 }
 
