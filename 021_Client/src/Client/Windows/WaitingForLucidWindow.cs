@@ -35,7 +35,7 @@ namespace Client.Windows
         
         private void Timer_Login_Tick(object sender, EventArgs e)
         {
-            this.progressBar.Pulse();
+            ThreadManager.Invoke(() => this.progressBar.Pulse());
             // Completion is checked before the timeout, so completion wins if both flags are set
             // by the same tick.
             if (LucidAuthentication.AuthenticationComplete)
