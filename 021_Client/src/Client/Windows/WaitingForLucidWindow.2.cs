@@ -36,7 +36,7 @@ namespace Client.Windows
 
         private void Timer_Login_Tick(object sender, EventArgs e)
         {
-            progressBar.Pulse();
+            ThreadManager.Invoke(() => progressBar.Pulse());
 
             // Polled once per second; the dialog closes itself on whichever of the two flags is
             // seen first.
