@@ -73,7 +73,7 @@ namespace Client.Windows
         /// </summary>
         private void Timer_Login_Tick(object sender, EventArgs e)
         {
-            this.progressBar.Pulse();
+            ThreadManager.Invoke(() => this.progressBar.Pulse());
             if (!string.IsNullOrEmpty(DropBoxManager.DropboxAccessToken))
             {
                 // The timer is stopped before marshalling, so a later tick cannot queue a second
