@@ -70,7 +70,7 @@ public class WaitingForDropboxWindow : BaseModalDialog
 
     private void Timer_Login_Tick(object sender, EventArgs e)
     {
-        progressBar.Pulse();
+        ThreadManager.Invoke(() => progressBar.Pulse());
 
         // Keeps waiting until an access token appears; the token is looked up once a second.
         if (string.IsNullOrEmpty(DropBoxManager.DropboxAccessToken)) return;
