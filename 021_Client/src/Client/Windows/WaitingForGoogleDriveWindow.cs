@@ -25,7 +25,7 @@ public partial class WaitingForGoogleDriveWindow : BaseModalDialog
     /// </summary>
     private void TimerTick(object sender, System.Timers.ElapsedEventArgs e)
     {
-         progressBar.Pulse();
+         ThreadManager.Invoke(() => progressBar.Pulse());
         if (!string.IsNullOrEmpty(GoogleDriveManager.GoogleDriveLoginCode))
         {
             // Polling stops before the response is marshalled, so the dialog responds only once.
