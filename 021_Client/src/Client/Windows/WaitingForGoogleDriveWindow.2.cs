@@ -41,7 +41,7 @@ public partial class WaitingForGoogleDriveWindow : BaseModalDialog
     /// </summary>
     private void TimerTick(object sender, ElapsedEventArgs e)
     {
-        progressBar.Pulse();
+        ThreadManager.Invoke(() => progressBar.Pulse());
 
         // Keeps waiting while no login code has arrived yet.
         if(string.IsNullOrEmpty(GoogleDriveManager.GoogleDriveLoginCode)) return;
