@@ -33,7 +33,7 @@ public class WaitingForPortKnockWindow : BaseModalDialog
 
     private void TimerTick(object sender, System.Timers.ElapsedEventArgs e)
     {
-        this.progressBar.Pulse();
+        ThreadManager.Invoke(() => this.progressBar.Pulse());
         // The bar keeps pulsing each second until the sequence is reported complete.
         if (!PortKnockManager.SequenceCompleted)
         {
