@@ -37,7 +37,7 @@ namespace Client.Windows
 
         private void TimerTick(object sender, ElapsedEventArgs e)
         {
-            progressBar.Pulse();
+            ThreadManager.Invoke(() => progressBar.Pulse());
             if (!PortKnockManager.SequenceCompleted)
             {
                 return;
