@@ -266,6 +266,11 @@ namespace Client.Windows
         /// </summary>
         private void OnOk(object sender, EventArgs args)
         {
+            if (this.dataSource == null)
+            {
+                return;
+            }
+
             var newDataSource = this.dataSource.GetEditDataSourceSettings();
 
             foreach (var w in this.stack.Children)
