@@ -363,9 +363,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		/// <summary>
 		/// Decrypts and deserializes every raw row. Rows that throw are recorded as failures
-		/// instead of stopping the scan. Rows whose ID cell is null are skipped without being
-		/// recorded. A DBNull cell is not null here, so ReadGuid turns it into a Guid parse error,
-		/// which is caught and counted as a failure.
+		/// instead of stopping the scan. Rows whose ID cell is null or DBNull are skipped without
+		/// being recorded.
 		/// </summary>
 		void AnalyseDeserialization()
 		{
@@ -663,12 +662,12 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
 		/// <summary>
-		/// Returns null only for a null reference. A value that is not a Guid is parsed from its
+		/// Returns null for a null reference or DBNull. A value that is not a Guid is parsed from its
 		/// string form, and an unparsable value throws FormatException to the caller.
 		/// </summary>
 		Guid? ReadGuid(object obj)
 		{
-			if (obj == null)
+			if (obj == null || obj is DBNull)
 			{
 				return null;
 			}
