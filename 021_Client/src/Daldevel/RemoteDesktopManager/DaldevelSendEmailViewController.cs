@@ -524,6 +524,12 @@ namespace Daldevel.RemoteDesktopManager
                         {
                             recipientPublicKey = string.Empty;
                         }
+                        catch (Exception ex)
+                        {
+                            LogManager.LogSilentErrorWithoutErrorHandling(ex);
+                            errorRecipients.Add(recipient);
+                            continue;
+                        }
 
                         try
                         {
