@@ -82,6 +82,7 @@ namespace Client.Windows.DaldevelSend
 
         private void OnCreateLink(object sender, EventArgs args)
         {
+            Exception failure = null;
             try
             {
                 UIManager.ShowWaitProgress(MsgResources.GeneratingDaldevelSendLink);
@@ -109,14 +110,22 @@ namespace Client.Windows.DaldevelSend
             }
             catch (Exception e)
             {
-                // On failure the form stays as it is so the user can try again; the error is only
-                // logged.
+                // On failure the form stays as it is so the user can try again; the error is
+                // logged and shown.
                 LogManager.LogSilentErrorWithoutErrorHandling(e);
-                return;
+                failure = e;
             }
             finally
             {
                 UIManager.HideWaitProgress();
+            }
+
+            if (failure != null)
+            {
+                var dialog = new MessageDialog(this, DialogFlags.Modal, MessageType.Error, ButtonsType.Ok, false, "{0}", failure.Message);
+                dialog.Run();
+                dialog.Destroy();
+                return;
             }
 
             // The form widgets are disposed, so this switch can happen only once per dialog.
