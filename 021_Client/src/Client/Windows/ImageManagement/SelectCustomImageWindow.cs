@@ -304,9 +304,16 @@ namespace Client.Windows.ImageManagement
         
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName)
         {
-            if (NodeExist(nodeName))
+            if (storeSideBar.IterChildren(out var child, parent))
             {
-                return GetNode(nodeName);
+                do
+                {
+                    if (storeSideBar.GetValue(child, TREESSIDEBAR_COLUMN_NAME) as string == nodeName)
+                    {
+                        return child;
+                    }
+                }
+                while (storeSideBar.IterNext(ref child));
             }
 
             return AddNode(parent, nodeName);
@@ -468,27 +475,12 @@ namespace Client.Windows.ImageManagement
                     }
 
                     treeDisplayed = true;
-                    var first = fullPath.Split('\\')[0];
                     var rootNode = systemIter;
-                    // Group is a backslash-separated path. lastItem is taken from the path without
-                    // its first segment, or from the whole path when there is only one segment.
-                    var lastItem = FileManager.GetFileName(first.Length < fullPath.Length ? fullPath.Substring(first.Length + 1) : fullPath);
-
+                    // Group is a backslash-separated path; each segment is a folder under the
+                    // previous one.
                     foreach (var part in fullPath.Split('\\'))
                     {
-                        var isLast = part == lastItem;
-
-                        if (isLast && NodeExist(lastItem))
-                        {
-                            break;
-                        }
-
                         rootNode = FindOrAddNode(rootNode, part);
-
-                        if (!isLast)
-                        {
-                            AddNode(rootNode, lastItem);
-                        }
                     }
                 }
             }
