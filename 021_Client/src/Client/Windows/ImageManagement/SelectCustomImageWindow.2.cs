@@ -280,19 +280,23 @@ namespace Client.Windows.ImageManagement
         }
 
         /// <summary>
-        /// Names are looked up across the whole tree, not only under the parent. A folder name that
-        /// already exists anywhere is reused in place.
+        /// Names are looked up among the children of the parent only.
         /// </summary>
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName)
         {
-            if (this.NodeExist(nodeName))
+            if (this.storeSideBar.IterChildren(out var child, parent))
             {
-                return this.GetNode(nodeName);
+                do
+                {
+                    if (this.storeSideBar.GetValue(child, 1) as string == nodeName)
+                    {
+                        return child;
+                    }
+                }
+                while (this.storeSideBar.IterNext(ref child));
             }
-            else
-            {
-                return this.AddNode(parent, nodeName);
-            }
+
+            return this.AddNode(parent, nodeName);
         }
 
         /// <summary>
@@ -446,28 +450,14 @@ namespace Client.Windows.ImageManagement
                         continue;
                     }
                     hasImage = true;
-                    var rootGroup = group.Split('\\')[0];
 
                     //load data source root group node
                     TreeIter parent = this.systemIter;
-                    // The part of the group after the root segment is passed to GetFileName. For
-                    // example, "Icons\Flags" passes "Flags". A group with a single segment is
-                    // passed whole.
-                    var imageName = Daldevel.RemoteDesktopManager.Managers.FileManager.GetFileName(rootGroup.Length < group.Length ? group.Substring(rootGroup.Length + 1) : group);
+                    // Each segment of the group is a folder under the previous one, so
+                    // "Icons\Flags" is Flags under Icons.
                     foreach (var value in group.Split('\\'))
                     {
-                        var isFile = (value == imageName);
-                        // When the final segment already exists as a node, the rest of this path
-                        // is skipped.
-                        if (isFile && this.NodeExist(imageName))
-                        {
-                            break;
-                        }
                         parent = this.FindOrAddNode(parent, value);
-                        if (!isFile)
-                        {
-                            this.AddNode(parent, imageName);
-                        }
                     }
                 }
             }
