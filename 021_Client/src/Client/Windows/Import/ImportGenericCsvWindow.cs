@@ -135,7 +135,7 @@ namespace Client.Windows.Import
                 }
                 else if (radPasteCsvText.Active)
                 {
-                    csvContent = txtCsvText.Buffer.Text;
+                    return txtCsvText.Buffer.Text;
                 }
 
                 return csvContent;
@@ -285,6 +285,8 @@ namespace Client.Windows.Import
             storeMappings.Clear();
             storeImportProperty.Clear();
 
+            if (string.IsNullOrEmpty(Delimiter)) return;
+
             using var strReader = new StringReader(CsvContent);
             using var csv = new CsvReader(strReader, new CsvHelper.Configuration.CsvConfiguration(System.Threading.Thread.CurrentThread.CurrentCulture)
             {
@@ -324,6 +326,7 @@ namespace Client.Windows.Import
                 WidgetUtils.PopulateLocalized<CsvDelimiterOption>(cbDelimiter, delimiter => delimiter == CsvDelimiterOption.Comma);
             }
 
+            if (string.IsNullOrEmpty(Delimiter)) return;
 
             bool isBadRow = false;
 
