@@ -366,8 +366,15 @@ namespace Client.Windows.KeyAgent
 
         private void OnViewPublicKey(object sender, EventArgs args)
         {
-            // Relies on SetControlState disabling this item when no local key is selected.
-            var viewFileWindow = new ViewFileWindow(UIResources.butViewPublicKey, ImageResources.GetSvgLargeImage(SvgNames.SSHKey, ImagePaletteType.Palette11),CurrentLocalSshKey.PublicKeyFullPath);
+            var keyInfo = CurrentLocalSshKey;
+
+            // Shows nothing when no key is selected or the key file has no public key.
+            if (keyInfo is not { HasPublicKey: true })
+            {
+                return;
+            }
+
+            var viewFileWindow = new ViewFileWindow(UIResources.butViewPublicKey, ImageResources.GetSvgLargeImage(SvgNames.SSHKey, ImagePaletteType.Palette11),keyInfo.PublicKeyFullPath);
             viewFileWindow.Run();
             viewFileWindow.Destroy();
         }
