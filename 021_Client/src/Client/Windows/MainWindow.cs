@@ -1341,7 +1341,7 @@ namespace Client.Windows
                     ConnectionManager.DataSource = DataSourceManager.GetDefaultDataSource();
                 }
 
-                if (OptionManager.Options.RDMOAutomaticSignIn && !SystemService.AllowInternetAccess)
+                if (OptionManager.Options.RDMOAutomaticSignIn && SystemService.AllowInternetAccess)
                 {
                     using var m = DebugStopwatchManager.Create("Lucid-Login");
                     try
