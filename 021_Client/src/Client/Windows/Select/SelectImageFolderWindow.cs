@@ -58,9 +58,16 @@ namespace Client.Windows.Select
 
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName)
         {
-            if (NodeExist(nodeName))
+            if (storeFolders.IterChildren(out var child, parent))
             {
-                return GetNode(nodeName);
+                do
+                {
+                    if (storeFolders.GetValue(child, TREEFOLDER_COLUMN_NAME) as string == nodeName)
+                    {
+                        return child;
+                    }
+                }
+                while (storeFolders.IterNext(ref child));
             }
 
             return AddNode(parent, nodeName);
@@ -115,31 +122,14 @@ namespace Client.Windows.Select
 
                 bShowFolder = true;
 
-                // Group paths are split on backslashes, e.g. "A\B\C": top part "A", rest "B\C",
-                // which gives the last file name used below.
-                var conDirectory = groupName.Split('\\')[0];
-
+                // Group paths are split on backslashes, e.g. "A\B\C" is folder C under B under A.
                 var currentCenterIter = all;
-
-                var conFileName = FileManager.GetFileName(conDirectory.Length < groupName.Length
-                    ? groupName.Substring(conDirectory.Length + 1) : groupName);
 
                 var nodeNames = groupName.Split('\\');
 
                 foreach (var nodeName in nodeNames)
                 {
-                    var lastEntry = nodeName == conFileName;
-
-                    // Stops once the last path part is already in the tree anywhere, so a leaf is
-                    // never added twice.
-                    if (lastEntry && NodeExist(conFileName)) { break; }
-
                     currentCenterIter = FindOrAddNode(currentCenterIter, nodeName);
-
-                    if (!lastEntry)
-                    {
-                        AddNode(currentCenterIter, conFileName);
-                    }
                 }
             }
 
