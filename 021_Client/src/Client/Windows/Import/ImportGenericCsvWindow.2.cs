@@ -402,7 +402,7 @@ namespace Client.Windows.Import
                     }
                 }
 
-                ((TreeStore) tvPreview.Model).AppendValues(currentRecord);
+                ((TreeStore) tvPreview.Model).AppendValues(currentRecord.Take(tvPreview.Columns.Length).ToArray());
             }
         }
 
