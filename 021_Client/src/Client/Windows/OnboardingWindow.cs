@@ -314,7 +314,13 @@ namespace Client.Windows
             var dataSourceExporter = (DataSourceExporter)SerializationManager.LoadObjectFromFile(file, typeof(DataSourceExporter));
             
             // only one datasource is supported for the moment
-            ConnectionDataSource = dataSourceExporter.DataSourceList.First();
+            var firstDataSource = dataSourceExporter?.DataSourceList?.FirstOrDefault();
+            if (firstDataSource == null)
+            {
+                return;
+            }
+
+            ConnectionDataSource = firstDataSource;
             ConnectionDataSource.ID = Guid.NewGuid();
             
             Navigate(OnboardingPage.UISettings);
@@ -527,7 +533,7 @@ namespace Client.Windows
                 };
 
                 var hubPersonalDataSource = (HubConnectionDataSource)ConnectionDataSource;
-                var httpClient = new HttpClient(new HubClientDelegate(hubPersonalDataSource.WebAuthentication));
+                using var httpClient = new HttpClient(new HubClientDelegate(hubPersonalDataSource.WebAuthentication));
                 var client = new HubClient(hubPersonalDataSource.HubHost, httpClient);
                 bool exists;
                 bool isMigrationCompleted = false;
