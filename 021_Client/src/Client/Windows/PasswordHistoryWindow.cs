@@ -196,7 +196,7 @@ namespace Client.Windows
                 // before its history can be fetched.
                 if (connection.ConnectionType == ConnectionType.RdmPasswordListEntry && connection.Credentials.CredentialType == CredentialResolverConnectionType.Hub)
                 {
-                    SetPasswordListItemId(connection.Credentials.PasswordList.ToList());
+                    SetPasswordListItemId(connection.Credentials.PasswordList.Where(x => Engine.IsAdminOrVaultOwner || x.Roles == null || x.Roles.Length == 0 || Engine.Context.Role.UserHasRole(x.Roles, Engine.Context.UserInfoID, Engine.Context.User.CurrentLoggedUserName, false)).ToList());
                     histories = this.dataSource.PasswordHistory.GetForPasswordList(connection, itemID);
                 }
                 else
@@ -248,7 +248,7 @@ namespace Client.Windows
                 this.dataSource.PasswordHistory.ClearPasswordHistory(this.connection);
                 this.storePasswordHistory.Clear();
 
-                FillStore(this.dataSource.PasswordHistory.Get(this.connection));
+                FillStore(this.connection.ConnectionType == ConnectionType.RdmPasswordListEntry && this.connection.Credentials.CredentialType == CredentialResolverConnectionType.Hub ? this.dataSource.PasswordHistory.GetForPasswordList(this.connection, itemID) : this.dataSource.PasswordHistory.Get(this.connection));
             }
             else
             {
@@ -325,9 +325,9 @@ namespace Client.Windows
             }
             else if (args.Column == colCopyPassword)
             {
-                // The resolved password is kept on the history object before copying.
-                currentPasswordHistory.Password = ActionManager.ResolvePasswordHistory(Engine, this.connection, currentPasswordHistory);
-                if (ClipboardManager.Copy(Engine, currentPasswordHistory.Password, false, false))
+                // The password is resolved for the copy only; the history object keeps its stored one.
+                var resolvedPassword = ActionManager.ResolvePasswordHistory(Engine, this.connection, currentPasswordHistory);
+                if (ClipboardManager.Copy(Engine, resolvedPassword, false, false))
                 {
                     DataEntryConnectionTypeManager.TouchCopyPassword(Engine, connection, prompt);
                     TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification,
