@@ -235,8 +235,8 @@ namespace Client.Windows
 
 		bool readOnly;
 		/// <summary>
-		/// The setter only toggles the text fields. Custom-value buttons follow ReadOnly the next
-		/// time OnCustomFieldChange runs.
+		/// The setter toggles the item's fields, OTP key, expiry and sort priority included.
+		/// Custom-value buttons follow ReadOnly the next time OnCustomFieldChange runs.
 		/// </summary>
 		public bool ReadOnly
 		{
@@ -346,6 +346,10 @@ namespace Client.Windows
 			this.txtPopDomain.IsEditable = !this.ReadOnly;
 			this.txtPopDescription.Editable = !this.ReadOnly;
 			this.txtPopPassword.IsEditable = !this.ReadOnly;
+			this.txtKey.IsEditable = !this.ReadOnly;
+			this.chkPopExpire.Sensitive = !this.ReadOnly;
+			this.calPopExpireDate.Sensitive = this.chkPopExpire.Active && !this.ReadOnly;
+			this.sbPopSortPriority.Sensitive = !this.ReadOnly;
 		}
 
 		void OnCustomFieldChange(object sender, EventArgs args)
@@ -390,6 +394,7 @@ namespace Client.Windows
 			}
 
 			this.popCustomValue.RelativeTo = sender as Widget;
+			this.editingCustomValue = false;
 			SetPopOverCustomValueControls();
 			this.popCustomValue.Popup();
 		}
