@@ -180,16 +180,16 @@ namespace Client.Windows.Permissions
         }
 
         /// <summary>
-        /// Each handler stores its box and forces the dependent permission on: unticking Add still
-        /// leaves Edit on, merely unlocked. The null guard covers toggles fired before a permission
-        /// is loaded.
+        /// Each handler stores its box and forces the dependent permission on when the box is
+        /// ticked: unticking Add leaves Edit as it was, merely unlocked. The null guard covers
+        /// toggles fired before a permission is loaded.
         /// </summary>
         private void OnAddEntriesToggled(object sender, EventArgs args)
         {
             if (this.permission == null) return;
 
             this.permission.AddEntries = this.chkAddEntries.Active;
-            this.permission.EditEntries = true;
+            this.permission.EditEntries |= this.chkAddEntries.Active;
             SetControlState();
         }
 
@@ -202,8 +202,8 @@ namespace Client.Windows.Permissions
 
 
             this.permission.EditEntries = this.chkEditEntries.Active;
-            this.permission.ManageAttachments = true;
-            this.permission.ManageDocumentation = true;
+            this.permission.ManageAttachments |= this.chkEditEntries.Active;
+            this.permission.ManageDocumentation |= this.chkEditEntries.Active;
             SetControlState();
         }
 
@@ -231,7 +231,7 @@ namespace Client.Windows.Permissions
             if (this.permission == null) return;
 
             this.permission.ManageAttachments = this.chkManageAttachments.Active;
-            this.permission.ViewPassword = true;
+            this.permission.ViewPassword |= this.chkManageAttachments.Active;
             SetControlState();
         }
 
@@ -275,7 +275,7 @@ namespace Client.Windows.Permissions
             if (this.permission == null) return;
 
             this.permission.ViewPassword = this.chkViewPassword.Active;
-            this.permission.ViewSensitive = true;
+            this.permission.ViewSensitive |= this.chkViewPassword.Active;
             SetControlState();
         }
 
@@ -295,8 +295,8 @@ namespace Client.Windows.Permissions
             if (this.permission == null) return;
 
             this.permission.ViewSensitiveHistory = this.chkViewSensitiveHistory.Active;
-            this.permission.ViewEntryHistory = true;
-            this.permission.ViewSensitive = true;
+            this.permission.ViewEntryHistory |= this.chkViewSensitiveHistory.Active;
+            this.permission.ViewSensitive |= this.chkViewSensitiveHistory.Active;
             SetControlState();
         }
 
@@ -309,8 +309,8 @@ namespace Client.Windows.Permissions
             if (this.permission == null) return;
 
             this.permission.ViewPasswordHistory = this.chkViewPasswordHistory.Active;
-            this.permission.ViewPassword = true;
-            this.permission.ViewEntryHistory = true;
+            this.permission.ViewPassword |= this.chkViewPasswordHistory.Active;
+            this.permission.ViewEntryHistory |= this.chkViewPasswordHistory.Active;
             SetControlState();
         }
 
