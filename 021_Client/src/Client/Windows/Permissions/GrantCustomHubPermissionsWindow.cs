@@ -61,7 +61,7 @@ namespace Client.Windows.Permissions
             imgHeader.Pixbuf = ImageManager.ApplicationLarge;
 
 
-            // The permission is read here without a null check, so one must be passed.
+            // A null permission leaves the boxes as they are until one is loaded.
             this.LoadUserGroupOrRolePermissionsSet(permission, isReadOnly);
         }
 
@@ -125,6 +125,8 @@ namespace Client.Windows.Permissions
         {
             this.butApply.Visible = !this.isReadOnly;
             butClose.Label = UIResources.lblClose;
+
+            if (this.permission == null) return;
 
             this.chkViewEntries.Active = this.permission.ViewEntries;
             this.chkDeleteEntries.Active = this.permission.DeleteEntries;
