@@ -160,13 +160,14 @@ namespace Client.Windows.MyAccountSettings
 
         /// <summary>
         /// Validation runs before the try block, so a refusal from CanSaveFromControls returns
-        /// early and leaves the dialog open. Any failure past that point still closes it with Ok.
+        /// early and leaves the dialog open. A failure past that point closes it with Cancel.
         /// </summary>
         private void OnOk(object sender, EventArgs args)
         {
             if (myAccountSettingsView != null && !myAccountSettingsView.CanSaveFromControls())
                 return;
 
+            var response = ResponseType.Ok;
             try
             {
                 // When there is no data source, or it cannot hold account settings, the combo box
@@ -189,10 +190,11 @@ namespace Client.Windows.MyAccountSettings
             catch (Exception exception)
             {
                 UIManager.ShowErrorMessage(exception.Message);
+                response = ResponseType.Cancel;
             }
             finally
             {
-                Respond(ResponseType.Ok);
+                Respond(response);
                 Hide();
             }
         }
