@@ -81,8 +81,16 @@ namespace Client.Windows.PasswordGenerator
             UIManager.ShowSavePanel(FilterConsts.PASSWORD_FILTER, null, (selectedFile) =>
             {
                 // An empty or null path means the save panel was dismissed, so nothing is written.
-                if (!string.IsNullOrEmpty(selectedFile))
-                    File.WriteAllLines(selectedFile, this.txtForbidden.Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+                try
+                {
+                    if (!string.IsNullOrEmpty(selectedFile))
+                        File.WriteAllLines(selectedFile, this.txtForbidden.Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+                }
+                catch (Exception ex)
+                {
+                    LogManager.LogSilentError(ex, true);
+                    UIManager.ShowErrorMessage(ex.Message, null, null);
+                }
             }, null);
         }
 
