@@ -386,7 +386,7 @@ namespace Client.Windows.PAM
         private void OnOk(object sender, EventArgs args)
         {
             this.SetOkButtonState();
-            if (!this.butOk.Sensitive)
+            if (!this.butOk.Sensitive || !this.IsCheckoutValid())
             {
                 return;
             }
