@@ -41,8 +41,8 @@ namespace Client.Windows.RDMO
             EmailInfo = emailInfo;
 
             // Only a slash after the first character splits, and only at the first slash: "C/N/X"
-            // gives company "C" and name "N/X". A null CompanyName throws here.
-            if (this.emailInfo.CompanyName.IndexOf('/') > 0)
+            // gives company "C" and name "N/X". A null CompanyName is read as empty.
+            if (StringUtils.NullToEmpty(this.emailInfo.CompanyName).IndexOf('/') > 0)
             {
                 var results = this.emailInfo.CompanyName.Split(new[] { '/' }, 2);
                 this.emailInfo.CompanyName = results[0];
