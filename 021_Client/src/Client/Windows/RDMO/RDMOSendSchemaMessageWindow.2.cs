@@ -57,6 +57,10 @@ namespace Client.Windows.RDMO
                 this.emailInfo.Message = body;
                 this.txtViewDetails.Buffer.Text = body;
             }
+            else
+            {
+                this.txtViewDetails.Buffer.Text = StringUtils.NullToEmpty(this.emailInfo.Message);
+            }
 
 
             lblTitle.Text = UIResources.gbSendDBSchemaMessage;
