@@ -107,7 +107,7 @@ namespace Client.Windows.RDMO
             OptionManager.Options.ErrorIncludeApplicationLogs = chkSendApplicationLogs.Active;
 
             // Saved as "name/company", the order LoadInControls splits back. With both boxes
-            // empty, CompanyName keeps its loaded value.
+            // empty, CompanyName is cleared.
             if (!string.IsNullOrEmpty(txtCompanyName.Text) && !string.IsNullOrEmpty(txtName.Text))
             {
                 emailInfo.CompanyName = (txtName.Text + "/" + txtCompanyName.Text).Trim();
@@ -119,6 +119,10 @@ namespace Client.Windows.RDMO
             else if (string.IsNullOrEmpty(txtCompanyName.Text) && !string.IsNullOrEmpty(txtName.Text))
             {
                 emailInfo.CompanyName = txtName.Text.Trim();
+            }
+            else
+            {
+                emailInfo.CompanyName = string.Empty;
             }
 
             return emailInfo;
