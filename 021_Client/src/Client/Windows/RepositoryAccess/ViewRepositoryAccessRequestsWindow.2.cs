@@ -252,8 +252,8 @@ namespace Client.Windows.RepositoryAccess
 
             foreach (var request in requestsCache)
             {
-                // This comparison is case-sensitive, unlike the one used for cancel.
-                if (request.RequestedUserID == EngineCurrencyManager.CurrentUIEngine.Context.UserInfoID)
+                // This comparison ignores case, like the one used for cancel.
+                if (string.Equals(request.RequestedUserID, EngineCurrencyManager.CurrentUIEngine.Context.UserInfoID, StringComparison.OrdinalIgnoreCase))
                 {
                     // Value order must match the REQUESTS_MODEL and REQUESTS_SENT column
                     // constants.
