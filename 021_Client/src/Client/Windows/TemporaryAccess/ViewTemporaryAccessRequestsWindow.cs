@@ -315,7 +315,7 @@ namespace Client.Windows.TemporaryAccess
                 
                 // Requests made by the current user go to the sent page; others appear only if
                 // this user may approve them, so the rest are hidden entirely.
-                if (request.RequestedUserID == Engine.Context.UserInfoID)
+                if (string.Equals(request.RequestedUserID, Engine.Context.UserInfoID, StringComparison.OrdinalIgnoreCase))
                 {
                     // Value order must follow the STORE_REQUEST_SENT_* indexes.
                     storeRequestsSent.AppendValues(LocalizationManager.GetEnumText(request.Status),
