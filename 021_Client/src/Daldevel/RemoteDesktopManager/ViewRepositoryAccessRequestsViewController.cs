@@ -452,7 +452,7 @@ public class ViewRepositoryAccessRequestsViewController : BaseViewController
             // A request belongs to Sent when the current user made it. Otherwise it goes to
             // Received only if the user may approve it. Anything else is dropped, so a request
             // never shows in both tabs.
-            if (request.RequestedUserID == Engine.DataSource.Context.User?.UserID.ToString())
+            if (string.Equals(request.RequestedUserID, Engine.DataSource.Context.User?.UserID.ToString(), StringComparison.OrdinalIgnoreCase))
             {
                 sentRequests.Add(new RepositoryAccessRequestEntityModel(Engine, request));
             }
