@@ -346,6 +346,7 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
 
         txtFingerprint.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Md5);
         txtFingerprint2.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha256);
+        txtFingerprint3.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha512);
 
         // Passphrase fields are cleared so a passphrase typed earlier is not reused when saving
         // the loaded key.
@@ -377,6 +378,7 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
 
         txtFingerprint.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Md5);
         txtFingerprint2.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha256);
+        txtFingerprint3.Text = KeyConverter.GetFingerprintText(SshFingerprintType.Sha512);
 
         txtPassphrase.Text = string.Empty;
         txtConfirmPassphrase.Text = string.Empty;
@@ -454,7 +456,7 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
         {
             // The public key box is refreshed only for the default format, so the other formats
             // are built in the converter but leave the displayed text unchanged; a later save
-            // writes the box's text, not the converter's output.
+            // writes the converter's output.
             if (format == SSHPublicKeyFormat.Default)
                 txtPublicKey.Buffer.Text = KeyConverter.GetKeyText();
         }
@@ -496,8 +498,8 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
     }
 
     /// <summary>
-    /// Resets the controls and the displayed key but leaves the converter and the loaded or
-    /// generated flags unchanged.
+    /// Resets the controls, the displayed key and the loaded or generated flags but leaves the
+    /// converter unchanged.
     /// </summary>
     public void OnClear(object sender, EventArgs args)
     {
@@ -514,6 +516,11 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
         txtFingerprint.Text = string.Empty;
         txtFingerprint2.Text = string.Empty;
         txtFingerprint3.Text = string.Empty;
+
+        generatedKey = false;
+        loadedPrivateKey = false;
+        loadedPublicKey = false;
+        SetControlStates();
     }
 
     private void OnGenerate(object sender, EventArgs args)
@@ -597,7 +604,16 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
 
             // The first attempt always passes no passphrase, so an unencrypted key loads without
             // prompting.
-            var code = LoadPrivateKey(filenames[0], null);
+            CompletionCode code;
+            try
+            {
+                code = LoadPrivateKey(filenames[0], null);
+            }
+            catch (Exception e)
+            {
+                UIManager.ShowErrorMessage(e.Message, null);
+                return;
+            }
 
             // Loading is retried with a passphrase only for SecurityError, RecordNotFound and
             // BadRequest; any other code ends the attempt with an error. The loop keeps asking
@@ -622,6 +638,11 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
                 code = LoadPrivateKey(filenames[0], dialog.NewName);
             }
 
+            loadedPrivateKey = true;
+            generatedKey = false;
+            loadedPublicKey = false;
+            SetControlStates();
+
             UIManager.ShowMessage(MsgResources.KeyWasSuccessfulyLoaded);
         }, null);
     }
@@ -642,8 +663,13 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
                 return;
             }
 
-            // Sets the control states directly instead of through the flags, since loading a
-            // public key does not set loadedPublicKey.
+            loadedPublicKey = true;
+            generatedKey = false;
+            loadedPrivateKey = false;
+            SetControlStates();
+
+            // The private frame stays disabled, since no private key is held after a public-only
+            // load.
             lblAlgorithm.Sensitive = false;
             cbKeyType.Sensitive = false;
             lblKeySize.Sensitive = false;
@@ -698,6 +724,8 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
             return;
         }
 
+        var publicText = KeyConverter.GetKeyText();
+
         UIManager.ShowSavePanel(FilterConsts.PUBLIC_KEY_FILTER, null, fileSelected =>
         {
             try
@@ -705,7 +733,7 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
                 if (string.IsNullOrWhiteSpace(fileSelected))
                     return;
 
-                System.IO.File.WriteAllText(fileSelected, txtPublicKey.Buffer.Text);
+                System.IO.File.WriteAllText(fileSelected, publicText);
                 UIManager.ShowMessage(MsgResources.ThePublicKeyWasSuccessfulySaved);
             }
             catch (Exception e)
@@ -748,6 +776,9 @@ public partial class SSHKeyGeneratorWindow : BaseModalDialog
 
     private void OnSaveAsEntry(object sender, EventArgs args)
     {
+        if (!ConfirmPassword())
+            return;
+
         var format = cbPrivateKeyFormat.GetSelectedValue<SSHKeyFormat>();
 
         if (MakePrivateText(format, sbRounds.ValueAsInt) != CompletionCode.OK)
