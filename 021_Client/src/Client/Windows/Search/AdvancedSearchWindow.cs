@@ -287,8 +287,8 @@ namespace Client.Windows.Search
             var enumerable = AdvancedSearchManager.Search(Engine, searchItemParameters).ToList();
 
             // Iterates a snapshot because the loop appends to the list. Appended children and
-            // parents are not expanded again. An entry that matched and is also a parent or child
-            // of another match appears twice.
+            // parents are not expanded again. An entry that matched and is also a child of another
+            // match appears twice; a parent is added only when it is not already listed.
             foreach (var connection in enumerable.ToArray())
             {
                 if (searchItemParameters.ShowSubConnections && connection.HasChildrenLegacy)
@@ -296,7 +296,7 @@ namespace Client.Windows.Search
                     enumerable.AddRange(connection.GetChildrenSorted(Engine));
                 }
 
-                if (searchItemParameters.ShowParentConnection && connection.ParentLegacy != null)
+                if (searchItemParameters.ShowParentConnection && connection.ParentLegacy != null && !enumerable.Contains(connection.ParentLegacy))
                 {
                     enumerable.Add(connection.ParentLegacy);
                 }
@@ -667,7 +667,7 @@ namespace Client.Windows.Search
             // Reflects the selection only at the moments this method runs.
             this.butSelectInNavigationPane.Sensitive = ConnectionListView.CurrentSelection != null;
             this.lblLoadedSearchName.Text = currentSearchItemParameters != null
-                ? currentSearchItemParameters.Name
+                ? currentSearchItemParameters.Name + (modified ? "*" : string.Empty)
                 : string.Empty;
         }
 
