@@ -399,7 +399,7 @@ namespace Client.Windows.Search
 
         private void NavigateRoot()
         {
-            // Alt+R: goes to the root connection if one exists; ClearContainer afterwards still
+            // Ctrl+R: goes to the root connection if one exists; ClearContainer afterwards still
             // handles a selected tab or vault row.
             if (RootConnectionManager.HasRootConnection &&
                 ActionManager.SelectConnection(RootConnectionManager.RootConnection.IDString)) Close();
@@ -449,9 +449,8 @@ namespace Client.Windows.Search
 
         private void OnKeyPress(object sender, KeyPressEventArgs args)
         {
-            // Alt (Mod1) together with R; the tooltip text refers to this shortcut by its own
-            // label.
-            if ((args.Event.State & ModifierType.Mod1Mask) != 0 && args.Event.Key == Key.R)
+            // Control together with R, as the tooltip text tells.
+            if ((args.Event.State & ModifierType.ControlMask) != 0 && (args.Event.Key == Key.R || args.Event.Key == Key.r))
             {
                 NavigateRoot();
                 return;
