@@ -420,9 +420,14 @@ namespace Client.Windows
             // attachments are not written as files. The full list is restored afterwards.
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.Attachment).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, engine, saveAttachments: true);
-
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, engine, saveAttachments: true);
+            }
+            finally
+            {
+                message.Attachments = attachments;
+            }
         }
 
         void OnSaveAsConnections(object sender, EventArgs e)
@@ -467,9 +472,14 @@ namespace Client.Windows
             // folder the user chose. The original list must be restored after the call.
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.RdmFile || a.Type == SecureAttachmentType.ConnectionObjects).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, selectedEngine, isPrivateVaultSelected, selectedGroup: selectedGroup);
-
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, selectedEngine, isPrivateVaultSelected, selectedGroup: selectedGroup);
+            }
+            finally
+            {
+                message.Attachments = attachments;
+            }
         }
     }
 }
