@@ -477,9 +477,15 @@ namespace Client.Windows
             // plain files are not written to the vault.
             this.message.Attachments = this.message.Attachments.Where(a => a.Type == SecureAttachmentType.StandardEntry || a.Type == SecureAttachmentType.MultiEntryConnection).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(privateConnectionEngine, this.message);
-            // give back the original message attachments
-            this.message.Attachments = messageAttachmentsSave;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(privateConnectionEngine, this.message);
+            }
+            finally
+            {
+                // give back the original message attachments
+                this.message.Attachments = messageAttachmentsSave;
+            }
             
             Respond(ResponseType.Close);
             Hide();
@@ -494,9 +500,14 @@ namespace Client.Windows
             this.message.Attachments = this.message.Attachments
                 .Where(a => a.Type == SecureAttachmentType.Attachment).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(this.Engine, this.message);
-
-            this.message.Attachments = originalMessageAttachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(this.Engine, this.message);
+            }
+            finally
+            {
+                this.message.Attachments = originalMessageAttachments;
+            }
         }
 
         private void OnSaveAsConnections(object sender, EventArgs e)
@@ -543,9 +554,14 @@ namespace Client.Windows
 
                 // The false argument and the chosen group are passed through together with the
                 // engine picked in the dialog.
-                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(connEngine, this.message, false, currentGroup);
-
-                this.message.Attachments = originalMessageAttachments;
+                try
+                {
+                    DataSourceMessageManager.SaveEntriesAndAttachmentsAs(connEngine, this.message, false, currentGroup);
+                }
+                finally
+                {
+                    this.message.Attachments = originalMessageAttachments;
+                }
             }
         }
 
