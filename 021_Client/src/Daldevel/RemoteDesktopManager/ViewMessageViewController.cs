@@ -435,8 +435,14 @@ namespace Daldevel.RemoteDesktopManager
             var attachments = message.Attachments.ToList();
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.File).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(Engine, message, true);
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(Engine, message, true);
+            }
+            finally
+            {
+                message.Attachments = attachments;
+            }
         }
 
         private void SaveAsEntries(object sender, EventArgs e)
@@ -475,8 +481,14 @@ namespace Daldevel.RemoteDesktopManager
 
             // Saves through the engine of the repository picked in the folder selector, not this
             // dialog's Engine.
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(engine, message, false, folder);
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(engine, message, false, folder);
+            }
+            finally
+            {
+                message.Attachments = attachments;
+            }
         }
 
         private void SetControlStates()
