@@ -98,7 +98,11 @@ namespace Client.Windows
 
         void OnClickedSelectCertificate(object sender, EventArgs args)
         {
-            txtThumbprint.Text = UIManager.ShowSelectCertificate(StoreName, StoreLocation);
+            var thumbprint = UIManager.ShowSelectCertificate(StoreName, StoreLocation);
+            if (!string.IsNullOrEmpty(thumbprint))
+            {
+                txtThumbprint.Text = thumbprint;
+            }
         }
 
         void OnSetControlStates(object sender, EventArgs args)
