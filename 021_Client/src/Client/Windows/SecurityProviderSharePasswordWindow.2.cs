@@ -64,7 +64,8 @@ namespace Client.Windows
 
             txtPasswordStrength = new PasswordStrengthEntry(builder.GetRawOwnedObject("txtPasswordStrength"), txtPassphrase);
 
-            // OK starts disabled; OnChangedPassword enables it only while both entries match.
+            // OK starts disabled; OnChangedPassword enables it only while both entries match and
+            // are not empty.
             butOk.Sensitive = false;
         }
 
@@ -226,7 +227,7 @@ namespace Client.Windows
 
         private void OnChangedPassword(object sender, EventArgs args)
         {
-            butOk.Sensitive = txtPassphrase.Password == txtConfirmPassphrase.Password;
+            butOk.Sensitive = !string.IsNullOrEmpty(txtPassphrase.Password) && txtPassphrase.Password == txtConfirmPassphrase.Password;
         }
     }
 }
