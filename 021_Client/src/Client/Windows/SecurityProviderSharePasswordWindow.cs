@@ -167,14 +167,15 @@ namespace Client.Windows
             butTest.Sensitive = false;
 
             Stopwatch watch = new Stopwatch();
+            var password = txtPassphrase.Password;
             await Task.Run(() =>
             {
                 byte[] passwordBytes;
                 // An empty passphrase is replaced by a fixed byte array, so the timing test still
                 // has input.
-                if (!string.IsNullOrEmpty(txtPassphrase.Password))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(txtPassphrase.Password);
+                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(password);
                 }
                 else
                 {
