@@ -218,7 +218,7 @@ namespace Daldevel.RemoteDesktopManager
             // button may not exist yet.
             if (this.DialogHost != null)
             {
-                this.DialogHost.OKButton.Enabled = this.Password == this.PasswordConfirmation;
+                this.DialogHost.OKButton.Enabled = !string.IsNullOrEmpty(this.Password) && this.Password == this.PasswordConfirmation;
             }
         }
 
