@@ -499,7 +499,7 @@ namespace Client.Views.TextEditor.Markdown
             }
 
             if (navigationLockedOut)
-                return false;
+                return true;
 
             string uriStr = WebView.GetDecisionUri(decision);
 
