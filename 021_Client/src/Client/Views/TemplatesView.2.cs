@@ -213,9 +213,9 @@ namespace Client.Views
                     return null;
                 }
 
-                // GetSelected assumes a single selection; with several rows selected, which row
-                // this gives is up to GTK.
-                CurrentTree.Selection.GetSelected(out var model, out var selectedRow);
+                // The first selected row; GetSelected does not work when several rows may be
+                // selected.
+                CurrentTree.Model.GetIter(out var selectedRow, CurrentTree.Selection.GetSelectedRows(out var model)[0]);
 
                 var currentConnection = CurrentTree.Model.GetValue(selectedRow, TV_LOCAL_TEMPLATE_VALUE) as Connection;
                 if (currentConnection == null)
@@ -1080,6 +1080,10 @@ namespace Client.Views
             if (connection == null)
             {
                 connection = template;
+                if (connection == null)
+                {
+                    return;
+                }
             }
             else
             {
