@@ -64,6 +64,23 @@ public class ActiveDirectoryGroupNewWindow : BaseModalDialog
         return string.Join(".", result);
     }
 
+    private static string EscapeDNValue(string value)
+    {
+        var sb = new System.Text.StringBuilder();
+        for (var i = 0; i < value.Length; i++)
+        {
+            var c = value[i];
+            if (",+\"\\<>;=".IndexOf(c) >= 0 || (i == 0 && (c == ' ' || c == '#')) || (i == value.Length - 1 && c == ' '))
+            {
+                sb.Append('\\');
+            }
+
+            sb.Append(c);
+        }
+
+        return sb.ToString();
+    }
+
     private void SaveModification()
     {
         try
@@ -96,7 +113,7 @@ public class ActiveDirectoryGroupNewWindow : BaseModalDialog
             }
 
             var entry = new LDAPEntry{
-                DistinguishedName = $"CN={txtGroupName.Text},{parentOU}"
+                DistinguishedName = $"CN={EscapeDNValue(txtGroupName.Text)},{parentOU}"
             };
 
             entry.Properties["objectClass"].Value = new[] {"top", "group"};
