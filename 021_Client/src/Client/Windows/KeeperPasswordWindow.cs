@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using KeeperSecurity.Authentication;
 using KeeperSecurity.Authentication.Sync;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 /// <summary>
@@ -53,12 +54,13 @@ public class KeeperPasswordWindow : BaseModalDialog
         catch (KeeperApiException)
         {
             // A rejected password keeps the dialog open and shows the error label. Other errors
-            // are only logged, and the dialog stays open.
+            // are logged and shown, and the dialog stays open.
             lblInvalidCode.Visible = true;
         }
         catch (Exception exception)
         {
             LogManager.LogSilentError(exception);
+            UIManager.ShowErrorMessage(exception.Message);
         }
     }
 }
