@@ -1667,16 +1667,15 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Restores the saved tile by id. This checks only IsVisible, not ChildVisible, so a tile
-        /// hidden by the current filter can still be matched. If no tile has the id, including when
-        /// the saved id is null, it falls back to the RDP tile for this application or otherwise
-        /// the first information tile.
+        /// Restores the saved tile by id among the tiles the current filter shows. If no shown tile
+        /// has the id, including when the saved id is null, it falls back to the RDP tile for this
+        /// application or otherwise the first information tile.
         /// </summary>
         private void SelectListItem(string id)
         {
             foreach (Widget child in this.fbConnectionTypes.Children)
             {
-                if (!child.IsVisible)
+                if (!child.IsVisible || !child.ChildVisible)
                 {
                     continue;
                 }
