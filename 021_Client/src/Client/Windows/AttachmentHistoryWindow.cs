@@ -306,14 +306,14 @@ namespace Client.Windows
 
         private void RefreshData()
         {
-            // Column 0 holds the entity and the remaining columns are display text. Times show the
-            // short format only; the detail fields show the full date-time.
+            // Column 0 holds the entity and the remaining columns are display text. Dates show
+            // the full date-time, as the detail fields do.
             storeHistory.Clear();
-            var histories = IsDeleteMode ? Engine.DataSource.Attachment.GetAttachmentsHistoryDeleted(connection.ID) : Engine.DataSource.Attachment.GetAttachmentHistory(connection.ID, attachmentItem.ID);
+            var histories = IsDeleteMode ? Engine.DataSource.Attachment.GetAttachmentsHistoryDeleted(CurrentConnectionID) : Engine.DataSource.Attachment.GetAttachmentHistory(CurrentConnectionID, attachmentItem.ID);
 
             foreach (var history in histories)
             {
-                storeHistory.AppendValues(history, HistoryTypeValueToLabel(history.HistoryType), history.Title, history.FileName, history.CreationDate.ToShortTimeString(), history.ModifiedDate.ToShortTimeString(), history.Username, history.ModifiedLoggedUsername);
+                storeHistory.AppendValues(history, HistoryTypeValueToLabel(history.HistoryType), history.Title, history.FileName, history.CreationDate.ToString(FormatManager.GetDateTimeFormat()), history.ModifiedDate.ToString(FormatManager.GetDateTimeFormat()), history.Username, history.ModifiedLoggedUsername);
             }
 
             // Applies the current search text to the reloaded rows.
