@@ -65,6 +65,7 @@ namespace Client.Windows
 		private PasswordEntry txtPasswordEntry = null;
 		private bool canViewEmbedded = false;
 		private bool isPDF = false;
+		private bool isLoaded = false;
 
 		public AttachmentWindow(AttachmentItem attachmentItem, bool isNew, Connection loadedConnection, string fileName = "")
 			: this(attachmentItem, isNew, loadedConnection, fileName, BuilderHelper.CreateBuilder())
@@ -97,6 +98,7 @@ namespace Client.Windows
 			this.RegisterDescriptors();
 
 			this.LoadData(this.attachmentItem);
+			this.isLoaded = true;
 		}
 
 		/// <summary>
@@ -132,6 +134,16 @@ namespace Client.Windows
 				// Embedded viewing is offered only when the type supports both embedded and
 				// external viewing.
 				this.canViewEmbedded = this.DocumentTypeDescriptor.SupportEmbedded && this.DocumentTypeDescriptor.SupportExternal;
+
+				// The reload below fills the boxes from the item, so the values typed so far are
+				// kept in it first.
+				if (this.isLoaded)
+				{
+					this.attachmentItem.Filename = this.txtFileName.Text;
+					this.attachmentItem.Title = this.txtTitle.Text;
+					this.attachmentItem.Description = this.txtDescription.Buffer.Text;
+					this.attachmentItem.Password = this.txtPasswordEntry.Password;
+				}
 			}
 
 			this.LoadData(this.attachmentItem);
@@ -344,7 +356,7 @@ namespace Client.Windows
 			}
 
 			this.SetDocumentType(foundDescriptor.ConnectionType);
-			return false;
+			return true;
 		}
 
 		private void SetDocumentType(DocumentConnectionType documentType)
@@ -365,8 +377,8 @@ namespace Client.Windows
 		}
 
 		/// <summary>
-		/// Checks the item, not the text boxes. OnButOk copies the boxes into the item only after
-		/// this passes. The file must exist only for a new attachment.
+		/// Checks the text boxes, which OnButOk copies into the item once this passes. The file
+		/// must exist only for a new attachment.
 		/// </summary>
 		private bool ValidateData()
 		{
@@ -375,13 +387,13 @@ namespace Client.Windows
 				return false;
 			}
 
-			if (string.IsNullOrEmpty(this.attachmentItem.Title))
+			if (string.IsNullOrEmpty(this.txtTitle.Text))
 			{
 				Kernel.UIService.ShowValidationMessage(MsgResources.TheTitleIsRequired);
 				return false;
 			}
 
-			if (this.isNew && !System.IO.File.Exists(this.attachmentItem.Filename))
+			if (this.isNew && !System.IO.File.Exists(this.txtFileName.Text))
 			{
 				Kernel.UIService.ShowValidationMessage(MsgResources.TheFilenameIsRequired);
 				return false;
