@@ -1538,6 +1538,10 @@ namespace Client.Windows
             if (this.iterDataEntry != null)
             {
                 this.sourceStore.SetValue(this.iterDataEntry.Value, MODEL_COLUMN_VISIBLE, this.AddDataEntryTypes());
+                if (this.iterITAssetEntry != null && this.fbConnectionTypes.Children.Any(w => w is ConnectionTypeEntry entry && entry.DataEntryCategory == Daldevel.RemoteDesktopManager.DataEntryCategory.ItAssetManagement))
+                {
+                    this.sourceStore.SetValue(this.iterITAssetEntry.Value, MODEL_COLUMN_VISIBLE, true);
+                }
             }
             if (this.iterCredentials != null)
             {
@@ -1663,16 +1667,15 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Restores the saved tile by id. This checks only IsVisible, not ChildVisible, so a tile
-        /// hidden by the current filter can still be matched. If no tile has the id, including when
-        /// the saved id is null, it falls back to the RDP tile for this application or otherwise
-        /// the first information tile.
+        /// Restores the saved tile by id among the tiles the current filter shows. If no shown tile
+        /// has the id, including when the saved id is null, it falls back to the RDP tile for this
+        /// application or otherwise the first information tile.
         /// </summary>
         private void SelectListItem(string id)
         {
             foreach (Widget child in this.fbConnectionTypes.Children)
             {
-                if (!child.IsVisible)
+                if (!child.IsVisible || !child.ChildVisible)
                 {
                     continue;
                 }

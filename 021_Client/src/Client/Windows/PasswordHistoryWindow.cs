@@ -40,6 +40,7 @@ namespace Client.Windows
 
         private readonly Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource;
         private DateTimeSelectorPopover selectorPopover;
+        private PasswordHistory selectedPasswordHistory;
         private Connection connection;
         private OpenSessionComment prompt;
         private string itemID;
@@ -195,7 +196,7 @@ namespace Client.Windows
                 // before its history can be fetched.
                 if (connection.ConnectionType == ConnectionType.RdmPasswordListEntry && connection.Credentials.CredentialType == CredentialResolverConnectionType.Hub)
                 {
-                    SetPasswordListItemId(connection.Credentials.PasswordList.ToList());
+                    SetPasswordListItemId(connection.Credentials.PasswordList.Where(x => Engine.IsAdminOrVaultOwner || x.Roles == null || x.Roles.Length == 0 || Engine.Context.Role.UserHasRole(x.Roles, Engine.Context.UserInfoID, Engine.Context.User.CurrentLoggedUserName, false)).ToList());
                     histories = this.dataSource.PasswordHistory.GetForPasswordList(connection, itemID);
                 }
                 else
@@ -247,7 +248,7 @@ namespace Client.Windows
                 this.dataSource.PasswordHistory.ClearPasswordHistory(this.connection);
                 this.storePasswordHistory.Clear();
 
-                FillStore(this.dataSource.PasswordHistory.Get(this.connection));
+                FillStore(this.connection.ConnectionType == ConnectionType.RdmPasswordListEntry && this.connection.Credentials.CredentialType == CredentialResolverConnectionType.Hub ? this.dataSource.PasswordHistory.GetForPasswordList(this.connection, itemID) : this.dataSource.PasswordHistory.Get(this.connection));
             }
             else
             {
@@ -324,9 +325,9 @@ namespace Client.Windows
             }
             else if (args.Column == colCopyPassword)
             {
-                // The resolved password is kept on the history object before copying.
-                currentPasswordHistory.Password = ActionManager.ResolvePasswordHistory(Engine, this.connection, currentPasswordHistory);
-                if (ClipboardManager.Copy(Engine, currentPasswordHistory.Password, false, false))
+                // The password is resolved for the copy only; the history object keeps its stored one.
+                var resolvedPassword = ActionManager.ResolvePasswordHistory(Engine, this.connection, currentPasswordHistory);
+                if (ClipboardManager.Copy(Engine, resolvedPassword, false, false))
                 {
                     DataEntryConnectionTypeManager.TouchCopyPassword(Engine, connection, prompt);
                     TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification,
@@ -393,7 +394,8 @@ namespace Client.Windows
                             // The refreshed connection is a separate object, so the entry is found
                             // by matching all six of these fields. If any of them changed in the
                             // meantime, nothing matches and the save is reported as failed.
-                            PasswordHistory passwordHistory = connectionToUpdate?.MetaInformation.PasswordHistory.FirstOrDefault(h => h.ItemID == currentPasswordHistory.ItemID && h.Password == currentPasswordHistory.Password && h.ModifiedDateTimeString == currentPasswordHistory.ModifiedDateTimeString && h.PasswordAge == currentPasswordHistory.PasswordAge && h.ModifiedBy == currentPasswordHistory.ModifiedBy && h.LoggedModifiedBy == currentPasswordHistory.LoggedModifiedBy);
+                            PasswordHistory selected = this.selectedPasswordHistory;
+                            PasswordHistory passwordHistory = connectionToUpdate?.MetaInformation.PasswordHistory.FirstOrDefault(h => h.ItemID == selected.ItemID && h.Password == selected.Password && h.ModifiedDateTimeString == selected.ModifiedDateTimeString && h.PasswordAge == selected.PasswordAge && h.ModifiedBy == selected.ModifiedBy && h.LoggedModifiedBy == selected.LoggedModifiedBy);
                             if (passwordHistory == null)
                             {
                                 UIManager.ShowMessage(MsgResources.SaveFailedPleaseTryAgain);
@@ -428,6 +430,8 @@ namespace Client.Windows
                     return;
                 }
 
+                this.selectedPasswordHistory = currentPasswordHistory;
+                this.selectorPopover.DateTime = currentPasswordHistory.PasswordAgeDateTime ?? currentPasswordHistory.ModifiedDateTime;
                 var pointTo = tvPasswordHistory.GetCellArea(args.Path, this.colPasswordAge);
                 // Anchor to the bottom edge of the cell, so the popover opens below the row.
                 pointTo.Y += pointTo.Height;

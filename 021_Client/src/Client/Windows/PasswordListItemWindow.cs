@@ -235,8 +235,8 @@ namespace Client.Windows
 
 		bool readOnly;
 		/// <summary>
-		/// The setter only toggles the text fields. Custom-value buttons follow ReadOnly the next
-		/// time OnCustomFieldChange runs.
+		/// The setter toggles the item's fields, OTP key, expiry and sort priority included.
+		/// Custom-value buttons follow ReadOnly the next time OnCustomFieldChange runs.
 		/// </summary>
 		public bool ReadOnly
 		{
@@ -346,6 +346,10 @@ namespace Client.Windows
 			this.txtPopDomain.IsEditable = !this.ReadOnly;
 			this.txtPopDescription.Editable = !this.ReadOnly;
 			this.txtPopPassword.IsEditable = !this.ReadOnly;
+			this.txtKey.IsEditable = !this.ReadOnly;
+			this.chkPopExpire.Sensitive = !this.ReadOnly;
+			this.calPopExpireDate.Sensitive = this.chkPopExpire.Active && !this.ReadOnly;
+			this.sbPopSortPriority.Sensitive = !this.ReadOnly;
 		}
 
 		void OnCustomFieldChange(object sender, EventArgs args)
@@ -390,6 +394,7 @@ namespace Client.Windows
 			}
 
 			this.popCustomValue.RelativeTo = sender as Widget;
+			this.editingCustomValue = false;
 			SetPopOverCustomValueControls();
 			this.popCustomValue.Popup();
 		}
@@ -428,27 +433,24 @@ namespace Client.Windows
 					return;
 				}
 
-				var customValues = this.PasswordListItem.CustomProperties?.ToList() ?? new List<PasswordListCustomValue>();
+				var customValues = this.CustomValues.ToList();
 
 				var passwordListItem = new PasswordListCustomValue();
 				if (this.editingCustomValue)
 				{
-					// The match is exact and case-sensitive on the name in the popover. After a
-					// rename, e.g. "Port" to "port", nothing matches and a new object replaces the
-					// row's object.
-					passwordListItem = customValues.Find(value => value.Name == this.txtCustomValueName.Text) ?? passwordListItem;
+					// A new object replaces the row's object, and the edited row is left out of
+					// the name check below.
+					customValues.Remove(this.CurrentCustomValue);
 				}
-				else
+
+				foreach (var customProperty in customValues)
 				{
-					foreach (var customProperty in customValues)
+					// New names clash case-insensitively, so "Port" and "port" count as the
+					// same name.
+					if (this.txtCustomValueName.Text.Equals(customProperty.Name, StringComparison.OrdinalIgnoreCase))
 					{
-						// New names clash case-insensitively, so "Port" and "port" count as the
-						// same name.
-						if (this.txtCustomValueName.Text.Equals(customProperty.Name, StringComparison.OrdinalIgnoreCase))
-						{
-							UIManager.ShowValidationMessage(MsgResources.ThisNameAlreadyExists);
-							return;
-						}
+						UIManager.ShowValidationMessage(MsgResources.ThisNameAlreadyExists);
+						return;
 					}
 				}
 

@@ -396,12 +396,17 @@ namespace Client.Windows
             // original list is put back right after the save.
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.RdmFile || a.Type == SecureAttachmentType.ConnectionObjects).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, personalVaultEngine, true, true);
-
-            // Restoring the full list keeps later handlers and SetControlStates working from every
-            // attachment. If the save throws, this line is skipped and the message keeps the
-            // narrowed list.
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, personalVaultEngine, true, true);
+            }
+            finally
+            {
+                // Restoring the full list keeps later handlers and SetControlStates working from every
+                // attachment. It runs in finally, so the full list is restored even when the save
+                // throws.
+                message.Attachments = attachments;
+            }
 
             Respond(ResponseType.Close);
             Hide();
@@ -415,9 +420,14 @@ namespace Client.Windows
             // attachments are not written as files. The full list is restored afterwards.
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.Attachment).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, engine, saveAttachments: true);
-
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, engine, saveAttachments: true);
+            }
+            finally
+            {
+                message.Attachments = attachments;
+            }
         }
 
         void OnSaveAsConnections(object sender, EventArgs e)
@@ -462,9 +472,14 @@ namespace Client.Windows
             // folder the user chose. The original list must be restored after the call.
             message.Attachments = message.Attachments.Where(a => a.Type == SecureAttachmentType.RdmFile || a.Type == SecureAttachmentType.ConnectionObjects).ToList();
 
-            DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, selectedEngine, isPrivateVaultSelected, selectedGroup: selectedGroup);
-
-            message.Attachments = attachments;
+            try
+            {
+                DataSourceMessageManager.SaveEntriesAndAttachmentsAs(message, selectedEngine, isPrivateVaultSelected, selectedGroup: selectedGroup);
+            }
+            finally
+            {
+                message.Attachments = attachments;
+            }
         }
     }
 }

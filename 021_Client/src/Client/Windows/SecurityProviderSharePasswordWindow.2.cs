@@ -64,7 +64,8 @@ namespace Client.Windows
 
             txtPasswordStrength = new PasswordStrengthEntry(builder.GetRawOwnedObject("txtPasswordStrength"), txtPassphrase);
 
-            // OK starts disabled; OnChangedPassword enables it only while both entries match.
+            // OK starts disabled; OnChangedPassword enables it only while both entries match and
+            // are not empty.
             butOk.Sensitive = false;
         }
 
@@ -184,14 +185,15 @@ namespace Client.Windows
             butTest.Sensitive = false;
 
             var watch = new Stopwatch();
+            var password = txtPassphrase.Password;
 
             await Task.Run(() =>
             {
                 byte[] passwordBytes;
 
-                if (!string.IsNullOrEmpty(txtPassphrase.Password))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(txtPassphrase.Password);
+                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(password);
                 }
                 else
                 {
@@ -225,7 +227,7 @@ namespace Client.Windows
 
         private void OnChangedPassword(object sender, EventArgs args)
         {
-            butOk.Sensitive = txtPassphrase.Password == txtConfirmPassphrase.Password;
+            butOk.Sensitive = !string.IsNullOrEmpty(txtPassphrase.Password) && txtPassphrase.Password == txtConfirmPassphrase.Password;
         }
     }
 }

@@ -167,14 +167,15 @@ namespace Client.Windows
             butTest.Sensitive = false;
 
             Stopwatch watch = new Stopwatch();
+            var password = txtPassphrase.Password;
             await Task.Run(() =>
             {
                 byte[] passwordBytes;
                 // An empty passphrase is replaced by a fixed byte array, so the timing test still
                 // has input.
-                if (!string.IsNullOrEmpty(txtPassphrase.Password))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(txtPassphrase.Password);
+                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(password);
                 }
                 else
                 {
@@ -205,8 +206,8 @@ namespace Client.Windows
 
         void OnChangedPassword(object sender, System.EventArgs args)
         {
-            // Two empty entries also match, so Ok is enabled.
-            butOk.Sensitive = txtPassphrase.Password == txtConfirmPassphrase.Password;
+            // Ok is enabled only when the entries match and are not empty.
+            butOk.Sensitive = !string.IsNullOrEmpty(txtPassphrase.Password) && txtPassphrase.Password == txtConfirmPassphrase.Password;
         }
     }
 }

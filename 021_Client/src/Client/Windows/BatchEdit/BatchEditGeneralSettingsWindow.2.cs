@@ -55,9 +55,9 @@ namespace Client.Windows.BatchEdit
 
             Connections = connections;
 
-            // When the first connection has an empty group, its name is passed in place of the
-            // group.
-            AddPage(new BatchEditGeneralSettingsView(Connection, Connection.Group == string.Empty ? Connection.Name : Connection.Group), UIResources.lblGeneral, ImageResources.GetSvgSmallImage(SvgNames.General, ImagePaletteType.Settings).ToPixbuf());
+            // The first connection's group path is passed as is, including an empty string for the
+            // top level.
+            AddPage(new BatchEditGeneralSettingsView(Connection, Connection.Group), UIResources.lblGeneral, ImageResources.GetSvgSmallImage(SvgNames.General, ImagePaletteType.Settings).ToPixbuf());
             AddPage(new BatchEditConnectionMoreInformationSettingsView(Connection), UIResources.lblDescription, ImageResources.GetSvgSmallImage(SvgNames.Description, ImagePaletteType.Settings).ToPixbuf());
             AddPageBoxed(new ConnectionUserInterfaceSettingsView(Connection), UIResources.lblUserInterface, ImageResources.GetSvgSmallImage(SvgNames.UserInterface, ImagePaletteType.Settings).ToPixbuf());
             AddPageBoxed(new ConnectionCustomFieldsSettingsView(Connection), UIResources.gbCustomFields, ImageResources.GetSvgSmallImage(SvgNames.CustomField, ImagePaletteType.Settings).ToPixbuf());
@@ -74,8 +74,8 @@ namespace Client.Windows.BatchEdit
                     ? new ConnectionPermissionsHubSettingsView(Connection, ConnectionEditMethod.Multiple)
                     : (BaseConnectionSettingsView)new ConnectionPermissionsSettingsView(Connection, ConnectionEditMethod.Multiple);
 
-                // Unlike the other pages, this image is passed without ToPixbuf.
-                AddPageBoxed(permissionsSettingsView, UIResources.lblPermissions, ImageResources.GetSvgSmallImage(SvgNames.SecurityPermissions, ImagePaletteType.Settings));
+                // Like the other pages, this image is passed through ToPixbuf.
+                AddPageBoxed(permissionsSettingsView, UIResources.lblPermissions, ImageResources.GetSvgSmallImage(SvgNames.SecurityPermissions, ImagePaletteType.Settings).ToPixbuf());
             }
 
             if (ConnectionDefinitionManager.IsSessionType(Connection) || ConnectionDefinitionManager.IsCredentialType(Connection) ||
@@ -222,8 +222,7 @@ namespace Client.Windows.BatchEdit
                         if (widget is BaseGeneralSettingsView genView)
                         {
                             // ConnectionEditMode is always Multiple here, so CanSaveInGroup
-                            // returns true at its first check. In this window the folder rules are
-                            // enforced only by ValidateValues.
+                            // checks the folder rights and the move rights of every entry.
                             if (!this.CanSaveInGroup(genView.CurrentGroup, genView.OldGroup))
                             {
                                 notSaved = true;
@@ -263,7 +262,7 @@ namespace Client.Windows.BatchEdit
 
         private bool CanSaveInGroup(string group, string oldGroup)
         {
-            if (this.ConnectionEditMode != ConnectionEditMode.Single || PrivateConnectionManager.IsCurrent) return true;
+            if ((this.ConnectionEditMode != ConnectionEditMode.Single && this.ConnectionEditMode != ConnectionEditMode.Multiple) || PrivateConnectionManager.IsCurrent) return true;
 
             // A semicolon-separated group lists several folders, the entry plus its shortcuts, and
             // is checked per folder.
@@ -297,7 +296,7 @@ namespace Client.Windows.BatchEdit
             if (!this.HasGroupChanged(group, oldGroup))
                 return true;
 
-            if (this.HasGroupChanged(group, oldGroup) && !Engine.Role.CanMove(this.Connection))
+            if (this.HasGroupChanged(group, oldGroup) && !Connections.All(c => Engine.Role.CanMove(c)))
             {
                 UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                 return false;
@@ -326,7 +325,7 @@ namespace Client.Windows.BatchEdit
 
         private bool CanSaveInGroupWithShortcuts(string groups, string oldGroup)
         {
-            if (this.ConnectionEditMode != ConnectionEditMode.Single || PrivateConnectionManager.IsCurrent)
+            if ((this.ConnectionEditMode != ConnectionEditMode.Single && this.ConnectionEditMode != ConnectionEditMode.Multiple) || PrivateConnectionManager.IsCurrent)
                 return true;
 
             if (!this.HasGroupChanged(groups, oldGroup))
@@ -372,7 +371,7 @@ namespace Client.Windows.BatchEdit
 
                     var saveMode = SaveMode.Move;
 
-                    if (!EngineCurrencyManager.EngineOrDefault(Connection).Role.CanMove(Connection))
+                    if (!Connections.All(c => EngineCurrencyManager.EngineOrDefault(c).Role.CanMove(c)))
                     {
                         UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                         return false;

@@ -66,9 +66,9 @@ namespace Client.Windows.BatchEdit
                 return;
             }
             Connections = connections;
-            // The label falls back to the name only when the group is exactly the empty string. A
-            // null group is passed through as is.
-            AddPage(new BatchEditGeneralSettingsView(Engine, Connection, Connection.Group == string.Empty ? Connection.Name : Connection.Group),
+            // The first entry's group path is passed as is, including an empty string for the top
+            // level.
+            AddPage(new BatchEditGeneralSettingsView(Engine, Connection, Connection.Group),
                 UIResources.lblGeneral,
                 ImageResources.GetSvgSmallImage(SvgNames.General, ImagePaletteType.Base, ImageEffect.None, null).ToPixbuf());
 
@@ -340,7 +340,7 @@ namespace Client.Windows.BatchEdit
 
         private bool CanSaveInGroup(string group, string oldGroup)
         {
-            if (ConnectionEditMode != ConnectionEditMode.Edition || PrivateConnectionManager.IsCurrent)
+            if ((ConnectionEditMode != ConnectionEditMode.Edition && ConnectionEditMode != ConnectionEditMode.Batch) || PrivateConnectionManager.IsCurrent)
             {
                 return true;
             }
@@ -376,7 +376,7 @@ namespace Client.Windows.BatchEdit
             if (!HasGroupChanged(group, oldGroup))
                 return true;
 
-            if (HasGroupChanged(group, oldGroup) && !Engine.Role.CanMove(Connection))
+            if (HasGroupChanged(group, oldGroup) && !Connections.All(c => Engine.Role.CanMove(c)))
             {
                 UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                 return false;
@@ -410,7 +410,7 @@ namespace Client.Windows.BatchEdit
         /// </summary>
         private bool CanSaveInGroupWithShortcuts(string groups, string oldGroup)
         {
-            if (ConnectionEditMode != ConnectionEditMode.Edition || PrivateConnectionManager.IsCurrent)
+            if ((ConnectionEditMode != ConnectionEditMode.Edition && ConnectionEditMode != ConnectionEditMode.Batch) || PrivateConnectionManager.IsCurrent)
             {
                 return true;
             }
@@ -458,8 +458,8 @@ namespace Client.Windows.BatchEdit
                     }
 
                     SaveMode mode = SaveMode.Edition;
-                    // Move rights are checked once per added group, against the first entry.
-                    if (!Engine.Role.CanMove(Connection))
+                    // Move rights are checked once per added group, against every entry.
+                    if (!Connections.All(c => Engine.Role.CanMove(c)))
                     {
                         UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                         return false;

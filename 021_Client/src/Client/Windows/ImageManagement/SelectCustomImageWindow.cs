@@ -304,9 +304,16 @@ namespace Client.Windows.ImageManagement
         
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName)
         {
-            if (NodeExist(nodeName))
+            if (storeSideBar.IterChildren(out var child, parent))
             {
-                return GetNode(nodeName);
+                do
+                {
+                    if (storeSideBar.GetValue(child, TREESSIDEBAR_COLUMN_NAME) as string == nodeName)
+                    {
+                        return child;
+                    }
+                }
+                while (storeSideBar.IterNext(ref child));
             }
 
             return AddNode(parent, nodeName);
@@ -468,27 +475,12 @@ namespace Client.Windows.ImageManagement
                     }
 
                     treeDisplayed = true;
-                    var first = fullPath.Split('\\')[0];
                     var rootNode = systemIter;
-                    // Group is a backslash-separated path. lastItem is taken from the path without
-                    // its first segment, or from the whole path when there is only one segment.
-                    var lastItem = FileManager.GetFileName(first.Length < fullPath.Length ? fullPath.Substring(first.Length + 1) : fullPath);
-
+                    // Group is a backslash-separated path; each segment is a folder under the
+                    // previous one.
                     foreach (var part in fullPath.Split('\\'))
                     {
-                        var isLast = part == lastItem;
-
-                        if (isLast && NodeExist(lastItem))
-                        {
-                            break;
-                        }
-
                         rootNode = FindOrAddNode(rootNode, part);
-
-                        if (!isLast)
-                        {
-                            AddNode(rootNode, lastItem);
-                        }
                     }
                 }
             }
@@ -520,7 +512,7 @@ namespace Client.Windows.ImageManagement
                     // group segment equals the selected folder are shown.
                     if (!string.IsNullOrEmpty(group) && group != UIResources.lblAll)
                     {
-                        var groups = globalImage.Group.Split('\\');
+                        var groups = (globalImage.Group ?? string.Empty).Split('\\');
                         if (groups[groups.Length -1] != group)
                         {
                             continue;
@@ -735,8 +727,15 @@ namespace Client.Windows.ImageManagement
             entryImageManagementWindow.Run();
             entryImageManagementWindow.Dispose();
             
-            // Reloads custom images after the management dialog closes so changes appear.
+            // Reloads custom and global images and the folder tree after the management dialog closes so changes appear.
             LoadConnectionCustomImages();
+            tvSideBar.Selection.SelectIter(treemodelfilterSideBar.ConvertChildIterToIter(systemIter));
+            while (storeSideBar.IterChildren(out var childIter, systemIter))
+            {
+                storeSideBar.Remove(ref childIter);
+            }
+            LoadCustomImageFolders();
+            LoadGlobalImages();
         }
 
         private void OnShow(object sender, EventArgs args)
@@ -794,10 +793,10 @@ namespace Client.Windows.ImageManagement
             // folder row filters by its name.
             if (selectedTreeMenuItem.Value == UIResources.lblSystem)
             {
-                var systemCategory = WidgetUtils.GetSelectedValue<StringTag>(tvSideBar, -1);
+                var systemCategory = WidgetUtils.GetSelectedValue<string>(tvSideBar, TREESSIDEBAR_COLUMN_NAME);
                 if (systemCategory != null)
                 {
-                    LoadGlobalImages(systemCategory.Value == UIResources.lblSystem ? string.Empty : systemCategory.Value);
+                    LoadGlobalImages(systemCategory == UIResources.lblSystem ? string.Empty : systemCategory);
                 }
             }
 

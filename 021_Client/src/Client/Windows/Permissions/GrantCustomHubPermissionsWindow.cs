@@ -61,7 +61,7 @@ namespace Client.Windows.Permissions
             imgHeader.Pixbuf = ImageManager.ApplicationLarge;
 
 
-            // The permission is read here without a null check, so one must be passed.
+            // A null permission leaves the boxes as they are until one is loaded.
             this.LoadUserGroupOrRolePermissionsSet(permission, isReadOnly);
         }
 
@@ -126,6 +126,8 @@ namespace Client.Windows.Permissions
             this.butApply.Visible = !this.isReadOnly;
             butClose.Label = UIResources.lblClose;
 
+            if (this.permission == null) return;
+
             this.chkViewEntries.Active = this.permission.ViewEntries;
             this.chkDeleteEntries.Active = this.permission.DeleteEntries;
             this.chkViewSensitive.Active = this.permission.ViewSensitive;
@@ -182,7 +184,7 @@ namespace Client.Windows.Permissions
 
         /// <summary>
         /// The guard covers toggles that arrive while no permission is loaded. Edit is forced on
-        /// whether Add was checked or cleared, so clearing Add leaves Edit on but unlocked. Through
+        /// only when Add is checked, so clearing Add leaves Edit as it was but unlocked. Through
         /// the chain, checking Add also ends with attachments, documentation, View password and
         /// View sensitive on.
         /// </summary>
@@ -190,20 +192,20 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.AddEntries = this.chkAddEntries.Active;
-            this.permission.EditEntries = true;
+            this.permission.EditEntries |= this.chkAddEntries.Active;
             this.SetControlState();
         }
 
         /// <summary>
-        /// Attachments and documentation are forced on in both directions, the same as Edit under
-        /// Add.
+        /// Attachments and documentation are forced on only when Edit is checked, the same as Edit
+        /// under Add.
         /// </summary>
         private void OnEditEntriesToggled(object sender, EventArgs args)
         {
             if (this.permission == null) return;
             this.permission.EditEntries = this.chkEditEntries.Active;
-            this.permission.ManageAttachments = true;
-            this.permission.ManageDocumentation = true;
+            this.permission.ManageAttachments |= this.chkEditEntries.Active;
+            this.permission.ManageDocumentation |= this.chkEditEntries.Active;
             this.SetControlState();
         }
 
@@ -228,7 +230,7 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ManageAttachments = this.chkManageAttachments.Active;
-            this.permission.ViewPassword = true;
+            this.permission.ViewPassword |= this.chkManageAttachments.Active;
             this.SetControlState();
         }
 
@@ -264,7 +266,7 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ViewPassword = this.chkViewPassword.Active;
-            this.permission.ViewSensitive = true;
+            this.permission.ViewSensitive |= this.chkViewPassword.Active;
             this.SetControlState();
         }
 
@@ -283,8 +285,8 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ViewSensitiveHistory = this.chkViewSensitiveHistory.Active;
-            this.permission.ViewEntryHistory = true;
-            this.permission.ViewSensitive = true;
+            this.permission.ViewEntryHistory |= this.chkViewSensitiveHistory.Active;
+            this.permission.ViewSensitive |= this.chkViewSensitiveHistory.Active;
             this.SetControlState();
         }
 
@@ -296,8 +298,8 @@ namespace Client.Windows.Permissions
         {
             if (this.permission == null) return;
             this.permission.ViewPasswordHistory = this.chkViewPasswordHistory.Active;
-            this.permission.ViewPassword = true;
-            this.permission.ViewEntryHistory = true;
+            this.permission.ViewPassword |= this.chkViewPasswordHistory.Active;
+            this.permission.ViewEntryHistory |= this.chkViewPasswordHistory.Active;
             this.SetControlState();
         }
 

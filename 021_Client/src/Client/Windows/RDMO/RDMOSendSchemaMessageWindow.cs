@@ -41,19 +41,27 @@ namespace Client.Windows.RDMO
             EmailInfo = emailInfo;
 
             // Only a slash after the first character splits, and only at the first slash: "C/N/X"
-            // gives company "C" and name "N/X". A null CompanyName throws here.
-            if (this.emailInfo.CompanyName.IndexOf('/') > 0)
+            // gives company "C" and name "N/X". A null CompanyName is read as empty.
+            if (StringUtils.NullToEmpty(this.emailInfo.CompanyName).IndexOf('/') > 0)
             {
                 var results = this.emailInfo.CompanyName.Split(new[] { '/' }, 2);
                 this.emailInfo.CompanyName = results[0];
                 this.emailInfo.Name = results[1];
             }
 
-            // An empty body keeps the existing Message and leaves the details box untouched.
+            txtEmail.Text = StringUtils.NullToEmpty(this.emailInfo.Email);
+            txtName.Text = StringUtils.NullToEmpty(this.emailInfo.Name);
+            txtCompany.Text = StringUtils.NullToEmpty(this.emailInfo.CompanyName);
+
+            // An empty body keeps the existing Message and shows it in the details box.
             if (!string.IsNullOrEmpty(body))
             {
                 this.emailInfo.Message = body;
                 txtViewDetails.Buffer.Text = body;
+            }
+            else
+            {
+                txtViewDetails.Buffer.Text = StringUtils.NullToEmpty(this.emailInfo.Message);
             }
 
             lblTitle.Text = UIResources.gbSendDBSchemaMessage;

@@ -156,9 +156,9 @@ namespace Client.Windows.Search
                 // Bring ContainerTab to front (point to the current tab)
                 ((CurrentContainer.EmbeddedView as Widget)?.Toplevel as Gtk.Window)?.Present();
 
-                // Focus is moved only when the tab content already reports focus; the tab window
-                // itself is always presented.
-                if (CurrentContainer.EmbeddedView.IsContentFocused())
+                // Focus is moved only when the tab content does not already report focus; the tab
+                // window itself is always presented.
+                if (!CurrentContainer.EmbeddedView.IsContentFocused())
                     CurrentContainer.EmbeddedView.FocusContent();
 
                 Close();
@@ -167,8 +167,8 @@ namespace Client.Windows.Search
 
         /// <summary>
         /// Filter operators apply only to tabs that have a connection, but a title match adds the
-        /// tab regardless. The row still reads tabPage.Connection for its image, so a titled tab
-        /// without a connection is not covered by that check.
+        /// tab regardless. The row reads tabPage.Connection for its image only when the tab has
+        /// a connection.
         /// </summary>
         private void FilterEmbeddedTabs(string text, string caseInsensitiveFilter,
             ref List<QuickSearchItem> result)
@@ -180,8 +180,8 @@ namespace Client.Windows.Search
                     tabPage.Title.Contains(text, StringComparison.OrdinalIgnoreCase))
                     result.Add(new QuickSearchItem(tabPage.Title)
                     {
-                        SvgName = tabPage.Connection.GetSvgName(),
-                        ImagePaletteType = tabPage.Connection.GetImagePaletteType(),
+                        SvgName = tabPage.Connection?.GetSvgName(),
+                        ImagePaletteType = tabPage.Connection?.GetImagePaletteType() ?? default,
                         ItemType = EmbeddedViewManager.IsUndocked(tabPage.EmbeddedView)
                             ? BusinessResources.ConnectionDisplayMode_Undocked
                             : BusinessResources.ConnectionDisplayMode_Embedded,
@@ -399,7 +399,7 @@ namespace Client.Windows.Search
 
         private void NavigateRoot()
         {
-            // Alt+R: goes to the root connection if one exists; ClearContainer afterwards still
+            // Ctrl+R: goes to the root connection if one exists; ClearContainer afterwards still
             // handles a selected tab or vault row.
             if (RootConnectionManager.HasRootConnection &&
                 ActionManager.SelectConnection(RootConnectionManager.RootConnection.IDString)) Close();
@@ -449,9 +449,8 @@ namespace Client.Windows.Search
 
         private void OnKeyPress(object sender, KeyPressEventArgs args)
         {
-            // Alt (Mod1) together with R; the tooltip text refers to this shortcut by its own
-            // label.
-            if ((args.Event.State & ModifierType.Mod1Mask) != 0 && args.Event.Key == Key.R)
+            // Control together with R, as the tooltip text tells.
+            if ((args.Event.State & ModifierType.ControlMask) != 0 && (args.Event.Key == Key.R || args.Event.Key == Key.r))
             {
                 NavigateRoot();
                 return;

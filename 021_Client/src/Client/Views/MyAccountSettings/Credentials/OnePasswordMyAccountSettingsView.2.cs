@@ -85,6 +85,8 @@ namespace Client.Views.MyAccountSettings.Credentials
             this.txtPassword.Password = string.Empty;
             this.txtSecretKey.Password = string.Empty;
             this.chkKeepInMemory.Active = false;
+            this.txtServiceAccountToken.Password = string.Empty;
+            this.cbLoginMethod.SelectValue(OnePasswordLoginMethod.Default);
         }
 
         public override void SetControlStates()
@@ -100,7 +102,7 @@ namespace Client.Views.MyAccountSettings.Credentials
             // greyed out.
             this.lblPassword.Sensitive = !this.chkKeepInMemory.Active;
             this.txtPassword.Sensitive = !this.chkKeepInMemory.Active; 
-            this.butRevealPassword.Sensitive = !this.chkKeepInMemory.Active; 
+            this.butRevealPassword.Sensitive = !this.chkKeepInMemory.Active && !PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings; 
             this.txtPasswordStrength.Sensitive = !this.chkKeepInMemory.Active;
             
             // The clear button only appears while a password is held in memory under this field
