@@ -381,7 +381,7 @@ namespace Daldevel.RemoteDesktopManager
                         // Keeps everything after the first comma as the parent. For example,
                         // "CN=Old,OU=Groups,DC=corp" with the name "New" becomes
                         // "CN=New,OU=Groups,DC=corp".
-                        var newCN = "CN=" + EscapeDNValue(groupNameField.NativeTextField.StringValue) + "," + adObject.DistinguishedName.Substring(adObject.DistinguishedName.IndexOf(',') + 1);
+                        var newCN = "CN=" + ActiveDirectoryHelper.EscapeDNValue(groupNameField.NativeTextField.StringValue) + "," + adObject.DistinguishedName.Substring(adObject.DistinguishedName.IndexOf(',') + 1);
                         var result = ldapConnection.RenameDN(adObject.DistinguishedName, newCN, true);
 
                         if (result.ResultCode != (uint)ResultCode.Success)
@@ -402,23 +402,6 @@ namespace Daldevel.RemoteDesktopManager
                 SaveMemberOf(adObject.Entry);
 
             return true;
-        }
-
-        private static string EscapeDNValue(string value)
-        {
-            var sb = new System.Text.StringBuilder();
-            for (var i = 0; i < value.Length; i++)
-            {
-                var c = value[i];
-                if (",+\"\\<>;=".IndexOf(c) >= 0 || (i == 0 && (c == ' ' || c == '#')) || (i == value.Length - 1 && c == ' '))
-                {
-                    sb.Append('\\');
-                }
-
-                sb.Append(c);
-            }
-
-            return sb.ToString();
         }
 
         /// <summary>

@@ -64,23 +64,6 @@ public class ActiveDirectoryGroupNewWindow : BaseModalDialog
         return string.Join(".", result);
     }
 
-    private static string EscapeDNValue(string value)
-    {
-        var sb = new System.Text.StringBuilder();
-        for (var i = 0; i < value.Length; i++)
-        {
-            var c = value[i];
-            if (",+\"\\<>;=".IndexOf(c) >= 0 || (i == 0 && (c == ' ' || c == '#')) || (i == value.Length - 1 && c == ' '))
-            {
-                sb.Append('\\');
-            }
-
-            sb.Append(c);
-        }
-
-        return sb.ToString();
-    }
-
     private void SaveModification()
     {
         try
@@ -113,7 +96,7 @@ public class ActiveDirectoryGroupNewWindow : BaseModalDialog
             }
 
             var entry = new LDAPEntry{
-                DistinguishedName = $"CN={EscapeDNValue(txtGroupName.Text)},{parentOU}"
+                DistinguishedName = $"CN={ActiveDirectoryHelper.EscapeDNValue(txtGroupName.Text)},{parentOU}"
             };
 
             entry.Properties["objectClass"].Value = new[] {"top", "group"};

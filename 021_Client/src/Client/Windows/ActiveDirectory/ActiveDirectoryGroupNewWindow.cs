@@ -53,24 +53,6 @@ namespace Client.Windows.ActiveDirectory
             return string.Join(".", splitDN);
         }
 
-        static string EscapeDNValue(string value)
-        {
-            var sb = new System.Text.StringBuilder();
-            for (int i = 0; i < value.Length; i++)
-            {
-                char c = value[i];
-                if (c == ',' || c == '+' || c == '"' || c == '\\' || c == '<' || c == '>' || c == ';' || c == '='
-                    || (i == 0 && (c == ' ' || c == '#')) || (i == value.Length - 1 && c == ' '))
-                {
-                    sb.Append('\\');
-                }
-
-                sb.Append(c);
-            }
-
-            return sb.ToString();
-        }
-
         void SaveModification()
         {
             try
@@ -101,7 +83,7 @@ namespace Client.Windows.ActiveDirectory
 
                 LDAPEntry ldapGroupEntry = new LDAPEntry
                 {
-                    DistinguishedName = $"CN={EscapeDNValue(txtGroupName.Text)},{parentOU}",
+                    DistinguishedName = $"CN={ActiveDirectoryHelper.EscapeDNValue(txtGroupName.Text)},{parentOU}",
                     Properties =
                     {
                         ["objectClass"] = { Value = new[] { "top", "group" } },

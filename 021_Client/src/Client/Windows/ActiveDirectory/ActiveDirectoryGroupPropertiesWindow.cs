@@ -74,21 +74,6 @@ namespace Client.Windows.ActiveDirectory
             WidgetUtils.AppendValues(model, name, member);
         }
 
-        private static string EscapeDnValue(string value)
-        {
-            var sb = new System.Text.StringBuilder();
-            for (int i = 0; i < value.Length; i++)
-            {
-                char c = value[i];
-                if (",+\"\\<>;=".IndexOf(c) >= 0 || (i == 0 && (c == '#' || c == ' ')) || (i == value.Length - 1 && c == ' '))
-                {
-                    sb.Append('\\');
-                }
-                sb.Append(c);
-            }
-            return sb.ToString();
-        }
-
         private void LoadDataInControls()
         {
             if (this.activeDirectoryObject is null)
@@ -260,7 +245,7 @@ namespace Client.Windows.ActiveDirectory
                     // Keeps the parent part of the DN after the first comma. Example:
                     // "CN=Old,OU=G,DC=x" with name "New" gives "CN=New,OU=G,DC=x". The name is
                     // inserted with DN special characters escaped.
-                    string newDistinguishedName = "CN=" + EscapeDnValue(this.txtGroupName.Text) + "," + this.activeDirectoryObject.DistinguishedName[(this.activeDirectoryObject.DistinguishedName.IndexOf(',') + 1)..];
+                    string newDistinguishedName = "CN=" + ActiveDirectoryHelper.EscapeDNValue(this.txtGroupName.Text) + "," + this.activeDirectoryObject.DistinguishedName[(this.activeDirectoryObject.DistinguishedName.IndexOf(',') + 1)..];
                     var ldapResult = this.ldapConnection.RenameDN(this.activeDirectoryObject.DistinguishedName, newDistinguishedName);
 
                     if (ldapResult.ResultCode != 0)

@@ -62,23 +62,6 @@ namespace Client.Windows.ActiveDirectory
             return string.Join(".", dn.Split(',').Select(t => t[(t.IndexOf('=') + 1)..]));
         }
 
-        private static string EscapeDNValue(string value)
-        {
-            StringBuilder escaped = new StringBuilder();
-            for (int i = 0; i < value.Length; i++)
-            {
-                char c = value[i];
-                if (",+\"\\<>;=".IndexOf(c) >= 0 || (i == 0 && (c == ' ' || c == '#')) || (i == value.Length - 1 && c == ' '))
-                {
-                    escaped.Append('\\');
-                }
-
-                escaped.Append(c);
-            }
-
-            return escaped.ToString();
-        }
-
         private void LoadDomains()
         {
             LDAPFilter groupFilter = new LDAPFilter { FilterType = LDAPFilterType.Present, AttributeName = "objectClass" };
@@ -142,7 +125,7 @@ namespace Client.Windows.ActiveDirectory
 
                 LDAPEntry ldapEntry = new LDAPEntry
                 {
-                    DistinguishedName = $"CN={EscapeDNValue(displayName)},{this.parentOU}"
+                    DistinguishedName = $"CN={ActiveDirectoryHelper.EscapeDNValue(displayName)},{this.parentOU}"
                 };
                 ldapEntry.Properties["objectClass"].Value = new[] { "top", "person", "organizationalPerson", "user" };
                 ldapEntry.Properties["sAMAccountName"].Value = this.txtSamAccountName.Text;

@@ -3,8 +3,8 @@ using Daldevel.NetworkManagement.LDAP;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// What the Active Directory console views share: the error message of a failed LDAP call and the
-    /// canonical form of a distinguished name.
+    /// What the Active Directory console views share: the error message of a failed LDAP call, the
+    /// canonical form of a distinguished name and the escaping of a value put into one.
     /// </summary>
     public static class ActiveDirectoryHelper
     {
@@ -23,6 +23,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return string.Join(".", parts);
+        }
+
+        /// <summary>Escapes the characters a distinguished name's value can't hold as they are ("a,b" gives "a\,b").</summary>
+        public static string EscapeDNValue(string value)
+        {
+            var sb = new System.Text.StringBuilder();
+            for (var i = 0; i < value.Length; i++)
+            {
+                var c = value[i];
+                if (",+\"\\<>;=".IndexOf(c) >= 0 || (i == 0 && (c == ' ' || c == '#')) || (i == value.Length - 1 && c == ' '))
+                {
+                    sb.Append('\\');
+                }
+
+                sb.Append(c);
+            }
+
+            return sb.ToString();
         }
     }
 }
