@@ -99,40 +99,6 @@ namespace Client.Windows.ImageManagement
             return AddNode(parent, nodeName);
         }
 
-        /// <summary>
-        /// Walks the whole store for the first node whose name matches, skipping the root; returns
-        /// TreeIter.Zero if none matches. Names are matched anywhere in the tree, not under a given
-        /// parent.
-        /// </summary>
-        private TreeIter GetNode(string nodeName)
-        {
-            TreeIter node = TreeIter.Zero;
-            storeFolders.Foreach((model, path, iter) =>
-            {
-                if (!model.GetIterFirst(out var root))
-                {
-                    return false;
-                }
-
-                if (iter.Equals(root))
-                {
-                    return false;
-                }
-
-                var name = model.GetValue(iter, TREEFOLDER_COLUMN_NAME) as string;
-
-                if (name != nodeName)
-                {
-                    return false;
-                }
-
-                node = iter;
-
-                return true;
-            });
-            return node;
-        }
-
         private static byte[] GetImageBytes(Image bitmap)
         {
             if (bitmap == null) return null;
@@ -268,12 +234,6 @@ namespace Client.Windows.ImageManagement
                     this.tvFolders.Selection.SelectPath(selectedPath);
                 this.tvFolders.Selection.Changed += this.OnSelectedFolderChanged;
             }
-        }
-
-        private bool NodeExist(string nodeName)
-        {
-            var result = this.GetNode(nodeName);
-            return !result.Equals(TreeIter.Zero);
         }
 
         private void OnDelete(object sender, EventArgs args)

@@ -318,14 +318,6 @@ namespace Client.Windows.ImageManagement
             }
         }
 
-        /// <summary>
-        /// `TreeIter.Zero` is the "not found" value from `GetNode`.
-        /// </summary>
-        private bool NodeExist(string nodeName)
-        {
-            return !GetNode(nodeName).Equals(TreeIter.Zero);
-        }
-
         private void OnDelete(object sender, EventArgs args)
         {
             Connection connection = CurrentImage;

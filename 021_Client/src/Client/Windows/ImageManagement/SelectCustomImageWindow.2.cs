@@ -271,8 +271,8 @@ namespace Client.Windows.ImageManagement
         }
         /// <summary>
         /// Every folder node carries the System tag, so choosing any folder keeps the System page
-        /// visible. The node's display name, in column 1, is what GetNode and LoadGlobalImages
-        /// match on.
+        /// visible. The node's display name, in column 1, is what LoadGlobalImages
+        /// matches on.
         /// </summary>
         private TreeIter AddNode(TreeIter parent, string group)
         {
@@ -345,34 +345,6 @@ namespace Client.Windows.ImageManagement
             {
                 return bitmap.ToPixbuf().SaveToBuffer("bmp");
             }
-        }
-
-        /// <summary>
-        /// Returns the first row whose name in column 1 equals nodeName, or TreeIter.Zero when none
-        /// matches. The first top-level row is never matched. The walk stops at the first match, so
-        /// duplicate names resolve to whichever comes earliest.
-        /// </summary>
-        private TreeIter GetNode(string nodeName)
-        {
-            var node = TreeIter.Zero;
-            this.storeSideBar.Foreach((model, path, iter) =>
-            {
-                if (!model.GetIterFirst(out var tempIter))
-                {
-                    return false;
-                }
-                if (iter.Equals(tempIter))
-                {
-                    return false;
-                }
-                if (model.GetValue(iter, 1) as string != nodeName)
-                {
-                    return false;
-                }
-                node = iter;
-                return true;
-            });
-            return node;
         }
 
         private void LoadDataEntries()
@@ -590,14 +562,6 @@ namespace Client.Windows.ImageManagement
                 list.Add(repository.ImageBytes);
                 this.AddImage(repository.ImageBytes, this.flowCustom);
             }
-        }
-
-        /// <summary>
-        /// This relies on GetNode returning TreeIter.Zero when nothing is found.
-        /// </summary>
-        private bool NodeExist(string nodeName)
-        {
-            return !this.GetNode(nodeName).Equals(TreeIter.Zero);
         }
         #endregion
 

@@ -363,38 +363,6 @@ namespace Client.Windows.ImageManagement
                 return bitmap.ToPixbuf().SaveToBuffer("bmp");
             }
         }
-        
-        private TreeIter GetNode(string nodeName)
-        {
-            var selectedNode = TreeIter.Zero;
-            
-            // Matches rows by display name only, so equal folder names anywhere in the tree
-            // resolve to the same row. The first top-level row is never returned. Returns
-            // TreeIter.Zero when nothing matches, which NodeExist relies on.
-            storeSideBar.Foreach((model, _, iter) =>
-            {
-                if (!model.GetIterFirst(out var firstIter))
-                {
-                    return false;
-                }
-            
-                if (iter.Equals(firstIter))
-                {
-                    return false;
-                }
-            
-                if (model.GetValue(iter, TREESSIDEBAR_COLUMN_NAME) as string != nodeName)
-                {
-                    return false;
-                }
-                
-                selectedNode = iter;
-                
-                return true;
-            });
-
-            return selectedNode;
-        }
 
         private void LoadDataEntries()
         {
@@ -610,11 +578,6 @@ namespace Client.Windows.ImageManagement
                     AddImage(repository.ImageBytes, flowCustom);
                 }
             }
-        }
-
-        private bool NodeExist(string nodeName)
-        {
-            return !GetNode(nodeName).Equals(TreeIter.Zero);
         }
 
         private void OnColorSelected(object sender, ChildActivatedArgs args)
