@@ -113,6 +113,7 @@ namespace Client.Windows
                 // Hiding the type combo also forces CurrentType to Ugs, so filtering then keeps
                 // only plain users.
                 lblType.Visible = cbType.Visible = !value;
+                FilterRoles();
             }
         }
 
@@ -150,6 +151,7 @@ namespace Client.Windows
         /// </summary>
         public void LoadHubRoles(IEnumerable<Daldevel.Hub.Clients.Group> groups = null, UserListItem[] allUsers = null)
         {
+            LoadList(null);
             if (IsHubReportAnIssue)
             {
                 ConnectionManager.DataSource.Security.GetUsers().Where(u => u.UserSecurity.IsAdministrator).Select(u => new BaseGrantPermissionWindow.UserRoleItem(u)).ToArray().ForEach(AddToList);
