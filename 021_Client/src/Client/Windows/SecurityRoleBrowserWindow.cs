@@ -110,11 +110,13 @@ namespace Client.Windows
 
         void LoadList(IEnumerable<UserRoleItem> userListItems)
         {
+            var items = userListItems?.ToList();
             storeRoles.Clear();
+            RolesList.Clear();
 
-            if (userListItems != null)
+            if (items != null)
             {
-                userListItems.ForEach(AddToList);
+                items.ForEach(AddToList);
             }
         }
 
@@ -125,12 +127,13 @@ namespace Client.Windows
                 return;
             }
 
+            var items = userSelectedListItems?.ToList();
             storeSelectedRoles.Clear();
             SelectedRolesList.Clear();
 
-            if (userSelectedListItems != null)
+            if (items != null)
             {
-                userSelectedListItems.ForEach(AddToSelectedList);
+                items.ForEach(AddToSelectedList);
             }
         }
 
