@@ -50,7 +50,8 @@ namespace Client.Windows.Select
 
 		private void OnOk(object sender, EventArgs args)
 		{
-			this.tvKeyboards.Selection.GetSelected(out var iter);
+			if (!this.tvKeyboards.Selection.GetSelected(out var iter))
+				return;
 			this.Keyboard = (DataRow)(this.tvKeyboards.Model as ListStore)?.GetValue(iter, 3);
 			this.Respond(ResponseType.Ok);
 			this.Hide();
