@@ -119,9 +119,11 @@ namespace Client.Windows.Select
 			}
 			catch (System.Exception ex)
 			{
-				// Exceptions are only logged, so the earlier list stays as it was and the tree is
-				// rebuilt from it.
+				// Exceptions are logged and reported to the user, and the dialog closes with Cancel.
 				LogManager.LogSilentError(ex, true);
+				UIManager.ShowErrorMessage(MsgResources.ThereWasAnErrorFetchingTheSecretList, null, null);
+				Respond(Gtk.ResponseType.Cancel);
+				Hide();
 				return;
 			}
 
