@@ -181,7 +181,22 @@ namespace Client.Windows.Select
         // --- Event Handlers ---
         private void OnRefreshSystem(object sender, EventArgs args)
         {
+            try
+            {
+                var accounts = reader.GetManagedAccounts();
+                var systems = reader.GetManagedSystems();
+                loadedPasswordSafeAccounts.Clear();
+                loadedPasswordSafeAccounts.AddRange(accounts);
+                loadedPasswordSafeManagedSystems.Clear();
+                loadedPasswordSafeManagedSystems.AddRange(systems);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+            }
+
             BuildSystemList();
+            BuildAccountList();
         }
 
         private void OnSearchAccountChange(object sender, EventArgs args)
