@@ -363,13 +363,19 @@ namespace Client.Windows.Select
                 return false;
             }
 
-            // Contains and Exact honour the case setting; every other mode, StartsWith included,
+            // Contains, StartsWith and Exact honour the case setting; every other mode
             // falls through to a case-insensitive contains.
             if (nameFilteringMode == DpsNameFilteringMode.Contains)
             {
                 return nameFilteringCaseSensitive
                     ? entry.ConnectionType != ConnectionType.Group && entry.Name.Contains(nameFilter)
                     : entry.ConnectionType != ConnectionType.Group && entry.Name.ToLower().Contains(nameFilter.ToLower());
+            }
+            else if (nameFilteringMode == DpsNameFilteringMode.StartsWith)
+            {
+                return nameFilteringCaseSensitive
+                    ? entry.ConnectionType != ConnectionType.Group && entry.Name.StartsWith(nameFilter, StringComparison.CurrentCulture)
+                    : entry.ConnectionType != ConnectionType.Group && entry.Name.StartsWith(nameFilter, StringComparison.CurrentCultureIgnoreCase);
             }
             else if (nameFilteringMode == DpsNameFilteringMode.Exact)
             {
