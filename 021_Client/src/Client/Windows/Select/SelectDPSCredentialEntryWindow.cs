@@ -39,8 +39,8 @@ namespace Client.Windows.Select
             public DPSTreeNode(ConnectionEngine engine, EntrySummary entry)
             {
                 this.Entry = entry;
-                this.image = GetImage().ToPixbuf();
                 this.Engine = engine;
+                this.image = GetImage().ToPixbuf();
 
                 // The whole subtree is built eagerly and recursively when the node is created.
                 foreach (EntrySummary child in entry.Children)
@@ -267,11 +267,15 @@ namespace Client.Windows.Select
 
             AddChildNodes(dpsTree.Children, parentIter);
 
-            //expand the tree to show the already selected credential 
-            this.tvCredTree.ExpandToPath(this.selectedCredPath);
+            TreePath viewPath = this.filteredCredentials.ConvertChildPathToPath(this.selectedCredPath);
+            if (viewPath != null)
+            {
+                //expand the tree to show the already selected credential 
+                this.tvCredTree.ExpandToPath(viewPath);
 
-            // Select the matching path
-            this.tvCredTree.Selection.SelectPath(this.selectedCredPath);
+                // Select the matching path
+                this.tvCredTree.Selection.SelectPath(viewPath);
+            }
         }
 
         void AddChildNodes(DPSTreeNode[] children, TreeIter parentIter)
