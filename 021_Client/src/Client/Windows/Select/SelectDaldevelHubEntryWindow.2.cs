@@ -163,8 +163,8 @@ namespace Client.Windows.Select
             LoadItems();
             // After loading, the first top-level row is treated as the root and expanded one
             // level; on an empty store the iter is invalid.
-            storeEntry.GetIterFirst(out var rootIter);
-            tvEntries.ExpandRow(storeEntry.GetPath(rootIter), false);
+            if (storeEntry.GetIterFirst(out var rootIter))
+                tvEntries.ExpandRow(storeEntry.GetPath(rootIter), false);
         }
 
         private void OnSearchChange(object sender, EventArgs args)
