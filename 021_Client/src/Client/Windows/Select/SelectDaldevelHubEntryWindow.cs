@@ -145,8 +145,10 @@ namespace Client.Windows.Select
         {
             storeEntry.Clear();
             LoadItems();
-            storeEntry.GetIterFirst(out var iter);
-            tvEntries.ExpandRow(storeEntry.GetPath(iter), false);
+            if (storeEntry.GetIterFirst(out var iter))
+            {
+                tvEntries.ExpandRow(storeEntry.GetPath(iter), false);
+            }
         }
 
         private void OnSearchChange(object sender, EventArgs args)
