@@ -118,7 +118,7 @@ namespace Client.Windows.Select
                 }
                 while (response ==  -2);
                 
-                if (response == (int) ResponseType.Cancel)
+                if (response != (int) ResponseType.Accept)
                 {
                     editor.Dispose();
                     return;
@@ -158,8 +158,11 @@ namespace Client.Windows.Select
 
         private void OnRowActivated(object sender, RowActivatedArgs args)
         {
-            // -5 is the Ok response; this closes the dialog without checking butOk, unlike
-            // OnDoubleClick.
+            // -5 is the Ok response; the dialog only closes when a connection is selected.
+            if (this.SelectedConnection == null)
+            {
+                return;
+            }
             this.Respond(-5);
             this.Hide();
         }
