@@ -83,14 +83,16 @@ namespace Client.Windows.Select
         {
             var options = OptionManager.Options.DefaultRDPClientOptions;
 
+            // The custom path and arguments are prefilled only from saved custom options.
+            if (options is not null && options.IsCustom)
+            {
+                txtArguments.Text = options.CustomArguments;
+                txtCustom.Text = options.CustomClient;
+            }
+
             // The saved default RDP options decide the initial row. If they are custom, the Custom
             // row is selected. Otherwise the row equal to the passed client is.
             this.InitializeTree(options?.IsCustom ?? false);
-            
-            // The custom path and arguments are prefilled only from saved custom options.
-            if (options is null || !options.IsCustom) return;
-            txtArguments.Text = options.CustomArguments;
-            txtCustom.Text = options.CustomClient;
         }
 
         private void InitializeTree(bool isCustom)
