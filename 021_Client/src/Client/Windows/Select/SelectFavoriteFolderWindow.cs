@@ -60,7 +60,22 @@ public class SelectFavoriteFolderWindow : BaseModalDialog
                 return string.Empty;
             }
 
-            return (model.GetValue(treeIter, CONNECTIONSTORE_COLUMN_VALUE) as ICustomConnectionFolder)?.Name;
+            var folder = model.GetValue(treeIter, CONNECTIONSTORE_COLUMN_VALUE) as ICustomConnectionFolder;
+            var names = new List<string>();
+            var iter = treeIter;
+            while (!iter.Equals(firstIter))
+            {
+                names.Insert(0, model.GetValue(iter, CONNECTIONSTORE_COLUMN_NAME) as string);
+                if (!model.IterParent(out iter, iter))
+                {
+                    break;
+                }
+            }
+
+            var path = string.Join("\\", names);
+            // Intermediate rows may hold a descendant folder, so the row's own path wins when the
+            // stored folder does not match it.
+            return folder?.Name != null && folder.Name.TrimEnd('\\') == path ? folder.Name : path;
         }
     }
 
