@@ -78,7 +78,7 @@ public partial class SelectGroupWindow : BaseModalDialog
         // fires this reload.
         cbVaultSelection.Changed += (_, _) =>
         {
-            treeVault.LoadConnectionEngine(Engine, ConnectionViewMode.Disabled);
+            treeVault.LoadConnectionEngine(SelectedEngine, ConnectionViewMode.Disabled);
         };
 
         cbVaultSelection.ClearStore();
