@@ -70,15 +70,15 @@ namespace Client.Windows.Select
 
                 TreeIter parent;
 
-                // GetNode searches the whole store, so an existing folder with this name at any
-                // depth is reused as the top node.
-                if (!NodeExist(domain))
+                // Only top-level folders are searched, so a nested folder with this name is not
+                // reused as the top node.
+                if (GetChildNode(TreeIter.Zero, domain).Equals(TreeIter.Zero))
                 {
                     parent = AddNode(domain);
                 }
                 else
                 {
-                    parent = GetNode(domain);
+                    parent = GetChildNode(TreeIter.Zero, domain);
                 }
                 
                 tvCredentials.ExpandToPath(TreePath.NewFirst());
@@ -108,8 +108,7 @@ namespace Client.Windows.Select
                     if (s == fileName) // if 's' is the last element
                         break;
 
-                    // Folder lookup is by name across the whole tree, so equal folder names under
-                    // different parents end up merged into one node.
+                    // Folder lookup is by name among the children of the current parent only.
                     parent = FindOrAddNode(parent, s);
                 }
                 AddNode(parent, fileName, account);
@@ -123,9 +122,29 @@ namespace Client.Windows.Select
 
         private TreeIter FindOrAddNode(TreeIter parent, string nodeName, KeePassAccount account = null)
         {
-            // The existing node is returned wherever it sits, even when it is not under the given
-            // parent.
-            return NodeExist(nodeName, account) ? GetNode(nodeName) : AddNode(parent, nodeName, account);
+            // Only a node directly under the given parent is reused.
+            var node = GetChildNode(parent, nodeName, account);
+            return node.Equals(TreeIter.Zero) ? AddNode(parent, nodeName, account) : node;
+        }
+
+        private TreeIter GetChildNode(TreeIter parent, string nodeName, KeePassAccount account = null)
+        {
+            TreeIter iter;
+            bool found = parent.Equals(TreeIter.Zero)
+                ? credentialStore.GetIterFirst(out iter)
+                : credentialStore.IterChildren(out iter, parent);
+
+            while (found)
+            {
+                var currentAccount = (KeePassAccount) credentialStore.GetValue(iter, 2);
+                if ((string) credentialStore.GetValue(iter, 1) == nodeName &&
+                    (account == null ? currentAccount == null : account.Equals(currentAccount)))
+                    return iter;
+
+                found = credentialStore.IterNext(ref iter);
+            }
+
+            return TreeIter.Zero;
         }
 
         private TreeIter GetNode(string nodeName, KeePassAccount account = null)
