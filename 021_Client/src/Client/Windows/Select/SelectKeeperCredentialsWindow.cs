@@ -75,8 +75,7 @@ namespace Client.Windows.Select
             lblHeader.Text = BusinessResources.CredentialResolverConnectionType_KeeperEnterprise;
             RefreshList();
 
-            // Polls every 100 ms for good; the callback always returns true, so the timer is never
-            // removed.
+            // Checks once after 100 ms; the callback returns false, so the timer is then removed.
             Timeout.Add(100, CloseIfCanceled);
         }
 
@@ -157,8 +156,9 @@ namespace Client.Windows.Select
         private bool SelectKeeperRecord()
         {
             // Called only after row activation or Ok; model and iter reflect the current
-            // selection.
-            tvCredTree.Selection.GetSelected(out var model, out var iter);
+            // selection, if any.
+            if (!tvCredTree.Selection.GetSelected(out var model, out var iter))
+                return false;
 
             var node = (KeeperNode)model.GetValue(iter, MODEL_COLUMN_VALUE);
             if (node == null)
@@ -228,6 +228,7 @@ namespace Client.Windows.Select
 
         private void BuildTree()
         {
+            if (vault == null || records == null) return;
             IKeeperRecord[] filteredRecords = FilterListBySearchResult();
             KeeperNode rootNode = new(vault.RootFolder);
             LoadFolderNode(rootNode, filteredRecords);
@@ -279,7 +280,7 @@ namespace Client.Windows.Select
                 Hide();
             }
 
-            return true;
+            return false;
         }
         
         /// <summary>
@@ -330,9 +331,9 @@ namespace Client.Windows.Select
 
             public void AddChildren(KeeperNode child)
             {
-                // Children with a repeated display name are dropped, so two records with the same
-                // title in one folder show only the first.
-                if (children.All(c => c.Name != child.Name))
+                // Children with a repeated UID are dropped, so the same entry is listed only once
+                // in one folder.
+                if (children.All(c => c.Uid != child.Uid))
                 {
                     children.Add(child);
                 }
