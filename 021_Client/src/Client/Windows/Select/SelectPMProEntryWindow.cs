@@ -260,9 +260,10 @@ namespace Client.Windows.Select
         {
             if (this.cbFilterType.GetActiveIter(out var iter))
             {
-                // Only the stored mode changes here. It is applied by the next Refilter, which
-                // runs on search change or refresh.
+                // The stored mode changes here and the tree is refiltered right away.
                 this.currentFilterMode = (PasswordManagerProFilterMode)this.cbFilterType.Model.GetValue(iter, FILTERMODE_VALUE_COLUMN);
+                this.filterStore.Refilter();
+                this.treeVault.ExpandAll();
             }
         }
 
