@@ -200,9 +200,9 @@ namespace Client.Windows.Select
                 result = string.Compare(rA?.Name, rB?.Name, StringComparison.Ordinal);
             }
 
-            // The result is negated when the column is descending, so favourites and names flip
-            // together.
-            return tvPamTeamFolder.Columns[1].SortOrder != SortType.Ascending ? -result : result;
+            // The sort model reverses the result when the column is descending, so favourites and
+            // names flip together.
+            return result;
         }
     }
 }
