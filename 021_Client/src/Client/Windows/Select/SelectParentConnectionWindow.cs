@@ -76,10 +76,11 @@ namespace Client.Windows.Select
                 return;
             }
 
-            // Group entries cannot be parents; the error is shown but SelectedConnection keeps its
-            // value, so a later OK skips re-reading the tree.
+            // Group entries cannot be parents; the error is shown and SelectedConnection is
+            // cleared, so a later OK reads the tree again.
             if (tvParents.IsGroupSelected)
             {
+                SelectedConnection = null;
                 UIManager.ShowErrorMessage(MsgResources.ImpossibleToParentToAGroupEntry);
                 return;
             }
