@@ -274,6 +274,7 @@ namespace Client.Windows.Select
 
                 if (passwordResult.Response == false)
                 {
+                    Kernel.UIService.ShowErrorMessage(passwordResult.Message);
                     return;
                 }
 
