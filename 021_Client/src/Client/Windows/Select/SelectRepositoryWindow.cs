@@ -302,6 +302,7 @@ namespace Client.Windows.Select
             sortVault.Dispose();
             filterVault.Dispose();
             storeVault.Dispose();
+            previouslySelectedRepositoryIter = TreeIter.Zero;
 
             RepositoryManager.LoadVaults(DataSourceManager.CurrentUIDataSource, repositories, true, null, isFavoriteSupported);
 
