@@ -149,7 +149,8 @@ namespace Client.Windows.Select
 		{
 			// The selection is read before the store is cleared so a folder search can try to
 			// reselect the same row afterwards.
-			tvSecretServerFolders.Selection.GetSelected(out var treeIter);
+			var selectedFolder = CurrentFolder;
+			var treeIter = TreeIter.Zero;
 
 			storeSecretServerFolders.Clear();
 
@@ -174,6 +175,20 @@ namespace Client.Windows.Select
 				// Intermediate path segments are created as rows with a null value, so selecting
 				// one makes CurrentFolder null and hides every entry.
 				storeSecretServerFolders.SetValues(GetEntryNode(folder.FolderPath.TrimEnd('\\'), rootTreeIter), ImageResources.GroupFolderSmall.ToPixbuf(), folder.FolderName, folder);
+			}
+
+			if (selectedFolder != null)
+			{
+				storeSecretServerFolders.Foreach((model, path, iter) =>
+				{
+					if (model.GetValue(iter, MODEL_COLUMN_FOLDER_VALUE) is FolderSummary rowFolder && rowFolder.ID == selectedFolder.ID)
+					{
+						treeIter = iter;
+						return true;
+					}
+
+					return false;
+				});
 			}
 
 			// With nothing selected before the reload, the first row, normally the root, becomes
