@@ -31,8 +31,10 @@ namespace Client.Windows.Select
 		private bool HideCredentialTemplateSelection {get; set;}
 		public Connection CurrentTemplate => templatesView.CurrentTemplate;
 		public bool MultiSelect { get { return templatesView.MultiSelect; } set { templatesView.MultiSelect = value; } }
-		public bool OnlyShowGroupTemplates { get; set; }
-		public bool OnlyShowRDPTemplates { get; set; }
+		private bool onlyShowGroupTemplates;
+		private bool onlyShowRDPTemplates;
+		public bool OnlyShowGroupTemplates { get { return onlyShowGroupTemplates; } set { onlyShowGroupTemplates = templatesView.OnlyShowGroupTemplates = value; templatesView.RefreshTemplates(false); } }
+		public bool OnlyShowRDPTemplates { get { return onlyShowRDPTemplates; } set { onlyShowRDPTemplates = templatesView.OnlyShowRDPTemplates = value; templatesView.RefreshTemplates(false); } }
 		/// <summary>
 		/// Throws when no template is current, so read it only after an Ok response.
 		/// </summary>
@@ -58,12 +60,12 @@ namespace Client.Windows.Select
 		}
 
 		/// <summary>
-		/// The stored IDs are applied to the view only in the constructor. A value set after
-		/// construction is not pushed to the view.
+		/// The IDs are stored and pushed to the view.
 		/// </summary>
 		public void SetSelectedTemplates(Guid[] templates)
 		{
 			selectedTemplatesID = templates;
+			templatesView.SelectedTemplatesID = templates;
 		}
 
 		public SelectTemplateWindow(ConnectionEngine engine, bool hideCredentialTemplateSelection = false, bool isOpenWithParameters = false) : this(engine, hideCredentialTemplateSelection, isOpenWithParameters, BuilderHelper.CreateBuilder()) { }
@@ -83,8 +85,7 @@ namespace Client.Windows.Select
 			UseCredentialsFromTemplate = isOpenWithParameters && chkUseTemplateCredentials.Active;
 			templatesView.HideCredentialTemplates = HideCredentialTemplateSelection;
 			templatesView.Filter = txtSearch.Text;
-			// These flags are read before the caller can set them, so the view always gets their
-			// defaults of false here.
+			// The view gets the defaults here; the setters push later changes to the view.
 			templatesView.OnlyShowGroupTemplates = OnlyShowGroupTemplates;
 			templatesView.OnlyShowRDPTemplates = OnlyShowRDPTemplates;
 			templatesView.RefreshTemplates(false);
