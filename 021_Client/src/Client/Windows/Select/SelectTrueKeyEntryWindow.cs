@@ -86,9 +86,9 @@ namespace Client.Windows.Select
 			if (trueKeyResult.Canceled) return;
 
 			// The list is cleared only after a non-cancelled result. If that result has no
-			// accounts, the tree is not rebuilt and keeps its old rows.
+			// accounts, the tree is rebuilt empty.
 			accounts.Clear();
-			if (trueKeyResult.Vault?.Accounts == null) return;
+			if (trueKeyResult.Vault?.Accounts == null) { RefreshTree(); return; }
 
 			accounts.AddRange(trueKeyResult.Vault.Accounts);
 			RefreshTree();
