@@ -103,8 +103,10 @@ namespace Client.Windows.Select
             catch (Exception ex)
             {
                 LogManager.LogDebug(ex, false, true);
-                // Clearing entries makes RefreshTree return early, so the old rows stay visible.
+                // Clearing entries makes RefreshTree return early, so the rows are removed here.
                 zohoVaultEntries = null;
+                storeVault.Clear();
+                Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(ex.Message);
             }
 
             RefreshTree();
