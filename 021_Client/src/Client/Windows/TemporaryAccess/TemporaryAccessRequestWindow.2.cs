@@ -100,7 +100,7 @@ namespace Client.Windows.TemporaryAccess
             
             this.popoverPermissionDetails = new Popover(this.imgPermissionDetails)
             {
-                Visible = true
+                Visible = false
             };
 
             this.popoverPermissionDetails.Add(this.permissionSetDetailsView);
@@ -293,7 +293,7 @@ namespace Client.Windows.TemporaryAccess
                     var authorizerIds = TemporaryAccessManager.GetTemporaryAccessCustomAuthorizers(this.loadedConnection, this.linkedConnections);
 
                     TreeIter iter2;
-                    if (DataSourceManager.IsHub)
+                    if (DataSourceManager.IsHub && this.Engine.DataSource.DataSourceType != DataSourceType.DaldevelHub)
                     {
                         var list = this.Engine.DataSource.Security.GetHubEntryRoles();
                         list.RemoveAt(list.Count-1);
