@@ -213,7 +213,7 @@ namespace Client.Windows.TemporaryAccess
                     var authorizers = new List<Authorizer>();
 
                     var customAuthorizerIDs = TemporaryAccessManager.GetTemporaryAccessCustomAuthorizers(Engine, LoadedConnection, LinkedConnections);
-                    if (DataSourceManager.IsHub)
+                    if (DataSourceManager.IsHub && Engine.DataSource.DataSourceType != DataSourceType.Hub)
                     {
                         var hubRoles = Engine.DataSource.Security.GetHubEntryRoles();
                         hubRoles.RemoveAt(hubRoles.Count - 1);
