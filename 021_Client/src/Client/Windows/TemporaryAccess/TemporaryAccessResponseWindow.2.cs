@@ -93,7 +93,7 @@ namespace Client.Windows.TemporaryAccess
 			// The popover is built once and reused; its view is refilled with the selected set
 			// each time the tooltip fires.
 			this.permissionSetDetailsView = new PermissionSetDetailsView(null) { Visible = true };
-			this.popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = true };
+			this.popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = false };
 			this.popoverPermissionDetails.Add(this.permissionSetDetailsView);
 
 			this.imgPermissionDetails.QueryTooltip += (sender, args) =>
