@@ -285,6 +285,12 @@ namespace Client.Windows.TemporaryAccess
             {
                 this.Request.HubEntryPermission = DaldevelHubDataSourceManager.ConvertHubEntryRoleToHubEntryPermission(this.cbAction.GetSelectedValue<HubEntryRole>());
             }
+            else
+            {
+                this.Request.AuthorizedAction = this.cbAction.GetSelectedValue<AccessRequestAction>();
+                this.Request.AuthorizedPermissionSetID = this.PermissionSet?.ID;
+                this.Request.AuthorizedPermissionSetName = this.PermissionSet?.DisplayName;
+            }
         }
 
         private void SetControlStates(Object sender, EventArgs e)
