@@ -31,8 +31,8 @@ namespace Client.Windows.TemporaryAccess
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
 
-            this.txtRequestMessage.Buffer.Text = request.RequestMessage;
-            this.txtAuthorizationMessage.Buffer.Text = request.AuthorizationMessage;
+            this.txtRequestMessage.Buffer.Text = request.RequestMessage ?? string.Empty;
+            this.txtAuthorizationMessage.Buffer.Text = request.AuthorizationMessage ?? string.Empty;
         }
     }
 }
