@@ -134,6 +134,7 @@ public class TerminalCommandPaletteWindow : BaseWindow
 
             if (string.IsNullOrEmpty(text))
             {
+                this.SetControlStates();
                 return;
             }
 
@@ -141,6 +142,7 @@ public class TerminalCommandPaletteWindow : BaseWindow
 
             if (this.currentTerminalConnection == null)
             {
+                this.SetControlStates();
                 return;
             }
 
@@ -192,7 +194,7 @@ public class TerminalCommandPaletteWindow : BaseWindow
             }
         }
 
-        // Runs even after the early returns, so preview and list visibility always follow the
+        // The early returns also call this, so preview and list visibility always follow the
         // current result.
         this.SetControlStates();
     }
