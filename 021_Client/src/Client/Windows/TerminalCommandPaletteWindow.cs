@@ -114,6 +114,7 @@ public class TerminalCommandPaletteWindow : BaseWindow
 
 			if (string.IsNullOrEmpty(text))
 			{
+				SetControlStates();
 				return;
 			}
 
@@ -122,6 +123,7 @@ public class TerminalCommandPaletteWindow : BaseWindow
 			// We don't need to filter connection how using the current terminal consideration.
 			if (currentTerminalConnection == null)
 			{
+				SetControlStates();
 				return;
 			}
 
