@@ -17,6 +17,8 @@ public class TextViewerWindow : BaseWindow
     [UI] private readonly Gtk.TextView txtText = null!;
 
     private readonly WebView webView;
+
+    private bool documentLinkLoading;
     
     public TextViewerWindow() : this(BuilderHelper.CreateBuilder())
     {
@@ -39,6 +41,7 @@ public class TextViewerWindow : BaseWindow
         get => this.webView.GetUri();
         set
         {
+            this.documentLinkLoading = true;
             this.webView.Open(value);
             this.stack.SetVisibleChildFull("webview", Gtk.StackTransitionType.None);
         }
@@ -64,13 +67,19 @@ public class TextViewerWindow : BaseWindow
     }
 
     /// <summary>
-    /// Returning true means this handler took the decision. Responses, blank pages and empty URIs
-    /// go to WebKit; every other navigation, link clicks included, opens externally.
+    /// Returning true means this handler took the decision. Responses, blank pages, empty URIs and
+    /// the load of DocumentLink go to WebKit; every other navigation, link clicks included, opens externally.
     /// </summary>
     private bool OnDecidePolicyHandler(nint view, nint decision, WebKitPolicyDecisionType type)
     {
         // Allow server responses to draw the page
         if (type == WebKitPolicyDecisionType.WEBKIT_POLICY_DECISION_TYPE_RESPONSE)
+        {
+            this.documentLinkLoading = false;
+            return false;
+        }
+
+        if (this.documentLinkLoading)
         {
             return false;
         }
