@@ -20,6 +20,8 @@ public class TextViewerWindow : BaseModalDialog
 
 	private readonly WebView webView;
 
+	private bool allowNextNavigation;
+
 	public TextViewerWindow() : this(BuilderHelper.CreateBuilder())
 	{
 	}
@@ -47,6 +49,7 @@ public class TextViewerWindow : BaseModalDialog
 	{
 		set
 		{
+			allowNextNavigation = true;
 			webView.Open(value);
 			stack.SetVisibleChildFull("webview", StackTransitionType.None);
 		}
@@ -84,6 +87,7 @@ public class TextViewerWindow : BaseModalDialog
 		// handling in place.
 		if (type == WebView.WebKitPolicyDecisionType.WEBKIT_POLICY_DECISION_TYPE_RESPONSE)
 		{
+			allowNextNavigation = false;
 			return false;
 		}
 		
@@ -91,6 +95,12 @@ public class TextViewerWindow : BaseModalDialog
 
 		// Empty URIs and about:blank load in place, which lets content from LoadHtml display.
 		if (string.IsNullOrEmpty(link) || link.Equals("about:blank", StringComparison.OrdinalIgnoreCase))
+		{
+			return false;
+		}
+		
+		// The navigation started by the DocumentLink setter loads in place.
+		if (allowNextNavigation)
 		{
 			return false;
 		}
