@@ -403,7 +403,7 @@ namespace Client.Windows
             // twice.
             backgroundWorker.DoWork += Background_DoWork;
             backgroundWorker.RunWorkerCompleted += Background_Completed;
-            backgroundWorker.RunWorkerAsync();
+            backgroundWorker.RunWorkerAsync((treeView.CheckedConnections(), Repository.ID));
         }
 
         private void Background_DoWork(object sender, DoWorkEventArgs args)
@@ -414,7 +414,7 @@ namespace Client.Windows
                 args.Cancel = true;
             }
 
-            var connections = treeView.CheckedConnections();
+            var (connections, destinationID) = ((Connection[], Guid))args.Argument;
             if (DataSourceManager.IsHub)
             {
                 // On a hub, entries that HasFailedConnectionsToTransfer marked as failed are
@@ -430,7 +430,7 @@ namespace Client.Windows
                 return;
             }
 
-            RepositoryManager.Transfer(connections, originalRepositoryID, Repository.ID, connectionCurrent.Engine);
+            RepositoryManager.Transfer(connections, originalRepositoryID, destinationID, connectionCurrent.Engine);
 
             if (keepOriginalRepositoryOpened)
             {
@@ -447,6 +447,14 @@ namespace Client.Windows
         private void Background_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             running = false;
+            if (e.Error != null)
+            {
+                UIManager.ShowMessage(e.Error.Message);
+                Respond(ResponseType.Cancel);
+                Hide();
+                return;
+            }
+
             // repositoryName is the source vault captured at construction, and Repository is the
             // selected destination.
             UIManager.ShowMessage(string.Format(UIResources.lblTransferCompleted, repositoryName,
