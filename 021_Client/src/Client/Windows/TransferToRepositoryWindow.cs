@@ -122,7 +122,7 @@ namespace Client.Windows
         /// </summary>
         private RepositoryEntity Repository
         {
-            get { return tvVault.GetSelectedValue<RepositoryEntity>(-1); }
+            get { return tvVault.GetSelectedValue<RepositoryEntity>(REPOSITORY_MODEL_VALUE); }
         }
 
         public void LoadConnectionList(Connection[] connections)
@@ -148,6 +148,8 @@ namespace Client.Windows
                     connectionList.Add(groupCon);
                 }
             }
+
+            treeView.LoadGroups(connectionList.ToArray());
 
             treeView.ExpandAll();
             // Pre-checks whatever the source currently has selected, groups included.
@@ -402,7 +404,7 @@ namespace Client.Windows
 
             backgroundWorker.DoWork += Background_DoWork;
             backgroundWorker.RunWorkerCompleted += Background_Completed;
-            backgroundWorker.RunWorkerAsync();
+            backgroundWorker.RunWorkerAsync((treeView.CheckedConnections(), Repository));
         }
 
         private void Background_DoWork(object sender, DoWorkEventArgs args)
@@ -412,7 +414,7 @@ namespace Client.Windows
                 args.Cancel = true;
             }
 
-            Connection[] connections = treeView.CheckedConnections();
+            var (connections, target) = ((Connection[], RepositoryEntity))args.Argument;
 
             if (DataSourceManager.IsHub)
             {
@@ -426,7 +428,7 @@ namespace Client.Windows
             // With nothing to send, both the transfer and the reopen are skipped, but the
             // completion message is still shown.
             if (connections.Length == 0) return;
-            RepositoryManager.Transfer(Engine, connections, originalRepositoryID, Repository.ID);
+            RepositoryManager.Transfer(Engine, connections, originalRepositoryID, target.ID);
 
             if (this.keepOriginalRepositoryOpened)
             {
@@ -442,6 +444,14 @@ namespace Client.Windows
         private void Background_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             running = false;
+
+            if (e.Error != null)
+            {
+                ShowMessage(e.Error.Message);
+                Respond(ResponseType.Cancel);
+                Hide();
+                return;
+            }
 
             // Repository is read again here; with no vault selected, the N/A text stands in for
             // the target name.
