@@ -100,6 +100,8 @@ namespace Client.Windows.TwoFactorAuthentication
         private void DoWork(object sender, DoWorkEventArgs args)
         {
             DuoAuthenticationResponse duoAuthentication = null;
+            var accountName = (string)args.Argument;
+            this.duoAuthenticationStatusResponse = null;
             
             // selectedCapability is set by the button handler before the worker starts; the
             // text-message request passes false where push and call pass true.
@@ -107,17 +109,17 @@ namespace Client.Windows.TwoFactorAuthentication
             {
                 case DuoCapability.Phone:
                 {
-                    duoAuthentication = DuoManager.AuthenticationByPhone(AccountName, this.selectedDevice.Device, NetworkUtils.GetPublicIPAddress(), true);
+                    duoAuthentication = DuoManager.AuthenticationByPhone(accountName, this.selectedDevice.Device, NetworkUtils.GetPublicIPAddress(), true);
                     break;
                 }
                 case DuoCapability.Push:
                 {
-                    duoAuthentication = DuoManager.AuthenticationByPush(AccountName, this.selectedDevice.Device, NetworkUtils.GetPublicIPAddress(), true);
+                    duoAuthentication = DuoManager.AuthenticationByPush(accountName, this.selectedDevice.Device, NetworkUtils.GetPublicIPAddress(), true);
                     break;
                 }
                 case DuoCapability.SMS:
                 {
-                    duoAuthentication = DuoManager.AuthenticationBySms(AccountName, this.selectedDevice.Device, NetworkUtils.GetPublicIPAddress(), false);
+                    duoAuthentication = DuoManager.AuthenticationBySms(accountName, this.selectedDevice.Device, NetworkUtils.GetPublicIPAddress(), false);
                     break;
                 }
             }
@@ -152,6 +154,13 @@ namespace Client.Windows.TwoFactorAuthentication
             if (this.selectedDevice == null)
                 return;
 
+            if (args.Error != null)
+            {
+                this.SetSelectedDevice(this.selectedDevice);
+                UIManager.ShowWarningMessage(args.Error.Message);
+                return;
+            }
+
             // Allow closes with Ok; Deny warns only if the window is still shown; any other status
             // leaves the dialog open.
             if (this.duoAuthenticationStatusResponse != null && this.duoAuthenticationStatusResponse.AuthenticationStatusResult == DuoAuthenticationStatus.Allow)
@@ -178,7 +187,7 @@ namespace Client.Windows.TwoFactorAuthentication
             // A second button press while a request is running changes the labels and the selected
             // capability but starts no new request.
             if (!worker.IsBusy)
-                worker.RunWorkerAsync();
+                worker.RunWorkerAsync(AccountName);
         }
 
         private void OnSendSMS(object sender, EventArgs args)
@@ -188,7 +197,7 @@ namespace Client.Windows.TwoFactorAuthentication
             this.selectedCapability = DuoCapability.SMS;
 
             if (!worker.IsBusy)
-                worker.RunWorkerAsync();
+                worker.RunWorkerAsync(AccountName);
         }
 
         private void OnPhone(object sender, EventArgs args)
@@ -200,7 +209,7 @@ namespace Client.Windows.TwoFactorAuthentication
             this.selectedCapability = DuoCapability.Phone;
 
             if (!worker.IsBusy)
-                worker.RunWorkerAsync();
+                worker.RunWorkerAsync(AccountName);
         }
 
         /// <summary>
