@@ -65,10 +65,11 @@ namespace Client.Windows.TwoFactorAuthentication
                 Add(new Label($"Device {duoDevice.DisplayName}"){Visible=true, Halign=Align.Start});
                 
                 button = new Button(){Visible=true, Hexpand=true, Halign=Align.End};
-                var buty = new Box(Orientation.Horizontal, 5);
-                buty.Add(new Image((Gdk.Pixbuf)ImageResources.RibbonDuoSelectDeviceSmall));
-                buty.Add(new Label(UIResources.butUseThisDevice));
+                var buty = new Box(Orientation.Horizontal, 5){Visible=true};
+                buty.Add(new Image((Gdk.Pixbuf)ImageResources.RibbonDuoSelectDeviceSmall){Visible=true});
+                buty.Add(new Label(UIResources.butUseThisDevice){Visible=true});
                 button.Add(buty);
+                Add(button);
                 
                 DuoDevice = duoDevice;
 
