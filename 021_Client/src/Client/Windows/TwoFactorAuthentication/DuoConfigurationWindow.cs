@@ -283,7 +283,7 @@ namespace Client.Windows.TwoFactorAuthentication
 		/// </summary>
 		private void AuthenticateByAsync(DuoCapability capability)
 		{
-			if (this.worker.IsBusy || this.duoAuthenticationWorker.IsBusy)
+			if (this.worker.IsBusy || this.duoAuthenticationWorker.IsBusy || this.selectedDevice == null)
 			{
 				return;
 			}
@@ -303,6 +303,13 @@ namespace Client.Windows.TwoFactorAuthentication
 					break;
 				default:
 					return;
+			}
+
+			if (string.IsNullOrEmpty(authResponse?.TxID))
+			{
+				UIManager.ShowErrorMessage(MsgResources.UnableToValidateYourDuo);
+				SetSelectedDevice(this.selectedDevice);
+				return;
 			}
 
 			// SelectedCapability and txid are set only after a request is sent, so an unknown
@@ -362,6 +369,7 @@ namespace Client.Windows.TwoFactorAuthentication
 		/// </summary>
 		private void WorkerDoWork(object sender, DoWorkEventArgs args)
 		{
+			var account = (string)args.Argument;
 			bool exit = false;
 			while (!exit)
 			{
@@ -373,12 +381,12 @@ namespace Client.Windows.TwoFactorAuthentication
 
 				Thread.Sleep(1000);
 				var ipAddress = NetworkUtils.GetPublicIPAddress();
-				var preauthResponse = DuoManager.Preauthentication(this.txtAccount.Text, ipAddress, string.Empty);
+				var preauthResponse = DuoManager.Preauthentication(account, ipAddress, string.Empty);
 				if (preauthResponse.DuoPreAuthResult == DuoPreAuthResult.Auth && preauthResponse.Devices.Count > 0)
 				{
 					//quick bypass to wait for duo backend to be synchronized
 					Thread.Sleep(5000);
-					preauthResponse = DuoManager.Preauthentication(this.txtAccount.Text, ipAddress, string.Empty);
+					preauthResponse = DuoManager.Preauthentication(account, ipAddress, string.Empty);
 					returnDevices = preauthResponse.Devices;
 					exit = true;
 				}
@@ -432,7 +440,7 @@ namespace Client.Windows.TwoFactorAuthentication
 				return;
 			}
 
-			worker.RunWorkerAsync();
+			worker.RunWorkerAsync(this.txtAccount.Text);
 		}
 
 		private void OnValidate(object sender, EventArgs args)
