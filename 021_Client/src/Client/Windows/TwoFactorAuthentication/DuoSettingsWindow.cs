@@ -159,7 +159,7 @@ namespace Client.Windows.TwoFactorAuthentication
 
 		private void SetDefaultSettingVisibility(Gtk.Widget widget)
 		{
-			widget.Visible = !this.supportDefault || GeneralSettingsMode == DuoTwoFactorSettingsMode.Custom;
+			widget.Visible = this.supportDefault && GeneralSettingsMode == DuoTwoFactorSettingsMode.Default;
 		}
 
 		private void SetCustomSettingVisibility(Gtk.Widget widget)
