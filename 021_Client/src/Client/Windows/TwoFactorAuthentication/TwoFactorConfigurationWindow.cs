@@ -195,7 +195,7 @@ namespace Client.Windows.TwoFactorAuthentication
         {
             this.LoadTwoFactorCombo();
             // The outgoing descriptor is kept so that a failed apply can fall back to it.
-            this.PreviousDescriptor = this.Descriptor;
+            this.PreviousDescriptor = this.Descriptor ?? TwoFactorManager.Find(this.Info.AuthenticationType);
             this.Descriptor = TwoFactorManager.Find(this.Info.AuthenticationType);
             this.lblFactor.Text = this.Descriptor.Name;
         }
@@ -240,16 +240,6 @@ namespace Client.Windows.TwoFactorAuthentication
                 return;
             }
 
-            // Choosing any factor other than Duo wipes the stored Duo credentials from the data
-            // source.
-            if (newType != TwoFactorAuthenticationType.Duo && DataSource != null)
-            {
-                DataSource.DuoIntegrationKey = string.Empty;
-                DataSource.DuoSecretKey = string.Empty;
-                DataSource.DuoApiHostname = string.Empty;
-                DataSource.DuoUsername = string.Empty;
-            }
-
             // If Duo is chosen but its keys are incomplete and the settings dialog is declined,
             // the apply is abandoned.
             if (!ShowDuoSettings(desc))
@@ -289,16 +279,26 @@ namespace Client.Windows.TwoFactorAuthentication
                 Info.AccountName = UserName;
             }
 
-            // On success the controls are reloaded; on failure the type reverts to the one in
-            // place when the window opened.
+            // On success the controls are reloaded; on failure the type reverts to the one
+            // last applied.
             if (desc.Configure(Info))
             {
+                // Choosing any factor other than Duo wipes the stored Duo credentials from the data
+                // source.
+                if (newType != TwoFactorAuthenticationType.Duo && DataSource != null)
+                {
+                    DataSource.DuoIntegrationKey = string.Empty;
+                    DataSource.DuoSecretKey = string.Empty;
+                    DataSource.DuoApiHostname = string.Empty;
+                    DataSource.DuoUsername = string.Empty;
+                }
+
                 this.LoadDataInControls();
                 this.PreviousDescriptor = TwoFactorManager.Find(Info.AuthenticationType);
             }
             else
             {
-                Info.AuthenticationType = initialDescriptor.AuthenticationType;
+                Info.AuthenticationType = PreviousDescriptor!.AuthenticationType;
                 this.Descriptor = PreviousDescriptor!;
             }
 
