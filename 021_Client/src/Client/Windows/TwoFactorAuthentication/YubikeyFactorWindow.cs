@@ -42,8 +42,8 @@ namespace Client.Windows.TwoFactorAuthentication
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
 
-            // Save is visible only when configuring later is allowed.
-            this.butSave.Visible = canConfigureLater;
+            // The pre-configured box is visible only when configuring later is allowed.
+            this.chkPreConfigured.Visible = canConfigureLater;
         }
 
         // Public properties
