@@ -71,6 +71,7 @@ namespace Client.Windows.VPN
             settings.PingCustomHost = txtPingCustomHost.Buffer.Text;
             settings.PingCustomPort = sbPingCustomPort.ValueAsInt;
             settings.DetectNetworkAdapterName = txtNetworkAdapter.Buffer.Text;
+            Respond(ResponseType.Ok);
         }
     }
 }
