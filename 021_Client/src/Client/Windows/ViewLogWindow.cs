@@ -96,7 +96,14 @@ namespace Client.Windows
                     ArgumentList = { this.fileName ?? string.Empty }
                 }
             };
+            process.EnableRaisingEvents = true;
+            process.Exited += (s, a) =>
+            {
+                process.WaitForExit();
+                process.Dispose();
+            };
             process.Start();
+            process.BeginOutputReadLine();
         }
     }
 }
