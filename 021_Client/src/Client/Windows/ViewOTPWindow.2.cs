@@ -229,7 +229,7 @@ namespace Client.Windows
             // restarts only after a successful refresh.
             this.timer.Stop();
             OTPResultStatus status = ThreadManager.InvokeAndReturn(() => this.RefreshUI(false));
-            if (this.HandleStatusError(status))
+            if (ThreadManager.InvokeAndReturn(() => this.HandleStatusError(status)))
             {
                 this.timer.Start();
             }
