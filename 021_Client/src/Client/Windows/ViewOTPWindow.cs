@@ -42,6 +42,7 @@ namespace Client.Windows
         private string code;
         private OTPInfo otpInfo;
         private bool isError;
+        private bool isClosed;
 
         #endregion
 
@@ -85,7 +86,7 @@ namespace Client.Windows
             }
 
             // Allowing to show secret to non vault owners greatly weakens its safety
-            chkShowQRCode.Visible = Engine.IsAdminOrVaultOwner && !string.IsNullOrEmpty(this.otpInfo?.QRCodeAccountName) && lblCode.Text != "0";
+            chkShowQRCode.Visible = Engine.IsAdminOrVaultOwner && !string.IsNullOrEmpty(this.otpInfo?.QRCodeAccountName) && lblCode.Text != "0" && imgSecretCodeQR.Pixbuf != null;
             // The image starts hidden unless the check box is already active. OnShowQRCode keeps
             // the two in step afterwards.
             imgSecretCodeQR.Visible = chkShowQRCode.Active;
@@ -246,13 +247,17 @@ namespace Client.Windows
         private void TimerTick(object sender, ElapsedEventArgs e)
         {
             // Stopped during the refresh so a slow refresh can't overlap the next tick. It is
-            // restarted only when the status was valid.
+            // restarted only when the status was valid and the dialog is still open.
             timer.Stop();
-            var status = ThreadManager.InvokeAndReturn(() => RefreshUI());
-            if (HandleStatusError(status))
+            ThreadManager.InvokeAndReturn(() =>
             {
-                timer.Start();
-            }
+                if (HandleStatusError(RefreshUI()) && !isClosed)
+                {
+                    timer.Start();
+                }
+
+                return true;
+            });
         }
 
         private void OnCopyToClipboard(object sender, EventArgs args)
@@ -280,6 +285,7 @@ namespace Client.Windows
 
         private void OnDestroyed(object sender, EventArgs args)
         {
+            isClosed = true;
             if (timer.Enabled)
             {
                 timer.Stop();
@@ -291,6 +297,7 @@ namespace Client.Windows
         private void OnOk(object sender, EventArgs args)
         {
             // Stopped first so no tick refreshes the hidden dialog.
+            isClosed = true;
             timer.Stop();
             Respond(ResponseType.Ok);
             Hide();
