@@ -70,11 +70,11 @@ public class ViewPasswordWindow : BaseModalDialog
         // 300000 ms is five minutes; the close tick only acts once otpInfo is set, so a window
         // without a code stays open.
         closeTimer.Interval = 300000;
-        closeTimer.Elapsed += CloseTimer_OnTick;
+        closeTimer.Elapsed += (s, e) => Gtk.Application.Invoke((_, _) => CloseTimer_OnTick(s, e));
         closeTimer.Start();
 
         refreshTimer.Interval = 1000;
-        refreshTimer.Elapsed += OnRefreshTimer_OnTick;
+        refreshTimer.Elapsed += (s, e) => Gtk.Application.Invoke((_, _) => OnRefreshTimer_OnTick(s, e));
         refreshTimer.Start();
 
         // The password entry is made by hand rather than through Autoconnect, so it is bound here
@@ -149,8 +149,8 @@ public class ViewPasswordWindow : BaseModalDialog
 
     private void RefreshUI()
     {
-        // Guards against reentry, since the timer raises Elapsed on pool threads and a tick can
-        // arrive while the last one is still running.
+        // Guards against reentry, so a tick that arrives while the last one is still running is
+        // skipped.
         if (isRefreshingUI)
         {
             return;
