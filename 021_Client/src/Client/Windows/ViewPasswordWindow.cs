@@ -267,26 +267,32 @@ namespace Client.Windows
         /// </summary>
         private void CloseTimer_OnTick(object sender, EventArgs e)
         {
-            if (otpInfo == null)
+            Gtk.Application.Invoke(delegate
             {
-                return;
-            }
+                if (otpInfo == null)
+                {
+                    return;
+                }
 
-            // Stopped before clicking Ok so the close happens only once.
-            closeTimer.Stop();
-            butOk.Click();
+                // Stopped before clicking Ok so the close happens only once.
+                closeTimer.Stop();
+                butOk.Click();
+            });
         }
 
         private void OnRefreshTimer_OnTick(object s, EventArgs args)
         {
-            // If the OTP Code is available (OTP:C), the dialog does not need to refresh the code
-
-            if (!string.IsNullOrEmpty(otpInfo?.Code))
+            Gtk.Application.Invoke(delegate
             {
-                return;
-            }
+                // If the OTP Code is available (OTP:C), the dialog does not need to refresh the code
 
-            RefreshUI();
+                if (!string.IsNullOrEmpty(otpInfo?.Code))
+                {
+                    return;
+                }
+
+                RefreshUI();
+            });
         }
 
         private void OnCopyUsername(object sender, EventArgs args)
