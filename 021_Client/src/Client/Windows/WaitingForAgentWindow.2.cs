@@ -44,15 +44,24 @@ public class WaitingForAgentWindow : Window, IWaitingForAgent
             SetControlStates();
 
             progressTimer.Interval = 1000;
-            progressTimer.Elapsed += (o, eventArgs) =>
-            {
-                // Elapsed runs on a pool thread, so the widgets are updated through ThreadManager.
-                ThreadManager.Invoke(SetControlStates);
-                ApplicationManager.DoEvents();
-                secondElapsed++;
-            };
             progressTimer.Enabled = true;
             progressTimer.Start();
+        };
+        progressTimer.Elapsed += (o, eventArgs) =>
+        {
+            // Elapsed runs on a pool thread, so the widgets are updated through ThreadManager.
+            ThreadManager.Invoke(() =>
+            {
+                SetControlStates();
+                if (Canceled)
+                {
+                    progressTimer.Stop();
+                    return;
+                }
+
+                ApplicationManager.DoEvents();
+                secondElapsed++;
+            });
         };
     }
 
