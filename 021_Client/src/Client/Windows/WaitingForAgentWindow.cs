@@ -46,6 +46,7 @@ public class WaitingForAgentWindow : Window, IWaitingForAgent
             this.progressTimer.Enabled = true;
             this.progressTimer.Start();
         };
+        this.Hidden += (sender, args) => this.progressTimer.Stop();
     } //ctor
 
     /// <summary>
