@@ -452,7 +452,7 @@ namespace Client.Windows
                 }
 
                 var inputs = new List<HtmlNode>();
-                var query = document.DocumentNode.SelectNodes("//input")?.Elements() ?? new HtmlNode[0];
+                var query = (IEnumerable<HtmlNode>)document.DocumentNode.SelectNodes("//input") ?? new HtmlNode[0];
                 foreach (var input in query)
                 {
                     if (input.Attributes.Contains("type"))
