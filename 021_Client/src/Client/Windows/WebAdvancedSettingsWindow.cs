@@ -320,7 +320,7 @@ namespace Client.Windows
 
                 var result = new System.Collections.Generic.List<HtmlNode>();
 
-                var nodes = document.DocumentNode.SelectNodes("//input")?.Elements();
+                var nodes = document.DocumentNode.SelectNodes("//input")?.AsEnumerable();
 
                 foreach (var input in nodes ?? Array.Empty<HtmlNode>())
                 {
