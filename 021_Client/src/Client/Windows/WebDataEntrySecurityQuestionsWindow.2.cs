@@ -50,8 +50,9 @@ namespace Client.Windows
             new PasswordVisibilityButton(builder.GetRawOwnedObject("butView4"));
             new PasswordVisibilityButton(builder.GetRawOwnedObject("butView5"));
             
-            // this.connection is still unassigned at this point (it is set further down), so
-            // TouchConnection receives null for all five answer fields.
+            // this.connection is assigned here, before the answer fields are built, so
+            // TouchConnection receives the real connection for all five answer fields.
+            this.connection = connection;
             txtAnswer1 = new PasswordEntry(
                 builder.GetRawOwnedObject("txtAnswer1"), builder.GetObject("butView1") as Button)
             {
