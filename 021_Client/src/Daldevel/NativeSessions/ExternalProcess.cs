@@ -29,8 +29,14 @@ internal class ExternalProcess
             throw new ArgumentException($"External process {ExecutablePath} not found");
         }
 
-        // A new ProcessTask is built on every Start, so a restart drops the old instance without
-        // disposing it.
+        // A new ProcessTask is built on every Start; the old instance is unsubscribed and disposed
+        // first.
+        if (externalProcess != null)
+        {
+            externalProcess.Exited -= OnExited;
+            (externalProcess as IDisposable)?.Dispose();
+        }
+
         externalProcess = new ProcessTask(ExecutablePath, args);
         externalProcess.Exited += OnExited;
         
