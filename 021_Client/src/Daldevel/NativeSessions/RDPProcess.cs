@@ -86,6 +86,7 @@ internal class RDPProcess
     {
         // Port 0 lets the system choose a free loopback port, which server.Port reports
         // afterwards.
+        ReleaseServer();
         server = new Server(new TcpServerSettings(IPAddress.Loopback, 0, null), false, null);
 
         ServerProxy = new RDPServerProxy();
@@ -113,6 +114,7 @@ internal class RDPProcess
 
         if (!launched)
         {
+            ReleaseServer();
             return false;
         }
 
@@ -121,7 +123,18 @@ internal class RDPProcess
         connectionWaitHandle.WaitOne(TimeSpan.FromSeconds(20));
         Thread.Sleep(50);
 
+        if (!clientConnected)
+        {
+            process.Stop();
+            ReleaseServer();
+        }
+
         return clientConnected;
+    }
+
+    private void ReleaseServer()
+    {
+        ((object)server as IDisposable)?.Dispose();
     }
 
     public void Stop()
