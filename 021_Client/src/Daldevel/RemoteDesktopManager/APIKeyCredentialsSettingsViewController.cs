@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			// ContinuouslyUpdatesValue writes each keystroke into Credentials.APIKey, so the key
 			// is stored even if the field never loses focus before OK.
-			this.pvApiKey.TextField.Bind("Value", this.ConnectionModel.Credentials, "APIKey", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
+			this.pvApiKey.TextField.Bind("value", this.ConnectionModel.Credentials, "APIKey", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
 			this.pvApiKey.ShowToggleButton = true;
 			this.pvApiKey.ShowOptionButton = true;
 		}
