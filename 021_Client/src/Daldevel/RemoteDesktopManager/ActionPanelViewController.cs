@@ -10,7 +10,7 @@ using Client;
 namespace Daldevel.RemoteDesktopManager
 {
 	/// <summary>
-	/// Panel of action buttons. Every added action stays in _buttons, and ActionsModelBinding
+	/// Panel of action buttons. Every added action stays in _buttons until Clear, and ActionsModelBinding
 	/// publishes only the ones that pass the visibility filter at the last UpdateActions call.
 	/// </summary>
 	[Register("ActionPanelViewController")]
@@ -105,22 +105,23 @@ namespace Daldevel.RemoteDesktopManager
             // button.
             _observingHandler.StartObserving(appkitAction, "title", NSKeyValueObservingOptions.New, OnMenuItemPropertyChanged);
             DashboardButton actionButton = new DashboardButton(appkitAction, shouldDisplay);
-            // Rebuilds before the new button joins _buttons, so the published array leaves it out
-            // until the next UpdateActions, which runs for example on a title change.
+            // The new button joins _buttons before the rebuild, so the published array includes it
+            // when it passes the filter.
             var _ = ActionsModel.InsertObject(actionButton);
-            UpdateActions();
             _buttons.Add(actionButton);
+            UpdateActions();
 
             return actionButton;
         }
 
         /// <summary>
-        /// Resets the model, the published array and HasActions. _buttons is left as it is, so a
-        /// later UpdateActions brings back the earlier buttons.
+        /// Resets the model, the published array and HasActions. _buttons is emptied as well, so a
+        /// later UpdateActions does not bring back the earlier buttons.
         /// </summary>
         public void Clear()
         {
             _observingHandler.Clear();
+            _buttons.Clear();
             ActionsModel.RemoveAllObjects();
             ActionsModelBinding = new DashboardButton[0];
             HasActions = false;
