@@ -122,6 +122,8 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
 
             this.searchTimer.Elapsed -= SearchTimer_Elapsed;
+            this.searchTimer.Stop();
+            this.searchTimer.Dispose();
             return true;
         }
 
