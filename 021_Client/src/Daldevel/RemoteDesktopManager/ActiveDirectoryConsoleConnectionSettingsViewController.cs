@@ -347,9 +347,10 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
         }
         catch (Exception ex)
         {
-            // Exceptions are only logged silently, so the user sees no success message. The
+            // Exceptions are logged and their message is shown to the user. The
             // finally block still closes the wait indicator.
             LogManager.LogSilentError(ex, true);
+            UIManager.ShowErrorMessage(ex.Message);
         }
         finally
         {
