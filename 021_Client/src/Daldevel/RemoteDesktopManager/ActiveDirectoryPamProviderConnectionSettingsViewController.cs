@@ -44,8 +44,24 @@ public partial class ActiveDirectoryPamProviderConnectionSettingsViewController 
     [Export("selectedGateway")]
     GatewayModel SelectedGateway
     {
-        // Only a setter is exported; the popup writes the chosen model here and the gateway ID on
-        // the provider is what persists.
+        // The getter finds the model matching the stored gateway ID; the popup writes the chosen
+        // model here and the gateway ID on the provider is what persists.
+        get
+        {
+            // Read the list first, as loading it may point the stored ID at a farm node.
+            var gateways = AvailableGateways;
+            var gatewayID = ConnectionModel?.Connection?.PAMProvider?.DaldevelGatewayID ?? string.Empty;
+            for (nuint i = 0; i < gateways.Count; i++)
+            {
+                var model = gateways.GetItem<GatewayModel>(i);
+                if (model is not null && model.GatewayID == gatewayID)
+                {
+                    return model;
+                }
+            }
+
+            return null;
+        }
         set
         {
             WillChangeValue("selectedGateway");
