@@ -294,7 +294,7 @@ namespace Daldevel.RemoteDesktopManager
             });
 
             base.AwakeFromNib();
-            PerformSelector(new ObjCRuntime.Selector("InitializeTree"), null, 0.0d);
+            PerformSelector(new ObjCRuntime.Selector("initializeTree"), null, 0.0d);
         }
 
         public Connection[] GetList()
@@ -321,7 +321,7 @@ namespace Daldevel.RemoteDesktopManager
         public void InitializeTree()
         {
             ovCategories.ExpandAll();
-            if (ovCategories.RowCount > 1)
+            if (ovCategories.RowCount > 0)
             {
                 ovCategories.SelectRow((nint)0, false);
             }
