@@ -228,10 +228,10 @@ namespace Daldevel.RemoteDesktopManager
 				allowedList = new List<Keyword>();
                 foreach (var tag in Keywords)
                 {
-                    // The match is a case-insensitive substring test. Filtered rows are new
-                    // Keyword objects created selected, not the items held in Keywords.
+                    // The match is a case-insensitive substring test. Filtered rows are the
+                    // items held in Keywords, so their selected state is kept.
                     if (tag.Text.ToUpper().Contains(SearchResult.ToUpper()))
-						allowedList.Add(new Keyword(tag.Text, true));
+						allowedList.Add(tag);
 				}
 			}
 			else
