@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            return _settingsController.OnBeforeOKClick();
+            return _settingsController == null || _settingsController.OnBeforeOKClick();
         }
 
         public override void SaveConnectionFromControls(Business.Connection connection)
