@@ -197,11 +197,14 @@ namespace Daldevel.RemoteDesktopManager
 
                 try
                 {
-                    if (NavigationInternalManager.IsInternal(new Uri(navigationResponse.Request.ToString())))
+                    if (NavigationInternalManager.IsInternal(new Uri(navigationResponse.Request.Url?.AbsoluteString ?? string.Empty)))
                     {
-                        NavigationInternalManager.Navigate(container.Engine, new Uri(navigationResponse.Request.ToString()));
+                        NavigationInternalManager.Navigate(container.Engine, new Uri(navigationResponse.Request.Url?.AbsoluteString ?? string.Empty));
                         navigationPolicy = WKNavigationActionPolicy.Cancel;
                     }
+                }
+                catch (UriFormatException)
+                {
                 }
                 finally
                 {
