@@ -185,8 +185,8 @@ namespace Daldevel.RemoteDesktopManager
 
             tvList.DoubleClick += (sender, e) =>
             {
-                // Double-click dismisses with OK only while _enableLoadEdit is false.
-                if (DialogHost != null && !_enableLoadEdit)
+                // Double-click dismisses with OK only while _enableLoadEdit is true.
+                if (DialogHost != null && _enableLoadEdit)
                 {
                     CurrentActiveDialog.Dismisser(DialogResult.OK);
                 }
