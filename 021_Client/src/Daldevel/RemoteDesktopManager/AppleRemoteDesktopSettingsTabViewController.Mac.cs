@@ -393,6 +393,14 @@ namespace Daldevel.RemoteDesktopManager
 		    get { return (AppleRemoteDesktopAdvancedTabView) base.View; }
 	    }	
 
+        public override void AwakeFromNib()
+        {
+            base.AwakeFromNib();
+
+            // The initial notification sets the compression-level enable flags on load.
+            ConnectionModel.VNC.AddObserver(this, "compressionModeObserver", NSKeyValueObservingOptions.Initial | NSKeyValueObservingOptions.New, IntPtr.Zero);
+        }
+
 	    public override void ObserveValue(NSString keyPath, NSObject observed, NSDictionary change, IntPtr context)
         {
 			// Only changes from the VNC model under this key are handled here. Everything else
