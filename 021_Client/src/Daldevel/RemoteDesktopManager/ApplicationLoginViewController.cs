@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The field's value is bound to the exported "password" key, so typed text reaches
 			// Password without handlers and clearing Password empties the field.
 			_securedTextField.Bind(
-			    new NSString("Value"),
+			    new NSString("value"),
 			    this,
 			    "password",
 			    ObjectHelper.NSDictionaryEmpty
@@ -154,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Placed 30 points below the icon, the same spot used for the prompt and the
 			// "unlocking" label; only one of them is ever visible at a time.
 			_pressAnyKeyToContinueButton.SetFrameOrigin(new CGPoint((ViewWidth - _pressAnyKeyToContinueButton.Frame.Width) / 2, _iconImageView.Frame.Y - 30 - _pressAnyKeyToContinueButton.Frame.Height));
-			_pressAnyKeyToContinueButton.KeyEquivalent = ((int) Constants.MacKeyReturnT).ToString();
+			_pressAnyKeyToContinueButton.KeyEquivalent = ((char)(int) Constants.MacKeyReturnT).ToString();
 			_pressAnyKeyToContinueButton.AutoresizingMask = NSViewResizingMask.MinYMargin | NSViewResizingMask.MinXMargin | NSViewResizingMask.MaxYMargin | NSViewResizingMask.MaxXMargin;
 			_pressAnyKeyToContinueButton.Target = this;
 			_pressAnyKeyToContinueButton.Action = new ObjCRuntime.Selector("unlock:");
@@ -289,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager
 					UIService.UnlockUI();
 					// Did-unlock is raised 0.2 s later on the run loop, after UnlockUI has
 					// returned.
-					PerformSelector(new ObjCRuntime.Selector("RaiseOnApplicationDidUnlock"), null, 0.2);
+					PerformSelector(new ObjCRuntime.Selector("raiseOnApplicationDidUnlock"), null, 0.2);
 				}
                 else
 					ShakeWindow();
