@@ -276,7 +276,8 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             this.attachmentItemModel.WillChangeValue("size");
-            this.attachmentItemModel.Size = Convert.ToInt32(FileUtils.GetFileSize(fileName));     
+            var fileSize = FileUtils.GetFileSize(fileName);
+            this.attachmentItemModel.Size = fileSize > int.MaxValue ? int.MaxValue : Convert.ToInt32(fileSize);
             this.attachmentItemModel.DidChangeValue("size");
 
             // The type is inferred from the extension only while it is still Auto. A chosen type
