@@ -145,6 +145,7 @@ public sealed class AvaloniaView<TViewModel> : AvaloniaView where TViewModel : c
             app.ActualThemeVariantChanged -= Avalonia_OnActualThemeVariantChanged;
         }
 
+        avaloniaControlRoot?.Dispose();
         avaloniaNativeView?.Dispose();
         DidMoveToWindow -= ViewDidMoveToWindow;
         didBecomeKeyNotification?.Dispose();
