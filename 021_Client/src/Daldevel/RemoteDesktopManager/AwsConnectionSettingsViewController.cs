@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
 			pvSecretAccessKeyId.ShowOptionButton = true;
 			// The secret access key field is bound to the model, so edits reach it without being
 			// copied on OK.
-			pvSecretAccessKeyId.TextField.Bind("value", ConnectionModel.Aws, "Aws.SecretAccessKeyID", null);
+			pvSecretAccessKeyId.TextField.Bind("value", ConnectionModel.Aws, "secretAccessKey", null);
 
 			pkAwsPrivateKey.Initialize(ConnectionModel.Connection.Aws.ToQuickConnectPrivateKey(), null, null, false);
 
