@@ -158,12 +158,12 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            // Action states are computed before the table is cleared, so they reflect the
-            // selection as it stood before the reload.
+            // Action states are computed after the table is cleared, so they reflect the
+            // empty selection.
             if (image.Count == 0)
             {
-                NormalizeControlsState();
                 this.ImageTableView = new AwsImageWrapper[0];
+                NormalizeControlsState();
                 return;
             }
 
@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary> View did load. </summary>
         public override void ViewDidLoad()
         {
-            ObservingHandler.StartObserving(this, "arrangedObjects.keyPairName", NSKeyValueObservingOptions.New, () => this.NormalizeControlsState());
+            ObservingHandler.StartObserving(this, "acImages.selectionIndexes", NSKeyValueObservingOptions.New, () => this.NormalizeControlsState());
         }
         #endregion
 
