@@ -418,15 +418,15 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			// Replacing the array may change the selection; the id is read afterwards, so _iid
-			// holds the selection the controller ends up with, not the one before the reload.
+			// Replacing the array may change the selection; the id is read beforehand, so _iid
+			// holds the selection from before the reload.
+			AwsInstance currentInstance = this.CurrentInstance;
+			_iid = currentInstance?.InstanceId;
+
+
 			this.instances = awsInstances
 				.Select(m => new AwsInstanceObjCModel(m))
 				.ToArray();
-
-
-			AwsInstance currentInstance = this.CurrentInstance;
-			_iid = currentInstance?.InstanceId;
 
 
 			if (this.instances != null)
@@ -514,7 +514,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Hooks the selection key path so every selection change recomputes what the parent's
 			// controls allow.
-			ObservingHandler.StartObserving(this, PropertyKey_SelectedObjects, NSKeyValueObservingOptions.New, this.SimpleObserveValueEvent_SelectedObjects);
+			ObservingHandler.StartObserving(this.acInstances, PropertyKey_SelectedObjects, NSKeyValueObservingOptions.New, this.SimpleObserveValueEvent_SelectedObjects);
 		}
 
 		#endregion
