@@ -151,11 +151,11 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            this.KeyPairsTableView = keyPairInfo.Select(keyPair => new AwsKeyPairWrapper(keyPair)).ToArray();
-
-            // This is read after the table source has been replaced, so the name compared below is
-            // whatever CurrentKeyPair returns at this point.
+            // This is read before the table source is replaced, so the name compared below is
+            // that of the key pair selected before the reload.
             var preferredKeyPairName = this.CurrentKeyPair?.KeyName;
+
+            this.KeyPairsTableView = keyPairInfo.Select(keyPair => new AwsKeyPairWrapper(keyPair)).ToArray();
             if (this._keyPairsTableView != null)
             {
                 // Matching by name selects nothing when no key pair has that name. If names
@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary> View did load. </summary>
         public override void ViewDidLoad()
         {
-            ObservingHandler.StartObserving(this, "arrangedObjects.keyPairName", NSKeyValueObservingOptions.New, () => this.NormalizeControlsState());
+            ObservingHandler.StartObserving(this.acKeyPairs, "selection.keyName", NSKeyValueObservingOptions.New, () => this.NormalizeControlsState());
         }
         #endregion
 
