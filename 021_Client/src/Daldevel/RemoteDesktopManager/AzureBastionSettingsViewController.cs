@@ -160,16 +160,14 @@ namespace Daldevel.RemoteDesktopManager
             else
             {
                 // When account settings are not used, interactive authentication is taken from
-                // ProxyUseCredentialRepository. The "prompt for credentials" checkbox on the
-                // authentication tab is bound to that same key path, so this flag and the proxy
-                // "credential repository" checkbox always share one value.
-                connection.AzureBastion.InteractiveAuthentication = ConnectionModel.AzureBastion.ProxyUseCredentialRepository;
+                // the "prompt for credentials" checkbox on the authentication tab.
+                connection.AzureBastion.InteractiveAuthentication = ConnectionModel.AzureBastion.InteractiveAuthentication;
                 connection.AzureBastion.LoginHint = ConnectionModel.AzureBastion.LoginHint;
             }
 
-            // Both flags are always saved as false, whatever the authentication checkboxes show.
-            connection.AzureBastion.PowerShellAuthentication = false;
-            connection.AzureBastion.AzCliAuthentication = false;
+            // Both flags are saved from the authentication checkboxes.
+            connection.AzureBastion.PowerShellAuthentication = ConnectionModel.AzureBastion.PowerShellAuthentication;
+            connection.AzureBastion.AzCliAuthentication = ConnectionModel.AzureBastion.AzCliAuthentication;
 
             // The proxy type is read from the popup selection (SelectedProxyType). The validation
             // in OnBeforeOKClick reads ConnectionModel.Connection.AzureBastion.ProxyType instead.
@@ -262,9 +260,8 @@ namespace Daldevel.RemoteDesktopManager
             box.CreateCheckboxRow(new UICell[] { new UISpaceCell(LABEL_WIDTH), azureCliAuthenticationCell });
 
             UICheckBoxCell promptForCredentialsCell = new UICheckBoxCell(UIResources.lblPromptForCredentials);
-            // This binds to the same key path as the proxy tab's credential repository checkbox,
-            // so toggling either one toggles both.
-            promptForCredentialsCell.NativeButton.Bind("value", this, "self.connectionModel.azureBastion.proxyUseCredentialRepository", null);
+            // This binds to the interactive authentication setting, independent of the proxy tab.
+            promptForCredentialsCell.NativeButton.Bind("value", this, "self.connectionModel.azureBastion.interactiveAuthentication", null);
             promptForCredentialsCell.NativeButton.Bind("enabled", this, "self.connectionModel.azureBastion.useMyAccountSettings", negateBooleans);
             box.CreateCheckboxRow(new UICell[] { new UISpaceCell(LABEL_WIDTH), promptForCredentialsCell });
 
