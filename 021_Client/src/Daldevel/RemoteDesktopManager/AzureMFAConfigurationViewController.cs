@@ -30,10 +30,9 @@ namespace Daldevel.RemoteDesktopManager
         private bool _canConfigureLater;
         private bool _canSave;
         /// <summary>
-        /// Starts as the text form of the default Text mode, so CountryCode is non-empty before the
-        /// user types anything.
+        /// Starts as "1", so only the phone is needed before Save is enabled.
         /// </summary>
-        private string _countryCode = AzureMFAMode.Text.ToString();        
+        private string _countryCode = "1";        
         private string _extension = string.Empty;
 
         private bool _extensionVisible;
