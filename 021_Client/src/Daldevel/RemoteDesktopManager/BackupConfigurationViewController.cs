@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager
                 // The version is stored on the data source model through key-value coding, not in
                 // a field on this controller.
                 NSNumber value = this.ConnectionDataSource.ValueForKey("backupFileVersion".ToNSString()) as NSNumber;
-                if (Enum.IsDefined(typeof(BackupConnectionType), value.Int32Value))
+                if (value != null && Enum.IsDefined(typeof(RDMExportVersion), value.Int32Value))
                 {
                     return (RDMExportVersion)value.Int32Value;
                 }
@@ -439,7 +439,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			connectionDataSource.BackupConnectionType = (BackupConnectionType)SelectedBackupType.Value;
+			connectionDataSource.BackupConnectionType = this.selectedBackupType;
 			// These three values are blanked first, so they are stored as empty unless the
 			// FileSystem case below fills them in. Other backup types never keep a stale folder,
 			// file name or key.
@@ -447,12 +447,12 @@ namespace Daldevel.RemoteDesktopManager
 			connectionDataSource.BackupDirectory = string.Empty;
 			connectionDataSource.BackupMasterkey = string.Empty;
 
-			switch ((BackupConnectionType)SelectedBackupType.Value)
+			switch (this.selectedBackupType)
 			{
 				case BackupConnectionType.FileSystem:
                     // If the user answers No, the folder is not created, but the settings below
                     // are still saved with that missing path.
-                    if (!Directory.Exists(this.FolderName))
+                    if (!string.IsNullOrWhiteSpace(this.FolderName) && !Directory.Exists(this.FolderName))
                     {
                         if (UIManager.ShowYesNoQuestionMessage(MsgResources.TheDirectoryDoesNotExistCreateItNow) == DialogResult.Yes)
                         {
@@ -642,9 +642,9 @@ namespace Daldevel.RemoteDesktopManager
 
 		void SetControlStates()
 		{
-			noBackupTabView.NativeTabView.Hidden = this.SelectedBackupType.Value != (int)BackupConnectionType.None;
-			fileTabView.NativeTabView.Hidden = !(this.SelectedBackupType.Value == (int)BackupConnectionType.FileSystem);
-			onlineTabView.NativeTabView.Hidden = !(this.SelectedBackupType.Value == (int)BackupConnectionType.DaldevelAccount);
+			noBackupTabView.NativeTabView.Hidden = this.selectedBackupType != BackupConnectionType.None;
+			fileTabView.NativeTabView.Hidden = !(this.selectedBackupType == BackupConnectionType.FileSystem);
+			onlineTabView.NativeTabView.Hidden = !(this.selectedBackupType == BackupConnectionType.DaldevelAccount);
 
 			// The account buttons follow the current cloud login state, so this is called again
 			// after every login, logout or account creation.
