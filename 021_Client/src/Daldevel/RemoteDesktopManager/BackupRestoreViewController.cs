@@ -22,15 +22,15 @@ namespace Daldevel.RemoteDesktopManager
     public class BackupRestoreViewController : BaseViewController
     {
         /// <summary>
-        /// Stays null when the dialog is opened without a backup. The Select Backup button then
-        /// fills only BackupHistoryModel, so the restore itself still receives this null value.
+        /// Stays null when the dialog is opened without a backup, until the Select Backup button
+        /// fills it together with BackupHistoryModel.
         /// </summary>
-        readonly BackupHistory history;
+        BackupHistory history;
         /// <summary>
-        /// Set once in the constructor. It decides whether the ID fields or the Path fields are
-        /// shown, and a backup picked later does not change it.
+        /// Set in the constructor and again when a backup is picked. It decides whether the ID
+        /// fields or the Path fields are shown.
         /// </summary>
-        readonly bool isFileBackup;
+        bool isFileBackup;
         string masterKey;
         string newDataSourceName;
 
@@ -444,6 +444,8 @@ namespace Daldevel.RemoteDesktopManager
             // before.
             if (DialogHelper.RunSheetForController (controller, true) == System.Windows.Forms.DialogResult.OK)
             {
+                this.history = controller.SelectedBackupHistory;
+                this.isFileBackup = this.history is FileBackupHistory;
                 this.BackupHistoryModel = new BackupHistoryModel (Engine, controller.SelectedBackupHistory);
                 this.SetControlStates ();
             }
