@@ -37,10 +37,12 @@ namespace Daldevel.RemoteDesktopManager
 	public class UntrustedCertificateViewController : BaseViewController
 	{
 		/// <summary>
-		/// Only the raw handle is kept; IntPtr.Zero means no certificate, and AwakeFromNib then
-		/// leaves the view empty.
+		/// The raw handle is kept (with the wrapper for managed certificates); IntPtr.Zero means no
+		/// certificate, and AwakeFromNib then leaves the view empty.
 		/// </summary>
 		private readonly IntPtr certificateRef = IntPtr.Zero;
+
+		private readonly SecCertificate nativeCertificate;
 
 		bool alwaysTrust;
 
@@ -119,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// Managed certificates are wrapped as SecCertificate so all three constructors end
 				// up holding the same kind of native handle.
-				SecCertificate nativeCertificate = new SecCertificate(certificate);
+				this.nativeCertificate = new SecCertificate(certificate);
 				this.certificateRef = nativeCertificate.Handle;
 			}
 		}
@@ -128,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (certificate != null)
 			{
-				SecCertificate nativeCertificate = new SecCertificate(certificate);
+				this.nativeCertificate = new SecCertificate(certificate);
 				this.certificateRef = nativeCertificate.Handle;
 			}
 		}
