@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // The dictionary file is looked up inside the app bundle; nothing happens when it is
             // absent.
-            var file = Path.Combine(NSBundle.MainBundle.BundlePath, Path.Combine("other" + Kernel.ApplicationService.Descriptor.ApplicationNameNoSpace+  ".sdef"));
+            var file = Path.Combine(NSBundle.MainBundle.BundlePath, Path.Combine("other", Kernel.ApplicationService.Descriptor.ApplicationNameNoSpace+  ".sdef"));
                    
             // Script Editor is opened explicitly with "open -a" so the dictionary is not handed to
             // whatever app owns the extension.
