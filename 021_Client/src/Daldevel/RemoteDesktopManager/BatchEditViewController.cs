@@ -140,13 +140,12 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if(descriptor.ConnectionType == this.Connections[0].ConnectionType)
                 {
-                    // Group descriptors must also match the subtype; the first mismatching group
-                    // descriptor returns from the method and stops the whole loop, so no later
-                    // descriptor gets a controller.
+                    // Group descriptors must also match the subtype; a mismatching group
+                    // descriptor is skipped and the loop goes on to the next descriptor.
                     if(descriptor.ConnectionType==ConnectionType.Group)
                     {
                         if (descriptor.SubType != Connections[0].ConnectionSubType)
-                            return;
+                            continue;
                     }
                     this.SetConnection(ViewControllerFactories.SettingsView.CreateController(descriptor));
                 }
