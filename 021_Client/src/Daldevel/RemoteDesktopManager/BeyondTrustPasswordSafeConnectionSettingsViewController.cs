@@ -63,9 +63,9 @@ namespace Daldevel.RemoteDesktopManager
 			get { return this._selectedSystem; }
 			set
 			{
-				WillChangeValue("selectedSystem");
+				WillChangeValue("system");
 				this._selectedSystem = value;
-				DidChangeValue("selectedSystem");
+				DidChangeValue("system");
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager
 				// Several accounts can share a system, so duplicates are removed to list each
 				// system once.
 				Systems = this._accounts.Select(x => x.System).Distinct().ToArray();
-				// Clearing the system fires the selectedSystem observer, which refilters the
+				// Clearing the system fires the system observer, which refilters the
 				// account list by the empty name and clears the chosen account, so the user has to
 				// pick again after every reload.
 				SelectedSystem = string.Empty;
@@ -182,7 +182,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvAPIKey.ShowToggleButton = true;
 			this.pvAPIKey.ShowOptionButton = true;
 			this.pvPassword.TextField.Bind(Extensions.ToNSString("value"), ConnectionModel.BeyondTrust, "password", ObjectHelper.NSDictionaryEmpty);
-			this.pvPassword.Bind(Extensions.ToNSString("value"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
+			this.pvPassword.Bind(Extensions.ToNSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			this.pvAPIKey.TextField.Bind(Extensions.ToNSString("value"), ConnectionModel.BeyondTrust, "applicationAPIKey", ObjectHelper.NSDictionaryEmpty);
 
 			// Until a refresh, the lists hold only the saved system and account, so the popups can
@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Each observer added here has a matching removal in Release, using the same key and
 			// object.
 			this.ConnectionModel.AddObserver(this, "credentialSourceModeValue", NSKeyValueObservingOptions.New, IntPtr.Zero);
-			AddObserver(this, "selectedSystem", NSKeyValueObservingOptions.New, IntPtr.Zero);
+			AddObserver(this, "system", NSKeyValueObservingOptions.New, IntPtr.Zero);
 			this.ConnectionModel.BeyondTrust.AddObserver(this, "sessionAccessType", NSKeyValueObservingOptions.New, IntPtr.Zero);
 		}
 
@@ -223,7 +223,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			else if (ofObject == this)
 			{
-				if (keyPath == "selectedSystem")
+				if (keyPath == "system")
 				{
 					// Before the first refresh _accounts is null, so the account list becomes
 					// empty instead of throwing.
@@ -273,7 +273,7 @@ namespace Daldevel.RemoteDesktopManager
 				UIManager.ShowWarningMessage(MsgResources.TheHostIsRequired);
 				return false;
 			}
-			if (!this.ConnectionModel.BeyondTrust.Host.ToLowerInvariant().StartsWith("http://", StringComparison.CurrentCulture) && !this.ConnectionModel.BeyondTrust.Host.ToLowerInvariant().StartsWith("https://", StringComparison.CurrentCulture))
+			if (!this.ConnectionModel.UseHostRepository && !this.ConnectionModel.BeyondTrust.Host.ToLowerInvariant().StartsWith("http://", StringComparison.CurrentCulture) && !this.ConnectionModel.BeyondTrust.Host.ToLowerInvariant().StartsWith("https://", StringComparison.CurrentCulture))
 			{
 				if (!this.ConnectionModel.UseHostRepository)
 				{
@@ -317,7 +317,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			this.ConnectionModel.RemoveObserver(this, "credentialSourceModeValue", IntPtr.Zero);
-			RemoveObserver(this, "selectedSystem", IntPtr.Zero);
+			RemoveObserver(this, "system", IntPtr.Zero);
 			this.ConnectionModel.BeyondTrust.RemoveObserver(this, "sessionAccessType", IntPtr.Zero);
 			return true;
 		}
