@@ -168,9 +168,10 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (!Kernel.UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.BeyondTrustPasswordSafe))
 						return; //User cancelled
+					settings = MyAccountSettingsManager.GetUserSettings(Engine, this.Engine.Context.UserSettings.BeyondTrustPasswordSafeSaveLocation);
 				}
 
-				// These values are read from the settings object fetched before the dialog.
+				// These values are read from the settings object fetched after any dialog.
 				username = settings.BeyondTrustPasswordSafeUsername;
 				domain = settings.BeyondTrustPasswordSafeDomain;
 				password = settings.BeyondTrustPasswordSafePassword;
