@@ -59,6 +59,7 @@ namespace Daldevel.RemoteDesktopManager
 	    [Export("currentMfaMethod")]
 	    public EnumValueModel CurrentMfaMethod
 	    {
+		    get => NSArray.FromArray<EnumValueModel>(this.AvailableMfaMethods).FirstOrDefault(this.IsSelected);
 		    set
 		    {
 			    WillChangeValue("currentMfaMethod");
@@ -72,8 +73,8 @@ namespace Daldevel.RemoteDesktopManager
 			    }
 			    else
 			    {
-				    // Throws if the caller passed an array containing only DeviceApproval or
-				    // nothing at all, since includedMethods is then empty.
+				    // includedMethods is never empty, since the constructor builds a fallback
+				    // list when the caller supplies no usable method.
 				    this.selectedMfaMethodValue = this.includedMethods[0];
 			    }
 
@@ -128,11 +129,19 @@ namespace Daldevel.RemoteDesktopManager
             
             this.includedMethods = availableMethods.ToList();
             var deviceDependentRemoved = this.includedMethods.Remove(MfaMethod.DeviceApproval);
+            if (this.includedMethods.Count == 0)
+            {
+                this.includedMethods.AddRange(Enum.GetValues(typeof(MfaMethod)).Cast<MfaMethod>()
+                    .Where(m => !this.excludedMethods.Contains(m)).ToList());
+            }
 
 			foreach (var x in this.includedMethods)
 			{
 				var removed = this.excludedMethods.Remove(x);
 			}
+
+			this.excludedMethods.AddRange(Enum.GetValues(typeof(MfaMethod)).Cast<MfaMethod>()
+				.Where(m => !this.includedMethods.Contains(m) && !this.excludedMethods.Contains(m)).ToList());
 
 			// Defaults the selection to the first method the caller supplied.
 			this.selectedMfaMethodValue = this.includedMethods[0];
