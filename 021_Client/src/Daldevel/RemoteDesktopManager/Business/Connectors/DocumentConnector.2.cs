@@ -171,8 +171,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
         }
 
-        // A failed Start is only reported to the user, not rethrown. A ConnectionResult is still
-        // returned with the unstarted process.
+        // A failed Start is only reported to the user, not rethrown. Null is then returned so the
+        // connection is cancelled.
         private static ConnectionResult Execute(Connection connection, string fileName, ProcessStartInfo processStartInfo, OpenConnectionMode openConnectionMode)
         {
             Process process = new Process();
@@ -186,7 +186,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             {
                 System.Console.WriteLine(ex);
                 UIManager.ShowMessage("No application knows how to open " + fileName);
-
+                return null; //connection cancel
             }
 
             // Reading Id on a process that never started can itself throw, so this check is only
