@@ -75,9 +75,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     activeDialog = dialog;
                     var response = (Gtk.ResponseType)dialog.Run();
                     activeDialog = null;
-                    // Only Apply prints; closing, Cancel or cancellation while the dialog was open
+                    // Only Ok prints; closing, Cancel or cancellation while the dialog was open
                     // completes without error.
-                    if (response != Gtk.ResponseType.Apply || cancellationToken.IsCancellationRequested)
+                    if (response != Gtk.ResponseType.Ok || cancellationToken.IsCancellationRequested)
                     {
                         completion.TrySetResult();
                         return;
