@@ -313,6 +313,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                     commandBuilder.AppendLine(";");
                 }
+                else
+                {
+                    commandBuilder.AppendLine($"$rdm_pssession = New-PSSession {argumentList};");
+                }
             }
             else
             {
@@ -700,7 +704,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 pipe.WaitForConnectionAsync()
                     .ContinueWith(_ =>
                     {
-                        var sw = new StreamWriter(pipe) { AutoFlush = true };
+                        var sw = new StreamWriter(pipe, new UTF8Encoding(false), 1024, true) { AutoFlush = true };
                         // Empty entries are dropped because an empty line would make the client
                         // stop reading before the rest of the script.
                         var lines = command.ToString().Split(
@@ -736,7 +740,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 pipe.WaitForConnectionAsync()
                     .ContinueWith(_ =>
                     {
-                        StreamWriter sw = new StreamWriter(pipe);
+                        StreamWriter sw = new StreamWriter(pipe, new UTF8Encoding(false), 1024, true);
                         sw.AutoFlush = true;
                         sw.NewLine = "\n";
                         sw.Write(sshPassword);
