@@ -345,6 +345,10 @@ public class PowerShellConnector : BaseCoreConnector
 
                 commandBuilder.AppendLine(";");
             }
+            else
+            {
+                commandBuilder.AppendLine($"$rdm_pssession = New-PSSession {commandParameters};");
+            }
         }
         else
         {
@@ -586,7 +590,7 @@ public class PowerShellConnector : BaseCoreConnector
     {
         var terminalEmulatorPath = global::Services.Helpers.TerminalHelper.GetCommandPath(OptionManager.Options.DefaultTerminalEmulator);
         var powershellPath = global::Services.Helpers.TerminalHelper.GetCommandPath("pwsh");
-        if (!CanRun(Engine, connection, powershellPath) && !CanRunExternal(terminalEmulatorPath))
+        if (!CanRun(Engine, connection, powershellPath) || !CanRunExternal(terminalEmulatorPath))
         {
             return null;
         }
@@ -683,15 +687,15 @@ public class PowerShellConnector : BaseCoreConnector
                         sw.WriteLine(Convert.ToBase64String(Encoding.Default.GetBytes(c)));
                     });
 
-                sw.Close();
+                sw.Flush();
                 try
                 {
                     pipe.WaitForPipeDrain();
                 }
                 finally
                 {
-                    sw.Dispose();
                     pipe.Disconnect();
+                    sw.Dispose();
                     pipe.Dispose();
                 }
             });
@@ -715,15 +719,15 @@ public class PowerShellConnector : BaseCoreConnector
                 // The password is written with no line terminator, and the reader sees it followed
                 // by end of stream.
                 sw.Write(sshPassword);
-                sw.Close();
+                sw.Flush();
                 try
                 {
                     askpassPipe.WaitForPipeDrain();
                 }
                 finally
                 {
-                    sw.Dispose();
                     askpassPipe.Disconnect();
+                    sw.Dispose();
                     askpassPipe.Dispose();
                 }
             });
@@ -790,7 +794,7 @@ public class PowerShellConnector : BaseCoreConnector
             // On Unix, .NET places a non-rooted pipe name as a socket named "CoreFxPipe_" plus the
             // name in the temp directory. This path has to match where SetupPipes creates the
             // askpass server.
-            string pipeFileName = "/tmp/CoreFxPipe_" + askpassNamedPipe;
+            string pipeFileName = Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + askpassNamedPipe);
             commandBuilder.AppendLine($"$Env:SSH_ASKPASS_NAMED_PIPE=\"{pipeFileName}\"");
         }
 
@@ -845,7 +849,9 @@ public class PowerShellConnector : BaseCoreConnector
                 // Lines are trimmed and joined with spaces into one -Command argument. This relies
                 // on each statement ending in ";" to stay separate; for example, "a;" and "b;" on
                 // two lines give "-Command a; b;".
-                var argumentValue = command.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Aggregate((current, next) => current + " " + next);
+                var argumentValue = string.Join(" ", command.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()));
+
+                if (string.IsNullOrWhiteSpace(argumentValue)) { return; }
 
                 argumentBuilder.AddValue("-Command " + argumentValue);
                 break;
