@@ -102,6 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                         if (responseType == (int)Gtk.ResponseType.Cancel)
                         {
+                            AbortStartedProcess(process, connection, rdpFileName);
                             return null;
                         }
                         else
@@ -117,6 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     password = UIService.ShowLoginPassword(StaticResources.RemoteDesktop, ImageResources.RibbonRDPLarge);
                     if (String.IsNullOrEmpty(password))
                     {
+                        AbortStartedProcess(process, connection, rdpFileName);
                         return null;
                     }
                 }
@@ -177,6 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                 if (prompt.Run() == (int)Gtk.ResponseType.Cancel)
                 {
+                    prompt.Dispose();
                     appName = null;
                     rdpFileName = null;
                     return null;
@@ -291,6 +294,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             };
 
             return process;
+        }
+
+        private static void AbortStartedProcess(Process process, Connection connection, String rdpFileName)
+        {
+            process.EnableRaisingEvents = false;
+            if (!process.HasExited)
+            {
+                process.Kill();
+            }
+
+            process.Dispose();
+
+            if (String.IsNullOrEmpty(connection.RDPFileName) && !String.IsNullOrEmpty(rdpFileName))
+            {
+                File.Delete(rdpFileName);
+            }
         }
 
         private Boolean CheckForApp(String clientName)
