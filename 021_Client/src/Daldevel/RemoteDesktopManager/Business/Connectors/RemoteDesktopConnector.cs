@@ -80,6 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             try
             {
                 rdpProcess.Start();
+                rdpProcess.BeginOutputReadLine();
 
                 // Short pause after starting the client, before anything is written to its input.
                 Thread.Sleep(60);
@@ -94,6 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     {
                         if (pwdDlg.Run() == (int)Gtk.ResponseType.Cancel)
                         {
+                            this.AbortLaunch(rdpProcess, rdpFileName, connection);
                             return null;
                         }
 
@@ -111,6 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                         if (string.IsNullOrEmpty(password))
                         {
+                            this.AbortLaunch(rdpProcess, rdpFileName, connection);
                             return null;
                         }
                     }
@@ -123,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                 // Only a generated temporary file is deleted. A file the connection points to is
                 // left in place.
-                if (rdpFileName != connection.RDPFileName)
+                if (string.IsNullOrEmpty(connection.RDPFileName) && !string.IsNullOrEmpty(rdpFileName))
                 {
                     File.Delete(rdpFileName);
                 }
@@ -167,6 +170,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 var selectAppWindow = new SelectExternalClientWindow<RDPType>(RDPType.None, ImageResources.GetSvgLargeImage(SvgNames.RDP), new[] { RDPType.FreeRDP, RDPType.FreeRDPXDisp }, true);
                 if (selectAppWindow.Run() == (int)Gtk.ResponseType.Cancel)
                 {
+                    selectAppWindow.Dispose();
                     appName = null;
                     rdpFileName = null;
                     return null;
@@ -276,6 +280,23 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             });
 
             return rdpProcess;
+        }
+
+        /// <summary>
+        /// Stops a started client and removes a generated temporary file.
+        /// </summary>
+        private void AbortLaunch(Process rdpProcess, string rdpFileName, Connection connection)
+        {
+            rdpProcess.EnableRaisingEvents = false;
+            if (!rdpProcess.HasExited)
+            {
+                rdpProcess.Kill();
+            }
+
+            if (string.IsNullOrEmpty(connection.RDPFileName) && !string.IsNullOrEmpty(rdpFileName))
+            {
+                File.Delete(rdpFileName);
+            }
         }
 
         /// <summary>
