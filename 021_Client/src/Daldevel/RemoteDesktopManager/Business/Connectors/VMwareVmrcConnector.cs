@@ -118,13 +118,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                         break;
 
                     case VMWareConsoleType.Horizon:
-                        // Unlike the other dialogs, these two are shown directly from the
-                        // background task, not through Invoke.
-                        bool q = Kernel.UIService.ShowErrorMessage(MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings, false);
+                        // Like the other dialogs, these two are shown through Invoke.
+                        Kernel.UIService.Invoke(() =>
+                        {
+                            bool q = Kernel.UIService.ShowErrorMessage(MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings, false);
+                        });
                         break;
 
                     case VMWareConsoleType.WorkstationPlayer:
-                        bool r =Kernel.UIService.ShowErrorMessage(MsgResources.VMwarePlayerNotSupportedMac, false);
+                        Kernel.UIService.Invoke(() =>
+                        {
+                            bool r =Kernel.UIService.ShowErrorMessage(MsgResources.VMwarePlayerNotSupportedMac, false);
+                        });
                         break;
                 }
             });
