@@ -148,7 +148,10 @@ public class VideoFrameExternalSessionRecorder : ISessionRecorder
 		lock (streamLock)
         {
 			if (!streamer.Connected)
+			{
+				(data as Pixbuf)?.Dispose();
 				return;
+			}
 
 			if (!(data is Pixbuf img))
 				return;
