@@ -164,7 +164,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     () =>
                 {
                     Kernel.UIService.Sleep(200);
-                    var process = System.Diagnostics.Process.Start(processInfo);
+                    using (var process = System.Diagnostics.Process.Start(processInfo))
+                    {
                     bool exited = process.WaitForExit(10000);
                     if (ignoreErrorCode)
                     {
@@ -175,6 +176,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                         // If the ten-second wait timed out, reading ExitCode on a process that is
                         // still running throws, and the catch below reports failure.
                         result = process.ExitCode == 0;
+                    }
                     }
 
                 }));
