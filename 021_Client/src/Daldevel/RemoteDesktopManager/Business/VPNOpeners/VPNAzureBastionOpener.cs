@@ -63,8 +63,14 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 			{
 				try
 				{
-					tunnel?.Uninitialize(cts.Token);
-					tunnel?.Dispose();
+					try
+					{
+						tunnel?.Uninitialize(cts.Token);
+					}
+					finally
+					{
+						tunnel?.Dispose();
+					}
 
 					closed = true;
 				}
@@ -155,9 +161,9 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 						using (var client = new Daldevel.Az.Bastion.Client(auth, AzureManager.GetCloud(azbConnection.AzureBastion.AzureCloud), azbTenantId))
 						{
 							// The bastion host is looked up with the bastion entry's subscription
-							// and group, which may differ from the VM's resolved ones. .Result
+							// and group, which may differ from the VM's resolved ones. GetResult
 							// blocks this worker delegate until the call ends.
-							var bastion = client.GetHost(VariableManager.ReplaceVariables(engine, azbConnection.AzureBastion.SubscriptionID, azbConnection), VariableManager.ReplaceVariables(engine, azbConnection.AzureBastion.ResourceGroup, azbConnection), azbConnection.AzureBastion.Host, cts.Token).Result;
+							var bastion = client.GetHost(VariableManager.ReplaceVariables(engine, azbConnection.AzureBastion.SubscriptionID, azbConnection), VariableManager.ReplaceVariables(engine, azbConnection.AzureBastion.ResourceGroup, azbConnection), azbConnection.AzureBastion.Host, cts.Token).GetAwaiter().GetResult();
 
 							switch (vpnMode)
 							{
@@ -168,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 									// falls back to the default RDP port.
 									int rdpPort = ConnectionBusinessHelper.ExtractPort(connection.Url, -1);
 
-									var remoteDesktopFile = client.GetRdpFile(bastion, vm, cts.Token, rdpPort > 0 ? rdpPort : RDPConnectionTypeDescriptor.DefaultPort, authType).Result;
+									var remoteDesktopFile = client.GetRdpFile(bastion, vm, cts.Token, rdpPort > 0 ? rdpPort : RDPConnectionTypeDescriptor.DefaultPort, authType).GetAwaiter().GetResult();
 
 									var rdpConnection = ConnectionManager.CreateConnectionInstance(engine, ConnectionType.RDPConfigured, false, true);
 
