@@ -27,15 +27,15 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         public override bool Close(string vpnName, Connection vpn)
         {
             VPNConnection vpnConn = vpn.VPN;
-            // Close checks the raw file name, while Open expands variables first, so a path with
-            // variables can pass Open and fail here.
-            if (File.Exists(vpnConn.ExecutableFileName) == false)
+            // Variables are expanded as in Open, so a path built from variables resolves here too.
+            string fileName = Managers.VariableManager.ExpandVariables(vpnConn.ExecutableFileName);
+            if (File.Exists(fileName) == false)
             {
                 Kernel.UIService.ShowWarningMessage(Properties.MsgResources.UnableToFindExecutable, false);
                 return false;
             }
 
-            var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(vpnConn.ExecutableFileName);
+            var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(fileName);
             try
             {
                 if (vpnConn.UseTaskkillToClose)
@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     // Matches by process name from the executable file name without extension, so
                     // every tracked process of that program is killed, not only the one for this
                     // session.
-                    foreach (Process ps in vpnProcesses.Where(ps => ps.ProcessName == fileNameWithoutExtension))
+                    foreach (Process ps in vpnProcesses.Where(ps => !ps.HasExited && ps.ProcessName == fileNameWithoutExtension))
                     {
                         ps.Kill();
                     }
@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                 // Without taskkill, closing means starting the same executable again with the
                 // close arguments.
-                Process.Start(vpnConn.ExecutableFileName, vpnConn.CloseArguments);
+                Process.Start(fileName, vpnConn.CloseArguments);
                 return true;
             }
             catch (Exception exception)
@@ -84,6 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 Process ps = global::Services.Helpers.TerminalHelper.CreateExternalProcess(fileName, vpnConn.OpenArguments, null, false);
                 ps.Start();
                 // Tracked before the wait so Close can kill it even if the wait is cancelled.
+                vpnProcesses.RemoveAll(p => p.HasExited);
                 vpnProcesses.Add(ps);
                 // WaitInterval is in seconds; 5 becomes a 5000 ms wait. Zero or negative skips the
                 // wait.
