@@ -18,6 +18,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         /// </summary>
         public static int VPNChainingLevel { get; set; }
 
+        private static readonly object VPNChainingLevelLock = new object();
+
         public override VPNApplication Application => VPNApplication.ExistingSession;
 
         public override bool Close(string vpnName, Connection vpn)
@@ -207,7 +209,13 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                     // The post-increment runs even when the limit is hit, and the finally block
                     // always undoes it. A chain deeper than 5 opens without its own VPN.
-                    if (VPNChainingLevel++ >= 5)
+                    int previousChainingLevel;
+                    lock (VPNChainingLevelLock)
+                    {
+                        previousChainingLevel = VPNChainingLevel++;
+                    }
+
+                    if (previousChainingLevel >= 5)
                     {
                         //we limit the number of VPN chain to avoid possible bad recursive loop
                         //ex: vlink that start a vpn, that start a vlink.
@@ -378,7 +386,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 {
                     // Runs on every exit, including early returns and exceptions, keeping the
                     // shared count balanced.
-                    VPNChainingLevel--;
+                    lock (VPNChainingLevelLock)
+                    {
+                        VPNChainingLevel--;
+                    }
                 }
             }
 
