@@ -31,7 +31,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         public override VPNApplication Application => VPNApplication.ExistingSession;
 
         /// <summary>
-        /// Returns false when no session ID is set or the session is not in the data source.
+        /// Returns false when no session ID is set or the session is in neither the data source
+        /// nor the global engine.
         /// Otherwise it closes the opened session by that ID. An ID that is not a GUID makes the
         /// Guid constructor throw.
         /// </summary>
@@ -43,6 +44,11 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             }
 
             Connection vpnConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(new Guid(vpn.VPN.ExistingSessionID));
+            if (vpnConnection == null)
+            {
+                vpnConnection = EngineCurrencyManager.GlobalEngine.FindConnection(vpn.VPN.ExistingSessionID);
+            }
+
             if (vpnConnection == null)
             {
                 return false;
