@@ -73,8 +73,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
             string parameters = string.Empty;
             // Each non-empty field is appended as key=value, with the separator added only when
-            // something precedes it. Values are concatenated without escaping, so Uri processing
-            // below decides how special characters appear.
+            // something precedes it. Values other than the password are concatenated without
+            // escaping, so Uri processing below decides how special characters appear.
             if (!string.IsNullOrEmpty(vpnConnection.SonicProfile))
             {
                 parameters += "profile=" + vpnConnection.SonicProfile;
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 {
                     parameters += "&amp";
                 }
-                parameters += "password=" + vpnConnection.SonicPassword;
+                parameters += "password=" + Uri.EscapeDataString(vpnConnection.SonicPassword);
             }
             if (!string.IsNullOrEmpty(vpnConnection.SonicRealm))
             {
@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     {
                         // The password is matched in its escaped form, because that is how it
                         // appears in the logged AbsoluteUri.
-                        LogManager.LogInfo(message.Replace(Uri.EscapeUriString(vpnConnection.SonicPassword), "****"));
+                        LogManager.LogInfo(message.Replace(Uri.EscapeDataString(vpnConnection.SonicPassword), "****"));
                     }
                     else
                     {
