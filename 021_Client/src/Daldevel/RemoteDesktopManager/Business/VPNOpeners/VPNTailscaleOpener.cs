@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 {
                     UIService.Sleep(200);
                     // A null process leaves the wait skipped but still reports success.
-                    var p = System.Diagnostics.Process.Start(processStartInfo);
+                    using var p = System.Diagnostics.Process.Start(processStartInfo);
 
                     // Wait for process to finish
                     p?.WaitForExit(10000);
@@ -119,7 +119,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     }
 
                     // Not awaited; the result reports connected as soon as the process starts.
-                    System.Diagnostics.Process.Start(processStartInfo);
+                    System.Diagnostics.Process.Start(processStartInfo)?.Dispose();
                 }, null);
 
                 return new VpnResult(vpn, vpn, sessionTabId, true, null, Application, ApplicationSubType, false);
@@ -165,7 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     CreateNoWindow = true,
                 };
 
-                var p = System.Diagnostics.Process.Start(startInfo);
+                using var p = System.Diagnostics.Process.Start(startInfo);
                 if (p == null)
                 {
                     return null;
@@ -203,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 processStartInfo.RedirectStandardOutput = true;
                 processStartInfo.UseShellExecute = false;
 
-                var p = System.Diagnostics.Process.Start(processStartInfo);
+                using var p = System.Diagnostics.Process.Start(processStartInfo);
                 if (p == null)
                 {
                     return false;
