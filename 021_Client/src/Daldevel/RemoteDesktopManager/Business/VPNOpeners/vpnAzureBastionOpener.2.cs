@@ -104,10 +104,12 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                         var auth = AzureAuthenticator.Create(connection, azbConnection.AzureBastion);
 
-                        using (var az = new Daldevel.Az.Bastion.Client(auth, AzureManager.GetCloud(azbConnection.AzureBastion.AzureCloud),
-                                   tenantId))
+                        var az = new Daldevel.Az.Bastion.Client(auth, AzureManager.GetCloud(azbConnection.AzureBastion.AzureCloud),
+                                   tenantId);
+                        var clientOwnedByTunnel = false;
+                        try
                         {
-                            var host = az.GetHost(VariableManager.ReplaceVariables(azbConnection.AzureBastion.SubscriptionID, azbConnection), VariableManager.ReplaceVariables(azbConnection.AzureBastion.ResourceGroup, azbConnection), azbConnection.AzureBastion.Host, cts.Token).Result;
+                            var host = az.GetHost(VariableManager.ReplaceVariables(azbConnection.AzureBastion.SubscriptionID, azbConnection), VariableManager.ReplaceVariables(azbConnection.AzureBastion.ResourceGroup, azbConnection), azbConnection.AzureBastion.Host, cts.Token).GetAwaiter().GetResult();
 
                             switch (azbConnection.AzureBastion.VPNMode)
                             {
@@ -115,7 +117,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                                     // Native client mode only rewrites the entry so that the RDP
                                     // client connects through the Bastion gateway. No tunnel is
                                     // kept, so DoClose has nothing to release for this mode.
-                                    var connectionString = az.GetRdpFile(host, vm, cts.Token).Result;
+                                    var connectionString = az.GetRdpFile(host, vm, cts.Token).GetAwaiter().GetResult();
                                     var conn = ConnectionManager.CreateConnectionInstance(ConnectionType.RemoteDesktop);
                                     if (!ImportExportManager.ImportFromRDPStringAzure(conn, connectionString))
                                     {
@@ -194,6 +196,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                                         // failed tunnel is never listed. Add throws on a duplicate
                                         // Id, which also disposes the tunnel.
                                         Tunnels.Add(tunnel.Context.Id, tunnel);
+                                        clientOwnedByTunnel = true;
                                     }
                                     catch
                                     {
@@ -206,6 +209,13 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                                     break;
                                 default:
                                     throw new Exception(String.Format(MsgResources.UnsupportedEntryTypeX, azbConnection.AzureBastion.VPNMode));
+                            }
+                        }
+                        finally
+                        {
+                            if (!clientOwnedByTunnel)
+                            {
+                                az.Dispose();
                             }
                         }
                     }
@@ -255,9 +265,15 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 {
                     try
                     {
-                        // Dispose runs only if Uninitialize did not throw.
-                        tunnel?.Uninitialize(cts.Token);
-                        tunnel?.Dispose();
+                        // Dispose runs even if Uninitialize throws.
+                        try
+                        {
+                            tunnel?.Uninitialize(cts.Token);
+                        }
+                        finally
+                        {
+                            tunnel?.Dispose();
+                        }
                         closed = true;
                     }
                     catch (Exception e)
