@@ -79,10 +79,14 @@ namespace Daldevel.RemoteDesktopManager
                 {
 					// Skipped when the user already cancelled, because OnBeforeOKClick has closed
 					// the dialog.
-					if (!_dialogClosed)
-					{
-                        ThreadManager.Invoke(() => { DialogHost.Close(DialogResult.OK); });
-					}
+                    ThreadManager.Invoke(() =>
+                    {
+                        if (!_dialogClosed)
+                        {
+                            _dialogClosed = true;
+                            DialogHost.Close(DialogResult.OK);
+                        }
+                    });
 				}
 			});
         }
