@@ -96,32 +96,44 @@ namespace Daldevel.RemoteDesktopManager
             // Starts a separate client process only to trigger the SMS; it is killed at the end,
             // so the real connection is not made here.
             var process = CiscoAnyConnectVPNAddOn.StartProcess(_configuration);
-
-            // WaitPriorCredential is in seconds; for example 3 gives a 3000 ms wait before
-            // credentials are sent.
-            UIManager.Sleep(_configuration.WaitPriorCredential * 1000);
-
-            // If the process failed to start or already quit, nothing can be typed into it.
-            if (process == null || CiscoAnyConnectVPNAddOn.HasExited(process))
-                return;
-
-            // The order matters: credentials first, then the SMS request, then the
-            // after-credential steps, matching the client's prompt sequence.
-            CiscoAnyConnectVPNAddOn.SendCredentials(_configuration, process);
-            CiscoAnyConnectVPNAddOn.SendSecondPasswordGetSMSCode(_configuration, process);
-            CiscoAnyConnectVPNAddOn.SendAfterCredentials(_configuration, process);
-
-            // That way background job are run on the UI thread
-            for (int i = 0; i < 1000; i++)
+            try
             {
-                Thread.Sleep(1);
-                ApplicationManager.DoEvents();
-            }
+                // WaitPriorCredential is in seconds; for example 3 gives a 3000 ms wait before
+                // credentials are sent.
+                UIManager.Sleep(_configuration.WaitPriorCredential * 1000);
 
-            // Roughly one second of pumping events is allowed for the request to go out before the
-            // helper process is stopped.
-            if (!process.HasExited)
-                process.Kill();
+                // If the process failed to start or already quit, nothing can be typed into it.
+                if (process == null || CiscoAnyConnectVPNAddOn.HasExited(process))
+                    return;
+
+                // The order matters: credentials first, then the SMS request, then the
+                // after-credential steps, matching the client's prompt sequence.
+                CiscoAnyConnectVPNAddOn.SendCredentials(_configuration, process);
+                CiscoAnyConnectVPNAddOn.SendSecondPasswordGetSMSCode(_configuration, process);
+                CiscoAnyConnectVPNAddOn.SendAfterCredentials(_configuration, process);
+
+                // That way background job are run on the UI thread
+                for (int i = 0; i < 1000; i++)
+                {
+                    Thread.Sleep(1);
+                    ApplicationManager.DoEvents();
+                }
+
+                // Roughly one second of pumping events is allowed for the request to go out before the
+                // helper process is stopped.
+                if (!process.HasExited)
+                    process.Kill();
+            }
+            catch
+            {
+                if (process != null && !process.HasExited)
+                    process.Kill();
+                throw;
+            }
+            finally
+            {
+                process?.Dispose();
+            }
         }
 
         /// <summary>
