@@ -130,7 +130,11 @@ namespace Daldevel.RemoteDesktopManager {
 		}
 
 		public override void SaveConnectionFromControls(Daldevel.RemoteDesktopManager.Business.Connection connection) {
-			connection.VPN.AddOn.Properties = ConfigurationModel.ToXml ();
+			if (ConnectionModel.Connection.VPN.UseUnifiedVPN) {
+				connection.VPN.AddOn.Properties = ConfigurationModel.ToXml ();
+			} else {
+				connection.VPNMac.AddOn.Properties = ConfigurationModel.ToXml ();
+			}
 			// advancedViewController exists only after AwakeFromNib has run BuildAdvancedTab.
 			advancedViewController.SaveConnectionFromControls(connection);
         }
