@@ -351,6 +351,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Any path that is set gets an overwrite check, even when backup is off.
+            var overwriteConfirmed = false;
             if (!string.IsNullOrEmpty(BackupFile))
             {
                 if (File.Exists(BackupFile))
@@ -359,6 +360,8 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         return false;
                     }
+
+                    overwriteConfirmed = true;
                 }
             }
 
@@ -380,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager
                     return false;
                 }
 
-                if (File.Exists(BackupFile))
+                if (!overwriteConfirmed && File.Exists(BackupFile))
                 {
                     if (UIManager.ShowYesNoQuestionMessage(MsgResources.ThisFileAlreadyExistsDoYouWantToOverwriteIt) != DialogResult.Yes)
                     {
