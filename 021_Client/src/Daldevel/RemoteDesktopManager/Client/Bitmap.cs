@@ -21,14 +21,21 @@ namespace Daldevel.RemoteDesktopManager.Client
         public Bitmap(Stream stream)
         {
             var buffer = new Byte[stream.Length];
-            stream.Read(buffer, 0, buffer.Length);
+            var read = 0;
+            Int32 count;
+            while (read < buffer.Length && (count = stream.Read(buffer, read, buffer.Length - read)) > 0)
+            {
+                read += count;
+            }
             // DecodeByteArray returns null for data it cannot decode, which leaves _image null.
             _image = Android.Graphics.BitmapFactory.DecodeByteArray(buffer, 0, buffer.Length);
         }
 
         public Bitmap(IBitmapWrapper original, Int32 width, Int32 height)
         {
-            _image = original.ToAndroidImage();
+            var source = original.ToAndroidImage();
+            var scaled = Android.Graphics.Bitmap.CreateScaledBitmap(source, width, height, true);
+            _image = scaled == source ? source.Copy(source.GetConfig(), source.IsMutable) : scaled;
         }
 
         public Int32 Height => _image?.Height ?? 0;
