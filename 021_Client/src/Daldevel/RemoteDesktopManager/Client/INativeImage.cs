@@ -7,6 +7,6 @@ namespace Daldevel.RemoteDesktopManager.Client
 	/// </summary>
 	public interface INativeImage
 	{
-		Bitmap NativeImage { get; }
+		global::Android.Graphics.Bitmap NativeImage { get; }
 	}
 }
