@@ -33,8 +33,8 @@ namespace Daldevel.RemoteDesktopManager.Client
 
         public Bitmap NativeImage
         {
-			// When no bitmap was supplied, each read loads a fresh bitmap by name, which this
-			// instance never disposes.
+			// When no bitmap was supplied, each read loads a fresh bitmap by name, which the
+			// reader owns and must dispose.
 			get { return m_nativeImage ?? ImageUtils.BitmapFromImageName(m_imageName); }
         }
 
@@ -43,10 +43,15 @@ namespace Daldevel.RemoteDesktopManager.Client
 			var img = NativeImage;
 
 			// A null source yields a name-only copy that reloads by name on access.
-			return new Image(img?.Copy(img.GetConfig(), img.IsMutable))
+			var copy = new Image(img?.Copy(img.GetConfig(), img.IsMutable))
 			{
 				ImageName = ImageName
 			};
+			if (m_nativeImage == null)
+			{
+				img?.Dispose();
+			}
+			return copy;
 		}
 
 		public virtual void Dispose()
