@@ -41,7 +41,10 @@ namespace Daldevel.RemoteDesktopManager.Client
         {
             var image = NativeImage;
             // The copy keeps the pixel config, the mutability and the name.
-            return new PngImage(image?.Copy(image.GetConfig(), image.IsMutable)) { ImageName = ImageName };
+            var copy = new PngImage(image?.Copy(image.GetConfig(), image.IsMutable)) { ImageName = ImageName };
+            if (_image == null)
+                image?.Dispose();
+            return copy;
         }
 
         /// <summary>
