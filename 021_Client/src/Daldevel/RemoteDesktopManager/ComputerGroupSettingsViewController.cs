@@ -17,10 +17,9 @@ namespace Daldevel.RemoteDesktopManager
     public partial class ComputerGroupSettingsViewController : BaseGroupSettingsViewController
     {
         /// <summary>
-        /// Same list as the folder editor; computer-like group types are not in it, so those only
-        /// get base validation if listed here.
+        /// Group types for which the base validation runs on OK; other types save without it.
         /// </summary>
-        static readonly GroupConnectionType[] PasswordGroupSettingTypes = { GroupConnectionType.Folder, GroupConnectionType.Company, GroupConnectionType.Site, GroupConnectionType.Customer, GroupConnectionType.Identity, GroupConnectionType.Software, GroupConnectionType.ActiveDirectory };
+        static readonly GroupConnectionType[] PasswordGroupSettingTypes = { GroupConnectionType.Folder, GroupConnectionType.Company, GroupConnectionType.Site, GroupConnectionType.Customer, GroupConnectionType.Identity, GroupConnectionType.Software, GroupConnectionType.ActiveDirectory, GroupConnectionType.Computer, GroupConnectionType.Server, GroupConnectionType.Device, GroupConnectionType.Printer, GroupConnectionType.Workstation };
 
         public ComputerGroupSettingsViewController(IntPtr handle) : base(handle)
         {
