@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Only spaces at the two ends are removed. Spaces inside the code, and tabs, still
             // cause a mismatch.
-            this.Code = this.Code.Trim (' ');
+            this.Code = (this.Code ?? string.Empty).Trim (' ');
 
             // An ordinal, case-sensitive comparison. A wrong code keeps the dialog open for
             // another try.
