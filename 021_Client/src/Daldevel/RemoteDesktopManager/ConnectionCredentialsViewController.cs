@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager
 
             ipEntryImage.AddDefaultImageList(GetDefaultImages);
 
-            if (ConnectionModel.Image == null)
+            if (ConnectionModel.Image == null && GetDefaultImages().Length > 0)
             {
                 // The current image is undefined so we set the ipEntryImage to the first item
                 ipEntryImage.Image = GetDefaultImages()[0].Image.ToNSImage();
