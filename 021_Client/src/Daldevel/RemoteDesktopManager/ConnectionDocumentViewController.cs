@@ -101,9 +101,9 @@ namespace Daldevel.RemoteDesktopManager
             // type each time the picker asks for them.
             ipEntryImage.AddDefaultImageList(GetDefaultImages);
             
-            // This indexes element 0 directly, so it throws if GetDefaultImages returns its empty
-            // array (no default image for the type).
-            if (ConnectionModel.Image == null)
+            // Element 0 is used only when GetDefaultImages returns a non-empty array (the type has
+            // a default image).
+            if (ConnectionModel.Image == null && GetDefaultImages().Length > 0)
             {
                 ipEntryImage.Image = (NSImage)GetDefaultImages()[0].Image;
             }
@@ -139,9 +139,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (control == ConnectionModel)
                 {
-                    // This test differs from the one in SetDefaultValues, so the value after the
-                    // initial notification can differ from the constructor's value.
-                    DisplayMonitorEnabled = ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.FullscreenAll;
+                    // This test matches the one in SetDefaultValues, so the value after the
+                    // initial notification agrees with the constructor's value.
+                    DisplayMonitorEnabled = ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.Minimized && ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.FullscreenAll;
                     UnsupportedDisplayMode = ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.Undefined;
                     return;
                 }
