@@ -253,9 +253,9 @@ namespace Daldevel.RemoteDesktopManager
 			detailsButton.Font = NSFont.SystemFontOfSize(13);
 			detailsButton.SetButtonType(NSButtonType.MomentaryPushIn);
 			detailsButton.Activated += DetailsButton_Activated;
-			// Negated binding: the button title (via the negate transformer) follows
-			// canShowDetails inverted, as wired here.
-			detailsButton.Bind(Extensions.ToNSString("title"), this, "canShowDetails", Foundation.NSDictionary.FromObjectAndKey(Client.AppkitConstants.NSNegateBooleanTransformerName, Client.AppkitConstants.NSValueTransformerNameBindingOption));
+			// Negated binding: the button is hidden (via the negate transformer) whenever
+			// canShowDetails is false.
+			detailsButton.Bind(Extensions.ToNSString("hidden"), this, "canShowDetails", Foundation.NSDictionary.FromObjectAndKey(Client.AppkitConstants.NSNegateBooleanTransformerName, Client.AppkitConstants.NSValueTransformerNameBindingOption));
 		}
 
 		public override bool OnBeforeOKClick()
