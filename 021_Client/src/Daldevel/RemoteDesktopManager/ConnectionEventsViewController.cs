@@ -306,6 +306,9 @@ using Client.Utils.Extensions;
                     connection.Events.BeforeConnectionPromptMessage = ConnectionModel.Connection.Events.BeforeConnectionPromptMessage;
                     connection.Events.BeforeConnectionPassCode = ConnectionModel.Connection.Events.BeforeConnectionPassCode;
                     break;
+                case ConnectionEventType.Macro:
+                    connection.Events.BeforeConnectionMacroScriptID = ConnectionModel.Connection.Events.BeforeConnectionMacroScriptID;
+                    break;
                 case ConnectionEventType.CopyToClipboard:
                     connection.Events.BeforeConnectionCopyToClipboard = ConnectionModel.Connection.Events.BeforeConnectionCopyToClipboard;
                     break;
