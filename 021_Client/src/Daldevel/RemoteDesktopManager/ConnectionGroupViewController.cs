@@ -247,8 +247,9 @@ namespace Daldevel.RemoteDesktopManager
 			if (this.ConnectionEditMode != ConnectionEditMode.EditTemplate)
 				this.ipImage.AddDefaultImageList(this.GetImageList);
 
-			if (ConnectionModel.Image == null)
-				this.ipImage.Image = (NSImage)this.GetImageList()[0].Image;
+			var defaultImages = this.GetImageList();
+			if (ConnectionModel.Image == null && defaultImages.Length > 0)
+				this.ipImage.Image = (NSImage)defaultImages[0].Image;
 
 			this.View.DidMoveToWindow += () => { this.txtName.BecomeFirstResponder(); };
 
@@ -296,8 +297,8 @@ namespace Daldevel.RemoteDesktopManager
 					// Selecting from a list stays offered only while the chosen credential entry
 					// is the one the dynamic value was picked for. When the credential entry
 					// changes, the observer below updates the stored ID after this check, so the
-					// setter clears the old value first.
-					this.ShowSelectFromList = ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceModeEnum.ExistingLegacy && 
+					// setter clears the old value first and the option is then offered again.
+					this.ShowSelectFromList = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceModeEnum.ExistingLegacy && 
 					                          Daldevel.RemoteDesktopManager.Managers.CredentialTypeManager.SupportCredentialDynamicValue(ConnectionModel.CredentialConnectionID, false)
 					                          && this.CredentialDynamicConnectionID == ConnectionModel.CredentialConnectionID;
 
@@ -306,9 +307,11 @@ namespace Daldevel.RemoteDesktopManager
 					if (keyPath == "CredentialConnectionID")
 					{
 						this.CredentialDynamicConnectionID = ConnectionModel.CredentialConnectionID;
+						this.ShowSelectFromList = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceModeEnum.ExistingLegacy &&
+						                          Daldevel.RemoteDesktopManager.Managers.CredentialTypeManager.SupportCredentialDynamicValue(ConnectionModel.CredentialConnectionID, false);
 					}
 
-					this.ShowMyCredentials = ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceModeEnum.MyCredentials;
+					this.ShowMyCredentials = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceModeEnum.MyCredentials;
 
 					this.UpdateSelectFromListButtons();
 					this.UpdateDeleteSelectedButton();
@@ -426,7 +429,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private static string GetCleanName(string name)
 		{
-			return StringUtils.NullToEmpty(name).Trim(new[] { '\\' }).TrimEnd();
+			return StringUtils.NullToEmpty(name).TrimEnd().Trim(new[] { '\\' }).TrimEnd();
 		}
 
 		private bool ShowCredentialsSelector()
