@@ -156,7 +156,7 @@ namespace Daldevel.RemoteDesktopManager
 				switch (OptionManager.Options.ShortcutOverlayMode)
 				{
 					case ShortcutOverlayMode.OnlyOnRootConnection:
-						btShortcut.Hidden = connection == null || !connection.IsShortcut;
+						btShortcut.Hidden = connection == null || !connection.IsShortcut || !connection.IsShortcutRoot;
 						break;
 
 					case ShortcutOverlayMode.OnlyOnShortcut:
