@@ -350,7 +350,7 @@ namespace Daldevel.RemoteDesktopManager
         private void LoadLogsAsync()
         {
             // A load that starts while another is running is dropped, not queued. LoadingLogs is
-            // cleared only at the end of the second Invoke block.
+            // cleared at the end of the second Invoke block, or when the load fails.
             if (this.loadingLogs)
                 return;
 
@@ -401,8 +401,19 @@ namespace Daldevel.RemoteDesktopManager
 
                     this.acLogs.SelectedObjects = (logEntityModel2 != null ? new ConnectionLogEntityModel[] { logEntityModel2 } : new ConnectionLogEntityModel[] { });
                     this.LoadingLogs = false;
+                    refreshTimer.Start();
                 });
             }); // t = Task.Run
+
+            t.ContinueWith(task =>
+            {
+                LogManager.LogSilentError(task.Exception);
+                ThreadManager.Invoke(() =>
+                {
+                    this.LoadingLogs = false;
+                    refreshTimer.Start();
+                });
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
 
         }
