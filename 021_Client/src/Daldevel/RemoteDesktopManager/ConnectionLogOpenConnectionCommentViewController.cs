@@ -159,8 +159,9 @@ namespace Daldevel.RemoteDesktopManager
             // when the check returns early.
             this.EnableOKButton();
 
-            // EnableLastComment is refreshed by EnableOKButton just above, so this reads a current
-            // value.
+            // EnableLastComment is refreshed here as well, since EnableOKButton returns early
+            // without a dialog host.
+            this.EnableLastComment = !string.IsNullOrEmpty(OptionManager.OptionExtension.LastOpenPromptSelrovia.First);
             if (this.EnableLastComment)
             {
                 this.LastCommentToolTip = OptionManager.OptionExtension.LastOpenPromptSelrovia.First;
