@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager
                 var checkOpenCommentRequired = new UICheckBoxCell(UIResources.lblOpenCommentIsRequired);
                 checkOpenCommentRequired.NativeButton.Bind("checkboxValue", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.OpenCommentIsRequired));
                 checkOpenCommentRequired.NativeButton.Bind("enabled", this, "isEditable");
-                checkOpenCommentRequired.NativeButton.Bind("value2", this, "isEditable", null);
+                checkOpenCommentRequired.NativeButton.Bind("value2", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.CanPromptForCommentOnOpen), null);
 
                 // The 30-wide spacer indents each dependent option under the prompt it belongs to.
                 var row2 = box0.CreateCheckboxRow(new UISpaceCell(30), checkOpenCommentRequired);
@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
                 var checkTicketNumberIsRequiredOnOpen = new UICheckBoxCell(UIResources.chkTicketNumberIsRequired);
                 checkTicketNumberIsRequiredOnOpen.NativeButton.Bind("checkboxValue", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.TicketNumberIsRequiredOnOpen));
                 checkTicketNumberIsRequiredOnOpen.NativeButton.Bind("enabled", this, "isEditable");
-                checkTicketNumberIsRequiredOnOpen.NativeButton.Bind("value2", this, "isEditable", null);
+                checkTicketNumberIsRequiredOnOpen.NativeButton.Bind("value2", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.CanPromptForCommentOnOpen), null);
                 var row3 = box0.CreateCheckboxRow(new UISpaceCell(30), checkTicketNumberIsRequiredOnOpen);
             }
 
