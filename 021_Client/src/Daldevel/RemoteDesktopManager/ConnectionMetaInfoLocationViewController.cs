@@ -162,10 +162,11 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private void ChooseSite(object obj, EventArgs e)
         {
-            // Operator precedence matters here: the site-type filter applies only to the
-            // non-global branch, which combines contacts from the current UI engine with the
-            // global contacts; the global branch returns every contact unfiltered.
+            // Operator precedence matters here, so each branch applies the site-type filter; the
+            // non-global branch combines contacts from the current UI engine with the
+            // global contacts.
             var connections = (GlobalConnectionManager.IsCurrent) ? EngineCurrencyManager.GlobalEngine.FindConnections(ConnectionContent.Contact)
+                    .Where(c => c.MetaInformation.ContactType == ContactConnectionType.Site).ToArray()
                 : EngineCurrencyManager.CurrentUIEngine.FindConnections(ConnectionContent.Contact)
                     .Concat(EngineCurrencyManager.GlobalEngine.GlobalContacts)
                     .Where(c => c.MetaInformation.ContactType == ContactConnectionType.Site).ToArray();
