@@ -110,6 +110,11 @@ namespace Daldevel.RemoteDesktopManager
 				insensitiveRoles = new[] { ServerFeatureRole.HyperV };
 			}
 
+			if (ConnectionModel == null || ConnectionModel.Connection == null)
+			{
+				return;
+			}
+
 			// The roles currently set come from the server flags plus the stored role names.
 			// Because AddRange keeps duplicates, a role can appear twice.
 			List<String> insensitiveRolesList = new List<string>();
