@@ -556,7 +556,7 @@ namespace Daldevel.RemoteDesktopManager
             pev.RoleRight = right;
             pev.LoadPermission(ConnectionModel.Connection, false);
 
-            pev.Bind(new NSString("EffectiveIEnabled"), this, "CanBatchEdit", ObjectHelper.NSDictionaryEmpty);
+            pev.Bind(new NSString("EffectiveIEnabled"), this, "canBatchEdit", ObjectHelper.NSDictionaryEmpty);
             pev.Bind(new NSString("ObjectValue"), this, "CodedPermission", ObjectHelper.NSDictionaryEmpty);
             pev.Bind(new NSString("Enabled"), ConnectionModel, "EffectiveIEnabled", ObjectHelper.NSDictionaryEmpty);
             this.editors.Add(pev);
