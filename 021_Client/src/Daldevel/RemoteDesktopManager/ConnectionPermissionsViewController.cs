@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager
 			// when ArrangedObjects is null the range is (0, 0), so nothing is removed.
 			acSecurity.Remove(NSIndexSet.FromNSRange(new NSRange(0, arraySecurity != null ? arraySecurity.Length : 0)));
 
-			foreach (var dico in dictionaryList)
+			foreach (var dico in dictionaryList ?? new NSDictionary[0])
 			{
 				acSecurity.AddObject(dico);
 			}
