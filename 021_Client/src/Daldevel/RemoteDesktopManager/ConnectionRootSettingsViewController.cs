@@ -33,6 +33,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		HandbookStyleSheet handbookStyleSheetType;
 		bool isCustomTemplate = false;
+		bool isObservingTemplateType = false;
 
 		[Export("isCustomTemplate")]
 		public bool IsCustomTemplate
@@ -60,6 +61,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Without the Initial option this fires only on later changes, so SelectHTSTemplate is
 			// also called once directly.
 			this.AddObserver(this, new NSString("ConnectionModel.Connection.Root.HandbookTemplateType"), NSKeyValueObservingOptions.New, IntPtr.Zero);
+			this.isObservingTemplateType = true;
 
 			this.SelectHTSTemplate();
 		}
@@ -70,6 +72,17 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				this.SelectHTSTemplate();
 			}
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && this.isObservingTemplateType)
+			{
+				this.RemoveObserver(this, new NSString("ConnectionModel.Connection.Root.HandbookTemplateType"));
+				this.isObservingTemplateType = false;
+			}
+
+			base.Dispose(disposing);
 		}
 
 		public override void ViewWillDisappear()
