@@ -252,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Initial makes the handler run once right away, so the Remove and Edit buttons start
 			// in the right state before any selection change.
-			ObservingHandler.StartObserving(this.tcConnections, SelectedNodeKey, NSKeyValueObservingOptions.Initial, Action_ObserveValue);
+			ObservingHandler.StartObserving(this.tcConnections, "selectionIndexPaths", NSKeyValueObservingOptions.Initial, Action_ObserveValue);
 
 		}
 
