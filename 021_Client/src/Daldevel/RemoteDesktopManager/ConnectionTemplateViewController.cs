@@ -114,10 +114,10 @@ namespace Daldevel.RemoteDesktopManager
             var hasSelectionTransformer = new HasSelectionTransformer();
             var btnRemove = this.actionBar.AddActionButton(this, new ObjCRuntime.Selector("RemoveMandatoryProperty:"), NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove);
             btnRemove.Bind("enabled", (Foundation.NSObject)this, "IsEditable", (NSObjectExtensions.BindingOptions)null);
-            btnRemove.Bind("enabled2", (Foundation.NSObject)this.mandatoryPropertiesArrayController, "importCSVMenuItem.hidden", new NSObjectExtensions.BindingOptions() { ValueTransformer = hasSelectionTransformer });
+            btnRemove.Bind("enabled2", (Foundation.NSObject)this.mandatoryPropertiesArrayController, "selectionIndexes", new NSObjectExtensions.BindingOptions() { ValueTransformer = hasSelectionTransformer });
             var btnEdit = this.actionBar.AddActionButton(this, new ObjCRuntime.Selector("EditMandatoryProperty:"), NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
             btnEdit.Bind("enabled", (Foundation.NSObject)this, "IsEditable", (NSObjectExtensions.BindingOptions)null);
-            btnEdit.Bind("enabled2", (Foundation.NSObject)this.mandatoryPropertiesArrayController, "importCSVMenuItem.hidden", new NSObjectExtensions.BindingOptions() { ValueTransformer = hasSelectionTransformer });
+            btnEdit.Bind("enabled2", (Foundation.NSObject)this.mandatoryPropertiesArrayController, "selectionIndexes", new NSObjectExtensions.BindingOptions() { ValueTransformer = hasSelectionTransformer });
 
             // Populate with data
             mandatoryPropertiesArrayController.AddObjects(NSArray.FromNSObjects(ConnectionModel.Connection.Template.MandatoryProperties.Select(c => new Client.Scaffolds.MandatoryPropertyEntityModel(c)).ToArray()));
