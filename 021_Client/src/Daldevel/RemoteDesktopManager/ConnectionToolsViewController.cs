@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // In mode 11, the typed credentials are blanked before saving and the personal
             // connection ID is set to a fixed value. Only the search string carries over.
-            if (ConnectionModel.SelectedToolCredentials.Value == 11)
+            if (ConnectionModel.SelectedToolCredentials != null && ConnectionModel.SelectedToolCredentials.Value == 11)
             {
                 ConnectionModel.Tools.UserName = string.Empty;
                 ConnectionModel.Tools.Domain = string.Empty;
