@@ -686,7 +686,13 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            var rowView = ovConnections.GetRowView(row, false);
+            if (row < 0)
+            {
+                return;
+            }
+
+            ovConnections.ScrollRowToVisible(row);
+            var rowView = ovConnections.GetRowView(row, true);
 
             // EditColumn receives a synthesized mouse event located on the row's frame. The row
             // comes from the clicked row first, otherwise from the first selected node.
@@ -897,7 +903,7 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							if (node.Tag is string)
 							{
-								if (((string)node.Tag).EndsWith(groups[groupIndex]))
+								if (((string)node.Tag) == string.Join("\\", groups, 0, groupIndex + 1))
 								{
 									this.ovConnections.ExpandItem(parentNode);
 									isGroupEmpty = ++groupIndex >= groups.Length;
@@ -1008,7 +1014,7 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							if (node.Tag is string)
 							{
-								if (((string)node.Tag).EndsWith(groups[groupIndex]))
+								if (((string)node.Tag) == string.Join("\\", groups, 0, groupIndex + 1))
 								{
 									this.ovConnections.ExpandItem(parentNode);
 
