@@ -61,14 +61,14 @@ namespace Daldevel.RemoteDesktopManager
 
             set
             {
-                WillChangeValue("SortPriority");
+                WillChangeValue("sortPriority");
                 // A null value leaves the priority unchanged, but the change notifications still
                 // fire.
                 if (value != null)
                 {
                     ConnectionModel.SortPriority = value.Int32Value;
                 }
-                DidChangeValue("SortPriority");
+                DidChangeValue("sortPriority");
             }
         }
 
