@@ -88,10 +88,10 @@ namespace Daldevel.RemoteDesktopManager
 
         /// <summary>
         /// The port limits are constants exported so bindings can read them by key. Here they run
-        /// from 0 to 99999.
+        /// from 0 to 65535.
         /// </summary>
         [Export("portMax")]
-        public int PortMax { get { return 99999; } }
+        public int PortMax { get { return 65535; } }
         [Export("portMin")]
         public int PortMin { get { return 0; } }
 
