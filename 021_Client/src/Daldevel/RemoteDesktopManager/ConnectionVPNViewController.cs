@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager
             this.lblCredentialGroupName.Hidden = !isValidCredential || this.ConnectionModel.VPN.VPNCredentialConnectionID != Guid.Empty.ToString();
             this.butChangeCredentialsGroup.Hidden = !isValidCredential || this.ConnectionModel.VPN.VPNCredentialConnectionID != Guid.Empty.ToString();
 
-            if (ConnectionModel.VPN.CredentialSourceModeValue.Value == 1 && CredentialTypeManager.SupportCredentialDynamicValue(ConnectionModel.VPN.VPNCredentialConnectionID))
+            if (isValidCredential && CredentialTypeManager.SupportCredentialDynamicValue(ConnectionModel.VPN.VPNCredentialConnectionID))
             {
                 this.butSelectFromList.Hidden = false;
             }
@@ -369,6 +369,10 @@ namespace Daldevel.RemoteDesktopManager
                 settingsViewController.Bind(new NSString("vpnEnabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
                 settingsViewController.Bind(new NSString("enabled"), this, "enabled", ObjectHelper.NSDictionaryEmpty);
                 caches.Add(settingsViewController);
+            }
+            else
+            {
+                settingsViewController.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
             }
 
             UnsupportedApplication = false;
@@ -473,7 +477,9 @@ namespace Daldevel.RemoteDesktopManager
             unsupportedVPNSettingsViewController?.Release();
             unsupportedVPNSettingsViewController = null;
 
-            settingsViewController?.Release();
+            foreach (VPNSettingsViewController cached in caches)
+                cached?.Release();
+            caches.Clear();
             settingsViewController = null;
 
             return true;
