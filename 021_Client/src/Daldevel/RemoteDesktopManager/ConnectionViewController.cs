@@ -887,7 +887,7 @@ namespace Daldevel.RemoteDesktopManager
       lblCredentialGroupName.Hidden = isHide || ConnectionModel.CredentialConnectionID != Guid.Empty.ToString();
       butChangeCredentialsGroup.Hidden = isHide || ConnectionModel.CredentialConnectionID != Guid.Empty.ToString();
 
-      if (ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.CredentialDynamic &&
+      if (!isHide &&
           CredentialTypeManager.SupportCredentialDynamicValue(ConnectionModel.CredentialConnectionID) &&
           CredentialDynamicConnectionID == ConnectionModel.CredentialConnectionID)
       {
@@ -912,7 +912,7 @@ namespace Daldevel.RemoteDesktopManager
 
       cbCredentials.Hidden = isHide;
       // In LastPass mode the browse button's visibility is left as it was.
-      if (ConnectionModel.CredentialSourceModeValue.Value != (int)CredentialSourceMode.LastPass)
+      if (ConnectionModel.CredentialSourceModeValue == null || ConnectionModel.CredentialSourceModeValue.Value != (int)CredentialSourceMode.LastPass)
       {
         btnBrowseCredentials.Hidden = isHide;
       }
@@ -928,7 +928,7 @@ namespace Daldevel.RemoteDesktopManager
     void UpdateMyCredentialValue()
     {
       // The personal credentials button is shown only in Personal mode.
-      butMyCredentials.Hidden = ConnectionModel.CredentialSourceModeValue.Value != (int)CredentialSourceMode.Personal;
+      butMyCredentials.Hidden = ConnectionModel.CredentialSourceModeValue == null || ConnectionModel.CredentialSourceModeValue.Value != (int)CredentialSourceMode.Personal;
     }
 
     void UpdateLastPassCredentialValue()
