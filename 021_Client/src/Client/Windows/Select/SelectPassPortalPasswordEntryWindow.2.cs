@@ -270,6 +270,7 @@ public partial class SelectPassPortalPasswordEntryWindow : BaseModalDialog
 
 			if (!result.Response)
 			{
+				Kernel.UIService.ShowErrorMessage(result.Message);
 				return;
 			}
 
