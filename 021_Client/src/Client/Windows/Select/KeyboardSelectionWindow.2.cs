@@ -47,12 +47,12 @@ namespace Client.Windows.Select
 		}
 
 		/// <summary>
-		/// With no selection the iterator is left unset, so Keyboard may come back null or
-		/// undefined alongside an Ok response.
+		/// With no selection, OK does nothing and the dialog stays open.
 		/// </summary>
 		void OnOk(object sender, EventArgs args)
 		{
-			tvKeyboards.Selection.GetSelected(out var iter);
+			if (!tvKeyboards.Selection.GetSelected(out var iter))
+				return;
 			Keyboard = (DataRow)(tvKeyboards.Model as ListStore)?.GetValue(iter, 3);
 			Respond(ResponseType.Ok);
 			Hide();
