@@ -94,14 +94,14 @@ namespace Client.Windows.Select
 			using (var frm = ConnectionEditorManager.GetEditor(Engine, newConnection))
 			{
 				int response;
-				// Reject reopens the same editor on the same connection. Cancel abandons it, and
-				// any other response adds it.
+				// Reject reopens the same editor on the same connection. Only Accept, the editor's
+				// save, adds it.
 				do
 				{
 					response = frm.Run();
 				} while (response == (int)ResponseType.Reject);
 
-				if (response == (int)ResponseType.Cancel)
+				if (response != (int)ResponseType.Accept)
 					return;
 
 				ConnectionManager.AddConnection(Engine, newConnection);
@@ -138,7 +138,9 @@ namespace Client.Windows.Select
         
         private void OnRowActivated(object sender, RowActivatedArgs args)
 		{
-			// Unlike double-click, activation responds Ok without checking the selection.
+			// Like double-click, activation responds Ok only when a connection is selected.
+			if (SelectedConnection == null)
+				return;
 			Respond(ResponseType.Ok);
 			Hide();
 		}
