@@ -98,17 +98,15 @@ namespace Client.Windows.Select
         private void LoadData()
         {
             RDPClientOptions rfClient = OptionManager.Options.DefaultRDPClientOptions;
+            if (rfClient?.IsCustom == true)
+            {
+                this.txtArguments.Text = rfClient.CustomArguments;
+                this.txtCustom.Text = rfClient.CustomClient;
+            }
+
             // A saved custom default RDP client preselects the Custom row and fills its fields;
             // otherwise the row for the passed-in client is selected.
             this.InitializeTree(rfClient?.IsCustom == true);
-
-            if (rfClient == null || rfClient.IsCustom != true)
-            {
-                return;
-            }
-            
-            this.txtArguments.Text = rfClient.CustomArguments;
-            this.txtCustom.Text = rfClient.CustomClient;
         }
 
         private void InitializeTree(bool isCustom)
