@@ -67,7 +67,22 @@ namespace Client.Windows.Select
 		        {
 			        return string.Empty;
 		        }
-		        return (model.GetValue(iter, CONNECTIONSTORE_COLUMN_VALUE) as ICustomConnectionFolder)?.Name;
+		        var folder = model.GetValue(iter, CONNECTIONSTORE_COLUMN_VALUE) as ICustomConnectionFolder;
+		        var names = new List<string>();
+		        var current = iter;
+		        while (!current.Equals(root))
+		        {
+			        names.Insert(0, model.GetValue(current, CONNECTIONSTORE_COLUMN_NAME) as string);
+			        if (!model.IterParent(out current, current))
+			        {
+				        break;
+			        }
+		        }
+
+		        var path = string.Join("\\", names);
+		        // Intermediate rows may hold a descendant folder, so the row's own path wins when the
+		        // stored folder does not match it.
+		        return folder?.Name != null && folder.Name.TrimEnd('\\') == path ? folder.Name : path;
 	        }
         }
         
