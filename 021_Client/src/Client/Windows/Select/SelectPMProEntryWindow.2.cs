@@ -237,8 +237,10 @@ namespace Client.Windows.Select
         {
             if (cbFilterType.GetActiveIter(out var treeIter))
             {
-                // Only stores the mode; rows are refiltered on the next search change or refresh.
+                // Stores the mode and refilters the rows right away.
                 currentFilterMode = (PasswordManagerProFilterMode)cbFilterType.Model.GetValue(treeIter, FILTERMODE_VALUE_COLUMN);
+                filterStore.Refilter();
+                treeVault.ExpandAll();
             }
         }
 
