@@ -279,8 +279,12 @@ namespace Client.Windows.Select
             rootIter = tsCredentials.AppendValues("Daldevel Server", root, root.Image);
             selectedCredPath = tsCredentials.GetPath(rootIter);
             AddChildNodes(root.Children, rootIter);
-            tvCredTree.ExpandToPath(selectedCredPath);
-            tvCredTree.Selection.SelectPath(selectedCredPath);
+            TreePath viewPath = filteredCredentials.ConvertChildPathToPath(selectedCredPath);
+            if (viewPath != null)
+            {
+                tvCredTree.ExpandToPath(viewPath);
+                tvCredTree.Selection.SelectPath(viewPath);
+            }
         }
 
         private void AddChildNodes(DPSTreeNode[] children, TreeIter parentIter)
