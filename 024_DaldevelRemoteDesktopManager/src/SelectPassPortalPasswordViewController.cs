@@ -408,7 +408,10 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 if (!passPasswordsResult.Response)
+                {
+                    Kernel.UIService.ShowErrorMessage(passPasswordsResult.Message);
                     return;
+                }
 
                 // Only passwords whose ClientId and FolderID match exactly are shown. For a client
                 // node, that means the passwords filed under ALL_PASSWORD.
