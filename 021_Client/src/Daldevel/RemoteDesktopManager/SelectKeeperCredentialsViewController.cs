@@ -368,12 +368,12 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			/// <summary>
-			/// Siblings with the same display name are dropped, so two records titled alike in one
-			/// folder show only the first.
+			/// Siblings with the same UID are dropped, so the same entry is listed only once in one
+			/// folder.
 			/// </summary>
 			public void AddChild(KeeperFindTreeNode newChild)
 			{
-				if (_children.Any(_ => _.Name == newChild.Name))
+				if (_children.Any(_ => _.Uid == newChild.Uid))
 				{
 					return;
 				}
