@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager {
 
 			public void AddNode(NodeItem child)
 			{
-				if (_children.Any(x => x.TreeName == child.TreeName))
+				if (_children.Any(x => x.TreeName == child.TreeName && x.Uid == child.Uid))
 				{
 					return;
 				}
