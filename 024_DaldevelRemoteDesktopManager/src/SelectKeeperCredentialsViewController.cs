@@ -132,8 +132,8 @@ namespace Daldevel.RemoteDesktopManager
                             node = new NodeItem(paths[i]);
                         }
 
-                        // AddNode ignores a child whose name is already present, so two records
-                        // with the same title in the same folder show as one entry.
+                        // AddNode ignores a child whose name and UID are already present, so two
+                        // records with the same title in the same folder both show.
                         node.AddNode(lastNode);
                         lastNode = node;
 
