@@ -152,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Every selection change refreshes both the parent's actions and the rules table, so
             // these two always follow the selected group.
-            ObservingHandler.StartObserving(this, "securityGroupsTableView.SelectedRows", NSKeyValueObservingOptions.New, delegate ()
+            ObservingHandler.StartObserving(this, "acSecurityGroups.selectionIndexes", NSKeyValueObservingOptions.New, delegate ()
             {
                 SetControlStates();
                 LoadDataPermissionsInControls(CurrentSecurityGroup);
