@@ -362,7 +362,7 @@ namespace Daldevel.RemoteDesktopManager
                         modifications.Add(new LDAPModification { AttributeName = "groupType", ModificationType = LDAPModificationType.Replace, Values = new[] { ((int)groupType).ToString() } });
                     }
 
-                    // Attribute and membership changes go first, while the old DN still names the
+                    // Attribute changes go first, while the old DN still names the
                     // object. The rename below changes that DN.
                     if (modifications.Count > 0)
                     {
@@ -378,16 +378,28 @@ namespace Daldevel.RemoteDesktopManager
                     // cannot be changed by a modify.
                     if (adObject.Entry.Properties["cn"][0].StringValue != groupNameField.NativeTextField.StringValue)
                     {
-                        // Keeps everything after the first comma as the parent. For example,
+                        // Keeps everything after the first unescaped comma as the parent. For example,
                         // "CN=Old,OU=Groups,DC=corp" with the name "New" becomes
                         // "CN=New,OU=Groups,DC=corp".
-                        var newCN = "CN=" + ActiveDirectoryHelper.EscapeDNValue(groupNameField.NativeTextField.StringValue) + "," + adObject.DistinguishedName.Substring(adObject.DistinguishedName.IndexOf(',') + 1);
+                        var newCN = "CN=" + ActiveDirectoryHelper.EscapeDNValue(groupNameField.NativeTextField.StringValue) + "," + adObject.DistinguishedName.Substring(IndexOfRdnSeparator(adObject.DistinguishedName) + 1);
                         var result = ldapConnection.RenameDN(adObject.DistinguishedName, newCN, true);
 
                         if (result.ResultCode != (uint)ResultCode.Success)
                         {
                             ActiveDirectoryHelper.ShowLDAPErrorMessage(result);
                             return false;
+                        }
+
+                        // Reload the entry under its new DN so the MemberOf save below uses it.
+                        var renamedFilter = new LDAPFilter
+                        {
+                            FilterType = LDAPFilterType.Present,
+                            AttributeName = "distinguishedName"
+                        };
+                        var renamedEntry = ldapConnection.Search(newCN, LDAPScope.Base, renamedFilter, null, 1, null, true).Entries.FirstOrDefault();
+                        if (renamedEntry != null)
+                        {
+                            adObject.SetEntry(renamedEntry);
                         }
                     }
 
@@ -402,6 +414,22 @@ namespace Daldevel.RemoteDesktopManager
                 SaveMemberOf(adObject.Entry);
 
             return true;
+        }
+
+        private static int IndexOfRdnSeparator(string dn)
+        {
+            for (var i = 0; i < dn.Length; i++)
+            {
+                if (dn[i] == '\\')
+                {
+                    i++;
+                }
+                else if (dn[i] == ',')
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         /// <summary>
