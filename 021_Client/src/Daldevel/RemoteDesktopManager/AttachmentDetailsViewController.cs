@@ -79,7 +79,8 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							AttachmentItemModel.Title = Path.GetFileNameWithoutExtension(filenames[0]);
 						}
-						AttachmentItemModel.Size = Convert.ToInt32(FileUtils.GetFileSize(filenames[0]));
+						var fileSize = FileUtils.GetFileSize(filenames[0]);
+						AttachmentItemModel.Size = fileSize > int.MaxValue ? int.MaxValue : Convert.ToInt32(fileSize);
 					}
 				}
 			}, true, true);
