@@ -197,10 +197,8 @@ namespace Client.Windows
 							this.attachmentItem.Title = System.IO.Path.GetFileNameWithoutExtension(filenames[0]);
 						}
 
-						// Convert.ToInt32 throws OverflowException for files above int.MaxValue
-						// bytes. The catch below reports it, but by then the file name and title
-						// are already set.
-						this.attachmentItem.Size = Convert.ToInt32(FileUtils.GetFileSize(filenames[0]));
+						var fileSize = FileUtils.GetFileSize(filenames[0]);
+						this.attachmentItem.Size = fileSize > int.MaxValue ? int.MaxValue : Convert.ToInt32(fileSize);
 
 						// The type is detected from the extension only while it is still Default (not chosen).
 						// A type already chosen is kept.
