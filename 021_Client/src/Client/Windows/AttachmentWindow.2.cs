@@ -180,9 +180,8 @@ namespace Client.Windows
                         attachmentItem.Title = Path.GetFileNameWithoutExtension(filenames[0]);
                     }
 
-                    // Convert.ToInt32 throws OverflowException for files above Int32.MaxValue
-                    // bytes, which the catch below reports as an unexpected error.
-                    attachmentItem.Size = Convert.ToInt32((long)Daldevel.Hub.Interoperability.Common.FileUtils.GetFileSize(filenames[0]));
+                    var fileSize = (long)Daldevel.Hub.Interoperability.Common.FileUtils.GetFileSize(filenames[0]);
+                    attachmentItem.Size = fileSize > int.MaxValue ? int.MaxValue : Convert.ToInt32(fileSize);
 
                     // Document type descriptor will auto-select accordingly to the filename
                     // If we already have a descriptor no need to guess
