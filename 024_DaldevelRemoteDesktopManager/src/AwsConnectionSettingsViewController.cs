@@ -52,8 +52,8 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvSecretAccessKeyId.ShowToggleButton = true;
 			this.pvSecretAccessKeyId.ShowOptionButton = true;
 			// Two-way binding: edits in the text field write straight into
-			// ConnectionModel.Aws.SecretAccessKeyId, so no explicit save step is needed.
-			this.pvSecretAccessKeyId.TextField.Bind("Value", this.ConnectionModel.Aws,"SecretAccessKeyId",ObjectHelper.NSDictionaryEmpty);
+			// ConnectionModel.Aws.SecretAccessKey, so no explicit save step is needed.
+			this.pvSecretAccessKeyId.TextField.Bind("Value", this.ConnectionModel.Aws,"secretAccessKey",ObjectHelper.NSDictionaryEmpty);
 		}
 
 		#endregion
