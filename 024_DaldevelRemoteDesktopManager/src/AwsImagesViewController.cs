@@ -106,14 +106,12 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (images.Count == 0)
 			{
-				// An empty list refreshes button states first, then clears the table.
-				LoadControlStates();
+				// An empty list clears the table, then refreshes button states.
 				this.imagesTableView = new ImageItem[0];
+				LoadControlStates();
 				
 				return;
 			}
-
-			this.imagesTableView = images.Select(i => new ImageItem(i)).ToArray();
 
 			// The selection is read back by image id so the same image stays selected after a
 			// reload.
@@ -124,6 +122,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				imageId = image.ImageId;
 			}
+
+			this.imagesTableView = images.Select(i => new ImageItem(i)).ToArray();
 			
 			if (this.imagesTableView != null)
 			{
