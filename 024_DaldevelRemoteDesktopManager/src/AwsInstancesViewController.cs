@@ -151,8 +151,6 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			this.instances = awsInstances.Select(i => new InstanceItem(i)).ToArray();
-
 			// The selection is read back by instance id so the same instance stays selected after
 			// a reload.
 			var instance = this.CurrentInstance;
@@ -162,6 +160,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				selectedInstanceId = instance.InstanceId;
 			}
+
+			this.instances = awsInstances.Select(i => new InstanceItem(i)).ToArray();
 				
 			if (this.instances != null)
 			{
