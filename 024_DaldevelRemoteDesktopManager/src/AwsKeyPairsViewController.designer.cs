@@ -98,13 +98,13 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			keyPairsTableView = keyPairs.Select (p => new NSAwsKeyPairInfo (p)).ToArray ();
-
 			var selectedKeyPair = this.CurrentKeyPair;
 			string currentKeyPairName = null;
 
 			if (selectedKeyPair != null)
 				currentKeyPairName = selectedKeyPair.KeyName;
+
+			keyPairsTableView = keyPairs.Select (p => new NSAwsKeyPairInfo (p)).ToArray ();
 
 			if (keyPairsTableView != null)
 				this.acKeyPairs.SelectedObjects = keyPairsTableView.Where (p => p.KeyName == currentKeyPairName).ToArray ();
