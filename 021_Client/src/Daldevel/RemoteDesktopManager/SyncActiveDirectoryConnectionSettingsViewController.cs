@@ -672,9 +672,10 @@ namespace Daldevel.RemoteDesktopManager {
             }
             catch (Exception ex)
             {
-                // Any exception is logged silently, so a test that throws shows no message. The
+                // Any exception is logged and its message is shown to the user. The
                 // finally block always hides the wait indicator, including on the early returns.
                 LogManager.LogSilentError(ex);
+                UIManager.ShowErrorMessage(ex.Message);
             }
             finally
             {
