@@ -178,6 +178,8 @@ namespace Daldevel.RemoteDesktopManager
 			// Detached only after the base release succeeds; a false return leaves the handler
 			// attached.
 			searchTimer.Elapsed -= SearchTimer_Elapsed;
+			searchTimer.Stop();
+			searchTimer.Dispose();
 
 			return true;
 		}
