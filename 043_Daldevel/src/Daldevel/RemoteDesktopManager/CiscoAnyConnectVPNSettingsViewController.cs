@@ -226,8 +226,14 @@ namespace Daldevel.RemoteDesktopManager
 
 		public override void SaveConnectionFromControls(Connection connection)
 		{
-			// Always writes to the VPN entry regardless of UseUnifiedVPN.
-			connection.VPN.AddOn.Properties = ConfigurationModel.ToXml();
+			if (ConnectionModel.Connection.VPN.UseUnifiedVPN)
+			{
+				connection.VPN.AddOn.Properties = ConfigurationModel.ToXml();
+			}
+			else
+			{
+				connection.VPNMac.AddOn.Properties = ConfigurationModel.ToXml();
+			}
 			advanceSettingsController.SaveConnectionFromControls(connection);
 		}
 
