@@ -279,7 +279,7 @@ namespace Daldevel.RemoteDesktopManager
 		private static string CleanName(string name)
 		{
 			return StringUtils.NullToEmpty(name)
-				.Trim('\\').TrimEnd();
+				.TrimEnd().Trim('\\').TrimEnd();
 		}
 
 		private bool ShowCredentialsControlEmbeddedDialog()
