@@ -390,7 +390,7 @@ namespace Client.Views.Connections.GroupSettings
         /// </summary>
         private static string TrimName(string name)
         {
-            return name.NullToEmpty().Trim('\\').TrimEnd();
+            return name.NullToEmpty().TrimEnd().Trim('\\').TrimEnd();
         }
 
         #region Methods
