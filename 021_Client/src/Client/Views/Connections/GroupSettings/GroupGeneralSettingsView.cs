@@ -241,7 +241,7 @@ namespace Client.Views.Connections.GroupSettings
         /// </summary>
         private static string TrimName(string name)
         {
-            return StringUtils.NullToEmpty(name).Trim(new[] { '\\' }).TrimEnd();
+            return StringUtils.NullToEmpty(name).TrimEnd().Trim(new[] { '\\' }).TrimEnd();
         }
 
         /// <summary>
