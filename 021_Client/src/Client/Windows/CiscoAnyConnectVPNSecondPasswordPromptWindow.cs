@@ -51,16 +51,27 @@ public class CiscoAnyConnectVPNSecondPasswordPromptWindow : BaseModalDialog
             return;
         }
 
-        CiscoAnyConnectVPNAddOn.SendCredentials(configuration, ciscoAnyConnectVPNProcess);
-        CiscoAnyConnectVPNAddOn.SendSecondPasswordGetSMSCode(configuration, ciscoAnyConnectVPNProcess);
-        CiscoAnyConnectVPNAddOn.SendAfterCredentials(configuration, ciscoAnyConnectVPNProcess);
-
-        // Roughly one second of pumping UI events, 1000 × 1 ms, so the VPN process can act on the
-        // input before it is checked.
-        for (int i = 0; i < 1000; i++)
+        try
         {
-            Thread.Sleep(1);
-            ApplicationManager.DoEvents();
+            CiscoAnyConnectVPNAddOn.SendCredentials(configuration, ciscoAnyConnectVPNProcess);
+            CiscoAnyConnectVPNAddOn.SendSecondPasswordGetSMSCode(configuration, ciscoAnyConnectVPNProcess);
+            CiscoAnyConnectVPNAddOn.SendAfterCredentials(configuration, ciscoAnyConnectVPNProcess);
+
+            // Roughly one second of pumping UI events, 1000 × 1 ms, so the VPN process can act on the
+            // input before it is checked.
+            for (int i = 0; i < 1000; i++)
+            {
+                Thread.Sleep(1);
+                ApplicationManager.DoEvents();
+            }
+        }
+        catch
+        {
+            if (!ciscoAnyConnectVPNProcess.HasExited)
+            {
+                ciscoAnyConnectVPNProcess.Kill();
+            }
+            throw;
         }
 
         // The process is only needed to trigger the SMS. If it is still running it is killed, and
