@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 string portName = connection.Ftp.SessionName;
                 if (!string.IsNullOrEmpty(portName))
                 {
-                    if (!Char.IsNumber(portName[0]))
+                    if (Char.IsNumber(portName[0]))
                     {
                         portName = "COM" + portName;
                     }
