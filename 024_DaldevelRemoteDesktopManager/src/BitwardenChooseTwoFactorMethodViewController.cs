@@ -74,6 +74,8 @@ namespace Daldevel.RemoteDesktopManager
                 _supportedMfaMethods.Remove(currentMfaMethod);
             }
 
+            _supportedMfaMethods.AddRange(Enum.GetValues(typeof(MfaMethod)).Cast<MfaMethod>().Where(m => !_availableMfaMethods.Contains(m) && !_supportedMfaMethods.Contains(m)));
+
             // Throws when the input held only None or nothing, so at least one real method must be
             // passed.
             _currentMfaMethods = _availableMfaMethods[0];
