@@ -826,10 +826,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
             if (!string.IsNullOrEmpty(askpassNamedPipe))
             {
-                // On Unix, .NET backs a named pipe with a socket at /tmp/CoreFxPipe_<name>. This
-                // path must match the name given to the NamedPipeServerStream that SetupPipes
-                // creates for the SSH password.
-                string path = $"/tmp/CoreFxPipe_{askpassNamedPipe}";
+                // On Unix, .NET backs a named pipe with a socket at CoreFxPipe_<name> in the temp
+                // directory. This path must match the name given to the NamedPipeServerStream that
+                // SetupPipes creates for the SSH password.
+                string path = Path.Combine(Path.GetTempPath(), $"CoreFxPipe_{askpassNamedPipe}");
                 commandBuilder.AppendLine($"$Env:SSH_ASKPASS_NAMED_PIPE=\"{path}\"");
             }
 
@@ -898,13 +898,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 case PowerShellExecutionMode.LegacyScriptedMode:
                 {
                     // Lines are joined with spaces into one -Command value, which only works
-                    // because every appended line ends with ';'. Aggregate without a seed throws
-                    // on an empty script; DoRun catches it and returns null.
-                    encodedCommandpipeNameCommand = command.ToString().Split(
+                    // because every appended line ends with ';'. An empty script adds no -Command.
+                    encodedCommandpipeNameCommand = string.Join(" ", command.ToString().Split(
                                 new[] { Environment.NewLine },
                                 StringSplitOptions.RemoveEmptyEntries)
-                            .Select(s => s.Trim())
-                            .Aggregate((current, next) => current + " " + next);
+                            .Select(s => s.Trim()));
+                    if (string.IsNullOrWhiteSpace(encodedCommandpipeNameCommand))
+                    {
+                        break;
+                    }
+
                     argumentBuilder.AddValue("-Command " + encodedCommandpipeNameCommand);
                     break;
                 }
