@@ -118,7 +118,7 @@ namespace Client.Windows.TemporaryAccess
 
             this.popoverPermissionDetails = new Popover(this.imgPermissionDetails)
             {
-                Visible = true
+                Visible = false
             };
 
             this.popoverPermissionDetails.Add(this.permissionSetDetailsView);
