@@ -92,7 +92,7 @@ namespace Client.Windows.TemporaryAccess
             dtsEndTime.OnDateSelected += OnDateSelected;
 
             permissionSetDetailsView = new PermissionSetDetailsView(null, true) { Visible = true };
-            popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = true };
+            popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = false };
             popoverPermissionDetails.Add(permissionSetDetailsView);
             imgPermissionDetails.QueryTooltip += (sender, args) =>
             {
