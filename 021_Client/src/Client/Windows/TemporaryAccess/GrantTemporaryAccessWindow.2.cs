@@ -131,7 +131,7 @@ namespace Client.Windows.TemporaryAccess
 			this.linkedConnections = linkedConnections;
 
 			permissionSetDetailsView = new PermissionSetDetailsView(null, true) { Visible = true };
-			popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = true };
+			popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = false };
 			popoverPermissionDetails.Add(permissionSetDetailsView);
 
 			// The popover is filled and opened lazily on tooltip query, and skipped while already
