@@ -69,7 +69,7 @@ namespace Client.Windows.TemporaryAccess
             };
             this.popoverPermissionDetails = new Popover(this.imgPermissionDetails)
             {
-                Visible = true
+                Visible = false
             };
             this.popoverPermissionDetails.Add(this.permissionSetDetailsView);
             // Hovering the info image opens the permission details popover for the selected set.
