@@ -128,8 +128,6 @@ namespace Client.Windows
             treeView.ForceSubConnectionCheckSync = true;
             treeView.LoadConnectionList(Engine, connections);
 
-            // totalConnection is filled with multi-group connections here but is not passed on,
-            // unlike the overload below.
             var totalConnection = new List<Connection>(connections);
            
             var multiGroups = GroupConnectionTypeManager.GetMultiGroups(string.Empty);
@@ -141,6 +139,7 @@ namespace Client.Windows
                     totalConnection.Add(groupConnection);
                 }
             }
+            treeView.LoadGroups(totalConnection.ToArray());
             treeView.ExpandAll();
         
             treeView.CheckConnections(source.CurrentConnectionsWithGroups);
