@@ -313,6 +313,12 @@ namespace Client.Windows.TemporaryAccess
 				// request.
 				this.Request.HubEntryPermission = DaldevelHubDataSourceManager.ConvertHubEntryRoleToHubEntryPermission(WidgetUtils.GetSelectedValue<HubEntryRole>(this.cbAction));
 			}
+			else
+			{
+				this.Request.AuthorizedAction = WidgetUtils.GetSelectedValue<AccessRequestAction>(this.cbAction);
+				this.Request.AuthorizedPermissionSetID = this.PermissionSet?.ID;
+				this.Request.AuthorizedPermissionSetName = this.PermissionSet?.DisplayName;
+			}
 		}
 
 		private void SetControlStates(object sender, EventArgs e)
