@@ -29,6 +29,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 // Close parses the ID as a Guid, so a malformed ID throws here instead of
                 // returning false.
                 Connection existingConnection = Managers.EngineCurrencyManager.DataSourceEngine.FindConnection(new Guid(vpn.VPN.ExistingSessionID));
+                if (existingConnection == null)
+                {
+                    existingConnection = Managers.EngineCurrencyManager.GlobalEngine.FindConnection(vpn.VPN.ExistingSessionID);
+                }
 
                 if (existingConnection != null)
                 {
