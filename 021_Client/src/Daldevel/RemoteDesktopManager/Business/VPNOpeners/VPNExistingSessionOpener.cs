@@ -28,6 +28,9 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         /// Chaining is turned off once five calls are already nested.
         /// </summary>
         public new static int VPNChainingLevel { get; set; }
+
+        private static readonly object VPNChainingLevelLock = new object();
+
         public override VPNApplication Application => VPNApplication.ExistingSession;
 
         /// <summary>
@@ -215,7 +218,13 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                 // Post-increment, so the check uses the depth before this call. Depths 0 to 4 keep
                 // chaining; the sixth nested call loses it.
-                if (VPNChainingLevel++ >= 5)
+                int previousChainingLevel;
+                lock (VPNChainingLevelLock)
+                {
+                    previousChainingLevel = VPNChainingLevel++;
+                }
+
+                if (previousChainingLevel >= 5)
                 {
                     LogManager.LogDebug("VPNChainingLevel limit reached.", DebugLevel.Diagnostic);
                     allowedChaining = false;
@@ -378,7 +387,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             {
                 // Runs on every path after the increment, including exceptions and early returns,
                 // so the counter only tracks nesting.
-                VPNChainingLevel--;
+                lock (VPNChainingLevelLock)
+                {
+                    VPNChainingLevel--;
+                }
             }
         }
     }
