@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     args += "&";
                 }
 
-                args += @"password=" + vpnConnection.SonicPassword;
+                args += @"password=" + Uri.EscapeDataString(vpnConnection.SonicPassword);
             }
 
             if (!string.IsNullOrEmpty(vpnConnection.SonicRealm))
@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     {
                         // The arguments hold the escaped URI, so the password is matched in its
                         // URI-escaped form.
-                        LogManager.LogInfo(log.Replace(Uri.EscapeUriString(vpnConnection.SonicPassword), "******"));
+                        LogManager.LogInfo(log.Replace(Uri.EscapeDataString(vpnConnection.SonicPassword), "******"));
                     }
                     else
                     {
