@@ -279,8 +279,12 @@ namespace Client.Windows.Select
             rootIter = tsCredentials.AppendValues("Daldevel Server", root, root.Image);
             selectedCredPath = tsCredentials.GetPath(rootIter);
             AddChildNodes(root.Children, rootIter);
-            tvCredTree.ExpandToPath(selectedCredPath);
-            tvCredTree.Selection.SelectPath(selectedCredPath);
+            TreePath viewPath = filteredCredentials.ConvertChildPathToPath(selectedCredPath);
+            if (viewPath != null)
+            {
+                tvCredTree.ExpandToPath(viewPath);
+                tvCredTree.Selection.SelectPath(viewPath);
+            }
         }
 
         private void AddChildNodes(DPSTreeNode[] children, TreeIter parentIter)
@@ -363,13 +367,19 @@ namespace Client.Windows.Select
                 return false;
             }
 
-            // Contains and Exact honour the case setting; every other mode, StartsWith included,
+            // Contains, StartsWith and Exact honour the case setting; every other mode
             // falls through to a case-insensitive contains.
             if (nameFilteringMode == DpsNameFilteringMode.Contains)
             {
                 return nameFilteringCaseSensitive
                     ? entry.ConnectionType != ConnectionType.Group && entry.Name.Contains(nameFilter)
                     : entry.ConnectionType != ConnectionType.Group && entry.Name.ToLower().Contains(nameFilter.ToLower());
+            }
+            else if (nameFilteringMode == DpsNameFilteringMode.StartsWith)
+            {
+                return nameFilteringCaseSensitive
+                    ? entry.ConnectionType != ConnectionType.Group && entry.Name.StartsWith(nameFilter, StringComparison.CurrentCulture)
+                    : entry.ConnectionType != ConnectionType.Group && entry.Name.StartsWith(nameFilter, StringComparison.CurrentCultureIgnoreCase);
             }
             else if (nameFilteringMode == DpsNameFilteringMode.Exact)
             {

@@ -93,7 +93,7 @@ namespace Client.Windows.TemporaryAccess
 			// The popover is built once and reused; its view is refilled with the selected set
 			// each time the tooltip fires.
 			this.permissionSetDetailsView = new PermissionSetDetailsView(null) { Visible = true };
-			this.popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = true };
+			this.popoverPermissionDetails = new Popover(imgPermissionDetails) { Visible = false };
 			this.popoverPermissionDetails.Add(this.permissionSetDetailsView);
 
 			this.imgPermissionDetails.QueryTooltip += (sender, args) =>
@@ -312,6 +312,12 @@ namespace Client.Windows.TemporaryAccess
 				// Converts the role chosen in cbAction into the permission stored on a hub
 				// request.
 				this.Request.HubEntryPermission = DaldevelHubDataSourceManager.ConvertHubEntryRoleToHubEntryPermission(WidgetUtils.GetSelectedValue<HubEntryRole>(this.cbAction));
+			}
+			else
+			{
+				this.Request.AuthorizedAction = WidgetUtils.GetSelectedValue<AccessRequestAction>(this.cbAction);
+				this.Request.AuthorizedPermissionSetID = this.PermissionSet?.ID;
+				this.Request.AuthorizedPermissionSetName = this.PermissionSet?.DisplayName;
 			}
 		}
 

@@ -118,7 +118,7 @@ namespace Client.Windows.TemporaryAccess
 
             this.popoverPermissionDetails = new Popover(this.imgPermissionDetails)
             {
-                Visible = true
+                Visible = false
             };
 
             this.popoverPermissionDetails.Add(this.permissionSetDetailsView);
@@ -284,6 +284,12 @@ namespace Client.Windows.TemporaryAccess
             if (Engine.DataSource.IsHub)
             {
                 this.Request.HubEntryPermission = DaldevelHubDataSourceManager.ConvertHubEntryRoleToHubEntryPermission(this.cbAction.GetSelectedValue<HubEntryRole>());
+            }
+            else
+            {
+                this.Request.AuthorizedAction = this.cbAction.GetSelectedValue<AccessRequestAction>();
+                this.Request.AuthorizedPermissionSetID = this.PermissionSet?.ID;
+                this.Request.AuthorizedPermissionSetName = this.PermissionSet?.DisplayName;
             }
         }
 

@@ -313,6 +313,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                     commandBuilder.AppendLine(";");
                 }
+                else
+                {
+                    commandBuilder.AppendLine($"$rdm_pssession = New-PSSession {argumentList};");
+                }
             }
             else
             {
@@ -700,7 +704,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 pipe.WaitForConnectionAsync()
                     .ContinueWith(_ =>
                     {
-                        var sw = new StreamWriter(pipe) { AutoFlush = true };
+                        var sw = new StreamWriter(pipe, new UTF8Encoding(false), 1024, true) { AutoFlush = true };
                         // Empty entries are dropped because an empty line would make the client
                         // stop reading before the rest of the script.
                         var lines = command.ToString().Split(
@@ -736,7 +740,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 pipe.WaitForConnectionAsync()
                     .ContinueWith(_ =>
                     {
-                        StreamWriter sw = new StreamWriter(pipe);
+                        StreamWriter sw = new StreamWriter(pipe, new UTF8Encoding(false), 1024, true);
                         sw.AutoFlush = true;
                         sw.NewLine = "\n";
                         sw.Write(sshPassword);
@@ -822,10 +826,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
             if (!string.IsNullOrEmpty(askpassNamedPipe))
             {
-                // On Unix, .NET backs a named pipe with a socket at /tmp/CoreFxPipe_<name>. This
-                // path must match the name given to the NamedPipeServerStream that SetupPipes
-                // creates for the SSH password.
-                string path = $"/tmp/CoreFxPipe_{askpassNamedPipe}";
+                // On Unix, .NET backs a named pipe with a socket at CoreFxPipe_<name> in the temp
+                // directory. This path must match the name given to the NamedPipeServerStream that
+                // SetupPipes creates for the SSH password.
+                string path = Path.Combine(Path.GetTempPath(), $"CoreFxPipe_{askpassNamedPipe}");
                 commandBuilder.AppendLine($"$Env:SSH_ASKPASS_NAMED_PIPE=\"{path}\"");
             }
 
@@ -894,13 +898,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 case PowerShellExecutionMode.LegacyScriptedMode:
                 {
                     // Lines are joined with spaces into one -Command value, which only works
-                    // because every appended line ends with ';'. Aggregate without a seed throws
-                    // on an empty script; DoRun catches it and returns null.
-                    encodedCommandpipeNameCommand = command.ToString().Split(
+                    // because every appended line ends with ';'. An empty script adds no -Command.
+                    encodedCommandpipeNameCommand = string.Join(" ", command.ToString().Split(
                                 new[] { Environment.NewLine },
                                 StringSplitOptions.RemoveEmptyEntries)
-                            .Select(s => s.Trim())
-                            .Aggregate((current, next) => current + " " + next);
+                            .Select(s => s.Trim()));
+                    if (string.IsNullOrWhiteSpace(encodedCommandpipeNameCommand))
+                    {
+                        break;
+                    }
+
                     argumentBuilder.AddValue("-Command " + encodedCommandpipeNameCommand);
                     break;
                 }

@@ -28,10 +28,14 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         /// Chaining is turned off once five calls are already nested.
         /// </summary>
         public new static int VPNChainingLevel { get; set; }
+
+        private static readonly object VPNChainingLevelLock = new object();
+
         public override VPNApplication Application => VPNApplication.ExistingSession;
 
         /// <summary>
-        /// Returns false when no session ID is set or the session is not in the data source.
+        /// Returns false when no session ID is set or the session is in neither the data source
+        /// nor the global engine.
         /// Otherwise it closes the opened session by that ID. An ID that is not a GUID makes the
         /// Guid constructor throw.
         /// </summary>
@@ -43,6 +47,11 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             }
 
             Connection vpnConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(new Guid(vpn.VPN.ExistingSessionID));
+            if (vpnConnection == null)
+            {
+                vpnConnection = EngineCurrencyManager.GlobalEngine.FindConnection(vpn.VPN.ExistingSessionID);
+            }
+
             if (vpnConnection == null)
             {
                 return false;
@@ -209,7 +218,13 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                 // Post-increment, so the check uses the depth before this call. Depths 0 to 4 keep
                 // chaining; the sixth nested call loses it.
-                if (VPNChainingLevel++ >= 5)
+                int previousChainingLevel;
+                lock (VPNChainingLevelLock)
+                {
+                    previousChainingLevel = VPNChainingLevel++;
+                }
+
+                if (previousChainingLevel >= 5)
                 {
                     LogManager.LogDebug("VPNChainingLevel limit reached.", DebugLevel.Diagnostic);
                     allowedChaining = false;
@@ -372,7 +387,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             {
                 // Runs on every path after the increment, including exceptions and early returns,
                 // so the counter only tracks nesting.
-                VPNChainingLevel--;
+                lock (VPNChainingLevelLock)
+                {
+                    VPNChainingLevel--;
+                }
             }
         }
     }
