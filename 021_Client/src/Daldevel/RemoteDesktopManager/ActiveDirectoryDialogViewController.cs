@@ -381,7 +381,7 @@ namespace Daldevel.RemoteDesktopManager
                         // Keeps everything after the first unescaped comma as the parent. For example,
                         // "CN=Old,OU=Groups,DC=corp" with the name "New" becomes
                         // "CN=New,OU=Groups,DC=corp".
-                        var newCN = "CN=" + ActiveDirectoryHelper.EscapeDNValue(groupNameField.NativeTextField.StringValue) + "," + adObject.DistinguishedName.Substring(IndexOfRdnSeparator(adObject.DistinguishedName) + 1);
+                        var newCN = "CN=" + ActiveDirectoryHelper.EscapeDNValue(groupNameField.NativeTextField.StringValue) + "," + adObject.DistinguishedName.Substring(ActiveDirectoryHelper.IndexOfRdnSeparator(adObject.DistinguishedName) + 1);
                         var result = ldapConnection.RenameDN(adObject.DistinguishedName, newCN, true);
 
                         if (result.ResultCode != (uint)ResultCode.Success)
@@ -414,22 +414,6 @@ namespace Daldevel.RemoteDesktopManager
                 SaveMemberOf(adObject.Entry);
 
             return true;
-        }
-
-        private static int IndexOfRdnSeparator(string dn)
-        {
-            for (var i = 0; i < dn.Length; i++)
-            {
-                if (dn[i] == '\\')
-                {
-                    i++;
-                }
-                else if (dn[i] == ',')
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
 
         /// <summary>

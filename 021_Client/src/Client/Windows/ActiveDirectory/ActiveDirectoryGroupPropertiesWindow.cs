@@ -245,7 +245,7 @@ namespace Client.Windows.ActiveDirectory
                     // Keeps the parent part of the DN after the first unescaped comma. Example:
                     // "CN=Old,OU=G,DC=x" with name "New" gives "CN=New,OU=G,DC=x". The name is
                     // inserted with DN special characters escaped.
-                    string newDistinguishedName = "CN=" + ActiveDirectoryHelper.EscapeDNValue(this.txtGroupName.Text) + "," + this.activeDirectoryObject.DistinguishedName[(IndexOfRdnSeparator(this.activeDirectoryObject.DistinguishedName) + 1)..];
+                    string newDistinguishedName = "CN=" + ActiveDirectoryHelper.EscapeDNValue(this.txtGroupName.Text) + "," + this.activeDirectoryObject.DistinguishedName[(ActiveDirectoryHelper.IndexOfRdnSeparator(this.activeDirectoryObject.DistinguishedName) + 1)..];
                     var ldapResult = this.ldapConnection.RenameDN(this.activeDirectoryObject.DistinguishedName, newDistinguishedName);
 
                     if (ldapResult.ResultCode != 0)
@@ -265,22 +265,6 @@ namespace Client.Windows.ActiveDirectory
             {
                 UIManager.HideWaitProgress();
             }
-        }
-
-        private static int IndexOfRdnSeparator(string dn)
-        {
-            for (var i = 0; i < dn.Length; i++)
-            {
-                if (dn[i] == '\\')
-                {
-                    i++;
-                }
-                else if (dn[i] == ',')
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
 
         private void OnAttributeActivated(object sender, RowActivatedArgs args)

@@ -147,33 +147,6 @@ namespace Client.Windows.Select
             return TreeIter.Zero;
         }
 
-        private TreeIter GetNode(string nodeName, KeePassAccount account = null)
-        {
-            TreeIter node = TreeIter.Zero; ;
-
-            credentialStore.Foreach(delegate (ITreeModel model, TreePath path, TreeIter iter)
-            {
-                var currentAccount = (KeePassAccount) credentialStore.GetValue(iter, 2);
-
-                if ((string) credentialStore.GetValue(iter, 1) != nodeName)
-                    return false;
-
-                // Without an account only folder rows match; with one, only the row holding an
-                // equal account.
-                if (account == null && currentAccount != null)
-                    return false;
-
-                if (account != null && !account.Equals(currentAccount))
-                    return false;
-                
-                node = iter;
-
-                return true;
-            });
-            
-            return node;
-        }
-
         private TreeIter AddNode(TreeIter parent, string name, KeePassAccount account = null)
         {
             return credentialStore.AppendValues(parent,
@@ -186,12 +159,6 @@ namespace Client.Windows.Select
         private TreeIter AddNode(string name)
         {
             return credentialStore.AppendValues(ImageResources.GroupRootSmall.ToPixbuf(), name, null);
-        }
-
-        private bool NodeExist(string nodeName, KeePassAccount account = null)
-        {
-            // TreeIter.Zero is the "not found" value returned by GetNode.
-            return !GetNode(nodeName, account).Equals(TreeIter.Zero);
         }
 
         private void OnClickedExpandAll(object sender, EventArgs args)

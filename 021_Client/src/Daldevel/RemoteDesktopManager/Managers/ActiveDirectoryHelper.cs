@@ -42,5 +42,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return sb.ToString();
         }
+
+        /// <summary>The index of the first comma that ends a distinguished name's first part (an escaped "\," doesn't), or -1.</summary>
+        public static int IndexOfRdnSeparator(string dn)
+        {
+            for (var i = 0; i < dn.Length; i++)
+            {
+                if (dn[i] == '\\')
+                {
+                    i++;
+                }
+                else if (dn[i] == ',')
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
     }
 }
