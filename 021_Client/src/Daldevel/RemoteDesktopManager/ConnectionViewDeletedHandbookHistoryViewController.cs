@@ -484,6 +484,9 @@ namespace Daldevel.RemoteDesktopManager
                     return;
             }
 
+            if (handbookTableView.ClickedRow < 0)
+                return;
+
             acDocumentation.SelectionIndexes = new NSIndexSet(handbookTableView.ClickedRow);
         }
 
