@@ -53,8 +53,8 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butBrowse_Click:")]
         void butBrowse_Click(NSObject sender)
         {
-            // Session groups are listed and several folders may be picked, and their names are
-            // joined into one path below.
+            // Session groups are listed and several folders may be picked, and their paths are
+            // joined into one ";"-separated list below.
             var selectGroupController = new SelectGroupController { ShowSessionGroup = true, AllowsMultipleSelection = true };
 
             // The folder tree comes from whichever data source is current, private or shared, so
@@ -83,11 +83,11 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     continue;
                 }
-                // The separator goes only between names, so two picks "A" and "B" give "A\B" with
-                // no leading or trailing backslash.
+                // The separator goes only between paths, so two picks "A" and "B" give "A;B" with
+                // no leading or trailing separator.
                 if (!string.IsNullOrEmpty(newGroupPath))
                 {
-                    newGroupPath += "\\";
+                    newGroupPath += ";";
                 }
 
                 newGroupPath += selectedGroup.Tag.ToString();
