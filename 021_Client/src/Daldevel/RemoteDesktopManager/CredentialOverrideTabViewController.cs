@@ -207,6 +207,13 @@ namespace Daldevel.RemoteDesktopManager
             // PersonalCredentialConnectionID but resets CredentialConnectionID to NoGuid.
             switch (_selectedCredentialSourceMode)
             {
+                case CredentialSourceMode.ManualUserName:
+                    {
+                        CredentialOverrideDataModel.Password = string.Empty;
+                        CredentialOverrideDataModel.CredentialConnection = null;
+                        CredentialOverrideDataModel.PersonalCredentialConnectionID = string.Empty;
+                        break;
+                    }
                 // Manual entry keeps domain, user name and password, and drops both linked
                 // entries.
                 case CredentialSourceMode.ManualUserNameAndPassword:
