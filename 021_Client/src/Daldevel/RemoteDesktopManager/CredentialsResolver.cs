@@ -152,10 +152,12 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         return;
                     }
+
+                    userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.ProtonPassSaveLocation);
                 }
 
-                // The values are read from the settings object fetched before the dialog, so edits
-                // made in that dialog may not be reflected here.
+                // The values are read from the settings object, fetched again after the dialog so
+                // edits made in that dialog are reflected here.
                 userName = userSettings.ProtonPassUsername;
                 password = userSettings.ProtonPassPassword;
                 otp = userSettings.ProtonPassExtraPassword;
