@@ -315,6 +315,11 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.DataEntry.CreditCardExpirationYear = string.Empty;
                 ConnectionModel.DataEntry.CreditCardType = string.Empty;
                 ConnectionModel.DataEntry.CreditCardPin = string.Empty;
+                ConnectionModel.DataEntry.CreditCardPassword = string.Empty;
+                ConnectionModel.DataEntry.CreditCardVerifiedBy = string.Empty;
+                ConnectionModel.DataEntry.CreditCardSecureCode = string.Empty;
+                ConnectionModel.DataEntry.CreditCardValidFromMonth = string.Empty;
+                ConnectionModel.DataEntry.CreditCardValidFromYear = string.Empty;
                 ConnectionModel.DataEntry.CreditCardHideSensitive = false;
                 return true;
             }
