@@ -356,7 +356,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // In link mode an empty name means the placeholder is selected, so the linked entry is
             // required.
-            if (this.SelectedDefaultPowerShellScriptConnect.Name == string.Empty &&
+            if ((this.SelectedDefaultPowerShellScriptConnect?.Name ?? string.Empty) == string.Empty &&
                 IsPowerShellConnectModeSelected == false)
             {
                 UIManager.ShowErrorMessage(
@@ -365,7 +365,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            if (this.SelectedDefaultPowerShellScriptDisconnect.Name == string.Empty && IsPowerShellDisconnectModeSelected == false)
+            if ((this.SelectedDefaultPowerShellScriptDisconnect?.Name ?? string.Empty) == string.Empty && IsPowerShellDisconnectModeSelected == false)
             {
                 UIManager.ShowErrorMessage(
                     Daldevel.RemoteDesktopManager.Properties.MsgResources
