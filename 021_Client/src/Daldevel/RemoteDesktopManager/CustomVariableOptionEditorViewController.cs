@@ -232,7 +232,7 @@ namespace Daldevel.RemoteDesktopManager
                 NSString nsValue = str.ToNSString();
                 // Writes the new NSString handle into the caller's out pointer, as the Objective-C
                 // formatter method expects.
-                Marshal.WriteIntPtr(objRef, nsValue.Handle);
+                Marshal.WriteIntPtr(objRef, nsValue.DangerousRetain().DangerousAutorelease().Handle);
                 return true;
             }
 
