@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("ShowHelp:")]
         private void ShowHelp(NSObject sender)
         {
-            Process.Start(NavigationManager.BaseURL, "how-to/rdm-with-cyberark");
+            Process.Start(NavigationManager.BaseURL + "how-to/rdm-with-cyberark");
         }
         #endregion
         #region Methods
