@@ -62,11 +62,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return m_applicationId; }
             set
             {
-                // These notifications use the key "applicationId", while the export name is
-                // "applicationID"; observers of one key are not told about the other.
-                WillChangeValue("applicationId");
+                // These notifications use the key "applicationID", which matches the export name,
+                // so observers of that key are told about the change.
+                WillChangeValue("applicationID");
                 m_applicationId = value;
-                DidChangeValue("applicationId");
+                DidChangeValue("applicationID");
             }
         }
 
