@@ -84,17 +84,18 @@ namespace Daldevel.RemoteDesktopManager {
             passwordView.ShowOptionButton = true;
             passwordView.ShowToggleButton = true;
            
-            passwordView.TextField.Bind("value", this, "ConnectionModel.Credentials.CyberArkDomainCustomField", null);
+            passwordView.TextField.Bind("value", this, "ConnectionModel.Credentials.CyberArkPassword", null);
             passwordView.Bind("value", this, "ConnectionModel.Credentials.CyberArkPassword", null);
             // The password is editable only when the connection does not use the user's own
             // account settings.
             passwordView.Bind("enabled", this, "ConnectionModel.Credentials.CyberArkUseMyAccountSettings", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
 
-            // Both observers call UserInterfaceChanged so the domain edit flags follow the model
+            // All three observers call UserInterfaceChanged so the domain edit flags follow the model
             // as the user changes these settings.
             ObservingHandler.StartObserving(this, "ConnectionModel.Credentials.CyberArkAlwaysPromptWithList", NSKeyValueObservingOptions.New, (keypath, of, changes) => { UserInterfaceChanged(); });
             ObservingHandler.StartObserving(this, "ConnectionModel.Credentials.CredentialsConnection.CyberArkDomainSearchMethod", NSKeyValueObservingOptions.New, (keypath, of, changes) => { UserInterfaceChanged(); });
+            ObservingHandler.StartObserving(this, "ConnectionModel.Credentials.CredentialsConnection.CyberArkDomainField", NSKeyValueObservingOptions.New, (keypath, of, changes) => { UserInterfaceChanged(); });
            
             // Called once directly because the observers fire only on later changes.
             UserInterfaceChanged();
