@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Foundation;
+using AppKitConstants = Client.AppkitConstants;
 using static Client.Enums;
 using static Client.Resources;
 
@@ -88,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
             this.passwordView.ShowToggleButton = true;
             this.passwordView.ShowOptionButton = true;
             this.passwordView.TextField.Bind(AppKitConstants.Value, this, ConnectionModelPassword, new NSDictionary(AppKitConstants.ContinuouslyUpdatesValue, true));
-            this.passwordView.Bind(AppKitConstants.Hidden, this, ConnectionModelPasswordView, new NSDictionary(AppKitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
+            this.passwordView.Bind(AppKitConstants.Hidden, this, ConnectionModelPasswordView, new NSDictionary(AppKitConstants.NSValueTransformerNameBindingOption, AppKitConstants.NSNegateBooleanTransformerName));
 
             // Any existing username, domain, password or the account-settings flag means the entry
             // was saved in Username mode, so that mode is restored.
