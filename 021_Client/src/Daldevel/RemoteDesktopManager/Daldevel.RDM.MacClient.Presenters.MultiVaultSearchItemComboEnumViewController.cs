@@ -23,17 +23,18 @@ namespace Daldevel.RemoteDesktopManager
 		public MultiVaultSearchItemComboEnumViewController(NSCoder coder) : base(coder) { }
 
 		/// <summary>
-		/// defaultDataValue is not stored, so currentValue starts as the enum's zero value until
+		/// currentValue starts as defaultDataValue until
 		/// the combo or LoadData sets it.
 		/// </summary>
 		public MultiVaultSearchItemComboEnumViewController(ConnectionType[] data, ConnectionType defaultDataValue, MultiVaultsearchFieldViewController parentController) : base("MultiVaultSearchItemComboEnumView", NSBundle.MainBundle, parentController)
 		{
 			this.connectionTypes = data;
+			this.currentValue = defaultDataValue;
 		}
 
 		/// <summary>
-		/// Write-only binding target for the combo. value.Value is cast directly, so a null
-		/// selection throws.
+		/// Write-only binding target for the combo. A null selection falls back to the enum's
+		/// zero value.
 		/// </summary>
 		[Export("comboSelectedValue")]
 		public EnumValueModel ComboSelectedValue
@@ -41,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
 			set
 			{
 				this.WillChangeValue("comboSelectedValue");
-				currentValue = (ConnectionType)value.Value;
+				currentValue = value == null ? default(ConnectionType) : (ConnectionType)value.Value;
 				this.DidChangeValue("comboSelectedValue");
 			}
 		}
