@@ -119,9 +119,9 @@ namespace Daldevel.RemoteDesktopManager
 
         public override bool Release()
         {
-            // The base result is inverted: a true base release means this controller returns false
-            // without detaching its handlers.
-            if (base.Release())
+            // A false base release means this controller returns false without detaching its
+            // handlers.
+            if (!base.Release())
                 return false;
 
             // Handlers are removed from the same events they were added to in CreateControls;
