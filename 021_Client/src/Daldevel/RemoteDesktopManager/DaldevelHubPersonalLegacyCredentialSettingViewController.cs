@@ -162,8 +162,13 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-                // Any other failure is logged only; the user gets no message from this catch.
+                // Any other failure is logged and shown to the user, except a cancelled login.
                 LogManager.LogDebug(ex, false, true);
+
+                if (!(ex is UserCancelConnectionException))
+                {
+                    UIManager.ShowErrorMessage(ex.Message);
+                }
             }
         }
 
