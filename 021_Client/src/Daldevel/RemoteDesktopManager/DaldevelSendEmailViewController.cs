@@ -29,6 +29,7 @@ namespace Daldevel.RemoteDesktopManager
         private readonly List<Connection> connections = new List<Connection>();
 
         private string recipientsRaw;
+        private string recipientsListValue;
         private Daldevel.UIGrid.UILabelCell attachmentCountLbl;
         private string message;
         private string password;
@@ -51,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager
         string RecipientRaw { get => recipientsRaw; set { WillChangeValue("recipientsRaw"); recipientsRaw = value; DidChangeValue("recipientsRaw"); } }
 
         [Export("recipientsList")]
-        string recipientsList { get => recipientsList; set { WillChangeValue("recipientsList"); recipientsList = value; DidChangeValue("recipientsList"); } }
+        string recipientsList { get => recipientsListValue; set { WillChangeValue("recipientsList"); recipientsListValue = value; DidChangeValue("recipientsList"); } }
 
         [Export("message")]
         string Message { get => message; set { WillChangeValue("message"); message = value; DidChangeValue("message"); } }
@@ -62,6 +63,19 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedLinkDuration")]
         Client.Scaffolds.EnumValueModel SelectedLinkDuration
         {
+            get
+            {
+                for (nuint i = 0; i < AvailableLinkDuration.Count; i++)
+                {
+                    var item = AvailableLinkDuration.GetItem<Client.Scaffolds.EnumValueModel>(i);
+                    if (item != null && item.Value == OptionManager.OptionExtension.DaldevelSendDuration)
+                    {
+                        return item;
+                    }
+                }
+
+                return null;
+            }
             set
             {
                 WillChangeValue("selectedLinkDuration");
@@ -424,6 +438,10 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
+            string filePath = null;
+            FileStream stream = null;
+            MemoryStream attachmentStream = null;
+
             try
             {
                 Kernel.UIService.ShowWaitProgress(MsgResources.SendingEmail);
@@ -474,15 +492,12 @@ namespace Daldevel.RemoteDesktopManager
 
                 Daldevel.Send.Dotnet.PayloadOptions options = new Daldevel.Send.Dotnet.PayloadOptions();
 
-                string filePath = null;
-                FileStream stream = null;
-                MemoryStream attachmentStream = null;
                 byte[] fileBytes = null;
                 string fileName = null;
                 var language = LocalizationManager.CurrentCulture.TwoLetterISOLanguageName;
                 List<Daldevel.Send.Dotnet.FormField> attachementFields = new List<Daldevel.Send.Dotnet.FormField>();
 
-                if (attachments.Count > 0)
+                if (attachments.Count > 0 || connections.Count > 0)
                 {
                     DaldevelSendManager.PrepareAttachments(Engine, connections, attachments, out filePath, out stream, out attachmentStream, out byte[] cookieFileBytes, out string cookieFileName);
 
@@ -538,6 +553,10 @@ namespace Daldevel.RemoteDesktopManager
                             if (string.IsNullOrEmpty(recipientPublicKey) && string.IsNullOrEmpty(pass))
                             {
                                 Kernel.UIService.ShowMessage(string.Format(MsgResources.UnableToFindTheDaldevelAccountForXAPassphraseIsRequired, recipient));
+                                if (sentRecipients.Count > 0)
+                                {
+                                    LogManager.LogConnectionPasswordSentByEmailWithDaldevelSend(Engine, connection, sentRecipients.ToArray());
+                                }
                                 return false;
                             }
 
@@ -658,6 +677,12 @@ namespace Daldevel.RemoteDesktopManager
                 // This runs on every path, including the early returns. The HideWaitProgress calls
                 // inside the method clear the progress display before an error is shown.
                 Kernel.UIService.HideWaitProgress();
+                stream?.Dispose();
+                attachmentStream?.Dispose();
+                if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
+                {
+                    File.Delete(filePath);
+                }
             }
         }
 
