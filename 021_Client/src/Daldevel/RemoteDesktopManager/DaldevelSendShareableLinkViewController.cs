@@ -281,6 +281,9 @@ namespace Daldevel.RemoteDesktopManager
         }
         private bool CreateShareableLink()
         {
+            string filePath = null;
+            FileStream fileStream = null;
+            MemoryStream memoryStream = null;
             try
             {
                 UIManager.ShowWaitProgress(MsgResources.GeneratingDaldevelSendLink);
@@ -341,9 +344,6 @@ namespace Daldevel.RemoteDesktopManager
                 #endregion
 
                 #region attachment
-                string filePath = null;
-                FileStream fileStream = null;
-                MemoryStream memoryStream = null;
                 var form = new List<FormField>();
                 byte[] data = null;
                 string name = null;
@@ -431,14 +431,20 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception e)
             {
-                // Any exception is only logged, with no user message, and leaves the dialog open
+                // Any exception is logged and shown to the user, and leaves the dialog open
                 // by returning false.
                 LogManager.LogSilentErrorWithoutErrorHandling(e);
+                UIManager.HideWaitProgress();
+                UIManager.ShowErrorMessage(e.Message);
                 return false;
             }
             finally
             {
                 UIManager.HideWaitProgress();
+                fileStream?.Dispose();
+                memoryStream?.Dispose();
+                if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
+                    File.Delete(filePath);
             }
         }
 
