@@ -175,6 +175,7 @@ namespace Daldevel.RemoteDesktopManager
                 catch (Exception ex)
                 {
                     LogManager.LogDebug(ex);
+                    ThreadManager.Invoke(() => new NSAlert { AlertStyle = NSAlertStyle.Critical, MessageText = ex.Message }.RunModal());
                 }
             });
         }
@@ -200,11 +201,11 @@ namespace Daldevel.RemoteDesktopManager
             {
                 using (DebugStopwatchManager.Create("PamVaultManager.GenerateRootDashboardOverview", true, ProfilerLevel.MethodDuration))
                 {
-                    // The data is generated inside Invoke, so that work runs on the UI thread. The
-                    // background thread only times the call.
+                    // The data is generated on the background thread; only the refresh runs on the
+                    // UI thread.
+                    var overview = PamVaultManager.GenerateDashboardData(Engine);
                     ThreadManager.Invoke(() =>
                     {
-                        var overview = PamVaultManager.GenerateDashboardData(Engine);
                         PamRootDashboardOverview.RefreshDashboard(Engine, overview);
                     });
                 }
