@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager
 			
 			this.pvPassword.ShowOptionButton = true;
 			this.pvPassword.ShowToggleButton = true;
-			this.pvPassword.TextField.Bind("value", this.ConnectionModel.Credentials, "Password", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
+			this.pvPassword.TextField.Bind("value", this.ConnectionModel.Credentials, "dashlanePassword", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
 			this.pvPassword.Bind("enabled", this, "DaldevelServerPasswordPolicyList");
 			this.pvPassword.Bind("SelectItem", this, "DaldevelServerPasswordPolicyName");
 			this.pvPassword.Bind("hidden", this.ConnectionModel.Credentials, "UseDaldevelServerPasswordPolicy", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
