@@ -60,9 +60,9 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// The change notifications bracket the store so observers see both the old and the
 				// new value.
-				WillChangeValue(@"DeviceID");
+				WillChangeValue(@"deviceID");
 				m__devicedID = value;
-				DidChangeValue(@"DeviceID");
+				DidChangeValue(@"deviceID");
 			}
 		}
 
@@ -71,9 +71,9 @@ namespace Daldevel.RemoteDesktopManager
 			get { return m__password; }
 			set
 			{
-				WillChangeValue(@"Password");
+				WillChangeValue(@"password");
 				m__password = value;
-				DidChangeValue(@"Password");
+				DidChangeValue(@"password");
 			}
 		}
 
@@ -82,9 +82,9 @@ namespace Daldevel.RemoteDesktopManager
 			get { return m__username; }
 			set
 			{
-				WillChangeValue(@"Username");
+				WillChangeValue(@"username");
 				m__username = value;
-				DidChangeValue(@"Username");
+				DidChangeValue(@"username");
 			}
 		}
 		#endregion
@@ -99,11 +99,11 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Updating on every keystroke keeps Password current, so OK saves the typed text even
 			// if the field is still being edited.
-			pvPassword.TextField.Bind(@"value", this, @"Password", new NSObjectExtensions.BindingOptions() {ContinuouslyUpdatesValue = true});
+			pvPassword.TextField.Bind(@"value", this, @"password", new NSObjectExtensions.BindingOptions() {ContinuouslyUpdatesValue = true});
 			pvPassword.ShowToggleButton = true;
 			pvPassword.ShowOptionButton = false;
 
-			pvDeviceID.TextField.Bind(@"value", this, @"DeviceID", new NSObjectExtensions.BindingOptions() {ContinuouslyUpdatesValue = true});
+			pvDeviceID.TextField.Bind(@"value", this, @"deviceID", new NSObjectExtensions.BindingOptions() {ContinuouslyUpdatesValue = true});
 			pvDeviceID.ShowToggleButton = true;
 			pvDeviceID.ShowOptionButton = false;
 
