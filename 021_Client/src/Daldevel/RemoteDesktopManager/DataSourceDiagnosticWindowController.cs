@@ -577,7 +577,17 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			UIManager.HideWaitProgress();
 
-			if (!e.Cancelled)
+			if (e.Error != null)
+			{
+				ThreadManager.Invoke(() =>
+				{
+					using (NSAlert alert = new NSAlert { AlertStyle = NSAlertStyle.Critical, MessageText = e.Error.Message })
+					{
+						alert.RunModal();
+					}
+				});
+			}
+			else if (!e.Cancelled)
 			{
 				ThreadManager.Invoke(() =>
 				{
