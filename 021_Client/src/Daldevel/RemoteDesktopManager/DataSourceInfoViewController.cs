@@ -118,16 +118,16 @@ namespace Daldevel.RemoteDesktopManager
 
 				if (unitDisplayType == DataSourceInfoUnitDisplayType.PercentAndUnit)
 				{
-					txt += ", ";
+					txt += " (";
 				}
 			}
 			if (unitDisplayType == DataSourceInfoUnitDisplayType.Unit || unitDisplayType == DataSourceInfoUnitDisplayType.PercentAndUnit)
 			{
-				// A used value of zero or less shows the unlimited text; the maximum is always
+				// A maximum of zero or less shows the unlimited text; the used value is always
 				// formatted as kilobytes.
 				txt += string.Format("{0} / {1}"
-					, value <= 0 ? Properties.UIResources.UnlimitedV : StringUtils.FormatKiloByteToString(value)
-					, StringUtils.FormatKiloByteToString(maxValue));
+					, StringUtils.FormatKiloByteToString(value)
+					, maxValue <= 0 ? Properties.UIResources.UnlimitedV : StringUtils.FormatKiloByteToString(maxValue));
 				if (unitDisplayType == DataSourceInfoUnitDisplayType.PercentAndUnit)
 				{
 					txt += ")";
