@@ -252,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager
             }, NSImage.ImageNamed("EditTemplate"), UIResources.lblEditDataSource);
 
             editDataSourceActionButton.Bind(new NSString("enabled"), tcDataSources, "selectedObjects.@count", Foundation.NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            editDataSourceActionButton.Bind(new NSString("enabled"), tcDataSources, "arrangedObjects.content", Foundation.NSDictionary.FromObjectAndKey(new StringNullOrEmptyValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+            editDataSourceActionButton.Bind(new NSString("enabled2"), tcDataSources, "arrangedObjects.content", Foundation.NSDictionary.FromObjectAndKey(new StringNullOrEmptyValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
             var duplicateDataSourceActionButton = abActions.AddActionButton((sender, args) =>
             {
@@ -284,7 +284,7 @@ namespace Daldevel.RemoteDesktopManager
             }, (NSImage)Resources.CopyTemplate, UIResources.lblDuplicateDataSource);
 
             duplicateDataSourceActionButton.Bind(new NSString("enabled"), tcDataSources, "selectedObjects.@count", Foundation.NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            duplicateDataSourceActionButton.Bind(new NSString("enabled"), tcDataSources, "arrangedObjects.content", Foundation.NSDictionary.FromObjectAndKey(new StringNullOrEmptyValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+            duplicateDataSourceActionButton.Bind(new NSString("enabled2"), tcDataSources, "arrangedObjects.content", Foundation.NSDictionary.FromObjectAndKey(new StringNullOrEmptyValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
             var lockDataSourceActionButton = abActions.AddActionButton((sender, args) =>
             {
@@ -361,9 +361,12 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (!string.IsNullOrEmpty(CurrentDataSource.LockUICode))
                 {
-                    if (DialogHelper.RunSheetForController(new LockDataSourceViewController(CurrentDataSource.LockUICode)) != DialogResult.OK)
+                    using (var lockController = new LockDataSourceViewController(CurrentDataSource.LockUICode))
                     {
-                        return;
+                        if (DialogHelper.RunSheetForController(lockController) != DialogResult.OK)
+                        {
+                            return;
+                        }
                     }
                 }
 
