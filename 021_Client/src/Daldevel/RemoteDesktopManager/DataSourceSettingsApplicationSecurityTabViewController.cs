@@ -98,12 +98,25 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// This is a write-only KVC property, because there is no getter. The popup binding can
-        /// store a selection but cannot read back the initial mode chosen in LoadView.
+        /// The getter returns the offered entry that matches the mode chosen in LoadView, so the
+        /// popup binding can both store a selection and read back the initial mode.
         /// </summary>
         [Export("selectedApplicationPasswordMode")]
         private EnumValueModel SelectedApplicationPasswordMode
         {
+            get
+            {
+                for (nuint i = 0; i < AvailableApplicationPasswordModes.Count; i++)
+                {
+                    var model = AvailableApplicationPasswordModes.GetItem<EnumValueModel>(i);
+                    if (model != null && (ApplicationPasswordMode)model.Value == this.selectedApplicationPasswordMode)
+                    {
+                        return model;
+                    }
+                }
+
+                return null;
+            }
             set
             {
                 this.WillChangeValue("selectedApplicationPasswordMode");
@@ -291,10 +304,11 @@ namespace Daldevel.RemoteDesktopManager
             DataSourceSettingsModel.ApplicationPasswordTemplate = SelectedApplicationTemplate?.configuration.ID ?? String.Empty;
 
             // Exactly one force flag can be true at a time, and Disabled clears all three. The
-            // popup never offers WindowsHello, so from this screen that flag is always cleared on
-            // OK.
-            DataSourceSettingsModel.ForceApplicationPasswordWindows = this.selectedApplicationPasswordMode == ApplicationPasswordMode.Windows;
-            DataSourceSettingsModel.ForceApplicationPasswordWindowsHello = this.selectedApplicationPasswordMode == ApplicationPasswordMode.WindowsHello;
+            // popup never offers WindowsHello, so a forced WindowsHello shown as Windows is kept
+            // while Windows stays selected.
+            bool keepWindowsHello = this.selectedApplicationPasswordMode == ApplicationPasswordMode.Windows && DataSourceSettingsModel.ForceApplicationPasswordWindowsHello;
+            DataSourceSettingsModel.ForceApplicationPasswordWindows = this.selectedApplicationPasswordMode == ApplicationPasswordMode.Windows && !keepWindowsHello;
+            DataSourceSettingsModel.ForceApplicationPasswordWindowsHello = this.selectedApplicationPasswordMode == ApplicationPasswordMode.WindowsHello || keepWindowsHello;
             DataSourceSettingsModel.ForceApplicationPasswordLocal = this.selectedApplicationPasswordMode == ApplicationPasswordMode.Local;
 
             return true;
