@@ -47,6 +47,7 @@ namespace Daldevel.RemoteDesktopManager
             var view = CreateView();
 
             this.View = new BaseView();
+            this.View.AddSubview(view);
             this.View.AddConstraints(new NSLayoutConstraint[]
             {
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Left, 1, 0),
@@ -54,9 +55,8 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Bottom, 1, 0),
             });
-            // The subview is added after the constraints are attached to the root view. Both items
+            // The subview is added before the constraints are attached to the root view. Both items
             // belong to this.View, so the root view holds the constraints.
-            this.View.AddSubview(view);
 
 
         }
@@ -121,9 +121,8 @@ namespace Daldevel.RemoteDesktopManager
             // These options are shared by the URL field. The idle-minutes binding builds its own
             // options because it also needs a transformer.
             var _bindingEditOnValidate = new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true };
-            // This uses a negating transformer, so the bound enabled state is the inverse of the
-            // model flag.
-            var _bindingconvertBool = new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName };
+            // This uses no transformer, so the bound enabled state follows the model flag.
+            var _bindingconvertBool = new NSObjectExtensions.BindingOptions();
 
             //
             // All Access
@@ -266,7 +265,7 @@ namespace Daldevel.RemoteDesktopManager
             // IdleMinutes as 0, so an unset value still gives a number the stepper can use.
             _numSessionTimeoutCellMinute.NativeTextField.Bind("NSValue", DataSourceSettingsModel, "IdleMinutes", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
             // This field, the stepper and the minutes label take their enabled state from
-            // CloseOnIdle through the same negating transformer. Keep all three on the same
+            // CloseOnIdle through the same binding options. Keep all three on the same
             // binding options so they always switch together.
             _numSessionTimeoutCellMinute.NativeTextField.Bind("NSEnabled", DataSourceSettingsModel, "CloseOnIdle", _bindingconvertBool);
             UIStepperCell _stepperCell = new UIStepperCell(0, 60000);
