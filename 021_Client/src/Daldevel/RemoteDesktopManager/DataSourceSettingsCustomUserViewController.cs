@@ -143,7 +143,10 @@ namespace Daldevel.RemoteDesktopManager
             // clears it.
             if (DataSourceSettingsModel.SelectedCustomUserPasswordTemplate.Value == (int)PasswordComplexityTemplateUsage.CreateDynamic)
             {
-                DataSourceSettingsModel.CustomUserPasswordTemplateID = _selectedPasswordTemplateConfiguration.Id;
+                if (_selectedPasswordTemplateConfiguration != null)
+                {
+                    DataSourceSettingsModel.CustomUserPasswordTemplateID = _selectedPasswordTemplateConfiguration.Id;
+                }
             }
             else
             {
