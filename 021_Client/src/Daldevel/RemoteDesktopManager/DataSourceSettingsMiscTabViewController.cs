@@ -85,17 +85,17 @@ namespace Daldevel.RemoteDesktopManager
 
                 String keyWords = String.Empty;
 
-                // Only selected keywords are joined, each followed by a comma. A keyword that
-                // itself contains a comma is wrapped in double quotes so it stays one tag. For
-                // example, a and b,c give a,"b,c",
+                // Only selected keywords are joined, separated by spaces, the form the model
+                // splits into tags. A keyword that itself contains a space is wrapped in double
+                // quotes so it stays one tag. For example, a and b c give a "b c"
                 foreach (var keyword in view.Keywords)
                 {
                     if (keyword.Selected)
                     {
-                        if (keyword.Text.Contains(","))
-                            keyWords += String.Format("\"{0}\"", keyword.Text) + ",";
+                        if (keyword.Text.Contains(" "))
+                            keyWords += String.Format("\"{0}\"", keyword.Text) + " ";
                         else
-                            keyWords += keyword.Text + ",";
+                            keyWords += keyword.Text + " ";
                     }
                 }
 
