@@ -89,6 +89,10 @@ public override void LoadView()
 		{
             var nativeTable = OfflineTableView;
 			this.View = new BaseView();
+
+            // The constraints refer to nativeTable, so it is added as a subview before they are
+            // added. Reordering these lines also changes when the constraints take effect.
+            this.View.AddSubview(nativeTable);
 			this.View.AddConstraints(new NSLayoutConstraint[]
 			{
 				NSLayoutConstraint.Create(nativeTable, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Top, 1, 0),
@@ -96,10 +100,6 @@ public override void LoadView()
 				NSLayoutConstraint.Create(nativeTable, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Leading, 1, 0),
 				NSLayoutConstraint.Create(nativeTable, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Trailing, 1, 0),
 			});
-
-            // The constraints refer to nativeTable, and here they are added before it becomes a
-            // subview. Reordering these lines also changes when the constraints take effect.
-            this.View.AddSubview(nativeTable);
 		}
 
         /// <summary>
@@ -133,8 +133,8 @@ public override void LoadView()
                 // OfflineMode, so each item tag must match an OfflineMode value.
                 offlineParameter.NativeButton.Bind("content", DataSourceSettingsModel, "OfflineParameters", null);
                 offlineParameter.NativeButton.Bind("selectedTag", DataSourceSettingsModel, "OfflineMode", null);
-                // Enabled follows ReadOnly directly, without negation, unlike the prompts below.
-                offlineParameter.NativeButton.Bind("enabled", DataSourceSettingsModel, "ReadOnly", null);
+                // Enabled follows the negation of ReadOnly, through the negate transformer.
+                offlineParameter.NativeButton.Bind("enabled", DataSourceSettingsModel, "ReadOnly", inverseTransformationOption);
                 topRow.AddCell(offlineParameter);
 
 
