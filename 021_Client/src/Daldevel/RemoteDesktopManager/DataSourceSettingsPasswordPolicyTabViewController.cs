@@ -34,10 +34,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return !DataSourceSettingsModel.DisablePasswordVariable; }
             set
             {
-                // The notification key is the C# property name, which differs in case from the
-                // exported "allowPasswordVariableForAllEntries"; observers of the exported key
-                // rely on this matching as written.
-                WillChangeValue(nameof(AllowPasswordVariableForAllEntries));
+                // The notification key is the exported "allowPasswordVariableForAllEntries";
+                // observers of the exported key rely on this matching as written.
+                WillChangeValue("allowPasswordVariableForAllEntries");
                 DataSourceSettingsModel.DisablePasswordVariable = !value;
                 // Disabling the password variable also forces send-key password off, so the model
                 // never holds send-key allowed while the variable is disabled.
@@ -46,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
                     DataSourceSettingsModel.AllowSendKeyPassword = false;
                 }
 
-                DidChangeValue(nameof(AllowPasswordVariableForAllEntries));
+                DidChangeValue("allowPasswordVariableForAllEntries");
             }
         }
 
@@ -54,6 +53,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var grid = CreateGrid();
             View = new BaseView();
+            View.AddSubview(grid);
             // Pinning all four edges at zero offset makes the grid fill the whole tab view.
             View.AddConstraints(new[] {
                     NSLayoutConstraint.Create(grid, NSLayoutAttribute.Left, NSLayoutRelation.Equal, View, NSLayoutAttribute.Left, 1.0f, 0.0f),
@@ -61,7 +61,6 @@ namespace Daldevel.RemoteDesktopManager
                     NSLayoutConstraint.Create(grid, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1.0f, 0.0f),
                     NSLayoutConstraint.Create(grid, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1.0f, 0.0f)
             });
-            View.AddSubview(grid);
         }
 
         private NSView CreateGrid()
@@ -146,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager
             var allowPasswordVariableCheckbox = new UICheckBoxCell(UIResources.lblAllowPasswordVariableForAllEntries, 600);
             // Bound to this controller rather than the model so the setter above can apply the
             // inverse and the send-key side effect.
-            allowPasswordVariableCheckbox.NativeButton.Bind("value", this, nameof(AllowPasswordVariableForAllEntries));
+            allowPasswordVariableCheckbox.NativeButton.Bind("value", this, "allowPasswordVariableForAllEntries");
             allowPasswordVariableRow.AddCell(allowPasswordVariableCheckbox);
 
             // Allow sendkey password row
