@@ -42,6 +42,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			this.View = new BaseView();
             var pathTable = this.PathTableView;
+            this.View.AddSubview(pathTable);
 			this.View.AddConstraints(new NSLayoutConstraint[]
 			{
 				NSLayoutConstraint.Create(pathTable, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Top, 1, 0),
@@ -49,17 +50,21 @@ namespace Daldevel.RemoteDesktopManager
 				NSLayoutConstraint.Create(pathTable, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Leading, 1, 0),
 				NSLayoutConstraint.Create(pathTable, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this.View, NSLayoutAttribute.Trailing, 1, 0),
 			});
-
-            this.View.AddSubview(pathTable);
 		}
 
         /// <summary>
-        /// The XIB path adds a second path grid. The chooseBtn field then points only at the most
-        /// recently built button.
+        /// The XIB path adds the path grid only when LoadView has not already built one. The
+        /// chooseBtn field points at the most recently built button.
         /// </summary>
         public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
+
+            // Reading View runs LoadView when needed, which builds the grid itself.
+            if (this.View == null || chooseBtn != null)
+            {
+                return;
+            }
 
             var pathTable = this.PathTableView;
 			this.View.AddSubview(pathTable);
@@ -115,6 +120,11 @@ namespace Daldevel.RemoteDesktopManager
                 templatePathField.NativeTextField.Bind("value", DataSourceSettingsModel, "DefaultTemplatePath", continuousUpdateOptions);
                 templatePathField.RightPadding = 1;
                 templateRow.AddCell(templatePathField);
+
+                if (chooseBtn != null)
+                {
+                    chooseBtn.Activated -= ChooseBtn_Activated;
+                }
 
                 chooseBtn = new UIButtonCell(NSImage.ImageNamed("NSFolder"), true);
                 chooseBtn.Activated += ChooseBtn_Activated;
