@@ -88,9 +88,9 @@ namespace Daldevel.RemoteDesktopManager
 			var box = uigrid.CreateBox(Properties.UIResources.gbTimeBasedUsage);
 
 			var row0a = new UIPopUpButtonCell(GridPopup);
-			// All three popups bind AllowsMultipleSelection to AllowTimeBasedUsage on this
+			// All three popups bind Enabled to AllowTimeBasedUsage on this
 			// controller, which ties each popup to that flag.
-			row0a.NativeButton.Bind(AppkitConstants.AllowsMultipleSelection, this, nameof(DataSourceSettingsModel.AllowTimeBasedUsage));
+			row0a.NativeButton.Bind(AppkitConstants.Enabled, this, nameof(DataSourceSettingsModel.AllowTimeBasedUsage));
 			row0a.NativeButton.Bind(AppkitConstants.ContentValues, this, nameof(DataSourceSettingsModel.TimeBasedUsageDaysList));
 			row0a.NativeButton.Bind(AppkitConstants.SelectedObject, this, nameof(DataSourceSettingsModel.DataSourceSettingsTimeBasedUsageDays));
 
@@ -143,7 +143,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Time
 
 			var row1a = new UIPopUpButtonCell(GridPopup);
-			row1a.NativeButton.Bind(AppkitConstants.AllowsMultipleSelection, this, nameof(DataSourceSettingsModel.AllowTimeBasedUsage));
+			row1a.NativeButton.Bind(AppkitConstants.Enabled, this, nameof(DataSourceSettingsModel.AllowTimeBasedUsage));
 			row1a.NativeButton.Bind(AppkitConstants.ContentValues, this, nameof(DataSourceSettingsModel.TimeBasedUsageTimesList));
 			row1a.NativeButton.Bind(AppkitConstants.SelectedObject, this, nameof(DataSourceSettingsModel.DataSourceSettingsTimeBasedUsageHours));
 
@@ -164,7 +164,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Fill the fourth row of the dialog
 			var row2a = new UIPopUpButtonCell(GridPopup);
-			row2a.NativeButton.Bind(AppkitConstants.AllowsMultipleSelection, this, nameof(DataSourceSettingsModel.AllowTimeBasedUsage));
+			row2a.NativeButton.Bind(AppkitConstants.Enabled, this, nameof(DataSourceSettingsModel.AllowTimeBasedUsage));
 			row2a.NativeButton.Bind(AppkitConstants.ContentValues, this, nameof(DataSourceSettingsModel.TimeBasedUsageTimeZonesList));
 			row2a.NativeButton.Bind(AppkitConstants.SelectedObject, this, nameof(DataSourceSettingsModel.DataSourceTimeBasedUsageTimeZone));
 			var row2 = box.CreateStandardRow(new UILabelCell(Properties.UIResources.lblTimeZone, GridLabelsWidth, true), row2a);
