@@ -112,9 +112,9 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     return;
                 }
-                WillChangeValue(nameof(MaximalVersionMac));
+                WillChangeValue("maximalVersionMac");
                 DataSourceSettingsModel.RDMMaximalVersionMac = value;
-                DidChangeValue(nameof(MaximalVersionMac));
+                DidChangeValue("maximalVersionMac");
             }
         }
 
@@ -152,9 +152,9 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     return;
                 }
-                WillChangeValue(nameof(MinimalVersionMac));
+                WillChangeValue("minimalVersionMac");
                 DataSourceSettingsModel.RDMMinimalVersionMac = value;
-                DidChangeValue(nameof(MinimalVersionMac));
+                DidChangeValue("minimalVersionMac");
             }
         }
 
