@@ -336,6 +336,7 @@ internal class DataSourceSettingsTicketingServiceTabViewController : BgalvoTecSo
             else
             {
                 TicketingServiceFilterModel tfm = availableTicketingFilters.FirstOrDefault(filter => filter.Id == DataSourceSettingsModel.TicketingServiceFilterID);
+                DataSourceSettingsModel.SelectedTicketingFilters = tfm ?? availableTicketingFilters[0];
             }
         }
     }
