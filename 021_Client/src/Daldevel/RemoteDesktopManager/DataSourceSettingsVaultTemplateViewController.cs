@@ -345,9 +345,15 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             var connectionEngine = this.Engine;
-            // Can be null if the vault was removed from the list; only the ParentID fallback and
-            // the final update below read it.
+            // Null if the vault was removed from the list; the ParentID fallback and the final
+            // update below read it.
             var vaultTemplate = this.FindCurrentVaultTemplate(node);
+            if (vaultTemplate == null)
+            {
+                UIManager.ShowErrorMessage(Properties.MsgResources.VaultTemplateWasNotFound);
+                return;
+            }
+
             var currentConnection = node.NodeConnection;
 
             var listModel = new ConnectionItemListViewModel(connectionEngine)
@@ -421,7 +427,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Removes any entry with the same ID before appending, so saving twice never produces
             // duplicates in TemplateGroup.
-            vaultTemplate.TemplateGroup = vaultTemplate.TemplateGroup
+            vaultTemplate.TemplateGroup = (vaultTemplate.TemplateGroup ?? Array.Empty<Connection>())
                 .Where(t => t.ID != newTemplate.ID)
                 .Concat(new[] { newTemplate }).ToArray();
 
@@ -462,6 +468,11 @@ namespace Daldevel.RemoteDesktopManager
 
         private void LegacyAddTemplate(object sender, EventArgs args)
         {
+            if (this.templates == null)
+            {
+                return;
+            }
+
             var connection = ConnectionManager.CreateConnectionInstance(this.Engine, ConnectionType.VaultTemplate, false, true);
             var parms = new ConnectionEditorParameters
             {
@@ -634,9 +645,9 @@ namespace Daldevel.RemoteDesktopManager
                 this.templates = dataSource.VaultTemplates.ToList();
             }
 
-            // With an empty list nothing is rebuilt, so a tree or table left over from the last
-            // deletion keeps showing.
-            if (!ArrayUtils.IsNullOrEmpty(this.templates))
+            // The view is rebuilt even for an empty list, so nothing from the last deletion keeps
+            // showing.
+            if (this.templates != null)
             {
                 if (this.Engine.DataSource.SupportsEntriesInVaultTemplates)
                 {
