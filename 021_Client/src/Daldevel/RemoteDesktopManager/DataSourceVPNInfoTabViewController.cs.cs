@@ -178,8 +178,8 @@ namespace Daldevel.RemoteDesktopManager
             else
             {
                 // The Contains check keeps the ID in the list at most once.
-                if ( !VPNManager.VpnOpenedOnFirstConnectDataSourceIDs.Contains( ConnectionManager.DataSource.ID ) )
-                    VPNManager.VpnOpenedOnFirstConnectDataSourceIDs.Add( ConnectionManager.DataSource.ID );
+                if ( !VPNManager.VpnOpenedOnFirstConnectDataSourceIDs.Contains( this.DataSource.ID ) )
+                    VPNManager.VpnOpenedOnFirstConnectDataSourceIDs.Add( this.DataSource.ID );
 
                 vpnConnection = ImportExportManager.GetVPNConnectionFromRDMFile(this.DataSource.BeforeConnectVPNFileName);
                 // If the file yields no connection, nothing is opened or recorded and the button
