@@ -109,13 +109,13 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (ConnectionManager.DataSource.DataSourceType == DataSourceType.DaldevelHub || ConnectionManager.DataSource.DataSourceType == DataSourceType.DaldevelHubBusiness || ConnectionManager.DataSource.DataSourceType == DataSourceType.DaldevelServer)
 			{
-				// Only the two hub types query a version; the server type gets new Version(),
-				// which is 0.0 and so always differs from the app's version.
+				// Only the two hub types query a version; the server type gets null, so the
+				// comparison below is skipped for it.
 				var hubVersion = ConnectionManager.DataSource.DataSourceType switch
 				{
 					DataSourceType.DaldevelHub
 					or DataSourceType.DaldevelHubBusiness => DaldevelHubDataSourceManager.GetVersion(ConnectionManager.DataSource.ID),
-					_ => new System.Version(),
+					_ => null,
 				};
 				var rdmVersion = new System.Version(ApplicationManager.Version);
 
