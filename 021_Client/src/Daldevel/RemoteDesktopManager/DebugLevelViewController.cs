@@ -101,14 +101,14 @@ namespace Daldevel.RemoteDesktopManager
                 set
                 {
                     // Setting or clearing the bits notifies observers so bound checkboxes refresh.
-                    WillChangeValue("checked");
+                    WillChangeValue("activated");
         
                     if (value)
                         viewController.DebugLevel |= DebugLevel;
                     else
                         viewController.DebugLevel &= ~DebugLevel;
 
-                    DidChangeValue("checked");
+                    DidChangeValue("activated");
                 }
             }
 
