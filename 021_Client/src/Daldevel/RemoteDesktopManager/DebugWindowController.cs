@@ -303,7 +303,7 @@ namespace Daldevel.RemoteDesktopManager
             [Export("entryName")]
             public string EntryName { get; set; }
 
-            public int CalculatedDuration => (int)Duration * 1000;
+            public int CalculatedDuration => (int)(Duration * 1000);
         }
 
         #region Actions
