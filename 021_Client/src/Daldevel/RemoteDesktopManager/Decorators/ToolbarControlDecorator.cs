@@ -270,8 +270,14 @@ namespace Daldevel.RemoteDesktopManager.Decorators
             {
                 NSSegmentedControl control = (NSSegmentedControl)sender;
                 // With SelectAny tracking several segments may be on; SelectedSegment is taken as
-                // the clicked one, and its index maps directly to menuitems.
+                // the clicked one, and its index maps directly to menuitems. A lone segment that
+                // was switched off gives -1 and is the clicked one.
                 nint idx = control.SelectedSegment;
+
+                if (idx < 0 && menuitems.Length == 1)
+                {
+                    idx = 0;
+                }
 
                 ToolStripMenuItem selectedItem = (ToolStripMenuItem)menuitems[idx];
 
