@@ -88,8 +88,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Enabling chkDate does not enable cbDate or the pickers; that happens only when
-        /// ChkDate_Activated runs.
+        /// cbDate and the pickers are enabled only while chkDate is enabled and checked;
+        /// ChkDate_Activated updates them when the box is toggled.
         /// </summary>
         private void SetLogsTypesEnable(bool enable)
         {
@@ -98,6 +98,10 @@ namespace Daldevel.RemoteDesktopManager
             chkErrorSilent.Enabled = enable;
             chkInfo.Enabled = enable;
             chkDate.Enabled = enable;
+            bool dateEnabled = enable && chkDate.State == NSCellStateValue.On;
+            cbDate.Enabled = dateEnabled;
+            dpMin.Enabled = dateEnabled;
+            dpMax.Enabled = dateEnabled;
         }
 
         void ChkDate_Activated(object sender, EventArgs e)
