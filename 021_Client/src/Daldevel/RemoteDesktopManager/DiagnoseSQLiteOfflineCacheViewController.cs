@@ -136,9 +136,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return _output; }
             set
             {
-                WillChangeValue(nameof(Output));
+                WillChangeValue("output");
                 _output = value;
-                DidChangeValue(nameof(Output));
+                DidChangeValue("output");
             }
         }
         
