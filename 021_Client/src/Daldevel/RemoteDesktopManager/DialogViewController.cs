@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
             _parseResult.Bordered = false;
             // The label is bound to ParseResult rather than assigned, so it reads the summary text
             // through key-value coding.
-            _parseResult.Bind(Extensions.ToNSString("Value"), this, "self.ParseResult", ObjectHelper.NSDictionaryEmpty);
+            _parseResult.Bind(Extensions.ToNSString("value"), this, "self.parseResult", ObjectHelper.NSDictionaryEmpty);
 
             tvList.AllowsMultipleSelection = false;
 
@@ -155,9 +155,9 @@ namespace Daldevel.RemoteDesktopManager
 
             if (DialogHost != null)
             {
-                // The Cancel button's visibility and title both follow ShowGoOffline, which must
+                // The Cancel button stays visible and its title follows ShowGoOffline, which must
                 // be set before the view loads to have any effect.
-                DialogHost.CancelButton.Hidden = ShowGoOffline;
+                DialogHost.CancelButton.Hidden = false;
                 DialogHost.CancelButton.Title = ShowGoOffline ? UIResources.butGoOffline : UIResources.butCancel;
             }
 
