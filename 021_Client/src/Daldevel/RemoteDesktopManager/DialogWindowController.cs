@@ -21,6 +21,8 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private readonly bool isSheet;
         private event Action dialogWillClose;
+        private NSLayoutConstraint okButtonWidthConstraint;
+        private NSLayoutConstraint cancelButtonWidthConstraint;
 
         public DialogWindowController(IntPtr handle) : base(handle)
         {
@@ -275,7 +277,11 @@ namespace Daldevel.RemoteDesktopManager
             var yDelta = Window.Frame.Y + (Window.Frame.Height  - windowSize.Height);
             Window.SetFrame(new CGRect(centeredFrameX, yDelta, windowSize.Width, windowSize.Height), true, animate);
 
-            OKButton.AddConstraint(NSLayoutConstraint.Create(OKButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, OKButton.IntrinsicContentSize.Width + 30));
+            if (okButtonWidthConstraint != null) {
+                OKButton.RemoveConstraint(okButtonWidthConstraint);
+            }
+            okButtonWidthConstraint = NSLayoutConstraint.Create(OKButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, OKButton.IntrinsicContentSize.Width + 30);
+            OKButton.AddConstraint(okButtonWidthConstraint);
 
             if (OtherButtonVisible) {
                 otherButtonWidthConstraint.Constant = OtherButton.IntrinsicContentSize.Width + 30; 
@@ -283,7 +289,11 @@ namespace Daldevel.RemoteDesktopManager
                 otherButtonWidthConstraint.Constant = 0;
             }
 
-            CancelButton.AddConstraint(NSLayoutConstraint.Create(CancelButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, CancelButton.IntrinsicContentSize.Width + 30));
+            if (cancelButtonWidthConstraint != null) {
+                CancelButton.RemoveConstraint(cancelButtonWidthConstraint);
+            }
+            cancelButtonWidthConstraint = NSLayoutConstraint.Create(CancelButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, CancelButton.IntrinsicContentSize.Width + 30);
+            CancelButton.AddConstraint(cancelButtonWidthConstraint);
         }
 
         void Window_WillClose(object sender, EventArgs e)
