@@ -56,6 +56,21 @@ namespace Daldevel.RemoteDesktopManager
                 vwContent.Dispose ();
                 vwContent = null;
             }
+
+            if (butDefaultOther != null) {
+                butDefaultOther.Dispose ();
+                butDefaultOther = null;
+            }
+
+            if (otherButtonPositionConstraint != null) {
+                otherButtonPositionConstraint.Dispose ();
+                otherButtonPositionConstraint = null;
+            }
+
+            if (otherButtonWidthConstraint != null) {
+                otherButtonWidthConstraint.Dispose ();
+                otherButtonWidthConstraint = null;
+            }
         }
     }
 }
