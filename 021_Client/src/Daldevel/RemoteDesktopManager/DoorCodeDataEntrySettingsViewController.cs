@@ -155,6 +155,11 @@ namespace Daldevel.RemoteDesktopManager
             if (ConnectionModel.Connection.DataEntry.ConnectionTypeInfos.FirstOrDefault(p => p.DataEntryConnectionType == DataEntryConnectionType.DoorCode) != null)
             {
                 var success = ConnectionModel.DataEntry.CommitChanges();
+
+                if (!success)
+                {
+                    return false;
+                }
             }
 
             return true;
