@@ -310,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager
                     return false; ;
                 }
 
-                if (string.IsNullOrWhiteSpace(ConnectionDataSource.FileName))
+                if (string.IsNullOrWhiteSpace(txtFilename.StringValue))
                 {
                     Kernel.UIService.ShowValidationMessage(MsgResources.TheFilenameIsRequired);
                     return false; ;
@@ -370,7 +370,7 @@ namespace Daldevel.RemoteDesktopManager
 
         #region Private methods
 
-        private void ValidateEmail()
+        private async void ValidateEmail()
         {
             // Keeps renewing the token from the data source's refresh token, as this version's
             // Dropbox settings do, until one validates; the loop is skipped when the stored token
@@ -385,8 +385,17 @@ namespace Daldevel.RemoteDesktopManager
                 }
             }
 
-            // Waits synchronously for the account lookup before reading the email.
-            Dropbox.Api.Users.FullAccount user = DropBoxManager.GetDropBoxClient(ConnectionDataSource.UserToken).Users.GetCurrentAccountAsync().Result;
+            // Awaits the account lookup before reading the email.
+            Dropbox.Api.Users.FullAccount user;
+            try
+            {
+                user = await DropBoxManager.GetDropBoxClient(ConnectionDataSource.UserToken).Users.GetCurrentAccountAsync();
+            }
+            catch (Exception ex)
+            {
+                Kernel.UIService.ShowValidationMessage(ex.Message);
+                return;
+            }
             ConnectionDataSource.Email = user.Email;
             SetControlStates();
         }
