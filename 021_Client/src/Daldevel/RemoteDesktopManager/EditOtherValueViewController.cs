@@ -50,12 +50,12 @@ namespace Daldevel.RemoteDesktopManager
             get => this._isEditable;
             set
             {
-                // The notices use the key "IsEditable", while the exported key is "isEditable".
-                this.WillChangeValue("IsEditable");
+                // The notices use the exported key "isEditable".
+                this.WillChangeValue("isEditable");
 
                 this._isEditable = value;
 
-                this.DidChangeValue("IsEditable");
+                this.DidChangeValue("isEditable");
             }
         }
 
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager
 				// Enabled follows the model's IsEditable through the negate transformer, so it is
 				// the inverse of that flag.
 				this.pvValue.TextField.Bind("Enabled", this.OtherValueModel, "IsEditable", dic);
-				this.pvValue.TextField.Bind("Editable", this, "IsEditable", ObjectHelper.NSDictionaryEmpty);
+				this.pvValue.TextField.Bind("Editable", this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 			}
 			else
 			{
