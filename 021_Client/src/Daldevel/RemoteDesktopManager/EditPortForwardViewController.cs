@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (portForward == null)
             {
-                this.PortForwardModel = new PortForwardModel(new PortForward(Constants.GuidEmpty, 1, string.Empty, 1, PortForwardMode.Local, string.Empty));
+                this.PortForwardModel = new PortForwardModel(new PortForward(string.Empty, 1, string.Empty, 1, PortForwardMode.Local, string.Empty));
             }
             else
             {
