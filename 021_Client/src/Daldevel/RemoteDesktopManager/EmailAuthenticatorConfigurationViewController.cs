@@ -120,9 +120,9 @@ namespace Daldevel.RemoteDesktopManager
             get => this.m_CanSave;
             set
             {
-                this.WillChangeValue(nameof(CanSave));
+                this.WillChangeValue("canSave");
                 this.m_CanSave = value;
-                this.DidChangeValue(nameof(CanSave));
+                this.DidChangeValue("canSave");
             }
         }
 
@@ -182,10 +182,10 @@ namespace Daldevel.RemoteDesktopManager
             headerView.Title = UIResources.FrmEmailAuthenticatorConfiguration_WizardTitle;
             headerView.Image = ImageResources.RibbonMailLarge;
             DialogHost.OKButton.Title = UIResources.butSave;
-            DialogHost.OKButton.Bind("canConfigureLater".ToNSString(), this, nameof(CanSave), ObjectHelper.NSDictionaryEmpty);
+            DialogHost.OKButton.Bind("enabled".ToNSString(), this, "canSave", ObjectHelper.NSDictionaryEmpty);
             m_ClickButton.SetButtonType(NSButtonType.Switch);
             m_ClickButton.Title = UIResources.lblConfigureLaterByUser;
-            m_ClickButton.Bind("canSave".ToNSString(), this, nameof(CanConfigureLater), ObjectHelper.NSDictionaryEmpty);
+            m_ClickButton.Bind("value".ToNSString(), this, "canConfigureLater", ObjectHelper.NSDictionaryEmpty);
             UpdateCanSave();
         }
 
