@@ -49,6 +49,15 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         static readonly Dictionary<IntPtr, EmbeddedARDView> m_clients = new Dictionary<IntPtr, EmbeddedARDView>();
 
+        static EmbeddedARDView FindClient(IntPtr hInstance)
+        {
+            lock (m_clients)
+            {
+                EmbeddedARDView embedded;
+                return m_clients.TryGetValue(hInstance, out embedded) ? embedded : null;
+            }
+        }
+
         BackgroundWorker m_connectThread;
         bool m_launchedTab;
         bool m_specialKeyDown;
@@ -184,7 +193,8 @@ namespace Daldevel.RemoteDesktopManager
                 VNClient.Disconnect(m_client, false);
             }
 
-            var removed = m_clients.Remove(m_client);
+            bool removed;
+            lock (m_clients) removed = m_clients.Remove(m_client);
 
             if (m_connectThread != null)
             {
@@ -364,7 +374,7 @@ namespace Daldevel.RemoteDesktopManager
 
             string txt = PasteboardHelper.PasteboardContent;
             txt = StringUtils.NullToEmpty(txt);
-            VNClient.SendClipboardData(m_client, txt, txt.Length);
+            VNClient.SendClipboardData(m_client, txt, Encoding.UTF8.GetByteCount(txt));
         }
 
         public override bool PerformKeyEquivalent(NSEvent theEvent)
@@ -735,7 +745,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Must be registered before InitConnect, because the display, certificate and region
             // callbacks fire during the handshake and look up this view by handle.
-            m_clients.Add(m_client, this);
+            lock (m_clients) m_clients.Add(m_client, this);
             m_connectResult = VNClient.InitConnect(m_client);
 
             // A cancel can arrive while InitConnect blocks. A connect that succeeded anyway is
@@ -762,7 +772,7 @@ namespace Daldevel.RemoteDesktopManager
             // failure came from a user-started disconnect (m_showConnectFailure false).
             if (m_connectResult < 0)
             {
-                m_clients.Remove(m_client);
+                lock (m_clients) m_clients.Remove(m_client);
                 if (m_showConnectFailure)
                     Text = string.Format(MsgResources.UnableToConnectToHostX, m_host).ToNSString();
                 if (OnDisconnect != null)
@@ -882,10 +892,10 @@ namespace Daldevel.RemoteDesktopManager
 
             // Native callback. It may run for any session, so state is read through the view found
             // for hInstance, not through this.
-            if (!m_clients.ContainsKey(hInstance))
+            var embedded = FindClient(hInstance);
+            if (embedded == null)
                 return 0;
 
-            var embedded = m_clients[hInstance];
             var info = (DisplayInfo2)Marshal.PtrToStructure(displayInfo, typeof(DisplayInfo2));
             var numberOfDisplays = info.numberOfDisplays;
 
@@ -953,8 +963,11 @@ namespace Daldevel.RemoteDesktopManager
                     m_dirtyDisplay = true;
             }
 
-            embedded.m_displayInfo = info;
-            embedded.m_displayIndex = selectedIndex;
+            if (selectedIndex > -1)
+            {
+                embedded.m_displayInfo = info;
+                embedded.m_displayIndex = selectedIndex;
+            }
 
             // Returning 0 leaves the selection to the native side when no display could be chosen.
             if (selectedIndex <= -1)
@@ -983,18 +996,18 @@ namespace Daldevel.RemoteDesktopManager
 
         void RegionUpdatedProc(IntPtr hInstance, int X, int Y, int Width, int Height)
         {
-            if (m_clients.ContainsKey(hInstance))
+            var embedded = FindClient(hInstance);
+            if (embedded != null)
             {
-                var embedded = m_clients[hInstance];
                 embedded.m_renderer.RegionUpdated(new CGRect(X, Y, Width, Height));
             }
         }
 
         void ResetDimensions(IntPtr hInstance, int Width, int Height)
         {
-            if (m_clients.ContainsKey(hInstance))
+            var embedded = FindClient(hInstance);
+            if (embedded != null)
             {
-                var embedded = m_clients[hInstance];
                 var nativeView = embedded.m_renderer as NSView;
 
                 if (nativeView != null)
@@ -1036,9 +1049,10 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            if (m_clients.ContainsKey(hInstance))
+            var owner = FindClient(hInstance);
+            if (owner != null)
             {
-                if (!m_clients[hInstance].m_vncInfo.DisableClipboard)
+                if (!owner.m_vncInfo.DisableClipboard)
                 {
                     // Caps the text at the byte count. A string decoded from that many bytes
                     // cannot be longer, so only the length check matters.
@@ -1058,9 +1072,9 @@ namespace Daldevel.RemoteDesktopManager
 
         void RemoteDisplayChangeProc(IntPtr hInstance, IntPtr displayInfo)
         {
-            if (m_clients.ContainsKey(hInstance))
+            var embedded = FindClient(hInstance);
+            if (embedded != null)
             {
-                var embedded = m_clients[hInstance];
                 embedded.BeginInvokeOnMainThread(() =>
                 {
                     // Runs on the main thread because it changes view frames and replaces the
@@ -1076,9 +1090,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Returns 0 to accept the certificate and a negative value to reject it. A certificate
             // that the system trust settings accept is passed without asking.
-            if (m_clients.ContainsKey(hInstance))
+            var embedded = FindClient(hInstance);
+            if (embedded != null)
             {
-                var embedded = m_clients[hInstance];
                 // Stops the connect timeout so the user has time to answer the trust prompt.
                 if (embedded.m_watchTimer != null)
                     embedded.m_watchTimer.Stop();
