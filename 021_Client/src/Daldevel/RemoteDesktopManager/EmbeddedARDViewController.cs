@@ -313,6 +313,10 @@ namespace Daldevel.RemoteDesktopManager
             if (!base.Release())
                 return false;
 
+            _timer.Stop();
+            _timer.Elapsed -= ClosedTime;
+            _timer.Dispose();
+
             if (View != null)
             {
                 // Unhooks everything LoadView and the constructor attached, before the view itself
