@@ -50,7 +50,7 @@ public class EmbeddedControlRConnector : EmbeddedConnector
 		{
 			return CreateDashboardFrame(connection, result);
 		}
-		EmbeddedControlRWebViewController embeddedControlRWebViewController = new EmbeddedControlRWebViewController(epm, result, controlRConnectionMode);
+		EmbeddedControlRWebViewController embeddedControlRWebViewController = new EmbeddedControlRWebViewController(base.Engine, result, controlRConnectionMode);
 		return embeddedControlRWebViewController;
 	}
 
