@@ -20,6 +20,8 @@ namespace Dropbox.Api.Files
 
         public Task<ListFolderResult> ListFolderAsync(string path) => DropboxClient.NotReachable<ListFolderResult>();
 
+        public Task<ListFolderResult> ListFolderContinueAsync(string cursor) => DropboxClient.NotReachable<ListFolderResult>();
+
         public Task<CreateFolderResult> CreateFolderV2Async(string path, bool autorename = false) => DropboxClient.NotReachable<CreateFolderResult>();
 
         public Task<RelocationResult> CopyV2Async(string fromPath, string toPath) => DropboxClient.NotReachable<RelocationResult>();
@@ -66,6 +68,10 @@ namespace Dropbox.Api.Files
     public class ListFolderResult
     {
         public IList<Metadata> Entries { get; set; } = new List<Metadata>();
+
+        public string Cursor { get; set; }
+
+        public bool HasMore { get; set; }
     }
 
     public class CreateFolderResult

@@ -562,11 +562,11 @@ namespace Daldevel.RemoteDesktopManager
 
                     if (!node.Leaf)
                     {
-                        Directory.Delete(node.Path, true);
+                        NSFileManager.DefaultManager.TrashItem(NSUrl.FromFilename(node.Path), out NSUrl trashedUrl, out NSError trashError);
                     }
                     else
                     {
-                        File.Delete(node.Path);
+                        NSFileManager.DefaultManager.TrashItem(NSUrl.FromFilename(node.Path), out NSUrl trashedUrl, out NSError trashError);
                     }
                 }
 
@@ -624,7 +624,13 @@ namespace Daldevel.RemoteDesktopManager
 
         private void RefreshLocalItem(object sender, EventArgs e)
         {
-            LocalSelectedNodes[0].RefreshChildren();
+            PathNode[] nodes = LocalSelectedNodes;
+            if (nodes.Length == 0)
+            {
+                return;
+            }
+
+            nodes[0].RefreshChildren();
         }
 
         private void RenameLocalItem(object sender, EventArgs e)
@@ -675,7 +681,15 @@ namespace Daldevel.RemoteDesktopManager
 
                     // Each delete blocks and refreshes the parent separately. A top-level node
                     // with no parent reloads the whole remote root.
-                    DeleteResult result = Client.Files.DeleteV2Async(node.Path).Result;
+                    DeleteResult result = null;
+                    try
+                    {
+                        result = Client.Files.DeleteV2Async(node.Path).Result;
+                    }
+                    catch (Exception ex)
+                    {
+                        txtLogs.Value = txtLogs.Value + ex + "\n";
+                    }
                     if (result?.Metadata != null)
                     {
                         txtLogs.Value = txtLogs.Value + "Successfully deleted\n";
@@ -730,7 +744,17 @@ namespace Daldevel.RemoteDesktopManager
 
             txtLogs.Value = txtLogs.Value + "Creating folder\n";
 
-            if (Client.Files.CreateFolderV2Async(folderPath).Result?.Metadata != null)
+            CreateFolderResult created = null;
+            try
+            {
+                created = Client.Files.CreateFolderV2Async(folderPath).Result;
+            }
+            catch (Exception ex)
+            {
+                txtLogs.Value = txtLogs.Value + ex + "\n";
+            }
+
+            if (created?.Metadata != null)
             {
                 if (RemoteSelectedFtpNodes.Length > 0)
                 {
@@ -1003,12 +1027,17 @@ namespace Daldevel.RemoteDesktopManager
                     return;
                 }
 
-                // Only the first page of the listing is read. The continuation cursor is not
-                // followed.
+                // Every page of the listing is read by following the continuation cursor.
                 ListFolderResult list = Client.Files.ListFolderAsync(nodePath).Result;
+                var entries = new List<Dropbox.Api.Files.Metadata>(list.Entries);
+                while (list.HasMore)
+                {
+                    list = Client.Files.ListFolderContinueAsync(list.Cursor).Result;
+                    entries.AddRange(list.Entries);
+                }
 
                 var nodes = new List<FtpNode>();
-                foreach (var item in list.Entries)
+                foreach (var item in entries)
                 {
                     var currentNode = new FtpNode(item.Name, item.PathDisplay, null, null);
                     currentNode.Leaf = !item.IsFolder;
@@ -1097,9 +1126,12 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         txtLogs.Value = txtLogs.Value + "Copying " + path + " to " + pathDestination + "\n";
 
-                        // Uploads in overwrite mode. The FileStream opened here is not disposed in
-                        // this method.
-                        Client.Files.UploadAsync(pathDestination, WriteMode.Overwrite.Instance, false, DateTime.Now, false, null, false, new FileStream(path, FileMode.Open)).Wait();
+                        // Uploads in overwrite mode. The FileStream opened here is disposed once
+                        // the upload ends.
+                        using (var stream = new FileStream(path, FileMode.Open))
+                        {
+                            Client.Files.UploadAsync(pathDestination, WriteMode.Overwrite.Instance, false, DateTime.Now, false, null, false, stream).Wait();
+                        }
 
                         if (currentPathNode.Parent != null)
                         {
@@ -1371,7 +1403,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     menu.AddItem(miCopy);
 
-                    if (parent.Pasteboard_HasCopiedLocalFiles())
+                    if (parent.Pasteboard_HasCopiedLocalFiles() || parent.Pasteboard_HasCopiedFiles())
                     {
                         menu.AddItem(miPaste);
                     }
@@ -1659,9 +1691,8 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     var view = (NSTableCellView)outlineView.MakeView("SizeTableCellIdentifier", this);
                     // Size is integer kilobytes, rounded down. For example, "2500" bytes shows as
-                    // 2 followed by the KB label. int.Parse throws for a file size above
-                    // int.MaxValue.
-                    view.TextField.StringValue = (int.Parse(node.Size == string.Empty ? "0" : node.Size) / 1024).ToString() + "," + UIResources.lblKB;
+                    // 2 followed by the KB label.
+                    view.TextField.StringValue = (long.Parse(node.Size == string.Empty ? "0" : node.Size) / 1024).ToString() + "," + UIResources.lblKB;
                     return view;
                 }
             }
