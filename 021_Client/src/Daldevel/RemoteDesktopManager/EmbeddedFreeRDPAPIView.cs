@@ -506,7 +506,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (SendInputAsUnicode)
             {
-                if (_activeModifierFlags == 0 || _activeModifierFlags == NSEventModifierMask.ShiftKeyMask)
+                if ((_activeModifierFlags & ~(NSEventModifierMask.ShiftKeyMask | NSEventModifierMask.AlternateKeyMask)) == 0)
                 {
                     // This reads Characters[0] directly, so it relies on Characters being non-null
                     // for key events.
@@ -659,7 +659,7 @@ namespace Daldevel.RemoteDesktopManager
                 _observerDidExitFullScreen = null;
             }
 
-            _renderView.Dispose();
+            _renderView?.Dispose();
             _renderView = null;
 
             if (_rdpSettings != null)
@@ -737,6 +737,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public void SetRendererView(RenderingEngine engine)
         {
+            _renderView?.Dispose();
             _renderView = RendererHelper.GetRendererView(engine);
         }
 
@@ -2312,7 +2313,7 @@ namespace Daldevel.RemoteDesktopManager
                         controller = Window.WindowController as UndockedContainerWindowController;
                 }, false, false);
                 if (controller != null)
-                    while (!controller.FullScreen)
+                    while (controller.FullScreen)
                         Thread.Sleep(20);
             }
         }
