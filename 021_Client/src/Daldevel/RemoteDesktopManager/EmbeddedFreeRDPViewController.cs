@@ -74,6 +74,7 @@ namespace Daldevel.RemoteDesktopManager
         private bool _desactivateContextualViewOnly;
         private OpenConnectionMode _openConnectionMode;
         private bool _sendNumLockAfterConnect;
+        private bool _numLockSent;
         private bool BeganClientClose;
         private readonly List<string> ApprovedCertificateHostList = new List<string>();
 
@@ -438,7 +439,7 @@ namespace Daldevel.RemoteDesktopManager
         public override Boolean Setup(Connection connection, OpenConnectionMode openConnectionMode)
         {
             _openConnectionMode = openConnectionMode;
-            _sendNumLockAfterConnect = connection.RDP.SendNumLockAfterConnect;
+            _sendNumLockAfterConnect = connection.RDP.SendNumLockAfterConnect && !_numLockSent;
 
             try
             {
@@ -770,8 +771,11 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private void DoAutoLogonProgram()
         {
+            if (String.IsNullOrEmpty(Connection.RDP.AfterLoginProgram))
+                return;
+
             // The Timer constructor throws if AfterLoginDelay is zero or negative. It is created
-            // before the empty-program check, so this applies even when no program is set.
+            // after the empty-program check, so this applies only when a program is set.
             var autoLogonTimer = new Timer((double) Connection.RDP.AfterLoginDelay);
             autoLogonTimer.Elapsed += delegate(Object sender, ElapsedEventArgs e)
             {
@@ -795,9 +799,6 @@ namespace Daldevel.RemoteDesktopManager
                     }
                 }
             };
-
-            if (String.IsNullOrEmpty(Connection.RDP.AfterLoginProgram))
-                return;
 
             autoLogonTimer.Start();
         }
@@ -1000,6 +1001,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 SendNumLock();
                 _sendNumLockAfterConnect = false;
+                _numLockSent = true;
             }
         }
 
