@@ -313,44 +313,45 @@ namespace Daldevel.RemoteDesktopManager
 
             this.abActions.TranslatesAutoresizingMaskIntoConstraints = false;
 
+            var negateRefreshing = NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName"));
             var powerOnButton = this.abActions.AddActionButton(this, new Selector("butStartClick:"), Resources.OpenedTemplate, UIResources.butStart);
             // Each action is bound to the KVO-observed "refreshing" property, so the buttons
             // update when a refresh starts or ends.
-            powerOnButton.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            powerOnButton.Bind("enabled", this, "refreshing", negateRefreshing);
             powerOnButton.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             var powerOffButton = this.abActions.AddActionButton(this, new Selector("butShutdownClick:"), Resources.StopServiceTemplate, UIResources.butShutdown);
-            powerOffButton.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            powerOffButton.Bind("enabled", this, "refreshing", negateRefreshing);
             powerOffButton.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             var powerRebootButton = this.abActions.AddActionButton(this, new Selector("butRebootClick:"), Resources.ResetTemplate, UIResources.butReboot);
-            powerRebootButton.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            powerRebootButton.Bind("enabled", this, "refreshing", negateRefreshing);
             powerRebootButton.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             var connectionButton = this.abActions.AddActionButton(this, new Selector("butOpenSessionClick:"), Resources.ConnectTemplate, UIResources.mnuOpenConnection);
-            connectionButton.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            connectionButton.Bind("enabled", this, "refreshing", negateRefreshing);
             connectionButton.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             // Enabled only when hasParent is true, which SetControlStates sets whenever Connection
             // is not null.
             this.abActions.AddActionButton(this, new Selector("butOpenHypervisorClick:"), Resources.ComputerTemplate, UIResources.mnuOpenParentHypervisorHost).Bind("enabled", this, "hasParent", ObjectHelper.NSDictionaryEmpty);
 
             var saveButton = new ActionBar.MenuItem(UIResources.butSave, this, new Selector("mnuSaveClick:"));
-            saveButton.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            saveButton.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             saveButton.NativeItem.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             var pauseButton = new ActionBar.MenuItem(UIResources.butPause, this, new Selector("mnuPauseClick:"));
-            pauseButton.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            pauseButton.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             pauseButton.NativeItem.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             var snapshotSave = new ActionBar.MenuItem(UIResources.mnuSaveSnapshot, this, new Selector("mnuSaveSnapshotClick:"));
-            snapshotSave.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            snapshotSave.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             var snapshotRestore = new ActionBar.MenuItem(UIResources.mnuRestoreSnapshot, this, new Selector("mnuRestoreSnapshotClick:"));
-            snapshotRestore.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            snapshotRestore.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             snapshotRestore.NativeItem.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             var snapshotRename = new ActionBar.MenuItem(UIResources.mnuRenameSnapshot, this, new Selector("mnuRenameSnapshotClick:"));
-            snapshotRename.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            snapshotRename.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             var snapshotDelete = new ActionBar.MenuItem(UIResources.mnuDeleteSnapshot, this, new Selector("mnuDeleteSnapshotClick:"));
-            snapshotDelete.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            snapshotDelete.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
 
             var menuNew = new ActionBar.MenuItem(UIResources.mnuNewMac, this, new Selector("mnuNewClick:"));
-            menuNew.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            menuNew.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             var menuPreview = new ActionBar.MenuItem(UIResources.butPreview, this, new Selector("mnuPreviewClick:"));
-            menuPreview.NativeItem.Bind("enabled", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
+            menuPreview.NativeItem.Bind("enabled", this, "refreshing", negateRefreshing);
             menuPreview.NativeItem.Bind("hidden", this, "refreshing", ObjectHelper.NSDictionaryEmpty);
             // This item has no action. Its checked state follows the autoRefresh property through
             // the binding.
