@@ -163,7 +163,7 @@ namespace Daldevel.RemoteDesktopManager
 			// In case the timeout expired and for some reason nothing happened
 
 			_timer.Stop();
-			if (ContainUrl(LogMeInConnection.RDMDashboard))
+			if (string.IsNullOrEmpty(GetMainFrameUrl()))
 			{
 				Kernel.UIService.Invoke(() => WebBrowser.Navigate(this.Url));
 				return;
@@ -218,7 +218,14 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private bool ContainUrl(string value)
 		{
-			return WebBrowser.MainFrameUrl.ToLower().Contains(value.ToLower());
+			return GetMainFrameUrl().ToLower().Contains(value.ToLower());
+		}
+
+		private string GetMainFrameUrl()
+		{
+			string url = null;
+			NSApplication.SharedApplication.InvokeOnMainThread(() => url = WebBrowser.MainFrameUrl);
+			return url;
 		}
 	}
 }
