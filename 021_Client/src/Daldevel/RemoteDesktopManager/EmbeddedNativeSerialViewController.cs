@@ -43,15 +43,15 @@ namespace Daldevel.RemoteDesktopManager
 		public IDaldevelTerminal Terminal => _terminal as IDaldevelTerminal;
 
 		/// <summary>
-		/// The results of Connect and BecomeFirstResponder are ignored; only the base result is
-		/// returned.
+		/// The result of BecomeFirstResponder is ignored; a failed terminal Connect returns false,
+		/// otherwise the base result is returned.
 		/// </summary>
 		public override bool Connect()
 		{
 			bool success = _terminal.Connect();
 			bool change = _terminal.BecomeFirstResponder();
 
-			return base.Connect();
+			return success && base.Connect();
 		}
 
 		public override void Disconnecting()
@@ -93,6 +93,8 @@ namespace Daldevel.RemoteDesktopManager
 		public override bool Setup(Connection connection, OpenConnectionMode openConnectionMode)
 		{
 			bool ret = base.Setup(connection, openConnectionMode);
+			if (!ret)
+				return false;
 
 			// Uses the Connection property set by base.Setup, so it must run after that call.
 			EmbeddedNativeSerialConnector.SetTerminal(_terminal, Connection);
@@ -171,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			}
 
-			// Returns true even when base.Setup reported failure.
+			// Reached only when base.Setup reported success.
 			return true;
 		}
 
