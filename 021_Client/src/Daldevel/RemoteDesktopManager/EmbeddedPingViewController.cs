@@ -195,12 +195,15 @@ namespace Daldevel.RemoteDesktopManager
 
         private void AddPingInformationItem(PingInformationItem pingInformationItem)
         {
-            if (this.pingInformationItems.Count >= 500)
+            lock (this.pingInformationItems)
             {
-                this.pingInformationItems.RemoveAt(0);
-            }
+                if (this.pingInformationItems.Count >= 500)
+                {
+                    this.pingInformationItems.RemoveAt(0);
+                }
 
-            this.pingInformationItems.Add(pingInformationItem);
+                this.pingInformationItems.Add(pingInformationItem);
+            }
         }
 
         private void AppendText(string text)
@@ -226,7 +229,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private bool Execute()
         {
-            this.pingInformationItems.Clear();
+            lock (this.pingInformationItems)
+            {
+                this.pingInformationItems.Clear();
+            }
 
             this.pingTextView.Value = string.Empty;
             this.cancelAction = false;
@@ -237,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager
                 return true;
             }
 
-            if (this.SelectedPingMode.Value == (int)PingMode.PortScan)
+            if (this.pingMode == PingMode.PortScan)
             {
                 this.pingTextView.Value += string.Format("Verifying host '{0}' [port {1}]:\r\n", this.Address, this.port);
 
@@ -270,7 +276,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 this.Running = true;
 
-                switch ((PingMode)this.SelectedPingMode.Value)
+                switch (this.pingMode)
                 {
                     case PingMode.Ping:
                         this.pingTextView.Value += string.Format("Pinging {0}  [{1}] with 32 bytes of data:\r\n", this.Address, host);
@@ -310,7 +316,7 @@ namespace Daldevel.RemoteDesktopManager
                 bool continuousPing = (bool)arguments[2];
 
                 PingOptions pingOptions = new PingOptions(128, false);
-                Ping ping = new Ping();
+                using Ping ping = new Ping();
 
                 byte[] data = new byte[32];
                 int noOfPacketsSucceeded = 0;
@@ -570,7 +576,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private void Stop()
         {
-            this.pingInformationItems.Clear();
+            lock (this.pingInformationItems)
+            {
+                this.pingInformationItems.Clear();
+            }
 
             if ((this.pingThread == null) == false)
             {
@@ -583,13 +592,19 @@ namespace Daldevel.RemoteDesktopManager
         [Action("ShowStatistics:")]
         private void ShowStatistics(NSObject sender)
         {
-            if (this.pingInformationItems.Count < 1)
+            List<PingInformationItem> items;
+            lock (this.pingInformationItems)
+            {
+                items = this.pingInformationItems.ToList();
+            }
+
+            if (items.Count < 1)
             {
                 return;
             }
 
-            var succeededItems = this.pingInformationItems.Where(p => p.PingSucceeded).ToList();
-            int numberOfPings = this.pingInformationItems.Count;
+            var succeededItems = items.Where(p => p.PingSucceeded).ToList();
+            int numberOfPings = items.Count;
             int numberOfSucceededPings = succeededItems.Count;
             int averageTime = 0;
             int minimumTime = 0;
