@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager
 
             base.Disconnecting();
 
-            // While a connect is pending, the callbacks are detached and the close is flagged. The
+            // While a connect is pending, the log and password callbacks are detached and the close is flagged. The
             // instance is then removed later, in whichever of Connected, Disconnected or
             // SshServerAuthentication sees _closeRequested.
             if (!_isConnecting)
@@ -175,8 +175,10 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                DetachFromEvents();
                 _closeRequested = true;
+                _terminal.Log -= _terminal_Log;
+                _terminal.NeedKeyPassword -= _terminal_NeedKeyPassword;
+                _terminal.NeedPassword -= _terminal_NeedPassword;
             }
         }
 
