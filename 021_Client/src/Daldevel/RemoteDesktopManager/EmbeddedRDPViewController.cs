@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager
             // When the connection or its settings are missing, the attempt count falls back to 5.
             // The one-minute timer resets it to the configured value, so the budget applies per
             // minute.
-            ReconnectAttemptCount = embeddedConnectionResult?.Connection?.RDP.AutoReconnectionAttempts ?? 5;
+            ReconnectAttemptCount = embeddedConnectionResult?.Connection?.RDP?.AutoReconnectionAttempts ?? 5;
 
             // Delayed resize construction
             _dispatchTimer = new System.Timers.Timer(500);
@@ -182,7 +182,7 @@ namespace Daldevel.RemoteDesktopManager
             object sender,
             System.Timers.ElapsedEventArgs e)
         {
-            ReconnectAttemptCount = Connection?.RDP.AutoReconnectionAttempts ?? 5;
+            ReconnectAttemptCount = Connection?.RDP?.AutoReconnectionAttempts ?? 5;
         }
 
         public override void LoadView()
@@ -549,7 +549,7 @@ namespace Daldevel.RemoteDesktopManager
                 Client.DesktopHeight = (int)screen.Bounds.Height;
             }
 
-            advansedSetting2.SmartSizing = connection.RDP.ScreenSizingMode == RDPScreenSizingMode.SmartSizingAspectRatio;
+            advansedSetting2.SmartSizing = _screenSizingMode == RDPScreenSizingMode.SmartSizingAspectRatio;
         }
 
         private void SetScreenSizeUsingWorkingArea(Connection connection, IMsRdpClientAdvancedSettings advansedSetting2)
@@ -575,7 +575,7 @@ namespace Daldevel.RemoteDesktopManager
                 Client.DesktopHeight = workingheight;
             }
 
-            advansedSetting2.SmartSizing = connection.RDP.ScreenSizingMode == RDPScreenSizingMode.SmartSizingAspectRatio;
+            advansedSetting2.SmartSizing = _screenSizingMode == RDPScreenSizingMode.SmartSizingAspectRatio;
         }
 
         public override void Terminate()
