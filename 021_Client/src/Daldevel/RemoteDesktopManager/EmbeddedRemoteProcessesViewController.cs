@@ -310,8 +310,8 @@ namespace Daldevel.RemoteDesktopManager
             // Enabled is bound to loadingProcesses through the negate transformer, so the button
             // is disabled while a load runs.
             but.Bind(new NSString("enabled"), this, "loadingProcesses", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            // The terminate button is bound to hasSelection through hidden, with no transformer.
-            but.Bind(new NSString("hidden"), this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
+            // The terminate button is bound to hasSelection through hidden, with the negate transformer.
+            but.Bind(new NSString("hidden"), this, "hasSelection", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
 
             abActions.AddActionButton(open_Action, Resources.ConnectTemplate, UIResources.mnuOpenConnection).Bind(new NSString("enabled"), this, "supportOpen", ObjectHelper.NSDictionaryEmpty);
@@ -502,11 +502,11 @@ namespace Daldevel.RemoteDesktopManager
         
         private void M_BgLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // On cancellation nothing is touched, and loadingProcesses stays true, so the refresh
-            // and terminate buttons remain disabled.
+            // On cancellation only loadingProcesses is cleared, so the refresh and terminate
+            // buttons are enabled again while the rows stay untouched.
+            _loadingProcesses = false;
             if (!e.Cancelled)
             {
-                _loadingProcesses = false;
 
                 // A null list means the remote call failed, so the existing rows and counts are
                 // left unchanged.
@@ -766,6 +766,8 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception e)
             {
                 bool ret = LogManager.LogSilentError(e, true);
+                if (!IsSilent)
+                    UIManager.ShowWarningMessage(MsgResources.UnableToTerminateProcess + ": " + e.Message);
             }
             finally
             {
