@@ -731,7 +731,7 @@ namespace Daldevel.RemoteDesktopManager
 					reason = MsgResources.AccessDenied;
 					break;
 				default:
-					reason = MsgResources.UnknownError + " (0x" + res.ToString() + ")";
+					reason = MsgResources.UnknownError + " (0x" + res.ToString("X") + ")";
 					break;
 			}
 
@@ -840,7 +840,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		partial void butRestartServiceClick(NSObject sender)
 		{
-			StartService();
+			butRestartServiceClick(sender, EventArgs.Empty);
 		}
 
 		partial void butStartServiceClick(NSObject sender)
@@ -919,6 +919,11 @@ namespace Daldevel.RemoteDesktopManager
 
 		void butRestartServiceClick(object sender, EventArgs e)
 		{
+			// Stop first without refreshing, so that a single refresh follows the start.
+			bool refresh = this.autoRefresh_;
+			this.autoRefresh_ = false;
+			StopService();
+			this.autoRefresh_ = refresh;
 			StartService();
 		}
 
