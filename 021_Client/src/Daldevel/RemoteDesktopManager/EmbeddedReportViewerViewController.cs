@@ -118,11 +118,12 @@ namespace Daldevel.RemoteDesktopManager
 			webView.FrameLoadDelegate = new ReportViewerWebFrameLoadDelegate(this);
 			webView.PolicyDelegate = new LinkHandlerPolicyHandler();
 
-			// Close does not return early here, so a null report still reaches the dereference
-			// below.
+			// Close does not return on its own, so a null report stops here before the
+			// dereference below.
 			if (_report == null)
 			{
 				Close();
+				return;
 			}
 
 			Text = _report.Title;
