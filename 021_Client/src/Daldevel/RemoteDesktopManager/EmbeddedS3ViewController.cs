@@ -519,6 +519,8 @@ namespace Daldevel.RemoteDesktopManager
 
 					var sourceBucket = GetBucket(path);
 					var sourceKey = GetKey(path);
+					if (isMove && sourceKey.EndsWith("/", StringComparison.Ordinal) && string.Equals(sourceBucket, GetBucket(fileOrDirectoryNode)) && destination.StartsWith(sourceKey, StringComparison.Ordinal))
+						continue;
 					if (CopyObject(sourceBucket, sourceKey, GetBucket(fileOrDirectoryNode), destination) && isMove && DeleteFileOrDirectory(sourceBucket, sourceKey))
 					{
 						// Parent lookup key for the source: "b/docs/a.txt" gives "b/docs/".
@@ -538,8 +540,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		/// <summary>
 		/// Creates one empty marker object per "/"-terminated prefix: "a/b/c/" creates "a/",
-		/// "a/b/", "a/b/c/". Text after the last "/" is not created. It always returns true, even
-		/// when a marker fails and the loop stops.
+		/// "a/b/", "a/b/c/". Text after the last "/" is not created. It returns false as soon as
+		/// a marker fails.
 		/// </summary>
 		private bool CreateDirectory(string bucketName, string path)
 		{
@@ -554,7 +556,7 @@ namespace Daldevel.RemoteDesktopManager
 				current += remaining.Substring(0, remaining.IndexOf(delimiter, StringComparison.InvariantCulture) + 1);
 				remaining = remaining.Remove(0, remaining.IndexOf(delimiter, StringComparison.InvariantCulture) + 1);
 				if (!CreateEmptyFolder(bucketName, current))
-					break;
+					return false;
 			}
 
 			return true;
