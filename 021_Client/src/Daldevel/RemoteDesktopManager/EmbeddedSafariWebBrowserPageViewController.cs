@@ -383,8 +383,8 @@ namespace Daldevel.RemoteDesktopManager
                 // auto-fill.
                 if (sender.MainFrame.IsSameWebFrameOrChild(forFrame))
                 {
-                    // Unlike FailedProvisionalLoad, the pager itself is not null-checked here.
-                    if (_page.FreEmbeddedWebBrowserPager.EmbeddedContainer != null)
+                    // As in FailedProvisionalLoad, the pager itself is null-checked here.
+                    if (_page.FreEmbeddedWebBrowserPager != null && _page.FreEmbeddedWebBrowserPager.EmbeddedContainer != null)
                     {
                         if (_page.Connection.Web.UseWebPageTitle == DefaultBoolean.True)
                         {
@@ -413,7 +413,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (sender.MainFrame.IsSameWebFrameOrChild(forFrame))
                 {
-                    if (_page.FreEmbeddedWebBrowserPager.EmbeddedContainer != null)
+                    if (_page.FreEmbeddedWebBrowserPager != null && _page.FreEmbeddedWebBrowserPager.EmbeddedContainer != null)
                     {
                         _page.FreEmbeddedWebBrowserPager.EmbeddedContainer.IsProcessing = true;
                     }
