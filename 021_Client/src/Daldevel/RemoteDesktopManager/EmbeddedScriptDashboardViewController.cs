@@ -206,6 +206,7 @@ namespace Daldevel.RemoteDesktopManager {
         }
 
         public void Execute(CollectionScriptItem collectionScriptItem, bool custom) {
+            AnalyticsManager.AddFeatureEvent(FeatureType.ScriptDashboard, "Execute", custom ? "ExecuteCustom" : "Execute");
             ActionManager.ExecuteMacroScriptTool(this.Engine, this.Connection, collectionScriptItem.Connection, ExecuteMacroScriptMode.Execute, false, false);
         }
 
@@ -216,7 +217,6 @@ namespace Daldevel.RemoteDesktopManager {
         /// </summary>
         public NSImage GetConnectionImage(Connection connection) {
             if (connection.HasLinkedImage) {
-                AnalyticsManager.AddFeatureEvent(FeatureType.ScriptDashboard, "Execute", "Execute");
                 var link = CustomImageManager.Images.FirstOrDefault(x => x.ID == connection.CustomImageID.ToGuid());
                 if (link != null) {
                     return (NSImage)ImageManager.GetImageFromImageBytes(link.CustomImage.Image, 32);
@@ -342,7 +342,6 @@ namespace Daldevel.RemoteDesktopManager {
             }
             if (this.supportUserVault) {
                 allScripts.AddRange(GetScripts(this.privateEngine).Select(x => (1, x)));
-                AnalyticsManager.AddFeatureEvent(FeatureType.ScriptDashboard, "Execute", "ExecuteCustom");
             }
             if (this.supportSystemVault) {
                 allScripts.AddRange(GetScripts(this.systemEngine).Select(x => (2, x)));
