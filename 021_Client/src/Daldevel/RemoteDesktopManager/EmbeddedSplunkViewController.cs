@@ -85,7 +85,10 @@ namespace Daldevel.RemoteDesktopManager
             // Stopped first so the check runs once per load; Timer.Elapsed fires on a pool thread.
             timer.Stop();
 
-            if (UrlContains("login") && !isLoaded)
+            var isLoginPage = false;
+            Kernel.UIService.Invoke(() => { isLoginPage = UrlContains("login"); });
+
+            if (isLoginPage && !isLoaded)
             {
                 // Waits 250 ms before filling the login form.
                 Kernel.UIService.Sleep(250);
