@@ -163,12 +163,15 @@ namespace Daldevel.RemoteDesktopManager
             this._terminal.Disconnect();
             base.Disconnecting();
 
-            // While a connect is still pending, the events are detached and the entry stays in
-            // _ConnectingConnections; the next terminal callback then removes it without touching
-            // the closed UI.
+            // While a connect is still pending, the prompt and log events are detached and the entry
+            // stays in _ConnectingConnections; the next terminal callback then removes it without
+            // touching the closed UI.
             if (_connecting)
             {
-                DetachSshTerminalEvents();
+                _terminal.Log -= TerminalLog;
+                _terminal.NeedKeyPassword -= TerminalNeedKeyPassword;
+                _terminal.NeedPassword -= TerminalNeedPassword;
+                _terminal.NeedUser -= TerminalNeedUsername;
                 _leaveCloseConnectionRunning = true;
             }
             else
@@ -180,6 +183,10 @@ namespace Daldevel.RemoteDesktopManager
         public override bool Setup(Connection connection, OpenConnectionMode openConnectionMode)
         {
             var result = base.Setup(connection, openConnectionMode);
+            if (!result)
+            {
+                return false;
+            }
             EmbeddedSshTerminalTunnelConnector.SetTerminal(this._terminal, ConnectionResult.Connection);
 
             // Only the first port forward is shown; a null or empty list leaves PortForward unset.
