@@ -20,9 +20,6 @@ namespace Daldevel.RemoteDesktopManager
         protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult result)
         {
             result.Connection.Terminal = result.Connection.Putty.ToTunnelConnection();
-            // The connection type is overwritten after conversion; any code later reading
-            // ConnectionType sees this value, not SshTunnel.
-            result.Connection.ConnectionType = ConnectionType.PowershellAzureCloudShell;
             return new EmbeddedSshTerminalTunnelViewController(result);
         }
         
