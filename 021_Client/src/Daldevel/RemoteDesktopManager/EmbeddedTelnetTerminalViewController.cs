@@ -90,6 +90,7 @@ namespace Daldevel.RemoteDesktopManager
             telnetTerminal.NeedPassword -= needPassword;
 
             bTelnetClosed = true;
+            SViewControllers.Remove(this);
         }
 
         public byte[] GetTerminalRecordData()
