@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			searchHeightConstraint.Constant = 0;
 			// Hands keyboard focus back to the terminal once the search bar is hidden.
-			TerminalView.BecomeFirstResponder();
+			View?.Window?.MakeFirstResponder(TerminalView);
 		}
 
 		private void TerminalConnected(object sender, EventArgs e)
