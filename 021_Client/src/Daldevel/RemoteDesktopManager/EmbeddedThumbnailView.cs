@@ -543,7 +543,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			this.refreshTimer.Stop();
 			Kernel.UIService.Invoke(() => this.RefreshThumbnailsImage());
-			this.refreshTimer.Start();
+			if (this.IsOpened)
+				this.refreshTimer.Start();
 		}
 		#endregion
 
