@@ -155,9 +155,8 @@ namespace Daldevel.RemoteDesktopManager
                     var deleteCurrentFile = true;
                     if (connection.Terminal.LogMode == TerminalLogMode.New)
                     {
-                        // In New mode, connection logging is turned off, and this path never turns
-                        // it back on, even when the file is kept for appending.
-                        this.loggingEnabled = false;
+                        // In New mode, connection logging stays on unless the user cancels the
+                        // prompt.
                         TerminalLogOverwriteMode mode = connection.Terminal.LogOverwriteMode;
                         // Default defers to the global terminal option.
                         if (mode == TerminalLogOverwriteMode.Default)
@@ -168,12 +167,12 @@ namespace Daldevel.RemoteDesktopManager
                             // Only Yes (overwrite) deletes; both the append button and Cancel keep
                             // the file.
                             deleteCurrentFile = result == System.Windows.Forms.DialogResult.Yes;
+                            this.loggingEnabled = result != System.Windows.Forms.DialogResult.Cancel;
                         }
                         else if (mode == TerminalLogOverwriteMode.Overwrite)
                         {
-                            // The Overwrite mode keeps the existing file here because
-                            // deleteCurrentFile is set to false.
-                            deleteCurrentFile = false;
+                            // The Overwrite mode deletes the existing file.
+                            deleteCurrentFile = true;
                         }
                     }
 
