@@ -208,13 +208,13 @@ namespace Daldevel.RemoteDesktopManager
             {
                 webViewConfiguration = new WKWebViewConfiguration();
 
-                // On macOS 14 and later the data store is identified by the connection ID, so
-                // storage stays separate for each connection and is shared by tabs of the same
-                // connection. A proxy needs its own store, because the proxy list is set on the
-                // store.
+                // On macOS 14 and later, outside non-persistent mode, the data store is identified
+                // by the connection ID, so storage stays separate for each connection and is shared
+                // by tabs of the same connection. A proxy needs its own store, because the proxy
+                // list is set on the store.
                 if (Connection.Web?.PrivateSessionMode == WebPrivateSessionMode.NonPersistent || isProxy)
                 {
-                    if (OperatingSystem.IsMacOSVersionAtLeast(14, 0))
+                    if (OperatingSystem.IsMacOSVersionAtLeast(14, 0) && Connection.Web?.PrivateSessionMode != WebPrivateSessionMode.NonPersistent)
                     {
                         // Connection.ID must format as a UUID for NSUuid to accept it.
                         var id = new NSUuid(Connection.ID.ToString());
@@ -597,11 +597,17 @@ namespace Daldevel.RemoteDesktopManager
 
         private void AutoRefreshTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // Refresh runs on the timer's pool thread, and the refresh restarts the timer for the
+            // Refresh is marshalled to the UI thread, and the refresh restarts the timer for the
             // next period.
             if (sender is Timer)
             {
-                RefreshPage();
+                ThreadManager.Invoke(() =>
+                {
+                    if (WebBrowser != null)
+                    {
+                        RefreshPage();
+                    }
+                });
             }
         }
 
@@ -1082,11 +1088,13 @@ namespace Daldevel.RemoteDesktopManager
                         }
                     }
 
-                    // In Windows authentication mode every navigation, including subframe ones, is
-                    // cancelled and reissued with a bare "Basic" Authorization header so the
-                    // server answers with a challenge.
+                    // In Windows authentication mode every main-frame navigation without an
+                    // Authorization header is cancelled and reissued with a bare "Basic"
+                    // Authorization header so the server answers with a challenge.
                     if (controller?.Connection?.Web.AuthenticationMode == WebBrowserAuthenticationMode.WindowsAuthentication
-                        && navigationAction?.Request?.Url is not null)
+                        && navigationAction?.Request?.Url is not null
+                        && navigationAction.TargetFrame is { MainFrame: true }
+                        && navigationAction.Request.Header("Authorization") == null)
                     {
                         var request = navigationAction.Request;
 
@@ -1211,6 +1219,7 @@ namespace Daldevel.RemoteDesktopManager
                         // challenging host matches the configured address. Any other host gets
                         // default handling.
                         if (!string.IsNullOrEmpty(connection.Web.UserName) && webView.Url != null &&
+                            challenge.PreviousFailureCount == 0 &&
                             IsConfiguredHost(challenge.ProtectionSpace.Host))
                         {
                             // The protection space is built from the page URL's host, port and
