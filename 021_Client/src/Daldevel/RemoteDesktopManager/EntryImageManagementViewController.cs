@@ -387,6 +387,8 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             isRefreshingImages = true;
+            try
+            {
             NSIndexSet savedIndices = null;
 
             // Image selection is kept only while a folder is selected; with no folder selected the
@@ -482,7 +484,11 @@ namespace Daldevel.RemoteDesktopManager
 
             SetControlStates();
 
-            isRefreshingImages = false;
+            }
+            finally
+            {
+                isRefreshingImages = false;
+            }
         }
 
         private void SelectedNodeChanged(string keyPath, NSObject observable, NSDictionary change)
