@@ -211,10 +211,10 @@ namespace Daldevel.RemoteDesktopManager
 
         #region Private Properties
         /// <summary>
-        /// ClickedRow counts a right-clicked or double-clicked row even when nothing is selected.
-        /// In that case CurrentConnection still reads SelectedObjects[0], which can be empty.
+        /// This is true only when the array controller has a selected object, so
+        /// CurrentConnection can safely read SelectedObjects[0].
         /// </summary>
-        bool HasSelection => tvSessions.ClickedRow > -1 || this.acSessions.SelectedObjects.Any();
+        bool HasSelection => this.acSessions.SelectedObjects.Any();
         #endregion
 
         #region UI Event
