@@ -258,6 +258,7 @@ namespace Daldevel.RemoteDesktopManager
 					if (!(nTmp.RepresentedObject is TreeListNode))
 						return;
 					var f3 = f2.Dequeue();
+					var found = false;
 					foreach (var item in nTmp.Children)
 					{
 						if (item == null)
@@ -272,6 +273,7 @@ namespace Daldevel.RemoteDesktopManager
 							if (f2.Count() > 0)
 							{
 								nTmp = item;
+								found = true;
 							}
 							else
 							{
@@ -282,6 +284,8 @@ namespace Daldevel.RemoteDesktopManager
 							break;
 						}
 					}
+					if (!found)
+						return;
 				}
 			};
 		}
