@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             set
             {
-                WillChangeValue(nameof(ExistingGateway));
+                WillChangeValue("existingGateway");
                 if (value == null)
                 {
                     // A null selection is stored as an empty ID, which the getter treats as "not
@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     ConnectionModel.VPN.ExistingGatewayID = value.Connection.ID.ToString();
                 }
-                DidChangeValue(nameof(ExistingGateway));
+                DidChangeValue("existingGateway");
             }
         }
 
