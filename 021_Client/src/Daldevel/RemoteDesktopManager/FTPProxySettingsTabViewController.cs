@@ -105,17 +105,17 @@ namespace Daldevel.RemoteDesktopManager
 			// typed.
 			psPort.Bind(new NSString("Value"), ConnectionDataSource, "FtpConnection.ProxyPort",
 				NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			psPort.Bind(new NSString("Hidden"), ConnectionDataSource, "IsNativeProtocol",
+			psPort.Bind(new NSString("hidden"), ConnectionDataSource, "IsNativeProtocol",
 				NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			psPort.Bind(new NSString("Hidden"), ConnectionDataSource, "FtpConnection.ProxyType", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind(new NSString("hidden2"), ConnectionDataSource, "FtpConnection.ProxyType", ObjectHelper.NSDictionaryEmpty);
 			// The same applies to the proxy password, so the model holds the text even before the
 			// field loses focus.
 			pvPassword.Bind(new NSString("RDMPasswordView~Value"), ConnectionDataSource, "FtpConnection.ProxyPassword",
 				NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			// The negating transformer hides the password view while IsNativeProtocol is false.
-			pvPassword.Bind(new NSString("Hidden"), ConnectionDataSource, "IsNativeProtocol",
+			pvPassword.Bind(new NSString("hidden"), ConnectionDataSource, "IsNativeProtocol",
 				NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			pvPassword.Bind(new NSString("Hidden"), ConnectionDataSource, "FtpConnection.ProxyType", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(new NSString("hidden2"), ConnectionDataSource, "FtpConnection.ProxyType", ObjectHelper.NSDictionaryEmpty);
 
 			// Set before base.AwakeFromNib, so the base setup runs with the password not shown.
 			ShowPassword = false;
