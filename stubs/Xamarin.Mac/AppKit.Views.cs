@@ -133,8 +133,13 @@ namespace AppKit
 		public virtual bool ScrollRectToVisible(CGRect aRect) => true;
 		public virtual void AddTrackingArea(NSTrackingArea trackingArea) { if (trackingArea != null) trackingAreas.Add(trackingArea); }
 		/// <summary>Tracks mouse entry and exit over the rectangle for the owner; answers the tracking tag.</summary>
-		public virtual nint AddTrackingRect(CGRect aRect, NSObject owner, IntPtr userData, bool assumeInside) { AddTrackingArea(new NSTrackingArea(aRect, NSTrackingAreaOptions.MouseEnteredAndExited, owner, null)); return trackingAreas.Count; }
+		public virtual nint AddTrackingRect(CGRect aRect, NSObject owner, IntPtr userData, bool assumeInside) { var area = new NSTrackingArea(aRect, NSTrackingAreaOptions.MouseEnteredAndExited, owner, null); AddTrackingArea(area); trackingRects[++lastTrackingTag] = area; return lastTrackingTag; }
+		/// <summary>Removes the tracking rectangle that AddTrackingRect answered the tag for.</summary>
+		public virtual void RemoveTrackingRect(nint tag) { if (trackingRects.Remove(tag, out var area)) RemoveTrackingArea(area); }
+		readonly Dictionary<nint, NSTrackingArea> trackingRects = new();
+		nint lastTrackingTag;
 		public virtual void RemoveTrackingArea(NSTrackingArea trackingArea) => trackingAreas.Remove(trackingArea);
+		public virtual NSTrackingArea[] TrackingAreas() => trackingAreas.ToArray();
 		public virtual void UpdateTrackingAreas() { }
 		public virtual void AddCursorRect(CGRect aRect, NSCursor cursor) { }
 		public virtual void ResetCursorRects() { }

@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager
     public class FavoriteMenuItemView : BaseView
     {
         private bool highlighted;
+        private nint trackingTag;
 
         public FavoriteMenuItemView(NativeHandle handle) : base(handle)
         {
@@ -83,7 +84,12 @@ namespace Daldevel.RemoteDesktopManager
         public override void UpdateTrackingAreas()
         {
             ResetCursorRects();
-            AddTrackingRect(VisibleRect(), this, 0, false);
+            if (trackingTag != 0)
+            {
+                RemoveTrackingRect(trackingTag);
+            }
+
+            trackingTag = AddTrackingRect(VisibleRect(), this, 0, false);
 
             if (Window != null)
             {
