@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
 			// Compared first so an unchanged filter is not assigned again.
-			if (FrmFilterPrompt.Filter != FilterManager.Filter)
+			if ((forceShow || _FrmFilterPrompt != null) && FrmFilterPrompt.Filter != FilterManager.Filter)
 			{
 				FrmFilterPrompt.Filter = FilterManager.Filter;                
 			}
