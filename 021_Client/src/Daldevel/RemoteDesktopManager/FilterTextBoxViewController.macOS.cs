@@ -365,14 +365,13 @@ namespace Daldevel.RemoteDesktopManager
 				new object[] { this._filterViewController.View, this._connectionTreeViewController.View },
 				new object[] { "_filterViewController.View".ToNSString(), "_connectionTreeViewController.View".ToNSString() });
 			// This dictionary supplies the FilterTextBoxHeight metric. Only the vertical format
-			// uses that name, yet it is passed here with the last horizontal constraint and not
-			// with the vertical one.
+			// uses that name.
 			var c = NSDictionary.FromObjectAndKey(new NSNumber(this._filterViewController.View.Frame.Height),
 												  "FilterTextBoxHeight".ToNSString());
 			view.AddConstraints(
 				NSLayoutConstraint.FromVisualFormat("V:|-0@999-[_filterViewController.View(FilterTextBoxHeight)]-0-[_connectionTreeViewController.View(>=0)]|",
 													NSLayoutFormatOptions.None,
-													ObjectHelper.NSDictionaryEmpty,
+													c,
 													viewDict));
 			view.AddConstraints(
 				NSLayoutConstraint.FromVisualFormat("|-0-[_filterViewController.View(>=0)]-0-|",
