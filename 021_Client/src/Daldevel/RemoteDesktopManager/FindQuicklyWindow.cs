@@ -810,7 +810,7 @@ namespace Daldevel.RemoteDesktopManager
             void InitializeComponents()
             {
                 _imageView = new NSImageView(new CGRect(10, 6, 32, 32));
-                _imageView.Bind(new NSString("value"), this, "Image", ObjectHelper.NSDictionaryEmpty);
+                _imageView.Bind(new NSString("value"), this, "objectValue.image", ObjectHelper.NSDictionaryEmpty);
                 AddSubview(_imageView);
 
                 _txtName = new NSTextField(new CGRect(58, 23, 376, 17))
@@ -823,8 +823,8 @@ namespace Daldevel.RemoteDesktopManager
                     DrawsBackground = false,
                     LineBreakMode = NSLineBreakMode.TruncatingMiddle
                 };
-                _txtName.Bind(new NSString("value"), this, "Name", ObjectHelper.NSDictionaryEmpty);
-                _txtName.Bind(new NSString("toolTip"), this, "Name", ObjectHelper.NSDictionaryEmpty);
+                _txtName.Bind(new NSString("value"), this, "objectValue.name", ObjectHelper.NSDictionaryEmpty);
+                _txtName.Bind(new NSString("toolTip"), this, "objectValue.name", ObjectHelper.NSDictionaryEmpty);
                 AddSubview(_txtName);
 
                 _txtPath = new NSTextField(new CGRect(58, 7, 376, 14))
@@ -837,8 +837,8 @@ namespace Daldevel.RemoteDesktopManager
                     DrawsBackground = false,
                     LineBreakMode = NSLineBreakMode.TruncatingMiddle,
                 };
-                _txtPath.Bind(new NSString("value"), this, "Path", ObjectHelper.NSDictionaryEmpty);
-                _txtPath.Bind(new NSString("toolTip"), this, "Path", ObjectHelper.NSDictionaryEmpty);
+                _txtPath.Bind(new NSString("value"), this, "objectValue.path", ObjectHelper.NSDictionaryEmpty);
+                _txtPath.Bind(new NSString("toolTip"), this, "objectValue.path", ObjectHelper.NSDictionaryEmpty);
                 AddSubview(_txtPath);
             }
         }
