@@ -50,9 +50,9 @@ namespace Daldevel.RemoteDesktopManager
             }
             set
             {
-                WillChangeValue(nameof(LocalPath));
+                WillChangeValue("localPath");
                 ConnectionModel.FTP.LocalPath = value;
-                DidChangeValue(nameof(LocalPath));
+                DidChangeValue("localPath");
             }
         }
 
@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     return; //cancel
                 }
-                ConnectionModel.FTP.LocalPath = openFolderDialog.Url.RelativePath;
+                LocalPath = openFolderDialog.Url.RelativePath;
             });
         }
 
