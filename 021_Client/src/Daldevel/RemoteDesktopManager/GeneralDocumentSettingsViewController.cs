@@ -217,9 +217,9 @@ namespace Daldevel.RemoteDesktopManager
 
                 // The variable names are swapped against their keys: newValue holds the old entry
                 // and oldValue the new one; oldModel and newModel still match the keys.
-                if (change.TryGetValue(new NSString("NSKeyValueChangeOldKey"), out var newValue) && newValue is EnumValueModel oldModel)
+                if (change.TryGetValue(NSObject.ChangeOldKey, out var newValue) && newValue is EnumValueModel oldModel)
                 {
-                    if (change.TryGetValue(new NSString("NSKeyValueChangeNewKey"), out var oldValue) && oldValue is EnumValueModel newModel)
+                    if (change.TryGetValue(NSObject.ChangeNewKey, out var oldValue) && oldValue is EnumValueModel newModel)
                     {
                         // A filename only has meaning in the mode it was entered for, so it is
                         // cleared when the mode actually changes; the Initial call has no old
