@@ -555,7 +555,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void ChkApproveCheckout_CheckedChanged(object sender, EventArgs e)
         {
-            this.permission.ApproveCheckout = ApproveCheckout;
+            this.permission.TemporaryAccessApprover = ApproveCheckout;
             SetControlStates();
         }
 
