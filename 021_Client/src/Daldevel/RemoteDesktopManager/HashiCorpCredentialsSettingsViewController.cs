@@ -357,7 +357,7 @@ public class HashiCorpCredentialsSettingsViewController : BaseSettingsViewContro
 		hashiCorpVaultSecretCell.NativeTextField.Bind("enabled2", this, "connectionModel.credentials.hashiCorpVaultAlwaysPromptWithList", negateBooleanBindingOptions);
 
 		var hashiCorpVaultSecretButtonCell = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), rectangle: true);
-		hashiCorpVaultSecretButtonCell.NativeButton.Bind("hidden", this, "connectionModel.googleDrive.showLocalFiles", negateBooleanBindingOptions);
+		hashiCorpVaultSecretButtonCell.NativeButton.Hidden = false;
 		hashiCorpVaultSecretButtonCell.NativeButton.Bind("enabled", this, "self.isEditable");
 		hashiCorpVaultSecretButtonCell.NativeButton.Bind("enabled2", this, "connectionModel.credentials.hashiCorpVaultAlwaysPromptWithList", negateBooleanBindingOptions);
 		hashiCorpVaultSecretButtonCell.Activated += this.BrowseSecret;
