@@ -362,7 +362,7 @@ namespace Daldevel.RemoteDesktopManager
         protected override void SaveSettings(DataSourceUserSettings userSettings)
         {
             // Only the credentials of the active method are stored, and the others are blanked.
-            // KeepPasswordInMemory is not written here.
+            // KeepPasswordInMemory is stored with the user name and password credentials.
             bool hasToken = this.selectedAuthMethod == HashiCorpVaultAuthenticationMethod.Token;
 
             userSettings.HashiCorpVaultAuthenticationMethod = this.selectedAuthMethod;
@@ -370,6 +370,7 @@ namespace Daldevel.RemoteDesktopManager
             userSettings.HashiCorpVaultPassword = hasToken ? string.Empty : this.Password;
             userSettings.HashiCorpVaultMountPoint = hasToken ? string.Empty : this.MountPath;
             userSettings.HashiCorpVaultToken = hasToken ? this.Token : string.Empty;
+            userSettings.HashiCorpVaultKeepPasswordInMemory = !hasToken && this.KeepInMemory;
         }
 
         protected override void SaveSettingsGeneral()
