@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager
 
             HeaderView headerView = new HeaderView();
             headerView.TranslatesAutoresizingMaskIntoConstraints = false;
-            headerView.Title = UIResources.gbApplyCustomPermissions;
+            headerView.Title = UIResources.lblVaultIsSealed;
             headerView.Image = ImageResources.ApplicationRDMLarge;
             headerView.EmbedUnder(View);
 
