@@ -136,10 +136,11 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// The wait indicator is hidden in the finally block, so a failed login or hub fetch
-			// never leaves it showing. That exception leaves this handler and no dialog opens.
+			// never leaves it showing. That exception is then shown as an error and no dialog opens.
 			Kernel.UIService.ShowWaitProgress(MsgResources.LoadingDataSourceList);
 
 			Daldevel.Cloud.ApiWrapper.Models.UserService[] userServices;
+			Exception loadError = null;
 
 			try
 			{
@@ -150,9 +151,20 @@ namespace Daldevel.RemoteDesktopManager
 				// Null when GetHubs returns null. The dialog then shows an empty list.
 				userServices = client.WebClient.GetHubs()?.Data;
 			}
+			catch (Exception ex)
+			{
+				loadError = ex;
+				userServices = null;
+			}
 			finally
 			{
                 Kernel.UIService.HideWaitProgress();
+			}
+
+			if (loadError != null)
+			{
+				Kernel.UIService.ShowErrorMessage(loadError.Message, false);
+				return;
 			}
 
 			var h = new SelectHubDataSourceHostViewController(userServices);
