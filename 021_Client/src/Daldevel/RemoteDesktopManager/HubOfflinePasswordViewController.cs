@@ -111,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager
             this.hvHeader.Title = UIResources.lblDaldevelAccount;
 
             // Continuous updates keep Password current when OK is pressed.
-            this.pvPassword.TextField.Bind("Value", this, "password", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
+            this.pvPassword.TextField.Bind("value", this, "password", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
 
             this.pvPassword.ShowToggleButton = true;
             this.pvPassword.ShowOptionButton = false;
