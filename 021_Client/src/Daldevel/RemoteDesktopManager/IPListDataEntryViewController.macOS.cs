@@ -147,9 +147,8 @@ namespace Daldevel.RemoteDesktopManager
 			if (!base.OnBeforeOKClick())
 				return false;
 			
-			// Saves what the array controller arranges, not ipListDataList, so an active filter
-			// drops the hidden items from the saved list and the saved order follows the current
-			// sort.
+			// Saves what the array controller arranges first, so the saved order follows the current
+			// sort, then appends the items hidden by an active filter from ipListDataList.
 			var arr = this.acIPList.ArrangedObjects();
 			var ipList = new List<DataEntryIPListItem>();
 
@@ -159,6 +158,8 @@ namespace Daldevel.RemoteDesktopManager
 				if (test != null)
                     ipList.Add(test.Item);
 			}
+
+			ipList.AddRange(this.ipListDataList.Where(x => !ipList.Any(y => ReferenceEquals(x, y))).ToArray());
 
 			this.ConnectionModel.DataEntry.DataEntryConnection.IPList = ipList.ToArray();
 			return true;
@@ -204,6 +205,8 @@ namespace Daldevel.RemoteDesktopManager
 			// when OK is returned.
 			var controller = new EditDataEntryIPListValueController(this.Engine, new DataEntryIPListItem(), true);
 			
+			try
+			{
 			if (DialogHelper.RunSheetForController(controller, true) == DialogResult.OK)
 			{
 				var testValue = new DataEntryIPListItem()
@@ -224,6 +227,11 @@ namespace Daldevel.RemoteDesktopManager
 				this.ipListDataList.Add(testValue);
 				
 				this.RefreshIPList();
+			}
+			}
+			finally
+			{
+				controller.Release();
 			}
 		}
 
@@ -253,6 +261,8 @@ namespace Daldevel.RemoteDesktopManager
 			var item = ip.Item;
 			var controller = new EditDataEntryIPListValueController(this.Engine, item, true);
 			
+			try
+			{
 			if (DialogHelper.RunSheetForController(controller, true) == DialogResult.OK)
 			{
 				item.Name = controller.IPName;
@@ -266,6 +276,11 @@ namespace Daldevel.RemoteDesktopManager
 				item.FirewallZone = controller.Firewall;
 				item.DHCPServer = controller.DHCPServer;
 				item.DHCPRange = controller.DHCPRange;
+			}
+			}
+			finally
+			{
+				controller.Release();
 			}
 			
 			// Runs even on cancel, so the table is rebuilt in both cases.
