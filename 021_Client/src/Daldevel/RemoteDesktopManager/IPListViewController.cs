@@ -38,6 +38,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		private NSSortDescriptor[] sortDescriptors = Array.Empty<NSSortDescriptor>();
 
+		private DataEntryIPListItem[] hiddenIPItems = Array.Empty<DataEntryIPListItem>();
+
 		public IPListViewController(NativeHandle handle) : base(handle)
 		{
 		}
@@ -223,7 +225,8 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public void RefreshIPList()
 		{
-			var list = connectionModel.DataEntry.DataEntryConnection.GetDataEntryIPItemValues()
+			var all = connectionModel.DataEntry.DataEntryConnection.GetDataEntryIPItemValues().ToArray();
+			var list = all
 					.Where(x =>
 							string.IsNullOrEmpty(filter) ||
 							x.Name.ToLower().Contains(filter.ToLower()) ||
@@ -238,6 +241,7 @@ namespace Daldevel.RemoteDesktopManager
 							x.DHCPRange.ToLower().Contains(filter.ToLower()) ||
 							x.DHCPServer.ToLower().Contains(filter.ToLower()))
 					.ToArray();
+			hiddenIPItems = all.Where(x => !list.Any(y => ReferenceEquals(x, y))).ToArray();
 
 			// Content is cleared before the new array is assigned, so the controller drops its old
 			// objects before the rebuilt list is set.
@@ -283,8 +287,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (Kernel.UIService.ShowYesNoQuestionMessage(MsgResources.DoYouReallyWantToDeleteTheSelectedItem) == System.Windows.Forms.DialogResult.Yes)
 			{
-				// Only the first selected object is removed even when several rows are selected.
-				acIPList.RemoveObject(acIPList.SelectedObjects[0]);
+				// Every selected object is removed.
+				acIPList.Remove(acIPList.SelectedObjects);
 
 				SaveIPList();
 			}
@@ -301,6 +305,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				ipListData.Name = viewController.IPName;
 				ipListData.Host = viewController.Host;
+				ipListData.HostItem = new IPListData.IPHost(viewController.Host);
 				ipListData.IP = viewController.IP;
 				ipListData.IPDescripton = viewController.IPDescription;
 				ipListData.IPRange = viewController.IPRange;
@@ -316,7 +321,7 @@ namespace Daldevel.RemoteDesktopManager
 		}
 		/// <summary>
 		/// The stored list is rebuilt from ArrangedObjects, which reflects the current filter and
-		/// sort. While a filter is active, only the visible records are written back.
+		/// sort. Records hidden by the filter are kept and written back after the visible ones.
 		/// </summary>
 		private void SaveIPList()
 		{
@@ -341,6 +346,11 @@ namespace Daldevel.RemoteDesktopManager
 				};
 
 				newIpList.Add(i);
+			}
+
+			foreach (var hidden in hiddenIPItems)
+			{
+				newIpList.Add(hidden);
 			}
 
 			// Replaces the whole IP list on the entry, then saves the connection and refreshes the
