@@ -66,6 +66,8 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			progress.StopAnimation(this);
+			timer.Stop();
+			timer.Dispose();
 			// The OK button is relabelled Cancel, so pressing it closes with Cancel; returning
 			// false keeps the base OK handling from closing the dialog again.
 			DialogHost?.Close(DialogResult.Cancel);
