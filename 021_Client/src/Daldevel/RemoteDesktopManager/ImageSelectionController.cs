@@ -550,7 +550,10 @@ namespace Daldevel.RemoteDesktopManager
 				selectedCategory = ovCategories.SelectedRow;
 			});
 
-			// Row index chooses the delegate; this assumes the row is within the delegate array.
+			// Row index chooses the delegate; with no row selected there is nothing to load.
+			if (selectedCategory < 0)
+				return;
+
 			RDMImage[] images = ImageListDelegates[selectedCategory]();
 			var items = new List<ImageSelectionItem>();
 			foreach (var image in images) {
