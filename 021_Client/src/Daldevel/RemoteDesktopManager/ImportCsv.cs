@@ -158,6 +158,7 @@ namespace Daldevel.RemoteDesktopManager
 				WillChangeValue("filename");
 				_filename = value;
 				DidChangeValue("filename");
+				CanComplete = GetCanComplete();
 			}
 		}
 
@@ -274,6 +275,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Without a template any file may be imported. With one, the active tab's list must
 			// have a selection, and an unknown tab blocks completion.
+			if(string.IsNullOrEmpty(Filename))
+				return false;
 			if(!IsSelectedTemplate)
 				return true;
 
