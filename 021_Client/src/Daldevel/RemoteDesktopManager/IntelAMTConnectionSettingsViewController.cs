@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager
             _tabView.DidSelect += (sender, e) => ResizeWindowForSelectedPage();
 
 			// The initial preferred size is the largest width and the largest height across all
-			// pages. With pages of 400x300 and 350x420, it becomes 400x420.
+			// pages, plus the tab border and strip padding. With pages of 400x300 and 350x420, it becomes 420x466.
 			nfloat maxHeight = 0, maxWidth = 0;
 
 			_tabPages.ForEach(tabPage =>
@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
                 _tabView.Add(tabViewItem);
             });
 
-			View.PreferredSize = new CGSize(maxWidth, maxHeight);
+			View.PreferredSize = new CGSize(maxWidth + 20, maxHeight + 46);
             View.AddSubview(_tabView);
         }
 
