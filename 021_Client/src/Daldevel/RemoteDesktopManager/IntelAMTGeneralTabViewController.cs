@@ -87,9 +87,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Which VNC type is read and written depends on the display mode. The getter treats only
-        /// External as external, while the setter treats only Embedded as embedded. For any other
-        /// mode the two therefore address different properties.
+        /// Which VNC type is read and written depends on the display mode. Both the getter and the
+        /// setter treat only External as external, and every other mode as embedded.
         /// </summary>
         [Export("vncType")]
         public Client.Scaffolds.EnumValueModel VNCType
@@ -103,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager
             set
             {
                 WillChangeValue("vncType");
-                if (ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.Embedded)
+                if (ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.External)
                     ConnectionModel.Intel.VNCEmbeddedTypeValue = value;
                 else
                     ConnectionModel.Intel.VNCTypeValue = value;
@@ -145,7 +144,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (keyPath == "connection.displayMode")
                 {
+                    WillChangeValue("vncType");
                     UpdateAvailableVNCType();
+                    DidChangeValue("vncType");
                     return;
                 }
             }
