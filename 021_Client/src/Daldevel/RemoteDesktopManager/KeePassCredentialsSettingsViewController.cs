@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
             passwordCell.NativePasswordView.Bind("Enabled", this, "KeePassUseMyAccountSettings", negateBool);
             // The password field is hidden while "always ask" is checked, because no password is
             // stored in that case.
-            passwordCell.NativePasswordView.Bind("Hidden", this, "KeePassAlwaysAskPassword", negateBool);
+            passwordCell.NativePasswordView.Bind("Hidden", this, "KeePassAlwaysAskPassword");
             var passwordRow = uiBox.CreateStandardRow(pwLabel, passwordCell);
 
             // AskAlways CheckBox
@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager
             // The result is read right after ShowOpenPanel returns, so this depends on the
             // callback running before the call returns. If the panel reported back later, db would
             // still be empty and nothing would change.
-            DialogHelper.ShowOpenPanel(new string[] {MsgResources.ASingleKeePassDatabaseMustBeSelected}, false, results =>
+            DialogHelper.ShowOpenPanel(FilterConsts.ALL_FILES_FILTER, false, results =>
             {
                 if (results != null)
                 {
