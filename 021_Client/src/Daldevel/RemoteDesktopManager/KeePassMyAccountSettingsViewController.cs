@@ -118,11 +118,14 @@ namespace Daldevel.RemoteDesktopManager
                 _serverPassword = string.Empty;
             };
 
-            // Only file name, password and key file are loaded here; OpenFromURL and the server
-            // login start from their defaults on each open.
+            // File name, password, key file, OpenFromURL and the server login are loaded from the
+            // stored settings on each open.
             FileName = DataSourceManager.UserSettings.KeePassFilename;
             Password = DataSourceManager.UserSettings.KeePassPassword;
             KeyFilePath = DataSourceManager.UserSettings.KeePassKeyfile;
+            OpenFromURL = DataSourceManager.UserSettings.KeePassOpenFromUrl;
+            _serverUsername = DataSourceManager.UserSettings.KeePassServerUsername;
+            _serverPassword = DataSourceManager.UserSettings.KeePassServerPassword;
         }
         
         public override bool OnBeforeOKClick()
