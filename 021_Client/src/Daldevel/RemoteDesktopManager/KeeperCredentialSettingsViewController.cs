@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
 			var loginTypecell = new UIPopUpButtonCell(200.0f);
 			loginTypecell.NativeControl.Bind("objectValues", this, "LoginTypeChoices");
 			loginTypecell.NativeControl.Bind("selectedTag", this, "ConnectionModel.Connection.Credentials.KeeperLoginType");
-			loginTypecell.NativeControl.Bind("enabled", this, "IsReadOnly");
+			loginTypecell.NativeControl.Bind("enabled", this, "IsReadOnly", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			box.CreateStandardRow(new UILabelCell(UIResources.lblLoginType, 160, true), loginTypecell);
 
 			var button = new UICheckBoxCell(UIResources.lblUseMyAccountSettings);
