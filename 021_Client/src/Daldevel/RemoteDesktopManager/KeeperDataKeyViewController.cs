@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
             btn.NativeButton.Bind("content", this, "availableChannelItems");
             // Key path "text" is read from each content item, a ChannelItem, to give the title
             // shown in the menu.
-            btn.NativeButton.Bind("contentValues", this, "text");
+            btn.NativeButton.Bind("contentValues", this, "availableChannelItems.text");
             btn.NativeButton.Bind("selectedObject", this, "selectedChannelItem");
 
             uiBox.CreateStandardRow(
