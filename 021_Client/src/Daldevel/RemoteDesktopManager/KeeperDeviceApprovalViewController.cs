@@ -81,9 +81,9 @@ namespace Daldevel.RemoteDesktopManager
             var box = grid.CreateBox(null);
 
             var cbChannelType = new UIPopUpButtonCell(200);
-            cbChannelType.NativeButton.Bind("itemArray", this, "availableChannelItems");
+            cbChannelType.NativeButton.Bind("content", this, "availableChannelItems");
             // Each entry's displayed title comes from the item's exported "text" property, bound
-            // per element of the same array bound as "itemArray".
+            // per element of the same array bound as "content".
             cbChannelType.NativeButton.Bind("contentValues", this, "availableChannelItems.text");
             cbChannelType.NativeButton.Bind("selectedObject", this, "selectedChannelItem");
 
