@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager
     public static class KeyEquivalentHelper
     {
         public static readonly Dictionary<string, string> MacUnicodeKeyRepresentations = new Dictionary<string, string> {
-            {"\u0001", "⇞"},
+            {"\u0001", "⇱"},
             {"\u0003", "↵"},
             {"\u0004", "⇟"},
             {"\u0005", "⇲"},
