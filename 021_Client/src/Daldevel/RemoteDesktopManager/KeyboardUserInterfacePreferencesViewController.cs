@@ -63,6 +63,19 @@ namespace Daldevel.RemoteDesktopManager
         [Export("pressAndHoldEnabled")]
         EnumValueModel PressAndHoldEnabled
         {
+            get
+            {
+                var target = UserDefaultsManager.ApplePressAndHoldEnabled ? (int)DefaultBoolean.True : (int)DefaultBoolean.False;
+                for (nuint i = 0; i < AvailableDefaultBooleans.Count; i++)
+                {
+                    var item = AvailableDefaultBooleans.GetItem<EnumValueModel>(i);
+                    if (item != null && item.Value == target)
+                    {
+                        return item;
+                    }
+                }
+                return null;
+            }
             set
             {
                 // WillChangeValue and DidChangeValue bracket the write so that bound popups
@@ -100,14 +113,16 @@ namespace Daldevel.RemoteDesktopManager
         {
             var grid = new UIGrid(355);
 
+            _isEnabledSuggestionOnKeyPressAndHoldOriginalValue = UserDefaultsManager.ApplePressAndHoldEnabled;
+
             var keyboardBox = grid.CreateBox(UIResources.gbKeyboard);
 
             var keyboardTypeRow = keyboardBox.CreateRow(32);
 
             var keyboardTypeLabel = new UILabelCell(UIResources.lblKeyboardType, 240, true);
             var keyboardTypeButton = new UIPopUpButtonCell(300);
-            keyboardTypeButton.NativeButton.Bind(new NSString("contentValues"), this, "AvailableDefaultBooleans", null);
-            keyboardTypeButton.NativeButton.Bind(new NSString("selectedValue"), this, "PressAndHoldEnabled", null);
+            keyboardTypeButton.NativeButton.Bind(new NSString("contentValues"), this, "availableDefaultBooleans", null);
+            keyboardTypeButton.NativeButton.Bind(new NSString("selectedValue"), this, "pressAndHoldEnabled", null);
             keyboardTypeButton.NativeButton.Bind(new NSString("enabled"), this, "CanEdit", null);
 
             keyboardTypeRow.AddCells(keyboardTypeLabel, keyboardTypeButton);
@@ -116,8 +131,8 @@ namespace Daldevel.RemoteDesktopManager
 
             var pressAndHoldLabel = new UILabelCell(UIResources.lblEnabledSuggestionOnKeyPressAndHold, 240, true);
             var pressAndHoldButton = new UIPopUpButtonCell(300);
-            pressAndHoldButton.NativeButton.Bind(new NSString("contentValues"), this, "AvailableDefaultBooleans", null);
-            pressAndHoldButton.NativeButton.Bind(new NSString("selectedValue"), this, "PressAndHoldEnabled", null);
+            pressAndHoldButton.NativeButton.Bind(new NSString("contentValues"), this, "availableDefaultBooleans", null);
+            pressAndHoldButton.NativeButton.Bind(new NSString("selectedValue"), this, "pressAndHoldEnabled", null);
             pressAndHoldButton.NativeButton.Bind(new NSString("enabled"), this, "CanEdit", null);
 
             pressAndHoldRow.AddCells(pressAndHoldLabel, pressAndHoldButton);
