@@ -108,9 +108,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Host
 			this.pvHostLoginPassword.Bind(new NSString("Username"), this.ConnectionModel, "Username", ObjectHelper.NSDictionaryEmpty);
-			// The host view's Password binding points at loginEnabled, so it follows the
-			// credential source rather than a stored password.
-			this.pvHostLoginPassword.Bind(new NSString("Password"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
+			// The host view's enabled binding points at loginEnabled, so it follows the
+			// credential source.
+			this.pvHostLoginPassword.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 
 			this.pvHostLoginPassword.ShowOptionButton = true;
 			this.pvHostLoginPassword.ShowToggleButton = true;
