@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Continuous updates push each keystroke into Password, keeping the OK button state
             // current while typing.
-            pvPassword.TextField.Bind("value", this, "Password",
+            pvPassword.TextField.Bind("value", this, "password",
                 new NSObjectExtensions.BindingOptions {ContinuouslyUpdatesValue = true});
             pvPassword.ShowToggleButton = true;
             pvPassword.ShowOptionButton = false;
