@@ -135,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager
 			move.Alternate = true;
 			SetMainMenu(move, UIResources.mnuEdit, UIResources.mnuEdit);
 
-			var pasteAndMatchStyle = sub.AddItem(UIResources.mnuPasteAndMatchStyle, new Selector("pasteAsRichText:"), UIResources.mnuPasteShortcutKey);
+			var pasteAndMatchStyle = sub.AddItem(UIResources.mnuPasteAndMatchStyle, new Selector("pasteAsPlainText:"), UIResources.mnuPasteShortcutKey);
 			pasteAndMatchStyle.KeyEquivalentModifierMask = NSEventModifierMask.ShiftKeyMask | NSEventModifierMask.AlternateKeyMask | NSEventModifierMask.CommandKeyMask;
 			SetMainMenu(pasteAndMatchStyle, UIResources.mnuEdit, UIResources.mnuEdit);
 
