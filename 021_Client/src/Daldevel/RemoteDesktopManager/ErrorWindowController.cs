@@ -199,18 +199,19 @@ namespace Daldevel.RemoteDesktopManager
             {
                 try
                 {
-                    // The send runs through ThreadManager.Invoke, so ReportSent is set to true
-                    // whenever that call returns without throwing, even if SendErrorMessage
-                    // returned false.
+                    // The send runs through ThreadManager.Invoke, and ReportSent follows the
+                    // result returned by SendErrorMessage.
+                    bool sent = false;
                     ThreadManager.Invoke(() =>
                     {
-	                    if (RDMOManager.SendErrorMessage(id, string.Empty))
+	                    sent = RDMOManager.SendErrorMessage(id, string.Empty);
+	                    if (sent)
 		                    lblStatus = MsgResources.YourErrorMessageWasSentToUsThankYou;
 	                    else
 		                    lblStatus = "";
                     }, false, false);
 
-                    InvokeOnMainThread(() => ReportSent = true);
+                    InvokeOnMainThread(() => ReportSent = sent);
                 }
                 catch (Exception ex2)
                 {
