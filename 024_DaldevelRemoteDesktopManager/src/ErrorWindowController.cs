@@ -112,17 +112,18 @@ namespace Daldevel.RemoteDesktopManager
 		    {
 		        try
 		        {
+		            bool sent = false;
 		            ThreadManager.Invoke(() =>
 		            {
-		                if (RDMOManager.SendErrorMessage(reportInfo, string.Empty))
+		                sent = RDMOManager.SendErrorMessage(reportInfo, string.Empty);
+		                if (sent)
 		                    report = MsgResources.YourErrorMessageWasSentToUsThankYou;
 		                else
 		                    report = "Error: Report failed"; 
 		            }, false, false);
 		            
-		            // Set even when SendErrorMessage returned false; only an exception leaves
-		            // ReportSent false.
-		            InvokeOnMainThread(() => ReportSent = true);
+		            // ReportSent follows the result returned by SendErrorMessage.
+		            InvokeOnMainThread(() => ReportSent = sent);
 		        }
 		        catch (Exception ex)
 		        {
