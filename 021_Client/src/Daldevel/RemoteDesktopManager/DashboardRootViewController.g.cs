@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
             ActionPanelViewController.DashboardButton refresh = viewController.Add(UIManager.MainMenuManager.MnuRefresh);
 
             LoadHtml(true);
-            ObservingHandler.StartObserving(View, "supportAdministration", NSKeyValueObservingOptions.New, () => LoadHtml(true));
+            ObservingHandler.StartObserving(this, "supportAdministration", NSKeyValueObservingOptions.New, () => LoadHtml(true));
 
             base.AwakeFromNib();
         }
