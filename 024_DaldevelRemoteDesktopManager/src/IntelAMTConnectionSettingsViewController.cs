@@ -69,8 +69,8 @@ namespace Daldevel.RemoteDesktopManager
 					vc.ViewController.Bind("ConnectionModel".ToNSString(), this, "ConnectionModel", ObjectHelper.NSDictionaryEmpty);
 					item.View = vc.ViewController.View;
 
-					// The initial preferred size is the largest tab in each dimension, e.g.
-					// 400x300 and 450x250 give 450x300.
+					// The initial preferred size is the largest tab in each dimension plus the tab
+					// border and strip padding, e.g. 400x300 and 450x250 give 470x346.
 					if (item.View.Frame.Height > maxHeight)
 					{
 						maxHeight = item.View.Frame.Height;
@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager
 				m_tabView.Add(item);
 			});
 
-			View.PreferredSize = new CoreGraphics.CGSize(maxWidth, maxHeight);
+			View.PreferredSize = new CoreGraphics.CGSize(maxWidth + 20, maxHeight + 46);
 			View.AddSubview(m_tabView);
 		}
 
