@@ -183,7 +183,7 @@ namespace Daldevel.RemoteDesktopManager
             {
 				NSObject ptrValue = Extensions.ToNSString(value);
 		        // Writes the new string's handle into the caller's output pointer.
-		        System.Runtime.InteropServices.Marshal.WriteIntPtr(obj, ptrValue.Handle);
+		        System.Runtime.InteropServices.Marshal.WriteIntPtr(obj, ptrValue.DangerousRetain().DangerousAutorelease().Handle);
 		        return true;
             }
 
