@@ -197,7 +197,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Returns the typed text unchanged as the object value and never reports an error.
                 var nsString = @string.ToNSString();
-                System.Runtime.InteropServices.Marshal.WriteIntPtr(ptr, nsString.Handle);
+                System.Runtime.InteropServices.Marshal.WriteIntPtr(ptr, nsString.DangerousRetain().DangerousAutorelease().Handle);
 
                 return true;
             }
