@@ -492,9 +492,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (option == CsvDelimiterOption.Tab)
             {
-                // Returns a backslash followed by t as two characters, not a tab character. The
-                // same string is passed to CsvHelper and stored in the import settings.
-                return @"\t";
+                // Returns a tab character. The same string is passed to CsvHelper and stored in
+                // the import settings.
+                return "\t";
             }
             else if (option == CsvDelimiterOption.Semicolon)
             {
@@ -550,13 +550,13 @@ namespace Daldevel.RemoteDesktopManager
             {
                 //enable more generic mapping when headers are not specified
 
-                var mapping = new CsvImportMapping { ImportProperty = ImportProperty.None, MappingField = $"Column {1}" };
+                var mapping = new CsvImportMapping { ImportProperty = ImportProperty.None, MappingField = $"{{Column {1}}}" };
                 var viewNone = AppendMappingView(mapping, _csvColumnsOptions?.Select(c => $"{{{c}}}").ToArray());
 
-                mapping = new CsvImportMapping { ImportProperty = ImportProperty.Name, MappingField = $"Column {2}" };
+                mapping = new CsvImportMapping { ImportProperty = ImportProperty.Name, MappingField = $"{{Column {2}}}" };
                 AppendMappingView(mapping, _csvColumnsOptions?.Select(c => $"{{{c}}}").ToArray());
 
-                mapping = new CsvImportMapping { ImportProperty = ImportProperty.Host, MappingField = $"Column {3}" };
+                mapping = new CsvImportMapping { ImportProperty = ImportProperty.Host, MappingField = $"{{Column {3}}}" };
                 AppendMappingView(mapping, _csvColumnsOptions?.Select(c => $"{{{c}}}").ToArray());
             }
         }
@@ -704,6 +704,11 @@ namespace Daldevel.RemoteDesktopManager
                 }
             }
 
+            if (string.IsNullOrEmpty(GetDelimiterChar(_delimiter)))
+            {
+                return;
+            }
+
             bool firstLineIsProblematic = false;
             TextReader textReader;
 
@@ -719,7 +724,7 @@ namespace Daldevel.RemoteDesktopManager
                 textReader = new StreamReader(_filePath);
             }
 
-            var csv = new CsvReader(textReader, Thread.CurrentThread.CurrentCulture);
+            using var csv = new CsvReader(textReader, Thread.CurrentThread.CurrentCulture);
             
             csv.Configuration.Delimiter = GetDelimiterChar(_delimiter);
             csv.Configuration.BadDataFound = context => firstLineIsProblematic = true;
