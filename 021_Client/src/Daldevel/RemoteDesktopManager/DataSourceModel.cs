@@ -67,6 +67,10 @@ namespace Daldevel.RemoteDesktopManager
             // and list order is independent of culture.
             Array.Sort(myArray, (x, y) => String.Compare(x.DisplayText, y.DisplayText, StringComparison.OrdinalIgnoreCase));
 
+            if (IDToSelect != null && !Array.Exists(myArray, s => s.ID == IDToSelect))
+                IDToSelect = null;
+            selectionIndex = -1;
+
             for (int i = 0; i < myArray.Length; i++)
             {
                 BaseConnectionDataSource source = myArray[i];
@@ -93,8 +97,7 @@ namespace Daldevel.RemoteDesktopManager
             DataLoaded?.Invoke(this, EventArgs.Empty);
             LoadingData = false;
             // Applied after LoadingData is cleared so SelectionIndexDidChange switches the active
-            // data source; with no match selectionIndex keeps its previous value, -1 on the first
-            // load.
+            // data source; with no match selectionIndex is -1.
             SelectionIndexes = NSIndexSet.FromIndex(selectionIndex);
         }
 
