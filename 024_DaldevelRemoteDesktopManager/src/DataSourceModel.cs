@@ -84,6 +84,11 @@ namespace Daldevel.RemoteDesktopManager
             // Sorted case-insensitively by display text, so "alpha" and "Beta" list as alpha,
             // Beta; selectionIndex refers to this sorted order.
             Array.Sort(dataSource, (x, y) => string.Compare(x.DisplayText, y.DisplayText, StringComparison.OrdinalIgnoreCase));
+            if (dataSourceId != null && !Array.Exists(dataSource, s => s.ID == dataSourceId))
+            {
+                dataSourceId = null;
+            }
+            this.selectionIndex = 0;
 
             for (int i = 0; i < dataSource.Length; i++)
             {
@@ -92,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Precedence: the previously selected source wins; otherwise the default source,
                 // but only when no auto-open ID is set; otherwise the auto-open source. Once
                 // dataSourceId is set by one branch, later matches of the others are ignored. If
-                // nothing matches, selectionIndex keeps its earlier value.
+                // nothing matches, the first source is selected.
                 if (dataSourceId == item.ID)
                 {
                     this.selectionIndex = i;
