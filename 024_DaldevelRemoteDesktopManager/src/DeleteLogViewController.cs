@@ -182,6 +182,10 @@ namespace Daldevel.RemoteDesktopManager
             this.chkErrorSilent.Enabled = state;
 			this.chkInfo.Enabled = state;
             this.chkDate.Enabled = state;
+            bool dateEnabled = state && this.chkDate.State == NSCellStateValue.On;
+            this.cbDate.Enabled = dateEnabled;
+            this.dpMin.Enabled = dateEnabled;
+            this.dpMax.Enabled = dateEnabled;
         }
 
         /// <summary>
