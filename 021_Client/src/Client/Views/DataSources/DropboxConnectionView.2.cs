@@ -380,7 +380,7 @@ namespace Client.Views.DataSources
 			SetControlStates();
 		}
 
-		void OnValidateDropBoxClicked(object sender, EventArgs args)
+		async void OnValidateDropBoxClicked(object sender, EventArgs args)
 		{
 			if (!(ConnectionDataSource is DropBoxConnectionDataSource dropBoxDataSource))
 			{
@@ -403,9 +403,17 @@ namespace Client.Views.DataSources
 				}
 			}
 
-			// This blocks the UI thread on .Result until the account request completes.
-			Dropbox.Api.Users.FullAccount account =
-				DropBoxManager.GetDropBoxClient(dropBoxDataSource.UserToken).Users.GetCurrentAccountAsync().Result;
+			// Awaits the account request; a failure shows its message.
+			Dropbox.Api.Users.FullAccount account;
+			try
+			{
+				account = await DropBoxManager.GetDropBoxClient(dropBoxDataSource.UserToken).Users.GetCurrentAccountAsync();
+			}
+			catch (Exception ex)
+			{
+				UIManager.ShowValidationMessage(ex.Message);
+				return;
+			}
 			txtEmail.Text = account.Email;
 
 			SetControlStates();
