@@ -384,7 +384,7 @@ public class DropboxConnectionView : BgalvoTecSourceView
         this.SetControlStates();
     }
 
-    private void OnValidateDropBoxClicked(object sender, EventArgs args)
+    private async void OnValidateDropBoxClicked(object sender, EventArgs args)
     {
         if (this.ConnectionDataSource is not DropBoxConnectionDataSource ds)
         {
@@ -406,7 +406,16 @@ public class DropboxConnectionView : BgalvoTecSourceView
         }
 
         // The email shown is taken from the validated account.
-        var account = DropBoxManager.GetDropBoxClient(ds.UserToken).Users.GetCurrentAccountAsync().Result;
+        Dropbox.Api.Users.FullAccount account;
+        try
+        {
+            account = await DropBoxManager.GetDropBoxClient(ds.UserToken).Users.GetCurrentAccountAsync();
+        }
+        catch (Exception ex)
+        {
+            UIManager.ShowValidationMessage(ex.Message);
+            return;
+        }
         this.txtEmail.Text = account.Email;
         this.SetControlStates();
     }
