@@ -394,10 +394,10 @@ namespace Daldevel.RemoteDesktopManager
             if (oldSelection != null)
             {
                 // Every refresh builds new model objects, so the old selection is matched by
-                // SessionID and not by reference. If that session has gone away, FirstOrDefault
-                // yields null.
+                // SessionID and not by reference. If that session has gone away, the selection is
+                // cleared.
                 var sessionModel = SessionModels.FirstOrDefault(ts => ts.SessionID == oldSelection.SessionID);
-                acSessions.SelectedObjects = new NSObject[] { sessionModel };
+                acSessions.SelectedObjects = sessionModel != null ? new NSObject[] { sessionModel } : new NSObject[] { };
             }
             // This rebuilds the process list for the restored selection, since the assignment
             // above left it empty.
