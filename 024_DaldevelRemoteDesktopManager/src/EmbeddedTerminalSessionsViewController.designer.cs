@@ -560,7 +560,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				var newSelectedSession = this.sessionModels.FirstOrDefault(i => i.SessionID == currentSession.SessionID);
 
-				this.acSessions.SelectedObjects = new NSObject[]{newSelectedSession};
+				this.acSessions.SelectedObjects = newSelectedSession != null ? new NSObject[]{newSelectedSession} : new NSObject[]{};
 			}
 
 			this.SetSelectedProcesses();
