@@ -190,8 +190,11 @@ namespace Daldevel.RemoteDesktopManager
 
         bool MainFrameUrlContains(string value)
         {
-            // Case-insensitive substring match on the current main frame URL.
-            return WebBrowser.MainFrameUrl.ToLower().Contains(value.ToLower());
+            // Case-insensitive substring match on the current main frame URL, read on the UI
+            // thread.
+            string url = null;
+            Kernel.UIService.Invoke(() => url = WebBrowser.MainFrameUrl);
+            return url.ToLower().Contains(value.ToLower());
         }
 
 
