@@ -65,9 +65,9 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					return;
 				}
-				WillChangeValue(nameof(MinimalVersionMac));
+				WillChangeValue("minimalVersionMac");
 				DataSourceSettingsModel.RDMMinimalVersionMac = value;
-				DidChangeValue(nameof(MinimalVersionMac));
+				DidChangeValue("minimalVersionMac");
 			} 
 		}
 		
@@ -97,9 +97,9 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					return;
 				}
-				WillChangeValue(nameof(MaximalVersionMac));
+				WillChangeValue("maximalVersionMac");
 				DataSourceSettingsModel.RDMMaximalVersionMac = value;
-				DidChangeValue(nameof(MaximalVersionMac));
+				DidChangeValue("maximalVersionMac");
 			} 
 		}
 
