@@ -35,6 +35,7 @@ namespace Daldevel.RemoteDesktopManager
             // model must be assigned before the view loads or the bindings target null.
             var view = CreateUIGrid();
             View = new BaseView();
+            View.AddSubview(view);
             // Constraints pin the grid to all four edges of the container at zero offset, so the
             // grid always fills the tab.
             View.AddConstraints(new NSLayoutConstraint[]
@@ -44,7 +45,6 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0)
             });
-            View.AddSubview(view);
         }
 
         private NSView CreateUIGrid()
