@@ -86,7 +86,9 @@ namespace Daldevel.RemoteDesktopManager {
 
 			var doorCodeEntries = ConnectionModel.Connection.DataEntry.ConnectionTypeInfos.Where(connectionTypeInfo => connectionTypeInfo.DataEntryConnectionType == DataEntryConnectionType.DoorCode).FirstOrDefault();
 			if (doorCodeEntries != null) {
-				ConnectionModel.DataEntry.CommitChanges ();
+				if (!ConnectionModel.DataEntry.CommitChanges ()) {
+					return false;
+				}
 			}
 
 			return true;
