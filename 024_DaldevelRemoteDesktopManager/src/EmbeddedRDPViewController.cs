@@ -71,7 +71,7 @@ namespace Daldevel.RemoteDesktopManager
 			// restores this budget each minute.
 			ReconnectAttemptCount = (embeddedConnectionResult == null || embeddedConnectionResult.Connection == null)
 				? 5
-				: embeddedConnectionResult.Connection.RDP.AutoReconnectionAttempts;
+				: embeddedConnectionResult.Connection.RDP?.AutoReconnectionAttempts ?? 5;
 
 			_ResizeTimer = new Timer(500);
 			_ResizeTimer.Elapsed += ResizeTimer_Elapsed;
@@ -1102,7 +1102,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Resets the retry budget to the connection's configured count, or 5 without a
 			// connection.
-			ReconnectAttemptCount = ((Connection != null) ? Connection.RDP.AutoReconnectionAttempts : 5);
+			ReconnectAttemptCount = Connection?.RDP?.AutoReconnectionAttempts ?? 5;
 		}
 		
 		private void DockSize(Connection connection, IMsRdpClientAdvancedSettings advancedSettings)
@@ -1113,7 +1113,7 @@ namespace Daldevel.RemoteDesktopManager
 				Client.DesktopWidth = (int)screen.Bounds.Width;
 				Client.DesktopHeight = (int)screen.Bounds.Height;
 			}
-			advancedSettings.SmartSizing = connection.RDP.ScreenSizingMode == RDPScreenSizingMode.SmartSizing;
+			advancedSettings.SmartSizing = RDPScreenSizingMode == RDPScreenSizingMode.SmartSizing;
 		}
 		
 		private void DockSizeWorkingArea(Connection connection, IMsRdpClientAdvancedSettings advancedSettings)
@@ -1138,9 +1138,7 @@ namespace Daldevel.RemoteDesktopManager
 				}
 				Client.DesktopHeight = height;
 			}
-			// SmartSizing is tested on the raw mode, so a connection using the global setting gets
-			// false here even if the global mode is SmartSizing.
-			advancedSettings.SmartSizing = connection.RDP.ScreenSizingMode == RDPScreenSizingMode.SmartSizing;
+			advancedSettings.SmartSizing = RDPScreenSizingMode == RDPScreenSizingMode.SmartSizing;
 		}
 		
 		private void SetTitlebarInConnectionBar(Connection connection)
