@@ -39,6 +39,7 @@ namespace Daldevel.RemoteDesktopManager
         private readonly Timer _lateCloseTimer;
         private OpenConnectionMode _openConnectionMode;
         private bool _sendNumlock;
+        private bool _numlockSent;
         private bool _terminated;
 
         public EmbeddedFreeRDPViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult)
@@ -326,7 +327,7 @@ namespace Daldevel.RemoteDesktopManager
         public override bool Setup(Connection connection, OpenConnectionMode openConnectionMode)
         {
             _openConnectionMode = openConnectionMode;
-            _sendNumlock = connection.RDP.SendNumLockAfterConnect;
+            _sendNumlock = connection.RDP.SendNumLockAfterConnect && !_numlockSent;
 
             try
             {
@@ -851,12 +852,12 @@ namespace Daldevel.RemoteDesktopManager
             // when its timer fires.
             DoAfterLoginProgram();
 
-            // Setup reloads this flag from the connection on every reconnect, so NumLock is sent
-            // once per connect.
+            // NumLock is sent only after the first connect, so a reconnect does not toggle it again.
             if (_sendNumlock)
             {
                 SendNumlockKey();
                 _sendNumlock = false;
+                _numlockSent = true;
             }
         }
 
