@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager
         private readonly DashboardSmartFolderViewController dashboardSmartFolderViewController = new DashboardSmartFolderViewController();
         /// <summary>
         /// Only the controllers added in LoadView are in this list, so only they get resizing masks
-        /// and SaveOptions; the smart folder controller is not among them.
+        /// and SaveOptions.
         /// </summary>
         private readonly List<ConnectionModelViewController> viewControllers = new List<ConnectionModelViewController>();
         private readonly DashboardVPNViewController dashboardVPNViewController = new DashboardVPNViewController();
@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public void Disable()
         {
-            headerViewController.Unbind(new NSString(ConnectionModelKey));
+            headerViewController?.Unbind(new NSString(ConnectionModelKey));
             Unbind(new NSString(ConnectionModelKey));
             observingHandler.Clear();
         }
@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
             groupViewController = new DashboardGroupViewController(connectionSource);
             viewControllers.AddRange(new ConnectionModelViewController[] {
                 dashboardRootViewController, dashboardCredentialViewController, groupViewController, dashboardContactViewController, dashboardConnectionViewController, dashboardMacroScriptViewController, dashboardDataEntryViewController,
-                dashboardDocumentViewController, dashboardVPNViewController
+                dashboardDocumentViewController, dashboardVPNViewController, dashboardSmartFolderViewController
             });
 	        var baseView = new BaseView(ObjectHelper.NSZeroRect);
 
