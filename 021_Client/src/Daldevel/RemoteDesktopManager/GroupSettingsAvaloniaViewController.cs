@@ -161,9 +161,9 @@ public sealed class GroupSettingsAvaloniaViewController<TViewModel> : BaseEntryS
                 else
                     connectionStringPromptViewModel.CurrentDatabaseType = ConnectionDatabaseType.Server;
 
-                // Any value except "False" (in any case) turns on Active Directory credentials, so
-                // "no" does as well.
-                if (!string.IsNullOrEmpty(integratedSecurityValue) && !string.Equals(integratedSecurityValue, "False", StringComparison.OrdinalIgnoreCase))
+                // Any value except "False" or "no" (in any case) turns on Active Directory
+                // credentials.
+                if (!string.IsNullOrEmpty(integratedSecurityValue) && !string.Equals(integratedSecurityValue, "False", StringComparison.OrdinalIgnoreCase) && !string.Equals(integratedSecurityValue, "no", StringComparison.OrdinalIgnoreCase))
                     connectionStringPromptViewModel.CurrentCredentialType = CredentialConnectionType.ActiveDirectory;
 
                 if (!string.IsNullOrEmpty(connectionTimeOutValue))
