@@ -156,9 +156,9 @@ public sealed class GroupSettingsAvaloniaView<TViewModel> : BaseConnectionSettin
 					connectionStringPromptViewModel.CurrentDatabaseType = ConnectionDatabaseType.DbServer;
 				}
 
-				// Any nonempty value other than "False" (in any case) turns on integrated security, so "SSPI" or
+				// Any nonempty value other than "False" or "no" (in any case) turns on integrated security, so "SSPI" or
 				// "true" both count; otherwise the credential type keeps its default.
-				if (!string.IsNullOrEmpty(integratedSecurity) && !string.Equals(integratedSecurity, bool.FalseString, StringComparison.OrdinalIgnoreCase))
+				if (!string.IsNullOrEmpty(integratedSecurity) && !string.Equals(integratedSecurity, bool.FalseString, StringComparison.OrdinalIgnoreCase) && !string.Equals(integratedSecurity, "no", StringComparison.OrdinalIgnoreCase))
 				{
 					connectionStringPromptViewModel.CurrentCredentialType = CredentialConnectionType.IntegratedSecurity;
 				}
