@@ -94,6 +94,14 @@ namespace Daldevel.RemoteDesktopManager
 		// Dictionary that contains all pointer to this class to be access by callback
 		private static readonly Dictionary<nint, EmbeddedARDView> ARDDict = new Dictionary<nint, EmbeddedARDView>();
 
+		private static EmbeddedARDView FindView(nint context)
+		{
+			lock (ARDDict)
+			{
+				return ARDDict.TryGetValue(context, out var view) ? view : null;
+			}
+		}
+
 		public event EventHandler OnConnected;
 		public event EventHandler OnConnectionLost;
 		public event EventHandler OnDisconnect;
@@ -170,7 +178,8 @@ namespace Daldevel.RemoteDesktopManager
 				AR.A.Session.StopVNCClipboardSync(_vncContext, false);
 			}
 
-			bool isRemoved = ARDDict.Remove(_vncContext);
+			bool isRemoved;
+			lock (ARDDict) isRemoved = ARDDict.Remove(_vncContext);
 
 			if (_backgroundWorker != null)
 			{
@@ -424,7 +433,7 @@ namespace Daldevel.RemoteDesktopManager
 			string val = PasteboardHelper.PasteboardContent;
 			val = StringUtils.NullToEmpty(val);
             
-			AR.A.Session.SendClipboardData(_vncContext, val, val.Length);
+			AR.A.Session.SendClipboardData(_vncContext, val, System.Text.Encoding.UTF8.GetByteCount(val));
 		}
 
 		/// <summary>
@@ -835,7 +844,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The context must be registered before VncConnect, because the native callbacks look
 			// this view up by context while connecting.
-			ARDDict.Add(_vncContext, this);
+			lock (ARDDict) ARDDict.Add(_vncContext, this);
 
 			_connectionStatus = AR.A.Session.VncConnect(_vncContext);
 			// If the worker was cancelled during VncConnect, a connection that succeeded anyway is
@@ -860,7 +869,8 @@ namespace Daldevel.RemoteDesktopManager
 			// return early.
 			if (_connectionStatus < 0)
 			{
-				bool isRemoved = ARDDict.Remove(_vncContext);
+				bool isRemoved;
+				lock (ARDDict) isRemoved = ARDDict.Remove(_vncContext);
 
 				if (_showConnectionFailure)
 				{
@@ -1008,8 +1018,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			content = StringUtils.NullToEmpty(content);
 
-			// The length passed is the UTF-8 byte count, whereas PasteToDistantClipboard() passes
-			// the character count.
+			// The length passed is the UTF-8 byte count, as in PasteToDistantClipboard().
 			int len = System.Text.Encoding.UTF8.GetByteCount(content);
 
 			_copyingFromClient = true;
@@ -1026,12 +1035,11 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			var displayIndex = -1;
 			
-			if (!ARDDict.ContainsKey(context))
+			EmbeddedARDView v = FindView(context);
+			if (v == null)
 			{
 				return 0;
 			}
-
-			EmbeddedARDView v = ARDDict[context];
 
 			// Marshal from nint to managed structure
 			DisplayInfo2 displayInfo = (DisplayInfo2)Marshal.PtrToStructure(ptr, typeof(DisplayInfo2));
@@ -1113,9 +1121,12 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			}
 			
-			// Keep a copy of the display info and copy the selected display
-			v._displayInfo = displayInfo;
-			v._selectedDisplayIndex = displayIndex;
+			// Keep a copy of the display info and copy the selected display, when one was chosen
+			if (displayIndex > -1)
+			{
+				v._displayInfo = displayInfo;
+				v._selectedDisplayIndex = displayIndex;
+			}
 
 			if (displayIndex <= -1)
 			{
@@ -1127,18 +1138,18 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void RegionUpdated(nint context, int x, int y, int width, int height)
 		{
-			if (ARDDict.ContainsKey(context))
+			var v = FindView(context);
+			if (v != null)
 			{
-				ARDDict[context]._erendererView.RegionUpdated(new CGRect(x, y, width, height));
+				v._erendererView.RegionUpdated(new CGRect(x, y, width, height));
 			}
 		}
 
 		private void ResizeControl(nint context, int width, int height)
 		{
-			if (ARDDict.ContainsKey(context))
+			EmbeddedARDView c = FindView(context);
+			if (c != null)
 			{
-				EmbeddedARDView c = ARDDict[context];
-
 				if (c._erendererView is NSView renderer)
 				{
 					if (_scrollView != null)
@@ -1170,9 +1181,10 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			if (ARDDict.ContainsKey(context))
+			var owner = FindView(context);
+			if (owner != null)
 			{
-				if (!ARDDict[context]._vncConnectionInformation.DisableClipboard)
+				if (!owner._vncConnectionInformation.DisableClipboard)
 				{
 					// PtrToStringAuto may return more characters than the reported length, so the
 					// string is cut to at most length characters.
@@ -1190,11 +1202,10 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void vncDisplayInfoCb(nint context, nint info)
 		{
-			EmbeddedARDView c = null;
+			EmbeddedARDView c = FindView(context);
 
-			if (ARDDict.ContainsKey(context))
+			if (c != null)
 			{
-				c = ARDDict[context];
 				// The resize runs asynchronously on the main thread, while the frame is copied
 				// right away on the callback's thread.
 				c.BeginInvokeOnMainThread(() =>
@@ -1208,11 +1219,10 @@ namespace Daldevel.RemoteDesktopManager
 
 		private int OnVerifyCertificate(nint context, nint derBuf, int buflen)
 		{
-			EmbeddedARDView c = null;
+			EmbeddedARDView c = FindView(context);
 
-			if (ARDDict.ContainsKey(context))
+			if (c != null)
 			{
-				c = ARDDict[context];
 
 				if (c._timerConnect != null)
 				{
