@@ -284,8 +284,8 @@ namespace Daldevel.RemoteDesktopManager
             // are wiped so stale card data is not saved with an entry of another type.
             if (ConnectionModel.Connection.DataEntry.ConnectionTypeInfos.FirstOrDefault(x => x.DataEntryConnectionType == DataEntryConnectionType.CreditCard) is null)
             {
-                // Owner, number, security code, expiry, type and PIN are cleared, and the hide
-                // flag is reset to false.
+                // Owner, number, security code, expiry, type, PIN, password, verified-by, secure
+                // code and valid-from are cleared, and the hide flag is reset to false.
                 ConnectionModel.DataEntry.CreditCardOwner = string.Empty;
                 ConnectionModel.DataEntry.CreditCardNumber = string.Empty;
                 ConnectionModel.DataEntry.CreditCardSecurity = string.Empty;
@@ -293,6 +293,11 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.DataEntry.CreditCardExpirationYear = string.Empty;
                 ConnectionModel.DataEntry.CreditCardType = string.Empty;
                 ConnectionModel.DataEntry.CreditCardPin = string.Empty;
+                ConnectionModel.DataEntry.CreditCardPassword = string.Empty;
+                ConnectionModel.DataEntry.CreditCardVerifiedBy = string.Empty;
+                ConnectionModel.DataEntry.CreditCardSecureCode = string.Empty;
+                ConnectionModel.DataEntry.CreditCardValidFromMonth = string.Empty;
+                ConnectionModel.DataEntry.CreditCardValidFromYear = string.Empty;
                 ConnectionModel.DataEntry.CreditCardHideSensitive = false;
 
                 // Returning true here skips the base class check, so a non-card entry is always
