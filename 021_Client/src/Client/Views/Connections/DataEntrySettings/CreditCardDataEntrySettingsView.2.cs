@@ -219,9 +219,8 @@ namespace Client.Views.Connections.DataEntrySettings
             connectionToSave.DataEntry.UnsafeCreditCardPin = string.Empty;
             connectionToSave.DataEntry.CreditCardHideSensitive = true;
 
-            // When the card type has been removed from the entry, only some card fields are
-            // cleared. Valid-from dates, password, verification codes, bank, phones and the owner
-            // link keep their stored values.
+            // When the card type has been removed from the entry, the card fields are cleared.
+            // Bank, phones and the owner link keep their stored values.
             if (connectionToSave.DataEntry.ConnectionTypeInfos.FirstOrDefault(typeInfo => typeInfo.DataEntryConnectionType == DataEntryConnectionType.CreditCard) == null)
             {
                 // CreditCard has been deleted from the type list, so clear the values
@@ -232,6 +231,11 @@ namespace Client.Views.Connections.DataEntrySettings
                 connectionToSave.DataEntry.CreditCardExpirationYear = string.Empty;
                 connectionToSave.DataEntry.CreditCardType = string.Empty;
                 connectionToSave.DataEntry.CreditCardPin = string.Empty;
+                connectionToSave.DataEntry.CreditCardPassword = string.Empty;
+                connectionToSave.DataEntry.CreditCardVerifiedBy = string.Empty;
+                connectionToSave.DataEntry.CreditCardSecureCode = string.Empty;
+                connectionToSave.DataEntry.CreditCardValidFromMonth = string.Empty;
+                connectionToSave.DataEntry.CreditCardValidFromYear = string.Empty;
                 return true;
             }
 
