@@ -153,6 +153,11 @@ namespace Client.Views.Connections.DataEntrySettings
                 connectionToSave.DataEntry.CreditCardExpirationYear = string.Empty;
                 connectionToSave.DataEntry.CreditCardType = string.Empty;
                 connectionToSave.DataEntry.CreditCardPin = string.Empty;
+                connectionToSave.DataEntry.CreditCardPassword = string.Empty;
+                connectionToSave.DataEntry.CreditCardVerifiedBy = string.Empty;
+                connectionToSave.DataEntry.CreditCardSecureCode = string.Empty;
+                connectionToSave.DataEntry.CreditCardValidFromMonth = string.Empty;
+                connectionToSave.DataEntry.CreditCardValidFromYear = string.Empty;
                 return true;
             }
 
