@@ -239,6 +239,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             View = new BaseView();
             var nsView = this.InitUI();
+            View.AddSubview (nsView);
             View.AddConstraints(new []
             {
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, View, NSLayoutAttribute.Left, 1, 0),
@@ -246,18 +247,21 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0)
             });
-            View.AddSubview (nsView);
         }
 
         /// <summary>
-        /// This builds and attaches a second copy of the grid when the controller is loaded from a
-        /// nib, and it also subscribes fileBrowseButton again; Release only removes the handler
-        /// from the last button assigned.
+        /// The grid is built here only when LoadView has not already built one.
         /// </summary>
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
-         
+
+            // Reading View runs LoadView when needed, which builds the grid itself.
+            if (View == null || fileBrowseButton != null)
+            {
+                return;
+            }
+
             var nsView = this.InitUI();
             View.AddSubview(nsView);
             View.AddConstraints(new []
