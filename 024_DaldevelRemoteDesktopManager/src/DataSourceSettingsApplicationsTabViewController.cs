@@ -42,12 +42,11 @@ namespace Daldevel.RemoteDesktopManager
             NSView myView;
             myView = GetContentControl();
             View = new BaseView();
+            View.AddSubview(myView);
             // Pins all four edges with multiplier 1 and offset 0, so the grid view always fills
             // the root view.
             View.AddConstraints(new[]
             { NSLayoutConstraint.Create(myView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, View, NSLayoutAttribute.Top, 1, 0), NSLayoutConstraint.Create(myView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0), NSLayoutConstraint.Create(myView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, View, NSLayoutAttribute.Left, 1, 0), NSLayoutConstraint.Create(myView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0) });
-
-            View.AddSubview(myView);
         }
 
         private NSView GetContentControl()
