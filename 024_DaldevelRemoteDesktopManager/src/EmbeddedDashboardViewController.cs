@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Unbinds in the reverse order of Enable: header first, then this controller, then
 			// drops the connection model observer.
-			this.connectionHeaderViewController.Unbind(ObjectHelper.Frame);
+			this.connectionHeaderViewController?.Unbind(ObjectHelper.Frame);
 			Unbind(ObjectHelper.Frame);
 
 			this.observingHandler.Clear();
@@ -242,8 +242,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			this.dashboardGroupViewController = new DashboardGroupViewController(this.connectionSource);
 
-			// Order only matters for SaveOptions; the smart folder controller is not in this list,
-			// so its options are never saved here.
+			// Order only matters for SaveOptions. The smart folder controller is not in this list,
+			// so its view loads only when first shown; SaveOptions saves it once it has.
 			this.viewControllers.AddRange(new ConnectionModelViewController[] {
 				dashboardRootViewController,
 				dashboardCredentialViewController,
@@ -319,6 +319,11 @@ namespace Daldevel.RemoteDesktopManager
 			foreach (var controller in this.viewControllers)
 			{
 				controller.SaveOptions();
+			}
+
+			if (this.dashboardSmartFolderViewController.ViewLoaded)
+			{
+				this.dashboardSmartFolderViewController.SaveOptions();
 			}
 		}
 
@@ -462,6 +467,7 @@ namespace Daldevel.RemoteDesktopManager
 
 					selectedController.Bind(ObjectHelper.Frame, this, ObjectHelper.Frame, ObjectHelper.NSDictionaryEmpty);
 					this.detailsViewController = selectedController;
+					selectedController.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
 
 					// The old child is removed before the new one is pushed, so the details area
 					// never holds two children.
