@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butRestartServiceClick:")]
         private void ButRestartServiceClick(NSObject sender)
         {
-            StartService();
+            RestartServiceClick(sender, EventArgs.Empty);
         }
 
         [Action("butStartServiceClick:")]
@@ -853,10 +853,15 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Restart sends only the start command, so it has an effect on stopped services only.
+        /// Restart stops, then starts; the stop does not refresh, so a single refresh follows the
+        /// start.
         /// </summary>
         private void RestartServiceClick(object sender, EventArgs e)
         {
+            bool refresh = _autoRefresh;
+            _autoRefresh = false;
+            StopService();
+            _autoRefresh = refresh;
             StartService();
         }
 
