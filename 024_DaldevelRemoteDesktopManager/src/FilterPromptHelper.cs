@@ -48,9 +48,9 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			}
 
-            // Reading FrmFilterPrompt creates the controller if needed; the filter is assigned
+            // A prompt that was never created is created only when forced; the filter is assigned
             // only when it differs from the current one.
-            if (FrmFilterPrompt.Filter != FilterManager.Filter)
+            if ((forceShow || _frmFilterPrompt != null) && FrmFilterPrompt.Filter != FilterManager.Filter)
             {
                 FrmFilterPrompt.Filter = FilterManager.Filter;
             }
