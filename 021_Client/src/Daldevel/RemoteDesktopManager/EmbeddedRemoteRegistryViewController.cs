@@ -796,8 +796,8 @@ namespace Daldevel.RemoteDesktopManager
 				if (remoteRegistryKeyValue != null)
 				{
 					// An unnamed entry is the key's default value, so it is reset to an empty
-					// string rather than deleted. The method then returns, and any remaining
-					// selected values are left alone.
+					// string rather than deleted. The loop then moves on to the remaining
+					// selected values.
 					if (string.IsNullOrEmpty(remoteRegistryKeyValue.Name))
 					{
 						var aRegKey = new RemoteRegistryKeyValueData
@@ -819,7 +819,7 @@ namespace Daldevel.RemoteDesktopManager
 						remoteRegistryKeyValue.Data = String.Empty;
 
 						i.SetData(String.Empty);
-						return;
+						continue;
 					}
 				}
 
@@ -1740,11 +1740,11 @@ namespace Daldevel.RemoteDesktopManager
 					{
 						if (kv.IsNew)
 						{
-							kv.CancelNameChange();
+							owner.acKeyValues.RemoveObject(kv);
 						}
 						else
 						{
-							owner.acKeyValues.RemoveObject(kv);
+							kv.CancelNameChange();
 						}
 					}
 
@@ -1892,7 +1892,7 @@ namespace Daldevel.RemoteDesktopManager
 						return;
 					}
 
-					var relativePath = owner.keyValueGetDataName(tlNode.FullPath);
+					var relativePath = owner.keyValueGetDataName(tlNode.ParentNode.FullPath + @"\" + keyName);
 					var tag = new UIRegistryKey { Name = keyName, Path = relativePath, FullPath = tlNode.FullPath};
 
 					// Attempt to Create the registry Key
