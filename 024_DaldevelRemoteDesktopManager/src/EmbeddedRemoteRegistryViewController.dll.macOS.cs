@@ -1631,10 +1631,10 @@ namespace Daldevel.RemoteDesktopManager
 						return;
 					}
 
-					// The new key's subkey path is its full tree path with the first two segments
+					// The new key's subkey path is its parent's tree path and its name, with the first two segments
 					// dropped. For example, "host\HKEY_CURRENT_USER\Software\New Key #1" gives
 					// "Software\New Key #1".
-					var fullParentKeyPath = _helper.ExtractSubKeyPath(node.FullPath);
+					var fullParentKeyPath = _helper.ExtractSubKeyPath(node.ParentNode.FullPath + "\\" + keyName);
 					var remoteRegistryKey = new UIRegistryKey
 						{
 							Name = keyName,
