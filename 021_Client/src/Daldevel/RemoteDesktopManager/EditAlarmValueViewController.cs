@@ -81,9 +81,9 @@ namespace Daldevel.RemoteDesktopManager
             // while editing it stays hidden.
             this.pvAlarmCode.ShowToggleButton = !this.IsEditable && this.AlarmValueModel.IsProtected;
 
-            // The Value binding targets this controller's IsEditable key, not the model, with
+            // The Value binding targets the model's alarm code, with
             // continuous updates so each keystroke is pushed at once.
-            this.pvAlarmCode.TextField.Bind("Value", this, "IsEditable", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvAlarmCode.TextField.Bind("Value", this, "alarmValueModel.AlarmCode", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             // The field is enabled when IsEditable is true.
             this.pvAlarmCode.TextField.Bind("Enabled", this, "IsEditable", ObjectHelper.NSDictionaryEmpty);
 
