@@ -366,9 +366,9 @@ namespace Daldevel.RemoteDesktopManager
 
         private bool Handle_DidPerformKeyEquivalent(NSEvent theEvent)
         {
-            // Masking with DeviceIndependentModifierFlagsMask drops device-specific and Caps Lock
+            // Masking with DeviceIndependentModifierFlagsMask and clearing AlphaShiftKeyMask drops device-specific and Caps Lock
             // bits so an exact match against a menu item's mask is possible.
-            var modifierKeys = theEvent.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask;
+            var modifierKeys = theEvent.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask & ~NSEventModifierMask.AlphaShiftKeyMask;
             // Matching compares the unmodified characters and the full modifier set, so "K" with
             // Command+Shift (clear buffer) and "k" with Command (clear screen) stay distinct, as
             // do "d" with Command (Ctrl+D) and "d" with Command+Option (fork). Only visible items
