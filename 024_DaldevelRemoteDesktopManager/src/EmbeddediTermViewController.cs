@@ -673,10 +673,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private bool OnDidPerformKeyEquivalent(NSEvent theEvent)
         {
-            // Only device-independent modifier bits are kept, so a press matches an item only when
+            // Only device-independent modifier bits other than Caps Lock are kept, so a press matches an item only when
             // its modifiers equal the item's mask exactly; Command+Shift does not match an item
             // that wants Command alone.
-            NSEventModifierMask filter = theEvent.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask;
+            NSEventModifierMask filter = theEvent.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask & ~NSEventModifierMask.AlphaShiftKeyMask;
 
             // Matching runs over ContextualActions, which holds only visible items, so hiding an
             // item also turns off its shortcut. Items with no key equivalent cannot match a real
