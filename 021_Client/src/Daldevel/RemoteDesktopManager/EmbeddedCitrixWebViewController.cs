@@ -109,7 +109,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Case-insensitive substring match, so query strings or other paths around the login
             // URL still match.
-            return this.WebBrowser.MainFrameUrl.ToLower().Contains(url.ToLower());
+            string mainFrameUrl = null;
+            Kernel.UIService.Invoke(() => mainFrameUrl = this.WebBrowser.MainFrameUrl);
+            return mainFrameUrl.ToLower().Contains(url.ToLower());
         }
 
         private void TimerEvent(object sender, EventArgs e)
