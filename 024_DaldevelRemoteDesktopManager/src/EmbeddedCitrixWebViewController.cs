@@ -128,7 +128,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Matching is case-insensitive and by substring, so query strings or longer paths
             // still match.
-            return WebBrowser.MainFrameUrl.ToLower().Contains(url.ToLower());
+            string mainFrameUrl = null;
+            Kernel.UIService.Invoke(() => mainFrameUrl = WebBrowser.MainFrameUrl);
+            return mainFrameUrl.ToLower().Contains(url.ToLower());
         }
 
         private void OnLogMeInTimer_Tick(object sender, System.EventArgs e)
