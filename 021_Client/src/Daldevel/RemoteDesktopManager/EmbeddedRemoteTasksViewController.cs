@@ -462,7 +462,7 @@ namespace Daldevel.RemoteDesktopManager
 
                         result = dialog.Action;
 
-                        if (result == OverrideMessageAction.Skip)
+                        if (result == OverrideMessageAction.Skip || result == OverrideMessageAction.NoAll)
                             continue;
 
                         if (result == OverrideMessageAction.Cancel)
