@@ -614,7 +614,7 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         // nothing
                     }
-                    else if (action == OverrideMessageAction.NoToAllImport)
+                    else if (action == OverrideMessageAction.NoToAllImport || action == OverrideMessageAction.SkipAll)
                     {
                         continue;
                     }
@@ -629,7 +629,7 @@ namespace Daldevel.RemoteDesktopManager
                         {
                             return;
                         }
-                        else if (action == OverrideMessageAction.No)
+                        else if (action == OverrideMessageAction.No || action == OverrideMessageAction.NoToAllImport || action == OverrideMessageAction.SkipAll)
                         {
                             continue;
                         }
