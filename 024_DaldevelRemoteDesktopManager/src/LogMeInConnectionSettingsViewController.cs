@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager
 			pvPortalLoginPassword.Bind("value", ConnectionModel.LogMeIn, "loginPassword", ObjectHelper.NSDictionaryEmpty);
 			
 			pvHostLoginPassword.Bind("credential", ConnectionModel.LogMeIn, "hostLoginPassword", ObjectHelper.NSDictionaryEmpty);
-			pvHostLoginPassword.Bind("value", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvHostLoginPassword.Bind("enabled", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 
 			pvHostLoginPassword.ShowOptionButton = true;
 			pvHostLoginPassword.ShowToggleButton = true;
