@@ -762,7 +762,7 @@ namespace Daldevel.RemoteDesktopManager
 						}
 
 						inventory.Fill(status);
-						inventory.IPAddress = PingManager.ResolveHostIP(Connection.InventoryReport.Host, true).ToString();
+						inventory.IPAddress = PingManager.ResolveHostIP(Connection.InventoryReport.Host, true)?.ToString();
 					}
 				}
 			}
