@@ -241,10 +241,13 @@ namespace Daldevel.RemoteDesktopManager
 
             // The timer is stopped and unhooked before aborting, so no log flush runs against a
             // view that is going away.
-            _logTimer.Stop();
+            lock (_logTimer)
+            {
+                _disconnecting = true;
+                _logTimer.Stop();
+            }
             _logTimer.Elapsed -= LogTimerElapsed;
-
-            _disconnecting = true;
+            _logTimer.Dispose();
 
             // The flag is set before AbortAll so the resulting transport drop is not logged as an
             // unexpected disconnect.
@@ -381,6 +384,7 @@ namespace Daldevel.RemoteDesktopManager
                         }
 
                         case ResultType.GetCompleted:
+                        case ResultType.PutCompleted:
                         {
                             var transfer = trTransfers.Transfers.FirstOrDefault(t => (IntPtr)t.ID == r.Id);
                             if (null != transfer)
@@ -422,7 +426,7 @@ namespace Daldevel.RemoteDesktopManager
 
         /// <summary>
         /// The timer is stopped while the queue drains so a slow pass cannot overlap the next tick;
-        /// finally restarts it even if appending fails.
+        /// finally restarts it even if appending fails, unless the view is disconnecting.
         /// </summary>
         private void LogTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
@@ -447,7 +451,11 @@ namespace Daldevel.RemoteDesktopManager
             }
             finally
             {
-                _logTimer.Start();
+                lock (_logTimer)
+                {
+                    if (!_disconnecting)
+                        _logTimer.Start();
+                }
             }
         }
 
