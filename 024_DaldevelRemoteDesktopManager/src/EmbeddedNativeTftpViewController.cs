@@ -133,18 +133,22 @@ namespace Daldevel.RemoteDesktopManager {
 		}
 
 		/// <summary>
-		/// The timer is stopped and unhooked before the flag is set, so no more log ticks run while
-		/// the view shuts down.
+		/// The flag is set as the timer is stopped, so a running log pass does not start it again,
+		/// and the timer is unhooked and released while the view shuts down.
 		/// </summary>
 		public override void Disconnecting()
 		{
 			base.Disconnecting();
 
-			timer.Stop();
+			// This flag keeps the expected close from being logged in tftp_OnConnectionClosed.
+			lock (timer)
+			{
+				disconnecting = true;
+				timer.Stop();
+			}
 
 			timer.Elapsed -= Timer_Elapsed;
-			// This flag keeps the expected close from being logged in tftp_OnConnectionClosed.
-			disconnecting = true;
+			timer.Dispose();
 
 			// Aborting every transfer here means none keeps running after the view goes away.
 			tftp.AbortAll();
@@ -355,7 +359,7 @@ namespace Daldevel.RemoteDesktopManager {
 		{
 			// Stopping the timer for the whole drain keeps ticks from overlapping, so two threads
 			// never dequeue from the shared queue at once; the finally block restarts it even when
-			// a UI update throws.
+			// a UI update throws, unless the view is disconnecting.
 			this.timer.Stop();
 			try
 			{
@@ -390,7 +394,11 @@ namespace Daldevel.RemoteDesktopManager {
 			}
 			finally
 			{
-				this.timer.Start();
+				lock (this.timer)
+				{
+					if (!this.disconnecting)
+						this.timer.Start();
+				}
 			}
 		}
 
