@@ -525,12 +525,11 @@ namespace Daldevel.RemoteDesktopManager
 
 		void _backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// A cancelled run leaves LoadingProcesses true, so the refresh and terminate buttons
-			// stay disabled until another run completes.
+			// A cancelled run only clears LoadingProcesses, so the refresh and terminate buttons
+			// are enabled again while the list stays untouched.
+			LoadingProcesses = false;
 			if (e.Cancelled == false)
 			{
-				LoadingProcesses = false;
-
 				// A null list means the fetch threw; the error was already reported in DoWork, so
 				// the controls are left empty.
 				if (_remoteProcesses == null)
@@ -740,6 +739,8 @@ namespace Daldevel.RemoteDesktopManager
 			catch(Exception ex)
 			{
 				LogManager.LogSilentError(ex);
+				if (!IsSilent)
+					DialogHelper.ShowErrorMessage(MsgResources.UnableToTerminateProcess + ": " + ex.Message);
 			}
 			finally
 			{
