@@ -45,8 +45,9 @@ namespace Daldevel.RemoteDesktopManager
             View = new BaseView();
 
             var baseView = this.InitUI();
-            // The constraints are added before the grid view becomes a subview of View; each one
+            // The grid view becomes a subview of View before the constraints are added; each one
             // pins one edge of the grid view to the same edge of View with a constant of 0.
+            View.AddSubview (baseView);
             View.AddConstraints(new []
             {
                 NSLayoutConstraint.Create(baseView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, View, NSLayoutAttribute.Left, 1, 0),
@@ -54,7 +55,6 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(baseView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(baseView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0)
             });
-            View.AddSubview (baseView);
         }
 
         private NSView InitUI()
@@ -124,6 +124,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var nsView = this.InitUI();
             View = new BaseView();
+            View.AddSubview (nsView);
             View.AddConstraints(new []
             {
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, View, NSLayoutAttribute.Left, 1, 0),
@@ -131,7 +132,6 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0)
             });
-            View.AddSubview (nsView);
         }
 
         private NSView InitUI()
@@ -368,6 +368,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var nsView = this.InitUI();
             View = new BaseView();
+            View.AddSubview (nsView);
             View.AddConstraints(new []
             {
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, View, NSLayoutAttribute.Left, 1, 0),
@@ -375,7 +376,6 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(nsView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0)
             });
-            View.AddSubview (nsView);
         }
         
         #region Private
