@@ -848,9 +848,8 @@ namespace Daldevel.RemoteDesktopManager
             // Char set, we still need KeyUp to trigger a KeyDown.
             if (SendInputAsUnicode)
             {
-                // 0x00020000 is the AppKit Shift mask, so this matches "no modifiers" or "Shift
-                // only". It is narrower than the KeyDown test, which also allows Option.
-                if (m_currentLocalModifierState == 0 || ((int)m_currentLocalModifierState) == 0x00020000)
+                // This matches no modifier other than Shift or Option, the same test as KeyDown.
+                if ((m_currentLocalModifierState & ~(NSEventModifierMask.ShiftKeyMask | NSEventModifierMask.AlternateKeyMask)) == 0)
                 {
                     if (theEvent.Characters.Length < 1 || !m_inputAsUnicodeCharSet.Contains(theEvent.Characters[0]))
                     {
@@ -1033,7 +1032,7 @@ namespace Daldevel.RemoteDesktopManager
                 m_notifyDidExitFullScreen = null;
             }
 
-            m_rendererView.Dispose();
+            m_rendererView?.Dispose();
             m_rendererView = null;
 
             if (m_rdpSettings != null)
@@ -1128,6 +1127,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public void SetRendererView(RenderingEngine engine)
         {
+            m_rendererView?.Dispose();
             m_rendererView = RendererHelper.GetRendererView(engine);
         }
 
@@ -3023,7 +3023,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (controller != null)
                 {
-                    while (!controller.FullScreen)
+                    while (controller.FullScreen)
                     {
                         System.Threading.Thread.Sleep(20);
                     }
