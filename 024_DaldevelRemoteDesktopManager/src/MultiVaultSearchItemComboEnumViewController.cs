@@ -81,8 +81,8 @@ namespace Daldevel.RemoteDesktopManager
             set
             {
                 WillChangeValue("comboSelectedValue");
-                // A null value throws here; no fallback is applied.
-                selectedItemData = (ConnectionType)value.Value;
+                // A null value falls back to the enum's zero value, as the other selection setters do.
+                selectedItemData = value == null ? default(ConnectionType) : (ConnectionType)value.Value;
                 DidChangeValue("comboSelectedValue");
             }
         }
