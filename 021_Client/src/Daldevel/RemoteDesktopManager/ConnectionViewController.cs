@@ -616,8 +616,8 @@ namespace Daldevel.RemoteDesktopManager
         return;
       }
 
-      // Builds a backslash-joined path from the selected nodes' tags, skipping root nodes, which
-      // have no parent. For example, nodes tagged "Servers" and "Web" give "Servers\Web". If only
+      // Builds a ";"-joined list from the selected nodes' tags, skipping root nodes, which
+      // have no parent. For example, nodes tagged "Servers" and "Web" give "Servers;Web". If only
       // roots are selected, the group becomes empty.
       string group = string.Empty;
 
@@ -627,7 +627,7 @@ namespace Daldevel.RemoteDesktopManager
         {
           if (!string.IsNullOrEmpty(group))
           {
-            group += @"\";
+            group += ";";
           }
 
           group += node.Tag.ToString();
