@@ -97,8 +97,8 @@ namespace Daldevel.RemoteDesktopManager
 		[Action("butBrowseClick:")]
         void butBrowseClick(NSObject sender)
         {
-            // Multiple selection lets one pick a path of nested folders, joined in the order
-            // given.
+            // Multiple selection lets one pick several folders, joined into a ";"-separated list in
+            // the order given.
             var selectGroupController = new SelectGroupController() { ShowSessionGroup = true, AllowsMultipleSelection = true };
 
             if (Kernel.PrivateConnectionService.IsCurrent)
@@ -121,13 +121,12 @@ namespace Daldevel.RemoteDesktopManager
             foreach (Client.TreeListNode node in selectGroupController.SelectedNodes)
             {
                 // Root nodes have no parent and are skipped, so picking only the root yields an
-                // empty group. Picking "A" then "B" gives "A\B".
+                // empty group. Picking "A" then "B" gives "A;B".
                 if (node.ParentNode != null)
                 {
                     if (!string.IsNullOrEmpty(group))
                     {
-                        //Add \ to add child session
-                        group += "\\";
+                        group += ";";
                     }
 
                     group += node.Tag.ToString();
