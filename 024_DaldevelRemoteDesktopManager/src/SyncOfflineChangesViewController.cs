@@ -195,7 +195,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Binding the read-only label to ParseResult shows, for example, "1 conflict, 2 added,
             // 3 edited, 0 deleted" if the resource format reads that way.
-            m_credentialExtraField.Bind(nameof(m_credentialExtraField.StringValue).ToNSString(), this, nameof(ParseResult), ObjectHelper.NSDictionaryEmpty);
+            m_credentialExtraField.Bind("value".ToNSString(), this, "parseResult", ObjectHelper.NSDictionaryEmpty);
 
             tvList.AllowsMultipleSelection = false;
 
