@@ -289,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 			var barCheckItem = CreateBarCheckItem(item.Name);
 			barCheckItem.Caption = item.TextRibbon;
 			barCheckItem.Glyph = (NSImage)item.RibbonSmallImage;
-			barCheckItem.LargeGlyph = (NSImage)item.RibbonSmallImage;
+			barCheckItem.LargeGlyph = (NSImage)item.RibbonLargeImage;
 			barCheckItem.Tag = item;
 			barCheckItem.Activated += this.OnRibbonItemActivated;
 			barCheckItem.RibbonStyle = ribbonItemStyles;
