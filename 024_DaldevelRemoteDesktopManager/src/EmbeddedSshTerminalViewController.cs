@@ -566,7 +566,7 @@ namespace Daldevel.RemoteDesktopManager
         private void SearchBarOnOnClose()
         {
             _filterTopConstraint.Constant = 0;
-            bool b = _terminalControl.BecomeFirstResponder();
+            View?.Window?.MakeFirstResponder(_terminalControl.TerminalControl);
         }
 
         private void WriteToLogFile(string fileName, string text, LogType type)
