@@ -386,6 +386,10 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Reset for every outcome, including errors and cancellation.
+            duoPushText = UIResources.butDuoPush;
+            phoneText = UIResources.butPhone;
+            duoPushEnabled = _selectedDevice.CapabilitiesType.Contains(DuoCapability.Push);
+            phoneEnabled = _selectedDevice.CapabilitiesType.Contains(DuoCapability.Phone);
             isBusy = false;
         }
 
