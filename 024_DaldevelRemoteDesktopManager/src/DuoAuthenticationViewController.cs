@@ -407,6 +407,10 @@ namespace Daldevel.RemoteDesktopManager
 			
 			// Runs on every outcome, including error and cancel, so the busy indicator is always
 			// cleared.
+			DuoPushText = UIResources.butDuoPush;
+			PhoneText = UIResources.butPhone;
+			DuoPushEnabled = _selectedDevice.CapabilitiesType.Contains(DuoCapability.Push);
+			PhoneEnabled = _selectedDevice.CapabilitiesType.Contains(DuoCapability.Phone);
 			IsBusy = false;
 		}
 
