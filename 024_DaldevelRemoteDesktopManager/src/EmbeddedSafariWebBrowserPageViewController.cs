@@ -381,7 +381,7 @@ namespace Daldevel.RemoteDesktopManager
                 // the tab.
                 if (sender.MainFrame.IsSameWebFrameOrChild(forFrame))
                 {
-                    if (this.m_controller.FreEmbeddedWebBrowserPager.EmbeddedContainer != null)
+                    if (this.m_controller.FreEmbeddedWebBrowserPager?.EmbeddedContainer != null)
                     {
                         if (m_controller.Connection.Web.UseWebPageTitle == DefaultBoolean.True)
                         {
@@ -413,7 +413,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (sender.MainFrame.IsSameWebFrameOrChild(forFrame))
                 {
-                    if (this.m_controller.FreEmbeddedWebBrowserPager.EmbeddedContainer != null)
+                    if (this.m_controller.FreEmbeddedWebBrowserPager?.EmbeddedContainer != null)
                     {
                         this.m_controller.FreEmbeddedWebBrowserPager.EmbeddedContainer.IsProcessing = true;
                     }
