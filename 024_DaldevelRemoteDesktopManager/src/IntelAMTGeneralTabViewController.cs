@@ -98,9 +98,8 @@ namespace Daldevel.RemoteDesktopManager
             {
                 WillChangeValue("vncType");
 
-                // Any mode other than Embedded writes the external value, so the getter and setter
-                // treat unexpected modes differently.
-                if (ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.Embedded)
+                // Any mode other than External writes the embedded value, as the getter reads it.
+                if (ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.External)
                 {
                     ConnectionModel.Intel.VNCEmbeddedTypeValue = value;    
                 }
@@ -140,7 +139,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (keyPath == "ConnectionModel.Connection.DisplayMode")
                 {
+                    WillChangeValue("vncType");
                     onDataSourceChanged();
+                    DidChangeValue("vncType");
                     return;
                 }
             }
