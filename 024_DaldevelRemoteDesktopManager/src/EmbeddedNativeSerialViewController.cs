@@ -66,9 +66,9 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public override bool Connect()
 		{
-			terminal.Connect();
+			bool success = terminal.Connect();
             bool result = terminal.BecomeFirstResponder();
-			return base.Connect();
+			return success && base.Connect();
 		}
 
 		/// <summary>
