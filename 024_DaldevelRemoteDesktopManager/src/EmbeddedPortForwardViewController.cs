@@ -190,7 +190,11 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            Session_Close();
+            // The connect, disconnect and host key callbacks stay, so the one that comes after
+            // the close drops the controller from the registry.
+            this._terminal.Log -= _terminal_Log;
+            this._terminal.NeedKeyPassword -= _terminal_NeedKeyPassword;
+            this._terminal.NeedPassword -= _terminal_NeedPassword;
 
             // Set after detaching so events still raised by the terminal drop the controller
             // instead of touching the closed view.
