@@ -280,11 +280,11 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Unhooks the button handlers only when the base Release returns false.
+        /// Unhooks the button handlers only when the base Release succeeds.
         /// </summary>
         public override bool Release()
         {
-            if (base.Release())
+            if (!base.Release())
             {
                 return false;
             }
