@@ -48,7 +48,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Rich-text variant: binds the text storage to the attributed string.
+        /// Rich-text variant: binds the view's attributed string.
         /// </summary>
         public EmbeddedTextViewController(EmbeddedConnectionResult embeddedConnectionResult, NSAttributedString text) : base(embeddedConnectionResult, null)
         {
