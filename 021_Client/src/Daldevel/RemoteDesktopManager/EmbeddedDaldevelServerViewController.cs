@@ -99,9 +99,13 @@ namespace Daldevel.RemoteDesktopManager
             // page loads without them.
             if (EngineCurrencyManager.DataSourceEngine.DataSource is RDMSConnectionDataSource rdmsDataSource)
             {
-                var addAccessTokenScriptCode = $"sessionStorage.setItem(\"{rdmsDataSource.Server.Split('/').Last()}--web-injected-access_token\", \"{rdmsDataSource.TokenStore.AccessToken}\")";
-                var addIdentityTokenScriptCode = $"sessionStorage.setItem(\"{rdmsDataSource.Server.Split('/').Last()}--web-injected-id_token\", \"{rdmsDataSource.TokenStore.IdentityToken}\")";
-                var addRefreshTokenScriptCode = $"sessionStorage.setItem(\"{rdmsDataSource.Server.Split('/').Last()}--web-injected-refresh_token\", \"{rdmsDataSource.TokenStore.RefreshToken}\")";
+                // Only the server's own pages get the tokens; the host is compared, so an http
+                // address that the server sends on to https still matches.
+                var serverHost = Uri.TryCreate(rdmsDataSource.Server, UriKind.Absolute, out var serverAddress) ? serverAddress.Authority : string.Empty;
+                var hostCheck = $"if (location.host === \"{serverHost}\") ";
+                var addAccessTokenScriptCode = $"{hostCheck}sessionStorage.setItem(\"{rdmsDataSource.Server.Split('/').Last()}--web-injected-access_token\", \"{rdmsDataSource.TokenStore.AccessToken}\")";
+                var addIdentityTokenScriptCode = $"{hostCheck}sessionStorage.setItem(\"{rdmsDataSource.Server.Split('/').Last()}--web-injected-id_token\", \"{rdmsDataSource.TokenStore.IdentityToken}\")";
+                var addRefreshTokenScriptCode = $"{hostCheck}sessionStorage.setItem(\"{rdmsDataSource.Server.Split('/').Last()}--web-injected-refresh_token\", \"{rdmsDataSource.TokenStore.RefreshToken}\")";
 
                 // Injected at document end so the page's storage exists, and in the main frame
                 // only.
@@ -184,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager
             try
             {
                 // A title without a dash throws here and is swallowed; a null title leaves title
-                // null, which is not empty, so the dash suffix is still added.
+                // null, which is treated like an empty title.
                 title = webView.Title?.Split('-')[1];
             }
             catch
@@ -192,7 +196,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             finally
             {
-                if (title != string.Empty)
+                if (!string.IsNullOrEmpty(title))
                 {
                     EmbeddedContainer.CustomTitle = dataSource?.Name + " - " + title;
                 }
