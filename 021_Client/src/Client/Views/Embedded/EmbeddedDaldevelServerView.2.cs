@@ -48,11 +48,14 @@ namespace Client.Views.Embedded
             };
 
             // Keys use the last segment of the server path and are filled after the document
-            // loads; the storage is cleared first so old tokens are not kept.
-            this.webView.AddScript(@$"sessionStorage.clear();
+            // loads, on the server's host only; the storage is cleared first so old tokens are not kept.
+            string serverHost = Uri.TryCreate(dataSource.Server, UriKind.Absolute, out Uri serverAddress) ? serverAddress.Authority : string.Empty;
+            this.webView.AddScript(@$"if (location.host === '{serverHost}') {{
+sessionStorage.clear();
 sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-access_token', '{dataSource.TokenStore.AccessToken}');
 sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-id_token', '{dataSource.TokenStore.IdentityToken}');
-sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-refresh_token', '{dataSource.TokenStore.RefreshToken}');", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_END, null, null);
+sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-refresh_token', '{dataSource.TokenStore.RefreshToken}');
+}}", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_END, null, null);
 
             // Runs at document start so the kiosk and theme classes are set before the page draws.
             this.webView.AddScript(@$"document.documentElement.classList.remove('dark-theme');
