@@ -47,11 +47,13 @@ public class EmbeddedDaldevelServerView : BaseEmbeddedView
 
         this.webView = new WebView(false) { Visible = true, Vexpand = true, Hexpand = true };
 
-        this.webView.AddScript(string.Format("sessionStorage.clear();\nsessionStorage.setItem('{0}--web-injected-access_token', '{1}');\nsessionStorage.setItem('{0}--web-injected-id_token', '{2}');\nsessionStorage.setItem('{0}--web-injected-refresh_token', '{3}');",
+        // The tokens are written on the server's host only.
+        this.webView.AddScript(string.Format("if (location.host === '{4}') {{\nsessionStorage.clear();\nsessionStorage.setItem('{0}--web-injected-access_token', '{1}');\nsessionStorage.setItem('{0}--web-injected-id_token', '{2}');\nsessionStorage.setItem('{0}--web-injected-refresh_token', '{3}');\n}}",
            dataSource.Server.Split('/')[^1],
            dataSource.TokenStore.AccessToken,
            dataSource.TokenStore.IdentityToken,
-           dataSource.TokenStore.RefreshToken),
+           dataSource.TokenStore.RefreshToken,
+           Uri.TryCreate(dataSource.Server, UriKind.Absolute, out Uri serverAddress) ? serverAddress.Authority : string.Empty),
             WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME,
             WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_END);
 
