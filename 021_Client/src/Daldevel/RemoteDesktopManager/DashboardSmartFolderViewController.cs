@@ -31,11 +31,10 @@ namespace Daldevel.RemoteDesktopManager
 	    public new DashboardSmartFolderView View { get { return (DashboardSmartFolderView)base.View; } }
 
 	    /// <summary>
-	    /// Each match is either a double-quoted run, captured without its quotes, or a run of
-	    /// characters that are neither whitespace nor quotes. Split keeps captured groups, so
-	    /// SearchConnection's pieces include quoted contents as well as the text between matches.
+	    /// Each match is a separator, either a curly brace or an ellipsis. Nothing is captured, so
+	    /// SearchConnection's pieces are the text between the separators, in the same order as the matches.
 	    /// </summary>
-	    private static readonly Regex _tagsRegex = new Regex("\"([^\"]*)\"|([^\\s\"]+)");
+	    private static readonly Regex _tagsRegex = new Regex("\\{|…");
 
 	    [Outlet]
 	    private NSBox boxActions { get; set; }
