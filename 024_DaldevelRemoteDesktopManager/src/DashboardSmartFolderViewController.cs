@@ -21,11 +21,10 @@ namespace Daldevel.RemoteDesktopManager
 	public class DashboardSmartFolderViewController : BaseDashboardViewController
 	{
 		/// <summary>
-		/// Tokenizes the name filter: a double-quoted phrase, a single-quoted phrase, or a run of
-		/// non-whitespace. The tokens are the wildcard operators, and the text between them is the
-		/// search terms.
+		/// Tokenizes the name filter: the tokens are the wildcard operators "*" and "?", and the
+		/// text between them is the search terms.
 		/// </summary>
-		private static readonly Regex regex = new Regex(@"""[^""]+""|'[^']+'|\S+");
+		private static readonly Regex regex = new Regex(@"\*|\?");
 
 
 		private readonly ActionPanelViewController actionPanel = new ActionPanelViewController();
