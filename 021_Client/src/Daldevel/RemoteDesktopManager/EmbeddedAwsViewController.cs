@@ -317,6 +317,8 @@ namespace Daldevel.RemoteDesktopManager
 
             ObservingHandler.StartObserving(this, "selectedAwsService", NSKeyValueObservingOptions.Initial,
                 OnAwsServiceSelected);
+            ovNodes.ExpandAll();
+            ovNodes.SelectRow(1, false);
         }
 
         public override bool Release()
@@ -532,8 +534,6 @@ namespace Daldevel.RemoteDesktopManager
             RoutingDomainsAndDnsNodes();
             ObservingHandler.StartObserving(tcNodes, "selectionIndexPaths", NSKeyValueObservingOptions.New,
                 TreeNodes_SelectionIndexPathsObserver);
-            ovNodes.ExpandAll();
-            ovNodes.SelectRow(1, false);
         }
 
         private void TreeNodes_SelectionIndexPathsObserver(string keypath, NSObject sender, NSDictionary change)
