@@ -125,9 +125,9 @@ namespace Daldevel.RemoteDesktopManager
             }
             set
             {
-                // The will/did change calls bracket the write so bindings on "ExistingGateway"
+                // The will/did change calls bracket the write so bindings on "existingGateway"
                 // refresh; removing them leaves the bound controls stale.
-                WillChangeValue("ExistingGateway");
+                WillChangeValue("existingGateway");
 
                 if (value == null)
                 {
@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager
                     ConnectionModel.VPN.ExistingGatewayID = value.Connection.ID.ToString();
                 }
 
-                DidChangeValue("ExistingGateway");
+                DidChangeValue("existingGateway");
             }
         }
 
