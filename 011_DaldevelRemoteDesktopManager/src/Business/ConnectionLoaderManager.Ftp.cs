@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public static partial class ConnectionLoaderManager
     {
-        // The names and kinds .12's FTP and Google Cloud readers handle (each name as its reader matches it).
+        // The names and kinds the FTP and Google Cloud readers (FtpReaders) handle (each name as its reader matches it).
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c24f167d1a9196ad1f954804332689cdd = new Dictionary<string, ConnectionLoaderPropertyType>
         {
             { "AllowCopy", ConnectionLoaderPropertyType.Bool },
@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             { "SafeRefreshTokenAndroid", ConnectionLoaderPropertyType.String },
         };
 
-        // .12 reads values and logs skipped names under these names.
+        // The FtpReaders piece reads values and logs skipped names under these names.
         private static ConnectionLoaderPropertyType _getPropertyType(Dictionary<string, ConnectionLoaderPropertyType> table, string name) => GetPropertyType(table, name);
 
         private static void logUndefinedProperty(string name) => LogSkippedElement("Undefined property", name);

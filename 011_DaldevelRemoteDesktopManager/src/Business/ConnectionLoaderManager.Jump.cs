@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public static partial class ConnectionLoaderManager
     {
-        // The names and kinds .15's jump host, jump command and Jump Desktop readers handle (each name as its reader matches it).
+        // The names and kinds the jump host, jump command and Jump Desktop readers (JumpReaders) handle (each name as its reader matches it).
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> cfbeb6aff384ea6e9b6ffcd520c9daa38 = new Dictionary<string, ConnectionLoaderPropertyType>
         {
             { "FilterIsJumpHost", ConnectionLoaderPropertyType.Bool },

@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public static partial class ConnectionLoaderManager
     {
-        // The names and kinds .17's PowerShell, proxy server and proxy tunnel readers handle (each name as its reader matches it).
+        // The names and kinds the PowerShell, proxy server and proxy tunnel readers (PowerShellReaders) handle (each name as its reader matches it).
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> cbcc58e4075781b681913cafad2a621f2 = new Dictionary<string, ConnectionLoaderPropertyType>
         {
             { "Debug", ConnectionLoaderPropertyType.Bool },

@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public static partial class ConnectionLoaderManager
     {
-        // The names and kinds .30's Windows Admin Center readers handle (each name as its reader matches it).
+        // The names and kinds the Windows Admin Center readers (WindowsAdminCenterReaders) handle (each name as its reader matches it).
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> cb2ae76ae090a3ed7c0373dc35798be45 = new Dictionary<string, ConnectionLoaderPropertyType>
         {
             { "AlwaysLaunchOnProtocolRequest", ConnectionLoaderPropertyType.Bool },
