@@ -69,8 +69,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 						return (this.Document.DocumentType == DocumentConnectionType.Standard) ? string.Empty : this.Document.DocumentType.ToString();
 					case ConnectionType.Sync:
 						{
-							SyncConnectionType type2 = this.Sync.SyncType;
-							return (type2 == SyncConnectionType.None) ? string.Empty : type2.ToString();
+							SyncConnectionType syncType = this.Sync.SyncType;
+							return (syncType == SyncConnectionType.None) ? string.Empty : syncType.ToString();
 						}
 				}
 				return string.Empty;
@@ -129,15 +129,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			get
 			{
-				string cf1v = string.Empty;
+				string customField1Value = string.Empty;
 				if (this.metaInformation != null)
 				{
 					// Hidden or empty values give an empty label; placeholders in visible values
 					// are replaced before display.
-					cf1v = (!string.IsNullOrEmpty(MetaInformation.CustomField1Value) && !this.MetaInformation.CustomField1Hidden) ? this.MetaInformation.CustomField1Value : string.Empty;
-					cf1v = VariableManager.FormatAddhoc(cf1v, false, this);
+					customField1Value = (!string.IsNullOrEmpty(MetaInformation.CustomField1Value) && !this.MetaInformation.CustomField1Hidden) ? this.MetaInformation.CustomField1Value : string.Empty;
+					customField1Value = VariableManager.FormatAddhoc(customField1Value, false, this);
 				}
-				return cf1v;
+				return customField1Value;
 			}
 		}
 
@@ -148,15 +148,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			get
 			{
-				string cf2v = string.Empty;
+				string customField2Value = string.Empty;
 				if (this.metaInformation != null)
 				{
 					// Same rule as custom field 1: hidden or empty gives an empty label, otherwise
 					// placeholders are replaced.
-					cf2v = (!string.IsNullOrEmpty(MetaInformation.CustomField2Value) && !this.MetaInformation.CustomField2Hidden) ? this.MetaInformation.CustomField2Value : string.Empty;
-					cf2v = VariableManager.FormatAddhoc(cf2v, false, this);
+					customField2Value = (!string.IsNullOrEmpty(MetaInformation.CustomField2Value) && !this.MetaInformation.CustomField2Hidden) ? this.MetaInformation.CustomField2Value : string.Empty;
+					customField2Value = VariableManager.FormatAddhoc(customField2Value, false, this);
 				}
-				return cf2v;
+				return customField2Value;
 			}
 		}
 
@@ -167,15 +167,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			get
 			{
-				string cf3v = string.Empty;
+				string customField3Value = string.Empty;
 				if (this.metaInformation != null)
 				{
 					// Same rule as custom field 1: hidden or empty gives an empty label, otherwise
 					// placeholders are replaced.
-					cf3v = (!string.IsNullOrEmpty(MetaInformation.CustomField3Value) && !this.MetaInformation.CustomField3Hidden) ? this.MetaInformation.CustomField3Value : string.Empty;
-					cf3v = VariableManager.FormatAddhoc(cf3v, false, this);
+					customField3Value = (!string.IsNullOrEmpty(MetaInformation.CustomField3Value) && !this.MetaInformation.CustomField3Hidden) ? this.MetaInformation.CustomField3Value : string.Empty;
+					customField3Value = VariableManager.FormatAddhoc(customField3Value, false, this);
 				}
-				return cf3v;
+				return customField3Value;
 			}
 		}
 

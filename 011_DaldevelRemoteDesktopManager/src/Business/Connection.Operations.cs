@@ -210,9 +210,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public override void ClearCredentialEntryID()
         {
-            bool rdp = CanSetConnectionUserName(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
-            bool ft = CanSetConnectionDomain(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
-            bool du = CanSetPassword(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
+            bool canSetUserName = CanSetConnectionUserName(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
+            bool canSetDomain = CanSetConnectionDomain(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
+            bool canSetPassword = CanSetPassword(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
 
             this.CredentialConnectionID = string.Empty;
 
@@ -232,7 +232,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public override void ClearDataEntryPassword()
         {
             base.ClearDataEntryPassword();
-            bool du = CanSetPassword(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
+            bool canSetPassword = CanSetPassword(this, this.ConnectionType, this.ConnectionSubType, string.Empty);
 
             foreach (BaseConnection con in this.LazySubConnections)
             {
@@ -279,7 +279,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public Connection Clone(bool cloneId, bool deep)
         {
-            var oldr = RepositoryID;
+            var oldRepositoryId = RepositoryID;
             bool oldAllowPasswordVariable = AllowPasswordVariable;
 
             try
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             finally
             {
                 AllowPasswordVariable = oldAllowPasswordVariable;
-                RepositoryID = oldr;
+                RepositoryID = oldRepositoryId;
             }
         }
 
@@ -537,7 +537,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         if (child.ID == con.ID)
                         {
-                            bool y = children.Remove(child);
+                            bool removed = children.Remove(child);
                             break;
                         }
                     }

@@ -417,7 +417,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (pConnectionOverride.OverrideWebBrowserApplication)
             {
-               var wba = pConnectionOverride.WebBrowserApplication;
+               var webBrowserApplication = pConnectionOverride.WebBrowserApplication;
                 // The embedded check reads OpenEmbedded after the display switch above has run, so
                 // an override that also sets Embedded or Undocked mode affects the browser choice
                 // here. Keep the display switch before this block.
@@ -430,10 +430,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                         pConnectionOverride.WebBrowserApplication == WebBrowserApplication.Edge ||
                          pConnectionOverride.WebBrowserApplication == WebBrowserApplication.Safari ||
                           pConnectionOverride.WebBrowserApplication == WebBrowserApplication.Opera)
-                        wba= WebBrowserApplication.IE;
+                        webBrowserApplication= WebBrowserApplication.IE;
                 }
 
-                WebBrowserApplication = wba;
+                WebBrowserApplication = webBrowserApplication;
                     Web.WebBrowserSubApplication = pConnectionOverride.WebBrowserSubApplication;
             }
 

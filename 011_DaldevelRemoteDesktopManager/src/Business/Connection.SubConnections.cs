@@ -147,20 +147,20 @@ namespace Daldevel.RemoteDesktopManager.Business
 	        {
 	            if (serverFeatureRoleLabel == null)
 	            {
-	                var tmp = new List<string>();
+	                var featureRoles = new List<string>();
 
 	                // Returns before anything is cached, so the label is built on a later read
 	                // once meta information exists.
 	                if (metaInformation == null) return string.Empty;
-	                if (MetaInformation.IsTerminalServer) tmp.Add(ServerFeatureRole.Terminal.ToValueString());
-	                if (MetaInformation.IsVMwareServer) tmp.Add(ServerFeatureRole.VMware.ToValueString());
-	                if (MetaInformation.IsXenServer) tmp.Add(ServerFeatureRole.XenServer.ToValueString());
-	                if (MetaInformation.IsHyperVServer) tmp.Add(ServerFeatureRole.HyperV.ToValueString());
+	                if (MetaInformation.IsTerminalServer) featureRoles.Add(ServerFeatureRole.Terminal.ToValueString());
+	                if (MetaInformation.IsVMwareServer) featureRoles.Add(ServerFeatureRole.VMware.ToValueString());
+	                if (MetaInformation.IsXenServer) featureRoles.Add(ServerFeatureRole.XenServer.ToValueString());
+	                if (MetaInformation.IsHyperVServer) featureRoles.Add(ServerFeatureRole.HyperV.ToValueString());
 
 	                // Built-in roles come first, then the named server roles, then the custom
 	                // roles, all joined with ", ". A separator is appended between parts only when
 	                // the text so far is not empty.
-	                serverFeatureRoleLabel = StringUtils.ToString(tmp.ToArray(), ", ");
+	                serverFeatureRoleLabel = StringUtils.ToString(featureRoles.ToArray(), ", ");
 
 	                //need coma to keep format
 	                if (!String.IsNullOrEmpty(serverFeatureRoleLabel))

@@ -14,44 +14,44 @@ namespace Daldevel.RemoteDesktopManager.Business
             string name = reader.Name;
             // The content is always read, even when no name matches, so an unrecognized element is
             // consumed and skipped rather than stalling the caller's read loop.
-            string text2 = reader.ReadElementContentAsString();
+            string elementText = reader.ReadElementContentAsString();
             // Element names are compared with ==, which is ordinal and case-sensitive, so a name
             // differing only in case is ignored.
             if (name == StringDecoder.Decode(123454))
             {
-                connection.AuthAnvilPasswordServerOrganizationID = ParseInteger(text2);
+                connection.AuthAnvilPasswordServerOrganizationID = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(115917))
             {
-                connection.OTPTimeStep = ParseInteger(text2);
+                connection.OTPTimeStep = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123529))
             {
-                connection.PassPortalPasswordClientID = ParseInteger(text2);
+                connection.PassPortalPasswordClientID = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123582))
             {
-                connection.PassPortalPasswordID = ParseInteger(text2);
+                connection.PassPortalPasswordID = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123623))
             {
-                connection.PasswordstatePasswordID = ParseInteger(text2);
+                connection.PasswordstatePasswordID = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123670))
             {
-                connection.PasswordstatePasswordListID = ParseInteger(text2);
+                connection.PasswordstatePasswordListID = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123725))
             {
-                connection.PasswordstatePort = ParseInteger(text2);
+                connection.PasswordstatePort = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123760))
             {
-                connection.PMProPort = ParseInteger(text2);
+                connection.PMProPort = ParseInteger(elementText);
             }
             else if (name == StringDecoder.Decode(123779))
             {
-                connection.WebFillerPort = ParseInteger(text2);
+                connection.WebFillerPort = ParseInteger(elementText);
             }
         }
 
@@ -59,10 +59,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             string name = reader.Name;
             // As above, the whole element is read whether or not it matches.
-            string text2 = reader.ReadElementContentAsString();
+            string elementText = reader.ReadElementContentAsString();
             if (name == StringDecoder.Decode(123806))
             {
-                connection.StickyPasswordAccountId = ParseAccountId(text2);
+                connection.StickyPasswordAccountId = ParseAccountId(elementText);
             }
         }
 
@@ -70,10 +70,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             string name = reader.Name;
             // As above, the whole element is read whether or not it matches.
-            string text2 = reader.ReadElementContentAsString();
+            string elementText = reader.ReadElementContentAsString();
             if (name == StringDecoder.Decode(123853))
             {
-                connection.DaldevelHubCredentialID = ParseGuid(text2);
+                connection.DaldevelHubCredentialID = ParseGuid(elementText);
             }
         }
     }

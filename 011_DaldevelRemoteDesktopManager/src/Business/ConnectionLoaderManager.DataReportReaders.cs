@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 	public static partial class ConnectionLoaderManager
 	{
 		#region DataReportParameter
-		private static void _DataReportParameterReadParameterDataType(DataReportParameter obj, XmlReader reader)
+		private static void _DataReportParameterReadParameterDataType(DataReportParameter parameter, XmlReader reader)
 		{
 			string name = reader.Name;
 			// Reading the content moves the reader past this element's end tag, so the name must
@@ -19,11 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				// Conversion of the text to the enum is left to ToEnum, including what happens
 				// with empty or unknown text.
-				obj.ParameterDataType = ToEnum<DataReportParamDataType>(value);
+				parameter.ParameterDataType = ToEnum<DataReportParamDataType>(value);
 			}
 		}
 		
-		private static void _DataReportParameterReadParameterNumber(DataReportParameter obj, XmlReader reader)
+		private static void _DataReportParameterReadParameterNumber(DataReportParameter parameter, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
@@ -31,32 +31,32 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				// ToInt decides what an empty or non-numeric value becomes; no range is enforced
 				// here.
-				obj.ParameterNumber = ToInt(value);
+				parameter.ParameterNumber = ToInt(value);
 			}
 		}
 		
-		private static void _DataReportParameterReadParameterLabel(DataReportParameter obj, XmlReader reader)
+		private static void _DataReportParameterReadParameterLabel(DataReportParameter parameter, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "ParameterLabel")
 			{
-				obj.ParameterLabel = value;
+				parameter.ParameterLabel = value;
 			}
 			else if (name == "ParameterName")
 			{
-				obj.ParameterName = value;
+				parameter.ParameterName = value;
 			}
 			else if (name == "SafeParamDefault")
 			{
-				obj.SafeParamDefault = value;
+				parameter.SafeParamDefault = value;
 			}
 		}
 		
-		private static void ReadDataReportParameter(XmlReader reader, DataReportParameter obj, string endElementName = "DataReportParameter")
+		private static void ReadDataReportParameter(XmlReader reader, DataReportParameter parameter, string endElementName = "DataReportParameter")
 		{
 			// A self-closing element has no end tag to wait for, so the loop would run on into the
-			// parent's siblings; return with obj left at its defaults.
+			// parent's siblings; return with parameter left at its defaults.
 			if (reader.IsEmptyElement)
 				return;
 			
@@ -76,13 +76,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 						switch (TryGet(c3ddaaa9d78efb3b1ffc9ef6f043b1efa, reader.Name))
 						{
 							case ConnectionLoaderPropertyType.Enum:
-								_DataReportParameterReadParameterDataType(obj, reader);
+								_DataReportParameterReadParameterDataType(parameter, reader);
 								break;
 							case ConnectionLoaderPropertyType.Int:
-								_DataReportParameterReadParameterNumber(obj, reader);
+								_DataReportParameterReadParameterNumber(parameter, reader);
 								break;
 							case ConnectionLoaderPropertyType.String:
-								_DataReportParameterReadParameterLabel(obj, reader);
+								_DataReportParameterReadParameterLabel(parameter, reader);
 								break;
 							default:
 								// Skip moves past the whole subtree, including nested children, so
@@ -105,35 +105,35 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 		#endregion
 		#region PasswordHistory
-		private static void _PasswordHistoryReadItemID(PasswordHistory obj, XmlReader reader)
+		private static void _PasswordHistoryReadItemID(PasswordHistory history, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "ItemID")
 			{
-				obj.ItemID = value;
+				history.ItemID = value;
 			}
 			else if (name == "LoggedModifiedBy")
 			{
-				obj.LoggedModifiedBy = value;
+				history.LoggedModifiedBy = value;
 			}
 			else if (name == "ModifiedBy")
 			{
-				obj.ModifiedBy = value;
+				history.ModifiedBy = value;
 			}
 			else if (name == "ModifiedDateTimeString")
 			{
-				obj.ModifiedDateTimeString = value;
+				history.ModifiedDateTimeString = value;
 			}
 			else if (name == "SafePassword")
 			{
 				// The password text is stored exactly as read, with no transformation in this
 				// reader.
-				obj.SafePassword = value;
+				history.SafePassword = value;
 			}
 		}
 		
-		private static void ReadPasswordHistory(XmlReader reader, PasswordHistory obj, string endElementName = "PasswordHistory")
+		private static void ReadPasswordHistory(XmlReader reader, PasswordHistory history, string endElementName = "PasswordHistory")
 		{
 			if (reader.IsEmptyElement)
 				return;
@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 						switch (TryGet(c33eec198decd912fcbaf0cfaf3c5d235, reader.Name))
 						{
 							case ConnectionLoaderPropertyType.String:
-								_PasswordHistoryReadItemID(obj, reader);
+								_PasswordHistoryReadItemID(history, reader);
 								break;
 							default:
 								_LogUnhandledElement(reader.Name);
@@ -184,9 +184,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 				switch (reader.NodeType)
 				{
 					case XmlNodeType.Element:
-						var obj = new ConnectionPlayListItem();
-						ReaderPlayListItemsReadXml(reader, obj, "ConnectionPlayListItem");
-						list.Add(obj);
+						var item = new ConnectionPlayListItem();
+						ReaderPlayListItemsReadXml(reader, item, "ConnectionPlayListItem");
+						list.Add(item);
 						break;
 					
 					case XmlNodeType.EndElement:
@@ -198,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return list.ToArray();
 		}
 		
-		private static void _ConnectionPlayListReadImage(ConnectionPlayList obj, XmlReader reader)
+		private static void _ConnectionPlayListReadImage(ConnectionPlayList playList, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
@@ -208,53 +208,53 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// The element text is passed to ToByteArray as a string. ImageMD5 and ImageName
 				// are read as separate string elements, and nothing here checks them against the
 				// bytes.
-				obj.Image = ToByteArray(value);
+				playList.Image = ToByteArray(value);
 			}
 		}
 		
-		private static void _ConnectionPlayListReadMacroExecutionMode(ConnectionPlayList obj, XmlReader reader)
+		private static void _ConnectionPlayListReadMacroExecutionMode(ConnectionPlayList playList, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "MacroExecutionMode")
 			{
-				obj.MacroExecutionMode = ToEnum<MacroExecutionMode>(value);
+				playList.MacroExecutionMode = ToEnum<MacroExecutionMode>(value);
 			}
 		}
 		
-		private static void _ConnectionPlayListReadWaitTime(ConnectionPlayList obj, XmlReader reader)
+		private static void _ConnectionPlayListReadWaitTime(ConnectionPlayList playList, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "WaitTime")
 			{
-				obj.WaitTime = ToInt(value);
+				playList.WaitTime = ToInt(value);
 			}
 		}
 		
-		private static void _ConnectionPlayListReadDescription(ConnectionPlayList obj, XmlReader reader)
+		private static void _ConnectionPlayListReadDescription(ConnectionPlayList playList, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "Description")
 			{
-				obj.Description = value;
+				playList.Description = value;
 			}
 			else if (name == "ImageMD5")
 			{
-				obj.ImageMD5 = value;
+				playList.ImageMD5 = value;
 			}
 			else if (name == "ImageName")
 			{
-				obj.ImageName = value;
+				playList.ImageName = value;
 			}
 			else if (name == "Name")
 			{
-				obj.Name = value;
+				playList.Name = value;
 			}
 		}
 		
-		private static void _ConnectionPlayListReadList(ConnectionPlayList obj, XmlReader reader)
+		private static void _ConnectionPlayListReadList(ConnectionPlayList playList, XmlReader reader)
 		{
 			// Without this, the self-closing List element would make the list reader's Read step
 			// onto the next sibling and treat it as a playlist item.
@@ -266,11 +266,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			// if they were direct children of ConnectionPlayList.
 			if (reader.Name == "List")
 			{
-				obj.List = _ConnectionPlayListReadList(reader);
+				playList.List = _ConnectionPlayListReadList(reader);
 			}
 		}
 		
-		private static void ReadConnectionPlayList(XmlReader reader, ConnectionPlayList obj, string endElementName = "ConnectionPlayList")
+		private static void ReadConnectionPlayList(XmlReader reader, ConnectionPlayList playList, string endElementName = "ConnectionPlayList")
 		{
 			if (reader.IsEmptyElement)
 				return;
@@ -285,19 +285,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 						switch (TryGet(cf712ffcdb558d578074fd6b54030c1e1, reader.Name))
 						{
 							case ConnectionLoaderPropertyType.ByteArray:
-								_ConnectionPlayListReadImage(obj, reader);
+								_ConnectionPlayListReadImage(playList, reader);
 								break;
 							case ConnectionLoaderPropertyType.Enum:
-								_ConnectionPlayListReadMacroExecutionMode(obj, reader);
+								_ConnectionPlayListReadMacroExecutionMode(playList, reader);
 								break;
 							case ConnectionLoaderPropertyType.Int:
-								_ConnectionPlayListReadWaitTime(obj, reader);
+								_ConnectionPlayListReadWaitTime(playList, reader);
 								break;
 							case ConnectionLoaderPropertyType.Complex:
-								_ConnectionPlayListReadList(obj, reader);
+								_ConnectionPlayListReadList(playList, reader);
 								break;
 							case ConnectionLoaderPropertyType.String:
-								_ConnectionPlayListReadDescription(obj, reader);
+								_ConnectionPlayListReadDescription(playList, reader);
 								break;
 							default:
 								_LogUnhandledElement(reader.Name);
@@ -317,25 +317,25 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 		#endregion
 		#region HandbookStyleSheet
-		private static void _HandbookStyleSheetReadData(HandbookStyleSheet obj, XmlReader reader)
+		private static void _HandbookStyleSheetReadData(HandbookStyleSheet styleSheet, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "Data")
 			{
-				obj.Data = value;
+				styleSheet.Data = value;
 			}
 			else if (name == "ID")
 			{
-				obj.ID = value;
+				styleSheet.ID = value;
 			}
 			else if (name == "Name")
 			{
-				obj.Name = value;
+				styleSheet.Name = value;
 			}
 		}
 		
-		private static void ReadHandbookStyleSheet(XmlReader reader, HandbookStyleSheet obj, string endElementName = "HandbookStyleSheet")
+		private static void ReadHandbookStyleSheet(XmlReader reader, HandbookStyleSheet styleSheet, string endElementName = "HandbookStyleSheet")
 		{
 			if (reader.IsEmptyElement)
 				return;
@@ -350,7 +350,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 						switch (TryGet(c156e6e977e78b2328ec3378effcfade7, reader.Name))
 						{
 							case ConnectionLoaderPropertyType.String:
-								_HandbookStyleSheetReadData(obj, reader);
+								_HandbookStyleSheetReadData(styleSheet, reader);
 								break;
 							default:
 								_LogUnhandledElement(reader.Name);
@@ -370,33 +370,33 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 		#endregion
 		#region HandbookTemplate
-		private static void _HandbookTemplateReadSortPriority(HandbookTemplate obj, XmlReader reader)
+		private static void _HandbookTemplateReadSortPriority(HandbookTemplate template, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "SortPriority")
 			{
-				obj.SortPriority = ToInt(value);
+				template.SortPriority = ToInt(value);
 			}
 		}
-		private static void _HandbookTemplateReadData(HandbookTemplate obj, XmlReader reader)
+		private static void _HandbookTemplateReadData(HandbookTemplate template, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "Data")
 			{
-				obj.Data = value;
+				template.Data = value;
 			}
 			else if (name == "ID")
 			{
-				obj.ID = value;
+				template.ID = value;
 			}
 			else if (name == "Name")
 			{
-				obj.Name = value;
+				template.Name = value;
 			}
 		}
-		private static void ReadHandbookTemplate(XmlReader reader, HandbookTemplate obj, string endElementName = "HandbookTemplate")
+		private static void ReadHandbookTemplate(XmlReader reader, HandbookTemplate template, string endElementName = "HandbookTemplate")
 		{
 			if (reader.IsEmptyElement)
 				return;
@@ -411,10 +411,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 						switch (TryGet(c9ab5fc49ba6490a7d02ec4b00a9472a4, reader.Name))
 						{
 							case ConnectionLoaderPropertyType.Int:
-								_HandbookTemplateReadSortPriority(obj, reader);
+								_HandbookTemplateReadSortPriority(template, reader);
 								break;
 							case ConnectionLoaderPropertyType.String:
-								_HandbookTemplateReadData(obj, reader);
+								_HandbookTemplateReadData(template, reader);
 								break;
 							default:
 								_LogUnhandledElement(reader.Name);
@@ -434,7 +434,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 		#endregion
 		#region DataSourcePermission
-		private static void _DataSourcePermissionReadDataSourcePermissionDefaultValue(DataSourcePermission obj, XmlReader reader)
+		private static void _DataSourcePermissionReadDataSourcePermissionDefaultValue(DataSourcePermission permission, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
@@ -442,11 +442,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			if (name == "DataSourcePermissionDefaultValue")
 			{
 				// ToBool decides how the text maps to true or false.
-				obj.DataSourcePermissionDefaultValue = ToBool(value);
+				permission.DataSourcePermissionDefaultValue = ToBool(value);
 			}
 		}
 		
-		private static void _DataSourcePermissionReadDataSourcePermissionValue(DataSourcePermission obj, XmlReader reader)
+		private static void _DataSourcePermissionReadDataSourcePermissionValue(DataSourcePermission permission, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
@@ -455,19 +455,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// DataSourcePermissionValue and Override are both read as SecurityRoleOverride,
 				// while Right uses the data-source rights enum, unlike ConnectionPermission, which
 				// reads Right as SecurityRoleRight.
-				obj.DataSourcePermissionValue = ToEnum<SecurityRoleOverride>(value);
+				permission.DataSourcePermissionValue = ToEnum<SecurityRoleOverride>(value);
 			}
 			else if (name == "Override")
 			{
-				obj.Override = ToEnum<SecurityRoleOverride>(value);
+				permission.Override = ToEnum<SecurityRoleOverride>(value);
 			}
 			else if (name == "Right")
 			{
-				obj.Right = ToEnum<SecurityRoleDataSourceRight>(value);
+				permission.Right = ToEnum<SecurityRoleDataSourceRight>(value);
 			}
 		}
 		
-		private static void _DataSourcePermissionReadRoleValues(DataSourcePermission obj, XmlReader reader)
+		private static void _DataSourcePermissionReadRoleValues(DataSourcePermission permission, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
@@ -475,11 +475,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				// RoleValues is kept as the raw string; any splitting into roles happens
 				// elsewhere.
-				obj.RoleValues = value;
+				permission.RoleValues = value;
 			}
 		}
 		
-		private static void ReadDataSourcePermission(XmlReader reader, DataSourcePermission obj, string endElementName = "DataSourcePermission")
+		private static void ReadDataSourcePermission(XmlReader reader, DataSourcePermission permission, string endElementName = "DataSourcePermission")
 		{
 			if (reader.IsEmptyElement)
 				return;
@@ -494,13 +494,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 						switch (TryGet(c4970fcdffc5256b14ce69b24ed6d9cca, reader.Name))
 						{
 							case ConnectionLoaderPropertyType.Bool:
-								_DataSourcePermissionReadDataSourcePermissionDefaultValue(obj, reader);
+								_DataSourcePermissionReadDataSourcePermissionDefaultValue(permission, reader);
 								break;
 							case ConnectionLoaderPropertyType.Enum:
-								_DataSourcePermissionReadDataSourcePermissionValue(obj, reader);
+								_DataSourcePermissionReadDataSourcePermissionValue(permission, reader);
 								break;
 							case ConnectionLoaderPropertyType.String:
-								_DataSourcePermissionReadRoleValues(obj, reader);
+								_DataSourcePermissionReadRoleValues(permission, reader);
 								break;
 							default:
 								_LogUnhandledElement(reader.Name);
@@ -524,27 +524,27 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// The connection-permission readers follow the same name-then-consume pattern as the other
 		/// scalar readers.
 		/// </summary>
-		private static void _ConnectionPermissionReadOverride(ConnectionPermission obj, XmlReader reader)
+		private static void _ConnectionPermissionReadOverride(ConnectionPermission permission, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "Override")
 			{
-				obj.Override = ToEnum<SecurityRoleOverride>(value);
+				permission.Override = ToEnum<SecurityRoleOverride>(value);
 			}
 			else if (name == "Right")
 			{
-				obj.Right = ToEnum<SecurityRoleRight>(value);
+				permission.Right = ToEnum<SecurityRoleRight>(value);
 			}
 		}
 		
-		private static void _ConnectionPermissionReadRoleValues(ConnectionPermission obj, XmlReader reader)
+		private static void _ConnectionPermissionReadRoleValues(ConnectionPermission permission, XmlReader reader)
 		{
 			string name = reader.Name;
 			string value = reader.ReadElementContentAsString();
 			if (name == "RoleValues")
 			{
-				obj.RoleValues = value;
+				permission.RoleValues = value;
 			}
 		}
 		#endregion

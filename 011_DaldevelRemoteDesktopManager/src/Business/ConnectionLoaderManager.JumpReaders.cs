@@ -67,9 +67,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Convert an XML input to a <seealso cref="JumpConnection"/> object
         /// </summary>
         /// <param name="xmlReader">The XML Reader</param>
-        /// <param name="obj">The object to fill (can be null)</param>
+        /// <param name="connection">The object to fill (can be null)</param>
         /// <param name="endElementName">The element name that mark the end of the file read (can be null)</param>
-        private static void _LoadJumpConnection(XmlReader xmlReader, JumpConnection obj, string endElementName = "JumpConnection")
+        private static void _LoadJumpConnection(XmlReader xmlReader, JumpConnection connection, string endElementName = "JumpConnection")
         {
             // A self-closed element has no EndElement node, so without this return the loop below
             // would never see endElementName and would read into the sibling elements that follow.
@@ -94,15 +94,15 @@ namespace Daldevel.RemoteDesktopManager.Business
                         switch (type)
                         {
                             case ConnectionLoaderPropertyType.Bool:
-                                _ReadJumpConnection(obj, xmlReader);
+                                _ReadJumpConnection(connection, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.Enum:
-                                _ReadEnumJumpConnection(obj, xmlReader);
+                                _ReadEnumJumpConnection(connection, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.Guid:
-                                _ReadGuidJumpConnection(obj, xmlReader);
+                                _ReadGuidJumpConnection(connection, xmlReader);
                                 break;
 
                             default:
@@ -251,9 +251,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Convert an XML input to a <seealso cref="JumpCommand"/> object
         /// </summary>
         /// <param name="xmlReader">The XML Reader</param>
-        /// <param name="obj">The object to fill (can be null)</param>
+        /// <param name="command">The object to fill (can be null)</param>
         /// <param name="endElementName">The element name that mark the end of the file read (can be null)</param>
-        private static void _LoadJumpCommand(XmlReader xmlReader, JumpCommand obj, string endElementName = "JumpCommand")
+        private static void _LoadJumpCommand(XmlReader xmlReader, JumpCommand command, string endElementName = "JumpCommand")
         {
             // A self-closed JumpCommand has no end tag to stop on, so it is returned from at once
             // and its properties keep their defaults.
@@ -276,19 +276,19 @@ namespace Daldevel.RemoteDesktopManager.Business
                         switch (type)
                         {
                             case ConnectionLoaderPropertyType.Guid:
-                                _ReadGuidJumpCommand(obj, xmlReader);
+                                _ReadGuidJumpCommand(command, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.NullableDateTime:
-                                _ReadDatetimeJumpCommand(obj, xmlReader);
+                                _ReadDatetimeJumpCommand(command, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.Complex:
-                                _ReadComplexJumpCommand(obj, xmlReader);
+                                _ReadComplexJumpCommand(command, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.String:
-                                _ReadStringJumpCommand(obj, xmlReader);
+                                _ReadStringJumpCommand(command, xmlReader);
                                 break;
 
                             default:
@@ -413,9 +413,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Convert an XML input to a <seealso cref="JumpDesktopConnection"/> object
         /// </summary>
         /// <param name="xmlReader">The XML Reader</param>
-        /// <param name="obj">The object to fill (can be null)</param>
+        /// <param name="connection">The object to fill (can be null)</param>
         /// <param name="endElementName">The element name that mark the end of the file read (can be null)</param>
-        private static void _LoadJumpDesktopConnection(XmlReader xmlReader, JumpDesktopConnection obj, string endElementName = "JumpDesktopConnection")
+        private static void _LoadJumpDesktopConnection(XmlReader xmlReader, JumpDesktopConnection connection, string endElementName = "JumpDesktopConnection")
         {
             // A self-closed JumpDesktopConnection has no end tag, so returning here keeps the loop
             // from running into the elements that follow it.
@@ -439,19 +439,19 @@ namespace Daldevel.RemoteDesktopManager.Business
                         switch (type)
                         {
                             case ConnectionLoaderPropertyType.Bool:
-                                _ReadBoolJumpDesktopConnection(obj, xmlReader);
+                                _ReadBoolJumpDesktopConnection(connection, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.Enum:
-                                _ReadEnumJumpDesktopConnection(obj, xmlReader);
+                                _ReadEnumJumpDesktopConnection(connection, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.Int:
-                                _ReadIntJumpDesktopConnection(obj, xmlReader);
+                                _ReadIntJumpDesktopConnection(connection, xmlReader);
                                 break;
 
                             case ConnectionLoaderPropertyType.String:
-                                _ReadStringJumpDesktopConnection(obj, xmlReader);
+                                _ReadStringJumpDesktopConnection(connection, xmlReader);
                                 break;
 
                             default:

@@ -416,8 +416,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             while (!exitLoop && (consumed || reader.Read()))
             {
                 consumed = false;
-                XmlNodeType nType = reader.NodeType;
-                switch (nType)
+                XmlNodeType nodeType = reader.NodeType;
+                switch (nodeType)
                 {
                     case XmlNodeType.Element:
                         // Names classified under any type other than String or Int fall to the
