@@ -577,9 +577,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// <returns></returns>
             public String GetDeletePermissions(Connection connection)
             {
-                // Returned when the custom per-right override matches none of the known values; no
+                // Empty when the custom per-right override matches none of the known values; no
                 // null check is made, so a null entry or security object throws.
-                var temp = String.Empty;
                 // The entry-wide override comes first; the per-right permission is read only when
                 // the entry uses Custom.
                 switch (connection.Security.RoleOverride)
@@ -612,7 +611,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
                         break;
                 }
-                return temp;
+                return String.Empty;
             }
             /// <summary>
             /// Determines edit permissions
@@ -622,7 +621,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public String GetEditPermissions(Connection connection)
             {
                 // Same fallback rules as GetDeletePermissions, for the edit right.
-                var temp = String.Empty;
                 switch (connection.Security.RoleOverride)
                 {
                     case SecurityRoleOverride.AdministratorOnly:
@@ -651,7 +649,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
                         break;
                 }
-                return temp;
+                return String.Empty;
             }
             /// <summary>
             /// Determines view permissions
@@ -661,7 +659,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public String GetViewPermissions(Connection connection)
             {
                 // Same fallback rules as GetDeletePermissions, for the view right.
-                var temp = String.Empty;
                 switch (connection.Security.RoleOverride)
                 {
                     case SecurityRoleOverride.AdministratorOnly:
@@ -690,7 +687,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
                         break;
                 }
-                return temp;
+                return String.Empty;
             }
             /// <summary>
             /// Injects the protected groups into a new array built from the engine's connection list
