@@ -128,12 +128,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     if (DoSaveConnectionPrivateAttachment(engine, connection, data))
                     {
-                        string text = Path.GetFileName(path);
+                        string fileName = Path.GetFileName(path);
                         // AttachedFilePath keeps the full path. Other modes keep only the file
                         // name, shortened to 150 characters.
                         connection.Document.Filename = connection.Document.DocumentDataMode == DocumentDataMode.AttachedFilePath 
                             ? path 
-                            : FileManager.ReduceFileNameToSizeX(text, 150);
+                            : FileManager.ReduceFileNameToSizeX(fileName, 150);
                         LogManager.LogDocumentUpdated(connection);
                         SaveConnection(engine, connection, null, true);
                     }

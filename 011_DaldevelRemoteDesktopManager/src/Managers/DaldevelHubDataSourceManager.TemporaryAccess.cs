@@ -72,15 +72,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool TryGetHubOfflinePrivateKeyBytes(EncryptionContext encryptionContext, out byte[] passwordBytes)
         {
-            var ret = Kernel.UIService.ShowHubOfflinePassword(encryptionContext);
+            var passwordResult = Kernel.UIService.ShowHubOfflinePassword(encryptionContext);
             // A cancelled prompt returns false with null bytes. Callers must check the result
             // before using the bytes.
-            if (ret.Canceled)
+            if (passwordResult.Canceled)
             {
                 passwordBytes = null;
                 return false;
             }
-            passwordBytes = ret.PrivateKeyBytes;
+            passwordBytes = passwordResult.PrivateKeyBytes;
             return true;
         }
 

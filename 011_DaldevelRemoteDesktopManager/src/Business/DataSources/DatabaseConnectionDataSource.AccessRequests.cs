@@ -347,10 +347,10 @@ public abstract partial class DatabaseConnectionDataSource : BaseConnectionDataS
                 if (dbDataReader.IsDBNull(0))
                     continue;
 
-                var str = dbDataReader.GetString(0);
-                if (!string.IsNullOrEmpty(str))
+                var value = dbDataReader.GetString(0);
+                if (!string.IsNullOrEmpty(value))
                 {
-                    results.Add(str);
+                    results.Add(value);
                 }
             }
         }

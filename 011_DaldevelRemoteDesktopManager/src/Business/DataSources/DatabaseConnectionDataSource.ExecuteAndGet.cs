@@ -574,10 +574,10 @@ new[] { CreateParameter("@ID", DbType.Guid, repositoryID.ToGuidNullable())})?.To
             // The table name is set so the DataTable is named after its source table.
             result.TableName = "DataSourceSettingHistory";
 
-            List<DataSourceSettingHistoryEntity> temp = new List<DataSourceSettingHistoryEntity>();
+            List<DataSourceSettingHistoryEntity> histories = new List<DataSourceSettingHistoryEntity>();
             foreach (DataRow row in result.Rows)
             {
-                temp.Add(new DataSourceSettingHistoryEntity
+                histories.Add(new DataSourceSettingHistoryEntity
                 {
                     ID = DataRowHelper.GetIntField(row, "ID"),
                     ModifiedDate = DataRowHelper.GetDateTimeField(row, "ModifiedDate"),
@@ -588,7 +588,7 @@ new[] { CreateParameter("@ID", DbType.Guid, repositoryID.ToGuidNullable())})?.To
                 });
             }
 
-            return temp.ToArray();
+            return histories.ToArray();
         }
 
         public override AccessRequestEntity GetAccessRequest(Guid id)

@@ -618,9 +618,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (value is Guid g)
                 return g;
 
-            var text = value.ToString();
+            var guidText = value.ToString();
 
-            return string.IsNullOrEmpty(text) ? null : new Guid(text);
+            return string.IsNullOrEmpty(guidText) ? null : new Guid(guidText);
         }
 
         protected static string ReadNullString(IDataReader dataReader, int columnIndex)

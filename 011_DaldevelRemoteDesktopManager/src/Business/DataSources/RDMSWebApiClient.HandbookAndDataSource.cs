@@ -254,8 +254,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             using var _ = DebugStopwatchManager.Create(nameof(GetEntrySensitive), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // ExecuteAction returns a result wrapper, and a null wrapper yields null instead of
             // throwing.
-            var res = ExecuteAction(() => WebClient.GetEntrySensitive(entryId));
-            return res?.Data;
+            var sensitive = ExecuteAction(() => WebClient.GetEntrySensitive(entryId));
+            return sensitive?.Data;
         }
 
         public Gateway GetGateway(Guid gatewayId)

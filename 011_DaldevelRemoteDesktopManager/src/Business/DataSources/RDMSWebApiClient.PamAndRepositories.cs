@@ -228,16 +228,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             using (DebugStopwatchManager.Create(nameof(GetRecordingUrl), true, prefix: DEBUG_PREFIX))
             {
-                var res = ExecuteAction(() => WebClient.GetRecordings(recordingId));
+                var recordings = ExecuteAction(() => WebClient.GetRecordings(recordingId));
 
                 // The property pattern fails when the response is null, when Result is anything
                 // but Success, or when Data is null. All three cases return an empty URL and the
                 // default session type, so callers should test the URL for emptiness rather than
                 // for null.
-                if (res is not { Result: SaveResult.Success, Data: not null })
+                if (recordings is not { Result: SaveResult.Success, Data: not null })
                     return (string.Empty, default(RecordingSessionType));
 
-                return (res.Data.Url, res.Data.Type);
+                return (recordings.Data.Url, recordings.Data.Type);
             }
         }
 
