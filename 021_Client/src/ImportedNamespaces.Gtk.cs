@@ -1,4 +1,4 @@
-// Namespaces that the Linux program's ActionManager pieces (the .N.2.cs pieces and ActionManager.17.cs) import but
+// Namespaces that the Linux program's ActionManager pieces (ActionManager.Add.cs and the GTK pieces beside it) import but
 // that no file of the Linux program, the core or a referenced library declares; declared here so those imports resolve
 // (the Linux program's addition to 024's src/ImportedNamespaces.cs).
 

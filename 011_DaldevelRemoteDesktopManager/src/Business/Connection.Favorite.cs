@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// The favourite an imported entry carries (the GTK import, SessionMenuManager.4.cs, hands it on to
+    /// The favourite an imported entry carries (the GTK import, SessionMenuManager.TemplatesAndImport.cs, hands it on to
     /// FavoriteManager.AddToFavorite, then clears both before the entry is saved).
     /// </summary>
     public partial class Connection

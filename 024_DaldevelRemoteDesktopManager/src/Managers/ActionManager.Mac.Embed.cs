@@ -4,8 +4,8 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// macOS forms of ActionManager members whose GTK forms (021's ActionManager.11.2.Embed.GtkForms.cs,
-    /// ActionManager.11.2.GtkForms.cs) open GTK windows or the GTK main notebook's tool views.
+    /// macOS forms of ActionManager members whose GTK forms (021's ActionManager.Embed.GtkForms.cs,
+    /// ActionManager.Security.GtkForms.cs) open GTK windows or the GTK main notebook's tool views.
     /// </summary>
     public static partial class ActionManager
     {

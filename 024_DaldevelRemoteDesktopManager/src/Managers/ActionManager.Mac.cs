@@ -6,8 +6,8 @@ using Client;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
 	/// <summary>
-	/// macOS forms of members the shared ActionManager pieces call that the GTK pieces (021's ActionManager.8.2,
-	/// .11.2) hold with GTK windows: the same steps, with the macOS view controllers and helpers in place of the
+	/// macOS forms of members the shared ActionManager pieces call that the GTK pieces (021's ActionManager.ShowTools,
+	/// .TemplatesAndMessages) hold with GTK windows: the same steps, with the macOS view controllers and helpers in place of the
 	/// GTK windows.
 	/// </summary>
 	public static partial class ActionManager

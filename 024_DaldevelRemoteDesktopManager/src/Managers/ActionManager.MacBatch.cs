@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
     /// The macOS form of EditEntriesGeneralSettings: the AppKit BatchEditGeneralViewController sheet (as the session
-    /// menu's MnuBatchEditGeneral_Click runs it), where the GTK form (021's ActionManager.7.2.BatchGeneral.GtkForms.cs)
+    /// menu's MnuBatchEditGeneral_Click runs it), where the GTK form (021's ActionManager.EditEntriesGeneral.GtkForms.cs)
     /// runs the GTK BatchEditGeneralSettingsWindow. As there, the edited entries are saved in one batch to the current
     /// UI engine's data source, and the view is refreshed however the sheet closes.
     /// </summary>

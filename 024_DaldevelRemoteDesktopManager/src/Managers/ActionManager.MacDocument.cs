@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static partial class ActionManager
     {
         /// <summary>
-        /// macOS form of the export of an entry's document, from the GTK form (021's ActionManager.4.2.GtkForms.cs):
+        /// macOS form of the export of an entry's document, from the GTK form (021's ActionManager.ExportDocument.GtkForms.cs):
         /// entries without a known document type are not supported; the save panel runs synchronously, so the result
         /// is the panel's outcome. The GTK form's offline-file checks are another version's and are not taken.
         /// </summary>

@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
     /// The macOS forms of CreateGroupShortcut, DeleteConnections and ExportDocumentationToMarkdown, written from their
-    /// GTK forms (021's ActionManager.4.2.Moved.GtkForms.cs), whose steps they keep; only the GTK windows differ: the
+    /// GTK forms (021's ActionManager.ShortcutAndDelete.GtkForms.cs), whose steps they keep; only the GTK windows differ: the
     /// group is picked with the UI service's SelectGroup, the export folder with its ShowSelectFolder, and the batch
     /// results shown with its ShowBatchActionResults (the AppKit BatchActionResultViewController).
     /// </summary>

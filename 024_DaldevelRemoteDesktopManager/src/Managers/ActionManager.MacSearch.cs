@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
     /// The macOS forms of ShowQuickSearch and ViewCustomFields, written from their GTK forms (021's
-    /// ActionManager.9.2.Moved.GtkForms.cs, which run the GTK QuickSearchWindow and ViewCustomFieldsWindow): the quick
+    /// ActionManager.QuickSearch.GtkForms.cs, which run the GTK QuickSearchWindow and ViewCustomFieldsWindow): the quick
     /// search is the main window's search (IMainForm.ShowSearch), and an entry's custom fields are shown read-only in the
     /// UI service's message, after the same refresh and copy-right check.
     /// </summary>

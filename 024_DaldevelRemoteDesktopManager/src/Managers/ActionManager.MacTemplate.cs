@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class ActionManager
     {
-        // macOS form of SaveAsTemplate, from the GTK form (021's ActionManager.11.2.Template.GtkForms.cs): the macOS
+        // macOS form of SaveAsTemplate, from the GTK form (021's ActionManager.Template.GtkForms.cs): the macOS
         // entry editor and template group sheet in place of the GTK windows, TemplateManager.AddTemplate as the save.
         /// <summary>
         /// Saves the given connections as a local or shared template. Null or empty input does

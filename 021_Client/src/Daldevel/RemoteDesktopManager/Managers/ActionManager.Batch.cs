@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
     /// The members the built GTK pieces (6.2, 7.2, 8.2, 11.2) and 024's ActionService call from their version's
-    /// ActionManager.2.2.cs, .4.2.cs, .9.2.cs and .14.cs, which stay out of the build since their other members are copies of 024's.
+    /// ActionManager.ImportAndBrowse.cs, ActionManager.DataSourceAndAccount.cs, ActionManager.ViewAndBackup.cs and ActionManager.14.cs, which stay out of the build since their other members are copies of 024's.
     /// </summary>
     public static partial class ActionManager
     {

@@ -9,7 +9,7 @@ using Gtk;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// BrowseSessions, moved whole from ActionManager.2.2.cs (a copy piece that stays out of the
+    /// BrowseSessions, moved whole from ActionManager.ImportAndBrowse.cs (a copy piece that stays out of the
     /// build): no built piece holds it, and RDMJumpWindow calls it.
     /// </summary>
     public static partial class ActionManager

@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.5.2.cs (a GTK piece in the copies group): the only copy of them.
+// Members of ActionManager moved whole from ActionManager.EditAndMacro.cs (a GTK piece in the copies group): the only copy of them.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 // Members of ActionManager moved whole from ActionManager.CallForms.cs and ActionManager.CallForms.Shared.cs: the
 // macOS program's forms, handing on to 024's one-argument members. The Linux program builds these members from
-// ActionManager.2.2.cs, .3.2.cs, .3.2.Moved.Shared.cs and .4.2.cs (CanViewPasswordHistory from
+// ActionManager.ImportAndBrowse.cs, ActionManager.ChangeAndCopy.cs, ActionManager.CopyHostName.Shared.cs and ActionManager.DataSourceAndAccount.cs (CanViewPasswordHistory from
 // ActionManager.Gtk.cs) instead, so this piece is the macOS program's only.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.14.Moved.cs (a GTK piece): they use no GTK type and the macOS side calls them.
+// Members of ActionManager moved whole from ActionManager.WhatsNew.cs (a GTK piece): they use no GTK type and the macOS side calls them.
 using Daldevel.Images;
 using Daldevel.Licensing;
 using Daldevel.RemoteDesktopManager.Business;

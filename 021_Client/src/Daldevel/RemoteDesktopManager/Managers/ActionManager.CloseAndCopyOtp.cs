@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.3.2.cs (a GTK piece in the copies group): the only copy of them.
+// Members of ActionManager moved whole from ActionManager.ChangeAndCopy.cs (a GTK piece in the copies group): the only copy of them.
 using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;

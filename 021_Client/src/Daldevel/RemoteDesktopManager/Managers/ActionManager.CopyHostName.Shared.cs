@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.3.2.Moved.cs (a GTK piece): they use no GTK type and the macOS side calls them.
+// Members of ActionManager moved whole from ActionManager.CloseAndCopyOtp.cs (a GTK piece): they use no GTK type and the macOS side calls them.
 using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;

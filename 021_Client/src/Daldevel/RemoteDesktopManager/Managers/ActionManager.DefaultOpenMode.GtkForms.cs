@@ -1,4 +1,4 @@
-// ActionManager.GetDefaultOpenConnectionMode, moved whole from ActionManager.7.2.cs (via 7.2.Shared): another version's form (type managers
+// ActionManager.GetDefaultOpenConnectionMode, moved whole from ActionManager.GatewaysAndDataSource.cs (via 7.2.Shared): another version's form (type managers
 // this version lacks); the macOS form built is 024 src/Managers/ActionManager.6.cs.
 using System;
 using System.Collections.Generic;

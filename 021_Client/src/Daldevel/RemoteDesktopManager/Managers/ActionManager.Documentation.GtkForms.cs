@@ -1,4 +1,4 @@
-// GTK form of ActionManager.OpenDocumentation, moved whole from ActionManager.7.2.cs (by way of ActionManager.7.2.Shared.cs); the build holds its macOS form in 024 src/Managers/ActionManager.Mac.cs.
+// GTK form of ActionManager.OpenDocumentation, moved whole from ActionManager.GatewaysAndDataSource.cs (by way of ActionManager.Open.Shared.cs); the build holds its macOS form in 024 src/Managers/ActionManager.Mac.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;

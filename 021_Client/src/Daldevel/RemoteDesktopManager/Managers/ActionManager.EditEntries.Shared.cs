@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.7.2.cs (a GTK piece): they use no GTK type and the macOS side calls them.
+// Members of ActionManager moved whole from ActionManager.GatewaysAndDataSource.cs (a GTK piece): they use no GTK type and the macOS side calls them.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// ActionManager.EditEntriesGeneralSettings, the GTK form (it runs the GTK BatchEditGeneralSettingsWindow), moved whole from ActionManager.7.2.cs; the macOS form built is 024's src/Managers/ActionManager.MacBatch.cs (the AppKit BatchEditGeneralViewController sheet).
+// ActionManager.EditEntriesGeneralSettings, the GTK form (it runs the GTK BatchEditGeneralSettingsWindow), moved whole from ActionManager.GatewaysAndDataSource.cs; the macOS form built is 024's src/Managers/ActionManager.MacBatch.cs (the AppKit BatchEditGeneralViewController sheet).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// The entry's view, as ActionManager.6.2.Shared.cs opens it (024's OpenConnectionView on macOS).
+        /// The entry's view, as ActionManager.ExecuteAndExport.Shared.cs opens it (024's OpenConnectionView on macOS).
         /// </summary>
         private static void OpenConnectionView(Connection connection, OpenSessionComment openSessionComment) => DoEntryView(connection, openSessionComment);
     }

@@ -1,4 +1,4 @@
-// GTK form of ActionManager.ExportDocumentAs moved whole from ActionManager.4.2.Moved.cs; the build holds its macOS form in 024 src/Managers/ActionManager.MacDocument.cs.
+// GTK form of ActionManager.ExportDocumentAs moved whole from ActionManager.ShortcutAndDelete.GtkForms.cs; the build holds its macOS form in 024 src/Managers/ActionManager.MacDocument.cs.
 using System;
 using Client;
 using System.Collections.Generic;

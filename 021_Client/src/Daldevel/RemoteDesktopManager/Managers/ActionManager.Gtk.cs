@@ -1,6 +1,6 @@
 // The Linux program's ActionManager members that no built piece of its edition holds: CanViewPasswordHistory, moved
 // whole from ActionManager.3.cs (a copy piece that stays out of the build; the macOS program builds 024's one-argument
-// form), and EngineOrDefault in the unqualified form ActionManager.3.2.cs calls.
+// form), and EngineOrDefault in the unqualified form ActionManager.ChangeAndCopy.cs calls.
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers

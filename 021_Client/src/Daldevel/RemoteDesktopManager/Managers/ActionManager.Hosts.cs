@@ -7,7 +7,7 @@ using Gtk;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The engine-first form of the host browser the GTK settings views call (ActionManager.2.2.cs holds the form
+    /// The engine-first form of the host browser the GTK settings views call (ActionManager.ImportAndBrowse.cs holds the form
     /// without the engine): the engine's hosts, or the given entries, in the select-entry window.
     /// </summary>
     public static partial class ActionManager

@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.2.2.cs (a GTK piece in the copies group): the only copy of them.
+// Members of ActionManager moved whole from ActionManager.ImportAndBrowse.cs (a GTK piece in the copies group): the only copy of them.
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Importers;

@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.9.2.cs (a GTK piece in the copies group), the GTK forms (QuickSearchWindow, ViewCustomFieldsWindow): the macOS forms built are 024's src/Managers/ActionManager.MacSearch.cs.
+// Members of ActionManager moved whole from ActionManager.ViewAndBackup.cs (a GTK piece in the copies group), the GTK forms (QuickSearchWindow, ViewCustomFieldsWindow): the macOS forms built are 024's src/Managers/ActionManager.MacSearch.cs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

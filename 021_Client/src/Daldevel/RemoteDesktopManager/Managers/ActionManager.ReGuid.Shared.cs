@@ -1,4 +1,4 @@
-// ActionManager.ReGuidConnections moved whole from ActionManager.11.2.cs (a GTK piece): it uses no GTK type.
+// ActionManager.ReGuidConnections moved whole from ActionManager.TemplatesAndMessages.cs (a GTK piece): it uses no GTK type.
 using System;
 using Client;
 using System.Collections.Generic;

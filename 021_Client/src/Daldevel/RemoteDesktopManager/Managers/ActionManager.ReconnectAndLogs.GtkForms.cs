@@ -1,4 +1,4 @@
-// GTK forms of ActionManager members moved whole from ActionManager.8.2.cs; the build holds their macOS forms in 024 src/Managers/ActionManager.Mac.cs.
+// GTK forms of ActionManager members moved whole from ActionManager.ShowTools.cs; the build holds their macOS forms in 024 src/Managers/ActionManager.Mac.cs.
 using Client.Windows;
 using Client.Windows.DataSourceManagement;
 using Client.Windows.Entities;

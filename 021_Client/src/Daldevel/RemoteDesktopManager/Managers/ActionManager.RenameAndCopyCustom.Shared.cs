@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.2.2.Moved.cs (a GTK piece): they use no GTK type and the macOS side calls them.
+// Members of ActionManager moved whole from ActionManager.NetworkScanAndLogs.cs (a GTK piece): they use no GTK type and the macOS side calls them.
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Importers;

@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.8.2.cs (a GTK piece): they use no GTK type and the macOS side calls them.
+// Members of ActionManager moved whole from ActionManager.ShowTools.cs (a GTK piece): they use no GTK type and the macOS side calls them.
 using Core;
 using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Forms;

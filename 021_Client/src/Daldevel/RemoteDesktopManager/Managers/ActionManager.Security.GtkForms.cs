@@ -1,4 +1,4 @@
-// GTK forms of ActionManager members moved whole from ActionManager.11.2.cs; the build holds their macOS forms in 024 src/Managers/ActionManager.Mac.cs.
+// GTK forms of ActionManager members moved whole from ActionManager.TemplatesAndMessages.cs; the build holds their macOS forms in 024 src/Managers/ActionManager.Mac.cs.
 using System;
 using Client;
 using System.Collections.Generic;

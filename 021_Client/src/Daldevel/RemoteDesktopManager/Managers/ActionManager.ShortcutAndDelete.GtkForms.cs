@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.4.2.cs (a GTK piece in the copies group), the GTK forms (SelectGroupWindow, BatchActionResultWindow, ExportDocumentationMarkdownWindow, GenericResultWindow): the macOS forms built are 024's src/Managers/ActionManager.MacEntries.cs.
+// Members of ActionManager moved whole from ActionManager.DataSourceAndAccount.cs (a GTK piece in the copies group), the GTK forms (SelectGroupWindow, BatchActionResultWindow, ExportDocumentationMarkdownWindow, GenericResultWindow): the macOS forms built are 024's src/Managers/ActionManager.MacEntries.cs.
 using System;
 using Client;
 using System.Collections.Generic;

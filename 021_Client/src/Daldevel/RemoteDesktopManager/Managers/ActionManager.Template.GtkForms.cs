@@ -1,4 +1,4 @@
-// GTK form of ActionManager.SaveAsTemplate moved whole from ActionManager.11.2.cs; the build holds its macOS form in 024 src/Managers/ActionManager.MacTemplate.cs.
+// GTK form of ActionManager.SaveAsTemplate moved whole from ActionManager.TemplatesAndMessages.cs; the build holds its macOS form in 024 src/Managers/ActionManager.MacTemplate.cs.
 using System;
 using Client;
 using System.Collections.Generic;

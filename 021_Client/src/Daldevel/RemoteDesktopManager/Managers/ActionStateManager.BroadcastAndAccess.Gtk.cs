@@ -1,4 +1,4 @@
-// ActionStateManager.9.cs's states whose command opens the Linux program's embedded entry security analyzer, moved whole from it: the Linux program builds them
+// ActionStateManager.BroadcastAndAccess.cs's states whose command opens the Linux program's embedded entry security analyzer, moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;

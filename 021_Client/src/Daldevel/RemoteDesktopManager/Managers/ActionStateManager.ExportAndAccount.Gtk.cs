@@ -1,4 +1,4 @@
-// ActionStateManager.6.cs's states whose commands call the Linux program's static SessionMenuManager imports and its GTK
+// ActionStateManager.ExportAndAccount.cs's states whose commands call the Linux program's static SessionMenuManager imports and its GTK
 // PreferencesWindow, moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using System.Linq;

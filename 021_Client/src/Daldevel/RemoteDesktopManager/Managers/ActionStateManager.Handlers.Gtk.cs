@@ -1,4 +1,4 @@
-// ActionStateManager.16.cs's handlers that open the Linux program's GTK PreferencesWindow and its embedded
+// ActionStateManager.Handlers.cs's handlers that open the Linux program's GTK PreferencesWindow and its embedded
 // privileged-session monitoring view, moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using Client.Windows;

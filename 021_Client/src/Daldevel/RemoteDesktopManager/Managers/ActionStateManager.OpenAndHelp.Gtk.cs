@@ -1,4 +1,4 @@
-// ActionStateManager.4.cs's states whose command opens the Linux program's GTK code editor (CodeEditorWindow), moved whole from it: the Linux program builds them
+// ActionStateManager.OpenAndHelp.cs's states whose command opens the Linux program's GTK code editor (CodeEditorWindow), moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using Daldevel.Cadeau;
 using Daldevel.RemoteDesktopManager.Business;

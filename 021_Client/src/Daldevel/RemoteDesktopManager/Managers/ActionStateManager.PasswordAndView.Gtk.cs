@@ -1,4 +1,4 @@
-// ActionStateManager.8.cs's states whose command opens the Linux program's embedded privileged-session monitoring view, moved whole from it: the Linux program builds them
+// ActionStateManager.PasswordAndView.cs's states whose command opens the Linux program's embedded privileged-session monitoring view, moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;

@@ -1,4 +1,4 @@
-// ActionStateManager.12.cs's states whose commands open the Linux program's GTK views and windows (EmbeddedRecordingView,
+// ActionStateManager.PingAndCheckout.cs's states whose commands open the Linux program's GTK views and windows (EmbeddedRecordingView,
 // CheckIsOnlineWindow, its ConnectionTreeView) or call its static SessionMenuManager.SaveAsTemplate, moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using Daldevel.Utils;

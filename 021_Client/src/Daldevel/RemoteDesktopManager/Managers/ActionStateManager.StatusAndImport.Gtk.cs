@@ -1,4 +1,4 @@
-// ActionStateManager.5.cs's states whose commands call the Linux program's forms (its main window's ReinitializeWindow, ViewAdministrationLogs(engine),
+// ActionStateManager.StatusAndImport.cs's states whose commands call the Linux program's forms (its main window's ReinitializeWindow, ViewAdministrationLogs(engine),
 // SelectSecurityProviderWindow, the static SessionMenuManager imports), moved whole from it: the Linux program builds them
 // (Client.Gtk.props); the macOS program's menus use none of these states and it holds none of those forms.
 using Daldevel.RemoteDesktopManager.Properties;

@@ -1,4 +1,4 @@
-// Moved unchanged from 021 SessionMenuManager.3.cs (GetFavoriteCustomFolderMenu, DoImport, ImportFromSSHConfigFile, SaveAsTemplate) and SessionMenuManager.cs (favoriteCustomFolderMenu): decision D5.
+// Moved unchanged from 021 SessionMenuManager.SessionMenu.cs (GetFavoriteCustomFolderMenu, DoImport, ImportFromSSHConfigFile, SaveAsTemplate) and SessionMenuManager.cs (favoriteCustomFolderMenu).
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;

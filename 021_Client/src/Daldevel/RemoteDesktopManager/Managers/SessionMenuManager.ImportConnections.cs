@@ -1,4 +1,4 @@
-// Moved unchanged from 021 SessionMenuManager.4.cs (ImportConnections): decision D5; the import list is this version's SelectImportSessionList (no menu item).
+// Moved unchanged from 021 SessionMenuManager.TemplatesAndImport.cs (ImportConnections); the import list is this version's SelectImportSessionList (no menu item).
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
