@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.4.cs: another version's, which nothing calls (group tags
+// Members of ActionManager moved whole from ActionManager.ViewAndHandlers.cs: another version's, which nothing calls (group tags
 // over ITreeListNode.AllNodes, Connection.Tags and the quoting helpers; breadcrumb filtering over Connection.FolderPath,
 // DataStoreManager and IOption.GetSessionManagerShowPath), none of which this version holds.
 using System;

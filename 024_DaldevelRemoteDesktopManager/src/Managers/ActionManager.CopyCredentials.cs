@@ -6,7 +6,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The copy helpers ActionManager.2 calls for credential entries and for the other entries (WithInherit): the
+    /// The copy helpers ActionManager.CheckInAndCopy calls for credential entries and for the other entries (WithInherit): the
     /// value the entry's credentials resolve to (its own, its folder's or its credential entry's), copied securely
     /// and recorded as viewed.
     /// </summary>

@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		public static void ExecuteEntry(Connection connection) => ExecuteEntry(connection, OpenConnectionMode.Default);
 
 		/// <summary>
-		/// Copies of a credential or folder entry's own values (ActionManager.2's names for .5's helpers).
+		/// Copies of a credential or folder entry's own values (ActionManager.CheckInAndCopy's names for ActionManager.ClipboardAndOpen's helpers).
 		/// </summary>
 		private static void CopyPasswordCredentialHelp(Connection connection) => CopyPasswordToClipboard(connection);
 

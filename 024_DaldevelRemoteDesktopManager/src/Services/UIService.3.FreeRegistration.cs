@@ -1,4 +1,4 @@
-// Moved unchanged from UIService.3.cs: the free registration sheet, which nothing calls; its page makes a licence
+// Moved unchanged from UIService.ErrorsAndLogins.cs: the free registration sheet, which nothing calls; its page makes a licence
 // serial locally (License.GenerateKey), and no key is made in this build, so it stays out.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Moved unchanged from UIService.5.cs: pickers nothing calls through IUIService, which wait on what doesn't build:
+// Moved unchanged from UIService.SelectEntries.cs: pickers nothing calls through IUIService, which wait on what doesn't build:
 // the CyberArk safe picker (another version's SelectCyberArkAccountViewController), the Secret Server picker (its
 // sheet's tree model, SecretServerTreeViewModel, is in no version) and the ScreenConnect one (a session type the tree lacks).
 using System;
