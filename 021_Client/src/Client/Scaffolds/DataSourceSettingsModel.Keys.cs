@@ -3,7 +3,7 @@ namespace Client.Scaffolds
     public partial class DataSourceSettingsModel
     {
         /// <summary>
-        /// The key-value coding names of the settings DataSourceSettingsModel.4.cs exports, one constant per
+        /// The key-value coding names of the settings DataSourceSettingsModel.ForceToPrompt.cs exports, one constant per
         /// property under the property's name: the key its Export attribute gives and its notifications use.
         /// </summary>
         private static class Keys

@@ -5,8 +5,8 @@ using Foundation;
 namespace Client.Scaffolds
 {
     /// <summary>
-    /// The caches, limits and category members the list piece (VPNConnectionMacModel.7) and the selection piece
-    /// (VPNConnectionMacModel.8) read: the VPN kinds split into the existing-session kinds and those configured here.
+    /// The caches, limits and category members the list piece (VPNConnectionMacModel.ChoicesAndLimits) and the selection piece
+    /// (VPNConnectionMacModel.Selection) read: the VPN kinds split into the existing-session kinds and those configured here.
     /// </summary>
     public partial class VPNConnectionMacModel
     {
