@@ -326,7 +326,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // The sender is forwarded here because the power handlers read the menu item's Text
             // and pass it as the label for the power request.
-            MnuIntelAMTPowerDown_Click((object)sender, EventArgs.Empty);
+            MnuIntelAMTPowerDown_Click(sender, EventArgs.Empty);
         }
 
         private void MnuIntelAMTPowerDown_Click(object sender, EventArgs e)
@@ -340,7 +340,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         [Export("MnuIntelAMTPowerUp_Click:")]
         private void MnuIntelAMTPowerUp_Click(Foundation.NSObject sender)
         {
-            MnuIntelAMTPowerUp_Click((object)sender, EventArgs.Empty);
+            MnuIntelAMTPowerUp_Click(sender, EventArgs.Empty);
         }
 
         private void MnuIntelAMTPowerUp_Click(object sender, EventArgs e)
@@ -351,7 +351,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         [Export("MnuIntelAMTReboot_Click:")]
         private void MnuIntelAMTReboot_Click(Foundation.NSObject sender)
         {
-            MnuIntelAMTReboot_Click((object)sender, EventArgs.Empty);
+            MnuIntelAMTReboot_Click(sender, EventArgs.Empty);
         }
 
         private void MnuIntelAMTReboot_Click(object sender, EventArgs e)
@@ -486,7 +486,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         [Export("MnuOpenAsTemplate_Click:")]
         private void MnuOpenAsTemplate_Click(Foundation.NSObject sender)
         {
-            MnuOpenAsTemplate_Click((object)sender, EventArgs.Empty);
+            MnuOpenAsTemplate_Click(sender, EventArgs.Empty);
         }
 
         private void MnuOpenAsTemplate_Click(object sender, EventArgs e)
@@ -732,7 +732,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         [Export("MnuPingConnection_Click:")]
         private void MnuPingConnection_Click(Foundation.NSObject sender)
         {
-            MnuPingConnection_Click((object)sender, EventArgs.Empty);
+            MnuPingConnection_Click(sender, EventArgs.Empty);
         }
 
         private void MnuPingConnection_Click(object sender, EventArgs e)

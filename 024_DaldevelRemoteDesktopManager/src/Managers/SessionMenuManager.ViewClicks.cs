@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private void MnuTraceRouteConnection_Click(Foundation.NSObject sender)
         {
             // This handler passes the native sender on, unlike the others, which pass null.
-            MnuTraceRouteConnection_Click((object)sender, EventArgs.Empty);
+            MnuTraceRouteConnection_Click(sender, EventArgs.Empty);
         }
 
         private void MnuTraceRouteConnection_Click(object sender, EventArgs e)

@@ -173,93 +173,93 @@ namespace Client.Scaffolds {
         /// <summary>
         /// These matchers find the option whose Value equals the entry's setting, cast to int.
         /// </summary>
-        private bool IsDefaultAlternateHostMode(EnumValueModel obj)
+        private bool IsDefaultAlternateHostMode(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.AlternateHostMode;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.AlternateHostMode;
         }
 
-        private bool IsApplicationIntegrationMode(EnumValueModel obj)
+        private bool IsApplicationIntegrationMode(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.ApplicationIntegrationMode;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.ApplicationIntegrationMode;
         }
 
-        private bool IsAuthentificationLevel(EnumValueModel obj)
+        private bool IsAuthentificationLevel(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.AuthentificationLevel;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.AuthentificationLevel;
         }
 
         /// <summary>
         /// Compares against this model's MetaInformation, not the wrapped entry's.
         /// </summary>
-        private bool IsMetaInformationContactConnectionID(ConnectionModel obj)
+        private bool IsMetaInformationContactConnectionID(ConnectionModel entry)
         {
-            return obj.ID == MetaInformation.ContactLinkID;
+            return entry.ID == MetaInformation.ContactLinkID;
         }
 
-        private bool IsMetaInformationContactMode(EnumValueModel obj)
+        private bool IsMetaInformationContactMode(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.MetaInformation.ContactMode;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.MetaInformation.ContactMode;
         }
 
-        private bool IsCredentialConnectionID(ConnectionModel obj)
+        private bool IsCredentialConnectionID(ConnectionModel entry)
         {
-            return obj.ID == c776a41b8682456bb5342249892ced939.CredentialConnectionID;
+            return entry.ID == c776a41b8682456bb5342249892ced939.CredentialConnectionID;
         }
 
         /// <summary>
         /// Matches by full name with ordinal, case-sensitive string equality.
         /// </summary>
-        private bool IsCredentialConnectionSavedPath(ConnectionModel obj)
+        private bool IsCredentialConnectionSavedPath(ConnectionModel entry)
         {
-            return obj.FullName == c776a41b8682456bb5342249892ced939.CredentialConnectionSavedPath;
+            return entry.FullName == c776a41b8682456bb5342249892ced939.CredentialConnectionSavedPath;
         }
 
-        private bool IsDescriptionMode(EnumValueModel obj)
+        private bool IsDescriptionMode(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.DescriptionMode;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.DescriptionMode;
         }
 
-        private bool IsDisplayMode(EnumValueModel obj)
+        private bool IsDisplayMode(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.DisplayMode;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.DisplayMode;
         }
 
-        private bool IsDisplayMonitor(EnumValueModel obj)
+        private bool IsDisplayMonitor(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.DisplayMonitor;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.DisplayMonitor;
         }
 
         /// <summary>
         /// Uses this model's HostConnectionID property, not the wrapped entry's field.
         /// </summary>
-        private bool IsHostConnectionID(ConnectionModel obj)
+        private bool IsHostConnectionID(ConnectionModel entry)
         {
-            return obj.ID == HostConnectionID;
+            return entry.ID == HostConnectionID;
         }
 
-        private bool IsHostMode(EnumValueModel obj)
+        private bool IsHostMode(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.HostSourceMode;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.HostSourceMode;
         }
 
-        private bool IsKeyboardHook(EnumValueModel obj)
+        private bool IsKeyboardHook(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.KeyboardHook;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.KeyboardHook;
         }
 
-        private bool IsPersonalConnectionID(ConnectionModel obj)
+        private bool IsPersonalConnectionID(ConnectionModel entry)
         {
-            return obj.ID == c776a41b8682456bb5342249892ced939.PersonalConnectionID;
+            return entry.ID == c776a41b8682456bb5342249892ced939.PersonalConnectionID;
         }
 
-        private bool IsScreenColor(EnumValueModel obj)
+        private bool IsScreenColor(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.ScreenColor;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.ScreenColor;
         }
 
-        private bool IsScreenSize(EnumValueModel obj)
+        private bool IsScreenSize(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.ScreenSize;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.ScreenSize;
         }
 
         private bool IsSecurityGroup(IListItem listItem)
@@ -275,29 +275,29 @@ namespace Client.Scaffolds {
             return arg.Value == (int)c776a41b8682456bb5342249892ced939.Security.RoleOverride;
         }
 
-        private bool IsWebBrowserApplication(EnumValueModel obj)
+        private bool IsWebBrowserApplication(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.WebBrowserApplication;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.WebBrowserApplication;
         }
 
-        private bool IsBrowserExtensionLinkerCompareType(EnumValueModel obj)
+        private bool IsBrowserExtensionLinkerCompareType(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.Web.BrowserExtensionLinkerCompareType;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.Web.BrowserExtensionLinkerCompareType;
         }
         
-        private bool IsSoundHook(EnumValueModel obj)
+        private bool IsSoundHook(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.SoundHook;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.SoundHook;
         }
         
-        private bool IsUserNameFormat(EnumValueModel obj)
+        private bool IsUserNameFormat(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.UserNameFormat;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.UserNameFormat;
         }
         
-        private bool IsVisibilty(EnumValueModel obj)
+        private bool IsVisibilty(EnumValueModel choice)
         {
-            return obj.Value == (int)c776a41b8682456bb5342249892ced939.Visibility;
+            return choice.Value == (int)c776a41b8682456bb5342249892ced939.Visibility;
         }
     }
 }

@@ -345,16 +345,16 @@ public partial class CredentialsConnectionModel : NSObject
 		{
 			if (availablePMProTokens == null)
 			{
-				NSMutableArray nSMutableArray = new NSMutableArray();
+				NSMutableArray tokens = new NSMutableArray();
 				// The token list is built from PMProAuthToken on the first read and then cached. A
 				// later change to PMProAuthToken does not rebuild it while the field is non-null.
 				ExtensionUtils.ForEach<PMProToken>(PMProManager.GetPMProTokenComboArray(PMProAuthToken), delegate(PMProToken x)
 				{
 					// Each entry uses the token's ToString() for both constructor arguments of
 					// EnumValueModel.
-					nSMutableArray.Add(new EnumValueModel(x.ToString(), x.ToString()));
+					tokens.Add(new EnumValueModel(x.ToString(), x.ToString()));
 				});
-				availablePMProTokens = nSMutableArray;
+				availablePMProTokens = tokens;
 			}
 			return availablePMProTokens;
 		}

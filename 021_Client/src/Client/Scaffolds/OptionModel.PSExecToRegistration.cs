@@ -34,7 +34,7 @@ namespace Client.Scaffolds
 					// on the second. Swapping them, or writing outside the pair, leaves bound
 					// controls showing stale data.
 					WillChangeValue("pSExecInstallationPath");
-					c243c40e8506061110f9ed0179cedfe3e.PSExecInstallationPath = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.PSExecInstallationPath = value;
 					DidChangeValue("pSExecInstallationPath");
 					// This raises the .NET-side notification after the Cocoa pair, for listeners
 					// that do not use key-value observing. The name passed is the exported key,
@@ -51,7 +51,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.PuttyInstallationPath != value) {
 					WillChangeValue("puttyInstallationPath");
-					c243c40e8506061110f9ed0179cedfe3e.PuttyInstallationPath = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.PuttyInstallationPath = value;
 					DidChangeValue("puttyInstallationPath");
 					OnPropertyChanged("puttyInstallationPath");
 				}
@@ -70,7 +70,7 @@ namespace Client.Scaffolds
 				if (c243c40e8506061110f9ed0179cedfe3e.QuickConnectMaxItem != value) {
 					WillChangeValue("quickConnectMaxItem");
 					// This cast is an identity conversion, because value is already int.
-					c243c40e8506061110f9ed0179cedfe3e.QuickConnectMaxItem = (int)value;
+					c243c40e8506061110f9ed0179cedfe3e.QuickConnectMaxItem = value;
 					DidChangeValue("quickConnectMaxItem");
 					OnPropertyChanged("quickConnectMaxItem");
 				}
@@ -83,7 +83,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.QuickConnectPrefix != value) {
 					WillChangeValue("quickConnectPrefix");
-					c243c40e8506061110f9ed0179cedfe3e.QuickConnectPrefix = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.QuickConnectPrefix = value;
 					DidChangeValue("quickConnectPrefix");
 					OnPropertyChanged("quickConnectPrefix");
 				}
@@ -98,7 +98,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.QuickConnectSorted != value) {
 					WillChangeValue("quickConnectSorted");
-					c243c40e8506061110f9ed0179cedfe3e.QuickConnectSorted = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.QuickConnectSorted = value;
 					DidChangeValue("quickConnectSorted");
 					OnPropertyChanged("quickConnectSorted");
 				}
@@ -113,7 +113,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.QuickConnectType != value) {
 					WillChangeValue("quickConnectType");
-					c243c40e8506061110f9ed0179cedfe3e.QuickConnectType = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.QuickConnectType = value;
 					DidChangeValue("quickConnectType");
 					OnPropertyChanged("quickConnectType");
 				}
@@ -126,7 +126,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RadminInstallationPath != value) {
 					WillChangeValue("radminInstallationPath");
-					c243c40e8506061110f9ed0179cedfe3e.RadminInstallationPath = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RadminInstallationPath = value;
 					DidChangeValue("radminInstallationPath");
 					OnPropertyChanged("radminInstallationPath");
 				}
@@ -139,7 +139,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDClientAdditionalParameters != value) {
 					WillChangeValue("rDClientAdditionalParameters");
-					c243c40e8506061110f9ed0179cedfe3e.RDClientAdditionalParameters = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDClientAdditionalParameters = value;
 					DidChangeValue("rDClientAdditionalParameters");
 					OnPropertyChanged("rDClientAdditionalParameters");
 				}
@@ -152,7 +152,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDClientInstallationPath != value) {
 					WillChangeValue("rDClientInstallationPath");
-					c243c40e8506061110f9ed0179cedfe3e.RDClientInstallationPath = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDClientInstallationPath = value;
 					DidChangeValue("rDClientInstallationPath");
 					OnPropertyChanged("rDClientInstallationPath");
 				}
@@ -165,7 +165,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDMOAutomaticSignIn != value) {
 					WillChangeValue("rDMOAutomaticSignIn");
-					c243c40e8506061110f9ed0179cedfe3e.RDMOAutomaticSignIn = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDMOAutomaticSignIn = value;
 					DidChangeValue("rDMOAutomaticSignIn");
 					OnPropertyChanged("rDMOAutomaticSignIn");
 				}
@@ -180,7 +180,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDMOUrl != value) {
 					WillChangeValue("rDMOUrl");
-					c243c40e8506061110f9ed0179cedfe3e.RDMOUrl = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDMOUrl = value;
 					DidChangeValue("rDMOUrl");
 					OnPropertyChanged("rDMOUrl");
 				}
@@ -193,7 +193,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDMOUserName != value) {
 					WillChangeValue("rDMOUserName");
-					c243c40e8506061110f9ed0179cedfe3e.RDMOUserName = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDMOUserName = value;
 					DidChangeValue("rDMOUserName");
 					OnPropertyChanged("rDMOUserName");
 				}
@@ -206,7 +206,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPApplicationPathOverride != value) {
 					WillChangeValue("rDPApplicationPathOverride");
-					c243c40e8506061110f9ed0179cedfe3e.RDPApplicationPathOverride = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPApplicationPathOverride = value;
 					DidChangeValue("rDPApplicationPathOverride");
 					OnPropertyChanged("rDPApplicationPathOverride");
 				}
@@ -222,7 +222,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPCustomHeight != value) {
 					WillChangeValue("rDPCustomHeight");
-					c243c40e8506061110f9ed0179cedfe3e.RDPCustomHeight = (int)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPCustomHeight = value;
 					DidChangeValue("rDPCustomHeight");
 					OnPropertyChanged("rDPCustomHeight");
 				}
@@ -239,7 +239,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPCustomWidth != value) {
 					WillChangeValue("rDPCustomWidth");
-					c243c40e8506061110f9ed0179cedfe3e.RDPCustomWidth = (int)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPCustomWidth = value;
 					DidChangeValue("rDPCustomWidth");
 					OnPropertyChanged("rDPCustomWidth");
 				}
@@ -256,7 +256,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPDisableExternalSessionPasswordAutoFill != value) {
 					WillChangeValue("rDPDisableExternalSessionPasswordAutoFill");
-					c243c40e8506061110f9ed0179cedfe3e.RDPDisableExternalSessionPasswordAutoFill = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPDisableExternalSessionPasswordAutoFill = value;
 					DidChangeValue("rDPDisableExternalSessionPasswordAutoFill");
 					OnPropertyChanged("rDPDisableExternalSessionPasswordAutoFill");
 				}
@@ -269,7 +269,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPDisableRunDialogCheck != value) {
 					WillChangeValue("rDPDisableRunDialogCheck");
-					c243c40e8506061110f9ed0179cedfe3e.RDPDisableRunDialogCheck = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPDisableRunDialogCheck = value;
 					DidChangeValue("rDPDisableRunDialogCheck");
 					OnPropertyChanged("rDPDisableRunDialogCheck");
 				}
@@ -286,7 +286,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPEnableExternalSessionCertificateValidation != value) {
 					WillChangeValue("rDPEnableExternalSessionCertificateValidation");
-					c243c40e8506061110f9ed0179cedfe3e.RDPEnableExternalSessionCertificateValidation = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPEnableExternalSessionCertificateValidation = value;
 					DidChangeValue("rDPEnableExternalSessionCertificateValidation");
 					OnPropertyChanged("rDPEnableExternalSessionCertificateValidation");
 				}
@@ -299,7 +299,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPKeyboardLayout != value) {
 					WillChangeValue("rDPKeyboardLayout");
-					c243c40e8506061110f9ed0179cedfe3e.RDPKeyboardLayout = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPKeyboardLayout = value;
 					DidChangeValue("rDPKeyboardLayout");
 					OnPropertyChanged("rDPKeyboardLayout");
 				}
@@ -312,7 +312,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPLogOffDisableOnMultipleSelection != value) {
 					WillChangeValue("rDPLogOffDisableOnMultipleSelection");
-					c243c40e8506061110f9ed0179cedfe3e.RDPLogOffDisableOnMultipleSelection = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPLogOffDisableOnMultipleSelection = value;
 					DidChangeValue("rDPLogOffDisableOnMultipleSelection");
 					OnPropertyChanged("rDPLogOffDisableOnMultipleSelection");
 				}
@@ -325,7 +325,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPLogOffWhenDisconnecting != value) {
 					WillChangeValue("rDPLogOffWhenDisconnecting");
-					c243c40e8506061110f9ed0179cedfe3e.RDPLogOffWhenDisconnecting = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPLogOffWhenDisconnecting = value;
 					DidChangeValue("rDPLogOffWhenDisconnecting");
 					OnPropertyChanged("rDPLogOffWhenDisconnecting");
 				}
@@ -338,7 +338,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPOpenPromptCredentialHandleByHost != value) {
 					WillChangeValue("rDPOpenPromptCredentialHandleByHost");
-					c243c40e8506061110f9ed0179cedfe3e.RDPOpenPromptCredentialHandleByHost = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPOpenPromptCredentialHandleByHost = value;
 					DidChangeValue("rDPOpenPromptCredentialHandleByHost");
 					OnPropertyChanged("rDPOpenPromptCredentialHandleByHost");
 				}
@@ -351,7 +351,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPReconnectOnWorkAreaMonitorChange != value) {
 					WillChangeValue("rDPReconnectOnWorkAreaMonitorChange");
-					c243c40e8506061110f9ed0179cedfe3e.RDPReconnectOnWorkAreaMonitorChange = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPReconnectOnWorkAreaMonitorChange = value;
 					DidChangeValue("rDPReconnectOnWorkAreaMonitorChange");
 					OnPropertyChanged("rDPReconnectOnWorkAreaMonitorChange");
 				}
@@ -364,7 +364,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RDPTestReachabilityBeforeConnect != value) {
 					WillChangeValue("rDPTestReachabilityBeforeConnect");
-					c243c40e8506061110f9ed0179cedfe3e.RDPTestReachabilityBeforeConnect = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RDPTestReachabilityBeforeConnect = value;
 					DidChangeValue("rDPTestReachabilityBeforeConnect");
 					OnPropertyChanged("rDPTestReachabilityBeforeConnect");
 				}
@@ -377,7 +377,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.ReconnectOnDoubleClick != value) {
 					WillChangeValue("reconnectOnDoubleClick");
-					c243c40e8506061110f9ed0179cedfe3e.ReconnectOnDoubleClick = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.ReconnectOnDoubleClick = value;
 					DidChangeValue("reconnectOnDoubleClick");
 					OnPropertyChanged("reconnectOnDoubleClick");
 				}
@@ -394,7 +394,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RedirectCrmToStaging != value) {
 					WillChangeValue("redirectCrmToStaging");
-					c243c40e8506061110f9ed0179cedfe3e.RedirectCrmToStaging = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RedirectCrmToStaging = value;
 					DidChangeValue("redirectCrmToStaging");
 					OnPropertyChanged("redirectCrmToStaging");
 				}
@@ -407,7 +407,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RedirectStoreToStaging != value) {
 					WillChangeValue("redirectStoreToStaging");
-					c243c40e8506061110f9ed0179cedfe3e.RedirectStoreToStaging = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RedirectStoreToStaging = value;
 					DidChangeValue("redirectStoreToStaging");
 					OnPropertyChanged("redirectStoreToStaging");
 				}
@@ -420,7 +420,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RefreshBeforeEdit != value) {
 					WillChangeValue("refreshBeforeEdit");
-					c243c40e8506061110f9ed0179cedfe3e.RefreshBeforeEdit = (bool)value;
+					c243c40e8506061110f9ed0179cedfe3e.RefreshBeforeEdit = value;
 					DidChangeValue("refreshBeforeEdit");
 					OnPropertyChanged("refreshBeforeEdit");
 				}
@@ -435,7 +435,7 @@ namespace Client.Scaffolds
 			set {
 				if (c243c40e8506061110f9ed0179cedfe3e.RegistrationEmail != value) {
 					WillChangeValue("registrationEmail");
-					c243c40e8506061110f9ed0179cedfe3e.RegistrationEmail = (string)value;
+					c243c40e8506061110f9ed0179cedfe3e.RegistrationEmail = value;
 					DidChangeValue("registrationEmail");
 					OnPropertyChanged("registrationEmail");
 				}

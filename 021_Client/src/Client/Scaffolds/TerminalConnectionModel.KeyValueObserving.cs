@@ -15,8 +15,8 @@ namespace Client.Scaffolds
 		public static bool AutomaticallyNotifiesObserversForKey(string key)
 		{
 			// ExcludedProperties may be null; then only the fixed list below decides.
-			string[] array = TerminalConnectionModel.ExcludedProperties;
-			if ((array != null) && array.Contains(key))
+			string[] excludedProperties = TerminalConnectionModel.ExcludedProperties;
+			if ((excludedProperties != null) && excludedProperties.Contains(key))
 			{
 				return false;
 			}

@@ -34,16 +34,16 @@ namespace Client.Scaffolds
 			set
 			{
 				WillChangeValue(@"application");
-				((VPNConnection)Connection).Application = (VPNApplication)value.Value;
+				Connection.Application = (VPNApplication)value.Value;
 				// Only Other keeps the add-on Id as the subtype. Every other application clears
 				// it.
 				if (value.Value == (int)VPNApplication.Other)
 				{
-					((VPNConnection)Connection).ApplicationSubType = value.Id;
+					Connection.ApplicationSubType = value.Id;
 				}
 				else
 				{
-					((VPNConnection)Connection).ApplicationSubType = string.Empty;
+					Connection.ApplicationSubType = string.Empty;
 				}
 				DidChangeValue(@"application");
 			}
@@ -93,13 +93,13 @@ namespace Client.Scaffolds
 
 					// If a stored subtype matches no known entry, an Other entry labelled Unknown
 					// is appended. This lets the current choice still appear in the list.
-					if (!string.IsNullOrEmpty(((VPNConnection)Connection).ApplicationSubType))
+					if (!string.IsNullOrEmpty(Connection.ApplicationSubType))
 					{
 						var selectedAddOn = AddOnInfos.FirstOrDefault(_selectFromVpnAddons);
 						if (selectedAddOn == null &&
 						    VPNService.Descriptors.FirstOrDefault(_selectFromVpnDescriptor) == null)
 						{
-							var model = new AddOnValueModel(typeof(VPNApplication), VPNApplication.Other.ToString(), Daldevel.RemoteDesktopManager.Properties.UIResources.lblUnknown, ((VPNConnection)Connection).ApplicationSubType);
+							var model = new AddOnValueModel(typeof(VPNApplication), VPNApplication.Other.ToString(), Daldevel.RemoteDesktopManager.Properties.UIResources.lblUnknown, Connection.ApplicationSubType);
 							mutableArray.Add(model);
 						}
 					}
@@ -173,7 +173,7 @@ namespace Client.Scaffolds
 			set
 			{
 				WillChangeValue(@"closeMode");
-				((VPNConnection)Connection).CloseMode = (VPNCloseMode)value.Value;
+				Connection.CloseMode = (VPNCloseMode)value.Value;
 				DidChangeValue(@"closeMode");
 			}
 		}
@@ -238,11 +238,11 @@ namespace Client.Scaffolds
 				// Null or undefined values fall back to Prompt.
 				if (value != null && Enum.IsDefined(typeof(AppleVPNMethod), value.Value))
 				{
-					((VPNConnection)Connection).AppleVPNMethod = (AppleVPNMethod)value.Value;
+					Connection.AppleVPNMethod = (AppleVPNMethod)value.Value;
 				}
 				else
 				{
-					((VPNConnection)Connection).AppleVPNMethod = AppleVPNMethod.Prompt;
+					Connection.AppleVPNMethod = AppleVPNMethod.Prompt;
 				}
 				DidChangeValue(@"appleVPNMethod");
 			}
@@ -341,9 +341,9 @@ namespace Client.Scaffolds
 				// false. After that, the flags alone drive the getters.
 				if (!_isAdapter && !_isTime && !_isDefault)
 				{
-					_isAdapter = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.AdapterNotMonitored;
-					_isTime = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.Time;
-					_isDefault = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.Default;
+					_isAdapter = Connection.VPNConnectionWaitType == VPNConnectionWaitType.AdapterNotMonitored;
+					_isTime = Connection.VPNConnectionWaitType == VPNConnectionWaitType.Time;
+					_isDefault = Connection.VPNConnectionWaitType == VPNConnectionWaitType.Default;
 				}
 				return _isAdapter;
 			}
@@ -358,7 +358,7 @@ namespace Client.Scaffolds
 				{
 					IsTime = !value;
 					IsDefault = !value;
-					((VPNConnection)Connection).VPNConnectionWaitType = VPNConnectionWaitType.AdapterNotMonitored;
+					Connection.VPNConnectionWaitType = VPNConnectionWaitType.AdapterNotMonitored;
 				}
 
 				DidChangeValue(@"isAdapter");
@@ -372,9 +372,9 @@ namespace Client.Scaffolds
 			{
 				if (!_isAdapter && !_isTime && !_isDefault)
 				{
-					_isAdapter = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.AdapterNotMonitored;
-					_isTime = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.Time;
-					_isDefault = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.Default;
+					_isAdapter = Connection.VPNConnectionWaitType == VPNConnectionWaitType.AdapterNotMonitored;
+					_isTime = Connection.VPNConnectionWaitType == VPNConnectionWaitType.Time;
+					_isDefault = Connection.VPNConnectionWaitType == VPNConnectionWaitType.Default;
 				}
 				return _isDefault;
 			}
@@ -386,7 +386,7 @@ namespace Client.Scaffolds
 				{
 					IsAdapter = !value;
 					IsTime = !value;
-					((VPNConnection)Connection).VPNConnectionWaitType = VPNConnectionWaitType.Default;
+					Connection.VPNConnectionWaitType = VPNConnectionWaitType.Default;
 				}
 
 				DidChangeValue(@"isDefault");
@@ -400,9 +400,9 @@ namespace Client.Scaffolds
 			{
 				if (!_isAdapter && !_isTime && !_isDefault)
 				{
-					_isAdapter = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.AdapterNotMonitored;
-					_isTime = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.Time;
-					_isDefault = ((VPNConnection)Connection).VPNConnectionWaitType == VPNConnectionWaitType.Default;
+					_isAdapter = Connection.VPNConnectionWaitType == VPNConnectionWaitType.AdapterNotMonitored;
+					_isTime = Connection.VPNConnectionWaitType == VPNConnectionWaitType.Time;
+					_isDefault = Connection.VPNConnectionWaitType == VPNConnectionWaitType.Default;
 				}
 				return _isTime;
 			}
@@ -414,7 +414,7 @@ namespace Client.Scaffolds
 				{
 					IsAdapter = !value;
 					IsDefault = !value;
-					((VPNConnection)Connection).VPNConnectionWaitType = VPNConnectionWaitType.Time;
+					Connection.VPNConnectionWaitType = VPNConnectionWaitType.Time;
 				}
 
 				DidChangeValue(@"isTime");
@@ -427,7 +427,7 @@ namespace Client.Scaffolds
 			set
 			{
 				WillChangeValue(@"mode");
-				((VPNConnection)Connection).Mode = (VPNMode)value.Value;
+				Connection.Mode = (VPNMode)value.Value;
 				DidChangeValue(@"mode");
 			}
 		}
@@ -544,7 +544,7 @@ namespace Client.Scaffolds
 			// Observers of the defaultValue key are notified, not
 			// forceLocalhostWithDynamicPortValue.
 			WillChangeValue(@"defaultValue");
-			((VPNConnection)Connection).ForceLocalhostWithDynamicPort = force;
+			Connection.ForceLocalhostWithDynamicPort = force;
 			DidChangeValue(@"defaultValue");
 		}
 

@@ -59,34 +59,34 @@ namespace Client.Scaffolds
         {
             // This compares the enum's integer value, so any entries sharing an application value
             // all match.
-            return (model.Value == (Int32)((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).Application);
+            return (model.Value == (Int32)c99c100e8a4fcd7ab1ac51bd97262fb0e.Application);
         }
 
         private bool _selectApplicationSubType(AddOnValueModel model)
         {
-            return (model.Id == ((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).ApplicationSubType);
+            return (model.Id == c99c100e8a4fcd7ab1ac51bd97262fb0e.ApplicationSubType);
         }
 
         private bool _selectFromVpnAddons(AddOnInfo addOnInfo)
         {
             // This uses the same string form of the add-on ID that is stored as the subtype when
             // the add-on list is built.
-            return (addOnInfo.AddOnID.ToString() == ((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).ApplicationSubType);
+            return (addOnInfo.AddOnID.ToString() == c99c100e8a4fcd7ab1ac51bd97262fb0e.ApplicationSubType);
         }
 
         private bool _selectFromVpnDescriptor(VPNTypeDescriptor descriptor)
         {
-            return descriptor.ApplicationSubType == ((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).ApplicationSubType;
+            return descriptor.ApplicationSubType == c99c100e8a4fcd7ab1ac51bd97262fb0e.ApplicationSubType;
         }
 
         private bool _selectCloseMode(EnumValueModel model)
         {
-            return (model.Value == (Int32)((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).CloseMode);
+            return (model.Value == (Int32)c99c100e8a4fcd7ab1ac51bd97262fb0e.CloseMode);
         }
 
         private bool _selectAppleVPNMethod(EnumValueModel model)
         {
-            return (model.Value == (Int32)((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).AppleVPNMethod);
+            return (model.Value == (Int32)c99c100e8a4fcd7ab1ac51bd97262fb0e.AppleVPNMethod);
         }
 
         //app select
@@ -114,17 +114,17 @@ namespace Client.Scaffolds
 
         private bool _selectForceLocalhostWithDynamicPort(EnumValueModel model)
         {
-            return (model.Value == (Int32)((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).ForceLocalhostWithDynamicPort);
+            return (model.Value == (Int32)c99c100e8a4fcd7ab1ac51bd97262fb0e.ForceLocalhostWithDynamicPort);
         }
 
         private bool _selectMode(EnumValueModel model)
         {
-            return (model.Value == (Int32)((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).Mode);
+            return (model.Value == (Int32)c99c100e8a4fcd7ab1ac51bd97262fb0e.Mode);
         }
 
         private bool _selectVPNCredentialConnectionID(ConnectionModel model)
         {
-            return (model.ID == ((VPNConnection)c99c100e8a4fcd7ab1ac51bd97262fb0e).VPNCredentialConnectionID);
+            return (model.ID == c99c100e8a4fcd7ab1ac51bd97262fb0e.VPNCredentialConnectionID);
         }
     }
 }
