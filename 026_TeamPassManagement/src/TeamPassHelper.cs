@@ -391,15 +391,15 @@ namespace TeamPassManagement
 		{
 			string REST_END_POINT_NAME = "items";
 			List<TeamPassItem> items = new List<TeamPassItem> ();
-			string tmp = string.Empty;
+			string joinedIds = string.Empty;
 			foreach (string t in itemIds)
-				tmp += t + ";";
+				joinedIds += t + ";";
 			// As with DeleteTeamPassFolder, an empty array throws here, outside the try.
-			tmp = tmp.Substring (0, tmp.Length - 1);
+			joinedIds = joinedIds.Substring (0, joinedIds.Length - 1);
 
 			try {
 				JArray data = JArray.Parse (await Client.GetStringAsync (
-					string.Format ("{0}/{1}/{2}/{3}/{4}{5}", Uri, APIKEY, READ, REST_END_POINT_NAME, tmp, ApiKey))
+					string.Format ("{0}/{1}/{2}/{3}/{4}{5}", Uri, APIKEY, READ, REST_END_POINT_NAME, joinedIds, ApiKey))
 				);
 
 				for (int i = 0; i < data.Count (); i++) {

@@ -2142,15 +2142,15 @@ namespace Daldevel.Protocols
 		/// </summary>
 		private NSMutableDictionary DictionaryFromSpan(Span span)
 		{
-			var d = new NSMutableDictionary(newLineAttributes);
-			d.SetValueForKey(span.Background.ToNSColor(), NSStringAttributeKey.BackgroundColor);
-			d.SetValueForKey(span.Foreground.ToNSColor(), NSStringAttributeKey.ForegroundColor);
-			var u = span.Underline ? NSNumber.FromInt32(1) : NSNumber.FromInt32(0);
-			d.SetValueForKey(u, NSStringAttributeKey.UnderlineStyle);
-			var f = span.Bold ? boldFont : normalFont;
-			d.SetValueForKey(f, NSStringAttributeKey.Font);
+			var attributes = new NSMutableDictionary(newLineAttributes);
+			attributes.SetValueForKey(span.Background.ToNSColor(), NSStringAttributeKey.BackgroundColor);
+			attributes.SetValueForKey(span.Foreground.ToNSColor(), NSStringAttributeKey.ForegroundColor);
+			var underlineStyle = span.Underline ? NSNumber.FromInt32(1) : NSNumber.FromInt32(0);
+			attributes.SetValueForKey(underlineStyle, NSStringAttributeKey.UnderlineStyle);
+			var spanFont = span.Bold ? boldFont : normalFont;
+			attributes.SetValueForKey(spanFont, NSStringAttributeKey.Font);
 
-			return d;
+			return attributes;
 		}
 
 		/// <summary>
@@ -2310,10 +2310,10 @@ namespace Daldevel.Protocols
 				corner.RemoveFromSuperview();
 				corner = null;
 
-				var rect2 = vscroll.Frame;
-				rect2.Y = 0;
-				rect2.Height = Frame.Height;
-				vscroll.Frame = rect2;
+				var vscrollFrame = vscroll.Frame;
+				vscrollFrame.Y = 0;
+				vscrollFrame.Height = Frame.Height;
+				vscroll.Frame = vscrollFrame;
 			}
 
 			// Either change alters the drawable height, so the cell grid is recomputed.
@@ -2350,8 +2350,8 @@ namespace Daldevel.Protocols
 						continue;
 					}
 
-					var d = DictionaryFromSpan(span);
-					var textString = new NSMutableAttributedString(span.Text, d);
+					var attributes = DictionaryFromSpan(span);
+					var textString = new NSMutableAttributedString(span.Text, attributes);
 					mutableAttrString.Append(textString);
 				}
 			}

@@ -65,15 +65,15 @@ public class XtermPlayer : Xterm
             throw new ArgumentException();
         }
 
-        var oInfo = Player.GetSessionInfo(playPath);
+        var sessionInfo = Player.GetSessionInfo(playPath);
         return new Info()
         {
-            TotalTime = (long)oInfo.totalTime,
-            InitialSize = new CellCount(oInfo.initialColumnCount, oInfo.initialRowCount),
-            MaxWidth = oInfo.maxColumnCount,
-            MaxHeight = oInfo.maxRowCount,
-            MinWidth = oInfo.minColumnCount,
-            MinHeight = oInfo.minRowCount,
+            TotalTime = (long)sessionInfo.totalTime,
+            InitialSize = new CellCount(sessionInfo.initialColumnCount, sessionInfo.initialRowCount),
+            MaxWidth = sessionInfo.maxColumnCount,
+            MaxHeight = sessionInfo.maxRowCount,
+            MinWidth = sessionInfo.minColumnCount,
+            MinHeight = sessionInfo.minRowCount,
         };
     }
 

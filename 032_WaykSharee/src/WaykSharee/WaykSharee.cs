@@ -639,9 +639,9 @@ namespace WaykSharee
 
       private int GetMouseFlags(MouseButtons button, bool down)
       {
-         int flag = down ? MouseDown : 0;
+         int downFlag = down ? MouseDown : 0;
 
-         return flag | GetMouseButtonFlags(button);
+         return downFlag | GetMouseButtonFlags(button);
       }
 
       /// <summary>

@@ -224,10 +224,10 @@ namespace Daldevel.Protocols.Core
 
         private static string[] ListReaders()
         {
-            int num = SCardEstablishContext(Capi.SCARD_SCOPE_USER, IntPtr.Zero, IntPtr.Zero, out var phContext);
-            if (num != 0)
+            int establishResult = SCardEstablishContext(Capi.SCARD_SCOPE_USER, IntPtr.Zero, IntPtr.Zero, out var phContext);
+            if (establishResult != 0)
             {
-                throw new Exception($"Failed establishing SCard context: {num:X}");
+                throw new Exception($"Failed establishing SCard context: {establishResult:X}");
             }
 
             try

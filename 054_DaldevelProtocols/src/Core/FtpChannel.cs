@@ -1243,14 +1243,14 @@ internal class FtpChannel
         {
             if (replyData[i - 1] == 0x0D && replyData[i] == 0x0A) // "\r\n"
             {
-                var str1 = replyData[stringStart..];
+                var line = replyData[stringStart..];
                 // A line counts as the last one of a reply only when its three digits are followed
                 // by a space. Lines that use "ddd-" or have no code are continuation lines, so the
                 // scan moves on to the next line.
-                if (char.IsDigit((char)str1[0]) &&
-                    char.IsDigit((char)str1[1]) &&
-                    char.IsDigit((char)str1[2]) &&
-                    str1[3] == 0x20) // "xxx "
+                if (char.IsDigit((char)line[0]) &&
+                    char.IsDigit((char)line[1]) &&
+                    char.IsDigit((char)line[2]) &&
+                    line[3] == 0x20) // "xxx "
                 {
                     replyLength = i + 1;
                     break;

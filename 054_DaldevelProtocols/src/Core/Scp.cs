@@ -393,13 +393,13 @@ namespace Daldevel.Protocols.Core
                 // the switch.
                 await GetHomeDirAsync(channel);
 
-                var task1 = DoQuickAsync(channel);
-                var task2 = DoDetectAsync(ssh);
-                var task3 = DoOperationAsync(ssh);
+                var quickTask = DoQuickAsync(channel);
+                var detectTask = DoDetectAsync(ssh);
+                var operationTask = DoOperationAsync(ssh);
 
                 upper.Connected();
 
-                Task sftpTasks = Task.WhenAll(task1, task2, task3);
+                Task sftpTasks = Task.WhenAll(quickTask, detectTask, operationTask);
                 Task sshTask = ssh.GetProcessLoopTask();
 
                 // Waiting on either the workers or the SSH process loop means a dropped connection
