@@ -8,7 +8,7 @@ namespace Client.Tests;
 /// ActionStateManager's states in the started program: a state's command run as its menu item runs it, on the
 /// selection given as the code's own VirtualConnectionSource; the entry is then read back from the data source.
 /// </summary>
-public class ActionStateTestsMA : IClassFixture<StartedProgram>
+public class ActionStateTests : IClassFixture<StartedProgram>
 {
     static Connection Reloaded(Guid id) => StartedProgram.OnMain(() =>
     {

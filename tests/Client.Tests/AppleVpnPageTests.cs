@@ -8,7 +8,7 @@ namespace Client.Tests;
 /// The Apple VPN page, opened as the VPN editor opens it (the settings-view factory by the VPN kind), in the started
 /// program.
 /// </summary>
-public class ScreensTestsAV : IClassFixture<StartedProgram>
+public class AppleVpnPageTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheAppleVpnPageResetClearsTheServiceAndCredentialsButKeepsTheMethod()

@@ -7,7 +7,7 @@ namespace Client.Tests;
 /// More of 021's macOS screens, opened as the program opens them (the settings-view factory finds a credential kind's
 /// editor by its descriptor), in the started program; each test reads back what the screen wrote into the entry.
 /// </summary>
-public class ScreensTests2 : IClassFixture<StartedProgram>
+public class CentrifyAndCyteniaEditorsTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheCentrifyEditorWritesTheTenantIntoTheEntryAndStopsAtTheLicenceCheck()

@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// macOS entry pages brought into the build (lane MC), opened in the started program as the entry editor opens them
 /// (the settings-view factory finds a kind's page by its descriptor); each test reads back what the page wrote.
 /// </summary>
-public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
+public class ConnectionPagesTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheJumpDesktopPageStoresTheProtocolAndFollowsItsVncChoice()

@@ -12,9 +12,9 @@ namespace Client.Tests;
 /// Entries of the kinds whose connectors came in with their views (TeamViewer, Splunk, Dropbox, ...), opened from the
 /// started program behind the registration check, as OpenEntryTests open the others.
 /// </summary>
-public class ConnectorsTestsME : IClassFixture<StartedProgram>
+public class ConnectorsWithViewsTests : IClassFixture<StartedProgram>
 {
-    public ConnectorsTestsME(StartedProgram program)
+    public ConnectorsWithViewsTests(StartedProgram program)
     {
     }
 

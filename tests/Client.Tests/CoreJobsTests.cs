@@ -16,7 +16,7 @@ namespace Client.Tests;
 /// XML data source, favourites, recent entries, view password, the CSV import, the local log, quick connect, my
 /// inventory, the opened sessions' refresh and the workspaces manager.
 /// </summary>
-public class ScreensTestsCO : IClassFixture<StartedProgram>
+public class CoreJobsTests : IClassFixture<StartedProgram>
 {
     static Connection Saved(string name, ConnectionType type = ConnectionType.RDPConfigured)
     {

@@ -8,7 +8,7 @@ namespace Client.Tests;
 /// The credential data entry page, opened in the started program as the entry editor opens it (the settings-view
 /// factory finds it by its descriptor), with its advanced web settings sheet.
 /// </summary>
-public class ScreensTestsMG : IClassFixture<StartedProgram>
+public class CredentialDataEntryPageTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheCredentialDataEntrysAdvancedSheetSavesTheFieldNamesIntoTheEntry()

@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// the started program as the entry editor opens them: the settings-view factory finds the page by its descriptor,
 /// and the page's view is loaded as the editor shows it.
 /// </summary>
-public class CredentialPagesTestsMB : IClassFixture<StartedProgram>
+public class CredentialPagesTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheBitwardenPageFollowsTheHostModeItWritesIntoTheEntry()

@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// 021's custom PowerShell VPN page, opened as the VPN page opens it (the settings-view factory by descriptor) in the
 /// started program; the test reads back what it saved.
 /// </summary>
-public class ScreensTestsMF : IClassFixture<StartedProgram>
+public class CustomPowerShellVpnPageTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheCustomPowerShellVpnPageWantsALinkedEntryAndKeepsOnlyTheScriptsOfScriptSteps()

@@ -13,7 +13,7 @@ namespace Client.Tests;
 /// dialog is key) and the script dashboard entry's view (opened behind the registration check, as OpenEntryTests open
 /// entries), in the started program.
 /// </summary>
-public class ScreensTestsDC : IClassFixture<StartedProgram>
+public class DocumentAndScriptDashboardTests : IClassFixture<StartedProgram>
 {
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 

@@ -146,8 +146,8 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
     /// <summary>The menu's selection, as a list view gives it: the code's own VirtualConnectionSource.</summary>
     static Daldevel.RemoteDesktopManager.Forms.IConnectionSourceMac Selection(params Connection[] entries)
     {
-        var source = DispatchProxy.Create<Daldevel.RemoteDesktopManager.Forms.IConnectionSourceMac, ScreensTestsMU.SelectionOf>();
-        ((ScreensTestsMU.SelectionOf)(object)source).Entries = new VirtualConnectionSource(entries);
+        var source = DispatchProxy.Create<Daldevel.RemoteDesktopManager.Forms.IConnectionSourceMac, MenuActionScreensTests.SelectionOf>();
+        ((MenuActionScreensTests.SelectionOf)(object)source).Entries = new VirtualConnectionSource(entries);
         return source;
     }
 

@@ -7,7 +7,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>The macOS favourite-folder picker, in the started program.</summary>
-public class PickerScreensTestsL7 : IClassFixture<StartedProgram>
+public class FavouriteFolderPickerTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheFavouriteFolderPickerShowsEveryNamedFolderUnderItsRoot()

@@ -11,7 +11,7 @@ namespace Client.Tests;
 /// In the started program (on its local SQLite data source): the FTP entry's editor, and an entry saved as a template
 /// then used to add an entry, through the actions the menu items call, acting as the user while the editor is key.
 /// </summary>
-public class TemplateTestsEN : IClassFixture<StartedProgram>
+public class FtpEditorAndTemplateTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void AnFtpEntryOpensInTheEntryEditor()

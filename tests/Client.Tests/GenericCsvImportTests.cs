@@ -11,7 +11,7 @@ namespace Client.Tests;
 /// chooses the file in the open panel, goes through the wizard's tabs with Next and takes the mappings it offers (OK),
 /// then confirms the list of entries to import.
 /// </summary>
-public class ImportTestsCV : IClassFixture<StartedProgram>
+public class GenericCsvImportTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheGenericCsvImportFromTheMenuAddsTheFilesRows()

@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// The iTerm, FTP and web data entry editors, opened in the started program as the entry editor opens them (the
 /// settings-view factory finds each by its descriptor); each test reads back what the editor wrote into the entry.
 /// </summary>
-public class ScreensTestsIT : IClassFixture<StartedProgram>
+public class ITermFtpAndWebDataEditorsTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheITermEditorSavesWhatItsTabsShow()

@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// The import and export menu items' actions in the started program, run in its main loop: the user, in each window as
 /// it becomes key, confirms the dialog (the import list gets the file) and gives the panel the file.
 /// </summary>
-public class ImportExportTestsIE : IClassFixture<StartedProgram>
+public class ImportExportTests : IClassFixture<StartedProgram>
 {
     static Connection Saved(string name)
     {

@@ -6,7 +6,7 @@ namespace Client.Tests;
 /// <summary>
 /// Issue 38's screens (021's macOS files A to L), opened in the started program as it opens them.
 /// </summary>
-public class ScreensTests38M1 : IClassFixture<StartedProgram>
+public class InsuranceAndProtonPassEditorTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheInsuranceNumberEditorSavesTheCompanyAndAgentIntoTheEntry()

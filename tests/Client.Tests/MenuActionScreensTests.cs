@@ -15,7 +15,7 @@ namespace Client.Tests;
 /// The macOS program's screens, reached through the actions its menu items call (or the UIService request a job makes),
 /// in the started program: each test acts as the user while the dialog is key and reads back what the job left.
 /// </summary>
-public class ScreensTestsMU : IClassFixture<StartedProgram>
+public class MenuActionScreensTests : IClassFixture<StartedProgram>
 {
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 

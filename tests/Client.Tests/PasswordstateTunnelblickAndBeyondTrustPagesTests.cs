@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// 024's settings pages brought into the build, opened as the entry editor opens them (the settings-view factory finds
 /// a kind's page by its descriptor), in the started program; each test reads back what the page wrote into the entry.
 /// </summary>
-public class SettingsPagesTests3 : IClassFixture<StartedProgram>
+public class PasswordstateTunnelblickAndBeyondTrustPagesTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void ThePasswordstateEditorWritesTheApiModeItShows()

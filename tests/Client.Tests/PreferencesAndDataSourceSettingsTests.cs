@@ -11,7 +11,7 @@ namespace Client.Tests;
 /// The preferences window, as the Preferences menu item opens it (ActionManager.ShowOptions), and the data source
 /// settings dialog, as ActionManager.EditDataSourceSettings opens it past its licence check (which stays in force).
 /// </summary>
-public class ScreensTestsPF : IClassFixture<StartedProgram>
+public class PreferencesAndDataSourceSettingsTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void ThePreferencesWindowSavesTheGeneralPagesSettingWhenClosed()

@@ -13,11 +13,11 @@ namespace Client.Tests;
 /// ConnectionManager.OpenConnection, whose registration check stays in force (no serial is registered), so the tests
 /// go on behind it as OpenEntryTests do, through the entry kind's connector.
 /// </summary>
-public class ScreensTestsDS : IClassFixture<StartedProgram>, IClassFixture<Peers>
+public class QuickConnectAndInventoryTests : IClassFixture<StartedProgram>, IClassFixture<Peers>
 {
     private readonly Peers peers;
 
-    public ScreensTestsDS(StartedProgram program, Peers peers)
+    public QuickConnectAndInventoryTests(StartedProgram program, Peers peers)
     {
         this.peers = peers;
     }

@@ -12,7 +12,7 @@ namespace Client.Tests;
 /// native SSH VPN page that embeds it, and the script dashboard page (what the settings-view factory builds for their
 /// descriptors).
 /// </summary>
-public class ScreensTestsRG : IClassFixture<StartedProgram>
+public class RdpOverrideTunnelAndScriptDashboardPagesTests : IClassFixture<StartedProgram>
 {
     /// <summary>
     /// Runs the action the user starts, answering each dialog it opens with the given step (then OK).

@@ -12,7 +12,7 @@ namespace Client.Tests;
 /// service) shown in the report viewer, and credentials resolved through the services (a connection string's user and
 /// password; a TeamPass server's item; LastPass, which can't be reached, refuses).
 /// </summary>
-public class ServicesTestsSV : IClassFixture<StartedProgram>
+public class ReportAndCredentialServicesTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheEntriesReportShowsTheEntriesInTheReportViewer()

@@ -8,7 +8,7 @@ namespace Client.Tests;
 /// The synchronizer connector the macOS program shares with the Linux one, from the started program: its connector
 /// factory finds ConnectionSyncConnector for a synchronizer entry.
 /// </summary>
-public class ConnectorsTestsLC : IClassFixture<StartedProgram>
+public class SynchronizerConnectorTests : IClassFixture<StartedProgram>
 {
     /// <summary>
     /// A KeePass XML synchronizer run twice over the same export: the second run finds the entry the first added (by

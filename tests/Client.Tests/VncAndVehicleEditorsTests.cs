@@ -6,7 +6,7 @@ using VNCType = Daldevel.Hub.Interoperability.Common.VNCType;
 namespace Client.Tests;
 
 /// <summary>Entry editors as the settings-page factory hands them out for their kind; each reads back what it wrote.</summary>
-public class ScreensTestsM2 : IClassFixture<StartedProgram>
+public class VncAndVehicleEditorsTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheVncEditorSavesItsGeneralTabIntoTheEntry()

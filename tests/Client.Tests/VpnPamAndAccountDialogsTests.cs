@@ -16,7 +16,7 @@ namespace Client.Tests;
 /// program, and three of 024's dialogs (the alternate host picker and the offline changes dialog from UIService, the
 /// Pleasant account dialog run as a sheet); each test reads back what the screen saved or answered.
 /// </summary>
-public class ScreensTestsMD : IClassFixture<StartedProgram>
+public class VpnPamAndAccountDialogsTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheVaultAccessRequestDialogAnswersARequestWithTheTypedMessage()

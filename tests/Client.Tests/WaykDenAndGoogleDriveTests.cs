@@ -17,7 +17,7 @@ namespace Client.Tests;
 /// Den server on 127.0.0.1 (it exchanges the entry's stored refresh token for an access token, then lists machines and
 /// groups with it), and the entry's page clears a validation; and a Google Drive entry's explorer.
 /// </summary>
-public class ConnectorsTestsWD : IClassFixture<StartedProgram>
+public class WaykDenAndGoogleDriveTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public async Task AWaykDenEntryListsTheServersMachinesUnderTheirGroup()

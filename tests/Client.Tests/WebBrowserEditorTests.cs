@@ -9,7 +9,7 @@ namespace Client.Tests;
 /// The web browser entry's editor (lane WB), as the settings-view factory hands it out for the kind: its general,
 /// login and browser-extension tabs edit one model, and the editor's save writes it into the entry.
 /// </summary>
-public class ScreensTestsWB : IClassFixture<StartedProgram>
+public class WebBrowserEditorTests : IClassFixture<StartedProgram>
 {
     [Fact]
     public void TheWebBrowserEditorSavesTheChosenBrowserAsTheEntrysSubtype()

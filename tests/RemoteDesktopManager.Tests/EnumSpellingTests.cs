@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 namespace RemoteDesktopManager.Tests;
 
-public class EnumTestsEN
+public class EnumSpellingTests
 {
     /// <summary>
     /// A name the core's enums spell two ways (FTP/Ftp, SSH/Ssh) is one value, so what one part sets under one spelling
