@@ -337,7 +337,7 @@ public class ChartJobTests
         Assert.False(completed);
     }
 
-    // Issue 95, lane 6: charts that failed to draw, or drew in the wrong place, on plain data.
+    // Charts that failed to draw, or drew in the wrong place, on plain data.
 
     public record Day(DateTime Date, double Value);
 

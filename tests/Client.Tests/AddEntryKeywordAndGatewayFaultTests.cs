@@ -8,7 +8,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 111: the add dialog's deferred tree set-up, the keyword picker's search filter and the Active Directory PAM
+/// The add dialog's deferred tree set-up, the keyword picker's search filter and the Active Directory PAM
 /// provider's gateway popup, each on plain input.
 /// </summary>
 public class AddEntryKeywordAndGatewayFaultTests : IClassFixture<StartedProgram>

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Client.Tests;
 
 /// <summary>
-/// macOS entry pages brought into the build (lane MC), opened in the started program as the entry editor opens them
+/// macOS entry pages brought into the build, opened in the started program as the entry editor opens them
 /// (the settings-view factory finds a kind's page by its descriptor); each test reads back what the page wrote.
 /// </summary>
 public class ConnectionPagesTests : IClassFixture<StartedProgram>

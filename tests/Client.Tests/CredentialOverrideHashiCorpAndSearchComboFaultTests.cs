@@ -9,7 +9,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 113: the credential override's user-name-only mode, the HashiCorp Vault account page's keep-in-memory
+/// The credential override's user-name-only mode, the HashiCorp Vault account page's keep-in-memory
 /// setting, and the multi-vault search's session-type combo cleared by its binding.
 /// </summary>
 public class CredentialOverrideHashiCorpAndSearchComboFaultTests : IClassFixture<StartedProgram>

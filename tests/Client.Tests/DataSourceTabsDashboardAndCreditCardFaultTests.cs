@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 113: the data source settings' path tab, the dashboard released before it was shown, and the credit card
+/// The data source settings' path tab, the dashboard released before it was shown, and the credit card
 /// page's OK on an entry that no longer holds a credit card, each on plain input.
 /// </summary>
 public class DataSourceTabsDashboardAndCreditCardFaultTests : IClassFixture<StartedProgram>

@@ -7,7 +7,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 113: the Dropbox data source page that checked the stored file name instead of the one typed, and the delete
+/// The Dropbox data source page that checked the stored file name instead of the one typed, and the delete
 /// logs dialog whose date controls stayed editable after another delete choice disabled their box.
 /// </summary>
 public class DropboxTabAndDeleteLogFaultTests : IClassFixture<StartedProgram>

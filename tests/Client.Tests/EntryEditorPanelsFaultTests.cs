@@ -7,7 +7,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 111: entry editor panels that crash on a credential mode the vault no longer offers, notify a key their
+/// Entry editor panels that crash on a credential mode the vault no longer offers, notify a key their
 /// bindings don't observe, or let a port through that no TCP port can be.
 /// </summary>
 public class EntryEditorPanelsFaultTests : IClassFixture<StartedProgram>

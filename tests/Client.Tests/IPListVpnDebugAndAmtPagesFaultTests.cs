@@ -9,7 +9,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 113: the IP list page's delete under a filter, the custom PowerShell VPN page with a link to a deleted entry,
+/// The IP list page's delete under a filter, the custom PowerShell VPN page with a link to a deleted entry,
 /// the debug window's stress test duration, and the Intel AMT general tab's VNC type in the undocked display mode.
 /// </summary>
 public class IPListVpnDebugAndAmtPagesFaultTests : IClassFixture<StartedProgram>

@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 38's screens (021's macOS files A to L), opened in the started program as it opens them.
+/// 021's macOS insurance number and Proton Pass editors, opened in the started program as it opens them.
 /// </summary>
 public class InsuranceAndProtonPassEditorTests : IClassFixture<StartedProgram>
 {

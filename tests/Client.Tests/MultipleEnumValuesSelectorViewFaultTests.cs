@@ -5,7 +5,7 @@ namespace Client.Tests;
 
 public class MultipleEnumValuesSelectorViewFaultTests
 {
-    // Issue 103: clearing every value must not leave the old selection on the button.
+    // Clearing every value must not leave the old selection on the button.
     [Fact]
     public void ClearingTheValuesClearsTheTitle()
     {

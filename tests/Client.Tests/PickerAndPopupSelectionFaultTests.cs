@@ -9,7 +9,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// Issue 105: a picker confirmed with nothing chosen, and pop-ups bound by their selected object that must show the
+/// A picker confirmed with nothing chosen, and pop-ups bound by their selected object that must show the
 /// value the page loaded.
 /// </summary>
 public class PickerAndPopupSelectionFaultTests : IClassFixture<StartedProgram>

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 namespace Client.Tests;
 
 /// <summary>
-/// The ping tool (issue 38): it opens the embedded ping view, which pings the entry's host.
+/// The ping tool: it opens the embedded ping view, which pings the entry's host.
 /// </summary>
 public class PingToolTests : IClassFixture<StartedProgram>
 {

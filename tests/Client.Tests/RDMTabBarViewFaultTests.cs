@@ -4,7 +4,7 @@ namespace Client.Tests;
 
 public class RDMTabBarViewFaultTests
 {
-    // Issue 103: an empty tab list must not leave the removed tab selected.
+    // An empty tab list must not leave the removed tab selected.
     [Fact]
     public void EmptyingTheTabsClearsTheSelection()
     {

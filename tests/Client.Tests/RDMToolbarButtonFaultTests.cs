@@ -5,7 +5,7 @@ namespace Client.Tests;
 
 public class RDMToolbarButtonFaultTests
 {
-    // Issue 103: a window resize notice must reach the button's exported handler.
+    // A window resize notice must reach the button's exported handler.
     [Fact]
     public void AWindowResizeNoticeMarksTheButtonForRedraw()
     {

@@ -13,7 +13,7 @@ using Client.Scaffolds;
 namespace Client.Tests;
 
 /// <summary>
-/// Wayk Den entries from the started program (lane WD): the dashboard connector opens the machine list of a small Wayk
+/// Wayk Den entries from the started program: the dashboard connector opens the machine list of a small Wayk
 /// Den server on 127.0.0.1 (it exchanges the entry's stored refresh token for an access token, then lists machines and
 /// groups with it), and the entry's page clears a validation; and a Google Drive entry's explorer.
 /// </summary>

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Client.Tests;
 
 /// <summary>
-/// The web browser entry's editor (lane WB), as the settings-view factory hands it out for the kind: its general,
+/// The web browser entry's editor, as the settings-view factory hands it out for the kind: its general,
 /// login and browser-extension tabs edit one model, and the editor's save writes it into the entry.
 /// </summary>
 public class WebBrowserEditorTests : IClassFixture<StartedProgram>

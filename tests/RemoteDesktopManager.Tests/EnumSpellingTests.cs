@@ -10,7 +10,7 @@ public class EnumSpellingTests
     /// <summary>
     /// A name the core's enums spell two ways (FTP/Ftp, SSH/Ssh) is one value, so what one part sets under one spelling
     /// is found under the other; an entry is stored under the spelling the enum declares first (the first commit's)
-    /// and read back under either. ImportProperty and LocalLogRecordType are another lane's; VNCAuthentificationType's
+    /// and read back under either. ImportProperty and LocalLogRecordType are left out; VNCAuthentificationType's
     /// VNC/Vnc waits for the macOS VNC engine's stand-in (see the README).
     /// </summary>
     [Fact]
