@@ -1,6 +1,6 @@
 // Namespaces that the Linux program's menu and navigation managers (SessionMenuManager's pieces, EmbeddedMenuManager,
 // MainMenuManager, NavigationInternalManager) import but that no file of the Linux program, the core or a referenced
-// library declares; declared here so those imports resolve (beside ImportedNamespaces.Gtk.cs, for the managers' lane).
+// library declares; declared here so those imports resolve (beside ImportedNamespaces.Gtk.cs).
 
 namespace Client.Actions
 {
