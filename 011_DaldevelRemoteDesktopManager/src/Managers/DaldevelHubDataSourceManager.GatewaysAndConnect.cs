@@ -672,7 +672,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var response = client.DeleteEntryHistory(repositoryID, connectionID);
             // Only a 200 status counts as cleared.
-            return response.StatusCode == 200;
+            return response.StatusCode == (int)HttpStatusCode.OK;
         }
 
         public static void ClearRecentlyUsed(Guid dataSourceID, Guid userID)

@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // entity.
             temporaryAccessRequest.RequestedEntryPermission = temporaryAccessRequest.EntryPermission;
             // Only HTTP 200 counts as success. Any other status returns false.
-            return client.PostTemporaryAccess(vaultID, temporaryAccessRequest.ToDTOCreate()).StatusCode == 200;
+            return client.PostTemporaryAccess(vaultID, temporaryAccessRequest.ToDTOCreate()).StatusCode == (int)System.Net.HttpStatusCode.OK;
         }
 
         public static void DenyTemporaryAccessRequest(Guid dataSourceID, Guid vaultID, Guid temporaryRequestID, AccessRequestEntity accessRequest)

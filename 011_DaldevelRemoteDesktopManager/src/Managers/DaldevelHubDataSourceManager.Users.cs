@@ -360,7 +360,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var response = hubClient.PutUserSettings(user.Id, user.Settings);
             // Only HTTP 200 counts as success; any other status, including other 2xx codes,
             // returns false.
-            return response.StatusCode == 200;
+            return response.StatusCode == (int)System.Net.HttpStatusCode.OK;
         }
         public static void SaveUserAccountSettings(Guid dataSourceId, DataSourceUserSettings userSettings)
         {
