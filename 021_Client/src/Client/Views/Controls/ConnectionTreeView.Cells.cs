@@ -91,7 +91,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
             {
                 AllChildren.OfType<Button>().ForEach(button => button.ButtonReleaseEvent += OnButtonReleasedHeader);
                 // Binds each text cell's colour to model column 5.
-                Columns.ForEach(column => column.AddAttribute(column.Cells.OfType<CellRendererText>().FirstOrDefault(), "foreground-rgba", 5));
+                Columns.ForEach(column => column.AddAttribute(column.Cells.OfType<CellRendererText>().FirstOrDefault(), "foreground-rgba", (int)ConnectionTreeViewColumnID.Color));
             }
 
             if (!Columns.IsNullOrEmpty())
@@ -151,7 +151,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
 
         // Model column 2 holds a Connection, a StringTag naming a group (resolved here), or
         // anything else, such as the root. Anything else yields an empty cell.
-        Connection connection = model.GetValue(iter, 2) switch
+        Connection connection = model.GetValue(iter, TreeSchema.Tag) switch
         {
             Connection value => value,
             StringTag tag => FindConnectionGroup(tag.Value, false),
@@ -241,7 +241,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
         // keeps the iteration going.
         Model.Foreach((model, _, iter) =>
         {
-            if ((model.GetValue(iter, 7) as bool?) ?? false)
+            if ((model.GetValue(iter, (int)ConnectionTreeViewColumnID.Selected) as bool?) ?? false)
             {
                 checkedNodes.Add(new TreeListNode(model, iter, 1, 2));
             }
@@ -284,7 +284,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                 Connection connection = null;
                 bool isRoot = false;
                 bool shouldShow = false;
-                switch (model.GetValue(iter, 2))
+                switch (model.GetValue(iter, TreeSchema.Tag))
                 {
                     case Connection value:
                         connection = value;
@@ -298,7 +298,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                 }
 
                 shouldShow = Include(connection, false) || connection is { IsSubConnection: true };
-                model.SetValue(iter, 3, shouldShow || isRoot);
+                model.SetValue(iter, (int)ConnectionTreeViewColumnID.Visible, shouldShow || isRoot);
                 if (shouldShow)
                 {
                     visibleConnections.Add(connection);
@@ -317,7 +317,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                 Connection connection = null;
                 bool isRoot = false;
                 bool shouldShow = false;
-                switch (model.GetValue(iter, 2))
+                switch (model.GetValue(iter, TreeSchema.Tag))
                 {
                     case Connection value:
                         connection = value;
@@ -365,7 +365,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                     }
                 }
 
-                model.SetValue(iter, 3, shouldShow || isRoot);
+                model.SetValue(iter, (int)ConnectionTreeViewColumnID.Visible, shouldShow || isRoot);
                 if (shouldShow)
                 {
                     firstConnectionFound ??= connection;
@@ -376,7 +376,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
                     // is unaffected.
                     while (model.IterParent(out TreeIter parentIter, iter))
                     {
-                        model.SetValue(parentIter, 3, true);
+                        model.SetValue(parentIter, (int)ConnectionTreeViewColumnID.Visible, true);
                         iter = parentIter;
                     }
                 }
@@ -389,9 +389,9 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
 
         // The root is forced visible and its title rebuilt before Refilter applies the column 3
         // flags.
-        ConnectionStore.SetValue(Root, 3, true);
+        ConnectionStore.SetValue(Root, (int)ConnectionTreeViewColumnID.Visible, true);
         //Update Tree Title
-        ConnectionStore.SetValue(Root, 1, GetRootText());
+        ConnectionStore.SetValue(Root, (int)ConnectionTreeViewColumnID.Name, GetRootText());
         (Model as TreeModelFilter)?.Refilter();
 
         if (IsFiltered)

@@ -38,7 +38,7 @@ namespace Client.Views.Controls
                 return TreeIter.Zero;
             }
 
-            object nodeValue = ConnectionModelFilter.GetValue(nodeParam, 2);
+            object nodeValue = ConnectionModelFilter.GetValue(nodeParam, TreeSchema.Tag);
             var connection = nodeValue as Connection;
 
             if (includeGroups && connection == null && nodeValue is StringTag tag)
@@ -80,7 +80,7 @@ namespace Client.Views.Controls
                 return TreeIter.Zero;
             }
 
-            object nodeValue = ConnectionModelFilter.GetValue(nodeParam, 2);
+            object nodeValue = ConnectionModelFilter.GetValue(nodeParam, TreeSchema.Tag);
             var connection = nodeValue as Connection;
             // In favorites mode a node matches by entry name, otherwise by its string value.
             var groupName = FavoriteManager.IsCurrent ? connection?.Name : (nodeValue as StringTag)?.Value;
@@ -164,7 +164,7 @@ namespace Client.Views.Controls
             {
                 do
                 {
-                    var groupf = store.GetValue(iter, 2) as StringTag;
+                    var groupf = store.GetValue(iter, TreeSchema.Tag) as StringTag;
                     if (groupf != null)
                     {
                         if (groupf.Value == groupName)
@@ -199,7 +199,7 @@ namespace Client.Views.Controls
                     return null;
                 }
 
-                switch (filter.GetValue(iterFilter, 2))
+                switch (filter.GetValue(iterFilter, TreeSchema.Tag))
                 {
                     case Connection connection:
                         return connection;
@@ -218,7 +218,7 @@ namespace Client.Views.Controls
             // first match.
             ConnectionStore.Foreach(delegate (ITreeModel treeModel, TreePath path, TreeIter treeIter)
             {
-                if (!(treeModel.GetValue(treeIter, 2) is Connection connection))
+                if (!(treeModel.GetValue(treeIter, TreeSchema.Tag) is Connection connection))
                 {
                     return false;
                 }
@@ -237,7 +237,7 @@ namespace Client.Views.Controls
 
         IEnumerable<Connection> GetGroupConnections(ITreeModel model, TreeIter nodeParam, bool includeConnectionGroup)
         {
-            if (includeConnectionGroup && model.GetValue(nodeParam, 2) is StringTag tag)
+            if (includeConnectionGroup && model.GetValue(nodeParam, TreeSchema.Tag) is StringTag tag)
             {
                 var connection = FindConnectionGroup(tag.Value, true);
                 if (connection != null)
@@ -256,7 +256,7 @@ namespace Client.Views.Controls
             {
                 do
                 {
-                    if (model.GetValue(iter, 2) is Connection connection)
+                    if (model.GetValue(iter, TreeSchema.Tag) is Connection connection)
                     {
                         yield return connection;
                         // After the first direct entry is yielded, later sibling folders are
@@ -312,7 +312,7 @@ namespace Client.Views.Controls
         {
             if (this.ConnectionModelFilter.GetIterFromString(out TreeIter iter, path?.ToString()))
             {
-                return this.ConnectionModelFilter.GetValue(iter, 2);
+                return this.ConnectionModelFilter.GetValue(iter, TreeSchema.Tag);
             }
             return null;
         }
@@ -500,7 +500,7 @@ namespace Client.Views.Controls
                     {
                         do
                         {
-                            if (store.GetValue(childIter, 2) is Connection con)
+                            if (store.GetValue(childIter, TreeSchema.Tag) is Connection con)
                             {
                                 if (con == connection)
                                 {
@@ -527,7 +527,7 @@ namespace Client.Views.Controls
                 {
                     do
                     {
-                        if (store.GetValue(childIter, 2) is Connection con)
+                        if (store.GetValue(childIter, TreeSchema.Tag) is Connection con)
                         {
                             if (con == connection)
                             {

@@ -59,46 +59,46 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            var obj = source.CurrentConnection;
+            var connectionToEdit = source.CurrentConnection;
 
-            string _groupName = String.Empty;
+            string groupName = String.Empty;
 
             if (isGroup)
             {
                 if (UIManager.IsShowGroupDetails && (UIManager.FrmMain.CurrentConnectionWithGroup != null))
-                    _groupName = UIManager.FrmMain.CurrentConnectionWithGroup.GroupMain;
+                    groupName = UIManager.FrmMain.CurrentConnectionWithGroup.GroupMain;
                 else
-                    _groupName = source.CurrentConnectionWithGroup.GroupMain;
+                    groupName = source.CurrentConnectionWithGroup.GroupMain;
             }
 
             // An entry refreshed from the data source, when available, replaces the selected one
             // so the edit starts from current values.
-            obj = DoRefreshBeforeEditEntry(source) ?? obj;
+            connectionToEdit = DoRefreshBeforeEditEntry(source) ?? connectionToEdit;
 
             Connection extraEditorParameterConnection = null;
 
             Connection con = null;
 
-            var engine = obj != null ? EngineCurrencyManager.FromConnection(obj) : EngineCurrencyManager.CurrentUIEngine;
+            var engine = connectionToEdit != null ? EngineCurrencyManager.FromConnection(connectionToEdit) : EngineCurrencyManager.CurrentUIEngine;
 
             if (isGroup)
             {
-                con = source.CurrentGroupConnection ?? engine.FindConnectionGroup(_groupName);
+                con = source.CurrentGroupConnection ?? engine.FindConnectionGroup(groupName);
             }
             else
             {
-                if (obj != null)
+                if (connectionToEdit != null)
                 {
                     // An entry with a legacy parent is edited through that parent. The child is
                     // kept so the editor opens on the matching child in Credential mode.
-                    if (obj.ParentLegacy != null)
+                    if (connectionToEdit.ParentLegacy != null)
                     {
-                        extraEditorParameterConnection = obj;
-                        obj = obj.ParentLegacy;
+                        extraEditorParameterConnection = connectionToEdit;
+                        connectionToEdit = connectionToEdit.ParentLegacy;
                     }
                     
                     // Refresh connection to use the right user name in Offline mode
-                    con = engine.FindConnection(obj.ID);
+                    con = engine.FindConnection(connectionToEdit.ID);
                 }
 
                 if (con == null)

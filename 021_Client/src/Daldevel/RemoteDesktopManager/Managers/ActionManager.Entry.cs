@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         return false;
                     }
 
-                    string str;
+                    string password;
                     string msg = string.Empty;
 
                     if (connection.ConnectionType == ConnectionType.Credential)
@@ -88,14 +88,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
 
                         msg = cred.Description;
-                        str = cred.Password;
+                        password = cred.Password;
                     }
                     else
                     {
-                        str = connection.ExtractPassword();
+                        password = connection.ExtractPassword();
                     }
 
-                    if (ClipboardManager.Copy(str))
+                    if (ClipboardManager.Copy(password))
                     {
                         DataEntryConnectionTypeService.TouchCopyPassword(connection, prompt, msg);
                         TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.PasswordWasCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge);
