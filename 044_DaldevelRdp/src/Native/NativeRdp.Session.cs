@@ -781,9 +781,9 @@ public partial class NativeRdp : IDisposable
             // not be created. Only this implementation raises server clipboard data events.
             if (instance is null)
             {
-                var v1 = new CliprdrImpl(iface, ClipboardSettings);
-                v1.OnServerClipboardData += OnServerClipboardData;
-                instance = v1;
+                var builtInClipboard = new CliprdrImpl(iface, ClipboardSettings);
+                builtInClipboard.OnServerClipboardData += OnServerClipboardData;
+                instance = builtInClipboard;
             }
 
             this.clipboardChannel = instance;

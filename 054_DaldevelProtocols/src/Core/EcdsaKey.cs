@@ -583,27 +583,27 @@ internal class EcdsaKey : PublicKey
         if (pub is null || pri is null)
             throw new Exception();
 
-        var v1 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
+        var privateKeyInfo = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
         // Outer PKCS#8 version is 0, while the inner EC structure below carries version 1, which
         // is the one FromPrivatePkcs8 checks.
-        v1.Add(new Org.BouncyCastle.Asn1.DerInteger(0));
+        privateKeyInfo.Add(new Org.BouncyCastle.Asn1.DerInteger(0));
 
-        var v2 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
+        var algorithm = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
         // id-ecPublicKey algorithm OID, with the curve OID as its parameter.
-        v2.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier("1.2.840.10045.2.1"));
-        v2.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier(GetOid(curveType)));
-        v1.Add(new Org.BouncyCastle.Asn1.DerSequence(v2));
+        algorithm.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier("1.2.840.10045.2.1"));
+        algorithm.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier(GetOid(curveType)));
+        privateKeyInfo.Add(new Org.BouncyCastle.Asn1.DerSequence(algorithm));
 
-        var v3 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
-        v3.Add(new Org.BouncyCastle.Asn1.DerInteger(1));
-        v3.Add(new Org.BouncyCastle.Asn1.DerOctetString(pri.D.ToByteArray()));
-        v3.Add(new Org.BouncyCastle.Asn1.DerTaggedObject(
+        var ecPrivateKey = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
+        ecPrivateKey.Add(new Org.BouncyCastle.Asn1.DerInteger(1));
+        ecPrivateKey.Add(new Org.BouncyCastle.Asn1.DerOctetString(pri.D.ToByteArray()));
+        ecPrivateKey.Add(new Org.BouncyCastle.Asn1.DerTaggedObject(
                 1, new Org.BouncyCastle.Asn1.DerBitString(pub.Q.Normalize().GetEncoded())));
         // The inner EC private key structure leaves out the curve OID, because the algorithm
         // identifier already holds it.
-        v1.Add(new Org.BouncyCastle.Asn1.DerOctetString(new Org.BouncyCastle.Asn1.DerSequence(v3)));
+        privateKeyInfo.Add(new Org.BouncyCastle.Asn1.DerOctetString(new Org.BouncyCastle.Asn1.DerSequence(ecPrivateKey)));
 
-        var der = new Org.BouncyCastle.Asn1.DerSequence(v1);
+        var der = new Org.BouncyCastle.Asn1.DerSequence(privateKeyInfo);
 
         return SavePkcs8Common(der.GetEncoded(), password, encryptionType, rounds, upper);
     }
@@ -613,14 +613,14 @@ internal class EcdsaKey : PublicKey
         if (pub is null)
             throw new Exception();
 
-        var v2 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
-        var v3 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
-        v3.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier("1.2.840.10045.2.1"));
-        v3.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier(GetOid(curveType)));
-        v2.Add(new Org.BouncyCastle.Asn1.DerSequence(v3));
-        v2.Add(new Org.BouncyCastle.Asn1.DerBitString(pub.Q.Normalize().GetEncoded()));
+        var publicKeyInfo = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
+        var algorithm = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
+        algorithm.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier("1.2.840.10045.2.1"));
+        algorithm.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier(GetOid(curveType)));
+        publicKeyInfo.Add(new Org.BouncyCastle.Asn1.DerSequence(algorithm));
+        publicKeyInfo.Add(new Org.BouncyCastle.Asn1.DerBitString(pub.Q.Normalize().GetEncoded()));
 
-        var der = new Org.BouncyCastle.Asn1.DerSequence(v2);
+        var der = new Org.BouncyCastle.Asn1.DerSequence(publicKeyInfo);
 
         return SavePublicPkcs8Common(der.GetEncoded(), upper);
     }

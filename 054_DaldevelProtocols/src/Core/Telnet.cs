@@ -697,7 +697,7 @@ internal class Telnet
     {
         StandardOptionVerbose(true, request, option);
 
-        var o = options[option];
+        var optionState = options[option];
 
         switch (option)
         {
@@ -706,33 +706,33 @@ internal class Telnet
                 // out. Otherwise the DO is unsolicited, so the WILL acknowledgement is sent first.
                 if (request == DO)
                 {
-                    if (o.value == optionWillRequest)
+                    if (optionState.value == optionWillRequest)
                     {
-                        o.value = optionOn;
+                        optionState.value = optionOn;
                         WriteWindowSizeAndAck(false, false);
                     }
                     else
                     {
-                        o.value = optionOn;
+                        optionState.value = optionOn;
                         WriteWindowSizeAndAck(true, false);
                     }
                 }
                 else
                 {
-                    o.value = optionOff;
+                    optionState.value = optionOff;
                 }
                 break;
 
             case optionEcho:
-                DoStandardOption(request, option, o);
+                DoStandardOption(request, option, optionState);
 
                 // Server echo on means local echo off, and the reverse. A pending state leaves the
                 // current echo setting unchanged.
-                if (o.remoteValue == optionOff)
+                if (optionState.remoteValue == optionOff)
                 {
                     isLocalEcho = true;
                 }
-                else if (o.remoteValue == optionOn)
+                else if (optionState.remoteValue == optionOn)
                 {
                     isLocalEcho = false;
                 }
@@ -749,14 +749,14 @@ internal class Telnet
                     isNewEnvironmentAccepted = true;
                 }
 
-                DoStandardOption(request, option, o);
+                DoStandardOption(request, option, optionState);
                 break;
 
             case optionBinaryTransmission:
             case optionSuppressGoAhead:
             case optionTerminalType:
             case optionTerminalSpeed:
-                DoStandardOption(request, option, o);
+                DoStandardOption(request, option, optionState);
                 break;
 
             default:
@@ -963,7 +963,7 @@ internal class Telnet
 
         var who = isServer ? "Server" : "Client";
 
-        var r = request switch
+        var requestName = request switch
         {
             DO => "do",
             DONT => "don't",
@@ -972,7 +972,7 @@ internal class Telnet
             _ => "---"
         };
 
-        var o = option switch
+        var optionName = option switch
         {
             optionBinaryTransmission => "Binary Transmission",
             optionEcho => "Echo",
@@ -985,13 +985,13 @@ internal class Telnet
             _ => null,
         };
 
-        if (o == null)
+        if (optionName == null)
         {
-            upper.LogVerbose($"{who} {r} option({option})");
+            upper.LogVerbose($"{who} {requestName} option({option})");
         }
         else
         {
-            upper.LogVerbose($"{who} {r} {o}");
+            upper.LogVerbose($"{who} {requestName} {optionName}");
         }
     }
 
@@ -1149,32 +1149,32 @@ internal class Telnet
 
         // Twelve bytes fit the optional three-byte WILL plus the nine-byte sub-option. Width and
         // height are each sent as two bytes, high byte first. For example, 80x24 gives 0 80 0 24.
-        byte[] a = new byte[12];
+        byte[] packet = new byte[12];
         byte i = 0;
 
         if (isWriteAck)
         {
-            a[i++] = IAC;
-            a[i++] = WILL;
-            a[i++] = optionNegotiateAboutWindowSize;
+            packet[i++] = IAC;
+            packet[i++] = WILL;
+            packet[i++] = optionNegotiateAboutWindowSize;
         }
 
-        a[i++] = IAC;
-        a[i++] = SB;
-        a[i++] = optionNegotiateAboutWindowSize;
-        a[i++] = (byte)(columnCount >> 8);
-        a[i++] = (byte)(columnCount & 0xff);
-        a[i++] = (byte)(rowCount >> 8);
-        a[i++] = (byte)(rowCount & 0xff);
-        a[i++] = IAC;
-        a[i++] = SE;
+        packet[i++] = IAC;
+        packet[i++] = SB;
+        packet[i++] = optionNegotiateAboutWindowSize;
+        packet[i++] = (byte)(columnCount >> 8);
+        packet[i++] = (byte)(columnCount & 0xff);
+        packet[i++] = (byte)(rowCount >> 8);
+        packet[i++] = (byte)(rowCount & 0xff);
+        packet[i++] = IAC;
+        packet[i++] = SE;
 
         if (upper.VerboseLevel > 0)
         {
             upper.LogVerbose($"Client sends Window Size: width = {columnCount} height = {rowCount}");
         }
 
-        Send(a.AsSpan(0, i));
+        Send(packet.AsSpan(0, i));
 
         // This is called from the terminal resize callback, outside the read loop. The buffer must
         // be queued here, because otherwise it would wait for the next server data.

@@ -262,7 +262,7 @@ internal partial class Tftp
         WorkBuffer data = new();
         // RRQ layout: opcode, file name, mode, then each option name and value, with every string
         // NUL-terminated.
-        data.WriteSshInt16(1); // Request type = RRQ.
+        data.WriteSshInt16(RRQ); // Request type = RRQ.
         data.AppendUtf8(item.sourcePath);
         data.AppendByte(0);
         data.AppendUtf8("octet");
@@ -446,7 +446,7 @@ internal partial class Tftp
     {
         (string _, string targetName) = StringExtensions.SplitLastComponent(targetPath, true);
         WorkBuffer data = new();
-        data.WriteSshInt16(2); // Request type = WRQ.
+        data.WriteSshInt16(WRQ); // Request type = WRQ.
         // Only the last path component is sent as the remote file name.
         data.AppendUtf8(targetName);
         data.AppendByte(0);
@@ -526,9 +526,9 @@ internal partial class Tftp
                 ++blockNumber;
             }
 
-            var data2 = buffer.AsSpan();
-            data2.Pack16(0, 3); // Data type = DATA.
-            data2.Pack16(2, blockNumber);
+            var packet = buffer.AsSpan();
+            packet.Pack16(0, DATA); // Data type = DATA.
+            packet.Pack16(2, blockNumber);
             // Each DATA packet reuses the buffer: 4 header bytes, then up to blockSize bytes read
             // from the stream.
             int readCount = await stream.ReadAsync(buffer.AsMemory().Slice(4));
