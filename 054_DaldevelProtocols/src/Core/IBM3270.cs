@@ -485,14 +485,14 @@ namespace Daldevel.Protocols.Core
         private static int DecodeAddress(byte b1, byte b2)
         {
             // 14-bit binary when the two high bits are clear, else two 6-bit codes.
-            int a = (b1 & 0xC0) == 0 ? (b1 & 0x3F) << 8 | b2 : (b1 & 0x3F) << 6 | b2 & 0x3F;
-            return a % kScreenSize;
+            int address = (b1 & 0xC0) == 0 ? (b1 & 0x3F) << 8 | b2 : (b1 & 0x3F) << 6 | b2 & 0x3F;
+            return address % kScreenSize;
         }
 
-        private static void AppendAddress(WorkBuffer buffer, int a)
+        private static void AppendAddress(WorkBuffer buffer, int address)
         {
-            buffer.AppendByte(AddressCodes[a >> 6 & 0x3F]);
-            buffer.AppendByte(AddressCodes[a & 0x3F]);
+            buffer.AppendByte(AddressCodes[address >> 6 & 0x3F]);
+            buffer.AppendByte(AddressCodes[address & 0x3F]);
         }
 
         /// <summary>
