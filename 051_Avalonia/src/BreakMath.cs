@@ -14,12 +14,12 @@ internal static class BreakMath
 	{
 		// The larger of 1.5×size and lineHeight + 0.25×size, e.g. size 12 and lineHeight 14 give
 		// max(18, 17) = 18.
-		return Math.Max(1.5 * size, lineHeight + 0.25 * size);
+		return Math.Max(MinimumSpaceFactor * size, lineHeight + SmallSpaceFactor * size);
 	}
 
 	public static double ComputeSmallSpace(double size)
 	{
-		return 0.25 * size;
+		return SmallSpaceFactor * size;
 	}
 
 	public static int ChooseBreakPoint(int index, int minimum, int alternative, bool preferAlternative, bool alternativeFits, in BreakScope scope)
@@ -47,39 +47,39 @@ internal static class BreakMath
 			// Avoids leaving a single item at either end of the scope. If the move lands below the
 			// minimum, it reverts to the value after the first step. E.g. Start 10, End 14, index
 			// 11 gives 10, or 11 when the minimum is 11.
-			int num = index;
-			if (scope.End - num == 1)
+			int breakIndex = index;
+			if (scope.End - breakIndex == 1)
 			{
-				num--;
+				breakIndex--;
 			}
-			int num2 = num;
-			if (num - scope.Start == 1)
+			int firstStep = breakIndex;
+			if (breakIndex - scope.Start == 1)
 			{
-				num = scope.Start;
+				breakIndex = scope.Start;
 			}
-			if (num < minimum)
+			if (breakIndex < minimum)
 			{
-				num = num2;
+				breakIndex = firstStep;
 			}
-			return num;
+			return breakIndex;
 		}
 		return index;
 	}
 
 	public static int FindBreakIndex(int start, Func<int, bool> keepsWithNext, Func<int, bool> isBoundary)
 	{
-		int num = start;
+		int index = start;
 		// Walks back past items that keep with the next one, stopping at a boundary or at 0.
-		while (num > 0 && keepsWithNext(num - 1) && !isBoundary(num))
+		while (index > 0 && keepsWithNext(index - 1) && !isBoundary(index))
 		{
-			num--;
+			index--;
 		}
-		return num;
+		return index;
 	}
 
 	public static bool FitsWithin(double value, double limit)
 	{
 		// The 0.01 tolerance absorbs rounding so an exact fit is not rejected.
-		return value <= limit + 0.01;
+		return value <= limit + Tolerance;
 	}
 }

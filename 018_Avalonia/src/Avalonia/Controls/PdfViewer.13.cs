@@ -913,7 +913,7 @@ public partial class PdfViewer : TemplatedControl
 
     // Neutral grey border brush at full opacity.
     private static readonly SolidColorBrush defaultBorderBrush = new(Color.FromRgb(208, 208, 208), 1.0);
-    private static readonly SolidColorBrush previewBorderBrush = new(Color.FromArgb((byte)MaxPageRetentionBuffer, 0, 0, 0), 1.0);
+    private static readonly SolidColorBrush previewBorderBrush = new(Color.FromArgb(20, 0, 0, 0), 1.0);
 
     // Right-pointing chevron geometry used for drop-down arrows.
     private static readonly Geometry DropDownArrowGeometry = Geometry.Parse(
