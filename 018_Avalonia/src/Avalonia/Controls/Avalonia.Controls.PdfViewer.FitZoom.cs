@@ -17,27 +17,27 @@ namespace Avalonia.Controls
         {
             if (IsUndoSuspended)
                 return;
-            var _fh2 = (document2 as PdfDocumentAdapter)?.FormHandler;
-            if (_fh2 == null)
+            var formHandler = (document2 as PdfDocumentAdapter)?.FormHandler;
+            if (formHandler == null)
                 return;
-            var _fidx = _fh2.GetFieldIndexAt(page.PageHandle, pdfX, pdfY);
-            if (_fidx < 0)
+            var fieldIndex = formHandler.GetFieldIndexAt(page.PageHandle, pdfX, pdfY);
+            if (fieldIndex < 0)
                 return;
-            var _pending = activeAnnotationGroup;
+            var pendingGroup = activeAnnotationGroup;
             // Pressing again on the field that is already pending keeps its original Before
             // snapshot. Committing here would split one edit into several undo steps.
-            if (_pending != null &&
-                _pending.PageIndex == page.Index &&
-                _pending.Before[0].AnnotationIndex == _fidx)
+            if (pendingGroup != null &&
+                pendingGroup.PageIndex == page.Index &&
+                pendingGroup.Before[0].AnnotationIndex == fieldIndex)
                 return;
 
             // The previous gesture is committed before a new snapshot is taken, so each field's
             // edit gets its own undo step.
             CommitPendingEdit();
 
-            var _ccache = CollectRelatedFields(_fh2, page, _fidx);
-            if (_ccache.Count > 0)
-                activeAnnotationGroup = new AnnotationGroup(page.Index, _ccache);
+            var relatedFields = CollectRelatedFields(formHandler, page, fieldIndex);
+            if (relatedFields.Count > 0)
+                activeAnnotationGroup = new AnnotationGroup(page.Index, relatedFields);
         }
 
         /// <summary>

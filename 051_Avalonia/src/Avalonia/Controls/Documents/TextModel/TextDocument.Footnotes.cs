@@ -442,9 +442,9 @@ public sealed partial class TextDocument
 
     if (hint.Kind == TextDocumentNodeKind.Run)
     {
-      int y = hint.AbsoluteOffset;
-      int num = y + hint.Span.Length;
-      if (globalOffset >= y && globalOffset <= num)
+      int hintStart = hint.AbsoluteOffset;
+      int hintEnd = hintStart + hint.Span.Length;
+      if (globalOffset >= hintStart && globalOffset <= hintEnd)
         return SplitRun(globalOffset, hint);
     }
 
@@ -461,25 +461,25 @@ public sealed partial class TextDocument
     if (runNode == null || runNode.Kind != TextDocumentNodeKind.Run)
       return null;
 
-    int num = runNode.AbsoluteOffset;
-    int num2 = num + runNode.Span.Length;
-    if (globalOffset == num || globalOffset == num2 || !(runNode.Owner is RichRun richRun))
+    int runStart = runNode.AbsoluteOffset;
+    int runEnd = runStart + runNode.Span.Length;
+    if (globalOffset == runStart || globalOffset == runEnd || !(runNode.Owner is RichRun richRun))
       return null;
 
     TextNode parent = runNode.Parent;
     if (parent == null)
       return null;
 
-    int num3 = globalOffset - num;
-    int num4 = num2 - globalOffset;
+    int leftLength = globalOffset - runStart;
+    int rightLength = runEnd - globalOffset;
     using (BeginChange())
     {
-      runNode.SetSpan(new(runNode.Span.Start, num3));
+      runNode.SetSpan(new(runNode.Span.Start, leftLength));
       RichRun richRun2 = new();
       richRun.AddChildElement(richRun2);
       // The new span starts at the left part's new End, which is the split point in
       // parent-relative terms.
-      TextNode node = new(TextDocumentNodeKind.Run, new(runNode.Span.End, num4));
+      TextNode node = new(TextDocumentNodeKind.Run, new(runNode.Span.End, rightLength));
       node.AttachToDocument(this);
       int index = runNode.GetIndexInParent() + 1;
       parent.InsertChild(index, node);
