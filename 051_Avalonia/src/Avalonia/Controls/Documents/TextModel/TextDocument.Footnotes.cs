@@ -737,42 +737,42 @@ public sealed partial class TextDocument
     if (spanNode.Owner is not RichSpan richSpan)
       return null;
 
-    int y = spanNode.AbsoluteOffset;
-    int num = y + spanNode.Span.Length;
-    if (globalOffset <= y || globalOffset >= num)
+    int spanStart = spanNode.AbsoluteOffset;
+    int spanEnd = spanStart + spanNode.Span.Length;
+    if (globalOffset <= spanStart || globalOffset >= spanEnd)
       return null;
 
     SplitAtOffset(globalOffset);
-    int num2 = globalOffset - y;
-    int num3 = -1;
+    int localOffset = globalOffset - spanStart;
+    int firstMovedIndex = -1;
     for (int i = 0; i < spanNode.Children.Count; i++)
     {
-      if (spanNode.Children[i].Span.Start >= num2)
+      if (spanNode.Children[i].Span.Start >= localOffset)
       {
-        num3 = i;
+        firstMovedIndex = i;
         break;
       }
     }
 
-    if (num3 < 0 || num3 >= spanNode.Children.Count)
+    if (firstMovedIndex < 0 || firstMovedIndex >= spanNode.Children.Count)
       return null;
 
     RichSpan proto = CreateSpanLike(richSpan);
     if (proto == null)
       return null;
 
-    int b2 = num2;
-    int b3 = spanNode.Span.Length - b2;
-    TextNode at = new(spanNode.Kind, new(spanNode.Span.Start + b2, b3));
+    int leftLength = localOffset;
+    int rightLength = spanNode.Span.Length - leftLength;
+    TextNode at = new(spanNode.Kind, new(spanNode.Span.Start + leftLength, rightLength));
     at.AttachToDocument(this);
-    spanNode.SetSpan(new(spanNode.Span.Start, b2));
-    int num4 = spanNode.Children.Count - num3;
-    for (int j = 0; j < num4; j++)
+    spanNode.SetSpan(new(spanNode.Span.Start, leftLength));
+    int movedCount = spanNode.Children.Count - firstMovedIndex;
+    for (int j = 0; j < movedCount; j++)
     {
-      TextNode child = spanNode.Children[num3];
+      TextNode child = spanNode.Children[firstMovedIndex];
       spanNode.RemoveChild(child);
-      int b4 = child.Span.Start - b2;
-      child.SetSpan(new(b4, child.Span.Length));
+      int movedStart = child.Span.Start - leftLength;
+      child.SetSpan(new(movedStart, child.Span.Length));
       at.AppendChild(child);
     }
 
