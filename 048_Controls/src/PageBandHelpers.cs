@@ -13,7 +13,7 @@ internal static class PageBandHelpers
 
 	public static PageBand? GetActivePageBand(ITextEditorHost host)
 	{
-		return ((IInteractiveTextHost)host).ActiveDocument?.ag as PageBand;
+		return ((IInteractiveTextHost)host).ActiveDocument?.OwnerFlowDocument as PageBand;
 	}
 
 	/// <summary>
@@ -31,7 +31,7 @@ internal static class PageBandHelpers
 		}
 		if (((ITextViewHost)richTextEditor).TextView is PagedTextView pagedTextView)
 		{
-			PageBand pageBand = pagedTextView.w(selection.CaretPosition, role);
+			PageBand pageBand = pagedTextView.FindPageBandAt(selection.CaretPosition, role);
 			if (pageBand != null)
 			{
 				return pageBand;

@@ -28,13 +28,11 @@ internal static class TextMarkerStyleRules
 	internal static List[] GetSelectedLists(ITextEditorHost host)
 	{
 		var lists = new List<List>();
-		foreach (var paragraph in TableTargets.h(host, TextDocumentNodeKind.Paragraph))
+		foreach (var paragraph in TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.Paragraph))
 		{
-			if (TextDocument.ab(paragraph.a, TextDocumentNodeKind.List)?.j() is List list && !lists.Contains(list))
+			if (TextDocument.FindAncestorOfKind(paragraph.Model, TextDocumentNodeKind.List)?.Materialize() is List list && !lists.Contains(list))
 				lists.Add(list);
 		}
 		return lists.ToArray();
 	}
-
-	internal static List[] c(ITextEditorHost host) => GetSelectedLists(host);
 }

@@ -22,8 +22,6 @@ internal class ListMarker
     public double MarkerWidth => _markerWidth;
 
     public ITextSource TextSource => _textSource;
-
-    public ITextSource b => _textSource;
 }
 
 internal class MarkerTextSource : ITextSource

@@ -64,10 +64,6 @@ internal readonly record struct CapturedText
 
     public ReadOnlyMemory<char> ToChars() => GetMemory();
 
-    public ReadOnlyMemory<char> b() => GetMemory();
-
-    public ReadOnlyMemory<char> a() => GetMemory();
-
 }
 
 internal static class CapturedTextExtensions

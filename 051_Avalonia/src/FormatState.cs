@@ -41,10 +41,6 @@ internal sealed class FormatState
 
     public SnapshotNode Root => Node;
 
-    public SnapshotNode a => Node;
-
-    public CapturedText b => Span;
-
     public static FormatState Capture(TextDocument document, TextNode node)
     {
         if (document == null)

@@ -53,14 +53,6 @@ internal sealed class LineArrangeContext
     // The names the layout nodes add lines and scopes by.
     public void AddLine(double top, double bottom, int level = 0, LineAlignmentMode? flags = default) => AddItem(top, bottom, level, flags);
 
-    public void d(double top, double bottom, int level = 0, LineAlignmentMode? flags = default) => AddItem(top, bottom, level, flags);
-
-    public void b(int scope) => PushScope(scope);
-
-    public void c() => PopScope();
-
-    public void a(int value) => AddSegmentEnd(value);
-
     public void AddFootnote(int noteId) => AddSegmentEnd(noteId);
 
     public void DpiScope(int scope) => PushScope(scope);

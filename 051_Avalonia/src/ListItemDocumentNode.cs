@@ -192,7 +192,7 @@ internal class ListItemDocumentNode : StackLayoutNode
                     0);
 
                 var markerPlacement = new ListMarkerPlacement(list, markerSourceElement, markerNumber, markerLevel);
-                var textLayout = new TextLayout(markerPlacement.CreateMarker(paragraphProperties).b, paragraphProperties);
+                var textLayout = new TextLayout(markerPlacement.CreateMarker(paragraphProperties).TextSource, paragraphProperties);
                 markerVisual.SetTextLayout(textLayout);
             }
 

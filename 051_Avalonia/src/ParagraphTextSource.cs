@@ -35,7 +35,7 @@ internal sealed class ParagraphTextSource : ITextSource
         _paragraphNode = paragraphNode ?? throw new ArgumentNullException(nameof(paragraphNode));
         _defaultProperties = defaultProperties ?? throw new ArgumentNullException(nameof(defaultProperties));
         _baseTextOffset = paragraphNode.AbsoluteOffset;
-        _paragraphLength = paragraphNode.Span.b;
+        _paragraphLength = paragraphNode.Span.Length;
         _inlineMeasureSize = inlineMeasureSize;
         _requestMeasureControl = requestMeasureControl;
     }
@@ -89,7 +89,7 @@ internal sealed class ParagraphTextSource : ITextSource
         int runOffset = absoluteIndex - runStartAbsoluteIndex;
         // Example: a run of length 10 entered at offset 4 yields at most 6 characters, further
         // capped by the paragraph end.
-        int runAvailableLength = runNode.Span.b - runOffset;
+        int runAvailableLength = runNode.Span.Length - runOffset;
         int paragraphAvailableLength = paragraphEndAbsoluteIndex - absoluteIndex;
 
         int textLength = System.Math.Min(runAvailableLength, paragraphAvailableLength);
@@ -103,7 +103,7 @@ internal sealed class ParagraphTextSource : ITextSource
             return new TextEndOfParagraph();
 
         // The text is passed through this transform before shaping.
-        textMemory = ParagraphTextSource2.l(textMemory);
+        textMemory = ParagraphTextSource2.EnsureOwnedMemory(textMemory);
 
         var textProperties = TextDecorationCache.ResolveRunProperties(runNode, _paragraphNode, _defaultProperties, ref _brushCache);
 
@@ -121,7 +121,7 @@ internal sealed class ParagraphTextSource : ITextSource
             _document.GetFootnoteNumber(node),
             _document.EffectiveFootnoteNumberFormat,
             textProperties,
-            node.Span.b);
+            node.Span.Length);
     }
 
     private TextRun CreateTextRunForLineBreakNode(TextNode node, int absoluteIndex)
@@ -130,7 +130,7 @@ internal sealed class ParagraphTextSource : ITextSource
         int paragraphEndAbsoluteIndex = _baseTextOffset + _paragraphLength;
 
         int nodeOffset = absoluteIndex - nodeStartAbsoluteIndex;
-        int nodeAvailableLength = node.Span.b - nodeOffset;
+        int nodeAvailableLength = node.Span.Length - nodeOffset;
         int paragraphAvailableLength = paragraphEndAbsoluteIndex - absoluteIndex;
 
         int textLength = System.Math.Min(nodeAvailableLength, paragraphAvailableLength);
@@ -168,8 +168,8 @@ internal sealed class ParagraphTextSource : ITextSource
         {
             foreach (var child in parentNode.Children)
             {
-                int childAbsoluteStart = parentNode.AbsoluteOffset + child.Span.a;
-                int childAbsoluteEnd = childAbsoluteStart + child.Span.b;
+                int childAbsoluteStart = parentNode.AbsoluteOffset + child.Span.RelativeStart;
+                int childAbsoluteEnd = childAbsoluteStart + child.Span.Length;
 
                 // Child spans start relative to the parent's absolute offset; the end is
                 // exclusive.

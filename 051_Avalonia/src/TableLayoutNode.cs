@@ -123,7 +123,7 @@ internal partial class TableLayoutNode : StackLayoutNode
         var collector = context;
         var rowGroups = ChildNodes;
         if (rowGroups.Count == 0)
-            { collector.d(top, top + DesiredSize.Height, 0, default(LineAlignmentMode?)); return; }
+            { collector.AddItem(top, top + DesiredSize.Height, 0, default(LineAlignmentMode?)); return; }
         // Entry k is true when grid row k continues a row span from an earlier row. The counter
         // "gap" walks rows across all groups in grid order, so it indexes this array directly.
         bool[] gapPruned = GetContinuedRows();
@@ -173,7 +173,7 @@ internal partial class TableLayoutNode : StackLayoutNode
         // If no group held any rows, the table falls back to a single block, as in the empty case
         // above.
         if (!open)
-            { collector.d(top, top + DesiredSize.Height, 0, default(LineAlignmentMode?)); return; }
+            { collector.AddItem(top, top + DesiredSize.Height, 0, default(LineAlignmentMode?)); return; }
         FlushRun();
 
         // Footnotes are collected only after the run is reported, so they attach to the run that
@@ -183,9 +183,9 @@ internal partial class TableLayoutNode : StackLayoutNode
             if (!open)
                 return;
 
-            collector.b(runGroup);
-            collector.d(runTop, runBottom, runRow, default(LineAlignmentMode?));
-            collector.c();
+            collector.PushScope(runGroup);
+            collector.AddItem(runTop, runBottom, runRow, default(LineAlignmentMode?));
+            collector.PopScope();
             foreach (DocumentNode runNode in runRows)
                 CollectFootnotes(runNode, collector);
             runRows.Clear();
@@ -210,7 +210,7 @@ internal partial class TableLayoutNode : StackLayoutNode
         {
             TextNode node = stack.Pop();
             if (node.Kind == Avalonia.Controls.Documents.TextModel.TextDocumentNodeKind.FootnoteReference)
-                context.a(DocumentNode.GetNoteId(node));
+                context.AddSegmentEnd(DocumentNode.GetNoteId(node));
             else
                 for (int i = node.Children.Count - 1; i >= 0; i--)
                     stack.Push(item: node.Children[i]);
@@ -532,7 +532,7 @@ internal partial class TableLayoutNode : StackLayoutNode
     /// <summary>
     /// Rounds the column widths to whole device pixels, so column edges fall on pixel boundaries.
     /// </summary>
-    private void z(double[] widths)
+    private void SnapToDevicePixels(double[] widths)
     {
         double scale = VisualRoot?.GetPresentationSource()?.RenderScaling ?? 1;
         if (scale <= 0)
@@ -985,7 +985,7 @@ internal partial class TableLayoutNode : StackLayoutNode
             var implicitWidths = new double[inferred];
             for (int i = 0; i < inferred; i++)
                 implicitWidths[i] = share;
-            z(implicitWidths);
+            SnapToDevicePixels(implicitWidths);
             total = 0;
             for (int i = 0; i < implicitWidths.Length; i++)
                 total += implicitWidths[i];
@@ -1049,7 +1049,7 @@ internal partial class TableLayoutNode : StackLayoutNode
             }
         }
 
-        z(widths);
+        SnapToDevicePixels(widths);
         total = 0;
         for (int i = 0; i < widths.Length; i++)
             total += widths[i];

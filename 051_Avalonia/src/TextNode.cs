@@ -181,8 +181,6 @@ internal sealed class TextNode
     }
 
     public AvaloniaObject? Owner => _avaloniaObject;
-    internal AvaloniaObject? ad => _avaloniaObject;
-    internal RichTextElement? j() => Materialize();
     internal TextNode? NextSibling
     {
         get

@@ -138,8 +138,6 @@ internal sealed class ParagraphTextSource2 : ITextSource
         return new TextCharacters(memory, runProps);
     }
 
-    internal static ReadOnlyMemory<char> l(ReadOnlyMemory<char> memory) => EnsureOwnedMemory(memory);
-
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal static ReadOnlyMemory<char> EnsureOwnedMemory(ReadOnlyMemory<char> memory)
     {

@@ -16,8 +16,5 @@ internal readonly record struct TextSpan(int RelativeStart, int Length)
     // The other names the text model reads these values by.
     public int Start => RelativeStart;
     public int End => RelativeEnd;
-    public int a => RelativeStart;
-    public int b => Length;
-    public int c => RelativeEnd;
     public static TextSpan Empty => default;
 }

@@ -5,15 +5,12 @@ using System;
 /// </summary>
 internal sealed partial class TextStore
 {
-    public int i => Length;
 
     public CapturedText Capture(int offset, int length) => GetSegment(offset, length);
 
     public CapturedText CaptureText(int offset, int length) => GetSegment(offset, length);
 
     public CapturedText CaptureNodes(int offset, int length) => GetSegment(offset, length);
-
-    public CapturedText g(int offset, int length) => GetSegment(offset, length);
 
     public ReadOnlyMemory<char> GetTextMemory(int offset, int count) => GetText(offset, count);
 
@@ -26,10 +23,6 @@ internal sealed partial class TextStore
     public void InsertNodes(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
 
     public void InsertSnapshotNodes(int offset, CapturedText text) => Insert(offset, text.GetMemory());
-
-    public void b(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
-
-    public void k(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
 
     /// <summary>
     /// Inserts the whole text of another store.
@@ -50,8 +43,6 @@ internal sealed partial class TextStore
     public void DeleteText(int offset, int length) => Remove(offset, length);
 
     public void DeleteNodes(int offset, int length) => Remove(offset, length);
-
-    public void e(int offset, int length) => Remove(offset, length);
 
     public void ReplaceNodes(int offset, int length, ReadOnlyMemory<char> text) => Replace(offset, length, text);
 

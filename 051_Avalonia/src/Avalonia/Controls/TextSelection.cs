@@ -554,7 +554,6 @@ public class TextSelection : TextRange
     internal IReadOnlyList<TableCell>? CellSelection => _cellSelection;
     internal IReadOnlyList<TableCell>? SelectedCells => _cellSelection;
     internal IReadOnlyList<TableCell>? TableCellSelection => _cellSelection;
-    internal IReadOnlyList<TableCell>? e => _cellSelection;
 
     internal void SetCellSelection(IReadOnlyList<TableCell>? cells, bool notify) => SetSelectedTableCells(cells, notify);
 

@@ -133,8 +133,6 @@ public sealed class FootnoteCollection : IList<Footnote>, IReadOnlyList<Footnote
     /// </summary>
     internal Footnote GetOrCreate(TextFootnote note) => WrapFootnote(note);
 
-    internal Footnote b(TextFootnote note) => WrapFootnote(note);
-
     internal Footnote WrapFootnote(TextFootnote note)
     {
         if (note.Tag is Footnote footnote)

@@ -155,7 +155,6 @@ public sealed class PageBandCollection : IList<PageBand>, IReadOnlyList<PageBand
     /// A newly created wrapper is parented to this document only when the band belongs to this
     /// document's model.
     /// </summary>
-    internal PageBand b(TextPageBand band) => WrapPageBand(band);
 
     internal PageBand WrapPageBand(TextPageBand band)
     {

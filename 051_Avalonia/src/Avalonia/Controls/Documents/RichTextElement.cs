@@ -23,7 +23,6 @@ namespace Avalonia.Controls.Documents
         /// Gets the node of the document's text tree that this element owns, or null.
         /// </summary>
         internal TextNode? Model => _model;
-        internal TextNode? a => _model;
 
         /// <summary>
         /// Gets whether the element's node belongs to a document's tree.

@@ -177,8 +177,6 @@ namespace Avalonia.Controls.Documents
         internal static void RestorePageBandReferences(AvaloniaObject section, PageBandReferences references, FlowDocument document) =>
             ResolvePageBands(section, references, document);
 
-        internal static bool h(AvaloniaProperty property) => IsPageBandProperty(property);
-
         internal PageBandReferences? PendingPageBandReferences
         {
             get => _pendingPageBandRefs;

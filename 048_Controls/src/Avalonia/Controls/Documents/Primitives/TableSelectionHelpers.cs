@@ -8,9 +8,9 @@ namespace Avalonia.Controls.Documents.Primitives;
 internal static class TableSelectionHelpers
 {
     /// <summary>The cells holding the start and the end of <paramref name="selection"/>; null for an end outside a cell.</summary>
-    internal static void a(TextDocument document, TextSelection selection, out TableCell? startCell, out TableCell? endCell)
+    internal static void GetSelectionEndCells(TextDocument document, TextSelection selection, out TableCell? startCell, out TableCell? endCell)
     {
-        startCell = TextDocument.ab(selection.Start.Node, TextDocumentNodeKind.TableCell)?.Materialize() as TableCell;
-        endCell = TextDocument.ab(selection.End.Node, TextDocumentNodeKind.TableCell)?.Materialize() as TableCell;
+        startCell = TextDocument.FindAncestorOfKind(selection.Start.Node, TextDocumentNodeKind.TableCell)?.Materialize() as TableCell;
+        endCell = TextDocument.FindAncestorOfKind(selection.End.Node, TextDocumentNodeKind.TableCell)?.Materialize() as TableCell;
     }
 }

@@ -26,7 +26,7 @@ internal static class TableTargets
 
         if (selection.IsEmpty)
         {
-            if (TextDocument.ab(selection.CaretPosition.Node, kind) is { } around)
+            if (TextDocument.FindAncestorOfKind(selection.CaretPosition.Node, kind) is { } around)
                 nodes.Add(around);
             return nodes;
         }
@@ -46,7 +46,7 @@ internal static class TableTargets
         nodes.Select(node => node.Materialize()).OfType<RichTextElement>().ToArray();
 
     private static TextNode? CaretAncestor(ITextEditorHost host, TextDocumentNodeKind kind) =>
-        host.Selection is { } selection ? TextDocument.ab(selection.CaretPosition.Node, kind) : null;
+        host.Selection is { } selection ? TextDocument.FindAncestorOfKind(selection.CaretPosition.Node, kind) : null;
 
     /// <summary>The selected table cells, or else the paragraphs the selection touches.</summary>
     internal static RichTextElement[] GetTargets(ITextEditorHost host) =>
@@ -72,8 +72,6 @@ internal static class TableTargets
     internal static RichTextElement[] GetContainersOfKind(ITextEditorHost host, TextDocumentNodeKind kind) =>
         ResolveTargetElements(host, kind);
 
-    internal static RichTextElement[] h(ITextEditorHost host, TextDocumentNodeKind kind) => ResolveTargetElements(host, kind);
-
     /// <summary>Whether a block action has something to act on.</summary>
     internal static bool BlockSelectionOrContainer(ITextEditorHost host) => GetTargets(host).Length > 0;
 
@@ -87,7 +85,7 @@ internal static class TableTargets
 
     internal static Table? GetTargetTable(ITextEditorHost host) =>
         host.Selection?.CellSelection is { Count: > 0 } cells
-            ? TextDocument.ab(cells[0].Model, TextDocumentNodeKind.Table)?.Materialize() as Table
+            ? TextDocument.FindAncestorOfKind(cells[0].Model, TextDocumentNodeKind.Table)?.Materialize() as Table
             : CaretAncestor(host, TextDocumentNodeKind.Table)?.Materialize() as Table;
 
     /// <summary>The table both ends of the selection lie in, or null.</summary>
@@ -96,25 +94,25 @@ internal static class TableTargets
         if (host.Selection is not { } selection)
             return null;
 
-        var table = TextDocument.ab(selection.Start.Node, TextDocumentNodeKind.Table);
-        return table != null && ReferenceEquals(table, TextDocument.ab(selection.End.Node, TextDocumentNodeKind.Table))
+        var table = TextDocument.FindAncestorOfKind(selection.Start.Node, TextDocumentNodeKind.Table);
+        return table != null && ReferenceEquals(table, TextDocument.FindAncestorOfKind(selection.End.Node, TextDocumentNodeKind.Table))
             ? table.Materialize() as Table
             : null;
     }
 
     /// <summary>The node of the first selected cell, or of the cell holding the caret.</summary>
-    internal static TextNode? o(ITextEditorHost host) =>
+    internal static TextNode? GetTargetCellNode(ITextEditorHost host) =>
         host.Selection?.CellSelection is { Count: > 0 } cells ? cells[0].Model : CaretAncestor(host, TextDocumentNodeKind.TableCell);
 
-    internal static TableCell? GetTargetCell(ITextEditorHost host) => o(host)?.Materialize() as TableCell;
+    internal static TableCell? GetTargetCell(ITextEditorHost host) => GetTargetCellNode(host)?.Materialize() as TableCell;
 
     internal static TableRow? GetTargetRow(ITextEditorHost host) =>
-        o(host) is { } cell ? TextDocument.ab(cell, TextDocumentNodeKind.TableRow)?.Materialize() as TableRow : null;
+        GetTargetCellNode(host) is { } cell ? TextDocument.FindAncestorOfKind(cell, TextDocumentNodeKind.TableRow)?.Materialize() as TableRow : null;
 
     internal static TableRow? GetRow(ITextEditorHost host) => GetTargetRow(host);
 
     /// <summary>The column index of the target cell, or null outside a table.</summary>
-    internal static int? GetColumn(ITextEditorHost host) => o(host) is { } cell ? TextDocument.GetCellColumnIndex(cell) : null;
+    internal static int? GetColumn(ITextEditorHost host) => GetTargetCellNode(host) is { } cell ? TextDocument.GetCellColumnIndex(cell) : null;
 
     /// <summary>The image the selection starts at, or the one just before the caret.</summary>
     internal static RichImage? GetTargetImage(ITextEditorHost host)
@@ -130,13 +128,11 @@ internal static class TableTargets
         return node?.Kind == TextDocumentNodeKind.Image ? node.Materialize() as RichImage : null;
     }
 
-    internal static RichImage? e(ITextEditorHost host) => GetTargetImage(host);
-
     /// <summary>Whether a list can be switched on or off here.</summary>
-    internal static bool c(ITextEditorHost host) => !host.IsReadOnly && host.TextDocument != null && host.Selection != null;
+    internal static bool CanToggleList(ITextEditorHost host) => !host.IsReadOnly && host.TextDocument != null && host.Selection != null;
 
     /// <summary>Whether the selection touches any paragraph to put in or take out of a list.</summary>
-    internal static bool b(ITextEditorHost host) => h(host, TextDocumentNodeKind.Paragraph).Length > 0;
+    internal static bool HasTargetParagraphs(ITextEditorHost host) => ResolveTargetElements(host, TextDocumentNodeKind.Paragraph).Length > 0;
 
     /// <summary>
     /// The block holding the caret; inside a table cell, also the block of that cell the caret is

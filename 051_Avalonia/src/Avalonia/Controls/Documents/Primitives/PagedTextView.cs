@@ -222,7 +222,7 @@ namespace Avalonia.Controls.Documents.Primitives
         /// <summary>
         /// The header or footer shown on the page that holds <paramref name="position"/>.
         /// </summary>
-        internal PageBand? w(TextPointer position, PageBandRole role)
+        internal PageBand? FindPageBandAt(TextPointer position, PageBandRole role)
         {
             if (Document is not { } document)
                 return null;

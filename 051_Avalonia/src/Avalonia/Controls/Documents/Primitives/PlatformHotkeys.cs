@@ -24,13 +24,11 @@ namespace Avalonia.Controls.Documents.Primitives
 
         public static PlatformHotkeyConfiguration GetHotkeys(Visual? visual) => GetConfiguration(visual);
 
-        public static PlatformHotkeyConfiguration a(Visual? visual) => GetConfiguration(visual);
-
         /// <summary>The modifiers of the platform's command key (Ctrl, or Cmd on macOS).</summary>
         public static KeyModifiers GetCommandModifiers(Visual? visual) => GetConfiguration(visual).CommandModifiers;
 
         /// <summary>The command key together with Shift.</summary>
-        public static KeyModifiers b(Visual? visual) => GetConfiguration(visual).CommandModifiers | KeyModifiers.Shift;
+        public static KeyModifiers GetCommandShiftModifiers(Visual? visual) => GetConfiguration(visual).CommandModifiers | KeyModifiers.Shift;
 
         public static bool Matches(IEnumerable<KeyGesture> gestures, KeyEventArgs e)
         {

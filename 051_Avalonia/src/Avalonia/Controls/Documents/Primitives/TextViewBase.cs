@@ -474,7 +474,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             return;
         }
 
-        if (Section.h(e.Property))
+        if (Section.IsPageBandProperty(e.Property))
             ResetPageBandCache();
     }
 
@@ -1723,7 +1723,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         if (lFootnoteHeights.TryGetValue(footnote.Document, out var cached))
             return cached;
 
-        var height = MeasureDocumentHeight(flowDocument.Footnotes.b(footnote), _pageColumnWidth, null, number);
+        var height = MeasureDocumentHeight(flowDocument.Footnotes.WrapFootnote(footnote), _pageColumnWidth, null, number);
         lFootnoteHeights[footnote.Document] = height;
         return height;
     }
@@ -1739,7 +1739,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         if (lPageBandHeightsById.TryGetValue(pageBand.Id, out var cached))
             return cached;
 
-        var height = MeasureDocumentHeight(flowDocument.PageBands.b(pageBand), _pageColumnWidth, null, 0);
+        var height = MeasureDocumentHeight(flowDocument.PageBands.WrapPageBand(pageBand), _pageColumnWidth, null, 0);
         lPageBandHeightsById[pageBand.Id] = height;
         return height;
     }
@@ -1794,7 +1794,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
                 continue;
             }
 
-            var node = GetOrCreateNestedNode(in placement, flowDocument.Footnotes.b(footnote));
+            var node = GetOrCreateNestedNode(in placement, flowDocument.Footnotes.WrapFootnote(footnote));
             node.bw_ = i + 1;
             node.Measure(new Size(_pageColumnWidth, double.PositiveInfinity));
             // The larger of the cached and the live height is used, so notes do not overlap while
@@ -1821,7 +1821,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             return;
         }
 
-        var node = GetOrCreateNestedNode(in placement, flowDocument.PageBands.b(pageBand));
+        var node = GetOrCreateNestedNode(in placement, flowDocument.PageBands.WrapPageBand(pageBand));
         node.Measure(new Size(_pageColumnWidth, double.PositiveInfinity));
         node.Arrange(new Rect(_pageColumnLeft, top, _pageColumnWidth, Math.Max(height, node.DesiredSize.Height)));
     }
@@ -2253,7 +2253,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             return;
         }
 
-        var topLevel = position.d;
+        var topLevel = position.AdjacentNode;
         while (topLevel.Parent is not null && !topLevel.Parent.IsRoot)
             topLevel = topLevel.Parent;
 
@@ -2560,7 +2560,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             && contentRange is not null
             && position.Offset == contentRange.End.Offset
             && position.LogicalDirection == LogicalDirection.Forward
-            && !IsWithin(position.d, node.TextNodeReference))
+            && !IsWithin(position.AdjacentNode, node.TextNodeReference))
         {
             var nextIndex = index + 1;
             if (nextIndex < lLinesCount && lLineNodes is not null && lLineNodes[nextIndex] is { } nextNode)
@@ -2903,7 +2903,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
     /// </summary>
     private (DocumentNode? Node, int Index) ResolveNode(TextPointer position)
     {
-        var topLevel = position.d;
+        var topLevel = position.AdjacentNode;
         while (topLevel.Parent is not null && !topLevel.Parent.IsRoot)
             topLevel = topLevel.Parent;
 

@@ -9,12 +9,6 @@ namespace Avalonia.Controls.Documents.TextModel;
 /// </summary>
 public sealed partial class TextDocument
 {
-    internal static TextNode? ab(TextNode? node, TextDocumentNodeKind kind) => FindAncestorOfKind(node, kind);
-
-    internal TextNode ac => RootNode;
-
-    internal FlowDocument? ag => OwnerFlowDocument;
-
     internal TextPointer BreakLine(TextPointer position) => InsertLineBreak(position);
 
     internal TextPointer SplitBlock(TextPointer position) => SplitAtPosition(position);

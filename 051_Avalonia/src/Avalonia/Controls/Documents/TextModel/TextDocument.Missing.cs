@@ -21,8 +21,6 @@ public sealed partial class TextDocument
         hasPendingChange = true;
     }
 
-    private void kl() => MarkPendingChange();
-
     private void RecordChange(DocumentChange change) => OnChanged(change);
 
     /// <summary>
@@ -81,7 +79,6 @@ public sealed partial class TextDocument
 
     // Scopes around structural edits of a node: each groups its edits in one change batch, and
     // those named after a node change record the node's before and after states for undo.
-    private NodeChangeScope kh(TextNode node) => BeginNodeChange(node);
 
     private NodeChangeScope BeginUIUpdate(TextNode node) => BeginNodeChange(node);
 
@@ -99,10 +96,6 @@ public sealed partial class TextDocument
 
     private static BlockFormatting GetBlockFormatting(TextNode cellNode) => ReadTableCellFormatting(cellNode);
 
-    private static TextNode? zq(TextNode node, bool leftSibling) => FindEdgeLeaf(node, leftSibling);
-
-    private void kq(TextNode node) => SyncAndRaiseNodeContentChanged(node);
-
     /// <summary>
     /// The inheritable values of a block and its first inline, for an empty paragraph to take over.
     /// </summary>
@@ -118,8 +111,6 @@ public sealed partial class TextDocument
 
         ApplyCapturedProperties(snapshot, node, recordUndo);
     }
-
-    private void jm(int offset, int length, TextNode node) => DeleteText(offset, length, node);
 
     // Other names of the text edits, used by the text range and the undo units.
     internal TextPointer InsertTextAt(TextPointer position, ReadOnlyMemory<char> text) => InsertText(position, text);

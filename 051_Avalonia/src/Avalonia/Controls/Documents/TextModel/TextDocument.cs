@@ -132,7 +132,7 @@ public sealed partial class TextDocument
         int localOffset = offset - blockStart;
 
         // Split at the position within the same parent container
-        using (kh(container))
+        using (BeginNodeChange(container))
         {
             // The index result is discarded.
             blockNode.GetIndexInParent();
@@ -246,7 +246,7 @@ public sealed partial class TextDocument
         }
 
         // An empty block is always split by adding a block after it, whatever the offset.
-        if (blockNode.Span.b == 0)
+        if (blockNode.Span.Length == 0)
         {
             return InsertBlockAfter(blockNode, originalBlock);
         }
@@ -260,7 +260,7 @@ public sealed partial class TextDocument
 
         // Offsets at or past the end add an empty block after it; only offsets strictly inside the
         // text split the content.
-        if (offset >= blockNode.Span.b)
+        if (offset >= blockNode.Span.Length)
         {
             return InsertBlockAfter(blockNode, originalBlock);
         }
@@ -371,7 +371,7 @@ public sealed partial class TextDocument
     private bool TryGetNodeAfter(TextPointer position, out TextNode? node)
     {
         node = null;
-        var block = GetBlockAncestor(position.d);
+        var block = GetBlockAncestor(position.AdjacentNode);
         if (block is null || block.Kind.IsRoot)
         {
             return false;
@@ -400,7 +400,7 @@ public sealed partial class TextDocument
     private bool TryGetNodeBefore(TextPointer position, out TextNode? node)
     {
         node = null;
-        var block = GetBlockAncestor(position.d);
+        var block = GetBlockAncestor(position.AdjacentNode);
         if (block is null || block.Kind.IsRoot)
         {
             return false;
@@ -443,7 +443,7 @@ public sealed partial class TextDocument
         int insertOffset = node.AbsoluteEndOffset;
         int insertChild = node.GetIndexInParent() + 1;
 
-        using (kh(parent))
+        using (BeginNodeChange(parent))
         {
             var paragraph = TextNodeFactory.CreateNode(TextDocumentNodeKind.Paragraph, 0, 0);
             InsertNodeAt(parent, insertChild, paragraph, insertOffset);
@@ -462,7 +462,7 @@ public sealed partial class TextDocument
         int insertOffset = node.AbsoluteOffset;
         int insertChild = node.GetIndexInParent();
 
-        using (kh(parent))
+        using (BeginNodeChange(parent))
         {
             var paragraph = TextNodeFactory.CreateNode(TextDocumentNodeKind.Paragraph, 0, 0);
             InsertNodeAt(parent, insertChild, paragraph, insertOffset);
@@ -488,7 +488,7 @@ public sealed partial class TextDocument
         var blockIndex = blockNode.GetIndexInParent();
 
         // Create the new block node
-        var newBlockNode = TextNodeFactory.CreateFromElement(newBlock, new TextSpan(blockNode.Span.a, 0));
+        var newBlockNode = TextNodeFactory.CreateFromElement(newBlock, new TextSpan(blockNode.Span.RelativeStart, 0));
 
         blockNode.Parent.InsertChild(blockIndex, newBlockNode);
         InsertElement(newBlockNode, newBlock);
@@ -517,7 +517,7 @@ public sealed partial class TextDocument
         var blockIndex = blockNode.GetIndexInParent();
 
         // Create the new block node
-        var newBlockNode = TextNodeFactory.CreateFromElement(newBlock, new TextSpan(blockNode.Span.c, 0));
+        var newBlockNode = TextNodeFactory.CreateFromElement(newBlock, new TextSpan(blockNode.Span.RelativeEnd, 0));
 
         blockNode.Parent.InsertChild(blockIndex + 1, newBlockNode);
         InsertElement(newBlockNode, newBlock);
@@ -536,7 +536,7 @@ public sealed partial class TextDocument
 
         // Get the absolute split offset and the length of text after it
         int absoluteSplitOffset = blockNode.AbsoluteOffset + offset;
-        int textAfterSplit = blockNode.Span.b - offset;
+        int textAfterSplit = blockNode.Span.Length - offset;
 
         // Save the block's state for later restoration
         FormatState? snapshot = null;
@@ -550,14 +550,14 @@ public sealed partial class TextDocument
         {
             // Deleting the tail first keeps the original block at offset characters, so Span.c
             // below is the offset where the new block starts.
-            jm(absoluteSplitOffset, textAfterSplit, blockNode);
+            DeleteText(absoluteSplitOffset, textAfterSplit, blockNode);
         }
 
         // Create a new block for the text after the split
         var newBlock = CreateParagraphFor(originalBlock);
         CopyBlockFormatting(originalBlock, newBlock);
 
-        int blockEnd = blockNode.Span.c;
+        int blockEnd = blockNode.Span.RelativeEnd;
         var newBlockNode = TextNodeFactory.CreateFromElement(newBlock, new TextSpan(blockEnd, 0));
 
         int currentBlockIndex = blockNode.GetIndexInParent();
@@ -569,12 +569,12 @@ public sealed partial class TextDocument
         // the new block.
         if (snapshot is not null && textAfterSplit > 0)
         {
-            var captured = snapshot.b;
-            ReadOnlyMemory<char> text = captured.a().Slice(offset);
+            var captured = snapshot.Span;
+            ReadOnlyMemory<char> text = captured.GetMemory().Slice(offset);
 
-            TextBuffer.b(absoluteSplitOffset, text);
+            TextBuffer.Insert(absoluteSplitOffset, text);
 
-            CopySnapshotChildren(newBlockNode, snapshot.a, offset, absoluteSplitOffset);
+            CopySnapshotChildren(newBlockNode, snapshot.Node, offset, absoluteSplitOffset);
 
             // The new node was created with length zero, so its length and every ancestor's length
             // must grow by the reinserted text to keep offsets consistent.
@@ -812,7 +812,7 @@ public sealed partial class TextDocument
             return null;
         }
 
-        return zq(node, leftSibling);
+        return FindEdgeLeaf(node, leftSibling);
     }
 
     /// <summary>
@@ -855,7 +855,7 @@ public sealed partial class TextDocument
             }
         }
 
-        using (kh(parentNode))
+        using (BeginNodeChange(parentNode))
         {
             var movedChildren = new TextNode[listItemNode.Children.Count];
             // Children are detached from the end backwards, so the indices of those not yet moved
@@ -888,7 +888,7 @@ public sealed partial class TextDocument
             bool listRemoved = listNode.Parent == null;
             if (!listRemoved)
             {
-                kq(listNode);
+                SyncAndRaiseNodeContentChanged(listNode);
             }
 
             int insertIndex = listRemoved || isFirst ? listIndex : listIndex + 1;
@@ -914,13 +914,13 @@ public sealed partial class TextDocument
         var listFormatting = new ListFormatting { MarkerStyle = markerStyle };
         // A fresh list is created only for trailing items, so it starts with zero length; item
         // spans are then rebased so they follow one another from offset 0.
-        listNode.SetPendingSnapshot(new ListSnapshotNode(0, 0, BlockFormatting.Default, listFormatting, SnapshotNode.a, default(TextElementFormatting)), null);
+        listNode.SetPendingSnapshot(new ListSnapshotNode(0, 0, BlockFormatting.Default, listFormatting, SnapshotNode.EmptyChildren, default(TextElementFormatting)), null);
 
         int offset = 0;
         for (int i = 0; i < items.Length; i++)
         {
             var item = items[i];
-            int length = item.Span.b;
+            int length = item.Span.Length;
             item.SetSpan(new TextSpan(offset, length));
             listNode.AppendChild(item);
             offset += length;
@@ -973,10 +973,10 @@ public sealed partial class TextDocument
 
         // The caret goes where the paragraph ended before the merge, which is the join point.
         int pointerOffset = paragraphNode.AbsoluteEndOffset;
-        using (kh(parent))
+        using (BeginNodeChange(parent))
         {
-            int movedLength = firstChild.Span.b;
-            int paragraphLength = paragraphNode.Span.b;
+            int movedLength = firstChild.Span.Length;
+            int paragraphLength = paragraphNode.Span.Length;
             int paragraphStart = paragraphNode.AbsoluteOffset;
             int sourceStart = firstChild.AbsoluteOffset;
 
@@ -985,13 +985,13 @@ public sealed partial class TextDocument
                 // The text is copied to the end of the paragraph first. The copy shifts the source
                 // by movedLength because the source lies after the paragraph, so the removal uses
                 // the shifted start.
-                var captured = TextBuffer.g(sourceStart, movedLength);
-                TextBuffer.k(paragraphStart + paragraphLength, captured.b());
+                var captured = TextBuffer.GetSegment(sourceStart, movedLength);
+                TextBuffer.Insert(paragraphStart + paragraphLength, captured.GetMemory());
                 paragraphNode.SetLength(paragraphLength + movedLength);
                 ShiftOffsetsToRoot(parent, movedLength);
 
                 int shiftedSourceStart = sourceStart + movedLength;
-                TextBuffer.e(shiftedSourceStart, movedLength);
+                TextBuffer.Remove(shiftedSourceStart, movedLength);
             }
 
             // Removing the moved paragraph may leave the list item or list empty, so empty
@@ -1041,10 +1041,10 @@ public sealed partial class TextDocument
         var blockStart = blockNode.AbsoluteOffset;
         var splitOffsetWithinBlock = splitPosition.Offset - blockStart;
 
-        var blockLength = blockNode.Span.b;
+        var blockLength = blockNode.Span.Length;
         var listItemIndex = listItemNode.GetIndexInParent();
 
-        using (kh(listNode))
+        using (BeginNodeChange(listNode))
         {
             // A split at or before the block start inserts an empty item before this one, and the
             // caret stays on the original block.
@@ -1101,9 +1101,9 @@ public sealed partial class TextDocument
             for (int i = 0; i < movingSiblings.Length; i++)
             {
                 var sibling = movingSiblings[i];
-                sibling.SetSpan(new TextSpan(movingSiblingOffset, sibling.Span.b));
+                sibling.SetSpan(new TextSpan(movingSiblingOffset, sibling.Span.Length));
                 innerNewListItem.AppendChild(sibling);
-                movingSiblingOffset += sibling.Span.b;
+                movingSiblingOffset += sibling.Span.Length;
             }
 
             innerNewListItem.SetSpan(new TextSpan(0, movingSiblingOffset));
@@ -1177,7 +1177,7 @@ public sealed partial class TextDocument
     internal static bool IsNodeEmpty(TextNode node)
     {
         // Empty means zero text length; the node may still have children.
-        return node.Span.b == 0;
+        return node.Span.Length == 0;
     }
 
     internal static bool IsFirstChild(TextNode node)
@@ -1222,8 +1222,8 @@ public sealed partial class TextDocument
     private TextPointer AppendParagraph(TextNode container)
     {
         // The end offset of the container, where the new paragraph is appended as its last child.
-        int insertOffset = container.AbsoluteOffset + container.Span.b;
-        using (kh(container))
+        int insertOffset = container.AbsoluteOffset + container.Span.Length;
+        using (BeginNodeChange(container))
         {
             var paragraph = TextNodeFactory.CreateNode(TextDocumentNodeKind.Paragraph, 0, 0);
             InsertNodeAt(container, container.Children.Count, paragraph, insertOffset);
@@ -1275,7 +1275,7 @@ public sealed partial class TextDocument
 
     public int Length
     {
-        get { return TextBuffer.i; }
+        get { return TextBuffer.Length; }
     }
 
     public IUndoManager UndoManager
@@ -1382,7 +1382,7 @@ public sealed partial class TextDocument
         // notification.
         using (BeginChange())
         {
-            kl();
+            MarkPendingChange();
             FootnotesChanged?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -1398,7 +1398,7 @@ public sealed partial class TextDocument
     {
         using (BeginChange())
         {
-            kl();
+            MarkPendingChange();
             PageBandsChanged?.Invoke(this, EventArgs.Empty);
         }
     }

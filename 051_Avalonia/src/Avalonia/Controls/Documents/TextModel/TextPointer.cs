@@ -50,8 +50,6 @@ namespace Avalonia.Controls.Documents.TextModel
             }
         }
 
-        internal TextNode d => AdjacentNode;
-
         /// <summary>
         /// Moves the pointer to <paramref name="offset"/> without checking it; the cached node is
         /// re-resolved on next use.

@@ -17,7 +17,7 @@ public sealed class DeleteImageAction : EditorAction
     public override void Execute(ITextEditorHost host)
     {
         if (host.IsReadOnly || host.TextDocument is not { } document || host.Selection is not { } selection
-            || TableTargets.GetTargetImage(host)?.a is not { } image)
+            || TableTargets.GetTargetImage(host)?.Model is not { } image)
             return;
 
         using (document.BeginSelectionContext(selection))

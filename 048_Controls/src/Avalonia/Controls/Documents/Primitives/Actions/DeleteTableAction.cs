@@ -21,7 +21,7 @@ public sealed class DeleteTableAction : EditorAction
 
     public override void Execute(ITextEditorHost host)
     {
-        if (!CanExecute(host) || TableTargets.GetTargetTable(host)?.a is not { } table)
+        if (!CanExecute(host) || TableTargets.GetTargetTable(host)?.Model is not { } table)
             return;
 
         var document = host.TextDocument!;

@@ -22,7 +22,7 @@ public sealed class DeleteTableColumnAction : EditorAction
 
     public override void Execute(ITextEditorHost host)
     {
-        if (!CanExecute(host) || TableTargets.o(host) is not { } cell || TextDocument.FindTable(cell) is not { } table)
+        if (!CanExecute(host) || TableTargets.GetTargetCellNode(host) is not { } cell || TextDocument.FindTable(cell) is not { } table)
             return;
 
         var document = host.TextDocument!;

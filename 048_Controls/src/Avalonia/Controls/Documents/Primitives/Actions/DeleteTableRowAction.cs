@@ -21,7 +21,7 @@ public sealed class DeleteTableRowAction : EditorAction
 
     public override void Execute(ITextEditorHost host)
     {
-        if (!CanExecute(host) || TableTargets.GetTargetRow(host)?.a is not { } row)
+        if (!CanExecute(host) || TableTargets.GetTargetRow(host)?.Model is not { } row)
             return;
 
         var document = host.TextDocument!;

@@ -42,7 +42,7 @@ public sealed class InsertTableColumnAction : EditorAction
 
 	public override void Execute(ITextEditorHost host)
 	{
-		if (!CanExecute(host) || TableTargets.o(host) is not { } cell || TextDocument.FindTable(cell) is not { } table)
+		if (!CanExecute(host) || TableTargets.GetTargetCellNode(host) is not { } cell || TextDocument.FindTable(cell) is not { } table)
 			return;
 
 		var document = ((IInteractiveTextHost)host).TextDocument!;

@@ -42,7 +42,7 @@ public sealed class InsertTableRowAction : EditorAction
 
 	public override void Execute(ITextEditorHost host)
 	{
-		if (!CanExecute(host) || TableTargets.GetRow(host)?.a is not { } row)
+		if (!CanExecute(host) || TableTargets.GetRow(host)?.Model is not { } row)
 			return;
 
 		var document = ((IInteractiveTextHost)host).TextDocument!;

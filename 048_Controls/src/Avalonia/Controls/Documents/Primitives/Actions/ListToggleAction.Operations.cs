@@ -42,7 +42,7 @@ public sealed partial class ListToggleAction : EditorAction, IToggleAction, IEdi
 
 	public override bool CanExecute(ITextEditorHost host)
 	{
-		return TableTargets.c(host);
+		return TableTargets.CanToggleList(host);
 	}
 
 	public override void Execute(ITextEditorHost host)
@@ -52,7 +52,7 @@ public sealed partial class ListToggleAction : EditorAction, IToggleAction, IEdi
 		{
 			return;
 		}
-		if (!TableTargets.b(host))
+		if (!TableTargets.HasTargetParagraphs(host))
 		{
 			return;
 		}
@@ -62,11 +62,11 @@ public sealed partial class ListToggleAction : EditorAction, IToggleAction, IEdi
 		// from before the edit.
 		if (IsChecked(host))
 		{
-			b(host, textDocument);
+			RemoveFromLists(host, textDocument);
 		}
 		else
 		{
-			a(host, textDocument);
+			AddToLists(host, textDocument);
 		}
 	}
 
@@ -76,7 +76,7 @@ public sealed partial class ListToggleAction : EditorAction, IToggleAction, IEdi
 		{
 			return false;
 		}
-		RichTextElement[] array = TableTargets.h(host, TextDocumentNodeKind.Paragraph);
+		RichTextElement[] array = TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.Paragraph);
 		// An empty paragraph set reports unchecked, so a first toggle creates a list.
 		if (array.Length == 0)
 		{
@@ -87,11 +87,11 @@ public sealed partial class ListToggleAction : EditorAction, IToggleAction, IEdi
 		for (int i = 0; i < array.Length; i++)
 		{
 			RichTextElement richTextElement = array[i];
-			if (richTextElement.a == null)
+			if (richTextElement.Model == null)
 			{
 				return false;
 			}
-			List list = TextDocument.ab(richTextElement.a, TextDocumentNodeKind.List)?.ad as List;
+			List list = TextDocument.FindAncestorOfKind(richTextElement.Model, TextDocumentNodeKind.List)?.Owner as List;
 			if (list == null)
 			{
 				return false;

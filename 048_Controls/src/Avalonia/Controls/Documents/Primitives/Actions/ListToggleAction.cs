@@ -9,15 +9,15 @@ public sealed partial class ListToggleAction
 	/// Puts the selected paragraphs into lists of this action's kind: a list of the other kind
 	/// takes this action's marker, and runs of plain paragraphs under one parent become a list each.
 	/// </summary>
-	private void a(ITextEditorHost host, TextDocument document)
+	private void AddToLists(ITextEditorHost host, TextDocument document)
 	{
 		var runs = new List<List<TextNode>>();
 		TextNode? runParent = null;
-		foreach (var element in TableTargets.h(host, TextDocumentNodeKind.Paragraph))
+		foreach (var element in TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.Paragraph))
 		{
-			if (element.a is not { } node || node.Kind != TextDocumentNodeKind.Paragraph)
+			if (element.Model is not { } node || node.Kind != TextDocumentNodeKind.Paragraph)
 				continue;
-			if (TextDocument.ab(node, TextDocumentNodeKind.List)?.j() is List list)
+			if (TextDocument.FindAncestorOfKind(node, TextDocumentNodeKind.List)?.Materialize() is List list)
 			{
 				list.MarkerStyle = defaultMarkerStyle;
 				runParent = null;
@@ -41,12 +41,12 @@ public sealed partial class ListToggleAction
 	/// Takes the selected paragraphs out of their lists: each list they are in is unwrapped into
 	/// plain paragraphs.
 	/// </summary>
-	private void b(ITextEditorHost host, TextDocument document)
+	private void RemoveFromLists(ITextEditorHost host, TextDocument document)
 	{
 		var lists = new List<TextNode>();
-		foreach (var element in TableTargets.h(host, TextDocumentNodeKind.Paragraph))
+		foreach (var element in TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.Paragraph))
 		{
-			if (TextDocument.ab(element.a, TextDocumentNodeKind.List) is { } list && !lists.Contains(list))
+			if (TextDocument.FindAncestorOfKind(element.Model, TextDocumentNodeKind.List) is { } list && !lists.Contains(list))
 				lists.Add(list);
 		}
 

@@ -29,7 +29,7 @@ public sealed class MergeTableCellsAction : EditorAction
 		}
 		// An explicit cell selection wins outright; the fallback below is used only when it is
 		// empty.
-		IReadOnlyList<TableCell> selectedCells = selection.e;
+		IReadOnlyList<TableCell> selectedCells = selection.CellSelection;
 		if (selectedCells != null && selectedCells.Count > 0)
 		{
 			return new List<TableCell>(selectedCells);
@@ -39,7 +39,7 @@ public sealed class MergeTableCellsAction : EditorAction
 		{
 			return cells;
 		}
-		TableSelectionHelpers.a(textDocument, selection, out TableCell startCell, out TableCell endCell);
+		TableSelectionHelpers.GetSelectionEndCells(textDocument, selection, out TableCell startCell, out TableCell endCell);
 		if (startCell != null)
 		{
 			cells.Add(startCell);
@@ -52,7 +52,7 @@ public sealed class MergeTableCellsAction : EditorAction
 		}
 		// Cells touched by the text selection are added too, again without duplicates, in the
 		// order found.
-		foreach (RichTextElement element in TableTargets.h(host, TextDocumentNodeKind.TableCell))
+		foreach (RichTextElement element in TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.TableCell))
 		{
 			if (element is TableCell cell && !cells.Contains(cell))
 			{
@@ -65,7 +65,7 @@ public sealed class MergeTableCellsAction : EditorAction
 	public override void Execute(ITextEditorHost host)
 	{
 		var cells = GetSelectedCells(host);
-		if (!CanExecute(host) || cells[0].a is not { } first || TextDocument.FindTable(first) is not { } table)
+		if (!CanExecute(host) || cells[0].Model is not { } first || TextDocument.FindTable(first) is not { } table)
 			return;
 
 		var document = ((IInteractiveTextHost)host).TextDocument!;

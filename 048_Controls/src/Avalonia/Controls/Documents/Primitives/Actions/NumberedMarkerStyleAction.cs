@@ -17,7 +17,7 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 		}
 		// Only numbered lists count; a selection holding just bullet lists leaves this action
 		// disabled.
-		List[] array = TextMarkerStyleRules.c(host);
+		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
 		foreach (List list in array)
 		{
 			if (TextMarkerStyleRules.IsExtendedMarkerStyle(list.MarkerStyle))
@@ -39,7 +39,7 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 
 	public TextMarkerStyle GetValue(ITextEditorHost host)
 	{
-		List[] array = TextMarkerStyleRules.c(host);
+		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
 		for (int i = 0; i < array.Length; i++)
 		{
 			if (TextMarkerStyleRules.IsExtendedMarkerStyle(array[i].MarkerStyle))
@@ -53,7 +53,7 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 
 	public void SetValue(ITextEditorHost host, TextMarkerStyle value)
 	{
-		List[] array = TextMarkerStyleRules.c(host);
+		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
 		// With no lists selected, nothing is changed and no undo unit is opened.
 		if (array.Length == 0)
 		{
@@ -78,7 +78,7 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 	/// </summary>
 	public bool HasConsistentValue(ITextEditorHost host)
 	{
-		List[] array = TextMarkerStyleRules.c(host);
+		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
 		TextMarkerStyle? val = null;
 		for (int i = 0; i < array.Length; i++)
 		{

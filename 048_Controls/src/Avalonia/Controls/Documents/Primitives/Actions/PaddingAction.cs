@@ -20,7 +20,7 @@ public class PaddingAction : BlockPropertyAction<Thickness>
 	/// </summary>
 	protected override RichTextElement[] ResolveTargetElements(ITextEditorHost host)
 	{
-		return TableTargets.h(host, TextDocumentNodeKind.TableCell);
+		return TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.TableCell);
 	}
 
 	/// <summary>

@@ -14,7 +14,7 @@ public sealed class PasteAction : EditorAction
 
 	public override string DisplayName => "Paste";
 
-	public override KeyGesture? Gesture => PlatformHotkeys.a(null).Paste.FirstOrDefault();
+	public override KeyGesture? Gesture => PlatformHotkeys.GetConfiguration(null).Paste.FirstOrDefault();
 
 	public override bool CanExecute(ITextEditorHost host)
 	{

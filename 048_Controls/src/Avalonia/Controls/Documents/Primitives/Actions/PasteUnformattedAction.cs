@@ -17,7 +17,7 @@ public sealed class PasteUnformattedAction : EditorAction
 	{
 		get
 		{
-			PlatformHotkeyConfiguration required = PlatformHotkeys.a(null);
+			PlatformHotkeyConfiguration required = PlatformHotkeys.GetConfiguration(null);
 			// The gesture is the command modifier plus the selection modifier with V, for example
 			// Ctrl+Shift+V where those are Ctrl and Shift.
 			return new KeyGesture(Key.V, required.CommandModifiers | required.SelectionModifiers);

@@ -50,7 +50,7 @@ public abstract class PropertyAction<T> : EditorAction, IPropertyAction<T>, IPro
 				return value3;
 			}
 		}
-		AvaloniaObject? owner = ((IInteractiveTextHost)host).TextDocument?.ac?.ad;
+		AvaloniaObject? owner = ((IInteractiveTextHost)host).TextDocument?.RootNode?.Owner;
 		if (owner != null)
 		{
 			return owner.GetValue(Property);

@@ -9,7 +9,7 @@ public sealed class RedoAction : EditorAction
 
 	public override string DisplayName => "Redo";
 
-	public override KeyGesture? Gesture => PlatformHotkeys.a(null).Redo.FirstOrDefault();
+	public override KeyGesture? Gesture => PlatformHotkeys.GetConfiguration(null).Redo.FirstOrDefault();
 
 	public override bool CanExecute(ITextEditorHost host)
 	{

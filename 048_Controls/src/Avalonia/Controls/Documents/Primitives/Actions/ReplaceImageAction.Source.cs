@@ -5,9 +5,9 @@ namespace Avalonia.Controls.Documents.Primitives.Actions;
 public sealed partial class ReplaceImageAction
 {
 	/// <summary>Gives the target image new encoded data, as one undoable change.</summary>
-	private static void a(ITextEditorHost host, ReadOnlyMemory<byte> data, string mimeType)
+	private static void SetImageData(ITextEditorHost host, ReadOnlyMemory<byte> data, string mimeType)
 	{
-		if (TableTargets.e(host) is not { } image || ((IInteractiveTextHost)host).TextDocument is not { } document)
+		if (TableTargets.GetTargetImage(host) is not { } image || ((IInteractiveTextHost)host).TextDocument is not { } document)
 			return;
 
 		using (document.UndoManager?.BeginUndoUnit("Replace Image"))

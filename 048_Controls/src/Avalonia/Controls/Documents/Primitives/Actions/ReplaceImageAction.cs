@@ -14,7 +14,7 @@ public sealed partial class ReplaceImageAction : EditorAction
 		{
 			return false;
 		}
-		return TableTargets.e(host) != null;
+		return TableTargets.GetTargetImage(host) != null;
 	}
 
 	public override void Execute(ITextEditorHost host)
@@ -34,7 +34,7 @@ public sealed partial class ReplaceImageAction : EditorAction
 		if (picked.HasValue)
 		{
 			ImagePicker.PickedImage image = picked.GetValueOrDefault();
-			a(host, image.Data, image.MimeType);
+			SetImageData(host, image.Data, image.MimeType);
 		}
 	}
 }

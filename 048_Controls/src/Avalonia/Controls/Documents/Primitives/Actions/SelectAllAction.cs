@@ -9,7 +9,7 @@ public sealed class SelectAllAction : EditorAction
 
 	public override string DisplayName => "Select All";
 
-	public override KeyGesture? Gesture => PlatformHotkeys.a(null).SelectAll.FirstOrDefault();
+	public override KeyGesture? Gesture => PlatformHotkeys.GetConfiguration(null).SelectAll.FirstOrDefault();
 
 	public override bool CanExecute(ITextEditorHost host)
 	{

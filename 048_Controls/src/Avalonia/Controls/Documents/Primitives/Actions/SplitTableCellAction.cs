@@ -14,7 +14,7 @@ public sealed class SplitTableCellAction : EditorAction
 		{
 			return false;
 		}
-		TableCell cell = TableTargets.o(host)?.j() as TableCell;
+		TableCell cell = TableTargets.GetTargetCellNode(host)?.Materialize() as TableCell;
 		if (cell != null)
 		{
 			// A cell can be split only if it spans more than one column or more than one row.
@@ -29,7 +29,7 @@ public sealed class SplitTableCellAction : EditorAction
 
 	public override void Execute(ITextEditorHost host)
 	{
-		if (!CanExecute(host) || TableTargets.o(host) is not { } node || node.Materialize() is not TableCell cell
+		if (!CanExecute(host) || TableTargets.GetTargetCellNode(host) is not { } node || node.Materialize() is not TableCell cell
 			|| TextDocument.FindTable(node) is not { } table)
 			return;
 

@@ -13,7 +13,7 @@ public sealed class StrikethroughAction : FormattingToggleAction<TextDecorationC
 	/// <summary>
 	/// The gesture is the platform modifier returned by the helper plus the minus key.
 	/// </summary>
-	public override KeyGesture? Gesture => new KeyGesture(Key.OemMinus, PlatformHotkeys.b(null));
+	public override KeyGesture? Gesture => new KeyGesture(Key.OemMinus, PlatformHotkeys.GetCommandShiftModifiers(null));
 
 	protected override StyledProperty<TextDecorationCollection?> Property => RichInline.TextDecorationsProperty;
 

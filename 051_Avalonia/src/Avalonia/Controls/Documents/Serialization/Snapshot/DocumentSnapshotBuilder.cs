@@ -540,7 +540,6 @@ public sealed class DocumentSnapshotBuilder
         AddRun(text.AsMemory(), formatting, elementFormatting);
 
     // Other names the readers use for the table column setters.
-    internal DocumentSnapshotBuilder g(IReadOnlyList<TableColumnWidth>? widths) => ApplyTableColumns(widths);
 
     internal DocumentSnapshotBuilder SetTableColumnWidths(IReadOnlyList<TableColumnWidth>? widths) => ApplyTableColumns(widths);
 

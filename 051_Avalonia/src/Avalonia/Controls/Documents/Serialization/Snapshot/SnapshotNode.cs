@@ -16,8 +16,6 @@ public abstract class SnapshotNode
     // Other names the text model uses for the empty child list.
     internal static SnapshotNodeChildren Empty => EmptyChildren;
 
-    internal static SnapshotNodeChildren a => EmptyChildren;
-
     protected SnapshotNode(
         TextDocumentNodeKind kind,
         int startOffset,
