@@ -1103,7 +1103,7 @@ internal sealed class FlowDocumentReader
         // The builder is called only when at least one width was parsed.
         if (list.Count > 0)
         {
-            _builder.g(list);
+            _builder.ApplyTableColumns(list);
         }
     }
 
