@@ -41,7 +41,7 @@ internal sealed class DocumentXmlWriter
     {
         // Only the root element carries the namespace; child elements written without one inherit
         // it as the default namespace.
-        _writer.WriteStartElement("FlowDocument", "https://github.com/cynonor");
+        _writer.WriteStartElement("FlowDocument", "https://github.com/avaloniaui");
 
         var format = _snapshot.DocumentFormatting;
         if (format.PagePadding.HasValue)

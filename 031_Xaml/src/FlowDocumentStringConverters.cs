@@ -13,7 +13,7 @@ using Avalonia.Media;
 internal static class FlowDocumentStringConverters
 {
     // Namespace.
-    internal const string AvaloniaNamespaceUri = "https://github.com/cynonor";
+    internal const string AvaloniaNamespaceUri = "https://github.com/avaloniaui";
 
     // Element names.
     internal const string FlowDocument = "FlowDocument";
