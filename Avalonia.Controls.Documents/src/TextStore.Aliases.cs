@@ -5,7 +5,6 @@ using System;
 /// </summary>
 internal sealed partial class TextStore
 {
-
     public CapturedText Capture(int offset, int length) => GetSegment(offset, length);
 
     public CapturedText CaptureText(int offset, int length) => GetSegment(offset, length);
