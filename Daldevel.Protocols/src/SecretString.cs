@@ -14,7 +14,7 @@ namespace Daldevel.Protocols
         /// Seed of the mask stream; Get and GetUtf8 rebuild the same sequence from it, so it must
         /// never change after characters are stored.
         /// </summary>
-        private readonly int p = Environment.TickCount;
+        private readonly int seed = Environment.TickCount;
         private bool isReadOnly;
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Daldevel.Protocols
                 var newArr = new char[Length + 16];
                 Array.Copy(chars, newArr, Length);
 
-                var r = new Random(p);
+                var r = new Random(seed);
 
                 // Skips the values already used by existing slots so the new block continues the
                 // same stream; e.g. at Length 32 it discards 32 values.
@@ -122,7 +122,7 @@ namespace Daldevel.Protocols
         public char[] Get()
         {
             var buff = new char[Length];
-            var r = new Random(p);
+            var r = new Random(seed);
 
             for (var i = 0; i < Length; i++)
             {
@@ -139,7 +139,7 @@ namespace Daldevel.Protocols
         /// </summary>
         public byte[] GetUtf8()
         {
-            var r1 = new Random(p);
+            var r1 = new Random(seed);
 
             // Decrypt string.
             for (var i = 0; i < Length; i++)
@@ -152,7 +152,7 @@ namespace Daldevel.Protocols
             var encrypted = Encoding.UTF8.GetBytes(chars, 0, Length);
 
             // Encrypt again - use new Random to support concurrent execution of GetUtf8.
-            var r2 = new Random(p);
+            var r2 = new Random(seed);
 
             for (var i = 0; i < Length; i++)
             {

@@ -18,16 +18,16 @@ public sealed class Csv
 
     private readonly List<CsvRow> rows = [];
 
-    private bool ed;
+    private bool hasHeader;
 
     [MemberNotNullWhen(true, nameof(Header))]
     public bool HasHeader
     {
         [MemberNotNullWhen(true, nameof(Header))]
-        get => ed;
+        get => hasHeader;
 
         [MemberNotNullWhen(true, nameof(Header))]
-        private set => ed = value;
+        private set => hasHeader = value;
     }
 
     public string[] Header { get; private set; }

@@ -11,30 +11,30 @@ namespace Client.Interfaces.Implementations;
 /// </summary>
 public class MenuProviderListener : Java.Lang.Object, IMenuProvider
 {
-    private readonly IOnMenuProviderCallback bs;
+    private readonly IOnMenuProviderCallback callback;
 
     public MenuProviderListener(IOnMenuProviderCallback onMenuProviderCallback)
     {
-        bs = onMenuProviderCallback;
+        callback = onMenuProviderCallback;
     }
 
     public void OnCreateMenu(IMenu p0, MenuInflater p1)
     {
-        bs.OnCreateMenu(p0, p1);
+        callback.OnCreateMenu(p0, p1);
     }
 
     public bool OnMenuItemSelected(IMenuItem p0)
     {
-        return bs.OnMenuItemSelected(p0);
+        return callback.OnMenuItemSelected(p0);
     }
 
     public void OnPrepareMenu(IMenu menu)
     {
-        bs.OnPrepareMenu(menu);
+        callback.OnPrepareMenu(menu);
     }
 
     public void OnMenuClosed(IMenu menu)
     {
-        bs.OnMenuClosed(menu);
+        callback.OnMenuClosed(menu);
     }
 }
