@@ -1363,10 +1363,10 @@ namespace Client.Controls
         private static extern IntPtr webview_new_ephemeral();
 
         [DllImport(Lib)]
-        private static extern void load_html(IntPtr obj, string html);
+        private static extern void load_html(IntPtr webview, string html);
 
         [DllImport(Lib)]
-        private static extern void load_uri(IntPtr obj, string uri);
+        private static extern void load_uri(IntPtr webview, string uri);
 
         [DllImport(Lib)]
         private static extern void close_webview(IntPtr webview);
@@ -1424,7 +1424,7 @@ namespace Client.Controls
         private static extern WebKitAuthenticationScheme get_webKit_authentication_request_authentication_scheme(IntPtr request);
         
         [DllImport(Lib)]
-        private static extern string get_evaluate_javascript_string(IntPtr obj);
+        private static extern string get_evaluate_javascript_string(IntPtr webview);
 
         [DllImport(Lib)]
         private static extern bool set_callback_menu(IntPtr webview, ContextMenuHandler fn);

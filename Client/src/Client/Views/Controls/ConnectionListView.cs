@@ -612,11 +612,11 @@ namespace Client.Views.Controls
 				return Gtk.TreeIter.Zero;
 			}
 
-			var obj = ConnectionModelFilter.GetValue(nodeParam, CONN_TREE_COLUMN_TAG);
-			var connection = obj as Connection;
+			var rowTag = ConnectionModelFilter.GetValue(nodeParam, CONN_TREE_COLUMN_TAG);
+			var connection = rowTag as Connection;
 			// Group rows carry a StringTag; it is resolved to its group entry only when groups are
 			// requested.
-			if (connection is null && includeGroups && obj is StringTag tag)
+			if (connection is null && includeGroups && rowTag is StringTag tag)
 			{
 				connection = EngineCurrencyManager.DataSourceEngine.FindConnectionGroup(tag.Value);
 			}

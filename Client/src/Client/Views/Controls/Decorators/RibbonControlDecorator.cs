@@ -1191,10 +1191,10 @@ namespace Client.Views.Controls.Decorators
             
             // The option is saved before the dashboard opens or closes, so the persisted value
             // follows the button even if opening fails.
-            var obj = (ToggleButton)sender;
-            Managers.OptionManager.Options.ShowDashboardSectionPane = obj.Active;
+            var toggleButton = (ToggleButton)sender;
+            Managers.OptionManager.Options.ShowDashboardSectionPane = toggleButton.Active;
             Managers.OptionManager.SaveOptions(false);
-            if (obj.Active)
+            if (toggleButton.Active)
             {
                 Managers.EmbeddedViewManager.OpenDashboard();
                 // Opening alone is followed by a refresh against the current engine and main form
