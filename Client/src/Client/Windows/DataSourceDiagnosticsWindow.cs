@@ -181,19 +181,19 @@ public partial class DataSourceDiagnosticsWindow : BaseWindow
     /// caller skips that row. Text that does not parse throws, and the caller counts the row as a
     /// failure.
     /// </summary>
-    private static Guid? ReadGuid(object obj)
+    private static Guid? ReadGuid(object value)
     {
-        if (obj == null || obj is DBNull)
+        if (value == null || value is DBNull)
         {
             return null;
         }
 
-        if (obj is Guid)
+        if (value is Guid)
         {
-            return (Guid)obj;
+            return (Guid)value;
         }
 
-        return new Guid(obj.ToString());
+        return new Guid(value.ToString());
     }
 
     /// <summary>

@@ -141,11 +141,11 @@ namespace Client.Windows
             this.storeBroadcastList.Foreach((model, _, iter) =>
             {
                 uint valueKey;
-                var obj = this.storeBroadcastList.GetValue(iter, BROADCASTLIST_VALUE_COLUMN);
+                var cellValue = this.storeBroadcastList.GetValue(iter, BROADCASTLIST_VALUE_COLUMN);
 
-                if (obj is uint @uint)
+                if (cellValue is uint key)
                 {
-                    valueKey = @uint;
+                    valueKey = key;
                 }
                 else
                 {

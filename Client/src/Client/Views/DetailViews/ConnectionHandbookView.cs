@@ -322,13 +322,13 @@ namespace Client.Views.DetailViews
                 history1 = histories[1];
             }
 
-            var text1 = history1.Data;
-            var text2 = history2.Data;
+            var data1 = history1.Data;
+            var data2 = history2.Data;
 
             var header1 = $"{history1.DisplayName} - {history1.ModifiedDate.ToString(FormatManager.GetDateTimeFormat())}";
             var header2 = $"{history2.DisplayName} - {history2.ModifiedDate.ToString(FormatManager.GetDateTimeFormat())}";
 
-            var html = DiffPlexHelper.GenerateDiffHtml(header1, text1, header2, text2, ManifestManager.GetText("Daldevel.RemoteDesktopManager.Resources.Html.DiffPlex.htm"));
+            var html = DiffPlexHelper.GenerateDiffHtml(header1, data1, header2, data2, ManifestManager.GetText("Daldevel.RemoteDesktopManager.Resources.Html.DiffPlex.htm"));
 
             UIService.ShowCompareView(html);
         }

@@ -116,11 +116,11 @@ namespace Client.Views.Management.User
                 
                 // This reads the entity flags, which Save copies from the store, not the store
                 // cells themselves. Call Save first or recent toggles are missed.
-                var array = chkUseSimplifiedSecurity.Active
+                var groupIds = chkUseSimplifiedSecurity.Active
                     ? groups.ToArray().Where(g => g.View).Select(g => g.ID).ToArray()
                     : groups.ToArray().Where(g => g.View || g.Add || g.Edit || g.Delete).Select(g => g.ID).ToArray();
 
-                return array;
+                return groupIds;
             }
         }
 
