@@ -42,19 +42,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public static void FocusTemplateOptions()
             {
-                int num;
+                int pageIndex;
                 if (EmbeddedViewManager.TemplateOptionsView == null)
                 {
                     EmbeddedViewManager.TemplateOptionsView = new EmbeddedTemplateOptionsView(ConnectionManager.DataSourceID);
                     var header = new TabHeader(UIResources.lblTemplates, ImageResources.RibbonTemplateSmall, true) { OnClose = EmbeddedViewManager.TemplateOptionsView.Close };
-                    num = EmbeddedViewManager.MainTabContainer.AppendPage(EmbeddedViewManager.TemplateOptionsView, header);
+                    pageIndex = EmbeddedViewManager.MainTabContainer.AppendPage(EmbeddedViewManager.TemplateOptionsView, header);
                 }
                 else
                 {
-                    num = EmbeddedViewManager.MainTabContainer.PageNum(EmbeddedViewManager.TemplateOptionsView);
+                    pageIndex = EmbeddedViewManager.MainTabContainer.PageNum(EmbeddedViewManager.TemplateOptionsView);
                 }
 
-                EmbeddedViewManager.MainTabContainer.CurrentPage = num;
+                EmbeddedViewManager.MainTabContainer.CurrentPage = pageIndex;
             }
 
             public static void FocusNetworkScanView()

@@ -29,8 +29,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         continue;
                     }
 
-                    var num = EmbeddedViewManager.MainTabContainer.PageNum(widget);
-                    EmbeddedViewManager.MainTabContainer.CurrentPage = num;
+                    var pageIndex = EmbeddedViewManager.MainTabContainer.PageNum(widget);
+                    EmbeddedViewManager.MainTabContainer.CurrentPage = pageIndex;
                     return;
                 }
             }
