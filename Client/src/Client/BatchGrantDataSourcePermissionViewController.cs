@@ -504,9 +504,9 @@ namespace Client
         {
             List<UnifiedEntityModel> transferredModels = new List<UnifiedEntityModel>();
 
-            foreach (NSObject obj in transferred)
+            foreach (NSObject transferredObject in transferred)
             {
-                if (obj is UnifiedEntityModel roleModel)
+                if (transferredObject is UnifiedEntityModel roleModel)
                 {
                     transferredModels.Add(roleModel);
                 }
@@ -696,11 +696,11 @@ namespace Client
 
             // Each selected row is moved from the assigned list back to the available list,
             // matched by ID, and then both tables are rebuilt.
-            foreach (var obj in acAssigned.SelectedObjects)
+            foreach (var selectedObject in acAssigned.SelectedObjects)
             {
                 // A non-model entry stops the loop without a rebuild, so moves made earlier in
                 // this loop are not shown until the next rebuild.
-                if (!(obj is UnifiedEntityModel selected))
+                if (!(selectedObject is UnifiedEntityModel selected))
                 {
                     return;
                 }
@@ -723,9 +723,9 @@ namespace Client
 
             // The available-to-assigned counterpart of tvSelected_DoubleClick uses the same ID
             // matching and the same rebuild.
-            foreach (var obj in acAvailable.SelectedObjects)
+            foreach (var selectedObject in acAvailable.SelectedObjects)
             {
-                if (!(obj is UnifiedEntityModel selected))
+                if (!(selectedObject is UnifiedEntityModel selected))
                 {
                     return;
                 }
@@ -792,9 +792,9 @@ namespace Client
                 NSObject[] diff = copySelection.Except(acThisArranged).ToArray();
 
                 acOther.Remove(diff);
-                foreach (var obj in diff)
+                foreach (var droppedObject in diff)
                 {
-                    if(obj is UnifiedEntityModel roleModel)
+                    if(droppedObject is UnifiedEntityModel roleModel)
                         acThis.AddObject(roleModel);
                 }
 

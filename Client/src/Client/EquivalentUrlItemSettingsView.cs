@@ -197,7 +197,7 @@ namespace Client
 
 		    if (window != null)
 		    {
-		        bool flag = window.MakeFirstResponder(websiteTextField);
+		        bool becameFirstResponder = window.MakeFirstResponder(websiteTextField);
 		    }
 		}
 
@@ -225,8 +225,8 @@ namespace Client
         protected override void Initialize()
 		{
 			base.Initialize();
-			NSArray nSArray;
-			bool flag = NSBundle.MainBundle.LoadNibNamed("EquivalentUrlItemSettingsView", this, out nSArray);
+			NSArray topLevelObjects;
+			bool loaded = NSBundle.MainBundle.LoadNibNamed("EquivalentUrlItemSettingsView", this, out topLevelObjects);
 			topView.TranslatesAutoresizingMaskIntoConstraints = false;
 			AddSubview(topView);
 			// Auto Layout constraints size this view, so constraints derived from the autoresizing

@@ -57,8 +57,8 @@ namespace Client
 		{
 			// Unlike Add, any element that is not a ListItem throws InvalidCastException here. The
 			// sequence is enumerated twice, so pass a materialized collection.
-			var array = items.Cast<ListItem>().ToArray();
-			NSObject[] obj = array;
+			var listItems = items.Cast<ListItem>().ToArray();
+			NSObject[] nsObjects = listItems;
 			items.ForEach(i => i.OnChangedName += (sender, e) =>
 				{
 					if (removeHandlers != null)
@@ -68,7 +68,7 @@ namespace Client
 				});
 
 			// The parameter shadows the field, hence this.items.
-			this.items.InsertObjects(NSStringItems, this, obj);
+			this.items.InsertObjects(NSStringItems, this, nsObjects);
 		}
 
 		public void Clear()

@@ -81,8 +81,8 @@ namespace Client
 		protected override void Initialize()
 		{
 			base.Initialize();
-			NSArray nSArray;
-			bool flag = NSBundle.MainBundle.LoadNibNamed("WebCustomAutoFillSettingsItemView", this, out nSArray);
+			NSArray topLevelObjects;
+			bool loaded = NSBundle.MainBundle.LoadNibNamed("WebCustomAutoFillSettingsItemView", this, out topLevelObjects);
 			topView.TranslatesAutoresizingMaskIntoConstraints = false;
 			AddSubview(topView);
 			TranslatesAutoresizingMaskIntoConstraints = false;
