@@ -713,8 +713,8 @@ namespace Client.Scaffolds
 		private static readonly string[] noAutomaticKvoKeys = new string[]{};
 		[Export("automaticallyNotifiesObserversForKey:")]
 		public static bool AutomaticallyNotifiesObserversForKey(string key) {
-			var flag = noAutomaticKvoKeys != null;
-			if (flag && Enumerable.Contains(noAutomaticKvoKeys, key)) {
+			var hasKeyList = noAutomaticKvoKeys != null;
+			if (hasKeyList && Enumerable.Contains(noAutomaticKvoKeys, key)) {
 				return false;
 			}
 

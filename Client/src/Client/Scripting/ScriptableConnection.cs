@@ -143,12 +143,12 @@ namespace Client.Scripting
 						NSAppleEventDescriptor nsAppleEventDescriptor = new NSAppleEventDescriptor(NSAppleEventDescriptorType.List);
 						// Apple event list indices start at 1.
 						nint i = 1;
-						foreach (object obj in enumerable)
+						foreach (object element in enumerable)
 						{
 								// Null elements become empty descriptors so the list keeps the
 								// length and order of the source.
-								NSAppleEventDescriptor nsAppleEventDescriptor2 = (obj == null) ? new NSAppleEventDescriptor() : ToAppleEventDescriptor(obj, obj.GetType());
-								nsAppleEventDescriptor.InsertDescriptoratIndex(nsAppleEventDescriptor2, i++);
+								NSAppleEventDescriptor elementDescriptor = (element == null) ? new NSAppleEventDescriptor() : ToAppleEventDescriptor(element, element.GetType());
+								nsAppleEventDescriptor.InsertDescriptoratIndex(elementDescriptor, i++);
 						}
 						return nsAppleEventDescriptor;
 				}
@@ -176,16 +176,16 @@ namespace Client.Scripting
 						// value is dropped.
 						if (type == null) { return null; }
 						
-						Array array = Array.CreateInstance(type.GetElementType(), descriptor.NumberOfItems);
+						Array elements = Array.CreateInstance(type.GetElementType(), descriptor.NumberOfItems);
 						for (nint j = 1; j <= descriptor.NumberOfItems; j++)
 						{
-								NSAppleEventDescriptor descriptor2 = descriptor.DescriptorAtIndex(j);
+								NSAppleEventDescriptor itemDescriptor = descriptor.DescriptorAtIndex(j);
 								// Descriptor positions are 1-based and array slots 0-based, so a
 								// three-item list fills slots 0 to 2. Each item is converted with
 								// the element type, so nested lists recurse.
-								array.SetValue(ToNSObject(descriptor2, type.GetElementType()), (int)(j - 1));
+								elements.SetValue(ToNSObject(itemDescriptor, type.GetElementType()), (int)(j - 1));
 						}
-						return array;
+						return elements;
 				}
 
 				[Export("close:")]

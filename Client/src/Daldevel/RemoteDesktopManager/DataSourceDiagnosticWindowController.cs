@@ -675,14 +675,14 @@ namespace Daldevel.RemoteDesktopManager
 		/// Returns null for a null reference or DBNull. A value that is not a Guid is parsed from its
 		/// string form, and an unparsable value throws FormatException to the caller.
 		/// </summary>
-		Guid? ReadGuid(object obj)
+		Guid? ReadGuid(object value)
 		{
-			if (obj == null || obj is DBNull)
+			if (value == null || value is DBNull)
 			{
 				return null;
 			}
 
-			return obj is Guid ? (Guid)obj : new Guid(obj.ToString());
+			return value is Guid ? (Guid)value : new Guid(value.ToString());
 		}
 
 		#endregion
