@@ -488,7 +488,7 @@ namespace Daldevel.RemoteDesktopManager
             }
         }
 
-		void BrowseBackup(object obj, System.EventArgs e)
+		void BrowseBackup(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -512,13 +512,13 @@ namespace Daldevel.RemoteDesktopManager
 			}  
 		}
 
-		void CreateAccount(object obj, System.EventArgs e)
+		void CreateAccount(object sender, System.EventArgs e)
 		{
 			ActionManager.CreateRDMOAccount();
 			this.SetControlStates();
 		}
 
-		void Login(object obj, System.EventArgs e)
+		void Login(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -547,13 +547,13 @@ namespace Daldevel.RemoteDesktopManager
 			this.SetControlStates();
 		}
 
-		void Logout(object obj, System.EventArgs e)
+		void Logout(object sender, System.EventArgs e)
 		{
 			ActionManager.RDMOLogout();
 			this.SetControlStates();
 		}
 
-		void Migrate(object obj, System.EventArgs e)
+		void Migrate(object sender, System.EventArgs e)
 		{
 			// Migration applies only to a data source that currently uses the account backup.
 			if (dataSource.BackupConnectionType != BackupConnectionType.DaldevelAccount)
@@ -598,7 +598,7 @@ namespace Daldevel.RemoteDesktopManager
 			LoadData(this.dataSource, false);
 		}
 
-		void SelectRDMO(object obj, System.EventArgs e)
+		void SelectRDMO(object sender, System.EventArgs e)
 		{
 			if (CloudManager.IsLogged == false)
 			{
@@ -623,7 +623,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 		}
 
-		void SelectVariable(object obj, System.EventArgs e)
+		void SelectVariable(object sender, System.EventArgs e)
 		{
 			// The focused text view is captured before the variable picker opens, because the
 			// picker may take focus. If no text view had focus, the chosen variable is not

@@ -152,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// Opens the account picker against the vault with the current credentials. Any cancel,
 		/// empty selection or missing request id returns without changing the model.
 		/// </summary>
-		void SelectEntry(object obj, EventArgs e)
+		void SelectEntry(object sender, EventArgs e)
 		{
 			if (!CanLoginFromControls())
 				return;
@@ -226,7 +226,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.ConnectionModel.Credentials.BeyondTrustPasswordSafeEntryName = result.Account;
 		}
 
-		void SelectHost(object obj, EventArgs e)
+		void SelectHost(object sender, EventArgs e)
 		{
 			// An empty or null result means nothing was picked, so the current host stays.
 			string result = Kernel.UIService.SelectHost(null);

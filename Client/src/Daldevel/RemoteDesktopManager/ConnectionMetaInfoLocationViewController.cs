@@ -160,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Lets the user pick a site contact and then stores both its name and its link ID.
         /// </summary>
-        private void ChooseSite(object obj, EventArgs e)
+        private void ChooseSite(object sender, EventArgs e)
         {
             // Operator precedence matters here, so each branch applies the site-type filter; the
             // non-global branch combines contacts from the current UI engine with the

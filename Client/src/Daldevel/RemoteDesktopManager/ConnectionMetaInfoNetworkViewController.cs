@@ -236,7 +236,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// A null or empty result means nothing was chosen, and the current machine name is kept.
         /// </summary>
-        private void Selecthost(object obj, EventArgs e)
+        private void Selecthost(object sender, EventArgs e)
         {
             var resultHost = Kernel.UIService.SelectHost(null);
             if (!string.IsNullOrEmpty(resultHost))

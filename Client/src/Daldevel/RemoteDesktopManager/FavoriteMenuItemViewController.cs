@@ -135,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager
             buttonFavorite.Image = img;
         }
         
-        void UpdateFavoriteStatus(object obj, EventArgs e)
+        void UpdateFavoriteStatus(object sender, EventArgs e)
         {
             // Nothing happens, and the star keeps its look, unless the entry stands for a
             // repository and the favourites list is loaded.

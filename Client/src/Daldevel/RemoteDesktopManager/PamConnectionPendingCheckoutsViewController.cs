@@ -78,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager
             acPendingCheckouts.Content = pendingCheckouts;
         }
 
-        private void ViewRequest(object obj, EventArgs args)
+        private void ViewRequest(object sender, EventArgs args)
         {
             if (acPendingCheckouts.SelectedObjects.Length == 0)
                 return;
