@@ -444,16 +444,16 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			var array = new NSMutableArray();
+			var nodeDictionaries = new NSMutableArray();
 			var paths = string.Empty;
 			foreach (EmbeddedGoogleDriveViewController.DraggedNode file in files)
 			{
-				array.Add(file.ToDictionary());
+				nodeDictionaries.Add(file.ToDictionary());
 				paths += string.Format("{0}\n", file.Path);
 			}
 
 			var pathsData = NSData.FromString(paths);
-			var data = NSKeyedArchiver.ArchivedDataWithRootObject(array);
+			var data = NSKeyedArchiver.ArchivedDataWithRootObject(nodeDictionaries);
 
 			NSPasteboard.GeneralPasteboard.ClearContents();
 			var count = NSPasteboard.GeneralPasteboard.DeclareTypes(new[] { FileHelper.StringPasteboardType, ActionDragType }, null);
@@ -519,14 +519,14 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			var obj = _CloudClient.List(remoteNode.Parent.ID).ToArray().FirstOrDefault(c => c.Id == remoteNode.ID);
+			var remoteFile = _CloudClient.List(remoteNode.Parent.ID).ToArray().FirstOrDefault(c => c.Id == remoteNode.ID);
 
-			if (obj == null)
+			if (remoteFile == null)
 			{
 				return;
 			}
 
-			_CloudClient.Rename(obj, e.NewName);
+			_CloudClient.Rename(remoteFile, e.NewName);
 			RefreshGoogleDriveData();
 		}
 
@@ -1010,19 +1010,19 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					// The editable name cell binds editable to CanRename. Rename mode is enabled
 					// by mnuRenameClick and turned off again when editing ends.
-					NSTableCellView nSTableCellView = (NSTableCellView)outlineView.MakeView("EditNameCell", this);
-					nSTableCellView.TextField.Delegate = new GoogleDriveTextFieldDelegate(remoteNode);
-					nSTableCellView.TextField.Bind(new NSString("value"), remoteNode, nameof(GoogleDriveNode.Name), ObjectHelper.NSDictionaryEmpty);
-					nSTableCellView.TextField.Bind(new NSString("editable"), remoteNode, nameof(GoogleDriveNode.CanRename), ObjectHelper.NSDictionaryEmpty);
-					nSTableCellView.TextField.Bind(new NSString(nameof(GoogleDriveNode.CanRename)), remoteNode, nameof(GoogleDriveNode.CanRename), ObjectHelper.NSDictionaryEmpty);
-					nSTableCellView.ImageView.Bind(new NSString("value"), remoteNode, nameof(GoogleDriveNode.Image), ObjectHelper.NSDictionaryEmpty);
-					return nSTableCellView;
+					NSTableCellView editCell = (NSTableCellView)outlineView.MakeView("EditNameCell", this);
+					editCell.TextField.Delegate = new GoogleDriveTextFieldDelegate(remoteNode);
+					editCell.TextField.Bind(new NSString("value"), remoteNode, nameof(GoogleDriveNode.Name), ObjectHelper.NSDictionaryEmpty);
+					editCell.TextField.Bind(new NSString("editable"), remoteNode, nameof(GoogleDriveNode.CanRename), ObjectHelper.NSDictionaryEmpty);
+					editCell.TextField.Bind(new NSString(nameof(GoogleDriveNode.CanRename)), remoteNode, nameof(GoogleDriveNode.CanRename), ObjectHelper.NSDictionaryEmpty);
+					editCell.ImageView.Bind(new NSString("value"), remoteNode, nameof(GoogleDriveNode.Image), ObjectHelper.NSDictionaryEmpty);
+					return editCell;
 				}
 
-				NSTableCellView nSTableCellView2 = (NSTableCellView)outlineView.MakeView("NoEditCell", this);
-				nSTableCellView2.TextField.Bind(new NSString("value"), remoteNode, nameof(GoogleDriveNode.Name), ObjectHelper.NSDictionaryEmpty);
+				NSTableCellView noEditCell = (NSTableCellView)outlineView.MakeView("NoEditCell", this);
+				noEditCell.TextField.Bind(new NSString("value"), remoteNode, nameof(GoogleDriveNode.Name), ObjectHelper.NSDictionaryEmpty);
 
-				return nSTableCellView2;
+				return noEditCell;
 			}
 
 			public override bool ShouldExpandItem(NSOutlineView outlineView, NSObject item)

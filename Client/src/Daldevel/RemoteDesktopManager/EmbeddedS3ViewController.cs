@@ -685,8 +685,8 @@ namespace Daldevel.RemoteDesktopManager
 					do
 					{
 						response = awsClient.ListObjectsAsync(request).Result;
-						foreach (var obj in response.S3Objects)
-							awsClient.DeleteObjectAsync(new DeleteObjectRequest {BucketName = bucketName, Key = obj.Key}).Wait();
+						foreach (var s3Object in response.S3Objects)
+							awsClient.DeleteObjectAsync(new DeleteObjectRequest {BucketName = bucketName, Key = s3Object.Key}).Wait();
 
 
 						request.Marker = response.NextMarker;
@@ -894,9 +894,9 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							var response = awsClient.ListObjectsAsync(request).Result;
 
-							foreach (var obj in response.S3Objects)
+							foreach (var s3Object in response.S3Objects)
 							{
-								var currentKey = obj.Key;
+								var currentKey = s3Object.Key;
 								// Strips the prefix; the folder's own marker becomes empty and is
 								// skipped.
 								if (currentKey.StartsWith(folderName, StringComparison.InvariantCulture))
@@ -905,7 +905,7 @@ namespace Daldevel.RemoteDesktopManager
 								if (string.IsNullOrEmpty(currentKey))
 									continue;
 
-								var isDirectory = obj.Key.EndsWith("/", StringComparison.InvariantCulture);
+								var isDirectory = s3Object.Key.EndsWith("/", StringComparison.InvariantCulture);
 								var delimiterIndex = currentKey.IndexOf("/", StringComparison.InvariantCulture);
 								// A trailing "/" alone does not count here, so an explicit marker
 								// "sub/" stays a direct child folder.
@@ -938,13 +938,13 @@ namespace Daldevel.RemoteDesktopManager
 								else
 								{
 									var extension = Path.GetExtension(currentKey);
-									var size = obj.Size;
+									var size = s3Object.Size;
 									var lastModified = DateTime.MinValue;
 									// LastModified may throw for some providers; the node then
 									// keeps DateTime.MinValue.
 									try
 									{
-										lastModified = obj.LastModified.GetValueOrDefault();
+										lastModified = s3Object.LastModified.GetValueOrDefault();
 									}
 									catch (Exception)
 									{

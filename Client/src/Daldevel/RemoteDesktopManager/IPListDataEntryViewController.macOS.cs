@@ -149,14 +149,14 @@ namespace Daldevel.RemoteDesktopManager
 			
 			// Saves what the array controller arranges first, so the saved order follows the current
 			// sort, then appends the items hidden by an active filter from ipListDataList.
-			var arr = this.acIPList.ArrangedObjects();
+			var arrangedObjects = this.acIPList.ArrangedObjects();
 			var ipList = new List<DataEntryIPListItem>();
 
-			foreach (var obj in arr)
+			foreach (var arrangedObject in arrangedObjects)
 			{
-				var test = obj as IPListData;
-				if (test != null)
-                    ipList.Add(test.Item);
+				var wrapper = arrangedObject as IPListData;
+				if (wrapper != null)
+                    ipList.Add(wrapper.Item);
 			}
 
 			ipList.AddRange(this.ipListDataList.Where(x => !ipList.Any(y => ReferenceEquals(x, y))).ToArray());

@@ -164,11 +164,11 @@ namespace Daldevel.RemoteDesktopManager
 
             if (this.ACLocal.SelectedObjects.Length > 0)
             {
-                foreach (var obj in ACLocal.SelectedObjects)
+                foreach (var selectedObject in ACLocal.SelectedObjects)
                 {
                     // Assumes every selected object is a ConnectionData, which holds because
                     // LoadConnectionList fills the content only with those.
-                    var data = obj as ConnectionData;
+                    var data = selectedObject as ConnectionData;
                     ConnectionOverrideManager.RemoveUserOverride(this.Engine, data.Connection, OverrideMode.Local);
                 }
             }

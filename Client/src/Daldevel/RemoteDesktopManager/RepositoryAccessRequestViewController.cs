@@ -73,8 +73,8 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // A new NSArray is built on every read, so the popup reflects whatever list was
                 // last set.
-                var array = authorizers.ToArray();
-                return NSArray.FromObjects(array);
+                var owners = authorizers.ToArray();
+                return NSArray.FromObjects(owners);
             }
         }
 
