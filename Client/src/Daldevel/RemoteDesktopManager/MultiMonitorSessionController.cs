@@ -95,14 +95,14 @@ public class MultiMonitorSessionController : IDisposable
 			{
 				NSScreen screen = screens[(int)md.OrigScreen];
 				CGRect frame = screen.Frame;
-				NSWindow nSWindow = new KeyableWindow(CGRect.Empty, NSWindowStyle.Borderless, NSBackingStore.Buffered, deferCreation: false);
-				nSWindow.IsOpaque = true;
-				nSWindow.BackgroundColor = NSColor.Black;
-				nSWindow.AcceptsMouseMovedEvents = true;
-				nSWindow.HidesOnDeactivate = false;
-				nSWindow.Level = NSWindowLevel.Normal;
-				nSWindow.CollectionBehavior = NSWindowCollectionBehavior.FullScreenNone;
-				nSWindow.SetFrame(frame, display: true);
+				NSWindow monitorWindow = new KeyableWindow(CGRect.Empty, NSWindowStyle.Borderless, NSBackingStore.Buffered, deferCreation: false);
+				monitorWindow.IsOpaque = true;
+				monitorWindow.BackgroundColor = NSColor.Black;
+				monitorWindow.AcceptsMouseMovedEvents = true;
+				monitorWindow.HidesOnDeactivate = false;
+				monitorWindow.Level = NSWindowLevel.Normal;
+				monitorWindow.CollectionBehavior = NSWindowCollectionBehavior.FullScreenNone;
+				monitorWindow.SetFrame(frame, display: true);
 				targetFrames.Add(frame);
 				screenIndices.Add(md.OrigScreen);
 				CGRect rect = new CGRect(md.X + bufferOffsetX, md.Y + bufferOffsetY, md.Width, md.Height);
@@ -111,19 +111,19 @@ public class MultiMonitorSessionController : IDisposable
 				multiMonitorInputView.OnCloseRequested = UserRequestedClose;
 				multiMonitorInputView.OnWindowFocused = RaiseAllWindows;
 				multiMonitorInputView.KeyboardDelegate = keyboardDelegate;
-				int num;
+				int monitorNumber;
 				// The primary monitor is always numbered 1 and the others count up from 2 in
 				// layout order, whatever their position.
 				if (!md.IsPrimary)
 				{
-					num = nextMonitorNumber;
-					nextMonitorNumber = num + 1;
+					monitorNumber = nextMonitorNumber;
+					nextMonitorNumber = monitorNumber + 1;
 				}
 				else
 				{
-					num = 1;
+					monitorNumber = 1;
 				}
-				int value = num;
+				int value = monitorNumber;
 				string text = $"{UIResources.lblMonitor} {value} ({md.Width}x{md.Height})";
 				string monitorTitle = (string.IsNullOrEmpty(ConnectionName) ? text : (ConnectionName + " — " + text));
 				multiMonitorInputView.MonitorTitle = monitorTitle;
@@ -139,10 +139,10 @@ public class MultiMonitorSessionController : IDisposable
 				renderers.Add(viewportMetalRendererView);
 				activeMonitors.Add(md);
 				((NSView)multiMonitorInputView).AddSubview((NSView)(object)viewportMetalRendererView);
-				nSWindow.ContentView = (NSView)(object)multiMonitorInputView;
-				nSWindow.OrderFront(null);
-				nSWindow.MakeFirstResponder((NSResponder)(object)multiMonitorInputView);
-				windows.Add(nSWindow);
+				monitorWindow.ContentView = (NSView)(object)multiMonitorInputView;
+				monitorWindow.OrderFront(null);
+				monitorWindow.MakeFirstResponder((NSResponder)(object)multiMonitorInputView);
+				windows.Add(monitorWindow);
 			}
 		}
 		if (windows.Count > 0)
@@ -197,21 +197,21 @@ public class MultiMonitorSessionController : IDisposable
 		for (int i = 0; i < renderers.Count && i < activeMonitors.Count; i++)
 		{
 			MonitorDefinition monitorDefinition = activeMonitors[i];
-			int num = monitorDefinition.X + bufferOffsetX;
-			int num2 = monitorDefinition.Y + bufferOffsetY;
+			int cropX = monitorDefinition.X + bufferOffsetX;
+			int cropY = monitorDefinition.Y + bufferOffsetY;
 			int width = monitorDefinition.Width;
 			int height = monitorDefinition.Height;
 			// Crops are clipped to the buffer; a monitor at buffer X 1920 with width 1920 in a
 			// 3000-wide buffer gets width 1080.
-			if (num + width > totalWidth)
+			if (cropX + width > totalWidth)
 			{
-				width = totalWidth - num;
+				width = totalWidth - cropX;
 			}
-			if (num2 + height > totalHeight)
+			if (cropY + height > totalHeight)
 			{
-				height = totalHeight - num2;
+				height = totalHeight - cropY;
 			}
-			CGRect cropRect = new CGRect(num, num2, width, height);
+			CGRect cropRect = new CGRect(cropX, cropY, width, height);
 			renderers[i].Initialize(buffer, totalWidth, totalHeight, cropRect);
 		}
 	}
@@ -229,8 +229,8 @@ public class MultiMonitorSessionController : IDisposable
 				return;
 			}
 			CGRect rect = new CGRect(x, y, width, height);
-			ViewportMetalRendererView[] array = currentRenderers;
-			foreach (ViewportMetalRendererView viewportMetalRendererView in array)
+			ViewportMetalRendererView[] renderersToUpdate = currentRenderers;
+			foreach (ViewportMetalRendererView viewportMetalRendererView in renderersToUpdate)
 			{
 				viewportMetalRendererView.RegionUpdated(rect);
 			}
@@ -241,10 +241,10 @@ public class MultiMonitorSessionController : IDisposable
 			{
 				return;
 			}
-			ViewportMetalRendererView[] array2 = currentRenderers;
-			foreach (ViewportMetalRendererView viewportMetalRendererView2 in array2)
+			ViewportMetalRendererView[] renderersToRedraw = currentRenderers;
+			foreach (ViewportMetalRendererView rendererToRedraw in renderersToRedraw)
 			{
-				((NSView)viewportMetalRendererView2).NeedsDisplay = true;
+				((NSView)rendererToRedraw).NeedsDisplay = true;
 			}
 		});
 	}
@@ -292,15 +292,15 @@ public class MultiMonitorSessionController : IDisposable
 			}
 			lock (renderersLock)
 			{
-				foreach (ViewportMetalRendererView item2 in renderersToDispose)
+				foreach (ViewportMetalRendererView rendererToDispose in renderersToDispose)
 				{
-					((NSObject)item2).Dispose();
+					((NSObject)rendererToDispose).Dispose();
 				}
 			}
-			foreach (NSWindow item3 in windowsToClose)
+			foreach (NSWindow windowToClose in windowsToClose)
 			{
-				item3.OrderOut(null);
-				item3.Close();
+				windowToClose.OrderOut(null);
+				windowToClose.Close();
 			}
 			NSApplication.SharedApplication.PresentationOptions = optionsToRestore;
 		});
@@ -315,24 +315,24 @@ public class MultiMonitorSessionController : IDisposable
 	{
 		// The confirmation sheet is attached to the key window when it belongs to this session,
 		// otherwise the first session window.
-		NSWindow nSWindow = NSApplication.SharedApplication.KeyWindow;
-		if (nSWindow == null || !windows.Contains(nSWindow))
+		NSWindow sheetWindow = NSApplication.SharedApplication.KeyWindow;
+		if (sheetWindow == null || !windows.Contains(sheetWindow))
 		{
-			nSWindow = ((windows.Count > 0) ? windows[0] : null);
+			sheetWindow = ((windows.Count > 0) ? windows[0] : null);
 		}
 		// With no window to attach a sheet to, the session is closed without asking.
-		if (nSWindow == null)
+		if (sheetWindow == null)
 		{
 			TearDown();
 			OnUserRequestedClose?.Invoke();
 			return;
 		}
 		string msg = string.Format(MsgResources.DoYouReallyWantToCloseTheSessionX, ConnectionName ?? string.Empty);
-		NSAlert nSAlert = new NSAlert();
-		nSAlert.MessageText = msg;
-		nSAlert.AddButton(UIResources.lblYes);
-		nSAlert.AddButton(UIResources.lblNo);
-		nSAlert.BeginSheetForResponse(nSWindow, delegate(nint response)
+		NSAlert alert = new NSAlert();
+		alert.MessageText = msg;
+		alert.AddButton(UIResources.lblYes);
+		alert.AddButton(UIResources.lblNo);
+		alert.BeginSheetForResponse(sheetWindow, delegate(nint response)
 		{
 			// 1000 is the first button added, Yes.
 			if (response == 1000)
