@@ -141,12 +141,12 @@ public sealed partial class TextDocument
     // The start offset is clamped to Length-1 so that a start at the very end still finds a leaf.
     for (TextNode node = GetLeafAtOffset(RootNode, Math.Min(startOffset, Length - 1)); node != null; node = GetNextLeaf(node))
     {
-      int y = node.AbsoluteOffset;
-      if (y >= endOffset)
+      int nodeStart = node.AbsoluteOffset;
+      if (nodeStart >= endOffset)
         break;
 
       // Only references lying wholly inside [startOffset, endOffset) are reported.
-      if (node.Kind != TextDocumentNodeKind.FootnoteReference || y < startOffset || y + node.Span.Length > endOffset)
+      if (node.Kind != TextDocumentNodeKind.FootnoteReference || nodeStart < startOffset || nodeStart + node.Span.Length > endOffset)
         continue;
 
       (list ?? (list = [])).Add(GetNoteId(node));
@@ -174,8 +174,8 @@ public sealed partial class TextDocument
       }
 
       IReadOnlyList<TextNode> children = node.Children;
-      for (int num = children.Count - 1; num >= 0; num--)
-        stack.Push(children[num]);
+      for (int i = children.Count - 1; i >= 0; i--)
+        stack.Push(children[i]);
     }
 
     return list;
@@ -239,7 +239,7 @@ public sealed partial class TextDocument
     hasFootnotes = false;
     List<int> list = null;
     Dictionary<int, int> dictionary = null;
-    int num = Footnotes.NextNoteId();
+    int nextNoteId = Footnotes.NextNoteId();
     foreach (SnapshotNode item in snapshot.Root.EnumerateDescendants())
     {
       if (item is not FootnoteReferenceSnapshotNode footnoteReferenceSnapshotNode)
@@ -256,7 +256,7 @@ public sealed partial class TextDocument
       // The ContainsKey check gives repeated references to one colliding id a single new id, so
       // they still share one footnote.
       if (Footnotes.Find(footnoteReferenceSnapshotNode.NoteId) != null && (dictionary == null || !dictionary.ContainsKey(footnoteReferenceSnapshotNode.NoteId)))
-        (dictionary ?? (dictionary = new Dictionary<int, int>()))[footnoteReferenceSnapshotNode.NoteId] = num++;
+        (dictionary ?? (dictionary = new Dictionary<int, int>()))[footnoteReferenceSnapshotNode.NoteId] = nextNoteId++;
     }
 
     if (list != null)
@@ -270,11 +270,11 @@ public sealed partial class TextDocument
       return dictionary.TryGetValue(anchor.NoteId, out var value) ? new FootnoteReferenceSnapshotNode(anchor.Kind, anchor.StartOffset, anchor.Length, anchor.Children, value, anchor.TextElementFormatting) { FormatMetadata = anchor.FormatMetadata, CustomData = anchor.CustomData } : anchor;
     });
     IReadOnlyList<FootnoteSnapshot> footnoteSnapshots = snapshot.Footnotes;
-    FootnoteSnapshot[] array = new FootnoteSnapshot[footnoteSnapshots.Count];
-    for (int i = 0; i < array.Length; i++)
-      array[i] = dictionary.TryGetValue(footnoteSnapshots[i].NoteId, out var value2) ? footnoteSnapshots[i].WithNoteId(value2) : footnoteSnapshots[i];
+    FootnoteSnapshot[] remappedFootnotes = new FootnoteSnapshot[footnoteSnapshots.Count];
+    for (int i = 0; i < remappedFootnotes.Length; i++)
+      remappedFootnotes[i] = dictionary.TryGetValue(footnoteSnapshots[i].NoteId, out var value2) ? footnoteSnapshots[i].WithNoteId(value2) : footnoteSnapshots[i];
 
-    return new DocumentSnapshot(snapshot.Store, snapshot.TextLength, root, snapshot.Generation, snapshot.DocumentFormatting) { PageBands = snapshot.PageBands, Footnotes = array };
+    return new DocumentSnapshot(snapshot.Store, snapshot.TextLength, root, snapshot.Generation, snapshot.DocumentFormatting) { PageBands = snapshot.PageBands, Footnotes = remappedFootnotes };
   }
 
   /// <summary>
@@ -287,7 +287,7 @@ public sealed partial class TextDocument
       return;
 
     FlowDocument document = RootNode.Owner as FlowDocument;
-    int num = 0;
+    int footnoteIndex = 0;
     HashSet<int> counted = new();
     foreach (TextNode item in this.EnumerateNodes())
     {
@@ -299,7 +299,7 @@ public sealed partial class TextDocument
         {
           TextFootnote item2 = new TextFootnote(FromSnapshot(footnoteSnapshot.Content), noteId, footnoteSnapshot.Label);
           // The index is clamped so that an insert never passes the current end of the list.
-          int index = Math.Min(num, Footnotes.Count);
+          int index = Math.Min(footnoteIndex, Footnotes.Count);
           if (document != null)
             document.Footnotes.Insert(index, document.Footnotes.GetOrCreate(item2));
           else
@@ -308,7 +308,7 @@ public sealed partial class TextDocument
       }
 
       if (noteId != 0 && Footnotes.Find(noteId) != null && counted.Add(noteId))
-        num++;
+        footnoteIndex++;
     }
   }
 
@@ -320,8 +320,8 @@ public sealed partial class TextDocument
 
     // Removes from the last offset backwards so that each removal leaves the earlier offsets
     // unchanged. This relies on the offsets arriving in ascending document order.
-    for (int num = offsets.Count - 1; num >= 0; num--)
-      store.Remove(offsets[num], 1);
+    for (int i = offsets.Count - 1; i >= 0; i--)
+      store.Remove(offsets[i], 1);
 
     SnapshotNode snapshotNode = RemoveRangesFromSnapshot(snapshot.Root, offsets) ?? new BlockSnapshotNode(TextDocumentNodeKind.Document, 0, 0, BlockFormatting.Default, SnapshotNode.EmptyChildren);
     SnapshotNode root = snapshotNode;
@@ -342,25 +342,25 @@ public sealed partial class TextDocument
     if (node.IsLeaf)
       return node;
 
-    SnapshotNode[] array = null;
+    SnapshotNode[] newChildren = null;
     for (int i = 0; i < node.Children.Count; i++)
     {
       SnapshotNode snapshotNode = ReplaceFootnoteReferenceNodes(node.Children[i], replace);
-      if (array == null && snapshotNode != node.Children[i])
+      if (newChildren == null && snapshotNode != node.Children[i])
       {
-        array = new SnapshotNode[node.Children.Count];
+        newChildren = new SnapshotNode[node.Children.Count];
         for (int j = 0; j < i; j++)
-          array[j] = node.Children[j];
+          newChildren[j] = node.Children[j];
       }
 
-      if (array != null)
-        array[i] = snapshotNode;
+      if (newChildren != null)
+        newChildren[i] = snapshotNode;
     }
 
-    if (array == null)
+    if (newChildren == null)
       return node;
 
-    return CloneNodeWithChildren(node, node.StartOffset, new SnapshotNodeChildren(array, array.Length));
+    return CloneNodeWithChildren(node, node.StartOffset, new SnapshotNodeChildren(newChildren, newChildren.Length));
   }
 
   private FootnoteSnapshot[] CollectFootnoteSnapshots(SnapshotNode root)
@@ -584,24 +584,24 @@ public sealed partial class TextDocument
     if (list.Count == 0)
       throw new InvalidOperationException("No nodes found in range to wrap");
 
-    TextNode obj = list[0].Item1;
-    TextNode parent = obj.Parent ?? throw new InvalidOperationException("Cannot wrap root node");
-    int value = obj.GetIndexInParent();
-    int start = obj.Span.Start;
-    int num = endOffset - startOffset;
-    TextNode wrapperNode = new(TextNodeFactory.GetNodeKind(wrapper), new(start, num));
+    TextNode firstNode = list[0].Item1;
+    TextNode parent = firstNode.Parent ?? throw new InvalidOperationException("Cannot wrap root node");
+    int firstIndex = firstNode.GetIndexInParent();
+    int start = firstNode.Span.Start;
+    int length = endOffset - startOffset;
+    TextNode wrapperNode = new(TextNodeFactory.GetNodeKind(wrapper), new(start, length));
     wrapperNode.AttachToDocument(this);
-    parent.InsertChild(value, wrapperNode);
+    parent.InsertChild(firstIndex, wrapperNode);
     InsertElement(wrapperNode, wrapper);
-    int num2 = 0;
-    foreach (var item2 in list)
+    int childStart = 0;
+    foreach (var entry in list)
     {
-      TextNode item3 = item2.Item1;
-      parent.RemoveChild(item3);
+      TextNode child = entry.Item1;
+      parent.RemoveChild(child);
       // Children are re-based so that their spans are relative to the wrapper, starting at 0.
-      item3.SetSpan(new(num2, item3.Span.Length));
-      num2 += item3.Span.Length;
-      wrapperNode.AppendChild(item3);
+      child.SetSpan(new(childStart, child.Span.Length));
+      childStart += child.Span.Length;
+      wrapperNode.AppendChild(child);
     }
 
     SyncLogicalChildren(parent);
@@ -610,9 +610,9 @@ public sealed partial class TextDocument
     return wrapperNode;
   }
 
-  internal void UnwrapSpan(TextNode a)
+  internal void UnwrapSpan(TextNode spanNode)
   {
-    TextNode node = a ?? throw new ArgumentNullException("node");
+    TextNode node = spanNode ?? throw new ArgumentNullException("node");
     if (node.Owner is not RichSpan wrapper)
       throw new ArgumentException("Node must be a Span to unwrap", "node");
 
@@ -626,12 +626,12 @@ public sealed partial class TextDocument
     if (node.GetIndexInParent() < 0)
       throw new InvalidOperationException("Cannot unwrap node — it is no longer present in its parent's children (likely orphaned by a prior tree mutation).");
 
-    int num = node.AbsoluteOffset;
-    int endOffset = num + node.Span.Length;
+    int startOffset = node.AbsoluteOffset;
+    int endOffset = startOffset + node.Span.Length;
     System.Type type = wrapper.GetType();
     using (BeginChange())
     {
-      ExecuteUndoableMutation(num, endOffset, "Remove " + type.Name, delegate
+      ExecuteUndoableMutation(startOffset, endOffset, "Remove " + type.Name, delegate
       {
         MoveChildrenOutOfSpan(node, wrapper, parentNode);
       });
@@ -644,16 +644,16 @@ public sealed partial class TextDocument
   /// </summary>
   private void MoveChildrenOutOfSpan(TextNode spanNode, RichSpan wrapper, TextNode parent)
   {
-    int num = spanNode.GetIndexInParent();
-    int val = spanNode.Span.Start;
+    int spanIndex = spanNode.GetIndexInParent();
+    int spanStart = spanNode.Span.Start;
     int count = spanNode.Children.Count;
-    int index = num;
+    int index = spanIndex;
     for (int i = 0; i < count; i++)
     {
       TextNode child = spanNode.Children[0];
       spanNode.RemoveChild(child);
-      int num2 = val + child.Span.Start;
-      child.SetSpan(new(num2, child.Span.Length));
+      int childStart = spanStart + child.Span.Start;
+      child.SetSpan(new(childStart, child.Span.Length));
       parent.InsertChild(index++, child);
     }
 
@@ -676,21 +676,21 @@ public sealed partial class TextDocument
     {
       foreach (TextNode item in CollectSpansInRange<TSpan>(startOffset, endOffset))
       {
-        int y = item.AbsoluteOffset;
-        int num = y + item.Span.Length;
-        bool flag = y < startOffset;
-        bool flag2 = num > endOffset;
-        if (!flag && !flag2)
+        int spanStart = item.AbsoluteOffset;
+        int spanEnd = spanStart + item.Span.Length;
+        bool startsBefore = spanStart < startOffset;
+        bool endsAfter = spanEnd > endOffset;
+        if (!startsBefore && !endsAfter)
         {
           UnwrapSpan(item);
         }
-        else if (flag && !flag2)
+        else if (startsBefore && !endsAfter)
         {
           TextNode at = SplitSpanAt(item, startOffset);
           if (at != null)
             UnwrapSpan(at);
         }
-        else if (!flag && flag2)
+        else if (!startsBefore && endsAfter)
         {
           SplitSpanAt(item, endOffset);
           UnwrapSpan(item);
@@ -854,7 +854,7 @@ public sealed partial class TextDocument
     ValidateOffset(position.Offset);
     using (BeginChange())
     {
-      int num = position.Offset;
+      int offset = position.Offset;
       TextNode node = TextNodeFactory.CreateFromElement(inlineElement, new(0, 0));
       TextNode container = position.Node;
       while (container != null && !IsContentContainer(container))
@@ -869,7 +869,7 @@ public sealed partial class TextDocument
       int index = 0;
       for (int i = 0; i < container.Children.Count; i++)
       {
-        if (container.Children[i].AbsoluteOffset >= num)
+        if (container.Children[i].AbsoluteOffset >= offset)
         {
           index = i;
           break;
@@ -878,9 +878,9 @@ public sealed partial class TextDocument
         index = i + 1;
       }
 
-      InsertNodeAt(container, index, node, num);
+      InsertNodeAt(container, index, node, offset);
       NotifyStructureChanged();
-      return CreatePointerInNode(num, LogicalDirection.Forward, container);
+      return CreatePointerInNode(offset, LogicalDirection.Forward, container);
     }
   }
 
@@ -901,17 +901,17 @@ public sealed partial class TextDocument
       throw new ArgumentException("Pointer must belong to this document", "position");
 
     ValidateOffset(position.Offset);
-    int num = position.Offset;
+    int offset = position.Offset;
     using (BeginChange())
     {
-      SplitAtOffset(num);
-      TextNode container = FindContainerAt(num);
+      SplitAtOffset(offset);
+      TextNode container = FindContainerAt(offset);
       // An empty document gets a paragraph first so that the inline has somewhere to go.
       if (container == null && RootNode.Children.Count == 0)
       {
         TextPointer textPointer = AppendParagraph(RootNode);
-        num = textPointer.Offset;
-        container = FindContainerAt(num);
+        offset = textPointer.Offset;
+        container = FindContainerAt(offset);
       }
 
       if (container == null)
@@ -920,15 +920,15 @@ public sealed partial class TextDocument
       if (container.Materialize() is not RichTextElement richTextElement)
         return null;
 
-      int num2 = num - container.AbsoluteOffset;
+      int localOffset = offset - container.AbsoluteOffset;
       // Defaults to appending when no child starts at or after the offset.
-      int num3 = container.Children.Count;
+      int index = container.Children.Count;
       for (int i = 0; i < container.Children.Count; i++)
       {
         TextSpan span = container.Children[i].Span;
-        if (span.Start >= num2)
+        if (span.Start >= localOffset)
         {
-          num3 = i;
+          index = i;
           break;
         }
       }
@@ -936,17 +936,17 @@ public sealed partial class TextDocument
       switch (richTextElement)
       {
         case Paragraph paragraph:
-          paragraph.Inlines.Insert(num3, inline);
+          paragraph.Inlines.Insert(index, inline);
           break;
         case RichSpan richSpan:
-          richSpan.Inlines.Insert(num3, inline);
+          richSpan.Inlines.Insert(index, inline);
           break;
         default:
           return null;
       }
 
-      int num4 = num + inline.ContentLength;
-      return CreatePointerInNode(num4, LogicalDirection.Forward, container);
+      int endOffset = offset + inline.ContentLength;
+      return CreatePointerInNode(endOffset, LogicalDirection.Forward, container);
     }
   }
 
@@ -968,9 +968,9 @@ public sealed partial class TextDocument
       for (int i = 0; i < children.Count; i++)
       {
         TextNode child = children[i];
-        int y = child.AbsoluteOffset;
-        int num = y + child.Span.Length;
-        if (globalOffset >= y && globalOffset <= num)
+        int childStart = child.AbsoluteOffset;
+        int childEnd = childStart + child.Span.Length;
+        if (globalOffset >= childStart && globalOffset <= childEnd)
         {
           next = child;
           break;
