@@ -57,22 +57,22 @@ internal sealed class FlowDocumentReader
 
     private void ReadFlowDocument(CancellationToken cancellationToken)
     {
-        string text = GetAttribute("PagePadding");
-        string text2 = GetAttribute("PageWidth");
-        string text3 = GetAttribute("PageHeight");
-        string text4 = GetAttribute("FootnoteNumberFormat");
+        string pagePadding = GetAttribute("PagePadding");
+        string pageWidth = GetAttribute("PageWidth");
+        string pageHeight = GetAttribute("PageHeight");
+        string footnoteNumberFormat = GetAttribute("FootnoteNumberFormat");
         // DocumentFormatting is set only when at least one page attribute exists. The IsPage*Fixed
         // flags record whether that dimension was given at all.
-        if (text != null || text2 != null || text3 != null || text4 != null)
+        if (pagePadding != null || pageWidth != null || pageHeight != null || footnoteNumberFormat != null)
         {
             _builder.SetDocumentFormatting(new DocumentFormatting
             {
-                PagePadding = ((text != null) ? new Avalonia.Thickness?(FlowDocumentStringConverters.ParseThickness(text)) : ((Avalonia.Thickness?)null)),
-                PageWidth = ((text2 != null) ? new double?(FlowDocumentStringConverters.ParseDouble(text2)) : ((double?)null)),
-                IsPageWidthFixed = (text2 != null),
-                PageHeight = ((text3 != null) ? new double?(FlowDocumentStringConverters.ParseDouble(text3)) : ((double?)null)),
-                IsPageHeightFixed = (text3 != null),
-                FootnoteNumberFormat = FlowDocumentStringConverters.ParseFootnoteNumberFormat(text4)
+                PagePadding = ((pagePadding != null) ? new Avalonia.Thickness?(FlowDocumentStringConverters.ParseThickness(pagePadding)) : ((Avalonia.Thickness?)null)),
+                PageWidth = ((pageWidth != null) ? new double?(FlowDocumentStringConverters.ParseDouble(pageWidth)) : ((double?)null)),
+                IsPageWidthFixed = (pageWidth != null),
+                PageHeight = ((pageHeight != null) ? new double?(FlowDocumentStringConverters.ParseDouble(pageHeight)) : ((double?)null)),
+                IsPageHeightFixed = (pageHeight != null),
+                FootnoteNumberFormat = FlowDocumentStringConverters.ParseFootnoteNumberFormat(footnoteNumberFormat)
             });
         }
 
@@ -84,13 +84,13 @@ internal sealed class FlowDocumentReader
 
     private string[] ReadPageBandReferenceNames()
     {
-        string[] array = new string[FlowDocumentStringConverters.PageBandNames.Length];
-        for (int i = 0; i < array.Length; i++)
+        string[] names = new string[FlowDocumentStringConverters.PageBandNames.Length];
+        for (int i = 0; i < names.Length; i++)
         {
-            array[i] = GetAttribute(FlowDocumentStringConverters.PageBandNames[i]);
+            names[i] = GetAttribute(FlowDocumentStringConverters.PageBandNames[i]);
         }
 
-        return array;
+        return names;
     }
 
     /// <summary>
@@ -340,10 +340,10 @@ internal sealed class FlowDocumentReader
 
     private SectionPageSetup ReadSectionPageSetup()
     {
-        string text = GetAttribute("PageWidth");
-        string text2 = GetAttribute("PageHeight");
-        string text3 = GetAttribute("PagePadding");
-        if (text == null && text2 == null && text3 == null)
+        string pageWidth = GetAttribute("PageWidth");
+        string pageHeight = GetAttribute("PageHeight");
+        string pagePadding = GetAttribute("PagePadding");
+        if (pageWidth == null && pageHeight == null && pagePadding == null)
         {
             // With none of the three attributes present, the default setup is returned, so the
             // section inherits the document page setup.
@@ -352,9 +352,9 @@ internal sealed class FlowDocumentReader
 
         return new SectionPageSetup
         {
-            PageWidth = ((text != null) ? new double?(FlowDocumentStringConverters.ParseDouble(text)) : ((double?)null)),
-            PageHeight = ((text2 != null) ? new double?(FlowDocumentStringConverters.ParseDouble(text2)) : ((double?)null)),
-            PagePadding = ((text3 != null) ? new Avalonia.Thickness?(FlowDocumentStringConverters.ParseThickness(text3)) : ((Avalonia.Thickness?)null))
+            PageWidth = ((pageWidth != null) ? new double?(FlowDocumentStringConverters.ParseDouble(pageWidth)) : ((double?)null)),
+            PageHeight = ((pageHeight != null) ? new double?(FlowDocumentStringConverters.ParseDouble(pageHeight)) : ((double?)null)),
+            PagePadding = ((pagePadding != null) ? new Avalonia.Thickness?(FlowDocumentStringConverters.ParseThickness(pagePadding)) : ((Avalonia.Thickness?)null))
         };
     }
 
@@ -433,16 +433,16 @@ internal sealed class FlowDocumentReader
         TextElementFormatting elementFormatting = ReadTextElementFormatting();
         InlineFormatting formatting = ReadInlineFormatting();
         // With no MimeType attribute, the image is tagged as generic binary.
-        string text = GetAttribute("MimeType") ?? "application/octet-stream";
-        string text2 = GetAttribute("Width");
-        string text3 = GetAttribute("Height");
-        string text4 = GetAttribute("AltText");
-        string text5 = GetAttribute("SourceUri");
+        string mimeType = GetAttribute("MimeType") ?? "application/octet-stream";
+        string widthText = GetAttribute("Width");
+        string heightText = GetAttribute("Height");
+        string altText = GetAttribute("AltText");
+        string sourceUri = GetAttribute("SourceUri");
         bool isEmptyElement = _reader.IsEmptyElement;
         // An absent Width or Height becomes NaN rather than 0.
-        double width = ((text2 != null) ? FlowDocumentStringConverters.ParseDouble(text2) : double.NaN);
-        double height = ((text3 != null) ? FlowDocumentStringConverters.ParseDouble(text3) : double.NaN);
-        string text6 = null;
+        double width = ((widthText != null) ? FlowDocumentStringConverters.ParseDouble(widthText) : double.NaN);
+        double height = ((heightText != null) ? FlowDocumentStringConverters.ParseDouble(heightText) : double.NaN);
+        string base64Text = null;
         if (!isEmptyElement)
         {
             StringBuilder stringBuilder = new StringBuilder();
@@ -463,17 +463,17 @@ internal sealed class FlowDocumentReader
                 }
             }
 
-            text6 = stringBuilder.ToString();
+            base64Text = stringBuilder.ToString();
         }
 
         // An empty or whitespace-only body yields an image with a zero-length byte array instead
         // of dropping the image.
-        byte[] array = Array.Empty<byte>();
-        if (!string.IsNullOrWhiteSpace(text6))
+        byte[] imageBytes = Array.Empty<byte>();
+        if (!string.IsNullOrWhiteSpace(base64Text))
         {
             try
             {
-                array = Convert.FromBase64String(text6);
+                imageBytes = Convert.FromBase64String(base64Text);
             }
             catch (FormatException)
             {
@@ -485,18 +485,18 @@ internal sealed class FlowDocumentReader
             // The cap applies to decoded bytes, not to the base64 text. An image larger than
             // MaxImageBytes is dropped; with no cap set, any size is kept.
             long? maxImageBytes = _options.MaxImageBytes;
-            if (maxImageBytes.HasValue && array.Length > maxImageBytes.GetValueOrDefault())
+            if (maxImageBytes.HasValue && imageBytes.Length > maxImageBytes.GetValueOrDefault())
             {
                 return null;
             }
         }
-        ImageInlineDraft imageInlineDraft = new ImageInlineDraft(array, text, width, height, text4)
+        ImageInlineDraft imageInlineDraft = new ImageInlineDraft(imageBytes, mimeType, width, height, altText)
         {
             Formatting = formatting,
             ElementFormatting = elementFormatting
         };
         // An empty SourceUri is stored as null.
-        imageInlineDraft.SourceUri = (string.IsNullOrEmpty(text5) ? null : text5);
+        imageInlineDraft.SourceUri = (string.IsNullOrEmpty(sourceUri) ? null : sourceUri);
         return imageInlineDraft;
     }
 
@@ -965,11 +965,11 @@ internal sealed class FlowDocumentReader
 
     private void ReadList(CancellationToken cancellationToken)
     {
-        string text = GetAttribute("MarkerStyle");
-        string text2 = GetAttribute("StartIndex");
+        string markerStyle = GetAttribute("MarkerStyle");
+        string startIndexText = GetAttribute("StartIndex");
         // Defaults when absent are a Disc marker and numbering from 1.
-        TextMarkerStyle style = ((text != null) ? FlowDocumentStringConverters.ParseTextMarkerStyle(text) : TextMarkerStyle.Disc);
-        int startIndex = ((text2 != null && int.TryParse(text2, NumberStyles.Integer, CultureInfo.InvariantCulture, out var parsedStartIndex)) ? parsedStartIndex : 1);
+        TextMarkerStyle style = ((markerStyle != null) ? FlowDocumentStringConverters.ParseTextMarkerStyle(markerStyle) : TextMarkerStyle.Disc);
+        int startIndex = ((startIndexText != null && int.TryParse(startIndexText, NumberStyles.Integer, CultureInfo.InvariantCulture, out var parsedStartIndex)) ? parsedStartIndex : 1);
         bool isEmptyElement = _reader.IsEmptyElement;
         _builder.StartList(style, startIndex);
         if (!isEmptyElement)
@@ -1017,16 +1017,16 @@ internal sealed class FlowDocumentReader
     private void ReadTable(CancellationToken cancellationToken)
     {
         BlockFormatting formatting = ReadBlockFormatting();
-        string text = GetAttribute("InsideBorderWidth");
-        string text2 = GetAttribute("InsideBorderBrush");
+        string insideBorderWidth = GetAttribute("InsideBorderWidth");
+        string insideBorderBrush = GetAttribute("InsideBorderBrush");
         bool isEmptyElement = _reader.IsEmptyElement;
         _builder.StartTable();
         _builder.SetTableBlockFormatting(formatting);
-        if (text != null || text2 != null)
+        if (insideBorderWidth != null || insideBorderBrush != null)
         {
             // If only the brush is given, the width is 0. If only the width is given, the brush is
             // null.
-            _builder.SetTableInteriorBorders((text != null) ? FlowDocumentStringConverters.ParseDouble(text) : 0.0, (text2 != null) ? new uint?(FlowDocumentStringConverters.ParseColor(text2)) : ((uint?)null));
+            _builder.SetTableInteriorBorders((insideBorderWidth != null) ? FlowDocumentStringConverters.ParseDouble(insideBorderWidth) : 0.0, (insideBorderBrush != null) ? new uint?(FlowDocumentStringConverters.ParseColor(insideBorderBrush)) : ((uint?)null));
         }
 
         if (!isEmptyElement)
@@ -1196,36 +1196,36 @@ internal sealed class FlowDocumentReader
 
     private void ReadTableCell(CancellationToken cancellationToken)
     {
-        TextElementFormatting format = ReadTextElementFormatting();
-        BlockFormatting format2 = ReadBlockFormatting();
-        string text = GetAttribute("ColumnSpan");
-        string text2 = GetAttribute("RowSpan");
-        string text3 = GetAttribute("VerticalAlignment");
+        TextElementFormatting elementFormatting = ReadTextElementFormatting();
+        BlockFormatting blockFormatting = ReadBlockFormatting();
+        string columnSpan = GetAttribute("ColumnSpan");
+        string rowSpan = GetAttribute("RowSpan");
+        string verticalAlignment = GetAttribute("VerticalAlignment");
         bool isEmptyElement = _reader.IsEmptyElement;
         _builder.StartTableCell();
         // The cell's Background attribute is applied as the cell fill as well as kept in its text
         // formatting.
-        if (format.BackgroundArgb.HasValue)
+        if (elementFormatting.BackgroundArgb.HasValue)
         {
-            _builder.SetTableCellBackground(format.BackgroundArgb.Value);
+            _builder.SetTableCellBackground(elementFormatting.BackgroundArgb.Value);
         }
 
-        _builder.SetTableCellTextElementFormatting(format);
+        _builder.SetTableCellTextElementFormatting(elementFormatting);
         // Border thickness, brush and padding are read from the block attributes and set on the
         // cell only if any of them is present.
-        if (format2.BorderThickness.HasValue || format2.BorderBrushArgb.HasValue || format2.Padding.HasValue)
+        if (blockFormatting.BorderThickness.HasValue || blockFormatting.BorderBrushArgb.HasValue || blockFormatting.Padding.HasValue)
         {
-            _builder.SetTableCellBorders(format2.BorderThickness, format2.BorderBrushArgb, format2.Padding);
+            _builder.SetTableCellBorders(blockFormatting.BorderThickness, blockFormatting.BorderBrushArgb, blockFormatting.Padding);
         }
 
-        if (text != null || text2 != null)
+        if (columnSpan != null || rowSpan != null)
         {
-            _builder.SetTableCellSpan(ParseSpan(text), ParseSpan(text2));
+            _builder.SetTableCellSpan(ParseSpan(columnSpan), ParseSpan(rowSpan));
         }
 
-        if (text3 != null)
+        if (verticalAlignment != null)
         {
-            _builder.SetTableCellVerticalAlignment(FlowDocumentStringConverters.ParseVerticalAlignment(text3));
+            _builder.SetTableCellVerticalAlignment(FlowDocumentStringConverters.ParseVerticalAlignment(verticalAlignment));
         }
 
         if (!isEmptyElement)
