@@ -76,17 +76,17 @@ public sealed partial class ListToggleAction : EditorAction, IToggleAction, IEdi
 		{
 			return false;
 		}
-		RichTextElement[] array = TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.Paragraph);
+		RichTextElement[] paragraphs = TableTargets.ResolveTargetElements(host, TextDocumentNodeKind.Paragraph);
 		// An empty paragraph set reports unchecked, so a first toggle creates a list.
-		if (array.Length == 0)
+		if (paragraphs.Length == 0)
 		{
 			return false;
 		}
 		// Checked only if every selected paragraph sits in a list of this action's kind; one plain
 		// paragraph or one list of the other kind makes it unchecked.
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < paragraphs.Length; i++)
 		{
-			RichTextElement richTextElement = array[i];
+			RichTextElement richTextElement = paragraphs[i];
 			if (richTextElement.Model == null)
 			{
 				return false;

@@ -17,8 +17,8 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 		}
 		// Only numbered lists count; a selection holding just bullet lists leaves this action
 		// disabled.
-		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
-		foreach (List list in array)
+		List[] lists = TextMarkerStyleRules.GetSelectedLists(host);
+		foreach (List list in lists)
 		{
 			if (TextMarkerStyleRules.IsExtendedMarkerStyle(list.MarkerStyle))
 			{
@@ -39,12 +39,12 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 
 	public TextMarkerStyle GetValue(ITextEditorHost host)
 	{
-		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
-		for (int i = 0; i < array.Length; i++)
+		List[] lists = TextMarkerStyleRules.GetSelectedLists(host);
+		for (int i = 0; i < lists.Length; i++)
 		{
-			if (TextMarkerStyleRules.IsExtendedMarkerStyle(array[i].MarkerStyle))
+			if (TextMarkerStyleRules.IsExtendedMarkerStyle(lists[i].MarkerStyle))
 			{
-				return array[i].MarkerStyle;
+				return lists[i].MarkerStyle;
 			}
 		}
 		// With no numbered list in the selection, Decimal is reported as the value.
@@ -53,21 +53,21 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 
 	public void SetValue(ITextEditorHost host, TextMarkerStyle value)
 	{
-		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
+		List[] lists = TextMarkerStyleRules.GetSelectedLists(host);
 		// With no lists selected, nothing is changed and no undo unit is opened.
-		if (array.Length == 0)
+		if (lists.Length == 0)
 		{
 			return;
 		}
 		IUndoManager undoManager = ((IInteractiveTextHost)host).TextDocument?.UndoManager;
 		using IUndoScope edit = ((undoManager != null) ? undoManager.BeginUndoUnit("Change Numbered List Style", null) : null);
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < lists.Length; i++)
 		{
 			// Bullet lists in a mixed selection keep their markers; only numbered lists take the
 			// new style.
-			if (TextMarkerStyleRules.IsExtendedMarkerStyle(array[i].MarkerStyle))
+			if (TextMarkerStyleRules.IsExtendedMarkerStyle(lists[i].MarkerStyle))
 			{
-				array[i].MarkerStyle = value;
+				lists[i].MarkerStyle = value;
 			}
 		}
 	}
@@ -78,26 +78,26 @@ public sealed class NumberedMarkerStyleAction : EditorAction, IBlockPropertyActi
 	/// </summary>
 	public bool HasConsistentValue(ITextEditorHost host)
 	{
-		List[] array = TextMarkerStyleRules.GetSelectedLists(host);
-		TextMarkerStyle? val = null;
-		for (int i = 0; i < array.Length; i++)
+		List[] lists = TextMarkerStyleRules.GetSelectedLists(host);
+		TextMarkerStyle? firstStyle = null;
+		for (int i = 0; i < lists.Length; i++)
 		{
-			if (!TextMarkerStyleRules.IsExtendedMarkerStyle(array[i].MarkerStyle))
+			if (!TextMarkerStyleRules.IsExtendedMarkerStyle(lists[i].MarkerStyle))
 			{
 				continue;
 			}
-			if (!val.HasValue)
+			if (!firstStyle.HasValue)
 			{
-				val = array[i].MarkerStyle;
+				firstStyle = lists[i].MarkerStyle;
 				continue;
 			}
-			if (array[i].MarkerStyle != val)
+			if (lists[i].MarkerStyle != firstStyle)
 			{
 				return false;
 			}
 		}
 		// No numbered list at all counts as inconsistent, not as a match.
-		return val.HasValue;
+		return firstStyle.HasValue;
 	}
 
 	public void ClearValue(ITextEditorHost host)

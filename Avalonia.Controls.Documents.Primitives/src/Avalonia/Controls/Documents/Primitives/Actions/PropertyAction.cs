@@ -39,15 +39,15 @@ public abstract class PropertyAction<T> : EditorAction, IPropertyAction<T>, IPro
 			{
 				return value;
 			}
-			T value2;
-			if (((TextRange)selection).TryGetPropertyValue(Property, out value2))
+			T selectionValue;
+			if (((TextRange)selection).TryGetPropertyValue(Property, out selectionValue))
 			{
-				return value2;
+				return selectionValue;
 			}
-			T value3;
-			if (((TextRange)selection).IsEmpty && TryGetPropertyFromCaretElement(selection, out value3))
+			T caretValue;
+			if (((TextRange)selection).IsEmpty && TryGetPropertyFromCaretElement(selection, out caretValue))
 			{
-				return value3;
+				return caretValue;
 			}
 		}
 		AvaloniaObject? owner = ((IInteractiveTextHost)host).TextDocument?.RootNode?.Owner;
