@@ -977,15 +977,15 @@ internal sealed class HtmlToDocumentConverter
                 {
                     formatting = formatting with { TextDecorations = existing };
                 }
-                if (TryParseCssUnderlineStyle(val, out var style2))
+                if (TryParseCssUnderlineStyle(val, out var underlineStyle))
                 {
-                    explicitStyle = style2;
+                    explicitStyle = underlineStyle;
                 }
             }
             else if (prop.Equals("text-decoration-style".AsSpan(), StringComparison.OrdinalIgnoreCase)
-                     && TryParseCssUnderlineStyle(val, out var style3))
+                     && TryParseCssUnderlineStyle(val, out var decorationStyle))
             {
-                explicitStyle = style3;
+                explicitStyle = decorationStyle;
             }
         }
 

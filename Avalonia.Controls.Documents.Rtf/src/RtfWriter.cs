@@ -1433,12 +1433,12 @@ internal sealed partial class RtfWriter
         var sb = new StringBuilder(capacity: 8);
         foreach ((int Value, string Symbol) in symbols)
         {
-            int num = Value;
+            int symbolValue = Value;
             string sym = Symbol;
-            while (value >= num)
+            while (value >= symbolValue)
             {
                 _ = sb.Append(sym);
-                value -= num;
+                value -= symbolValue;
             }
         }
         return sb.ToString();

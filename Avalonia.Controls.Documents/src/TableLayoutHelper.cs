@@ -62,19 +62,19 @@ internal static class TableLayoutHelper
                     var rowSpan = Math.Max(1, cell.RowSpan);
                     placements[cell] = new CellSpan(currentRow, columnIndex, rowSpan, columnSpan);
 
-                    for (var row2 = currentRow; row2 < currentRow + rowSpan; row2++)
+                    for (var spannedRow = currentRow; spannedRow < currentRow + rowSpan; spannedRow++)
                     {
-                        for (var col2 = columnIndex; col2 < columnIndex + columnSpan; col2++)
+                        for (var spannedColumn = columnIndex; spannedColumn < columnIndex + columnSpan; spannedColumn++)
                         {
                             // The origin slot is not marked because placements already records it.
                             // Only slots in later rows are looked up again, since columnIndex
                             // moves past this row's span.
-                            if (row2 == currentRow && col2 == columnIndex)
+                            if (spannedRow == currentRow && spannedColumn == columnIndex)
                             {
                                 continue;
                             }
 
-                            occupied.Add((row2, col2));
+                            occupied.Add((spannedRow, spannedColumn));
                         }
                     }
 

@@ -293,8 +293,8 @@ namespace Avalonia.Controls.Documents
         /// </summary>
         internal static bool IsPageBandProperty(AvaloniaProperty property)
         {
-            foreach (var property2 in _pageBandProperties)
-                if (ReferenceEquals(property, property2))
+            foreach (var pageBandProperty in _pageBandProperties)
+                if (ReferenceEquals(property, pageBandProperty))
                     return true;
             return false;
         }

@@ -272,7 +272,7 @@ public sealed partial class TextDocument
     IReadOnlyList<FootnoteSnapshot> footnoteSnapshots = snapshot.Footnotes;
     FootnoteSnapshot[] remappedFootnotes = new FootnoteSnapshot[footnoteSnapshots.Count];
     for (int i = 0; i < remappedFootnotes.Length; i++)
-      remappedFootnotes[i] = dictionary.TryGetValue(footnoteSnapshots[i].NoteId, out var value2) ? footnoteSnapshots[i].WithNoteId(value2) : footnoteSnapshots[i];
+      remappedFootnotes[i] = dictionary.TryGetValue(footnoteSnapshots[i].NoteId, out var newNoteId) ? footnoteSnapshots[i].WithNoteId(newNoteId) : footnoteSnapshots[i];
 
     return new DocumentSnapshot(snapshot.Store, snapshot.TextLength, root, snapshot.Generation, snapshot.DocumentFormatting) { PageBands = snapshot.PageBands, Footnotes = remappedFootnotes };
   }

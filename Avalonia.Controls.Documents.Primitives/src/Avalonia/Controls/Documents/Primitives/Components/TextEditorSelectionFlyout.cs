@@ -168,9 +168,9 @@ public sealed class TextEditorSelectionFlyout : TextViewComponentBase
         if (_host!.UIScope is not Control scope)
             return;
 
-        var editorHost2 = _editorHost;
-        if (editorHost2 == null) return;
-        if (!editorHost2.ShowSelectionFlyout)
+        var editorHost = _editorHost;
+        if (editorHost == null) return;
+        if (!editorHost.ShowSelectionFlyout)
             return;
 
         var editorContextFlyout = _editorHost?.SelectionFlyout;
