@@ -101,8 +101,6 @@ namespace Avalonia.Controls.Documents
         /// </summary>
         internal TextDocument? RawTextDocument => _textDocument;
 
-        internal TextDocument? k_ => _textDocument;
-
         /// <summary>
         /// The text model that owns this document's text (the footnote's or band's owner for those).
         /// </summary>

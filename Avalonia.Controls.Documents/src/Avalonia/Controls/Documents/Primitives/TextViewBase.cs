@@ -1473,7 +1473,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         {
             // A placement is reused only for the same flow document; a different one replaces the
             // node so handlers and counts stay correct.
-            if (existing is NestedDocumentNode nested && nested.bu_ == flowDocument)
+            if (existing is NestedDocumentNode nested && nested.FlowDocument == flowDocument)
                 return nested;
             RemoveNodeByPlacement(in placement);
         }
@@ -1528,7 +1528,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             // placement's entry is not cleared.
             if (lNestedDocumentsByTextDocument.TryGetValue(placement.Document2, out var registered) && registered == nested)
                 lNestedDocumentsByTextDocument.Remove(placement.Document2);
-            UntrackNestedFlow(nested.bu_);
+            UntrackNestedFlow(nested.FlowDocument);
         }
 
         RecycleNode(node);
@@ -1595,7 +1595,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         var size = new Size(width, double.PositiveInfinity);
         foreach (var node in lNestedPlacements.Values)
         {
-            if (node is NestedDocumentNode nested && nested.bu_ == flowDocument)
+            if (node is NestedDocumentNode nested && nested.FlowDocument == flowDocument)
             {
                 nested.Measure(size);
                 return nested.DesiredSize.Height;
@@ -1604,7 +1604,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
 
         // The temporary node must be added to the host to be measured, and it is always recycled
         // in finally.
-        var temporary = new NestedDocumentNode(flowDocument) { bv_ = pageContext, bw_ = footnoteNumber };
+        var temporary = new NestedDocumentNode(flowDocument) { ActivePageContext = pageContext, FootnoteCount = footnoteNumber };
         temporary.TextView = this;
         temporary.TextNodeReference = flowDocument.TextDocument.RootNode;
         lContentHost.AddNode(temporary);
@@ -1623,7 +1623,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
     {
         foreach (var node in lNestedPlacements.Values)
         {
-            if (node is NestedDocumentNode nested && nested.bu_ == flowDocument)
+            if (node is NestedDocumentNode nested && nested.FlowDocument == flowDocument)
                 nested.Refresh();
         }
 
@@ -1636,7 +1636,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         {
             lPageBandHeightsById.Remove(pageBand.Id);
         }
-        else if (flowDocument is Footnote && flowDocument.k_ is { } document)
+        else if (flowDocument is Footnote && flowDocument.RawTextDocument is { } document)
         {
             lFootnoteHeights.Remove(document);
         }
@@ -1795,7 +1795,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             }
 
             var node = GetOrCreateNestedNode(in placement, flowDocument.Footnotes.WrapFootnote(footnote));
-            node.bw_ = i + 1;
+            node.FootnoteCount = i + 1;
             node.Measure(new Size(_pageColumnWidth, double.PositiveInfinity));
             // The larger of the cached and the live height is used, so notes do not overlap while
             // the cache lags behind a change.
@@ -1962,7 +1962,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
     {
         foreach (var node in lNestedPlacements.Values)
         {
-            if (node is NestedDocumentNode nested && nested.bw_ > 0)
+            if (node is NestedDocumentNode nested && nested.FootnoteCount > 0)
                 nested.Refresh();
         }
     }
@@ -1979,7 +1979,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
 
         lNestedFlows[flowDocument] = 1;
         flowDocument.ChildIndexChanged += OnNestedFlowChildIndexChanged;
-        if (flowDocument.k_ is { } document)
+        if (flowDocument.RawTextDocument is { } document)
             document.ContentChanged += OnNestedNodePropertyChanged;
     }
 
@@ -1996,7 +1996,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
 
         lNestedFlows.Remove(flowDocument);
         flowDocument.ChildIndexChanged -= OnNestedFlowChildIndexChanged;
-        if (flowDocument.k_ is { } document)
+        if (flowDocument.RawTextDocument is { } document)
             document.ContentChanged -= OnNestedNodePropertyChanged;
     }
 

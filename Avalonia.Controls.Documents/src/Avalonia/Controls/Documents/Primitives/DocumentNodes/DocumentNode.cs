@@ -163,7 +163,7 @@ public abstract class DocumentNode : InputElement
     {
         for (DocumentNode? node = this; node is not null; node = node.ParentNode)
         {
-            if (node is NestedDocumentNode { PageContext: { } context })
+            if (node is NestedDocumentNode { ActivePageContext: { } context })
             {
                 return kind == PageNumberFieldKind.PageCount ? context.PageCount : context.PageNumber;
             }

@@ -55,23 +55,6 @@ public sealed class NestedDocumentNode : StackLayoutNode
             Refresh();
         }
     }
-    // Other names the text view reads and sets these by.
-    internal FlowDocument bu_ => FlowDocument;
-
-    internal PageContext? PageContext => ActivePageContext;
-
-    internal PageContext? bv_
-    {
-        get => ActivePageContext;
-        set => ActivePageContext = value;
-    }
-
-    internal int bw_
-    {
-        get => FootnoteCount;
-        set => FootnoteCount = value;
-    }
-
     internal double NumberWidth => _footnoteMarkerColumnWidth;
     internal ListMarkerVisual? FootnoteHost => _footnoteMarkerBlock;
 
