@@ -59,7 +59,7 @@ internal sealed class FormatState
             throw new InvalidOperationException("Failed to capture node snapshot (possibly a UIContainer).");
 
         // Zero or negative lengths skip the text buffer and leave Span default.
-        var span = length <= 0 ? default : document.TextBuffer.Capture(startOffset, length);
+        var span = length <= 0 ? default : document.TextBuffer.GetSegment(startOffset, length);
         return new FormatState(root, span, startOffset, length, node.Kind);
     }
 }

@@ -49,10 +49,10 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         // Restore content
         int mergedTextLen = _firstBlock.Content.Count + _joinedBlock.Content.Count;
         if (mergedTextLen > 0)
-            _document.TextBuffer.RemoveText(_firstBlock.CharIndex, mergedTextLen);
+            _document.TextBuffer.Remove(_firstBlock.CharIndex, mergedTextLen);
 
         if (_firstBlock.Content.Count > 0)
-            _document.TextBuffer.InsertText(_firstBlock.CharIndex, _firstBlock.Content.ToText());
+            _document.TextBuffer.Insert(_firstBlock.CharIndex, _firstBlock.Content.ToText().AsMemory());
 
         // Restore first block length
         var firstBlock = _container.Children[_firstIndex];
@@ -62,14 +62,14 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         if (_joinedNode != null && _joinedNode.Parent == null)
         {
             if (_joinedBlock.Content.Count > 0)
-                _document.TextBuffer.InsertText(_joinedBlock.CharIndex, _joinedBlock.Content.ToText());
+                _document.TextBuffer.Insert(_joinedBlock.CharIndex, _joinedBlock.Content.ToText().AsMemory());
 
             _document.InsertNodeAt(_container, _joinedIndex, _joinedNode, _joinedBlock.CharIndex);
             return;
         }
 
         if (_joinedBlock.Content.Count > 0)
-            _document.TextBuffer.InsertText(_joinedBlock.CharIndex, _joinedBlock.Content.ToText());
+            _document.TextBuffer.Insert(_joinedBlock.CharIndex, _joinedBlock.Content.ToText().AsMemory());
 
         var restoredNode = _document.CreateNodeFromSnapshot(_joinedBlock);
         _document.InsertNodeAt(_container, _joinedIndex, restoredNode, _joinedBlock.CharIndex);
@@ -92,9 +92,9 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         // Replay content transfer with correct offset
         if (joinedTextLen > 0)
         {
-            CapturedText joinedText = _document.TextBuffer.CaptureText(joinedOffset, joinedTextLen);
+            CapturedText joinedText = _document.TextBuffer.GetSegment(joinedOffset, joinedTextLen);
             int insertOffset = firstOffset + firstLength;
-            _document.TextBuffer.InsertChars(insertOffset, joinedText.ToChars());
+            _document.TextBuffer.Insert(insertOffset, joinedText.ToChars());
         }
 
         // Update first block length
@@ -113,7 +113,7 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         // Remove second block and its text
         int removeOffset = joinedOffset + (joinedTextLen > 0 ? joinedTextLen : 0);
         if (joinedTextLen > 0)
-            _document.TextBuffer.RemoveText(removeOffset, joinedTextLen);
+            _document.TextBuffer.Remove(removeOffset, joinedTextLen);
 
         // The detached node is kept so a later Undo can reattach the same instance.
         _joinedNode = _document.DetachNodeForMove(joinedBlock);

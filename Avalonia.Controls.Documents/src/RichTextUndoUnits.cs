@@ -183,12 +183,12 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         if (oldLength > 0)
         {
-            document.TextBuffer.RemoveText(oldCharIndex, oldLength);
+            document.TextBuffer.Remove(oldCharIndex, oldLength);
         }
 
         if (newLength > 0)
         {
-            document.TextBuffer.InsertChars(oldCharIndex, restoreState.Content.ToChars());
+            document.TextBuffer.Insert(oldCharIndex, restoreState.Content.ToChars());
         }
 
         block.SetSpan(new TextSpan(block.Span.Start, newLength));

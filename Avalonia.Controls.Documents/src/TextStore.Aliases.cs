@@ -1,28 +1,11 @@
 using System;
 
 /// <summary>
-/// The other names under which the text model and the snapshots use the store's operations.
+/// Store operations beyond the core edits: inserting, sharing and copying whole stores or ranges,
+/// finishing a built store, and reading text through a given store.
 /// </summary>
 internal sealed partial class TextStore
 {
-    public CapturedText Capture(int offset, int length) => GetSegment(offset, length);
-
-    public CapturedText CaptureText(int offset, int length) => GetSegment(offset, length);
-
-    public CapturedText CaptureNodes(int offset, int length) => GetSegment(offset, length);
-
-    public ReadOnlyMemory<char> GetTextMemory(int offset, int count) => GetText(offset, count);
-
-    public void InsertText(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
-
-    public void InsertText(int offset, string text) => Insert(offset, text.AsMemory());
-
-    public void InsertChars(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
-
-    public void InsertNodes(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
-
-    public void InsertSnapshotNodes(int offset, CapturedText text) => Insert(offset, text.GetMemory());
-
     /// <summary>
     /// Inserts the whole text of another store.
     /// </summary>
@@ -31,21 +14,6 @@ internal sealed partial class TextStore
         if (other.Length > 0)
             Insert(offset, other.GetText(0, other.Length));
     }
-
-    /// <summary>
-    /// Adds a segment of text at <paramref name="offset"/>, the end of the text built so far.
-    /// </summary>
-    public void AppendFixedSegment(int offset, ReadOnlyMemory<char> text) => Insert(offset, text);
-
-    public void RemoveText(int offset, int length) => Remove(offset, length);
-
-    public void DeleteText(int offset, int length) => Remove(offset, length);
-
-    public void DeleteNodes(int offset, int length) => Remove(offset, length);
-
-    public void ReplaceNodes(int offset, int length, ReadOnlyMemory<char> text) => Replace(offset, length, text);
-
-    public void Refresh() => Rebuild();
 
     /// <summary>
     /// A store of its own that shares this store's text as it is now; rope nodes are never changed

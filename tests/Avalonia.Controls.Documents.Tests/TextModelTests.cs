@@ -15,10 +15,10 @@ public class TextModelTests
         store.Append("Hello world".AsMemory());
         store.Insert(5, ",".AsMemory());
         store.Remove(0, 1);
-        store.InsertText(0, "J");
+        store.Insert(0, "J".AsMemory());
 
         Assert.Equal("Jello, world", store.GetString(0, store.Length));
-        Assert.Equal("world", store.Capture(7, 5).ToString());
+        Assert.Equal("world", store.GetSegment(7, 5).ToString());
     }
 
     [Fact]

@@ -831,7 +831,7 @@ public sealed partial class TextDocument
 
   internal void RefreshLayout()
   {
-    TextBuffer.Refresh();
+    TextBuffer.Rebuild();
   }
 
   internal void EnsureNotLoadingIncrementally()

@@ -114,7 +114,7 @@ public sealed partial class TextDocument
 
         startNode = EnsureRunNode(startNode, offset);
 
-        TextBuffer.InsertNodes(offset, text);
+        TextBuffer.Insert(offset, text);
         var currentNode = startNode;
         UpdateAncestorLengths(currentNode, offset, textLength);
 
@@ -151,7 +151,7 @@ public sealed partial class TextDocument
 
         // The snapshot is cloned before insertion, so the caller's copy is not taken over by the
         // document.
-        TextBuffer.InsertSnapshotNodes(offset, snapshot.Clone());
+        TextBuffer.Insert(offset, snapshot.Clone().GetMemory());
         UpdateAncestorLengths(node, offset, textLength);
 
         DocumentChange args = new(offset, 0, textLength, node, changeType, ModificationStamp);
@@ -186,7 +186,7 @@ public sealed partial class TextDocument
         if (UndoManager != null)
             recordingText = text;
 
-        TextBuffer.InsertNodes(offset, text);
+        TextBuffer.Insert(offset, text);
         UpdateAncestorLengths(node, offset, textLength);
 
         DocumentChange args = new(offset, 0, textLength, node, changeType, ModificationStamp);
@@ -224,7 +224,7 @@ public sealed partial class TextDocument
         TextNode currentNode = parentNode != null && parentNode.IsAttachedToDocument
             ? ResolveNodeInScope(offset, parentNode, true)
             : FindNodeAtOffset(offset);
-        TextBuffer.InsertSnapshotNodes(offset, snapshot.Clone());
+        TextBuffer.Insert(offset, snapshot.Clone().GetMemory());
         UpdateAncestorLengths(currentNode, offset, textLength);
 
         DocumentChange args = new(offset, 0, textLength, currentNode, changeType, ModificationStamp);
@@ -358,7 +358,7 @@ public sealed partial class TextDocument
         using (BeginNodeChange(scopeNode))
         {
             Changing?.Invoke(this, new DocumentChangingEventArgs(offset, length, 0, DocumentChangeKind.Delete));
-            TextBuffer.DeleteNodes(offset, length);
+            TextBuffer.Remove(offset, length);
             var changedNode = DeleteRangeCore(offset, length, out var mergedNode, coveringNode);
             OnChanged(new DocumentChange(offset, length, 0, changedNode, DocumentChangeKind.Delete, ModificationStamp));
             // Undo of the restored properties is recorded only when the delete scope is the same
@@ -375,9 +375,9 @@ public sealed partial class TextDocument
         CapturedText deletedText = default;
         // Deleted content is captured before the buffer changes, because afterwards it is gone.
         if (UndoManager != null)
-            deletedText = TextBuffer.CaptureNodes(offset, length);
+            deletedText = TextBuffer.GetSegment(offset, length);
 
-        TextBuffer.DeleteNodes(offset, length);
+        TextBuffer.Remove(offset, length);
         var changedNode = DeleteRangeCore(offset, length, out var mergedNode, coveringNode);
         OnChanged(new DocumentChange(offset, length, 0, changedNode, DocumentChangeKind.Delete, ModificationStamp));
 
@@ -448,7 +448,7 @@ public sealed partial class TextDocument
         if (UndoManager != null)
         {
             if (length > 0)
-                deletedChunks = TextBuffer.CaptureNodes(offset, length);
+                deletedChunks = TextBuffer.GetSegment(offset, length);
             if (!text.IsEmpty)
                 recordingText = text;
         }
@@ -459,18 +459,18 @@ public sealed partial class TextDocument
         switch ((length > 0, text.IsEmpty))
         {
             case (true, false):
-                TextBuffer.ReplaceNodes(offset, length, text);
+                TextBuffer.Replace(offset, length, text);
                 currentNode = DeleteRangeCore(offset, length, out deleteMergedNode, null);
                 textLength = text.Length;
                 var replacementNode = ResolveInsertionNode(offset, startNode);
                 UpdateAncestorLengths(replacementNode, offset, textLength);
                 break;
             case (true, true):
-                TextBuffer.DeleteNodes(offset, length);
+                TextBuffer.Remove(offset, length);
                 currentNode = DeleteRangeCore(offset, length, out deleteMergedNode, null);
                 break;
             case (false, false):
-                TextBuffer.InsertNodes(offset, text);
+                TextBuffer.Insert(offset, text);
                 textLength = text.Length;
                 var insertionNode = ResolveInsertionNode(offset, startNode);
                 UpdateAncestorLengths(insertionNode, offset, textLength);

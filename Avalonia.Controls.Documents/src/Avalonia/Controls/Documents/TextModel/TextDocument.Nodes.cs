@@ -447,7 +447,7 @@ namespace Avalonia.Controls.Documents.TextModel
             offset = Math.Max(0, Math.Min(offset, Length));
             count = Math.Min(count, Length - offset);
 
-            return TextBuffer.GetTextMemory(offset, count);
+            return TextBuffer.GetText(offset, count);
         }
 
         private void ValidateOffset(int offset)
@@ -661,7 +661,7 @@ namespace Avalonia.Controls.Documents.TextModel
             // The buffer text is deleted first, then the node is unlinked, then ancestor lengths
             // shrink by the same count. This keeps the buffer and the tree the same length.
             if (removedChars > 0)
-                TextBuffer.DeleteText(offset, removedChars);
+                TextBuffer.Remove(offset, removedChars);
             previous.RemoveChildAt(indexInParent);
             ShiftOffsetsToRoot(previous, -removedChars);
             // Removing a subtree may drop footnote references, so the footnote list is trimmed
@@ -895,14 +895,14 @@ namespace Avalonia.Controls.Documents.TextModel
 
             if (sourceLength > 0)
             {
-                CapturedText sourceText = TextBuffer.Capture(sourceStartOffset, sourceLength);
+                CapturedText sourceText = TextBuffer.GetSegment(sourceStartOffset, sourceLength);
 
                 int targetEndOffset = targetStartOffset + targetLength;
                 // Source text is copied to the end of the target first. Because the target
                 // precedes the source, the copy pushes the source's own text right by
                 // sourceLength, so the original text now starts at sourceStartOffset +
                 // sourceLength.
-                TextBuffer.InsertText(targetEndOffset, sourceText.GetContent());
+                TextBuffer.Insert(targetEndOffset, sourceText.GetContent());
 
                 targetBlock.SetLength(targetLength + sourceLength);
                 // The ancestors grow by the copied length here, and shrink by the source's length
@@ -919,7 +919,7 @@ namespace Avalonia.Controls.Documents.TextModel
 
             if (sourceLength > 0)
             {
-                TextBuffer.DeleteText(remainingOffset, sourceLength);
+                TextBuffer.Remove(remainingOffset, sourceLength);
             }
 
             TextNode? detachedSource = null;
@@ -1316,19 +1316,19 @@ namespace Avalonia.Controls.Documents.TextModel
 
                 // Text is captured before any change, because deleting it from the buffer would
                 // lose it.
-                CapturedText childText = charLength > 0 ? TextBuffer.Capture(startOffset, charLength) : default;
+                CapturedText childText = charLength > 0 ? TextBuffer.GetSegment(startOffset, charLength) : default;
 
                 DetachNodeForMove(child);
 
                 if (charLength > 0)
-                    TextBuffer.DeleteText(startOffset, charLength);
+                    TextBuffer.Remove(startOffset, charLength);
 
                 // The target offset is read after the delete, because removing the text may shift
                 // the target when it lies after the source.
                 int targetOffset = target.AbsoluteOffset + target.Span.Length;
 
                 if (charLength > 0)
-                    TextBuffer.InsertText(targetOffset, childText.GetContent());
+                    TextBuffer.Insert(targetOffset, childText.GetContent());
 
                 InsertNodeAt(target, target.Children.Count, child, targetOffset);
             }

@@ -1871,7 +1871,7 @@ public sealed class DocumentSnapshotBuilder
         // without a copy. Otherwise the rented arena is copied out below.
         if (_deferredText is { } deferredText)
         {
-            textArena.AppendFixedSegment(0, deferredText);
+            textArena.Insert(0, deferredText);
         }
         else if (_textLength > 0)
         {
@@ -1880,7 +1880,7 @@ public sealed class DocumentSnapshotBuilder
             for (var offset = 0; offset < _textLength; offset += CopyChunkSize)
             {
                 var chunkLength = Math.Min(CopyChunkSize, _textLength - offset);
-                textArena.AppendFixedSegment(offset, new string(_text, offset, chunkLength).AsMemory());
+                textArena.Insert(offset, new string(_text, offset, chunkLength).AsMemory());
             }
 
             // The rented array is returned only after its text has been copied into strings,
