@@ -19,7 +19,7 @@ internal sealed class InsertPageNumberAction : EditorAction
 	{
 		return !host.IsReadOnly &&
 			   ((IInteractiveTextHost)host).Selection != null &&
-			   ((IInteractiveTextHost)host).ActiveDocument is { IsHeaderOrFooterDocument: true };
+			   ((IInteractiveTextHost)host).ActiveDocument is { IsPageBandDocument: true };
 	}
 
 	public override void Execute(ITextEditorHost host)
@@ -30,7 +30,7 @@ internal sealed class InsertPageNumberAction : EditorAction
 		// The active-document check is repeated here because Execute can be called without
 		// CanExecute.
 		if (doc == null || selection == null ||
-			((IInteractiveTextHost)host).ActiveDocument is not { IsHeaderOrFooterDocument: true })
+			((IInteractiveTextHost)host).ActiveDocument is not { IsPageBandDocument: true })
 		{
 			return;
 		}

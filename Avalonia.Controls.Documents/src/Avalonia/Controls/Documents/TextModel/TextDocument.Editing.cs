@@ -4,30 +4,12 @@ using Avalonia.Controls.Documents.Undo;
 namespace Avalonia.Controls.Documents.TextModel;
 
 /// <summary>
-/// The members of the text model that the rich-text editor calls: other names for existing
-/// operations, and the few edits it needs that work through them.
+/// The members of the text model that the rich-text editor calls: the footnote id of a reference
+/// node, caret steps, table insertion at the caret and saving the pending-change flag.
 /// </summary>
 public sealed partial class TextDocument
 {
-    internal TextPointer BreakLine(TextPointer position) => InsertLineBreak(position);
-
-    internal TextPointer SplitBlock(TextPointer position) => SplitAtPosition(position);
-
-    internal RichSpan GetFormattingSpan(int start, int end) => GetOrCreateRichSpan(start, end);
-
-    internal static void SetFormattingProperty(RichSpan span, AvaloniaProperty property, object value) =>
-        SetRichSpanProperty(span, property, value);
-
-    internal TextPointer DeleteRange(int offset, int length) => DeleteText(offset, length);
-
-    internal void MarkMutated() => MarkPendingChange();
-
-    internal void CheckPendingChanges() => FlushPendingReferences();
-
     internal static int NoteIdOf(TextNode node) => GetNoteId(node);
-
-    /// <summary>True for a page band's document, which holds a header or a footer.</summary>
-    internal bool IsHeaderOrFooterDocument => IsPageBandDocument;
 
     /// <summary>The caret position one character after <paramref name="position"/>; null at the end.</summary>
     internal TextPointer? GetNextInsertionPosition(TextPointer position) =>

@@ -22,6 +22,6 @@ public sealed class DeleteImageAction : EditorAction
 
         using (document.BeginSelectionContext(selection))
         using (document.BeginChange())
-            selection.MoveTo(document.DeleteRange(image.AbsoluteOffset, image.Span.Length));
+            selection.MoveTo(document.DeleteText(image.AbsoluteOffset, image.Span.Length));
     }
 }

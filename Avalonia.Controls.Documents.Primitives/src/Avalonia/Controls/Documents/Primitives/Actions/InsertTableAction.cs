@@ -54,7 +54,7 @@ public sealed class InsertTableAction : EditorAction
 				doc.InsertTable(rowCount, colCount);
 
 			// Pending changes are flushed before BeginChange ends.
-			doc.CheckPendingChanges();
+			doc.FlushPendingReferences();
 		}
 	}
 }

@@ -253,12 +253,12 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
             // direction.
             if (DeleteSelectedRange())
             {
-                TextSource.MarkMutated();
+                TextSource.MarkPendingChange();
                 return;
             }
 
             DeleteAtCaret(direction);
-            TextSource.MarkMutated();
+            TextSource.MarkPendingChange();
         }
     }
 
@@ -329,7 +329,7 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
 
         var rangeStart = direction == LogicalDirection.Backward ? target.Offset : position.Offset;
         var length = Math.Abs(target.Offset - position.Offset);
-        var caret = TextSource.DeleteRange(rangeStart, length);
+        var caret = TextSource.DeleteText(rangeStart, length);
         Selection.MoveTo(caret, false);
     }
 

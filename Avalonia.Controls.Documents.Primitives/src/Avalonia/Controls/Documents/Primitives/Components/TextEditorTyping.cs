@@ -160,12 +160,12 @@ public sealed class TextEditorTyping : TextViewComponentBase
                 var insertEnd = startPosition + insertLength;
                 if (springloadProperties is not null && springloadProperties.Count > 0)
                 {
-                    var span = Document.GetFormattingSpan(startPosition, insertEnd);
+                    var span = Document.GetOrCreateRichSpan(startPosition, insertEnd);
                     if (span is not null)
                     {
                         foreach (var entry in springloadProperties)
                         {
-                            TextDocument.SetFormattingProperty(span, entry.Key, entry.Value);
+                            TextDocument.SetRichSpanProperty(span, entry.Key, entry.Value);
                         }
                     }
                 }
@@ -216,7 +216,7 @@ public sealed class TextEditorTyping : TextViewComponentBase
         try
         {
             // A failed line break falls back to inserting a newline as text at the same position.
-            TextPointer position1 = document.BreakLine(position);
+            TextPointer position1 = document.InsertLineBreak(position);
             newPosition = position1;
         }
         catch (InvalidOperationException)
@@ -255,7 +255,7 @@ public sealed class TextEditorTyping : TextViewComponentBase
         try
         {
             // A failed block split falls back to a newline inserted as text.
-            newPosition = document.SplitBlock(position);
+            newPosition = document.SplitAtPosition(position);
         }
         catch (InvalidOperationException)
         {
