@@ -248,8 +248,8 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
             TextDocument.ShiftOffsetsToRoot(parent, delta);
         }
 
-        document.OnInvalidateSafe();
-        document.RaiseContentChangedOnce(block);
+        document.NotifyChanged();
+        document.RaiseNodeContentChanged(block);
     }
 
     // Recursively detaches the rich elements of a node and of its descendants.

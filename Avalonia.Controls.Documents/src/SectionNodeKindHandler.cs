@@ -73,7 +73,7 @@ internal sealed class SectionNodeKindHandler : BlockNodeKindHandler
                 section.PageBandReferences = sectionNode.PageBandReferences;
                 // Layout bands can only be resolved once the section belongs to a document with an
                 // owning flow document. Otherwise only the references are stored.
-                if (element.TextDocument?.OwningFlowDocument is { } od)
+                if (element.TextDocument?.OwnerFlowDocument is { } od)
                 {
                     section.ResolveLayoutBands(od);
                 }

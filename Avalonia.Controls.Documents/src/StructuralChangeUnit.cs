@@ -116,8 +116,8 @@ internal sealed class StructuralChangeUnit : IMergeableUndoUnit, IUndoUnit
             }
         }
 
-        document.NotifyDocumentTreeChanged();
-        document.NotifyNodeAffected(root);
+        document.NotifyStructureChanged();
+        document.RaiseNodeContentChanged(root);
 
         _node = root;
         _nodePointer = document.CreatePointerInNode(root.AbsoluteOffset, LogicalDirection.Forward, root);

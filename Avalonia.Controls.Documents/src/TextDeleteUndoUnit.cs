@@ -42,7 +42,7 @@ internal sealed class TextDeleteUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         // Redo relies on the document matching the state right after Undo, so the same offset and
         // length cover the restored text.
-        _document.DeleteTextRange(_offset, _text.Length);
+        _document.DeleteText(_offset, _text.Length);
     }
 
     public bool CanMergeWith(IMergeableUndoUnit other) => false;

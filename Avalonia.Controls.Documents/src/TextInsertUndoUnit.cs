@@ -39,7 +39,7 @@ internal sealed class TextInsertUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         // Undo removes exactly the inserted length at the original offset, which relies on units
         // being replayed in stack order.
-        _document.DeleteTextRange(_offset, _text.Length);
+        _document.DeleteText(_offset, _text.Length);
     }
 
     public void Redo()
@@ -55,7 +55,7 @@ internal sealed class TextInsertUndoUnit : IMergeableUndoUnit, IUndoUnit
         else
             position = _document.ContentStart.CreatePointer(_offset, _direction);
 
-        _document.InsertTextAt(position, _text);
+        _document.InsertText(position, _text);
     }
 
     public bool CanMergeWith(IMergeableUndoUnit other) => false;

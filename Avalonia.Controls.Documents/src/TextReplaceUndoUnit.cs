@@ -34,7 +34,7 @@ internal sealed class TextReplaceUndoUnit : IMergeableUndoUnit, IUndoUnit
         // Undo reverses Redo's order, e.g. replacing 3 characters at 5 with "xy" undoes as delete
         // 2 at 5, then restore 3 at 5.
         if (_insertedText.Length > 0)
-            _document.DeleteTextRange(_offset, _insertedText.Length);
+            _document.DeleteText(_offset, _insertedText.Length);
 
         if (_removedText.Length > 0)
             _document.RestoreText(_offset, _removedText, _node);
@@ -44,7 +44,7 @@ internal sealed class TextReplaceUndoUnit : IMergeableUndoUnit, IUndoUnit
     {
         // Deleting first makes the insertion land where the removed text began.
         if (_removedText.Length > 0)
-            _document.DeleteTextRange(_offset, _removedText.Length);
+            _document.DeleteText(_offset, _removedText.Length);
 
         if (_insertedText.Length > 0)
         {
@@ -56,7 +56,7 @@ internal sealed class TextReplaceUndoUnit : IMergeableUndoUnit, IUndoUnit
             else
                 position = _document.ContentStart.CreatePointer(_offset, LogicalDirection.Forward);
 
-            _document.InsertTextAt(position, _insertedText);
+            _document.InsertText(position, _insertedText);
         }
     }
 

@@ -503,7 +503,7 @@ public partial class RichTextEditor : TemplatedControl, ITextEditorHost, IIntera
             var document = _selection?.TextDocument;
             return document == null || ReferenceEquals(document, _mainTextDocument)
                 ? null
-                : document.FlowDocument;
+                : document.OwnerFlowDocument;
         }
     }
 

@@ -188,7 +188,7 @@ public class TextSelection : TextRange
             return null;
 
         // Clear content of each cell
-        using (tableContainer.UseExternalUndoUnit(sourceTable))
+        using (tableContainer.BeginNodeChange(sourceTable))
         {
             foreach (var cell in cells)
             {

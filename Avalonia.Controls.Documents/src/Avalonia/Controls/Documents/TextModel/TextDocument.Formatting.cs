@@ -489,7 +489,7 @@ namespace Avalonia.Controls.Documents.TextModel
             // block. It is used to rebuild an empty paragraph if the deletion removes every block.
             if (selStart == leftNode.AbsoluteOffset && !IsUndoSuspended)
             {
-                var captured = CaptureBlockFormatting(leftNode);
+                var captured = CaptureInheritedProperties(leftNode);
                 leftFormatting = captured.HasValues ? captured : null;
             }
 

@@ -40,7 +40,7 @@ public sealed partial class TextDocument
             }
         }
 
-        using (DisableContentChangingValidation(parent))
+        using (BeginChange())
         {
             // Detach the paragraph nodes from the tree so they can be reinserted under the new list node.
             var detachedNodes = new TextNode[paragraphNodes.Length];
@@ -119,7 +119,7 @@ public sealed partial class TextDocument
         var listIndex = listNode.GetIndexInParent();
         var listStructuralOffset = listNode.AbsoluteOffset;
 
-        using (DisableContentChangingValidation(parent))
+        using (BeginChange())
         {
             // First pass: collect paragraph nodes that live inside list items.
             var listItemParagraphs = new List<TextNode>();
@@ -237,7 +237,7 @@ public sealed partial class TextDocument
         // Track the first child inside the moved list item so we can return a pointer to it afterwards.
         TextNode firstParagraph = listItemNode.Children.Count > 0 ? listItemNode.Children[0] : null;
 
-        using (DisableContentChangingValidation(listNode))
+        using (BeginChange())
         {
             DetachNodeForMove(listItemNode);
 
@@ -328,7 +328,7 @@ public sealed partial class TextDocument
 
         TextNode firstParagraph = listItemNode.Children.Count > 0 ? listItemNode.Children[0] : null;
 
-        using (DisableContentChangingValidation(outerList))
+        using (BeginChange())
         {
             TextNode[] followingItems = null;
             // Items after the outdented one cannot stay above it in the old nested list, so they
@@ -1276,7 +1276,7 @@ public sealed partial class TextDocument
         var deletionRoot = FindDeletionRoot(node);
         using (EnumerateFootnoteIdsUnder(node))
         {
-            using (DisableContentChangingValidation(deletionRoot))
+            using (BeginChange())
             {
                 var parent = node.Parent;
                 int length = node.Span.Length;
@@ -1373,7 +1373,7 @@ public sealed partial class TextDocument
                 var paragraph = TextNodeFactory.CreateNode(TextDocumentNodeKind.Paragraph, 0, 0);
                 RootNode.AppendChild(paragraph);
                 SyncLogicalChildren(RootNode);
-                OnStructureChanged();
+                NotifyStructureChanged();
                 return ApplyPropertyToBlock(paragraph, property, value);
             }
         }

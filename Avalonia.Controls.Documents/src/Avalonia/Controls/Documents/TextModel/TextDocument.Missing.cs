@@ -6,12 +6,10 @@ namespace Avalonia.Controls.Documents.TextModel;
 
 /// <summary>
 /// The members of the text model that its other parts and the undo units call and that no other
-/// part holds: change notifications, edit scopes, and other names for existing operations.
+/// part holds: change notifications, empty-block formatting, text restore and node walks.
 /// </summary>
 public sealed partial class TextDocument
 {
-    private void EndBatchUpdate() => EndChange();
-
     /// <summary>
     /// Counts a change that has no text edit of its own, so listeners hear of it.
     /// </summary>
@@ -20,13 +18,6 @@ public sealed partial class TextDocument
         ModificationStamp++;
         hasPendingChange = true;
     }
-
-    private void RecordChange(DocumentChange change) => OnChanged(change);
-
-    /// <summary>
-    /// Reconciles the footnotes with the references left in the text.
-    /// </summary>
-    private void TrimFootnotes() => FlushPendingReferences();
 
     /// <summary>
     /// Reports a change of the tree's structure: the owner document's views re-read its children.
@@ -38,10 +29,6 @@ public sealed partial class TextDocument
         OwnerFlowDocument?.NotifyChildrenChanged();
     }
 
-    private void OnStructureChanged() => NotifyStructureChanged();
-
-    internal void NotifyDocumentTreeChanged() => NotifyStructureChanged();
-
     /// <summary>
     /// Reports that the children of <paramref name="node"/> changed.
     /// </summary>
@@ -51,14 +38,6 @@ public sealed partial class TextDocument
         if (node.IsRoot)
             NotifyStructureChanged();
     }
-
-    internal void NotifyNodeAffected(TextNode node) => RaiseNodeContentChanged(node);
-
-    internal void RaiseContentChangedOnce(TextNode node) => RaiseNodeContentChanged(node);
-
-    internal void OnInvalidateSafe() => NotifyChanged();
-
-    private void MarkTableChildrenDirty(TextNode tableNode) => SyncAndRaiseNodeContentChanged(tableNode);
 
     /// <summary>
     /// Reports the end of a structural edit of <paramref name="node"/>, whose length went from
@@ -77,29 +56,7 @@ public sealed partial class TextDocument
             OwnerFlowDocument?.NotifyChildrenChanged();
     }
 
-    // Scopes around structural edits of a node: each groups its edits in one change batch, and
-    // those named after a node change record the node's before and after states for undo.
-
-    private NodeChangeScope BeginUIUpdate(TextNode node) => BeginNodeChange(node);
-
-    internal NodeChangeScope BeginChangeBlock(TextNode node) => BeginNodeChange(node);
-
-    internal NodeChangeScope UseExternalUndoUnit(TextNode node) => BeginNodeChange(node);
-
-    private IDisposable DisableContentChangingValidation(TextNode node) => BeginChange();
-
-    private IDisposable TemporaryChildIndexing(TextNode node) => BeginChange();
-
     private bool CanRemoveWhenEmpty(TextNode node) => (node.Kind.Flags & NodeKindFlags.RemoveWhenChildless) != 0;
-
-    private static TextNode CreateTableCellNode(BlockFormatting formatting) => CreateEmptyTableCellNode(formatting);
-
-    private static BlockFormatting GetBlockFormatting(TextNode cellNode) => ReadTableCellFormatting(cellNode);
-
-    /// <summary>
-    /// The inheritable values of a block and its first inline, for an empty paragraph to take over.
-    /// </summary>
-    private PropertyChangeSnapshot CaptureBlockFormatting(TextNode block) => CaptureInheritedProperties(block);
 
     /// <summary>
     /// Gives <paramref name="node"/>, an empty block made after a delete, the captured values.
@@ -111,18 +68,6 @@ public sealed partial class TextDocument
 
         ApplyCapturedProperties(snapshot, node, recordUndo);
     }
-
-    // Other names of the text edits, used by the text range and the undo units.
-    internal TextPointer InsertTextAt(TextPointer position, ReadOnlyMemory<char> text) => InsertText(position, text);
-
-    internal TextPointer InsertTextAt(int offset, ReadOnlyMemory<char> text) => InsertText(offset, text);
-
-    internal TextPointer InsertTextAt(int offset, TextNode node, LogicalDirection direction, ReadOnlyMemory<char> text) =>
-        InsertText(offset, node, direction, text);
-
-    internal TextPointer DeleteTextRange(int offset, int length) => DeleteText(offset, length);
-
-    internal TextPointer DeleteTextAt(int offset, int length, TextNode? node) => DeleteText(offset, length, node);
 
     /// <summary>
     /// Puts back text an undo unit captured, at its offset and inside its node while that is still
@@ -170,8 +115,4 @@ public sealed partial class TextDocument
     }
 
     public bool IsBandDocument => IsPageBandDocument;
-
-    internal FlowDocument? FlowDocument => OwnerFlowDocument;
-
-    internal FlowDocument? OwningFlowDocument => OwnerFlowDocument;
 }

@@ -619,7 +619,7 @@ namespace Avalonia.Controls.Documents.TextModel
 
             // The UI update scope stays open across loading and removal, so the parent's elements
             // are refreshed only once.
-            using var _ = BeginUIUpdate(node.Parent);
+            using var _ = BeginNodeChange(node.Parent);
             ReleaseSubtreeElements(node);
             RemoveNodeAndDetach(node, true);
         }
@@ -666,7 +666,7 @@ namespace Avalonia.Controls.Documents.TextModel
             ShiftOffsetsToRoot(previous, -removedChars);
             // Removing a subtree may drop footnote references, so the footnote list is trimmed
             // afterwards.
-            TrimFootnotes();
+            FlushPendingReferences();
         }
 
         internal void RemoveNodeAndDetach(TextNode node, bool releaseText)
@@ -944,7 +944,7 @@ namespace Avalonia.Controls.Documents.TextModel
                 DocumentChangeKind.Replace,
                 ModificationStamp);
 
-            RecordChange(change);
+            OnChanged(change);
 
             // When undo is active both snapshots exist, so the merge records an undo unit.
             if (shouldCreateUndo && undoTargetSnapshot != null && undoSourceSnapshot != null)

@@ -470,13 +470,13 @@ namespace Avalonia.Controls.Documents.TextModel
 
             public void Dispose()
             {
-                // The flag makes EndBatchUpdate run once per batch, even when Dispose is called
+                // The flag makes EndChange run once per batch, even when Dispose is called
                 // more than once.
                 if (disposed)
                     return;
 
                 disposed = true;
-                document.EndBatchUpdate();
+                document.EndChange();
             }
         }
 

@@ -354,7 +354,7 @@ public sealed partial class TextDocument
         var insertText = snapshot.TextLength;
         int childCount = snapshotChildren.Count;
 
-        using (TemporaryChildIndexing(rootNode))
+        using (BeginChange())
         {
             if (startNode != null)
             {
@@ -531,7 +531,7 @@ public sealed partial class TextDocument
         int insertIndex = afterBlockNode.GetIndexInParent() + 1;
         int insertOffset = afterBlockNode.AbsoluteOffset + afterBlockNode.Span.Length;
 
-        using (TemporaryChildIndexing(parentNode))
+        using (BeginChange())
         {
             var tableNode = CreateTableNode(rowCount, colCount);
 
@@ -550,7 +550,7 @@ public sealed partial class TextDocument
         // Appending places the table after all existing content.
         int insertOffset = Length;
 
-        using (TemporaryChildIndexing(RootNode))
+        using (BeginChange())
         {
             var tableNode = CreateTableNode(rowCount, colCount);
 
@@ -617,7 +617,7 @@ public sealed partial class TextDocument
         // Deletion is indexed from the deletion root because removing cells can prune the whole
         // table and change ancestors above it.
         var deletionRoot = FindDeletionRoot(tableNode);
-        using (TemporaryChildIndexing(deletionRoot))
+        using (BeginChange())
         {
             for (int rgIdx = tableNode.Children.Count - 1; rgIdx >= 0; rgIdx--)
             {
@@ -648,7 +648,7 @@ public sealed partial class TextDocument
             if (tableNode.Parent != null && colIndex < table.Columns.Count)
             {
                 table.Columns.RemoveAt(colIndex);
-                MarkTableChildrenDirty(tableNode);
+                SyncAndRaiseNodeContentChanged(tableNode);
             }
         }
     }
@@ -707,7 +707,7 @@ public sealed partial class TextDocument
         var anchorNode = ((RichTextElement)anchorCell).Model
             ?? throw new InvalidOperationException("Anchor cell has no document node.");
 
-        using (TemporaryChildIndexing(tableNode))
+        using (BeginChange())
         {
             bool hasContentToMerge = false;
             for (int j = 1; j < cellsSortedByPos.Count; j++)
@@ -782,11 +782,11 @@ public sealed partial class TextDocument
         }
 
         // New cells copy the original's formatting with the span values removed.
-        var newBlockFormatting = GetBlockFormatting(cellNode);
+        var newBlockFormatting = ReadTableCellFormatting(cellNode);
         newBlockFormatting.ColumnSpan = null;
         newBlockFormatting.RowSpan = null;
 
-        using (TemporaryChildIndexing(tableNode))
+        using (BeginChange())
         {
             // The spans are cleared before cells are inserted, so the grid no longer counts this
             // cell as covering those slots.
@@ -822,7 +822,7 @@ public sealed partial class TextDocument
 
                 for (int i = 0; i < insertCount; i++)
                 {
-                    InsertNodeAt(rowNode, insertIndex + i, CreateTableCellNode(newBlockFormatting), 0);
+                    InsertNodeAt(rowNode, insertIndex + i, CreateEmptyTableCellNode(newBlockFormatting), 0);
                 }
             }
 
@@ -890,10 +890,10 @@ public sealed partial class TextDocument
         BlockFormatting[] cellFormattings = new BlockFormatting[rowCount];
         for (int c = 0; c < rowCount; c++)
         {
-            cellFormattings[c] = GetBlockFormatting(rowNode.Children[c]);
+            cellFormattings[c] = ReadTableCellFormatting(rowNode.Children[c]);
         }
 
-        using (TemporaryChildIndexing(tableNode))
+        using (BeginChange())
         {
             var newRow = CreateRowFromFormatting(rowCount, cellFormattings);
 
@@ -911,7 +911,7 @@ public sealed partial class TextDocument
         var table = (tableNode.Materialize() as Table)
             ?? throw new InvalidOperationException("Table node must have a Table element.");
 
-        using (TemporaryChildIndexing(tableNode))
+        using (BeginChange())
         {
             var newColumn = new TableColumn
             {
@@ -957,10 +957,10 @@ public sealed partial class TextDocument
                         : (rowCellCount > 0 ? 0 : -1);
 
                     BlockFormatting inheritedFormatting = sourceIndex >= 0
-                        ? GetBlockFormatting(rowDoc.Children[sourceIndex])
+                        ? ReadTableCellFormatting(rowDoc.Children[sourceIndex])
                         : BlockFormatting.Default;
 
-                    var cellNode = CreateTableCellNode(inheritedFormatting);
+                    var cellNode = CreateEmptyTableCellNode(inheritedFormatting);
                     InsertNodeAt(rowDoc, effectiveColIndex, cellNode, insertOffset);
                 }
             }
@@ -1012,7 +1012,7 @@ public sealed partial class TextDocument
         for (int c = 0; c < colCount; c++)
         {
             var cellFormatting = CreateTableCellFormatting(rowIndex, c, rowCount, colCount);
-            var cellNode = CreateTableCellNode(cellFormatting);
+            var cellNode = CreateEmptyTableCellNode(cellFormatting);
             rowNode.AppendChild(cellNode);
         }
 
@@ -1030,7 +1030,7 @@ public sealed partial class TextDocument
                 ? cellFormattings[c]
                 : BlockFormatting.Default;
 
-            var cellNode = CreateTableCellNode(formatting);
+            var cellNode = CreateEmptyTableCellNode(formatting);
             rowNode.AppendChild(cellNode);
         }
 
@@ -1039,6 +1039,6 @@ public sealed partial class TextDocument
 
     private static TextNode CreateDefaultCell()
     {
-        return CreateTableCellNode(BlockFormatting.Default);
+        return CreateEmptyTableCellNode(BlockFormatting.Default);
     }
 }

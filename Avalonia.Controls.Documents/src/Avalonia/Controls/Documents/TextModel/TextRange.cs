@@ -1289,7 +1289,7 @@ public class TextRange
 
         // Delete any existing range content.
         using var _ = TextDocument.EnumerateFootnoteIdsInRange(Start.Offset, End.Offset - Start.Offset);
-        using (TextDocument.BeginChangeBlock(TextDocument.RootNode))
+        using (TextDocument.BeginNodeChange(TextDocument.RootNode))
         {
             // Deletion runs only for a non-empty range and merges blocks. An empty range inserts
             // at Start.
@@ -1513,11 +1513,11 @@ public class TextRange
             // text.
             if (relativeOffset == 0)
             {
-                result = TextDocument.InsertTextAt(absoluteOffset, Start.Node, Start.LogicalDirection, text.AsMemory());
+                result = TextDocument.InsertText(absoluteOffset, Start.Node, Start.LogicalDirection, text.AsMemory());
             }
             else
             {
-                result = TextDocument.InsertTextAt(absoluteOffset, text.AsMemory());
+                result = TextDocument.InsertText(absoluteOffset, text.AsMemory());
             }
 
             // Update range positions to account for new text
@@ -1597,7 +1597,7 @@ public class TextRange
             var nodeAtPosition = TextDocument.FindRunAtOffset(absoluteOffset);
 
             // Delegate to TextDocument for actual deletion
-            var result = TextDocument.DeleteTextAt(absoluteOffset, length, nodeAtPosition);
+            var result = TextDocument.DeleteText(absoluteOffset, length, nodeAtPosition);
 
             // Update range positions to account for deleted text
             ShiftPositionsForDelete(absoluteOffset, length);
