@@ -91,7 +91,7 @@ internal sealed partial class DocxDocumentConverter
             // Column definitions from the extension attribute win over plain grid widths.
             if (columnDefinitions is not null)
             {
-                _builder.SetTableColumnWidths(columnDefinitions);
+                _builder.ApplyTableColumns(columnDefinitions);
             }
             else if (columnWidths.Count > 0)
             {

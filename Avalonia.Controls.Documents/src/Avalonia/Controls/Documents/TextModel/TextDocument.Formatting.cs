@@ -940,7 +940,7 @@ namespace Avalonia.Controls.Documents.TextModel
             return new DocumentSnapshot(
                 null,
                 0,
-                new BlockSnapshotNode(TextDocumentNodeKind.Document, 0, 0, BlockFormatting.Default, SnapshotNode.Empty),
+                new BlockSnapshotNode(TextDocumentNodeKind.Document, 0, 0, BlockFormatting.Default, SnapshotNode.EmptyChildren),
                 ModificationStamp);
         }
 
@@ -950,7 +950,7 @@ namespace Avalonia.Controls.Documents.TextModel
                 paragraphStartOffset,
                 paragraphLength,
                 InlineFormatting.Default,
-                SnapshotNode.Empty);
+                SnapshotNode.EmptyChildren);
 
             return new BlockSnapshotNode(
                 TextDocumentNodeKind.Paragraph,
@@ -1045,7 +1045,7 @@ namespace Avalonia.Controls.Documents.TextModel
             SnapshotNodeChildren children;
             if (node.Children.Count == 0)
             {
-                children = SnapshotNode.Empty;
+                children = SnapshotNode.EmptyChildren;
             }
             else
             {

@@ -358,7 +358,7 @@ namespace Avalonia.Controls.Documents.TextModel
             {
                 // The cache is reused only while no edit has happened since it was built.
                 // Otherwise a fresh pointer is created and cached.
-                if (cachedContentStart?.version == ModificationStamp)
+                if (cachedContentStart?.Version == ModificationStamp)
                     return cachedContentStart;
                 return cachedContentStart = CreatePointer(0, LogicalDirection.Forward);
             }
@@ -368,7 +368,7 @@ namespace Avalonia.Controls.Documents.TextModel
         {
             get
             {
-                if (cachedContentEnd?.version == ModificationStamp)
+                if (cachedContentEnd?.Version == ModificationStamp)
                     return cachedContentEnd;
                 return cachedContentEnd = ComputeContentEnd();
             }

@@ -37,9 +37,6 @@ namespace Avalonia.Controls.Documents.TextModel
 
         public RichTextElement? Element => Node.Owner as RichTextElement;
 
-        // Other names the text model reads the pointer's state by.
-        internal long version => _version;
-
         /// <summary>The node at the pointer, re-resolved first when the pointer is stale.</summary>
         internal TextNode AdjacentNode
         {

@@ -539,10 +539,6 @@ public sealed class DocumentSnapshotBuilder
     public DocumentSnapshotBuilder AddRun(string text, InlineFormatting formatting, TextElementFormatting elementFormatting = default) =>
         AddRun(text.AsMemory(), formatting, elementFormatting);
 
-    // Other names the readers use for the table column setters.
-
-    internal DocumentSnapshotBuilder SetTableColumnWidths(IReadOnlyList<TableColumnWidth>? widths) => ApplyTableColumns(widths);
-
     /// <summary>
     /// Adds plain text to the last opened paragraph.
     /// </summary>

@@ -13,9 +13,6 @@ public abstract class SnapshotNode
 {
     internal static readonly SnapshotNodeChildren EmptyChildren = SnapshotNodeChildren.Empty;
 
-    // Other names the text model uses for the empty child list.
-    internal static SnapshotNodeChildren Empty => EmptyChildren;
-
     protected SnapshotNode(
         TextDocumentNodeKind kind,
         int startOffset,
