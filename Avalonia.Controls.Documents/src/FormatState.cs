@@ -32,15 +32,6 @@ internal sealed class FormatState
     /// <summary>Kind of the captured node.</summary>
     public TextDocumentNodeKind Kind { get; }
 
-    // The other names the undo units read these values by.
-    public CapturedText Content => Span;
-
-    public int CharIndex => StartOffset;
-
-    public SnapshotNode Snapshot => Node;
-
-    public SnapshotNode Root => Node;
-
     public static FormatState Capture(TextDocument document, TextNode node)
     {
         if (document == null)

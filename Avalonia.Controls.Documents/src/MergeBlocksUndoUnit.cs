@@ -47,12 +47,12 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
     public void Undo()
     {
         // Restore content
-        int mergedTextLen = _firstBlock.Content.Count + _joinedBlock.Content.Count;
+        int mergedTextLen = _firstBlock.Span.Count + _joinedBlock.Span.Count;
         if (mergedTextLen > 0)
-            _document.TextBuffer.Remove(_firstBlock.CharIndex, mergedTextLen);
+            _document.TextBuffer.Remove(_firstBlock.StartOffset, mergedTextLen);
 
-        if (_firstBlock.Content.Count > 0)
-            _document.TextBuffer.Insert(_firstBlock.CharIndex, _firstBlock.Content.ToText().AsMemory());
+        if (_firstBlock.Span.Count > 0)
+            _document.TextBuffer.Insert(_firstBlock.StartOffset, _firstBlock.Span.ToText().AsMemory());
 
         // Restore first block length
         var firstBlock = _container.Children[_firstIndex];
@@ -61,18 +61,18 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         // Restore joined block
         if (_joinedNode != null && _joinedNode.Parent == null)
         {
-            if (_joinedBlock.Content.Count > 0)
-                _document.TextBuffer.Insert(_joinedBlock.CharIndex, _joinedBlock.Content.ToText().AsMemory());
+            if (_joinedBlock.Span.Count > 0)
+                _document.TextBuffer.Insert(_joinedBlock.StartOffset, _joinedBlock.Span.ToText().AsMemory());
 
-            _document.InsertNodeAt(_container, _joinedIndex, _joinedNode, _joinedBlock.CharIndex);
+            _document.InsertNodeAt(_container, _joinedIndex, _joinedNode, _joinedBlock.StartOffset);
             return;
         }
 
-        if (_joinedBlock.Content.Count > 0)
-            _document.TextBuffer.Insert(_joinedBlock.CharIndex, _joinedBlock.Content.ToText().AsMemory());
+        if (_joinedBlock.Span.Count > 0)
+            _document.TextBuffer.Insert(_joinedBlock.StartOffset, _joinedBlock.Span.ToText().AsMemory());
 
         var restoredNode = _document.CreateNodeFromSnapshot(_joinedBlock);
-        _document.InsertNodeAt(_container, _joinedIndex, restoredNode, _joinedBlock.CharIndex);
+        _document.InsertNodeAt(_container, _joinedIndex, restoredNode, _joinedBlock.StartOffset);
         _joinedNode = restoredNode;
     }
 

@@ -188,7 +188,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         if (newLength > 0)
         {
-            document.TextBuffer.Insert(oldCharIndex, restoreState.Content.ToChars());
+            document.TextBuffer.Insert(oldCharIndex, restoreState.Span.ToChars());
         }
 
         block.SetSpan(new TextSpan(block.Span.Start, newLength));
@@ -198,7 +198,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
         // The list is copied first because moving a child out of the template changes its children
         // collection.
         var children = new List<TextNode>(template.Children);
-        var snapshotChildren = restoreState.Snapshot.Children;
+        var snapshotChildren = restoreState.Node.Children;
         int childOffset = 0;
         for (int i = 0; i < children.Count; ++i)
         {
@@ -229,7 +229,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
         if (block.Owner is RichTextElement element)
         {
             ClearAppliedDirectFormatting(element);
-            TextDocument.ApplyFormatting(element, restoreState.Snapshot);
+            TextDocument.ApplyFormatting(element, restoreState.Node);
         }
 
         TextDocument.SyncLogicalTree(block);

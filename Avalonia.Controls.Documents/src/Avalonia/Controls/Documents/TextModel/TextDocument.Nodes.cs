@@ -911,7 +911,7 @@ namespace Avalonia.Controls.Documents.TextModel
 
                 if (undoSourceSnapshot != null)
                 {
-                    AddSnapshotChildren(targetBlock, undoSourceSnapshot.Root);
+                    AddSnapshotChildren(targetBlock, undoSourceSnapshot.Node);
                 }
             }
 
@@ -1009,7 +1009,7 @@ namespace Avalonia.Controls.Documents.TextModel
                 throw new ArgumentNullException(nameof(snapshot));
 
             return BuildSnapshotNode(
-                snapshot.Root,
+                snapshot.Node,
                 0,
                 snapshot.Length);
         }
