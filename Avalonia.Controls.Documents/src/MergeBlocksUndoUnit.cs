@@ -56,7 +56,7 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         // Restore first block length
         var firstBlock = _container.Children[_firstIndex];
-        firstBlock.SetSpan(new TextSpan(firstBlock.Span.Start, _firstBlock.Length));
+        firstBlock.SetSpan(new TextSpan(firstBlock.Span.RelativeStart, _firstBlock.Length));
 
         // Restore joined block
         if (_joinedNode != null && _joinedNode.Parent == null)
@@ -98,14 +98,14 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         }
 
         // Update first block length
-        firstBlock.SetSpan(new TextSpan(firstBlock.Span.Start, firstLength + joinedTextLen));
+        firstBlock.SetSpan(new TextSpan(firstBlock.Span.RelativeStart, firstLength + joinedTextLen));
 
         // Later siblings move forward by the length of the copied text while the joined block's
         // own text is still in the buffer.
         for (int i = _firstIndex + 1; i < _container.Children.Count; ++i)
         {
             var sibling = _container.Children[i];
-            sibling.SetSpan(new TextSpan(sibling.Span.Start + joinedTextLen, sibling.Span.Length));
+            sibling.SetSpan(new TextSpan(sibling.Span.RelativeStart + joinedTextLen, sibling.Span.Length));
         }
 
         TextDocument.ShiftOffsetsToRoot(_container, joinedTextLen);

@@ -191,7 +191,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
             document.TextBuffer.Insert(oldCharIndex, restoreState.Span.ToChars());
         }
 
-        block.SetSpan(new TextSpan(block.Span.Start, newLength));
+        block.SetSpan(new TextSpan(block.Span.RelativeStart, newLength));
 
         // Rebuild the children from the stored snapshot:
         var template = document.CreateNodeFromSnapshot(restoreState);
@@ -243,7 +243,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
             for (int i = block.GetIndexInParent() + 1; i < parent.Children.Count; ++i)
             {
                 var sibling = parent.Children[i];
-                sibling.SetSpan(new TextSpan(sibling.Span.Start + delta, sibling.Span.Length));
+                sibling.SetSpan(new TextSpan(sibling.Span.RelativeStart + delta, sibling.Span.Length));
             }
             TextDocument.ShiftOffsetsToRoot(parent, delta);
         }

@@ -108,7 +108,7 @@ internal sealed class StructuralChangeUnit : IMergeableUndoUnit, IUndoUnit
                 document.DetachNodeForMove(newChild);
             }
 
-            document.InsertNodeAt(root, 0, newChild, startPosition + newChild.Span.Start);
+            document.InsertNodeAt(root, 0, newChild, startPosition + newChild.Span.RelativeStart);
             // Formatting is applied only where the snapshot has a child at the same index.
             if (i < snapshotChildren.Count)
             {

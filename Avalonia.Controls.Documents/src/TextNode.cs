@@ -151,9 +151,9 @@ internal sealed class TextNode
 
             // Each StartOffset is relative to its parent, so the absolute offset is the sum along
             // the chain up to the root.
-            int offset = Span.Start;
+            int offset = Span.RelativeStart;
             for (TextNode? node = Parent; node is not null; node = node.Parent)
-                offset += node.Span.Start;
+                offset += node.Span.RelativeStart;
 
             _cachedAbsoluteStart = offset;
             _absoluteStartStamp = version;

@@ -25,7 +25,7 @@ internal static class TextNodeFactory
         if (!kind.IsRoot)
             throw new ArgumentException("The kind must be a root kind.", nameof(kind));
 
-        return new TextNode(kind, TextSpan.Empty);
+        return new TextNode(kind, TextSpan.Zero);
     }
 
     internal static TextNode CreateNode(TextDocumentNodeKind kind, int startOffset, int length)
@@ -144,7 +144,7 @@ internal static class TextNodeFactory
     {
         // The root node gets an empty span; its length comes from inserting the element into the
         // document.
-        TextNode node = CreateFromElement(rootElement, TextSpan.Empty);
+        TextNode node = CreateFromElement(rootElement, TextSpan.Zero);
 
         var document = new TextDocument(node);
         document.InsertElement(node, rootElement);

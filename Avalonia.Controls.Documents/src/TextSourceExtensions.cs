@@ -205,7 +205,7 @@ internal sealed class ParagraphTextSource2 : ITextSource
         {
             // A child's span start is relative to its parent's absolute offset. The first child
             // containing the offset wins.
-            int childStart = node.AbsoluteOffset + child.Span.Start;
+            int childStart = node.AbsoluteOffset + child.Span.RelativeStart;
             int childEnd = childStart + child.Span.Length;
             if (absoluteOffset >= childStart && absoluteOffset < childEnd)
             {

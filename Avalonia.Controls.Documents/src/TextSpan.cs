@@ -12,9 +12,4 @@ internal readonly record struct TextSpan(int RelativeStart, int Length)
     /// Start 0 and length 0, the same as default.
     /// </summary>
     public static TextSpan Zero => default;
-
-    // The other names the text model reads these values by.
-    public int Start => RelativeStart;
-    public int End => RelativeEnd;
-    public static TextSpan Empty => default;
 }

@@ -139,7 +139,7 @@ namespace Avalonia.Controls.Documents
                         }
                         else
                         {
-                            TextNode line = TextNodeFactory.CreateFromElement(item, new TextSpan(node.Span.End, 0));
+                            TextNode line = TextNodeFactory.CreateFromElement(item, new TextSpan(node.Span.RelativeEnd, 0));
                             node.AppendChild(line);
                             document.InsertElement(line, item);
                         }
@@ -502,7 +502,7 @@ namespace Avalonia.Controls.Documents
                     var line = _attachment.Caret;
                     if (line is not null)
                     {
-                        var lineNode = TextNodeFactory.CreateFromElement(element, new TextSpan(line.Span.End, 0));
+                        var lineNode = TextNodeFactory.CreateFromElement(element, new TextSpan(line.Span.RelativeEnd, 0));
                         line.AppendChild(lineNode);
                         _attachment.TextDocument.InsertElement(lineNode, element);
                     }
@@ -536,7 +536,7 @@ namespace Avalonia.Controls.Documents
                                 var line = _attachment.Caret;
                                 if (line is not null)
                                 {
-                                    var lineNode = TextNodeFactory.CreateFromElement(rte, new TextSpan(line.Span.End, 0));
+                                    var lineNode = TextNodeFactory.CreateFromElement(rte, new TextSpan(line.Span.RelativeEnd, 0));
                                     line.AppendChild(lineNode);
                                     _attachment.TextDocument.InsertElement(lineNode, rte);
                                 }

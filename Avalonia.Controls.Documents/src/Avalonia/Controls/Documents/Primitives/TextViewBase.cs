@@ -353,17 +353,17 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         var count = children.Count;
 
         // Children are ordered by their start offset, so try a binary search first.
-        if (node.Span.Start >= 0 && count > 0)
+        if (node.Span.RelativeStart >= 0 && count > 0)
         {
             // lo + ((hi - lo) >> 1) avoids overflow of lo + hi.
             int lo = 0, hi = count - 1;
             while (lo <= hi)
             {
                 var mid = lo + ((hi - lo) >> 1);
-                var start = children[mid].Span.Start;
-                if (start < node.Span.Start)
+                var start = children[mid].Span.RelativeStart;
+                if (start < node.Span.RelativeStart)
                     lo = mid + 1;
-                else if (start > node.Span.Start)
+                else if (start > node.Span.RelativeStart)
                     hi = mid - 1;
                 else if (children[mid] == node)
                     return mid;

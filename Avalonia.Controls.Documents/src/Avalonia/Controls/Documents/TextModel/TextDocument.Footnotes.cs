@@ -474,12 +474,12 @@ public sealed partial class TextDocument
     int rightLength = runEnd - globalOffset;
     using (BeginChange())
     {
-      runNode.SetSpan(new(runNode.Span.Start, leftLength));
+      runNode.SetSpan(new(runNode.Span.RelativeStart, leftLength));
       RichRun richRun2 = new();
       richRun.AddChildElement(richRun2);
       // The new span starts at the left part's new End, which is the split point in
       // parent-relative terms.
-      TextNode node = new(TextDocumentNodeKind.Run, new(runNode.Span.End, rightLength));
+      TextNode node = new(TextDocumentNodeKind.Run, new(runNode.Span.RelativeEnd, rightLength));
       node.AttachToDocument(this);
       int index = runNode.GetIndexInParent() + 1;
       parent.InsertChild(index, node);
@@ -587,7 +587,7 @@ public sealed partial class TextDocument
     TextNode firstNode = list[0].Item1;
     TextNode parent = firstNode.Parent ?? throw new InvalidOperationException("Cannot wrap root node");
     int firstIndex = firstNode.GetIndexInParent();
-    int start = firstNode.Span.Start;
+    int start = firstNode.Span.RelativeStart;
     int length = endOffset - startOffset;
     TextNode wrapperNode = new(TextNodeFactory.GetNodeKind(wrapper), new(start, length));
     wrapperNode.AttachToDocument(this);
@@ -645,14 +645,14 @@ public sealed partial class TextDocument
   private void MoveChildrenOutOfSpan(TextNode spanNode, RichSpan wrapper, TextNode parent)
   {
     int spanIndex = spanNode.GetIndexInParent();
-    int spanStart = spanNode.Span.Start;
+    int spanStart = spanNode.Span.RelativeStart;
     int count = spanNode.Children.Count;
     int index = spanIndex;
     for (int i = 0; i < count; i++)
     {
       TextNode child = spanNode.Children[0];
       spanNode.RemoveChild(child);
-      int childStart = spanStart + child.Span.Start;
+      int childStart = spanStart + child.Span.RelativeStart;
       child.SetSpan(new(childStart, child.Span.Length));
       parent.InsertChild(index++, child);
     }
@@ -747,7 +747,7 @@ public sealed partial class TextDocument
     int firstMovedIndex = -1;
     for (int i = 0; i < spanNode.Children.Count; i++)
     {
-      if (spanNode.Children[i].Span.Start >= localOffset)
+      if (spanNode.Children[i].Span.RelativeStart >= localOffset)
       {
         firstMovedIndex = i;
         break;
@@ -763,15 +763,15 @@ public sealed partial class TextDocument
 
     int leftLength = localOffset;
     int rightLength = spanNode.Span.Length - leftLength;
-    TextNode at = new(spanNode.Kind, new(spanNode.Span.Start + leftLength, rightLength));
+    TextNode at = new(spanNode.Kind, new(spanNode.Span.RelativeStart + leftLength, rightLength));
     at.AttachToDocument(this);
-    spanNode.SetSpan(new(spanNode.Span.Start, leftLength));
+    spanNode.SetSpan(new(spanNode.Span.RelativeStart, leftLength));
     int movedCount = spanNode.Children.Count - firstMovedIndex;
     for (int j = 0; j < movedCount; j++)
     {
       TextNode child = spanNode.Children[firstMovedIndex];
       spanNode.RemoveChild(child);
-      int movedStart = child.Span.Start - leftLength;
+      int movedStart = child.Span.RelativeStart - leftLength;
       child.SetSpan(new(movedStart, child.Span.Length));
       at.AppendChild(child);
     }
@@ -926,7 +926,7 @@ public sealed partial class TextDocument
       for (int i = 0; i < container.Children.Count; i++)
       {
         TextSpan span = container.Children[i].Span;
-        if (span.Start >= localOffset)
+        if (span.RelativeStart >= localOffset)
         {
           index = i;
           break;

@@ -321,7 +321,7 @@ namespace Avalonia.Controls.Documents.TextModel
                 // Child spans are relative to their parent. Each moved child is shifted by the
                 // left span's old length: a child at 2 under a right span, merged onto a left span
                 // of length 5, starts at 7.
-                var newChildStartOffset = leftLength + child.Span.Start;
+                var newChildStartOffset = leftLength + child.Span.RelativeStart;
                 child.SetSpan(new TextSpan(newChildStartOffset, child.Span.Length));
                 left.AppendChild(child);
             }
@@ -329,7 +329,7 @@ namespace Avalonia.Controls.Documents.TextModel
             var rightLength = right.Span.Length;
             // The left span must cover both spans before the right one is removed from the parent.
             // Otherwise the parent's children would no longer add up to its length.
-            left.SetSpan(new TextSpan(left.Span.Start, leftLength + rightLength));
+            left.SetSpan(new TextSpan(left.Span.RelativeStart, leftLength + rightLength));
 
             parent.RemoveChild(right);
             DetachElement(rightSpan);

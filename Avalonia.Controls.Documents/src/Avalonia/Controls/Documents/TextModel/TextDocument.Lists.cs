@@ -413,7 +413,7 @@ public sealed partial class TextDocument
     internal TextNode FindNodeAtOffset(int offset)
     {
         var node = RootNode;
-        int nodeOffset = node.Span.Start;
+        int nodeOffset = node.Span.RelativeStart;
 
         // Child spans are relative to their parent, so nodeOffset collects the absolute start of
         // the current node.
@@ -425,7 +425,7 @@ public sealed partial class TextDocument
             if (child == null)
                 child = FindChildAtOffset(node, relativeOffset);
 
-            nodeOffset += child.Span.Start;
+            nodeOffset += child.Span.RelativeStart;
             node = child;
         }
 
@@ -447,7 +447,7 @@ public sealed partial class TextDocument
         while (lo <= hi)
         {
             int mid = lo + ((hi - lo) >> 1);
-            if (children[mid].Span.Start <= offset)
+            if (children[mid].Span.RelativeStart <= offset)
                 lo = mid + 1;
             else
                 hi = mid - 1;
@@ -486,7 +486,7 @@ public sealed partial class TextDocument
         // ends at the offset over the one that starts there, except inside table structure nodes.
         bool avoidFalsePositive = direction == LogicalDirection.Backward && offset > 0;
         var node = RootNode;
-        int nodeStart = node.Span.Start;
+        int nodeStart = node.Span.RelativeStart;
         while (node.Children.Count > 0)
         {
             int nodeOffset = offset - nodeStart;
@@ -494,7 +494,7 @@ public sealed partial class TextDocument
             var child = node.FindChildAt(nodeOffset, avoidFalsePositiveInsideThisElement);
             if (child == null)
                 child = FindChildAtOffset(node, nodeOffset);
-            nodeStart += child.Span.Start;
+            nodeStart += child.Span.RelativeStart;
             node = child;
         }
 
@@ -554,7 +554,7 @@ public sealed partial class TextDocument
         // resolution starts again from the root.
         if (!IsAttachedToDocument(scope))
         {
-            return DescendToOffset(RootNode, offset, RootNode.Span.Start, avoidFalsePositive);
+            return DescendToOffset(RootNode, offset, RootNode.Span.RelativeStart, avoidFalsePositive);
         }
 
         // Both bounds are inclusive, so an offset at the scope's exact end still resolves inside
@@ -581,7 +581,7 @@ public sealed partial class TextDocument
             }
         }
 
-        return DescendToOffset(RootNode, offset, RootNode.Span.Start, avoidFalsePositive);
+        return DescendToOffset(RootNode, offset, RootNode.Span.RelativeStart, avoidFalsePositive);
     }
 
     private bool IsAttachedToDocument(TextNode node)
@@ -608,7 +608,7 @@ public sealed partial class TextDocument
             if (child == null)
                 child = FindChildAtOffset(node, rel);
             node = child;
-            docOffset += child.Span.Start;
+            docOffset += child.Span.RelativeStart;
         }
         return node;
     }
