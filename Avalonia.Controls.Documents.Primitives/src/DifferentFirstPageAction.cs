@@ -22,7 +22,7 @@ internal sealed class DifferentFirstPageAction : EditorAction, IToggleAction
         var bands = editor.Document.PageBands;
         return bands.Find(PageBandRole.Header, PageBandRule.FirstPage) is not null
                || bands.Find(PageBandRole.Footer, PageBandRule.FirstPage) is not null
-               || (PageBandHelpers.GetActiveSection(host) is { } section
+               || (PageBandHelpers.GetSection(host) is { } section
                    && (section.FirstPageHeader is not null || section.FirstPageFooter is not null));
     }
 
@@ -60,7 +60,7 @@ internal sealed class DifferentFirstPageAction : EditorAction, IToggleAction
                 bands.Remove(first);
             }
             // The active section's own first-page header and footer count as on, so clear them too.
-            if (PageBandHelpers.GetActiveSection(host) is { } section)
+            if (PageBandHelpers.GetSection(host) is { } section)
             {
                 var active = PageBandHelpers.GetActivePageBand(host);
                 if (active is not null

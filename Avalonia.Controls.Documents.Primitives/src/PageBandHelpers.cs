@@ -166,8 +166,6 @@ internal static class PageBandHelpers
 		return null;
 	}
 
-	public static Section? GetActiveSection(ITextEditorHost host) => GetSection(host);
-
 	private static Section? FindSectionOfBand(Block block, PageBand band)
 	{
 		if (block is not Section section)

@@ -55,15 +55,7 @@ internal readonly record struct CapturedText
 
     public int Count => _length;
 
-    /// <summary>The captured characters, for an undo unit to keep.</summary>
-    public ReadOnlyMemory<char> CreateIdl() => GetMemory();
-
     public string ToText() => GetMemory().ToString();
-
-    public ReadOnlyMemory<char> GetContent() => GetMemory();
-
-    public ReadOnlyMemory<char> ToChars() => GetMemory();
-
 }
 
 internal static class CapturedTextExtensions

@@ -94,7 +94,7 @@ internal sealed class MergeBlocksUndoUnit : IMergeableUndoUnit, IUndoUnit
         {
             CapturedText joinedText = _document.TextBuffer.GetSegment(joinedOffset, joinedTextLen);
             int insertOffset = firstOffset + firstLength;
-            _document.TextBuffer.Insert(insertOffset, joinedText.ToChars());
+            _document.TextBuffer.Insert(insertOffset, joinedText.GetMemory());
         }
 
         // Update first block length

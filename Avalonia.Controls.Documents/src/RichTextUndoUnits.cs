@@ -188,7 +188,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         if (newLength > 0)
         {
-            document.TextBuffer.Insert(oldCharIndex, restoreState.Span.ToChars());
+            document.TextBuffer.Insert(oldCharIndex, restoreState.Span.GetMemory());
         }
 
         block.SetSpan(new TextSpan(block.Span.RelativeStart, newLength));

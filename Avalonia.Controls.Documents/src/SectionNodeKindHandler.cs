@@ -75,7 +75,7 @@ internal sealed class SectionNodeKindHandler : BlockNodeKindHandler
                 // owning flow document. Otherwise only the references are stored.
                 if (element.TextDocument?.OwnerFlowDocument is { } od)
                 {
-                    section.ResolveLayoutBands(od);
+                    section.ApplyPendingPageBands(od);
                 }
             }
         }

@@ -1112,7 +1112,7 @@ public partial class RichTextEditor : TemplatedControl, ITextEditorHost, IIntera
             _adornerLayer?.Refresh();
             // Clears any table cell selection when read-only changes, so cell-level state from the
             // old mode does not persist.
-            _selection?.SetCellSelection(null, true);
+            _selection?.SetSelectedTableCells(null, true);
         }
     }
 

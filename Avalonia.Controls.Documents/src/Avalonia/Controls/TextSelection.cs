@@ -555,10 +555,6 @@ public class TextSelection : TextRange
     internal IReadOnlyList<TableCell>? SelectedCells => _cellSelection;
     internal IReadOnlyList<TableCell>? TableCellSelection => _cellSelection;
 
-    internal void SetCellSelection(IReadOnlyList<TableCell>? cells, bool notify) => SetSelectedTableCells(cells, notify);
-
-    internal TextPointer? DeleteSelectedCellContents() => DeleteSelectedCells();
-
     /// <summary>The content start of the first selected cell; null without a cell selection.</summary>
     internal TextPointer? GetFirstSelectedCellStart() => _cellSelection is { Count: > 0 } cells ? cells[0].ContentStart : null;
 

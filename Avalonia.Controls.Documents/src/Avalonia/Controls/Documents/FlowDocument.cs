@@ -101,11 +101,6 @@ namespace Avalonia.Controls.Documents
         /// </summary>
         internal TextDocument? RawTextDocument => _textDocument;
 
-        /// <summary>
-        /// The text model that owns this document's text (the footnote's or band's owner for those).
-        /// </summary>
-        internal TextDocument? OwnerDocument => _textDocument;
-
         internal TextDocumentNodeKind RootKind => _rootKind;
 
         internal bool IsDocumentRootKind => _rootKind == TextDocumentNodeKind.Document;

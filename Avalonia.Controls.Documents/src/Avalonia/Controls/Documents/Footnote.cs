@@ -101,7 +101,7 @@ namespace Avalonia.Controls.Documents
         {
             if (!ReferenceEquals(Parent, document))
             {
-                return _note?.Owner is not null && ReferenceEquals(_note.Owner, document.OwnerDocument);
+                return _note?.Owner is not null && ReferenceEquals(_note.Owner, document.RawTextDocument);
             }
 
             return true;

@@ -131,8 +131,6 @@ public sealed class FootnoteCollection : IList<Footnote>, IReadOnlyList<Footnote
     /// A newly created wrapper gets this document as its logical parent only when the note belongs
     /// to this document's model.
     /// </summary>
-    internal Footnote GetOrCreate(TextFootnote note) => WrapFootnote(note);
-
     internal Footnote WrapFootnote(TextFootnote note)
     {
         if (note.Tag is Footnote footnote)

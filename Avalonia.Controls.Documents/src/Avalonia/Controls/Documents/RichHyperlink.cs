@@ -45,8 +45,6 @@ namespace Avalonia.Controls.Documents
         // pointer turns into a hand over it, and a click on it raises RequestNavigate there.
         internal void OnPointerEnter(InputElement source, PointerEventArgs e) => source.Cursor = new Cursor(StandardCursorType.Hand);
 
-        internal void OnPointerOver(InputElement source, PointerEventArgs e) => OnPointerEnter(source, e);
-
         internal void OnPointerExit(InputElement source, PointerEventArgs e)
         {
             _isPressed = false;

@@ -172,8 +172,6 @@ namespace Avalonia.Controls.Documents
             set => _pendingPageBandRefs = value;
         }
 
-        internal void ResolveLayoutBands(FlowDocument document) => ApplyPendingPageBands(document);
-
         internal static void RestorePageBandReferences(AvaloniaObject section, PageBandReferences references, FlowDocument document) =>
             ResolvePageBands(section, references, document);
 

@@ -54,8 +54,6 @@ internal static class TableTargets
             ? cells.ToArray<RichTextElement>()
             : Materialize(NodesOfKind(host, TextDocumentNodeKind.Paragraph));
 
-    internal static RichTextElement[] GetBlockTargets(ITextEditorHost host) => GetTargets(host);
-
     /// <summary>
     /// The selected table cells, or else the elements of <paramref name="kind"/> the selection
     /// touches, or else its paragraphs.
@@ -108,8 +106,6 @@ internal static class TableTargets
 
     internal static TableRow? GetTargetRow(ITextEditorHost host) =>
         GetTargetCellNode(host) is { } cell ? TextDocument.FindAncestorOfKind(cell, TextDocumentNodeKind.TableRow)?.Materialize() as TableRow : null;
-
-    internal static TableRow? GetRow(ITextEditorHost host) => GetTargetRow(host);
 
     /// <summary>The column index of the target cell, or null outside a table.</summary>
     internal static int? GetColumn(ITextEditorHost host) => GetTargetCellNode(host) is { } cell ? TextDocument.GetCellColumnIndex(cell) : null;

@@ -20,10 +20,6 @@ namespace Avalonia.Controls.Documents.Primitives
         public static PlatformHotkeyConfiguration GetConfiguration(Visual? visual) =>
             Application.Current?.PlatformSettings?.HotkeyConfiguration ?? DefaultConfiguration;
 
-        public static PlatformHotkeyConfiguration Get(Visual? visual) => GetConfiguration(visual);
-
-        public static PlatformHotkeyConfiguration GetHotkeys(Visual? visual) => GetConfiguration(visual);
-
         /// <summary>The modifiers of the platform's command key (Ctrl, or Cmd on macOS).</summary>
         public static KeyModifiers GetCommandModifiers(Visual? visual) => GetConfiguration(visual).CommandModifiers;
 

@@ -97,7 +97,7 @@ public sealed partial class TextDocument
           TextFootnote textFootnote = Footnotes.Find(item.NoteId);
           if (textFootnote != null)
           {
-            Footnote footnote = flowDocument.Footnotes.GetOrCreate(textFootnote);
+            Footnote footnote = flowDocument.Footnotes.WrapFootnote(textFootnote);
             flowDocument.Footnotes.Remove(footnote);
             item.FootnoteTarget = footnote;
           }
@@ -222,7 +222,7 @@ public sealed partial class TextDocument
   {
     FlowDocument document = RootNode.Owner as FlowDocument;
     if (document != null)
-      document.Footnotes.Remove(document.Footnotes.GetOrCreate(footnote));
+      document.Footnotes.Remove(document.Footnotes.WrapFootnote(footnote));
     else
       Footnotes.Remove(footnote);
   }
@@ -301,7 +301,7 @@ public sealed partial class TextDocument
           // The index is clamped so that an insert never passes the current end of the list.
           int index = Math.Min(footnoteIndex, Footnotes.Count);
           if (document != null)
-            document.Footnotes.Insert(index, document.Footnotes.GetOrCreate(item2));
+            document.Footnotes.Insert(index, document.Footnotes.WrapFootnote(item2));
           else
             Footnotes.Insert(index, item2);
         }

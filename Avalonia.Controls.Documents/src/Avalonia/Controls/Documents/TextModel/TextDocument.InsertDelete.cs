@@ -21,7 +21,7 @@ public sealed partial class TextDocument
             var manager = ConcreteUndoManager;
             // Undo is treated as suspended whenever the concrete undo manager's state is anything
             // but the default.
-            return manager != null && manager.State != default;
+            return manager != null && manager.CurrentOrigin != default;
         }
     }
 
@@ -158,7 +158,7 @@ public sealed partial class TextDocument
         OnChanged(args);
 
         if (!IsFrozen && UndoManager != null)
-            UndoManager.Record(new TextInsertUndoUnit(this, offset, snapshot.CreateIdl(), node, LogicalDirection.Forward));
+            UndoManager.Record(new TextInsertUndoUnit(this, offset, snapshot.GetMemory(), node, LogicalDirection.Forward));
 
         return CreatePointerInNode(offset, LogicalDirection.Forward, node);
     }
@@ -742,7 +742,7 @@ public sealed partial class TextDocument
                 {
                     // The undo manager's state and current unit are captured before any edit, so
                     // Changed can report the context the batch started from.
-                    changeBatch.UndoState = concreteManager.State;
+                    changeBatch.UndoState = concreteManager.CurrentOrigin;
                     changeBatch.UndoUnit = concreteManager.CurrentUnit;
                 }
 

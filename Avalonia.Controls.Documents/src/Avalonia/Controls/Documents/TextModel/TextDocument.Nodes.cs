@@ -902,7 +902,7 @@ namespace Avalonia.Controls.Documents.TextModel
                 // precedes the source, the copy pushes the source's own text right by
                 // sourceLength, so the original text now starts at sourceStartOffset +
                 // sourceLength.
-                TextBuffer.Insert(targetEndOffset, sourceText.GetContent());
+                TextBuffer.Insert(targetEndOffset, sourceText.GetMemory());
 
                 targetBlock.SetLength(targetLength + sourceLength);
                 // The ancestors grow by the copied length here, and shrink by the source's length
@@ -1328,7 +1328,7 @@ namespace Avalonia.Controls.Documents.TextModel
                 int targetOffset = target.AbsoluteOffset + target.Span.Length;
 
                 if (charLength > 0)
-                    TextBuffer.Insert(targetOffset, childText.GetContent());
+                    TextBuffer.Insert(targetOffset, childText.GetMemory());
 
                 InsertNodeAt(target, target.Children.Count, child, targetOffset);
             }

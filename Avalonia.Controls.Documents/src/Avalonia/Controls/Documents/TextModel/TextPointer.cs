@@ -158,9 +158,6 @@ namespace Avalonia.Controls.Documents.TextModel
             return other.Offset - Offset;
         }
 
-        /// <summary>The node this pointer stands in, for the editor's table lookups.</summary>
-        internal TextNode Owner => Node;
-
         /// <summary>The innermost <see cref="Block"/> holding this position, or null.</summary>
         public Block? GetBlock()
         {

@@ -179,8 +179,6 @@ public class UndoManager : IUndoManager, IDisposable, IUndoHistory
 
     internal IUndoUnit? CurrentUnit => _currentUnit;
 
-    internal ChangeOrigin State => CurrentOrigin;
-
     internal ChangeOrigin CurrentOrigin
     {
         get

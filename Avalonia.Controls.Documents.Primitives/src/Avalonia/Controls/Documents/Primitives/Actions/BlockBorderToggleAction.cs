@@ -73,5 +73,5 @@ public sealed class BlockBorderToggleAction : EditorAction, IToggleAction
     public override object? GetState(ITextEditorHost host) => IsChecked(host);
 
     private static RichTextElement[] GetTargets(ITextEditorHost host)
-        => TableTargets.GetBlockTargets(host);
+        => TableTargets.GetTargets(host);
 }

@@ -23,7 +23,7 @@ public sealed class CopyAction : EditorAction
     /// <summary>
     /// The first copy gesture the platform defines, or null if it defines none.
     /// </summary>
-    public override KeyGesture? Gesture => PlatformHotkeys.GetHotkeys(null).Copy.FirstOrDefault();
+    public override KeyGesture? Gesture => PlatformHotkeys.GetConfiguration(null).Copy.FirstOrDefault();
 
     /// <summary>
     /// Copying does not modify the document, so unlike cut it stays enabled in read-only mode.

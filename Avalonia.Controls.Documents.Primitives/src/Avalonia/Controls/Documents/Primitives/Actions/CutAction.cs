@@ -19,7 +19,7 @@ public sealed class CutAction : EditorAction
 
     public override string DisplayName => "Cut";
 
-    public override KeyGesture? Gesture => PlatformHotkeys.GetHotkeys(null).Cut.FirstOrDefault();
+    public override KeyGesture? Gesture => PlatformHotkeys.GetConfiguration(null).Cut.FirstOrDefault();
 
     /// <summary>
     /// Removes text, so it needs both a writable editor and a non-empty selection.

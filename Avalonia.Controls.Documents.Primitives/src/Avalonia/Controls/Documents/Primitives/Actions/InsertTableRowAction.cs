@@ -37,12 +37,12 @@ public sealed class InsertTableRowAction : EditorAction
 			return false;
 
 		// Enabled only when the selection is in a table row.
-		return TableTargets.GetRow(host) != null;
+		return TableTargets.GetTargetRow(host) != null;
 	}
 
 	public override void Execute(ITextEditorHost host)
 	{
-		if (!CanExecute(host) || TableTargets.GetRow(host)?.Model is not { } row)
+		if (!CanExecute(host) || TableTargets.GetTargetRow(host)?.Model is not { } row)
 			return;
 
 		var document = ((IInteractiveTextHost)host).TextDocument!;

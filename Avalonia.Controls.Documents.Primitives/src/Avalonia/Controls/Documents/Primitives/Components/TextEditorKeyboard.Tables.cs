@@ -15,7 +15,7 @@ public sealed partial class TextEditorKeyboard
             return false;
 
         var caret = Selection.CaretPosition;
-        if (FindEnclosingTableCell(caret.Owner) is not { } cell)
+        if (FindEnclosingTableCell(caret.Node) is not { } cell)
             return false;
 
         if (backward)
@@ -26,13 +26,13 @@ public sealed partial class TextEditorKeyboard
             // At the first cell of a table the key is still taken, so the cell is not merged with
             // the text before the table.
             var previous = cell.AbsoluteOffset > 0 ? TextSource.CreatePointer(cell.AbsoluteOffset - 1, LogicalDirection.Backward) : null;
-            if (previous is not null && FindEnclosingTableCell(previous.Owner) is not null)
+            if (previous is not null && FindEnclosingTableCell(previous.Node) is not null)
                 Selection.MoveTo(previous, false);
             return true;
         }
 
         var next = cell.AbsoluteEndOffset < TextSource.Length ? TextSource.CreatePointer(cell.AbsoluteEndOffset, LogicalDirection.Forward) : null;
-        if (next is null || FindEnclosingTableCell(next.Owner) is null)
+        if (next is null || FindEnclosingTableCell(next.Node) is null)
             return false;
 
         Selection.MoveTo(next, false);
@@ -46,7 +46,7 @@ public sealed partial class TextEditorKeyboard
     private void DeleteAtCaret(LogicalDirection direction)
     {
         var position = Selection.CaretPosition;
-        if (FindEnclosingTableCell(position.Owner) is { } cell
+        if (FindEnclosingTableCell(position.Node) is { } cell
             && (direction == LogicalDirection.Backward ? position.Offset <= cell.AbsoluteOffset : position.Offset >= cell.AbsoluteEndOffset)
             && TryMoveOutOfTableCell(position, direction))
             return;
@@ -61,7 +61,7 @@ public sealed partial class TextEditorKeyboard
     private static bool TryGetTableSelectionBoundaryRange(TextPointer start, TextPointer end, out TextPointer collapsed)
     {
         collapsed = start;
-        return !ReferenceEquals(FindEnclosingTableCell(start.Owner), FindEnclosingTableCell(end.Owner));
+        return !ReferenceEquals(FindEnclosingTableCell(start.Node), FindEnclosingTableCell(end.Node));
     }
 
     private static TextNode? FindEnclosingTableCell(TextNode? node)

@@ -45,7 +45,7 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
     {
         // Keymap and command modifier are looked up for each key press, so they follow the
         // platform of the current scope.
-        var keymap = PlatformHotkeys.Get(Host?.UIScope);
+        var keymap = PlatformHotkeys.GetConfiguration(Host?.UIScope);
         var cmdMod = keymap.CommandModifiers;
 
         // Block typed characters in read-only mode
@@ -236,7 +236,7 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
             using (TextSource.BeginSelectionContext(Selection))
             using (TextSource.UndoManager?.BeginUndoUnit("Delete"))
             {
-                var caret = Selection.DeleteSelectedCellContents();
+                var caret = Selection.DeleteSelectedCells();
                 if (caret is not null)
                 {
                     Selection.MoveTo(caret, false);
@@ -285,7 +285,7 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
 
     private bool TryMoveOutOfTableCell(TextPointer position, LogicalDirection direction)
     {
-        if (FindEnclosingTableCell(position.Owner) is null)
+        if (FindEnclosingTableCell(position.Node) is null)
         {
             return false;
         }

@@ -250,7 +250,7 @@ public sealed class TextEditorSelectionFlyout : TextViewComponentBase
 
         // Rects from a stale layout would place the toolbar at old coordinates; LayoutUpdated
         // repositions it once layout is valid.
-        if (!textView.IsLayoutValid)
+        if (!textView.IsArrangeValid)
         {
             return false;
         }

@@ -126,7 +126,7 @@ public sealed class TextEditorTyping : TextViewComponentBase
             if (cellStart is not null)
             {
                 // If a cell is selected, replace its content
-                position = Selection.DeleteSelectedCellContents() ?? cellStart;
+                position = Selection.DeleteSelectedCells() ?? cellStart;
                 // startPosition is the offset before insertion; with "ab" typed at offset 10,
                 // formatting goes over offsets 10 to 12.
                 startPosition = position.Offset;

@@ -916,7 +916,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
                 return;
             }
 
-            hyperlink.OnPointerOver(this, e);
+            hyperlink.OnPointerEnter(this, e);
             SetCurrentValue(CursorProperty, new Cursor(StandardCursorType.Hand));
         }
 
