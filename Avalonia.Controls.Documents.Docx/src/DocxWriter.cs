@@ -1910,14 +1910,14 @@ internal sealed partial class DocxWriter
             {
                 // A continuation cell stands in for the cell above spanning into this row, keeping
                 // the grid aligned.
-                if (placement.IsVerticalMergeContinuation)
+                if (placement.IsContinuation)
                 {
                     WriteContinuationCell(placement, row, gridTwips, rowBackgroundArgb);
                 }
                 else
                 {
-                    WriteTableCell(snapshot, placement.Cell, row, placement.GridColumnIndex,
-                        placement.GridSpan, placement.RowSpan, gridTwips, rowBackgroundArgb);
+                    WriteTableCell(snapshot, placement.Node, row, placement.Column,
+                        placement.ColumnSpan, placement.RowSpan, gridTwips, rowBackgroundArgb);
                 }
             }
         }
@@ -1947,10 +1947,10 @@ internal sealed partial class DocxWriter
         var cell = new W.TableCell();
         var props = new W.TableCellProperties();
 
-        if (gridTwips is not null && placement.GridColumnIndex >= 0
-                                  && placement.GridColumnIndex < gridTwips.Length)
+        if (gridTwips is not null && placement.Column >= 0
+                                  && placement.Column < gridTwips.Length)
         {
-            var width = GridSpanTwips(gridTwips, placement.GridColumnIndex, placement.GridSpan);
+            var width = GridSpanTwips(gridTwips, placement.Column, placement.ColumnSpan);
             props.TableCellWidth = new W.TableCellWidth
             {
                 Width = width.ToString(),
@@ -1958,9 +1958,9 @@ internal sealed partial class DocxWriter
             };
         }
 
-        if (placement.GridSpan > 1)
+        if (placement.ColumnSpan > 1)
         {
-            props.GridSpan = new W.GridSpan { Val = placement.GridSpan };
+            props.GridSpan = new W.GridSpan { Val = placement.ColumnSpan };
         }
 
         props.VerticalMerge = new W.VerticalMerge

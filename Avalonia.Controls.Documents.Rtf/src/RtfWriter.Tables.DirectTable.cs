@@ -66,7 +66,7 @@ internal sealed partial class RtfWriter
         }
 
         int[] columnEdges = ResolveTableColumnEdges(documentSnapshot, node, tableNode, numColumns);
-        List<List<TableCellSlot>> grid = TableGridBuilder.Build(node, numColumns);
+        List<List<TableCellSlot>> grid = TableGridBuilder.BuildGrid(node, numColumns);
         WriteTableColumnsMetadata(node, tableNode);
         WriteTableMarginMetadata(tableNode);
 

@@ -161,7 +161,7 @@ internal sealed partial class RtfWriter
 
             // Merged continuation cells need their own \clvmrg slot so columns stay aligned; their
             // formatting and content come from the first cell.
-            if (slot.IsVerticalContinuation)
+            if (slot.IsContinuation)
             {
                 _writer.Write("\\clvmrg");
             }
@@ -170,7 +170,7 @@ internal sealed partial class RtfWriter
                 _writer.Write("\\clvmgf");
             }
 
-            BlockFormatting? cellFormatting = !slot.IsVerticalContinuation && slot.Cell is BlockSnapshotNode cellBlock
+            BlockFormatting? cellFormatting = !slot.IsContinuation && slot.Node is BlockSnapshotNode cellBlock
                 ? cellBlock.BlockFormatting
                 : null;
             BlockFormatting spacingFormatting = AddFallbackSpacing(
@@ -183,7 +183,7 @@ internal sealed partial class RtfWriter
                 isRightCell: rightEdgeIndex == lastEdgeIndex);
             WriteCellFormatting(spacingFormatting);
 
-            if (!slot.IsVerticalContinuation &&
+            if (!slot.IsContinuation &&
                 cellFormatting is { } cellBlockFormatting &&
                 cellBlockFormatting.VerticalAlignment is { } verticalAlignment)
             {
@@ -198,9 +198,9 @@ internal sealed partial class RtfWriter
                 }
             }
 
-            if (!slot.IsVerticalContinuation)
+            if (!slot.IsContinuation)
             {
-                TextElementFormatting textElementFormatting = slot.Cell.TextElementFormatting;
+                TextElementFormatting textElementFormatting = slot.Node.TextElementFormatting;
                 if (textElementFormatting.BackgroundArgb is { } cellBackground && cellBackground != 0)
                 {
                     _writer.Write("\\clcbpat");
@@ -219,13 +219,13 @@ internal sealed partial class RtfWriter
 
         foreach (TableCellSlot slot in resolvedCells)
         {
-            if (slot.IsVerticalContinuation)
+            if (slot.IsContinuation)
             {
                 WriteEmptyTableCell(ref prevFmt);
             }
             else
             {
-                WriteTableCellContent(documentSnapshot, slot.Cell, ref prevFmt);
+                WriteTableCellContent(documentSnapshot, slot.Node, ref prevFmt);
             }
         }
 

@@ -52,8 +52,6 @@ internal sealed class EmbeddedControl : Control
         RenderContent(context, new Rect(Bounds.Size));
     }
 
-    internal void Render(DrawingContext context, Rect dest) => RenderContent(context, dest);
-
     internal void RenderContent(DrawingContext context, Rect dest)
     {
         if (dest.Width <= 0.0 || dest.Height <= 0.0)

@@ -50,15 +50,6 @@ internal sealed class LineArrangeContext
         Items.Add(new LayoutItem(x, y, _currentPath, level));
     }
 
-    // The names the layout nodes add lines and scopes by.
-    public void AddLine(double top, double bottom, int level = 0, LineAlignmentMode? flags = default) => AddItem(top, bottom, level, flags);
-
-    public void AddFootnote(int noteId) => AddSegmentEnd(noteId);
-
-    public void DpiScope(int scope) => PushScope(scope);
-
-    public void Restore() => PopScope();
-
     private readonly List<int> _scopes = new();
 
     private int _currentPath = -1;

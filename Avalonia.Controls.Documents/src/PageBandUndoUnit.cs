@@ -87,7 +87,7 @@ internal sealed class PageBandUndoUnit : IMergeableUndoUnit, IUndoUnit
 
         var ownerDocument = _document.OwnerFlowDocument;
         // Through an owning flow document the native band is removed from its collection.
-        if (ownerDocument != null && _pageBand.NativePageBand is PageBand nativePageBand)
+        if (ownerDocument != null && _pageBand.Tag is PageBand nativePageBand)
         {
             ownerDocument.PageBands.Remove(nativePageBand);
             return;
@@ -104,7 +104,7 @@ internal sealed class PageBandUndoUnit : IMergeableUndoUnit, IUndoUnit
             return;
 
         var ownerDocument = _document.OwnerFlowDocument;
-        if (ownerDocument != null && _pageBand.NativePageBand is PageBand nativePageBand)
+        if (ownerDocument != null && _pageBand.Tag is PageBand nativePageBand)
         {
             // The index is clamped to the current count; section references are restored only on
             // this path, after the band is back in the collection.

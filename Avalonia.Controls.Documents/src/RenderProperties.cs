@@ -20,8 +20,6 @@ internal class RenderProperties
 
 	private static RenderProperties s_default;
 
-	internal static RenderProperties Resolve(AvaloniaObject element) => Create(element);
-
 	internal static RenderProperties Create(AvaloniaObject element)
 	{
 		object obj = element;

@@ -335,7 +335,7 @@ internal sealed class FootnoteUndoUnit : IMergeableUndoUnit, IUndoUnit
         var ownerDocument = _document.OwnerFlowDocument;
         // When an owning flow document and a native note exist, the change goes through its
         // collection instead of the text document's list.
-        if (ownerDocument != null && _footnote.NativeNote is Footnote nativeFootnote)
+        if (ownerDocument != null && _footnote.Tag is Footnote nativeFootnote)
         {
             ownerDocument.Footnotes.Remove(nativeFootnote);
             return;
@@ -352,7 +352,7 @@ internal sealed class FootnoteUndoUnit : IMergeableUndoUnit, IUndoUnit
             return;
 
         var ownerDocument = _document.OwnerFlowDocument;
-        if (ownerDocument != null && _footnote.NativeNote is Footnote nativeFootnote)
+        if (ownerDocument != null && _footnote.Tag is Footnote nativeFootnote)
         {
             // The saved index is clamped to the current count so reinsertion never throws if the
             // list has shrunk.

@@ -23,19 +23,6 @@ internal readonly struct TableCellPlacement
     /// <summary>The cell's snapshot node.</summary>
     public SnapshotNode Node { get; }
 
-    // The names the DOCX reader reads the grid position by.
-    public int GridColumnIndex => Column;
-
-    public int GridSpan => ColumnSpan;
-
-    // The names the RTF writer reads these by.
-    public bool IsVerticalContinuation => IsContinuation;
-
-    // The name the DOCX writer reads it by.
-    public bool IsVerticalMergeContinuation => IsContinuation;
-
-    public SnapshotNode Cell => Node;
-
     /// <summary>0-based logical column the cell starts at (after gap-filling for prior row spans).</summary>
     public int Column { get; }
 
@@ -65,8 +52,6 @@ internal static class TableGridBuilder
     /// one placement list per row in document order. Columns still covered by a
     /// cell of an earlier row are filled with continuation placements.
     /// </summary>
-    public static List<List<TableCellPlacement>> Build(SnapshotNode table, int maxLogicalColumns) => BuildGrid(table, maxLogicalColumns);
-
     public static List<List<TableCellPlacement>> BuildGrid(SnapshotNode table, int maxLogicalColumns)
     {
         // Rows are flattened across row groups, so index i counts rows over the whole table and

@@ -9,12 +9,6 @@ using Avalonia.Controls.Documents;
 /// </summary>
 internal readonly record struct MergeRegion(int RowStart, int ColumnStart, int RowEndExclusive, int ColumnEndExclusive)
 {
-    // The region's edges under the names the merge reads them by.
-    internal int Left => ColumnStart;
-    internal int Right => ColumnEndExclusive;
-    internal int Top => RowStart;
-    internal int Bottom => RowEndExclusive;
-
     internal bool Contains(CellSpan placement)
     {
         return placement.Row >= RowStart &&

@@ -52,7 +52,7 @@ internal static class TextNodeFactory
     internal static TextDocumentNodeKind GetNodeKind(RichTextElement element)
     {
         var runtimeType = element.GetType();
-        var currentVersion = TextDocumentNodeKind.MappingsVersion;
+        var currentVersion = TextDocumentNodeKind.ElementMapVersion;
 
         // Fast path with no lock. The version is read before the map, so a map published for an
         // older version is skipped, because the writer stores the map first and the version
@@ -64,7 +64,7 @@ internal static class TextNodeFactory
         }
 
         // A custom element type may have a registered kind mapping
-        if (TextDocumentNodeKind.TryGetMapping(runtimeType, out var mappedKind))
+        if (TextDocumentNodeKind.TryGetByElementType(runtimeType, out var mappedKind))
                 return mappedKind;
 
         // Order matters: more derived element types must come before their bases, or the base arm
@@ -103,7 +103,7 @@ internal static class TextNodeFactory
         lock (s_typeToKindCacheLock)
         {
             Dictionary<Type, TextDocumentNodeKind> current = s_typeToKindCache;
-            int latestVersion = TextDocumentNodeKind.MappingsVersion;
+            int latestVersion = TextDocumentNodeKind.ElementMapVersion;
             // A version change discards every cached entry, because an older map may hold kinds
             // that a newer mapping now overrides.
             if (s_typeToKindCacheVersion != latestVersion)
@@ -117,7 +117,7 @@ internal static class TextNodeFactory
             // Looks up the mapping again only if the version moved after the first lookup, so the
             // kind reflects the latest registrations.
             if (latestVersion != currentVersion
-                && TextDocumentNodeKind.TryGetMapping(runtimeType, out TextDocumentNodeKind newKind))
+                && TextDocumentNodeKind.TryGetByElementType(runtimeType, out TextDocumentNodeKind newKind))
             {
                 kind = newKind;
             }

@@ -2375,8 +2375,6 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
     /// <inheritdoc/>
     bool ITextView.IsLayoutValid => IsArrangeValid;
 
-    internal DocumentNode? TryGetDocumentNodeByElement(RichTextElement element) => FindNodeForElement(element);
-
     /// <inheritdoc/>
     event EventHandler? ITextView.LayoutUpdated
     {

@@ -743,8 +743,8 @@ public sealed partial class TextDocument
 
             // The spans are derived from the region. For example, Left 1 and Right 3 give
             // ColumnSpan 2.
-            anchorCell.ColumnSpan = bounds.Right - bounds.Left;
-            anchorCell.RowSpan = bounds.Bottom - bounds.Top;
+            anchorCell.ColumnSpan = bounds.ColumnEndExclusive - bounds.ColumnStart;
+            anchorCell.RowSpan = bounds.RowEndExclusive - bounds.RowStart;
 
             return CreateStartPointer(anchorNode);
         }

@@ -295,11 +295,6 @@ namespace Avalonia.Controls.Documents.TextModel
         /// <summary>Registration generation — bumps whenever the element-type map changes; element handler caches use it to invalidate.</summary>
         internal static int ElementMapVersion => Volatile.Read(ref s_kindsCount);
 
-        // The names the element-to-kind mapping reads these by.
-        internal static int MappingsVersion => ElementMapVersion;
-
-        internal static bool TryGetMapping(Type type, out TextDocumentNodeKind kind) => TryGetByElementType(type, out kind);
-
         /// <summary>
         /// Finds only kinds added through Register, because built-in kinds are never put in the
         /// name map. A null name throws, as Dictionary does.
@@ -307,8 +302,6 @@ namespace Avalonia.Controls.Documents.TextModel
         public static bool TryGetByName(string name, out TextDocumentNodeKind kind) => Volatile.Read(ref _byName).TryGetValue(name, out kind);
 
         /// <summary>Hot-path lookup — the built-in slots are a plain array index, dynamic kinds read their slot with a volatile array snapshot.</summary>
-        internal static INodeKindHandler? Lookup(TextDocumentNodeKind kind) => GetHandler(kind);
-
         internal static INodeKindHandler? GetHandler(TextDocumentNodeKind kind)
         {
             int id = kind._id;

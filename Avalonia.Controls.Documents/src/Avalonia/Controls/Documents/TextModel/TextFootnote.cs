@@ -55,9 +55,6 @@ namespace Avalonia.Controls.Documents.TextModel
 
         internal object? Tag { get; set; }
 
-        /// <summary>The <see cref="Documents.Footnote"/> that wraps this note, if any.</summary>
-        internal object? NativeNote => Tag;
-
         internal object? Footnote
         {
             get => Tag;

@@ -88,9 +88,6 @@ public sealed class TextPageBand
 
     internal object? Tag { get; set; }
 
-    /// <summary>The <see cref="PageBand"/> that wraps this band, if any.</summary>
-    internal object? NativePageBand => Tag;
-
     private void RaiseChanged()
     {
         Changed?.Invoke(this, EventArgs.Empty);

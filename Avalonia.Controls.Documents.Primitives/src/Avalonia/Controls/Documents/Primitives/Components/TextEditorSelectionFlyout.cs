@@ -296,7 +296,7 @@ public sealed class TextEditorSelectionFlyout : TextViewComponentBase
     {
         rect = default;
 
-        var node = textView.TryGetDocumentNodeByElement(block);
+        var node = textView.FindNodeForElement(block);
         if (node is null)
         {
             return false;

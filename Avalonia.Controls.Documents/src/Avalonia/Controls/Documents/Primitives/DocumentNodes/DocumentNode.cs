@@ -119,7 +119,7 @@ public abstract class DocumentNode : InputElement
 
     internal virtual void ArrangeInto(LineArrangeContext context, double top)
     {
-        context.AddLine(top, top + DesiredSize.Height, 0, default(LineAlignmentMode?));
+        context.AddItem(top, top + DesiredSize.Height, 0, default(LineAlignmentMode?));
     }
 
     private protected static int GetNoteId(TextNode node)
@@ -472,7 +472,7 @@ public abstract class DocumentNode : InputElement
 
     protected virtual void UpdateRenderingProperties()
     {
-        var properties = RenderProperties.Resolve(Element);
+        var properties = RenderProperties.Create(Element);
         // Padding and borders are clamped to 0 or more so that the deflate and inflate in layout
         // stay consistent.
         Padding = ThicknessExtensions.ClampNonNegative(properties.Padding);
@@ -617,7 +617,7 @@ public abstract class DocumentNode : InputElement
         }
 
         var kind = TextNodeFactory.GetNodeKind(richTextElement);
-        var handler = TextDocumentNodeKind.Lookup(kind);
+        var handler = TextDocumentNodeKind.GetHandler(kind);
         if (handler is null)
         {
             throw new NotSupportedException(

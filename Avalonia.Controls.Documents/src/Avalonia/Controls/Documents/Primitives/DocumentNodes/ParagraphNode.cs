@@ -125,7 +125,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
             {
                 // Lines are reported at their padded tops, the same positions Render draws them
                 // at.
-                dc.AddLine(yTop + _lineBottoms![i], yTop + _lineBottoms![i] + lines[i].Height, i, paragraphFlags);
+                dc.AddItem(yTop + _lineBottoms![i], yTop + _lineBottoms![i] + lines[i].Height, i, paragraphFlags);
 
                 if (footnoteReferences is not null)
                 {
@@ -137,7 +137,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
                     while (footnoteIndex < footnoteReferences.Count
                         && (footnoteReferences[footnoteIndex].Offset < lineEnd || isLastLine))
                     {
-                        dc.AddFootnote(footnoteReferences[footnoteIndex].NoteId);
+                        dc.AddSegmentEnd(footnoteReferences[footnoteIndex].NoteId);
                         footnoteIndex++;
                     }
                 }
@@ -375,7 +375,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
                             // tree.
                             if (run is EmbeddedControlRun { Control: EmbeddedControl embeddedControl } && _detachedHostedControls?.Contains(embeddedControl) == true)
                             {
-                                embeddedControl.Render(context, new Rect(currentX, lineY, run.Size.Width, textLine.Height));
+                                embeddedControl.RenderContent(context, new Rect(currentX, lineY, run.Size.Width, textLine.Height));
                             }
                             else
                             {

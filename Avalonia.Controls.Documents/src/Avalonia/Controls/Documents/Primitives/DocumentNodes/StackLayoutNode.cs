@@ -234,9 +234,9 @@ public abstract class StackLayoutNode : ContainerNode
 
             // Each DpiScope is paired with the Restore below. Without that pairing, one child's
             // scope would leak into its siblings.
-            context.DpiScope(index);
+            context.PushScope(index);
             child.ArrangeInto(context, childLeading);
-            context.Restore();
+            context.PopScope();
 
             childLeading += child.DesiredSize.Height;
         }
