@@ -259,7 +259,7 @@ internal sealed partial class DocxWriter
         {
             // Body metadata width is already in twips and is used as is; the document width is in
             // DIPs and is converted.
-            if (fallback?.Width is { } fallbackWidth && fallbackWidth > 0)
+            if (fallback?.PageWidthTwips is { } fallbackWidth && fallbackWidth > 0)
             {
                 pageSize.Width = (uint)fallbackWidth;
                 hasPageSize = true;
@@ -272,7 +272,7 @@ internal sealed partial class DocxWriter
         }
         if (document.IsPageHeightFixed)
         {
-            if (fallback?.Height is { } fallbackHeight && fallbackHeight > 0)
+            if (fallback?.PageHeightTwips is { } fallbackHeight && fallbackHeight > 0)
             {
                 pageSize.Height = (uint)fallbackHeight;
                 hasPageSize = true;
@@ -287,7 +287,7 @@ internal sealed partial class DocxWriter
         {
             // Orientation is written only together with a page size, since it sits on the same
             // pgSz element.
-            if (fallback?.Orient is { } orient)
+            if (fallback?.OrientLandscape is { } orient)
                 pageSize.Orient = orient
                     ? W.PageOrientationValues.Landscape
                     : W.PageOrientationValues.Portrait;
@@ -321,15 +321,15 @@ internal sealed partial class DocxWriter
 
         // Section metadata wins, then the section's page setup, then the body
         // metadata and finally the document formatting of the final section.
-        var widthTwips = NormalizeTwips(metadata?.Width)
+        var widthTwips = NormalizeTwips(metadata?.PageWidthTwips)
                          ?? ToTwipsOrNull(setup.PageWidth)
-                         ?? NormalizeTwips(fallback?.Width)
+                         ?? NormalizeTwips(fallback?.PageWidthTwips)
                          ?? (document.IsPageWidthFixed
                              ? ToTwipsOrNull(document.PageWidth)
                              : null);
-        var heightTwips = NormalizeTwips(metadata?.Height)
+        var heightTwips = NormalizeTwips(metadata?.PageHeightTwips)
                           ?? ToTwipsOrNull(setup.PageHeight)
-                          ?? NormalizeTwips(fallback?.Height)
+                          ?? NormalizeTwips(fallback?.PageHeightTwips)
                           ?? (document.IsPageHeightFixed
                               ? ToTwipsOrNull(document.PageHeight)
                               : null);
@@ -355,7 +355,7 @@ internal sealed partial class DocxWriter
         var header = metadata?.Header ?? fallback?.Header;
         var footer = metadata?.Footer ?? fallback?.Footer;
         var gutter = metadata?.Gutter ?? fallback?.Gutter;
-        var orient = metadata?.Orient;
+        var orient = metadata?.OrientLandscape;
 
         return new ResolvedSectionGeometry(
             widthTwips, heightTwips,
@@ -1746,18 +1746,18 @@ internal sealed partial class DocxWriter
         {
             // Explicit twip widths from metadata win over widths computed from the column
             // definitions.
-            resolvedGridTwips = tableMetadata?.ColumnWidthsTwips is { Length: > 0 } explicitTwips
+            resolvedGridTwips = tableMetadata?.GridColumnTwips is { Length: > 0 } explicitTwips
                 ? explicitTwips
                 : ConvertColumnsToGridTwips(
                     tableFmt.Columns, ResolveTableWidthDip(snapshot, node, tableMetadata), out _);
         }
 
-        if (tableMetadata?.WidthValue is int widthValue)
+        if (tableMetadata?.TableWidth is int widthValue)
         {
             tableProperties.TableWidth = new W.TableWidth
             {
                 Width = widthValue.ToString(),
-                Type = ToTableWidthUnit(tableMetadata.WidthType)
+                Type = ToTableWidthUnit(tableMetadata.TableWidthType)
             };
         }
         else if (resolvedGridTwips is not null && resolvedGridTwips.Length > 0)
@@ -1787,7 +1787,7 @@ internal sealed partial class DocxWriter
             };
         }
 
-        if (tableMetadata?.GridLayout is { } gridLayout)
+        if (tableMetadata?.TableLayout is { } gridLayout)
         {
             tableProperties.TableLayout = new W.TableLayout
             {
@@ -2397,8 +2397,8 @@ internal sealed partial class DocxWriter
     private double ResolveTableWidthDip(
         DocumentSnapshot snapshot, SnapshotNode tableNode, TableMetadata? meta)
     {
-        if (meta?.WidthValue is int widthTwips &&
-            string.Equals(meta.WidthType, "dxa", StringComparison.OrdinalIgnoreCase) &&
+        if (meta?.TableWidth is int widthTwips &&
+            string.Equals(meta.TableWidthType, "dxa", StringComparison.OrdinalIgnoreCase) &&
             widthTwips > 0)
         {
             // The dxa width is turned into points and used as a DIP width.

@@ -25,9 +25,6 @@ internal abstract class SectionGeometryMetadata
     public int? Gutter { get; init; }
     public bool? OrientLandscape { get; init; }
 
-    public int? Width => PageWidthTwips;
-    public int? Height => PageHeightTwips;
-    public bool? Orient => OrientLandscape;
 }
 
 /// <summary>
@@ -104,10 +101,6 @@ internal sealed class TableMetadata
     public int? CellSpacing { get; init; }
     public int[]? CellMarginTwips { get; init; }
 
-    public int? WidthValue => TableWidth;
-    public string? WidthType => TableWidthType;
-    public string? GridLayout => TableLayout;
-    public int[]? ColumnWidthsTwips => GridColumnTwips;
 }
 
 /// <summary>

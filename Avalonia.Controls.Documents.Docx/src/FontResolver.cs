@@ -73,11 +73,6 @@ internal sealed class FontResolver
     }
 
     /// <summary>
-    /// The style resolver's name for <see cref="ResolveFontName"/>.
-    /// </summary>
-    public static string? ResolveFontFamily(RunFonts? fonts, FontResolver? theme) => ResolveFontName(fonts, theme);
-
-    /// <summary>
     /// Empty attribute values count as absent, so they never stop the fallback chain.
     /// </summary>
     private static string? Clean(string? value)

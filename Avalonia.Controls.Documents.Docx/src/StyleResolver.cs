@@ -240,7 +240,7 @@ internal sealed class StyleResolver
         if (fs?.Val != null && int.TryParse(fs.Val.Value, out var hp))
             halfPt = hp;
 
-        var fontFamily = FontResolver.ResolveFontFamily(
+        var fontFamily = FontResolver.ResolveFontName(
             props.GetFirstChild<RunFonts>(), Fonts
         );
 

@@ -80,7 +80,7 @@ internal sealed class HtmlToDocumentConverter
 
     public void ProcessTokens(CancellationToken cancellationToken = default)
     {
-        while (_parser.TryGetNextToken(out var token))
+        while (_parser.TryRead(out var token))
         {
             cancellationToken.ThrowIfCancellationRequested();
             ProcessToken(token);
@@ -103,7 +103,7 @@ internal sealed class HtmlToDocumentConverter
             // While inside a skipped element, only track nesting depth.
             if (token.Kind == HtmlTokenKind.CloseTag)
             {
-                ExtractTagName(token.Span.Span, out var closeName);
+                ExtractTagName(token.Value.Span, out var closeName);
                 if (IsSkippedTag(closeName))
                 {
                     _skipTagDepth--;
@@ -118,7 +118,7 @@ internal sealed class HtmlToDocumentConverter
             }
             else if (token.Kind == HtmlTokenKind.OpenTag)
             {
-                ExtractTagName(token.Span.Span, out var openName);
+                ExtractTagName(token.Value.Span, out var openName);
                 if (IsSkippedTag(openName))
                 {
                     _skipTagDepth++;
@@ -130,22 +130,22 @@ internal sealed class HtmlToDocumentConverter
         switch (token.Kind)
         {
             case HtmlTokenKind.Text:
-                HandleText(token.Span);
+                HandleText(token.Value);
                 break;
 
             case HtmlTokenKind.OpenTag:
-                _currentSourceSpan = token.Span;
-                HandleOpenTag(token.Span.Span);
+                _currentSourceSpan = token.Value;
+                HandleOpenTag(token.Value.Span);
                 break;
 
             case HtmlTokenKind.CloseTag:
-                _currentSourceSpan = token.Span;
-                HandleCloseTag(token.Span.Span);
+                _currentSourceSpan = token.Value;
+                HandleCloseTag(token.Value.Span);
                 break;
 
             case HtmlTokenKind.SelfClosingTag:
-                _currentSourceSpan = token.Span;
-                HandleSelfClosingTag(token.Span.Span);
+                _currentSourceSpan = token.Value;
+                HandleSelfClosingTag(token.Value.Span);
                 break;
 
             case HtmlTokenKind.Comment:

@@ -82,8 +82,6 @@ internal sealed class HtmlTokenizer : IDisposable
     /// <summary>
     /// Attempts to read the next token.
     /// </summary>
-    public bool TryGetNextToken(out HtmlToken token) => TryRead(out token);
-
     public bool TryRead(out HtmlToken token)
     {
         // Once end of input or disposal is reached, every later call returns false.
@@ -467,6 +465,4 @@ internal sealed class HtmlTokenizer : IDisposable
 /// <param name="Value">Text/tag content.</param>
 internal readonly record struct HtmlToken(HtmlTokenKind Kind, ReadOnlyMemory<char> Value)
 {
-    /// <summary>The token's characters, under the name the converter reads them by.</summary>
-    public ReadOnlyMemory<char> Span => Value;
 }

@@ -3,8 +3,4 @@
 /// </summary>
 internal sealed record ImageData(string Url, string? Title, string Alt)
 {
-    /// <summary>
-    /// The image source, which is its URL.
-    /// </summary>
-    public string Source => Url;
 }

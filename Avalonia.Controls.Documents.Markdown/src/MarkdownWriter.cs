@@ -864,7 +864,7 @@ internal sealed partial class MarkdownWriter
         sb.Append("![");
         sb.Append(EscapeLabel(image.Alt));
         sb.Append("](");
-        sb.Append(FormatLinkDestination(image.Source, image.Title));
+        sb.Append(FormatLinkDestination(image.Url, image.Title));
         sb.Append(')');
     }
 

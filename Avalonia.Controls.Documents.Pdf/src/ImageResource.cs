@@ -36,10 +36,4 @@ internal sealed class ImageResource
     /// <summary>Optional 8-bit alpha plane, row-major; written as an SMask.</summary>
     public byte[]? SoftMask { get; }
 
-    // The names the PDF writer reads them by.
-    public string ResourceName => Name;
-    public int PixelWidth => Width;
-    public int PixelHeight => Height;
-    public bool IsJpeg => PassThrough;
-    public byte[]? AlphaMask => SoftMask;
 }

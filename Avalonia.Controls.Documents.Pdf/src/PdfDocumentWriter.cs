@@ -178,7 +178,7 @@ internal sealed class PdfDocumentWriter
             imageObjects[i] = next++;
             // 0 marks "no soft mask". Object numbers start at 1, so 0 never collides with a real
             // one.
-            maskObjects[i] = xObjects.Images[i].AlphaMask == null ? 0 : next++;
+            maskObjects[i] = xObjects.Images[i].SoftMask == null ? 0 : next++;
         }
 
         var annotationsPerPage = new int[pageCount][];
@@ -268,7 +268,7 @@ internal sealed class PdfDocumentWriter
         Ascii(" >> /XObject <<");
         for (var i = 0; i < imageObjects.Length; i++)
         {
-            Ascii(FormattableString.Invariant($" /{xObjects.Images[i].ResourceName} {imageObjects[i]} 0 R"));
+            Ascii(FormattableString.Invariant($" /{xObjects.Images[i].Name} {imageObjects[i]} 0 R"));
         }
 
         Line(" >> >>");
@@ -290,13 +290,13 @@ internal sealed class PdfDocumentWriter
         for (var i = 0; i < imageObjects.Length; i++)
         {
             var image = xObjects.Images[i];
-            var dictionaryCore = FormattableString.Invariant($"/Type /XObject /Subtype /Image /Width {image.PixelWidth} /Height {image.PixelHeight} /ColorSpace /DeviceRGB /BitsPerComponent 8");
+            var dictionaryCore = FormattableString.Invariant($"/Type /XObject /Subtype /Image /Width {image.Width} /Height {image.Height} /ColorSpace /DeviceRGB /BitsPerComponent 8");
             if (maskObjects[i] != 0)
             {
                 dictionaryCore += FormattableString.Invariant($" /SMask {maskObjects[i]} 0 R");
             }
 
-            if (image.IsJpeg)
+            if (image.PassThrough)
             {
                 WriteStream(imageObjects[i], image.Data, dictionaryCore + " /Filter /DCTDecode");
             }
@@ -305,10 +305,10 @@ internal sealed class PdfDocumentWriter
                 WriteStream(imageObjects[i], FlateCompress(image.Data), dictionaryCore + " /Filter /FlateDecode");
             }
 
-            if (maskObjects[i] != 0 && image.AlphaMask != null)
+            if (maskObjects[i] != 0 && image.SoftMask != null)
             {
-                var alphaCore = FormattableString.Invariant($"/Type /XObject /Subtype /Image /Width {image.PixelWidth} /Height {image.PixelHeight} /ColorSpace /DeviceGray /BitsPerComponent 8 /Filter /FlateDecode");
-                WriteStream(maskObjects[i], FlateCompress(image.AlphaMask), alphaCore);
+                var alphaCore = FormattableString.Invariant($"/Type /XObject /Subtype /Image /Width {image.Width} /Height {image.Height} /ColorSpace /DeviceGray /BitsPerComponent 8 /Filter /FlateDecode");
+                WriteStream(maskObjects[i], FlateCompress(image.SoftMask), alphaCore);
             }
         }
 

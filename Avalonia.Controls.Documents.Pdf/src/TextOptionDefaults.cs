@@ -5,5 +5,4 @@ internal static class TextOptionDefaults
 {
     public static TextOptionSet Default { get; } = new(ImageCodecProvider.Codec);
 
-    public static TextOptionSet Shared => Default;
 }

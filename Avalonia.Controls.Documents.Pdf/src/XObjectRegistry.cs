@@ -11,7 +11,7 @@ using Avalonia.Platform;
 internal sealed class XObjectRegistry
 {
     private readonly DocumentSerializerOptions _options;
-    private readonly TextOptionSet _imageCodec = TextOptionDefaults.Shared;
+    private readonly TextOptionSet _imageCodec = TextOptionDefaults.Default;
     private readonly Dictionary<ImageSnapshotNode, ImageResource?> _cache = new();
     private readonly List<ImageResource> _images = new();
 

@@ -38,8 +38,6 @@ internal sealed class ToolbarItemsModel
         remove => ItemsLayoutChanged -= value;
     }
 
-    public void SetPanel(Panel panel) => AttachItemsHost(panel);
-
     /// <summary>
     /// Attaching the same panel again does nothing; a different panel first takes the tools off the
     /// old one.

@@ -127,7 +127,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
         }
         finally
         {
-            scope.End();
+            scope.Dispose();
         }
     }
 
@@ -150,7 +150,7 @@ internal sealed class FormatChangeUndoUnit : IMergeableUndoUnit, IUndoUnit
         }
         finally
         {
-            scope.End();
+            scope.Dispose();
         }
     }
 

@@ -527,7 +527,7 @@ public sealed partial class TextDocument
     }
     finally
     {
-      scope.End();
+      scope.Dispose();
     }
 
     if (list.Count == 0)

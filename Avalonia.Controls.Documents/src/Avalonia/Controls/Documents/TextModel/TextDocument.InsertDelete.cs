@@ -698,7 +698,7 @@ public sealed partial class TextDocument
             }
             finally
             {
-                scope.End();
+                scope.Dispose();
             }
 
             if (undoUnits != null && undoUnits.Count > 0)

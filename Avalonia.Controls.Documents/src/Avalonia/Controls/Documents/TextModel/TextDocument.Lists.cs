@@ -1419,7 +1419,7 @@ public sealed partial class TextDocument
         }
         finally
         {
-            scope.Complete();
+            scope.Dispose();
         }
 
         // Unset is recorded as the old value when the property had no local value, so undo clears

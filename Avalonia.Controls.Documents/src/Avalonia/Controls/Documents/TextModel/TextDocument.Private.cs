@@ -526,9 +526,6 @@ namespace Avalonia.Controls.Documents.TextModel
                     flagRef = false;
             }
 
-            public void End() => Dispose();
-
-            public void Complete() => Dispose();
         }
     }
 }

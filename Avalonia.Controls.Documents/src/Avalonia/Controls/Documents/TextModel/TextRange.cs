@@ -532,7 +532,7 @@ public class TextRange
             }
             finally
             {
-                scope.Complete();
+                scope.Dispose();
             }
 
             if (affectedRanges.Count > 0 && TextDocument.UndoManager != null)
@@ -580,7 +580,7 @@ public class TextRange
             }
             finally
             {
-                scope.Complete();
+                scope.Dispose();
             }
 
             if (affectedRanges.Count > 0 && TextDocument.UndoManager != null)
@@ -785,7 +785,7 @@ public class TextRange
         }
         finally
         {
-            scope.Complete();
+            scope.Dispose();
         }
     }
 
@@ -1146,7 +1146,7 @@ public class TextRange
             }
             finally
             {
-                scope.Complete();
+                scope.Dispose();
             }
 
             if (affectedRanges.Count > 0 && TextDocument.UndoManager != null)

@@ -155,7 +155,7 @@ public class EditorToolbar : TemplatedControl {
     protected override void OnApplyTemplate(TemplateAppliedEventArgs e) {
         base.OnApplyTemplate(e);
         if (e.NameScope.Find<Panel>(PartItemsHost) is Panel panel) {
-            this._toolsModel.SetPanel(panel);
+            this._toolsModel.AttachItemsHost(panel);
             ApplySpacing(panel, this.ToolSpacing);
         }
     }
