@@ -33,12 +33,12 @@ internal readonly record struct CapturedText
             // Start is clamped to 0 and the count to what the leaf holds, e.g. a leaf of 10 with
             // start 7 and length 5 yields 3 characters.
             var start = Math.Max(0, _start);
-            var available = leaf.Depth.Length - start;
+            var available = leaf.Text.Length - start;
             var count = Math.Min(_length, available);
             if (count <= 0)
                 return ReadOnlyMemory<char>.Empty;
 
-            return leaf.Depth.Slice(start, count);
+            return leaf.Text.Slice(start, count);
         }
 
         // Other nodes are copied into a new array, and the result is trimmed to the characters

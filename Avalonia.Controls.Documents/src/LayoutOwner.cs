@@ -13,15 +13,6 @@ internal sealed class LayoutOwner
     /// <summary>
     /// Returns the first child with a matching index, or null when there is none.
     /// </summary>
-    // The names the stack and paragraph nodes read the seams by.
-    public LineSpacing[] Lines => Seams;
-
-    public double ParagraphSpacing(int index) => SumAdvance(index);
-
-    public double GetLinePadding(int lineNumber) => SumAdvance(lineNumber);
-
-    public LayoutOwner? CreateZeroLeadingProperties(int index) => FindChild(index);
-
     public LayoutOwner? FindChild(int index)
     {
         foreach (var (childIndex, child) in Children)

@@ -71,9 +71,6 @@ internal sealed partial class TextStore
 
         public ReadOnlyMemory<char> Memory => Text;
 
-        /// <summary>The leaf's characters, under the name captures read them by.</summary>
-        public new ReadOnlyMemory<char> Depth => _text;
-
         public RopeLeaf(ReadOnlyMemory<char> text) : base(text.Length, 0)
         {
             _text = text;

@@ -37,6 +37,5 @@ namespace Avalonia.Controls.Documents.Primitives
             return false;
         }
 
-        public static bool MatchesGesture(IEnumerable<KeyGesture> gestures, KeyEventArgs e) => Matches(gestures, e);
     }
 }

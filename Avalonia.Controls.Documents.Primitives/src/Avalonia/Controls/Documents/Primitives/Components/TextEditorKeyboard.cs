@@ -78,28 +78,28 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
             }
 
             // Editor-specific clipboard shortcuts
-            if (PlatformHotkeys.MatchesGesture(keymap.Cut, e))
+            if (PlatformHotkeys.Matches(keymap.Cut, e))
             {
                 EditorActionRunner.RunAction(CutAsync, EditorActions.Cut, Host);
                 e.Handled = true;
                 return;
             }
 
-            if (PlatformHotkeys.MatchesGesture(keymap.Paste, e))
+            if (PlatformHotkeys.Matches(keymap.Paste, e))
             {
                 PasteFromClipboard();
                 e.Handled = true;
                 return;
             }
 
-            if (PlatformHotkeys.MatchesGesture(keymap.Undo, e))
+            if (PlatformHotkeys.Matches(keymap.Undo, e))
             {
                 UndoEdit();
                 e.Handled = true;
                 return;
             }
 
-            if (PlatformHotkeys.MatchesGesture(keymap.Redo, e))
+            if (PlatformHotkeys.Matches(keymap.Redo, e))
             {
                 RedoEdit();
                 e.Handled = true;

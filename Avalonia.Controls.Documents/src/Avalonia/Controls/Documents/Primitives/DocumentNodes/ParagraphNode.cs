@@ -84,12 +84,12 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
         private double GetLinePadding(int lineIndex)
         {
             var spacing = LayoutOwnerProperty;
-            if (spacing is null || spacing.Lines is null || spacing.Lines.Length == 0)
+            if (spacing is null || spacing.Seams is null || spacing.Seams.Length == 0)
                 return 0;
 
             // Padding is looked up by a one-based line number, hence the +1 on the zero-based
             // index.
-            return spacing.GetLinePadding(lineIndex + 1);
+            return spacing.SumAdvance(lineIndex + 1);
         }
 
         private protected override void InvalidateLayout()

@@ -146,13 +146,13 @@ public abstract class StackLayoutNode : ContainerNode
             var child = children[index];
             // Each child gets owner properties keyed by its index. This lets the owner adjust
             // leading per position, for example for the first child.
-            child.SetLayoutOwner(layoutOwner?.CreateZeroLeadingProperties(index));
+            child.SetLayoutOwner(layoutOwner?.FindChild(index));
             child.Measure(availableSize);
 
             var childSize = child.DesiredSize;
             maxWidth = Math.Max(maxWidth, childSize.Width);
             // The spacing is added for every child, including index 0, matching ArrangeContent.
-            totalHeight += childSize.Height + (layoutOwner?.ParagraphSpacing(index) ?? 0);
+            totalHeight += childSize.Height + (layoutOwner?.SumAdvance(index) ?? 0);
         }
 
         return new Size(maxWidth, totalHeight);
@@ -201,7 +201,7 @@ public abstract class StackLayoutNode : ContainerNode
             var child = children[index];
 
             // The spacing goes above each child, which matches how MeasureContent adds it.
-            runningOffset += layoutOwner?.ParagraphSpacing(index) ?? 0;
+            runningOffset += layoutOwner?.SumAdvance(index) ?? 0;
             var arrangeRect = new Rect(contentRect.X, runningOffset, contentRect.Width,
                 child.DesiredSize.Height);
 
@@ -230,7 +230,7 @@ public abstract class StackLayoutNode : ContainerNode
         {
             var child = children[index];
 
-            childLeading += LayoutOwnerProperty?.ParagraphSpacing(index) ?? 0;
+            childLeading += LayoutOwnerProperty?.SumAdvance(index) ?? 0;
 
             // Each DpiScope is paired with the Restore below. Without that pairing, one child's
             // scope would leak into its siblings.
