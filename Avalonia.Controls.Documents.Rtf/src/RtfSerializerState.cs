@@ -36,19 +36,6 @@ internal sealed record BlockMetadata : RtfNodeMetadata
     public bool? KeepTogether { get; init; }
     public bool? PageBreakBefore { get; init; }
     public bool? WidowControl { get; init; }
-
-    // The names the writer reads these values by.
-    public int? ShadingPercent { get => ShadingPattern; init => ShadingPattern = value; }
-    public int? IndentFirstLine { get => FirstLineIndentTwips; init => FirstLineIndentTwips = value; }
-    public int? IndentLeft { get => LeftIndentTwips; init => LeftIndentTwips = value; }
-    public int? IndentRight { get => RightIndentTwips; init => RightIndentTwips = value; }
-    public int? SpaceBefore { get => SpaceBeforeTwips; init => SpaceBeforeTwips = value; }
-    public int? SpaceAfter { get => SpaceAfterTwips; init => SpaceAfterTwips = value; }
-    public int? LineHeightMult { get => LineSpacingTwips; init => LineSpacingTwips = value; }
-    public int? LineHeightRule { get => LineSpacingRule; init => LineSpacingRule = value; }
-    public int? StyleId { get => StyleIndex; init => StyleIndex = value; }
-    public int? ListLeftIndent { get => MarkerIndentTwips; init => MarkerIndentTwips = value; }
-    public int? ListFirstLineIndent { get => TextIndentTwips; init => TextIndentTwips = value; }
 }
 
 internal sealed record ListMetadata : RtfNodeMetadata
@@ -58,8 +45,4 @@ internal sealed record ListMetadata : RtfNodeMetadata
     public int? TemplateId { get; init; }
     public int? Level { get; init; }
     public int? OriginalNumberingType { get; init; }
-
-    // The names the writer reads and sets these by: the list override index (\ls) and the list id.
-    public int? StyleIndex { get => OverrideId; init => OverrideId = value; }
-    public int? RtfListId { get => ListId; init => ListId = value; }
 }

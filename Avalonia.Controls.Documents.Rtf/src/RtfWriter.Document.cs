@@ -435,11 +435,11 @@ internal sealed partial class RtfWriter
         }
 
         // Заливка
-        if (metadata.ShadingPercent is not null && metadata.ShadingPercent != 0)
+        if (metadata.ShadingPattern is not null && metadata.ShadingPattern != 0)
         {
-            _trace?.Log("EmitControlWord.shading", null, null, null, $"\\shading{metadata.ShadingPercent.Value}");
+            _trace?.Log("EmitControlWord.shading", null, null, null, $"\\shading{metadata.ShadingPattern.Value}");
             _writer.Write("\\shading");
-            WriteNum(metadata.ShadingPercent.Value);
+            WriteNum(metadata.ShadingPattern.Value);
             if (metadata.ShadingForegroundColorIndex is not null)
             {
                 _trace?.Log("EmitControlWord.cfpat", null, null, null, $"\\cfpat{metadata.ShadingForegroundColorIndex.Value}");
@@ -467,54 +467,54 @@ internal sealed partial class RtfWriter
             }
         }
         // Отступы и интервалы
-        if (metadata.IndentFirstLine is not null && metadata.IndentFirstLine != 0)
+        if (metadata.FirstLineIndentTwips is not null && metadata.FirstLineIndentTwips != 0)
         {
             _writer.Write("\\fi");
-            WriteNum(metadata.IndentFirstLine.Value);
+            WriteNum(metadata.FirstLineIndentTwips.Value);
         }
 
-        if (metadata.IndentLeft is not null && metadata.IndentLeft != 0)
+        if (metadata.LeftIndentTwips is not null && metadata.LeftIndentTwips != 0)
         {
             _writer.Write("\\li");
-            WriteNum(metadata.IndentLeft.Value);
+            WriteNum(metadata.LeftIndentTwips.Value);
         }
 
-        if (metadata.IndentRight is not null && metadata.IndentRight != 0)
+        if (metadata.RightIndentTwips is not null && metadata.RightIndentTwips != 0)
         {
             _writer.Write("\\ri");
-            WriteNum(metadata.IndentRight.Value);
+            WriteNum(metadata.RightIndentTwips.Value);
         }
 
-        if (metadata.SpaceBefore is not null && metadata.SpaceBefore != 0)
+        if (metadata.SpaceBeforeTwips is not null && metadata.SpaceBeforeTwips != 0)
         {
             _writer.Write("\\sb");
-            WriteNum(metadata.SpaceBefore.Value);
+            WriteNum(metadata.SpaceBeforeTwips.Value);
         }
 
-        if (metadata.SpaceAfter is not null && metadata.SpaceAfter != 0)
+        if (metadata.SpaceAfterTwips is not null && metadata.SpaceAfterTwips != 0)
         {
             _writer.Write("\\sa");
-            WriteNum(metadata.SpaceAfter.Value);
+            WriteNum(metadata.SpaceAfterTwips.Value);
         }
 
-        if (metadata.LineHeightMult is not null && metadata.LineHeightMult != 0)
+        if (metadata.LineSpacingTwips is not null && metadata.LineSpacingTwips != 0)
         {
             _writer.Write("\\sl");
-            WriteNum(metadata.LineHeightMult.Value);
-            if (metadata.LineHeightRule is not null)
+            WriteNum(metadata.LineSpacingTwips.Value);
+            if (metadata.LineSpacingRule is not null)
             {
                 // Rule value 2 means the \sl value is a multiple of single line spacing.
-                if (metadata.LineHeightRule == 2)
+                if (metadata.LineSpacingRule == 2)
                 {
                     _writer.Write("\\slmult1");
                 }
             }
         }
 
-        if (metadata.StyleId is not null && metadata.StyleId != 0)
+        if (metadata.StyleIndex is not null && metadata.StyleIndex != 0)
         {
             _writer.Write("\\s");
-            WriteNum(metadata.StyleId.Value);
+            WriteNum(metadata.StyleIndex.Value);
         }
 
         if (metadata.KeepWithNext == true || (!metadata.KeepWithNext.HasValue && fmt.KeepWithNext == true))
@@ -600,36 +600,36 @@ internal sealed partial class RtfWriter
 
         WritePageSizeControls(
             "\\pgwsxn",
-            metadata?.PageWidth ?? ToPositiveSectionTwips(pageSetup.PageWidth));
+            metadata?.PageWidthTwips ?? ToPositiveSectionTwips(pageSetup.PageWidth));
         WritePageSizeControls(
             "\\pghsxn",
-            metadata?.PageHeight ?? ToPositiveSectionTwips(pageSetup.PageHeight));
+            metadata?.PageHeightTwips ?? ToPositiveSectionTwips(pageSetup.PageHeight));
 
         WritePageSizeControls(
             "\\marglsxn",
-            metadata?.MarginLeft ?? ToNonNegativeSectionTwips(pagePadding?.Left));
+            metadata?.MarginLeftTwips ?? ToNonNegativeSectionTwips(pagePadding?.Left));
         WritePageSizeControls(
             "\\margrsxn",
-            metadata?.MarginRight ?? ToNonNegativeSectionTwips(pagePadding?.Right));
+            metadata?.MarginRightTwips ?? ToNonNegativeSectionTwips(pagePadding?.Right));
         WritePageSizeControls(
             "\\margtsxn",
-            metadata?.MarginTop ?? ToNonNegativeSectionTwips(pagePadding?.Top));
+            metadata?.MarginTopTwips ?? ToNonNegativeSectionTwips(pagePadding?.Top));
         WritePageSizeControls(
             "\\margbsxn",
-            metadata?.MarginBottom ?? ToNonNegativeSectionTwips(pagePadding?.Bottom));
+            metadata?.MarginBottomTwips ?? ToNonNegativeSectionTwips(pagePadding?.Bottom));
 
         if (metadata?.Landscape == true)
         {
             _writer.Write("\\lndscpsxn");
         }
 
-        if (metadata?.TitlePg == true || HasSectionSpecificFirstPage(node))
+        if (metadata?.TitlePage == true || HasSectionSpecificFirstPage(node))
         {
             _writer.Write("\\titlepg");
         }
 
-        WritePageSizeControls("\\headery", metadata?.HeaderY);
-        WritePageSizeControls("\\footery", metadata?.FooterY);
+        WritePageSizeControls("\\headery", metadata?.HeaderDistanceTwips);
+        WritePageSizeControls("\\footery", metadata?.FooterDistanceTwips);
         _writer.Write(" ");
     }
 
@@ -780,32 +780,32 @@ internal sealed partial class RtfWriter
 
         WritePageSetupKey(
             "pw",
-            metadata?.PageWidth ?? ToPositiveTwips(pageSetup.PageWidth));
+            metadata?.PageWidthTwips ?? ToPositiveTwips(pageSetup.PageWidth));
         WritePageSetupKey(
             "ph",
-            metadata?.PageHeight ?? ToPositiveTwips(pageSetup.PageHeight));
+            metadata?.PageHeightTwips ?? ToPositiveTwips(pageSetup.PageHeight));
 
         WritePageSetupKey(
             "pml",
-            metadata?.MarginLeft ?? ToNonNegativeTwips(pagePadding?.Left));
+            metadata?.MarginLeftTwips ?? ToNonNegativeTwips(pagePadding?.Left));
         WritePageSetupKey(
             "pmt",
-            metadata?.MarginTop ?? ToNonNegativeTwips(pagePadding?.Top));
+            metadata?.MarginTopTwips ?? ToNonNegativeTwips(pagePadding?.Top));
         WritePageSetupKey(
             "pmr",
-            metadata?.MarginRight ?? ToNonNegativeTwips(pagePadding?.Right));
+            metadata?.MarginRightTwips ?? ToNonNegativeTwips(pagePadding?.Right));
         WritePageSetupKey(
             "pmb",
-            metadata?.MarginBottom ?? ToNonNegativeTwips(pagePadding?.Bottom));
+            metadata?.MarginBottomTwips ?? ToNonNegativeTwips(pagePadding?.Bottom));
 
-        WritePageSetupKey("hdy", metadata?.HeaderY);
-        WritePageSetupKey("fty", metadata?.FooterY);
+        WritePageSetupKey("hdy", metadata?.HeaderDistanceTwips);
+        WritePageSetupKey("fty", metadata?.FooterDistanceTwips);
         if (metadata?.Landscape == true)
         {
             _writer.Write("lnd:1;");
         }
 
-        if (metadata?.TitlePg == true || HasSectionSpecificFirstPage(node))
+        if (metadata?.TitlePage == true || HasSectionSpecificFirstPage(node))
         {
             _writer.Write("ttl:1;");
         }

@@ -40,12 +40,12 @@ internal sealed partial class RtfWriter
                 wroteRowMetadata = true;
             }
 
-            if (rowMetadata.IsHeader == true)
+            if (rowMetadata.IsHeaderRow == true)
             {
                 _writer.Write("\\trhdr");
             }
 
-            if (rowMetadata.CantSplit == true)
+            if (rowMetadata.KeepTogether == true)
             {
                 _writer.Write("\\trkeep");
             }
@@ -96,14 +96,14 @@ internal sealed partial class RtfWriter
 
         if (rowSnapshot.FormatMetadata is TableFormatMetadata borderMetadata)
         {
-            WriteTableBorder("\\trbrdrt", borderMetadata.BorderTop, borderColorIndex);
-            WriteTableBorder("\\trbrdrl", borderMetadata.BorderLeft, borderColorIndex);
-            WriteTableBorder("\\trbrdrr", borderMetadata.BorderRight, borderColorIndex);
-            WriteTableBorder("\\trbrdrb", borderMetadata.BorderBottom, borderColorIndex);
-            hasCellBorders = borderMetadata.BorderTop.HasValue ||
-                borderMetadata.BorderLeft.HasValue ||
-                borderMetadata.BorderRight.HasValue ||
-                borderMetadata.BorderBottom.HasValue;
+            WriteTableBorder("\\trbrdrt", borderMetadata.RowBorderTop, borderColorIndex);
+            WriteTableBorder("\\trbrdrl", borderMetadata.RowBorderLeft, borderColorIndex);
+            WriteTableBorder("\\trbrdrr", borderMetadata.RowBorderRight, borderColorIndex);
+            WriteTableBorder("\\trbrdrb", borderMetadata.RowBorderBottom, borderColorIndex);
+            hasCellBorders = borderMetadata.RowBorderTop.HasValue ||
+                borderMetadata.RowBorderLeft.HasValue ||
+                borderMetadata.RowBorderRight.HasValue ||
+                borderMetadata.RowBorderBottom.HasValue;
         }
 
         // Without row border metadata, the table border is drawn on the outer edges: top only on
@@ -600,7 +600,7 @@ internal sealed partial class RtfWriter
         }
 
         if (tableNode.FormatMetadata is TableFormatMetadata metadata &&
-            metadata.ColumnWidthTwips is { Length: > 0 } cachedWidths)
+            metadata.OriginalColumnWidthsTwips is { Length: > 0 } cachedWidths)
         {
             var cached = new int[columnCount];
             int cumulative = 0;
@@ -887,13 +887,13 @@ internal sealed partial class RtfWriter
 
         if (node.FormatMetadata is BlockMetadata metadata)
         {
-            if (metadata.IndentLeft is int indentLeft && indentLeft > 0)
+            if (metadata.LeftIndentTwips is int indentLeft && indentLeft > 0)
             {
                 // Metadata indents are twips and are converted back to DIPs.
                 offset += indentLeft / TwipsPerDip;
             }
 
-            if (metadata.IndentRight is int indentRight && indentRight > 0)
+            if (metadata.RightIndentTwips is int indentRight && indentRight > 0)
             {
                 offset += indentRight / TwipsPerDip;
             }

@@ -583,7 +583,7 @@ internal sealed partial class RtfWriter
             node.SetFormatMetadata(metadata with
                 {
                     FontIndex = fontIndex ?? metadata.FontIndex,
-                    ForegroundColorIndex = fgIndex ?? metadata.ForegroundColorIndex,
+                    ColorIndex = fgIndex ?? metadata.ColorIndex,
                     BackgroundColorIndex = bgIndex ?? metadata.BackgroundColorIndex
                 });
         }
@@ -902,9 +902,9 @@ internal sealed partial class RtfWriter
     private ListDefinition? TryGetListMapping(SnapshotNode listSnapshot)
     {
         if (listSnapshot.FormatMetadata is ListMetadata metadata &&
-            metadata.StyleIndex.HasValue)
+            metadata.OverrideId.HasValue)
         {
-            int idx = metadata.StyleIndex.Value - 1;
+            int idx = metadata.OverrideId.Value - 1;
             if (idx >= 0 && idx < _listStyleMappings.Count)
             {
                 return _listStyleMappings[idx];
@@ -923,8 +923,8 @@ internal sealed partial class RtfWriter
         _listStyleMappings.Add(mapping);
         listSnapshot.SetFormatMetadata(new ListMetadata
         {
-            StyleIndex = styleIndex,
-            RtfListId = listId
+            OverrideId = styleIndex,
+            ListId = listId
         });
         return mapping;
     }
@@ -959,17 +959,17 @@ internal sealed partial class RtfWriter
                     blockItem.FormatMetadata is BlockMetadata metadata)
                 {
                     _trace?.Log("WriteListItem.UsingMetadata", "ListItem", metadata, null, null);
-                    if (metadata.ListLeftIndent.HasValue)
+                    if (metadata.MarkerIndentTwips.HasValue)
                     {
                         _writer.Write("\\li");
-                        WriteNum(metadata.ListLeftIndent.Value);
-                        _trace?.Log("EmitControlWord.li", "ListItem", metadata, null, $"\\li{metadata.ListLeftIndent.Value}");
+                        WriteNum(metadata.MarkerIndentTwips.Value);
+                        _trace?.Log("EmitControlWord.li", "ListItem", metadata, null, $"\\li{metadata.MarkerIndentTwips.Value}");
                     }
-                    if (metadata.ListFirstLineIndent.HasValue)
+                    if (metadata.TextIndentTwips.HasValue)
                     {
                         _writer.Write("\\fi");
-                        WriteNum(metadata.ListFirstLineIndent.Value);
-                        _trace?.Log("EmitControlWord.fi", "ListItem", metadata, null, $"\\fi{metadata.ListFirstLineIndent.Value}");
+                        WriteNum(metadata.TextIndentTwips.Value);
+                        _trace?.Log("EmitControlWord.fi", "ListItem", metadata, null, $"\\fi{metadata.TextIndentTwips.Value}");
                     }
                     // The \li and \fi from metadata are already written, so the semantic pass must
                     // not write its own indents.
@@ -1514,8 +1514,8 @@ internal sealed partial class RtfWriter
 
         node.SetFormatMetadata(new ListMetadata
         {
-            StyleIndex = styleIndex,
-            RtfListId = listId
+            OverrideId = styleIndex,
+            ListId = listId
         });
     }
 
@@ -1574,7 +1574,7 @@ internal sealed partial class RtfWriter
         // Underline word and letter spacing from metadata are inherited by descendants unless a
         // child overrides them.
         string? underlineWord = metadata?.UnderlineWord ?? currentUnderlineWord;
-        int? letterSpacing = metadata?.LetterSpacingTwips ?? currentLetterSpacing;
+        int? letterSpacing = metadata?.CharacterSpacingTwips ?? currentLetterSpacing;
 
         foreach (SnapshotNode child in node.Children)
         {
@@ -1607,7 +1607,7 @@ internal sealed partial class RtfWriter
                 TextElementFormatting childText = MergeTextElementFormatting(child.TextElementFormatting, textFormatting);
                 InlineMetadata? childMetadata = child.GetFormatMetadata<InlineMetadata>();
                 string? childUnderlineWord = childMetadata?.UnderlineWord ?? underlineWord;
-                int? childLetterSpacing = childMetadata?.LetterSpacingTwips ?? letterSpacing;
+                int? childLetterSpacing = childMetadata?.CharacterSpacingTwips ?? letterSpacing;
                 WriteInlineFormatting(childText, childFormatting, childUnderlineWord, childLetterSpacing, ref prevFmt);
                 WriteRunText(documentSnapshot, child);
             }

@@ -20,9 +20,4 @@ internal sealed record InlineMetadata : RtfNodeMetadata {
     /// <summary>Kerning value in half-points.</summary>
     public int? KerningHalfPoints { get; init; }
     public string? UnderlineWord { get; init; }
-
-    // The names the writer reads and sets these by.
-    public int? ForegroundColorIndex { get => ColorIndex; init => ColorIndex = value; }
-    public int? LetterSpacingTwips { get => CharacterSpacingTwips; init => CharacterSpacingTwips = value; }
-
 }

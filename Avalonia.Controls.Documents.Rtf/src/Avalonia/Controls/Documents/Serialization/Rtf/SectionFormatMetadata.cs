@@ -25,16 +25,4 @@ internal sealed record SectionFormatMetadata : RtfNodeMetadata {
     public int? HeaderDistanceTwips { get; init; }
     /// <summary>Footer distance from page edge in twips.</summary>
     public int? FooterDistanceTwips { get; init; }
-
-    // The names the writer reads these values by.
-    public int? PageWidth { get => PageWidthTwips; init => PageWidthTwips = value; }
-    public int? PageHeight { get => PageHeightTwips; init => PageHeightTwips = value; }
-    public int? MarginLeft { get => MarginLeftTwips; init => MarginLeftTwips = value; }
-    public int? MarginRight { get => MarginRightTwips; init => MarginRightTwips = value; }
-    public int? MarginTop { get => MarginTopTwips; init => MarginTopTwips = value; }
-    public int? MarginBottom { get => MarginBottomTwips; init => MarginBottomTwips = value; }
-    public bool? TitlePg { get => TitlePage; init => TitlePage = value; }
-    public int? HeaderY { get => HeaderDistanceTwips; init => HeaderDistanceTwips = value; }
-    public int? FooterY { get => FooterDistanceTwips; init => FooterDistanceTwips = value; }
-
 }

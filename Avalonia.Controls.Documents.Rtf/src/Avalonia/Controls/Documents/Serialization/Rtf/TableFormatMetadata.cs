@@ -63,14 +63,4 @@ internal sealed record TableFormatMetadata : RtfNodeMetadata
 
     /// <summary>The column definitions the canonical writer emits, as written.</summary>
     public string? CanonicalColumns { get; init; }
-
-    // The names the writer reads these values by.
-    public bool? IsHeader { get => IsHeaderRow; init => IsHeaderRow = value; }
-    public bool? CantSplit { get => KeepTogether; init => KeepTogether = value; }
-    public RtfBorderMetadata? BorderTop { get => RowBorderTop; init => RowBorderTop = value; }
-    public RtfBorderMetadata? BorderLeft { get => RowBorderLeft; init => RowBorderLeft = value; }
-    public RtfBorderMetadata? BorderRight { get => RowBorderRight; init => RowBorderRight = value; }
-    public RtfBorderMetadata? BorderBottom { get => RowBorderBottom; init => RowBorderBottom = value; }
-    public int[]? ColumnWidthTwips { get => OriginalColumnWidthsTwips; init => OriginalColumnWidthsTwips = value; }
-
 }
