@@ -1421,9 +1421,9 @@ internal sealed partial class DocxWriter
         {
             node.FormatMetadata = new DocxListMetadata
             {
-                SourceId = metadata.SourceId,
+                AbstractNumberId = metadata.AbstractNumberId,
                 NumberingId = numberingId,
-                LevelDefinitions = metadata.LevelDefinitions,
+                Levels = metadata.Levels,
                 StyleName = metadata.StyleName
             };
         }
@@ -1548,7 +1548,7 @@ internal sealed partial class DocxWriter
         var numId = _nextNumId++;
         var abstractNum = new W.AbstractNum { AbstractNumberId = abstractNumId };
 
-        var levelDefinitions = metadata?.LevelDefinitions;
+        var levelDefinitions = metadata?.Levels;
         if (levelDefinitions is { Length: > 0 })
         {
             var sortedLevels = new List<DocxNumberingLevelDefinition>(levelDefinitions.Length);

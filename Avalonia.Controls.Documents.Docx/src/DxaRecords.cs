@@ -123,16 +123,4 @@ internal sealed class DocxListMetadata
     public DocxNumberingLevelDefinition[]? Levels { get; init; }
     public DocxLevelOverride[]? LevelOverrides { get; init; }
     public string? StyleName { get; init; }
-
-    public int? SourceId
-    {
-        get => AbstractNumberId;
-        init => AbstractNumberId = value;
-    }
-
-    public DocxNumberingLevelDefinition[]? LevelDefinitions
-    {
-        get => Levels;
-        init => Levels = value;
-    }
 }

@@ -13,9 +13,6 @@ internal readonly record struct ListLevel
 
     public double LeftIndent { get; init; }
 
-    /// <summary>The left indent, under the name the writer uses.</summary>
-    public double MarginLeft { get => LeftIndent; init => LeftIndent = value; }
-
     public double FirstLineIndent { get; init; }
 
     public double TextIndent { get; init; }

@@ -770,10 +770,10 @@ internal sealed partial class RtfWriter
         _writer.Write("\\levelstartat");
         // A start index of zero or less becomes 1.
         WriteNum(level.StartIndex > 0 ? level.StartIndex : 1);
-        if (level.MarginLeft != 0.0)
+        if (level.LeftIndent != 0.0)
         {
             _writer.Write("\\li");
-            WriteNum(ConvertDipsToTwips(level.MarginLeft));
+            WriteNum(ConvertDipsToTwips(level.LeftIndent));
         }
         if (level.TextIndent != 0.0)
         {
@@ -1380,7 +1380,7 @@ internal sealed partial class RtfWriter
             {
                 MarkerStyle = markerStyle,
                 StartIndex = l == 0 ? firstStart : 1,
-                MarginLeft = 48 * (l + 1),
+                LeftIndent = 48 * (l + 1),
                 TextIndent = -24.0,
                 FirstLineIndent = 0.0,
                 Alignment = TextAlignment.Left

@@ -158,7 +158,7 @@ namespace Avalonia.Controls.Documents
         private void LinkNote(TextFootnote note)
         {
             _note = note;
-            note.Footnote = this;
+            note.Tag = this;
             // The handler is attached in LinkNote, and nothing shown ever detaches it.
             note.Changed += OnNoteChanged;
         }

@@ -55,12 +55,6 @@ namespace Avalonia.Controls.Documents.TextModel
 
         internal object? Tag { get; set; }
 
-        internal object? Footnote
-        {
-            get => Tag;
-            set => Tag = value;
-        }
-
         private void RaiseChanged()
         {
             Changed?.Invoke(this, EventArgs.Empty);
