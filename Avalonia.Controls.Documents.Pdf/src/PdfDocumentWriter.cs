@@ -60,7 +60,7 @@ internal sealed class PdfDocumentWriter
         if (contentWidth < 1 || bodyHeight < 1)
         {
             throw new SerializationException(
-                $"Page margins leave no usable content area (page {F(pageSize.Width)} x {F(pageSize.Height)} DIPs, margins {pageMargin}).");
+                $"Page margins leave no usable content area (page {FormatNumber(pageSize.Width)} x {FormatNumber(pageSize.Height)} DIPs, margins {pageMargin}).");
         }
 
         ContentFlow? shapedForLayout = null;
@@ -229,7 +229,7 @@ internal sealed class PdfDocumentWriter
             var widthPt = size.Width * DipsToPoints;
             var heightPt = size.Height * DipsToPoints;
             BeginObject(pageObjects[page]);
-            Ascii(FormattableString.Invariant($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {F(widthPt)} {F(heightPt)}] /Resources {resourcesObject} 0 R /Contents {contentObjects[page]} 0 R"));
+            Ascii(FormattableString.Invariant($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {FormatNumber(widthPt)} {FormatNumber(heightPt)}] /Resources {resourcesObject} 0 R /Contents {contentObjects[page]} 0 R"));
             if (annotationsPerPage[page].Length != 0)
             {
                 Ascii(" /Annots [");
@@ -332,7 +332,7 @@ internal sealed class PdfDocumentWriter
                 BeginObject(annotationsPerPage[page][i]);
                 // Rect is written as lower-left then upper-right, so bottom comes before top.
                 // Bottom is the smaller value after the flip.
-                Ascii(FormattableString.Invariant($"<< /Type /Annot /Subtype /Link /Rect [{F(left)} {F(bottom)} {F(right)} {F(top)}] /Border [0 0 0] /A << /Type /Action /S /URI /URI "));
+                Ascii(FormattableString.Invariant($"<< /Type /Annot /Subtype /Link /Rect [{FormatNumber(left)} {FormatNumber(bottom)} {FormatNumber(right)} {FormatNumber(top)}] /Border [0 0 0] /A << /Type /Action /S /URI /URI "));
                 WriteUriString(link.Uri);
                 Line(" >> >>");
                 EndObject();
@@ -402,7 +402,7 @@ internal sealed class PdfDocumentWriter
 
         var metrics = font.GetMetrics(true);
         BeginObject(resource.DescriptorObjectNumber);
-        Ascii(FormattableString.Invariant($"<< /Type /FontDescriptor /FontName /{baseFont} /Flags {metrics.Flags} /FontBBox [{F(metrics.XMin)} {F(metrics.YMin)} {F(metrics.XMax)} {F(metrics.YMax)}] /ItalicAngle {F(metrics.ItalicAngle)} /Ascent {F(metrics.Ascent)} /Descent {F(metrics.Descent)} /CapHeight {F(metrics.CapHeight)} /StemV {metrics.StemV}"));
+        Ascii(FormattableString.Invariant($"<< /Type /FontDescriptor /FontName /{baseFont} /Flags {metrics.Flags} /FontBBox [{FormatNumber(metrics.XMin)} {FormatNumber(metrics.YMin)} {FormatNumber(metrics.XMax)} {FormatNumber(metrics.YMax)}] /ItalicAngle {FormatNumber(metrics.ItalicAngle)} /Ascent {FormatNumber(metrics.Ascent)} /Descent {FormatNumber(metrics.Descent)} /CapHeight {FormatNumber(metrics.CapHeight)} /StemV {metrics.StemV}"));
         if (resource.FontFileObjectNumber != 0)
         {
             var fontFileKey = isCff ? "FontFile3" : "FontFile2";
@@ -447,7 +447,7 @@ internal sealed class PdfDocumentWriter
 
         var metrics = font.GetMetrics(false);
         BeginObject(resource.DescriptorObjectNumber);
-        Ascii(FormattableString.Invariant($"<< /Type /FontDescriptor /FontName /{baseFont} /Flags {metrics.Flags} /FontBBox [{F(metrics.XMin)} {F(metrics.YMin)} {F(metrics.XMax)} {F(metrics.YMax)}] /ItalicAngle {F(metrics.ItalicAngle)} /Ascent {F(metrics.Ascent)} /Descent {F(metrics.Descent)} /CapHeight {F(metrics.CapHeight)} /StemV {metrics.StemV} >>\n"));
+        Ascii(FormattableString.Invariant($"<< /Type /FontDescriptor /FontName /{baseFont} /Flags {metrics.Flags} /FontBBox [{FormatNumber(metrics.XMin)} {FormatNumber(metrics.YMin)} {FormatNumber(metrics.XMax)} {FormatNumber(metrics.YMax)}] /ItalicAngle {FormatNumber(metrics.ItalicAngle)} /Ascent {FormatNumber(metrics.Ascent)} /Descent {FormatNumber(metrics.Descent)} /CapHeight {FormatNumber(metrics.CapHeight)} /StemV {metrics.StemV} >>\n"));
         EndObject();
 
         if (resource.ToUnicodeObjectNumber != 0 && resource.ToUnicodeBytes != null)
@@ -782,7 +782,7 @@ internal sealed class PdfDocumentWriter
         if (geometry.ContentWidth < 1 || geometry.ContentHeight < 1)
         {
             throw new SerializationException(
-                $"A section's page margins leave no usable content area (page {F(pageSize.Width)} x {F(pageSize.Height)} DIPs, margins {pageMargin}).");
+                $"A section's page margins leave no usable content area (page {FormatNumber(pageSize.Width)} x {FormatNumber(pageSize.Height)} DIPs, margins {pageMargin}).");
         }
 
         return geometry;
@@ -970,7 +970,7 @@ internal sealed class PdfDocumentWriter
     /// Up to three decimals with trailing zeros dropped, always with '.' as the separator. Example:
     /// 612.0 gives "612" and 0.3333 gives "0.333".
     /// </summary>
-    private static string F(double value) => value.ToString("0.###", CultureInfo.InvariantCulture);
+    private static string FormatNumber(double value) => value.ToString("0.###", CultureInfo.InvariantCulture);
 
     private void Ascii(string text)
     {

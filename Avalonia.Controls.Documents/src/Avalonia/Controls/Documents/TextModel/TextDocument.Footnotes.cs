@@ -543,11 +543,11 @@ public sealed partial class TextDocument
     UndoManager.Record(new FormatChangeUndoUnit(this, list2, description));
   }
 
-  internal TextNode WrapRangeInSpan(int a, int b, RichSpan c)
+  internal TextNode WrapRangeInSpan(int start, int end, RichSpan wrapper)
   {
-    int startOffset = a;
-    int endOffset = b;
-    RichSpan richSpan = c ?? throw new ArgumentNullException("wrapper");
+    int startOffset = start;
+    int endOffset = end;
+    RichSpan richSpan = wrapper ?? throw new ArgumentNullException("wrapper");
     if (startOffset < 0 || endOffset > Length || startOffset >= endOffset)
       throw new ArgumentOutOfRangeException();
 
