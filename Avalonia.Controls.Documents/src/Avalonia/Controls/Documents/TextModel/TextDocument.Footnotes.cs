@@ -84,43 +84,43 @@ public sealed partial class TextDocument
     isFormatting = true;
     try
     {
-      List<RichFootnoteReference> list = detachedReferences;
-      List<RichFootnoteReference> list2;
-      if (list != null && list.Count > 0)
+      List<RichFootnoteReference> detached = detachedReferences;
+      List<RichFootnoteReference> attached;
+      if (detached != null && detached.Count > 0)
       {
         detachedReferences = null;
-        foreach (RichFootnoteReference item in list)
+        foreach (RichFootnoteReference reference in detached)
         {
           // Only references that are fully out of any document and not already holding a parked
           // footnote are parked.
-          if (item.TextDocument != null || item.FootnoteTarget != null || item.NoteId == 0) continue;
-          TextFootnote textFootnote = Footnotes.Find(item.NoteId);
+          if (reference.TextDocument != null || reference.FootnoteTarget != null || reference.NoteId == 0) continue;
+          TextFootnote textFootnote = Footnotes.Find(reference.NoteId);
           if (textFootnote != null)
           {
             Footnote footnote = flowDocument.Footnotes.WrapFootnote(textFootnote);
             flowDocument.Footnotes.Remove(footnote);
-            item.FootnoteTarget = footnote;
+            reference.FootnoteTarget = footnote;
           }
         }
       }
 
-      if ((list2 = attachedReferences) != null && list2.Count > 0)
+      if ((attached = attachedReferences) != null && attached.Count > 0)
       {
         attachedReferences = null;
-        foreach (RichFootnoteReference item2 in list2)
+        foreach (RichFootnoteReference reference in attached)
         {
           // Skips references that have since moved to another document or lost their model.
-          if (item2.TextDocument != this || item2.Model == null)
+          if (reference.TextDocument != this || reference.Model == null)
             continue;
 
-          Footnote footnote2 = item2.FootnoteTarget;
-          if (footnote2 != null)
+          Footnote parkedFootnote = reference.FootnoteTarget;
+          if (parkedFootnote != null)
           {
-            item2.FootnoteTarget = null;
-            flowDocument.AttachFootnote(item2, footnote2);
+            reference.FootnoteTarget = null;
+            flowDocument.AttachFootnote(reference, parkedFootnote);
           }
-          else if (item2.NoteId == 0 || Footnotes.Find(item2.NoteId) == null)
-            flowDocument.CreateFootnote(item2);
+          else if (reference.NoteId == 0 || Footnotes.Find(reference.NoteId) == null)
+            flowDocument.CreateFootnote(reference);
         }
       }
 
@@ -297,13 +297,13 @@ public sealed partial class TextDocument
         FootnoteSnapshot footnoteSnapshot = snapshot.FindFootnote(noteId);
         if (footnoteSnapshot != null)
         {
-          TextFootnote item2 = new TextFootnote(FromSnapshot(footnoteSnapshot.Content), noteId, footnoteSnapshot.Label);
+          TextFootnote restored = new TextFootnote(FromSnapshot(footnoteSnapshot.Content), noteId, footnoteSnapshot.Label);
           // The index is clamped so that an insert never passes the current end of the list.
           int index = Math.Min(footnoteIndex, Footnotes.Count);
           if (document != null)
-            document.Footnotes.Insert(index, document.Footnotes.WrapFootnote(item2));
+            document.Footnotes.Insert(index, document.Footnotes.WrapFootnote(restored));
           else
-            Footnotes.Insert(index, item2);
+            Footnotes.Insert(index, restored);
         }
       }
 
@@ -533,14 +533,14 @@ public sealed partial class TextDocument
     if (list.Count == 0)
       return;
 
-    List<FormatChangeUndoUnit.ChangeEntry> list2 = new(list.Count);
+    List<FormatChangeUndoUnit.ChangeEntry> entries = new(list.Count);
     foreach (var (parentNode, index, value) in list)
     {
       TextNode item = parentNode.Children[index];
-      list2.Add(new(index, parentNode, value, FormatState.Capture(this, item)));
+      entries.Add(new(index, parentNode, value, FormatState.Capture(this, item)));
     }
 
-    UndoManager.Record(new FormatChangeUndoUnit(this, list2, description));
+    UndoManager.Record(new FormatChangeUndoUnit(this, entries, description));
   }
 
   internal TextNode WrapRangeInSpan(int start, int end, RichSpan wrapper)
@@ -686,9 +686,9 @@ public sealed partial class TextDocument
         }
         else if (startsBefore && !endsAfter)
         {
-          TextNode at = SplitSpanAt(item, startOffset);
-          if (at != null)
-            UnwrapSpan(at);
+          TextNode tail = SplitSpanAt(item, startOffset);
+          if (tail != null)
+            UnwrapSpan(tail);
         }
         else if (!startsBefore && endsAfter)
         {
@@ -697,11 +697,11 @@ public sealed partial class TextDocument
         }
         else
         {
-          TextNode at2 = SplitSpanAt(item, startOffset);
-          if (at2 != null)
+          TextNode middle = SplitSpanAt(item, startOffset);
+          if (middle != null)
           {
-            SplitSpanAt(at2, endOffset);
-            UnwrapSpan(at2);
+            SplitSpanAt(middle, endOffset);
+            UnwrapSpan(middle);
           }
         }
       }

@@ -436,19 +436,19 @@ namespace Avalonia.Controls.Documents.TextModel
 
         private sealed class PropertyChangeSnapshot
         {
-            private readonly TextNode node2;
+            private readonly TextNode snapshotNode;
             private readonly List<(AvaloniaProperty, object?)>? primaryValues;
             private readonly List<(AvaloniaProperty, object?)>? secondaryValues;
 
             public PropertyChangeSnapshot(TextNode node, List<(AvaloniaProperty, object?)>? primary,
                 List<(AvaloniaProperty, object?)>? secondary)
             {
-                node2 = node;
+                snapshotNode = node;
                 primaryValues = primary;
                 secondaryValues = secondary;
             }
 
-            public TextNode Node => node2;
+            public TextNode Node => snapshotNode;
             public List<(AvaloniaProperty, object?)>? PrimaryValues => primaryValues;
             public List<(AvaloniaProperty, object?)>? SecondaryValues => secondaryValues;
 
