@@ -98,8 +98,6 @@ internal sealed class DocumentSnapshotRenderer : RendererBase
         return SnapshotBuilder.Build();
     }
 
-    public static InlineDraft CreateDraft(in InlineWrapper wrapper) => wrapper.CreateDraft();
-
     /// <summary>
     /// Adds an inline to the innermost open scope, or to the current paragraph when none is open.
     /// </summary>

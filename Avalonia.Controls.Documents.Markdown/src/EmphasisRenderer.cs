@@ -39,7 +39,7 @@ internal sealed class EmphasisRenderer : ObjectRenderer<EmphasisInline>
 
         // The depth is recorded so that PopTo also closes any scopes the children leave open.
         var blockIndex = renderer.Depth;
-        renderer.PushInline(new InlineScope(DocumentSnapshotRenderer.CreateDraft(in wrapper), null));
+        renderer.PushInline(new InlineScope(wrapper.CreateDraft(), null));
         renderer.WriteChildren(obj);
         renderer.PopTo(blockIndex);
     }

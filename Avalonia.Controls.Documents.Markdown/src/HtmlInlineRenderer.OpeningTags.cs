@@ -31,7 +31,7 @@ internal sealed partial class HtmlInlineRenderer
         else
             return false;
 
-        renderer.PushInline(new InlineScope(DocumentSnapshotRenderer.CreateDraft(in wrapper), tagName.ToString().ToLowerInvariant()));
+        renderer.PushInline(new InlineScope(wrapper.CreateDraft(), tagName.ToString().ToLowerInvariant()));
         return true;
     }
 
