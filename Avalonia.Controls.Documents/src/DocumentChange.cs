@@ -8,16 +8,16 @@ internal readonly struct DocumentChange : IEquatable<DocumentChange>
 {
     private readonly int _offset;
     private readonly int _length;
-    private readonly int _leafIndex;
+    private readonly int _insertedLength;
     private readonly TextNode _node;
     private readonly DocumentChangeKind _kind;
     private readonly long _stamp;
 
-    public DocumentChange(int offset, int length, int leafIndex, TextNode node, DocumentChangeKind kind, long stamp)
+    public DocumentChange(int offset, int length, int insertedLength, TextNode node, DocumentChangeKind kind, long stamp)
     {
         _offset = offset;
         _length = length;
-        _leafIndex = leafIndex;
+        _insertedLength = insertedLength;
         _node = node;
         _kind = kind;
         _stamp = stamp;
@@ -27,10 +27,7 @@ internal readonly struct DocumentChange : IEquatable<DocumentChange>
 
     public int Length => _length;
 
-    public int LeafIndex => _leafIndex;
-
-    /// <summary>The length of the text the change put in, which the third argument carries.</summary>
-    public int InsertedLength => _leafIndex;
+    public int InsertedLength => _insertedLength;
 
     public TextNode Node => _node;
 
@@ -41,13 +38,13 @@ internal readonly struct DocumentChange : IEquatable<DocumentChange>
     public override bool Equals(object? obj) => obj is DocumentChange other && Equals(other);
 
     /// <summary>
-    /// Node is left out of equality and hashing; changes with the same offset, length, leaf index,
+    /// Node is left out of equality and hashing; changes with the same offset, length, inserted length,
     /// kind and stamp are equal even for different node objects.
     /// </summary>
     public bool Equals(DocumentChange other) =>
         Offset == other.Offset &&
         Length == other.Length &&
-        LeafIndex == other.LeafIndex &&
+        InsertedLength == other.InsertedLength &&
         Kind == other.Kind &&
         Stamp == other.Stamp;
 
@@ -59,7 +56,7 @@ internal readonly struct DocumentChange : IEquatable<DocumentChange>
             var hash = 17;
             hash = hash * 31 + Offset.GetHashCode();
             hash = hash * 31 + Length.GetHashCode();
-            hash = hash * 31 + LeafIndex.GetHashCode();
+            hash = hash * 31 + InsertedLength.GetHashCode();
             hash = hash * 31 + Kind.GetHashCode();
             hash = hash * 31 + Stamp.GetHashCode();
             return hash;

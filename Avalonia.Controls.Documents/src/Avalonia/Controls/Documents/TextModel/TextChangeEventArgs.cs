@@ -43,7 +43,7 @@ public sealed class TextChangeEventArgs : EventArgs
     {
         Offset = change.Offset;
         OldLength = change.Length;
-        NewLength = change.LeafIndex;
+        NewLength = change.InsertedLength;
         Kind = change.Kind;
         InsertedText = insertedText;
 
