@@ -550,10 +550,8 @@ public class TextSelection : TextRange
         return null;
     }
 
-    // The names the editor reads the cell selection by.
+    /// <summary>The selected table cells; null without a cell selection.</summary>
     internal IReadOnlyList<TableCell>? CellSelection => _cellSelection;
-    internal IReadOnlyList<TableCell>? SelectedCells => _cellSelection;
-    internal IReadOnlyList<TableCell>? TableCellSelection => _cellSelection;
 
     /// <summary>The content start of the first selected cell; null without a cell selection.</summary>
     internal TextPointer? GetFirstSelectedCellStart() => _cellSelection is { Count: > 0 } cells ? cells[0].ContentStart : null;

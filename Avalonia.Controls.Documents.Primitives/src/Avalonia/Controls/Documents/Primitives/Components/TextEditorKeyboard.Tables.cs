@@ -11,7 +11,7 @@ public sealed partial class TextEditorKeyboard
     /// </summary>
     private bool TryDeleteTableSelection(DeleteDirection direction, bool backward)
     {
-        if (Selection.TableCellSelection is { Count: > 0 } || !Selection.IsEmpty)
+        if (Selection.CellSelection is { Count: > 0 } || !Selection.IsEmpty)
             return false;
 
         var caret = Selection.CaretPosition;

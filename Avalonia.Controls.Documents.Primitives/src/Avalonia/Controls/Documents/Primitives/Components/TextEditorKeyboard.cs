@@ -230,7 +230,7 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
     {
         // When table cells are selected, their contents are cleared in one undo unit instead of
         // deleting text.
-        var selectedCells = Selection.TableCellSelection;
+        var selectedCells = Selection.CellSelection;
         if (selectedCells is not null && selectedCells.Count > 0)
         {
             using (TextSource.BeginSelectionContext(Selection))

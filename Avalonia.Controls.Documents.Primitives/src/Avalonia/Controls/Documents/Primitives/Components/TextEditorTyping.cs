@@ -113,7 +113,7 @@ public sealed class TextEditorTyping : TextViewComponentBase
         using var changeScope = Document.BeginChange();
 
         // If a cell is selected, replace its content instead of just inserting at position
-        var undoScope = Selection.SelectedCells is { Count: > 0 } selectedCells && Document.UndoManager is not null
+        var undoScope = Selection.CellSelection is { Count: > 0 } selectedCells && Document.UndoManager is not null
             ? Document.UndoManager.BeginUndoUnit("Replace Cells")
             : null;
 
