@@ -71,8 +71,6 @@ internal sealed class FontProgram
     /// <summary>The text each drawn glyph stands for; a glyph that shares its cluster with an earlier one stands for none.</summary>
     public IReadOnlyDictionary<ushort, string> GlyphText => _glyphText;
 
-    public IReadOnlyDictionary<ushort, string> CidToUnicode => _glyphText;
-
     /// <summary>The single-byte codes handed out, in ascending order, with their character and glyph.</summary>
     public IReadOnlyDictionary<byte, (int CodePoint, ushort Glyph)> SingleByteGlyphs => _singleByteGlyphs;
 

@@ -568,7 +568,7 @@ internal sealed class PdfDocumentWriter
     private static byte[]? BuildCidToUnicode(FontProgram font)
     {
         var entries = new List<(string, string)>();
-        foreach (var entry in font.CidToUnicode)
+        foreach (var entry in font.GlyphText)
         {
             // CIDs with no text are skipped. If none remain, BuildToUnicodeCMap returns null and
             // no ToUnicode object is allocated.
