@@ -18,29 +18,29 @@ public sealed partial class TextDocument
   internal void ReorderFootnotes()
   {
     if (footnotes == null || footnotes.Count < 2) return;
-    List<TextFootnote> list = null;
+    List<TextFootnote> ordered = null;
     foreach (TextNode node in this.EnumerateNodes())
     {
       int noteId = GetNoteId(node);
       if (noteId == 0) continue;
       TextFootnote footnote = footnotes.Find(noteId);
       if (footnote == null) continue;
-      if (list == null)
-        list = new List<TextFootnote>(footnotes.Count);
-      if (!list.Contains(footnote))
-        list.Add(footnote);
+      if (ordered == null)
+        ordered = new List<TextFootnote>(footnotes.Count);
+      if (!ordered.Contains(footnote))
+        ordered.Add(footnote);
     }
 
-    if (list == null) return;
+    if (ordered == null) return;
     foreach (TextFootnote item in footnotes)
-      if (!list.Contains(item))
-        list.Add(item);
+      if (!ordered.Contains(item))
+        ordered.Add(item);
 
-    // The list holds every footnote exactly once, so the counts match. Moving list[i] into slot i
+    // The list holds every footnote exactly once, so the counts match. Moving ordered[i] into slot i
     // leaves slots 0..i-1 settled.
-    for (int i = 0; i < list.Count; i++)
-      if (footnotes[i] != list[i])
-        footnotes.Move(footnotes.IndexOf(list[i]), i);
+    for (int i = 0; i < ordered.Count; i++)
+      if (footnotes[i] != ordered[i])
+        footnotes.Move(footnotes.IndexOf(ordered[i]), i);
   }
 
   internal void TrackAttachedReference(RichFootnoteReference reference)
@@ -137,7 +137,7 @@ public sealed partial class TextDocument
     if (startOffset >= endOffset || Length == 0)
       return null;
 
-    List<int> list = null;
+    List<int> noteIds = null;
     // The start offset is clamped to Length-1 so that a start at the very end still finds a leaf.
     for (TextNode node = GetLeafAtOffset(RootNode, Math.Min(startOffset, Length - 1)); node != null; node = GetNextLeaf(node))
     {
@@ -149,10 +149,10 @@ public sealed partial class TextDocument
       if (node.Kind != TextDocumentNodeKind.FootnoteReference || nodeStart < startOffset || nodeStart + node.Span.Length > endOffset)
         continue;
 
-      (list ?? (list = [])).Add(GetNoteId(node));
+      (noteIds ?? (noteIds = [])).Add(GetNoteId(node));
     }
 
-    return list;
+    return noteIds;
   }
 
   /// <summary>
@@ -161,7 +161,7 @@ public sealed partial class TextDocument
   /// </summary>
   internal List<int> GetFootnoteIdsUnder(TextNode root)
   {
-    List<int> list = null;
+    List<int> noteIds = null;
     Stack<TextNode> stack = new();
     stack.Push(root);
     while (stack.Count > 0)
@@ -169,7 +169,7 @@ public sealed partial class TextDocument
       TextNode node = stack.Pop();
       if (node.Kind == TextDocumentNodeKind.FootnoteReference)
       {
-        (list ?? (list = new())).Add(GetNoteId(node));
+        (noteIds ?? (noteIds = new())).Add(GetNoteId(node));
         continue;
       }
 
@@ -178,7 +178,7 @@ public sealed partial class TextDocument
         stack.Push(children[i]);
     }
 
-    return list;
+    return noteIds;
   }
 
   /// <summary>
@@ -237,8 +237,8 @@ public sealed partial class TextDocument
   internal DocumentSnapshot RemapSnapshotFootnotes(DocumentSnapshot snapshot, out bool hasFootnotes)
   {
     hasFootnotes = false;
-    List<int> list = null;
-    Dictionary<int, int> dictionary = null;
+    List<int> droppedOffsets = null;
+    Dictionary<int, int> newIds = null;
     int nextNoteId = Footnotes.NextNoteId();
     foreach (SnapshotNode item in snapshot.Root.EnumerateDescendants())
     {
@@ -248,31 +248,31 @@ public sealed partial class TextDocument
       // one character per recorded offset.
       if (IsBandOrFootnoteDocument || snapshot.FindFootnote(footnoteReferenceSnapshotNode.NoteId) == null)
       {
-        (list ?? (list = new List<int>())).Add(footnoteReferenceSnapshotNode.StartOffset);
+        (droppedOffsets ?? (droppedOffsets = new List<int>())).Add(footnoteReferenceSnapshotNode.StartOffset);
         continue;
       }
 
       hasFootnotes = true;
       // The ContainsKey check gives repeated references to one colliding id a single new id, so
       // they still share one footnote.
-      if (Footnotes.Find(footnoteReferenceSnapshotNode.NoteId) != null && (dictionary == null || !dictionary.ContainsKey(footnoteReferenceSnapshotNode.NoteId)))
-        (dictionary ?? (dictionary = new Dictionary<int, int>()))[footnoteReferenceSnapshotNode.NoteId] = nextNoteId++;
+      if (Footnotes.Find(footnoteReferenceSnapshotNode.NoteId) != null && (newIds == null || !newIds.ContainsKey(footnoteReferenceSnapshotNode.NoteId)))
+        (newIds ?? (newIds = new Dictionary<int, int>()))[footnoteReferenceSnapshotNode.NoteId] = nextNoteId++;
     }
 
-    if (list != null)
-      snapshot = RemoveSnapshotOffsets(snapshot, list);
+    if (droppedOffsets != null)
+      snapshot = RemoveSnapshotOffsets(snapshot, droppedOffsets);
 
-    if (dictionary == null)
+    if (newIds == null)
       return snapshot;
 
     SnapshotNode root = ReplaceFootnoteReferenceNodes(snapshot.Root, delegate (FootnoteReferenceSnapshotNode anchor)
     {
-      return dictionary.TryGetValue(anchor.NoteId, out var value) ? new FootnoteReferenceSnapshotNode(anchor.Kind, anchor.StartOffset, anchor.Length, anchor.Children, value, anchor.TextElementFormatting) { FormatMetadata = anchor.FormatMetadata, CustomData = anchor.CustomData } : anchor;
+      return newIds.TryGetValue(anchor.NoteId, out var value) ? new FootnoteReferenceSnapshotNode(anchor.Kind, anchor.StartOffset, anchor.Length, anchor.Children, value, anchor.TextElementFormatting) { FormatMetadata = anchor.FormatMetadata, CustomData = anchor.CustomData } : anchor;
     });
     IReadOnlyList<FootnoteSnapshot> footnoteSnapshots = snapshot.Footnotes;
     FootnoteSnapshot[] remappedFootnotes = new FootnoteSnapshot[footnoteSnapshots.Count];
     for (int i = 0; i < remappedFootnotes.Length; i++)
-      remappedFootnotes[i] = dictionary.TryGetValue(footnoteSnapshots[i].NoteId, out var newNoteId) ? footnoteSnapshots[i].WithNoteId(newNoteId) : footnoteSnapshots[i];
+      remappedFootnotes[i] = newIds.TryGetValue(footnoteSnapshots[i].NoteId, out var newNoteId) ? footnoteSnapshots[i].WithNoteId(newNoteId) : footnoteSnapshots[i];
 
     return new DocumentSnapshot(snapshot.Store, snapshot.TextLength, root, snapshot.Generation, snapshot.DocumentFormatting) { PageBands = snapshot.PageBands, Footnotes = remappedFootnotes };
   }
@@ -368,19 +368,19 @@ public sealed partial class TextDocument
     if (Footnotes.Count == 0)
       return null;
 
-    List<TextFootnote> list = null;
+    List<TextFootnote> referenced = null;
     foreach (SnapshotNode item in root.EnumerateDescendants())
     {
       if (item is not FootnoteReferenceSnapshotNode footnoteReferenceSnapshotNode || footnoteReferenceSnapshotNode.Kind != TextDocumentNodeKind.FootnoteReference || footnoteReferenceSnapshotNode.NoteId == 0)
         continue;
 
       TextFootnote textFootnote = Footnotes.Find(footnoteReferenceSnapshotNode.NoteId);
-      if (textFootnote != null && (list == null || !list.Contains(textFootnote)))
-        (list ?? (list = new List<TextFootnote>())).Add(textFootnote);
+      if (textFootnote != null && (referenced == null || !referenced.Contains(textFootnote)))
+        (referenced ?? (referenced = new List<TextFootnote>())).Add(textFootnote);
     }
 
-    if (list != null)
-      return DocumentSnapshot.CaptureFootnotes(list);
+    if (referenced != null)
+      return DocumentSnapshot.CaptureFootnotes(referenced);
 
     return null;
   }
@@ -508,14 +508,14 @@ public sealed partial class TextDocument
       return;
     }
 
-    List<(TextNode, int, FormatState)> list = new();
+    List<(TextNode, int, FormatState)> captured = new();
     BlockSpanEnumerable.BlockSpanEnumerator enumerator = CreateOffsetScope(startOffset, endOffset).GetEnumerator3();
     while (enumerator.MoveNext())
     {
       TextNode node = enumerator.Current.Item1;
       TextNode parent = node.Parent;
       if (parent != null)
-        list.Add((parent, node.GetIndexInParent(), FormatState.Capture(this, node)));
+        captured.Add((parent, node.GetIndexInParent(), FormatState.Capture(this, node)));
     }
 
     // The committing scope is ended in finally, so a throwing mutation still closes the change; in
@@ -530,11 +530,11 @@ public sealed partial class TextDocument
       scope.Dispose();
     }
 
-    if (list.Count == 0)
+    if (captured.Count == 0)
       return;
 
-    List<FormatChangeUndoUnit.ChangeEntry> entries = new(list.Count);
-    foreach (var (parentNode, index, value) in list)
+    List<FormatChangeUndoUnit.ChangeEntry> entries = new(captured.Count);
+    foreach (var (parentNode, index, value) in captured)
     {
       TextNode item = parentNode.Children[index];
       entries.Add(new(index, parentNode, value, FormatState.Capture(this, item)));
@@ -571,20 +571,20 @@ public sealed partial class TextDocument
   {
     SplitAtOffset(startOffset);
     SplitAtOffset(endOffset);
-    List<(TextNode, int, int)> list = new();
+    List<(TextNode, int, int)> nodes = new();
     using (NodeCollection.NodeEnumerator enumerator = CreateRangeScope(startOffset, endOffset).GetEnumerator2())
     {
       while (enumerator.MoveNext())
       {
         var item = enumerator.Current;
-        list.Add(item);
+        nodes.Add(item);
       }
     }
 
-    if (list.Count == 0)
+    if (nodes.Count == 0)
       throw new InvalidOperationException("No nodes found in range to wrap");
 
-    TextNode firstNode = list[0].Item1;
+    TextNode firstNode = nodes[0].Item1;
     TextNode parent = firstNode.Parent ?? throw new InvalidOperationException("Cannot wrap root node");
     int firstIndex = firstNode.GetIndexInParent();
     int start = firstNode.Span.RelativeStart;
@@ -594,7 +594,7 @@ public sealed partial class TextDocument
     parent.InsertChild(firstIndex, wrapperNode);
     InsertElement(wrapperNode, wrapper);
     int childStart = 0;
-    foreach (var entry in list)
+    foreach (var entry in nodes)
     {
       TextNode child = entry.Item1;
       parent.RemoveChild(child);
@@ -710,21 +710,21 @@ public sealed partial class TextDocument
 
   private List<TextNode> CollectSpansInRange<TSpan>(int startOffset, int endOffset) where TSpan : RichSpan
   {
-    List<TextNode> list = new();
+    List<TextNode> spans = new();
     // The set stops ancestors shared by many nodes from being listed twice.
-    HashSet<TextNode> hashSet = new();
+    HashSet<TextNode> seen = new();
     using (NodeCollection.NodeEnumerator enumerator = CreateRangeScope(startOffset, endOffset).GetEnumerator2())
     {
       while (enumerator.MoveNext())
         for (TextNode parent = enumerator.Current.Item1.Parent; parent != null; parent = parent.Parent)
-          if (hashSet.Add(parent) && parent.Owner is TSpan)
-            list.Add(parent);
+          if (seen.Add(parent) && parent.Owner is TSpan)
+            spans.Add(parent);
     }
 
     // Spans are processed from the highest offset down, so splitting or unwrapping one does not
     // move spans still waiting earlier in the text.
-    list.Sort((TextNode x, TextNode y) => y.AbsoluteOffset.CompareTo(x.AbsoluteOffset));
-    return list;
+    spans.Sort((TextNode x, TextNode y) => y.AbsoluteOffset.CompareTo(x.AbsoluteOffset));
+    return spans;
   }
 
   /// <summary>
