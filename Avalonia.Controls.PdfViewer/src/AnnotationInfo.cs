@@ -118,33 +118,12 @@ internal sealed class AnnotationInfo
     public IReadOnlyList<FloatExtent>? Vertices { get; }
 
     // The viewer's files read the same values under these names too.
-    public int a => PageIndex;
-    public int g => AnnotationIndex;
     public int Id => AnnotationIndex;
     public int SourceIndex => AnnotationIndex;
     public int Index => AnnotationIndex;
-    public OperationCode h => AnnotationType;
     public OperationCode Kind => AnnotationType;
-    public OptionFlags i => Flags;
-    public FloatRect j => Bounds;
-    public PdfAnnotationColor? k => Color;
-    public IReadOnlyList<FloatQuad>? o => Paths;
     public IReadOnlyList<FloatQuad>? QuadPoints => Paths;
-    public IReadOnlyList<IReadOnlyList<FloatExtent>>? p => InkStrokes;
-    public FloatExtent? r => LineStart;
-    public FloatExtent? s => LineEnd;
-    public bool t => HasArrowHead;
-    public FloatExtent? u => ArrowTip;
-    public double v => Rotation;
     public double StampScale => Rotation;
-    public int? w => Sides;
-    public double x => CornerRadius;
-    public double y => InnerRatio;
-    public bool z => IsStar;
-    public IReadOnlyList<FloatExtent>? af => Vertices;
-    public string? d => StampLabel;
-    public PdfStampStyle e => StampStyle;
-    public string? f => StampDetail;
     public string? StampCaption => StampDetail;
 
     /// <summary>The annotation's origin, the left and top of its bounds (x in Width, y in Height).</summary>

@@ -23,8 +23,6 @@ internal sealed class AnnotationPart(int annotationIndex, int fieldType, string 
 
     // The viewer's files read the type and the checked state under these names too.
     public int SegmentType => FieldType;
-    public int d => FieldType;
-    public bool g => IsSelected;
 
     public bool ValueEquals(AnnotationPart other) =>
         Value == other.Value && IsSelected == other.IsSelected && SelectedOptions.SequenceEqual(other.SelectedOptions);

@@ -99,9 +99,6 @@ internal sealed class ShapeAdorner : Control
         return new Rect(x, y, bounds.Width, bounds.Height);
     }
 
-    // The viewer's files read the frame under this name too.
-    public Rect ai => ShapeBounds;
-
     public Rect ShapeBounds
     {
         get => shapeBounds;

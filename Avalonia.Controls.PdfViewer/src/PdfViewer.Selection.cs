@@ -36,13 +36,9 @@ internal sealed class TextSelection {
 	}
 
 	// The viewer's files read the same state under these names too.
-	public bool j => HasSelection;
 	public bool HasText => HasSelection;
-	public int b => AnchorPage;
 	public int PageIndex => AnchorPage;
-	public int k => FirstIndex;
 	public int StartCharIndex => FirstIndex;
-	public int m => SpanLength;
 	public int CharCount => SpanLength;
 	public bool IsActive => IsRegion;
 	public double StartX => AnchorX;

@@ -28,9 +28,6 @@ internal sealed class SelectionHighlightCanvas : Canvas
                               // Changes of 0.001 or less are ignored. For example, going from 1.0
                               // to 1.0005 causes no rebuild.
                               set { if (Math.Abs(_scale - value) > 0.001) { _scale = value; ResetCache(); this.Rebuild(); } } }
-    // The viewer's files read the page and the scale under these names too.
-    internal PdfiumPage? m => Page;
-    internal double n => Scale;
     internal TextSelection? Selection { get => _selection;
                        // The old selection is unsubscribed before the new one is subscribed, so a
                        // replaced selection can no longer trigger rebuilds of this canvas.

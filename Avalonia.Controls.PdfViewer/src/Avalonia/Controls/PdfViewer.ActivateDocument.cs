@@ -50,13 +50,13 @@ namespace Avalonia.Controls
         private async Task<HashSet<OperationCode>> CollectMarkupSubtypesInSelectionRectAsync()
         {
             var result = new HashSet<OperationCode>();
-            if (document2 is null || !selection.j)
+            if (document2 is null || !selection.HasSelection)
             {
                 return result;
             }
-            var pageIndex = selection.b;
-            var lo = selection.k;
-            var hi = lo + selection.m - 1;
+            var pageIndex = selection.AnchorPage;
+            var lo = selection.FirstIndex;
+            var hi = lo + selection.SpanLength - 1;
 
             try
             {
@@ -71,21 +71,21 @@ namespace Avalonia.Controls
                     {
                         foreach (var a in rawPage.LoadAnnotations())
                         {
-                            if (a.o is null || a.o.Count == 0)
+                            if (a.Paths is null || a.Paths.Count == 0)
                             {
                                 continue;
                             }
-                            if (a.h is not (OperationCode.Code9 or
+                            if (a.AnnotationType is not (OperationCode.Code9 or
                                             OperationCode.Code10 or
                                             OperationCode.Code11 or
                                             OperationCode.Code12))
                             {
                                 continue;
                             }
-                            var (aMin, aMax) = GetQuadPageRange(rawPage, a.o);
+                            var (aMin, aMax) = GetQuadPageRange(rawPage, a.Paths);
                             if (aMin >= 0 && aMax >= 0 && aMin <= hi && aMax >= lo)
                             {
-                                result.Add(a.h);
+                                result.Add(a.AnnotationType);
                             }
                         }
                     }

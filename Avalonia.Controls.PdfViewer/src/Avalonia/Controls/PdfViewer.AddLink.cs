@@ -77,7 +77,7 @@ namespace Avalonia.Controls
                     // The page is redrawn before the annotation is recorded, so the record is
                     // built from the redrawn page.
                     await this.RenderPageAsync(pageIndex);
-                    AnnotationMemento memento = await this.CreateAnnotationAsync(this.FindPageByIndex(pageIndex)?.m, pageIndex, annotationId);
+                    AnnotationMemento memento = await this.CreateAnnotationAsync(this.FindPageByIndex(pageIndex)?.Page, pageIndex, annotationId);
                     this.AddAnnotation(memento);
                     if (this.AutoSave)
                     {

@@ -74,12 +74,12 @@ namespace Avalonia.Controls
                 // The page is re-rendered before the memento is taken, so the memento reads the
                 // page that now holds the stamp.
                 await RenderPageAsync(pageIndex);
-                AnnotationMemento memento = await CreateAnnotationAsync(FindPageByIndex(pageIndex)?.m, pageIndex, lookup.annotIndex);
+                AnnotationMemento memento = await CreateAnnotationAsync(FindPageByIndex(pageIndex)?.Page, pageIndex, lookup.annotIndex);
                 AddAnnotation(memento);
 
                 // The page is looked up again after rendering and the memento, and the event is
                 // raised only if the page and its annotation are still found.
-                lookup.live = FindPageByIndex(pageIndex)?.m;
+                lookup.live = FindPageByIndex(pageIndex)?.Page;
                 AnnotationInfo? info = lookup.live != null ? PdfiumAdapter.RunGated(lookup.GetAnnotation) : null;
                 if (info != null)
                     AnnotationAdded?.Invoke(this, new PdfAnnotationEventArgs(info));

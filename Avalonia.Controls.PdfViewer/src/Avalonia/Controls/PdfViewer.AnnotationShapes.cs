@@ -24,7 +24,7 @@ namespace Avalonia.Controls;
             AnnotationInfo? prevInfo = FindPageById(page, annotationIndex);
             // The previous annotation's rotation is read before removal so the new free-text
             // annotation is created at the same angle; with no previous entry it falls back to 0.
-            double previousRotation = prevInfo?.v ?? 0;
+            double previousRotation = prevInfo?.Rotation ?? 0;
 
             // The old annotation must be removed before the new one is created, and the name and
             // properties must already be captured, since they cannot be read once it is gone.

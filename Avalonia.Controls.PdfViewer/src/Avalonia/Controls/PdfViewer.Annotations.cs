@@ -19,7 +19,7 @@ namespace Avalonia.Controls
 			}
 			dashFraction = e.InnerRatio;
 			cornerRadius = e.CornerRadiusRatio;
-			if (document2 == null || CurrentPageIndex < 0 || currentPage?.m == null || !UsesFillColor(annotationMode))
+			if (document2 == null || CurrentPageIndex < 0 || currentPage?.Page == null || !UsesFillColor(annotationMode))
 			{
 				return;
 			}
@@ -34,7 +34,7 @@ namespace Avalonia.Controls
 			double zoom = (overlayX > 0.0) ? overlayX : ZoomLevel;
 			try
 			{
-				Rect rect = activeFrame?.ai ?? default(Rect);
+				Rect rect = activeFrame?.ShapeBounds ?? default(Rect);
 				double left;
 				double top;
 				double right;

@@ -18,14 +18,14 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private async Task CreateAnnotationAsync(OperationCode subtype)
     {
-        if (document2 == null || !selection.j)
+        if (document2 == null || !selection.HasSelection)
             return;
 
-        int currentPage = selection.b;
-        int firstVisiblePage = selection.k;
+        int currentPage = selection.AnchorPage;
+        int firstVisiblePage = selection.FirstIndex;
         // Inclusive end of the selection. For example, selection.k = 10 and selection.m = 5 give
         // the range 10..14.
-        int lastVisiblePage = firstVisiblePage + selection.m - 1;
+        int lastVisiblePage = firstVisiblePage + selection.SpanLength - 1;
 
         try
         {
@@ -49,17 +49,17 @@ public partial class PdfViewer : TemplatedControl
                     var targets = new List<(int Index, int Start, int End, PdfAnnotationColor Color)>();
                     foreach (AnnotationInfo annotation in annotations)
                     {
-                        if (annotation.h != subtype || annotation.o == null || annotation.o.Count == 0)
+                        if (annotation.AnnotationType != subtype || annotation.Paths == null || annotation.Paths.Count == 0)
                             continue;
 
-                        var (start, end) = GetQuadPageRange(annotatedPage, annotation.o);
+                        var (start, end) = GetQuadPageRange(annotatedPage, annotation.Paths);
                         // A mark counts as a target when its range overlaps the selection at all,
                         // even at a single index. A negative start or end means the quads could
                         // not be mapped, and the mark is skipped.
                         if (start >= 0 && end >= 0 && start <= lastVisiblePage && end >= firstVisiblePage)
                         {
-                            PdfAnnotationColor color = annotation.k ?? GetColorForKind(subtype);
-                            targets.Add((annotation.g, start, end, color));
+                            PdfAnnotationColor color = annotation.Color ?? GetColorForKind(subtype);
+                            targets.Add((annotation.AnnotationIndex, start, end, color));
                         }
                     }
 

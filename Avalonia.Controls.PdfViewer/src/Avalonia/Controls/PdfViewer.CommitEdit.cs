@@ -27,14 +27,14 @@ namespace Avalonia.Controls
             bool textChanged = editedText != (annotationText ?? "").Trim();
             // Resizing only applies to the Code3 tool, and it needs a live frame and a loaded page
             // to map coordinates.
-            bool canResize = annotationMode == OperationCode.Code3 && activeFrame != null && currentPage?.m != null;
+            bool canResize = annotationMode == OperationCode.Code3 && activeFrame != null && currentPage?.Page != null;
 
             FloatRect? bounds = null;
             if (canResize)
             {
-                Rect box = activeFrame.ai;
-                PdfiumPage framePage = currentPage.m;
-                double scale = currentPage.n;
+                Rect box = activeFrame.ShapeBounds;
+                PdfiumPage framePage = currentPage.Page;
+                double scale = currentPage.Scale;
                 (double left, double top) = framePage.DeviceToPagePoint(box.Left, box.Top, scale);
                 (double right, double bottom) = framePage.DeviceToPagePoint(box.Right, box.Bottom, scale);
                 // Min/max puts each edge in order whatever the direction of the device-to-page
@@ -153,7 +153,7 @@ namespace Avalonia.Controls
                     // still has text.
                     if (hadPendingSave && !string.IsNullOrEmpty(textContent))
                     {
-                        AnnotationMemento memento = await CreateAnnotationAsync(FindPageByIndex(pageIndex)?.m, pageIndex, annotationIndex);
+                        AnnotationMemento memento = await CreateAnnotationAsync(FindPageByIndex(pageIndex)?.Page, pageIndex, annotationIndex);
                         AddAnnotation(memento);
                     }
 

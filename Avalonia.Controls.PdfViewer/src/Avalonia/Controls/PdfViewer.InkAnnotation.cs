@@ -221,7 +221,7 @@ namespace Avalonia.Controls
                         // FindPageByIndex can return null if the page is not currently present.
                         // The null-conditional passes null to CreateAnnotationAsync in that case
                         // instead of throwing.
-                        var memento = await CreateAnnotationAsync(FindPageByIndex(pageIndex)?.m, pageIndex, result).ConfigureAwait(true);
+                        var memento = await CreateAnnotationAsync(FindPageByIndex(pageIndex)?.Page, pageIndex, result).ConfigureAwait(true);
                         AddAnnotation(memento);
                         // The overlay is removed only after the annotation is rendered and
                         // recorded. This avoids a frame where the stroke disappears before the

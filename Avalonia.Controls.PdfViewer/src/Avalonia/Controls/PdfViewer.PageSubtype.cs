@@ -46,16 +46,16 @@ public partial class PdfViewer
     /// </summary>
     private async void SyncAnnotationTogglesToSelection()
     {
-        if (document2 == null || !selection.j)
+        if (document2 == null || !selection.HasSelection)
         {
             SyncToggleStates();
             return;
         }
 
-        int selectionPageIndex = selection.b;
-        int firstPageIndex = selection.k;
+        int selectionPageIndex = selection.AnchorPage;
+        int firstPageIndex = selection.FirstIndex;
         // Inclusive range. For example, k = 3 and m = 2 gives pages 3 to 4.
-        int lastPageIndex = firstPageIndex + selection.m - 1;
+        int lastPageIndex = firstPageIndex + selection.SpanLength - 1;
         try
         {
             IPdfPage page = await LoadPageAsync(selectionPageIndex, default);
@@ -84,14 +84,14 @@ public partial class PdfViewer
                     {
                         // Annotations with no quads cannot be placed on a page, so they are
                         // skipped.
-                        if (info.o == null || info.o.Count == 0)
+                        if (info.Paths == null || info.Paths.Count == 0)
                             continue;
-                        var (firstPage, lastPage) = GetQuadPageRange(pdfiumPage, info.o);
+                        var (firstPage, lastPage) = GetQuadPageRange(pdfiumPage, info.Paths);
                         // A negative page means the quads could not be mapped. Annotations that do
                         // not overlap the selected page range are ignored.
                         if (firstPage < 0 || lastPage < 0 || firstPage > lastPageIndex || lastPage < firstPageIndex)
                             continue;
-                        switch (info.h)
+                        switch (info.AnnotationType)
                         {
                             case OperationCode.Code9:
                                 hasHighlight = true;

@@ -46,7 +46,7 @@ namespace Avalonia.Controls
                         {
                             // The match is made on field g against CurrentPageIndex, and only the
                             // first match is used.
-                            if (ann.g == CurrentPageIndex)
+                            if (ann.AnnotationIndex == CurrentPageIndex)
                             {
                                 updated = ann;
                                 break;
@@ -69,25 +69,25 @@ namespace Avalonia.Controls
                 // the reloaded points are used only when pathPoints is null.
                 var retainedVertices =
                     annotSubtype == global::OperationCode.Code15
-                        ? (pathPoints ?? updated.p)
+                        ? (pathPoints ?? updated.InkStrokes)
                         : null;
                 var adjusted = new global::AnnotationInfo(
-                    updated.a, updated.g, updated.h, updated.i, updated.j,
+                    updated.PageIndex, updated.AnnotationIndex, updated.AnnotationType, updated.Flags, updated.Bounds,
                     strokeColor, fillColor, annotationText,
                     null, null,
                     retainedVertices,
                     borderWidth,
-                    updated.r, updated.s, updated.t,
-                    updated.u,
+                    updated.LineStart, updated.LineEnd, updated.HasArrowHead,
+                    updated.ArrowTip,
                     lastZoomValue,
-                    updated.w,
-                    updated.x, updated.y, updated.z,
+                    updated.Sides,
+                    updated.CornerRadius, updated.InnerRatio, updated.IsStar,
                     editorFontFamily, fontSizeOverride,
                     fontAttributesOverride, textAlignment,
                     textColor,
-                    updated.af,
-                    updated.d, updated.e,
-                    updated.f, null,
+                    updated.Vertices,
+                    updated.StampLabel, updated.StampStyle,
+                    updated.StampDetail, null,
                     true);
                 ShowEditingAnnotation(document, adjusted);
             }

@@ -40,16 +40,16 @@ public partial class PdfViewer
 
         // Looked up only after the scroll and render above, so the page is found once it is on
         // screen; if it is still not found, nothing is restored and nothing is saved.
-        if (FindPageByIndex(pageIndex)?.m is not global::PdfiumPage page) return;
+        if (FindPageByIndex(pageIndex)?.Page is not global::PdfiumPage page) return;
 
         // Restore everything except applied redactions first
-        foreach (var snapshot in snapshots.Where(s => s.d != (int)global::af.Redaction || !s.g))
+        foreach (var snapshot in snapshots.Where(s => s.FieldType != (int)global::af.Redaction || !s.IsSelected))
         {
             store.ah(page.PageHandle, snapshot);
         }
 
         // Restore applied redactions last
-        foreach (var snapshot in snapshots.Where(s => s.d == (int)global::af.Redaction && s.g))
+        foreach (var snapshot in snapshots.Where(s => s.FieldType == (int)global::af.Redaction && s.IsSelected))
         {
             store.ah(page.PageHandle, snapshot);
         }
@@ -86,7 +86,7 @@ public partial class PdfViewer
             await ScrollAndRenderAsync(0);
         }
 
-        var page = FindPageByIndex(pageIndex)?.m;
+        var page = FindPageByIndex(pageIndex)?.Page;
         if (page is null) return;
 
         // Hold the native gate while the annotation is mutated in place.

@@ -105,9 +105,9 @@ public partial class PdfViewer : TemplatedControl
             {
                 ApplySearchResults(context.query, results);
                 UpdateSearchUi();
-                if (pageCache.g != null)
+                if (pageCache.Current != null)
                 {
-                    ScrollToResult(pageCache.g);
+                    ScrollToResult(pageCache.Current);
                 }
             }
         }
