@@ -29,7 +29,7 @@ internal sealed class AnnotationPart(int annotationIndex, int fieldType, string 
 }
 
 /// <summary>The field type that the snapshot restore puts back last: radio buttons, PDFium's type 3.</summary>
-internal enum af
+internal enum SnapshotFieldType
 {
     Redaction = 3,
 }

@@ -224,7 +224,7 @@ internal sealed class AnnotationStore : IDisposable
     /// or radio button is clicked when its state differs, a list box gets its options selected, and
     /// any other field has its text replaced.
     /// </summary>
-    internal void ah(nint page, AnnotationPart snapshot)
+    internal void RestoreFieldSnapshot(nint page, AnnotationPart snapshot)
     {
         var annot = NativeApi.FPDFPage_GetAnnot(page, snapshot.AnnotationIndex);
         if (annot == IntPtr.Zero)

@@ -20,7 +20,7 @@ internal static class NativeApi
 
     /// <summary>The last error of the native library (FPDF_GetLastError).</summary>
     [DllImport(Lib, EntryPoint = "FPDF_GetLastError", ExactSpelling = true)]
-    public static extern CULong cs();
+    public static extern CULong GetLastError();
 
     [DllImport(Lib, EntryPoint = "FPDF_LoadMemDocument64", ExactSpelling = true)]
     public static extern nint LoadMemDocument(nint data, nuint size, string password);

@@ -6,7 +6,7 @@ internal static class PdfErrorMapper
 	{
 		// The native value is reinterpreted as CommandId; the enum member names do not describe
 		// the errors, and the mapping below fixes each value's meaning.
-		return (CommandId)(uint)NativeApi.cs().Value;
+		return (CommandId)(uint)NativeApi.GetLastError().Value;
 	}
 
 	public static void ThrowLastError()

@@ -41,14 +41,14 @@ public class FormFieldTests
         Assert.Equal("Hi", typed.Value);
         Assert.False(typed.ValueEquals(empty));
 
-        store.ah(handle, empty);
+        store.RestoreFieldSnapshot(handle, empty);
         Assert.True(store.GetFieldSnapshot(handle, 0)!.ValueEquals(empty));
 
         var unchecked_ = store.GetFieldSnapshot(handle, 1)!;
         store.PointerDown(handle, 0, 107, 657);
         store.PointerUp(handle, 0, 107, 657);
         Assert.True(store.GetFieldSnapshot(handle, 1)!.IsSelected);
-        store.ah(handle, unchecked_);
+        store.RestoreFieldSnapshot(handle, unchecked_);
         Assert.False(store.GetFieldSnapshot(handle, 1)!.IsSelected);
         Assert.Equal([0], store.FindFieldIndicesByName(handle, "name"));
     }

@@ -43,15 +43,15 @@ public partial class PdfViewer
         if (FindPageByIndex(pageIndex)?.Page is not global::PdfiumPage page) return;
 
         // Restore everything except applied redactions first
-        foreach (var snapshot in snapshots.Where(s => s.FieldType != (int)global::af.Redaction || !s.IsSelected))
+        foreach (var snapshot in snapshots.Where(s => s.FieldType != (int)global::SnapshotFieldType.Redaction || !s.IsSelected))
         {
-            store.ah(page.PageHandle, snapshot);
+            store.RestoreFieldSnapshot(page.PageHandle, snapshot);
         }
 
         // Restore applied redactions last
-        foreach (var snapshot in snapshots.Where(s => s.FieldType == (int)global::af.Redaction && s.IsSelected))
+        foreach (var snapshot in snapshots.Where(s => s.FieldType == (int)global::SnapshotFieldType.Redaction && s.IsSelected))
         {
-            store.ah(page.PageHandle, snapshot);
+            store.RestoreFieldSnapshot(page.PageHandle, snapshot);
         }
 
         // Find page image for update
