@@ -234,11 +234,11 @@ internal static class PdfCompactor
     /// <summary>Write-only pass-through stream that counts the bytes written (for xref offsets).</summary>
     private sealed class TrackingStream : Stream
     {
-        private readonly Stream a;
+        private readonly Stream inner;
 
-        public TrackingStream(Stream a)
+        public TrackingStream(Stream inner)
         {
-            this.a = a;
+            this.inner = inner;
         }
 
         public override bool CanRead => false;
@@ -251,27 +251,27 @@ internal static class PdfCompactor
         /// </summary>
         public override long Position { get; set; }
 
-        public override void Flush() => a.Flush();
+        public override void Flush() => inner.Flush();
 
-        public override int Read(byte[] a, int b, int c) => throw new System.NotSupportedException();
-        public override long Seek(long a, SeekOrigin b) => throw new System.NotSupportedException();
-        public override void SetLength(long a) => throw new System.NotSupportedException();
+        public override int Read(byte[] buffer, int offset, int count) => throw new System.NotSupportedException();
+        public override long Seek(long offset, SeekOrigin origin) => throw new System.NotSupportedException();
+        public override void SetLength(long value) => throw new System.NotSupportedException();
 
-        public override void Write(byte[] a, int b, int c)
+        public override void Write(byte[] buffer, int offset, int count)
         {
-            this.a.Write(a, b, c);
-            Position += c;
+            inner.Write(buffer, offset, count);
+            Position += count;
         }
 
-        public override void Write(ReadOnlySpan<byte> a)
+        public override void Write(ReadOnlySpan<byte> buffer)
         {
-            this.a.Write(a);
-            Position += a.Length;
+            inner.Write(buffer);
+            Position += buffer.Length;
         }
 
-        public override void WriteByte(byte a)
+        public override void WriteByte(byte value)
         {
-            this.a.WriteByte(a);
+            inner.WriteByte(value);
             Position++;
         }
     }

@@ -35,7 +35,7 @@ internal sealed class PdfSearchState {
 
 	public int Count => _results.Count;
 
-	// The viewer's files use the current result and SetResults under these names too.
+	// The viewer's files use SetResults under this name too.
 	public void SetSearchResults(IReadOnlyList<PdfSearchResult>? results) => SetResults(results);
 
 	/// <summary>Replaces the results and selects the first one, if any.</summary>
