@@ -182,8 +182,8 @@ internal sealed class CrossReferenceTable
             {
                 int p = i + keyword.Length;
                 PdfLexer.SkipWhitespaceAndComments(pdf, ref p);
-                ReadOnlySpan<byte> num = PdfLexer.ReadNumber(pdf, ref p);
-                return int.Parse(System.Text.Encoding.ASCII.GetString(num), System.Globalization.CultureInfo.InvariantCulture);
+                ReadOnlySpan<byte> offsetDigits = PdfLexer.ReadNumber(pdf, ref p);
+                return int.Parse(System.Text.Encoding.ASCII.GetString(offsetDigits), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

@@ -66,10 +66,10 @@ internal sealed class ObjectResolver(ReadOnlyMemory<byte> data, CrossReferenceTa
                 PdfLexer.SkipWhitespaceAndComments(raw, ref position);
                 // Index entries are "number offset" pairs. The offset is relative to /First, not
                 // to the start of the decoded data.
-                int num = ParseUnsignedNumber(PdfLexer.ReadNumber(raw, ref position));
+                int entryNumber = ParseUnsignedNumber(PdfLexer.ReadNumber(raw, ref position));
                 PdfLexer.SkipWhitespaceAndComments(raw, ref position);
-                int offs = ParseUnsignedNumber(PdfLexer.ReadNumber(raw, ref position));
-                index.Add((num, offs));
+                int offset = ParseUnsignedNumber(PdfLexer.ReadNumber(raw, ref position));
+                index.Add((entryNumber, offset));
             }
 
             cached = (raw, index, first);

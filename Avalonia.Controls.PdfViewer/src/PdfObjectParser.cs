@@ -98,8 +98,8 @@ internal static class PdfObjectParser
             PdfLexer.SkipWhitespaceAndComments(d, ref p);
             // Duplicate keys are kept in order as separate pairs; how lookups treat them depends
             // on Get.
-            var val = ParseValue(d, ref p, depth + 1);
-            pairs.Add(new KeyValuePair<string, PdfObject>(key, val));
+            var value = ParseValue(d, ref p, depth + 1);
+            pairs.Add(new KeyValuePair<string, PdfObject>(key, value));
         }
         return new PdfDictionary { Start = start, End = p, Pairs = pairs };
     }
@@ -214,7 +214,7 @@ internal static class PdfObjectParser
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
         int objStart = pos;
         if (pos >= d.Length || !PdfLexer.IsDigit(d[pos])) throw new PdfException2($"Expected object number at offset {pos}");
-        var num = PdfLexer.ReadNumber(d, ref pos);
+        var number = PdfLexer.ReadNumber(d, ref pos);
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
         if (pos >= d.Length || !PdfLexer.IsDigit(d[pos])) throw new PdfException2($"Expected generation at offset {pos}");
         var gen = PdfLexer.ReadNumber(d, ref pos);
@@ -222,18 +222,18 @@ internal static class PdfObjectParser
         if (!PdfLexer.MatchesKeyword(d, pos, "obj"u8)) throw new PdfException2($"Expected 'obj' keyword at offset {pos}");
         pos += 3;
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
-        var val = ParseValue(d, ref pos, 0);
+        var value = ParseValue(d, ref pos, 0);
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
         // Only a dictionary followed by the stream keyword becomes a PdfStream; other values stay
         // as parsed.
-        if (val is PdfDictionary dict0 && PdfLexer.MatchesKeyword(d, pos, "stream"u8))
+        if (value is PdfDictionary dictionary && PdfLexer.MatchesKeyword(d, pos, "stream"u8))
         {
             pos += 6;
             // exactly one EOL should follow "stream"; be liberal about CRLF vs LF
             if (pos < d.Length && d[pos] == (byte)0x0D) { pos++; if (pos < d.Length && d[pos] == (byte)0x0A) pos++; }
             else if (pos < d.Length && d[pos] == (byte)0x0A) pos++;
             int contentStart = pos;
-            int len = GetLength(dict0);
+            int len = GetLength(dictionary);
             int contentEnd;
             // A /Length that is missing, indirect, negative or past the end falls back to scanning
             // for "endstream".
@@ -254,14 +254,14 @@ internal static class PdfObjectParser
             pos += 9;
             // The stream keeps the dictionary's start so the source slice covers the whole object
             // body.
-            val = new PdfStream { Start = val.Start, End = pos, Dict = dict0, ContentStart = contentStart, StreamEnd = contentEnd };
+            value = new PdfStream { Start = value.Start, End = pos, Dict = dictionary, ContentStart = contentStart, StreamEnd = contentEnd };
         }
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
         if (!PdfLexer.MatchesKeyword(d, pos, "endobj"u8)) throw new PdfException2($"Expected 'endobj' at offset {pos}");
         pos += 6;
-        var nStr = Encoding.ASCII.GetString(num);
+        var nStr = Encoding.ASCII.GetString(number);
         var gStr = Encoding.ASCII.GetString(gen);
-        return (val, int.Parse(nStr, CultureInfo.InvariantCulture), int.Parse(gStr, CultureInfo.InvariantCulture), objStart, pos);
+        return (value, int.Parse(nStr, CultureInfo.InvariantCulture), int.Parse(gStr, CultureInfo.InvariantCulture), objStart, pos);
     }
 
     private static int GetLength(PdfDictionary d)

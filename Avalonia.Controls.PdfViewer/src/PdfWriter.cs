@@ -95,14 +95,14 @@ internal sealed class PdfWriter
                 .Append((end - i).ToString(CultureInfo.InvariantCulture)).Append('\n');
             for (int k = i; k < end; k++)
             {
-                int num = sortedNumbers[k];
-                long off = offsets[num];
+                int objectNumber = sortedNumbers[k];
+                long off = offsets[objectNumber];
                 int gen = 0;
                 // Takes the generation of the first pending object with this number, while the
                 // offset came from the last one. The two agree only when numbers are unique.
                 foreach (PendingObject p in appendedObjects)
                 {
-                    if (p.ObjectNumber == num)
+                    if (p.ObjectNumber == objectNumber)
                     {
                         gen = p.GenerationNumber;
                         break;
