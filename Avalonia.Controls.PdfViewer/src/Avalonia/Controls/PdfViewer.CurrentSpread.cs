@@ -18,12 +18,12 @@ namespace Avalonia.Controls
         private async Task RenderCurrentSpreadAsync(IPdfAdapterWithBitmapRendering bitmapAdapter, int animationDirection, CancellationToken ct)
         {
             var context = new PageRenderContext3();
-            context.cancellationToken3 = ct;
+            context.cancellationToken = ct;
             context.owner = this;
             context.animationDirection = animationDirection;
 
-            IPdfDocument document3 = document2;
-            if (isDetached || document3 == null)
+            IPdfDocument document = document2;
+            if (isDetached || document == null)
                 return;
 
             // Page numbers are 1-based and indexes are 0-based. A right page number of 0 or less
@@ -31,7 +31,7 @@ namespace Avalonia.Controls
             var (leftPage, rightPageNumber) = GetSpreadPages(CurrentPage);
             context.leftIndex = leftPage - 1;
             context.rightIndex = rightPageNumber > 0 ? rightPageNumber - 1 : -1;
-            if (context.leftIndex < 0 || context.leftIndex >= document3.PageCount)
+            if (context.leftIndex < 0 || context.leftIndex >= document.PageCount)
                 return;
             if (isBusy2)
                 return;
@@ -40,23 +40,23 @@ namespace Avalonia.Controls
 
             // The left page is loaded before the try block, so a cancellation thrown here leaves
             // nothing to free. Any failure after this point must dispose page1.
-            context.page1 = await LoadPageFromDocumentAsync(document3, context.leftIndex, context.cancellationToken3);
+            context.page1 = await LoadPageFromDocumentAsync(document, context.leftIndex, context.cancellationToken);
             context.pdfiumPage1 = context.page1 as PdfiumPage;
             try
             {
-                context.cancellationToken3.ThrowIfCancellationRequested();
+                context.cancellationToken.ThrowIfCancellationRequested();
                 if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
                 {
-                    var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken3);
+                    var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken);
                     context.bitmap1 = bitmap;
                     context.overlayAnnotations1 = overlayAnnotations;
                 }
                 else
                 {
-                    context.bitmap1 = await bitmapAdapter.RenderPageAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken3);
+                    context.bitmap1 = await bitmapAdapter.RenderPageAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken);
                     context.overlayAnnotations1 = Array.Empty<AnnotationInfo>();
                 }
-                context.cancellationToken3.ThrowIfCancellationRequested();
+                context.cancellationToken.ThrowIfCancellationRequested();
             }
             catch
             {
@@ -71,25 +71,25 @@ namespace Avalonia.Controls
             context.bitmap2 = null;
             context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
             IPdfPage rightPage = null;
-            if (context.rightIndex >= 0 && context.rightIndex < document3.PageCount)
+            if (context.rightIndex >= 0 && context.rightIndex < document.PageCount)
             {
-                rightPage = await LoadPageFromDocumentAsync(document3, context.rightIndex, context.cancellationToken3);
+                rightPage = await LoadPageFromDocumentAsync(document, context.rightIndex, context.cancellationToken);
                 context.pdfiumPage2 = rightPage as PdfiumPage;
                 try
                 {
-                    context.cancellationToken3.ThrowIfCancellationRequested();
+                    context.cancellationToken.ThrowIfCancellationRequested();
                     if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
                     {
-                        var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken3);
+                        var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken);
                         context.bitmap2 = bitmap;
                         context.overlayAnnotations2 = overlayAnnotations;
                     }
                     else
                     {
-                        context.bitmap2 = await bitmapAdapter.RenderPageAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken3);
+                        context.bitmap2 = await bitmapAdapter.RenderPageAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken);
                         context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
                     }
-                    context.cancellationToken3.ThrowIfCancellationRequested();
+                    context.cancellationToken.ThrowIfCancellationRequested();
                 }
                 catch
                 {

@@ -31,14 +31,14 @@ public partial class PdfViewer : TemplatedControl
 
         try
         {
-            using var page9 = await LoadPageAsync(firstPage, CancellationToken.None);
+            using var page = await LoadPageAsync(firstPage, CancellationToken.None);
 
             // Subtype Code28 is the redaction path; it rewrites the document and reloads it, so it
             // never yields a per-page annotation id.
             if (subtype == OperationCode.Code28)
             {
                 RedactionResult pageResult;
-                if (selection.IsActive && page9 is PdfiumPage createdAnnotation)
+                if (selection.IsActive && page is PdfiumPage redactionPage)
                 {
                     IReadOnlyList<FloatQuad> quads;
                     // Native text and quad queries on the page must run under NativeGate; the
@@ -46,7 +46,7 @@ public partial class PdfViewer : TemplatedControl
                     await PdfiumAdapter.NativeGate.LockAsync();
                     try
                     {
-                        var charRanges = createdAnnotation.GetCharRangesInRect(
+                        var charRanges = redactionPage.GetCharRangesInRect(
                             selection.StartX,
                             selection.StartY,
                             selection.EndX,
@@ -57,7 +57,7 @@ public partial class PdfViewer : TemplatedControl
                         if (charRanges.Count == 0)
                             return -1;
 
-                        quads = createdAnnotation.GetQuadsForRanges(charRanges);
+                        quads = redactionPage.GetQuadsForRanges(charRanges);
                     }
                     finally
                     {
@@ -70,12 +70,12 @@ public partial class PdfViewer : TemplatedControl
                         return -1;
 
                     pageResult = await adapter.RedactQuadsAsync(
-                        document2, page9, quads, color, CancellationToken.None, RedactionRemovesHiddenInformation);
+                        document2, page, quads, color, CancellationToken.None, RedactionRemovesHiddenInformation);
                 }
                 else
                 {
                     pageResult = await adapter.RedactAsync(
-                        document2, page9, lastPage, pageCount, color, CancellationToken.None, RedactionRemovesHiddenInformation);
+                        document2, page, lastPage, pageCount, color, CancellationToken.None, RedactionRemovesHiddenInformation);
                 }
 
                 if (pageResult is null)
@@ -108,12 +108,12 @@ public partial class PdfViewer : TemplatedControl
             }
 
             int annotationId;
-            if (selection.IsActive && page9 is PdfiumPage annotation)
+            if (selection.IsActive && page is PdfiumPage markupPage)
             {
                 await PdfiumAdapter.NativeGate.LockAsync();
                 try
                 {
-                    var charRanges = annotation.GetCharRangesInRect(
+                    var charRanges = markupPage.GetCharRangesInRect(
                         selection.StartX,
                         selection.StartY,
                         selection.EndX,
@@ -124,11 +124,11 @@ public partial class PdfViewer : TemplatedControl
                     if (charRanges.Count == 0)
                         return -1;
 
-                    var quads = annotation.GetQuadsForRanges(charRanges);
+                    var quads = markupPage.GetQuadsForRanges(charRanges);
                     if (quads.Count == 0)
                         return -1;
 
-                    annotationId = annotation.AddMarkupAnnotation(subtype, quads, color);
+                    annotationId = markupPage.AddMarkupAnnotation(subtype, quads, color);
                 }
                 finally
                 {
@@ -138,7 +138,7 @@ public partial class PdfViewer : TemplatedControl
             else
             {
                 annotationId = await adapter.AddMarkupByCharsAsync(
-                    page9, subtype, lastPage, pageCount, color, CancellationToken.None);
+                    page, subtype, lastPage, pageCount, color, CancellationToken.None);
             }
 
             // A negative id means nothing was added, so the render, event and save steps are

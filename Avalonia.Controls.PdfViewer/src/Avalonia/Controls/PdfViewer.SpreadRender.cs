@@ -29,7 +29,7 @@ namespace Avalonia.Controls
         {
             internal async Task RenderPageAsync()
             {
-                if (this.cancellationToken3.IsCancellationRequested || this.owner.isDetached)
+                if (this.cancellationToken.IsCancellationRequested || this.owner.isDetached)
                 {
                     // The second bitmap and page may be null, hence the conditional disposal; the
                     // first pair is always disposed.
@@ -47,7 +47,7 @@ namespace Avalonia.Controls
                 {
                     // Cancellation or detachment may have happened while waiting for the lock, so
                     // the state is checked again before rendering.
-                    if (this.cancellationToken3.IsCancellationRequested || this.owner.isDetached)
+                    if (this.cancellationToken.IsCancellationRequested || this.owner.isDetached)
                     {
                         bitmap1.Dispose();
                         page1.Dispose();

@@ -509,10 +509,10 @@ public partial class PdfViewer : TemplatedControl
 
         // Both error dismiss buttons share one handler. Only the buttons actually present in the
         // template are recorded, so the detach loop touches nothing else.
-        string[] array = ["PART_ErrorDismissButton", "PART_ErrorBannerDismissButton"];
-        foreach (string n in array)
+        string[] dismissButtonNames = ["PART_ErrorDismissButton", "PART_ErrorBannerDismissButton"];
+        foreach (string buttonName in dismissButtonNames)
         {
-            Button button = e.NameScope.Find<Button>(n);
+            Button button = e.NameScope.Find<Button>(buttonName);
             if (button != null)
             {
                 button.Click += OnPasswordDialogCloseClick;

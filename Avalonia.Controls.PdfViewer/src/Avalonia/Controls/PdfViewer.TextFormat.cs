@@ -362,9 +362,9 @@ public partial class PdfViewer : TemplatedControl
                 {
                     if (fontSizeComboBox.Items[i] is ComboBoxItem ci &&
                         ci.Content is string sizeStr &&
-                        float.TryParse(sizeStr, out var val))
+                        float.TryParse(sizeStr, out var listedSize))
                     {
-                        var dist = Math.Abs(val - size);
+                        var dist = Math.Abs(listedSize - size);
                         if (dist < bestDist)
                         {
                             bestDist = dist;

@@ -178,11 +178,11 @@ public partial class PdfViewer : TemplatedControl
     {
         public double pdfX;
         public double pdfY;
-        public PdfiumPage hp = null!;
+        public PdfiumPage hoverPage = null!;
 
         internal int GetHoverIndexAt()
         {
-            return hp.GetCharIndexAt(pdfX, pdfY, 10d);
+            return hoverPage.GetCharIndexAt(pdfX, pdfY, 10d);
         }
     }
 

@@ -162,7 +162,7 @@ public partial class PdfViewer
 
     private sealed partial class PageRenderContext3
     {
-        public CancellationToken cancellationToken3;
+        public CancellationToken cancellationToken;
         public PdfViewer owner = null!;
         public Bitmap? bitmap1;
         public IPdfPage? page1;
