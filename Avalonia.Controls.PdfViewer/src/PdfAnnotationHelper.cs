@@ -482,10 +482,10 @@ internal static class PdfAnnotationHelper
         {
             for (int i = NativeApi.FPDFAnnot_GetObjectCount(annotation) - 1; i >= 0; i--)
             {
-                nint obj = NativeApi.FPDFAnnot_GetObject(annotation, i);
+                nint pageObject = NativeApi.FPDFAnnot_GetObject(annotation, i);
                 // Type 1 is a text object in PDFium's object type codes. Paths and other objects
                 // are left in place.
-                if (obj != IntPtr.Zero && NativeApi.FPDFPageObj_GetType(obj) == 1)
+                if (pageObject != IntPtr.Zero && NativeApi.FPDFPageObj_GetType(pageObject) == 1)
                 {
                     NativeApi.FPDFAnnot_RemoveObject(annotation, i);
                 }
@@ -2102,14 +2102,14 @@ internal static class PdfAnnotationHelper
             var objects = new List<(nint Handle, int Type)>(objectCount);
             for (int i = 0; i < objectCount; i++)
             {
-                nint obj = NativeApi.FPDFPage_GetObject(page, i);
-                if (obj != IntPtr.Zero)
+                nint pageObject = NativeApi.FPDFPage_GetObject(page, i);
+                if (pageObject != IntPtr.Zero)
                 {
-                    objects.Add((obj, NativeApi.FPDFPageObj_GetType(obj)));
+                    objects.Add((pageObject, NativeApi.FPDFPageObj_GetType(pageObject)));
                 }
             }
 
-            foreach ((nint obj, int type) in objects)
+            foreach ((nint pageObject, int type) in objects)
             {
                 // Only text (1), path (2), image (3) and form (5) objects are considered. Shading
                 // objects stay.
@@ -2118,7 +2118,7 @@ internal static class PdfAnnotationHelper
                     continue;
                 }
 
-                if (!NativeApi.FPDFPageObj_GetBounds(obj, out float left, out float bottom, out float right, out float top))
+                if (!NativeApi.FPDFPageObj_GetBounds(pageObject, out float left, out float bottom, out float right, out float top))
                 {
                     continue;
                 }
@@ -2130,7 +2130,7 @@ internal static class PdfAnnotationHelper
 
                 if (inside)
                 {
-                    objectsToRemove.Add(obj);
+                    objectsToRemove.Add(pageObject);
                 }
                 else if (overlaps)
                 {
@@ -2142,21 +2142,21 @@ internal static class PdfAnnotationHelper
                         // removed.
                         if (textPage == IntPtr.Zero)
                         {
-                            objectsToRemove.Add(obj);
+                            objectsToRemove.Add(pageObject);
                             continue;
                         }
 
-                        TextRunBuilder.RunOutcome outcome = TextRunBuilder.CreateTextRuns(document, page, textPage, obj, area);
+                        TextRunBuilder.RunOutcome outcome = TextRunBuilder.CreateTextRuns(document, page, textPage, pageObject, area);
                         // Text the builder fully matched, or could not split, is removed whole.
                         // Otherwise the builder has already replaced the covered part.
                         if (outcome == TextRunBuilder.RunOutcome.FullMatch || outcome == TextRunBuilder.RunOutcome.Failed)
                         {
-                            objectsToRemove.Add(obj);
+                            objectsToRemove.Add(pageObject);
                         }
                     }
                     else if (type == 3)
                     {
-                        objectsToRemove.Add(obj);
+                        objectsToRemove.Add(pageObject);
                     }
                 }
             }
@@ -2169,13 +2169,13 @@ internal static class PdfAnnotationHelper
             }
         }
 
-        foreach (nint obj in objectsToRemove)
+        foreach (nint pageObject in objectsToRemove)
         {
             // Objects are destroyed only after the page released them; destroying one still owned
             // by the page would free it twice.
-            if (NativeApi.FPDFPage_RemoveObject(page, obj))
+            if (NativeApi.FPDFPage_RemoveObject(page, pageObject))
             {
-                NativeApi.FPDFPageObj_Destroy(obj);
+                NativeApi.FPDFPageObj_Destroy(pageObject);
             }
         }
 
@@ -2233,10 +2233,10 @@ internal static class PdfAnnotationHelper
     {
         for (int count = NativeApi.FPDFAnnot_GetObjectCount(annotation), i = 0; i < count; i++)
         {
-            nint obj = NativeApi.FPDFAnnot_GetObject(annotation, i);
-            if (obj == IntPtr.Zero || NativeApi.FPDFPageObj_GetType(obj) != 2) continue;
-            if ((!NativeApi.FPDFPath_GetDrawMode(obj, out _, out bool stroke) || stroke)
-                && NativeApi.FPDFPageObj_GetStrokeColor(obj, out uint r, out uint g, out uint b, out uint a))
+            nint pageObject = NativeApi.FPDFAnnot_GetObject(annotation, i);
+            if (pageObject == IntPtr.Zero || NativeApi.FPDFPageObj_GetType(pageObject) != 2) continue;
+            if ((!NativeApi.FPDFPath_GetDrawMode(pageObject, out _, out bool stroke) || stroke)
+                && NativeApi.FPDFPageObj_GetStrokeColor(pageObject, out uint r, out uint g, out uint b, out uint a))
                 return new PdfAnnotationColor((byte)r, (byte)g, (byte)b, (byte)a);
         }
         return null;
@@ -2249,10 +2249,10 @@ internal static class PdfAnnotationHelper
     {
         for (int count = NativeApi.FPDFAnnot_GetObjectCount(annotation), i = 0; i < count; i++)
         {
-            nint obj = NativeApi.FPDFAnnot_GetObject(annotation, i);
-            if (obj == IntPtr.Zero || NativeApi.FPDFPageObj_GetType(obj) != 2) continue;
-            if ((!NativeApi.FPDFPath_GetDrawMode(obj, out int fillMode, out _) || fillMode != 0)
-                && NativeApi.FPDFPageObj_GetFillColor(obj, out uint r, out uint g, out uint b, out uint a))
+            nint pageObject = NativeApi.FPDFAnnot_GetObject(annotation, i);
+            if (pageObject == IntPtr.Zero || NativeApi.FPDFPageObj_GetType(pageObject) != 2) continue;
+            if ((!NativeApi.FPDFPath_GetDrawMode(pageObject, out int fillMode, out _) || fillMode != 0)
+                && NativeApi.FPDFPageObj_GetFillColor(pageObject, out uint r, out uint g, out uint b, out uint a))
                 return new PdfAnnotationColor((byte)r, (byte)g, (byte)b, (byte)a);
         }
         return null;
@@ -2262,9 +2262,9 @@ internal static class PdfAnnotationHelper
     {
         for (int count = NativeApi.FPDFAnnot_GetObjectCount(annotation), i = 0; i < count; i++)
         {
-            nint obj = NativeApi.FPDFAnnot_GetObject(annotation, i);
-            if (obj != IntPtr.Zero && NativeApi.FPDFPageObj_GetType(obj) == 2 &&
-                NativeApi.FPDFPageObj_GetStrokeWidth(obj, out float width))
+            nint pageObject = NativeApi.FPDFAnnot_GetObject(annotation, i);
+            if (pageObject != IntPtr.Zero && NativeApi.FPDFPageObj_GetType(pageObject) == 2 &&
+                NativeApi.FPDFPageObj_GetStrokeWidth(pageObject, out float width))
                 return width;
         }
         return null;
@@ -2859,25 +2859,25 @@ internal static class PdfAnnotationHelper
         var polygons = new List<List<(double X, double Y)>>();
         for (int count = NativeApi.FPDFAnnot_GetObjectCount(annotation), i = 0; i < count; i++)
         {
-            nint obj = NativeApi.FPDFAnnot_GetObject(annotation, i);
-            if (obj == IntPtr.Zero || NativeApi.FPDFPageObj_GetType(obj) != 2)
+            nint pageObject = NativeApi.FPDFAnnot_GetObject(annotation, i);
+            if (pageObject == IntPtr.Zero || NativeApi.FPDFPageObj_GetType(pageObject) != 2)
             {
                 continue;
             }
 
             // A draw mode that cannot be read does not exclude the path.
-            if (NativeApi.FPDFPath_GetDrawMode(obj, out int fillMode, out bool stroke) && fillMode == 0 && !stroke)
+            if (NativeApi.FPDFPath_GetDrawMode(pageObject, out int fillMode, out bool stroke) && fillMode == 0 && !stroke)
             {
                 continue;
             }
 
-            int segmentCount = NativeApi.FPDFPath_CountSegments(obj);
+            int segmentCount = NativeApi.FPDFPath_CountSegments(pageObject);
             if (segmentCount <= 0)
             {
                 continue;
             }
 
-            if (!NativeApi.FPDFPageObj_GetMatrix(obj, out AffineMatrix matrix))
+            if (!NativeApi.FPDFPageObj_GetMatrix(pageObject, out AffineMatrix matrix))
             {
                 matrix = AffineMatrix.Identity;
             }
@@ -2885,7 +2885,7 @@ internal static class PdfAnnotationHelper
             var points = new List<(double X, double Y)>(segmentCount);
             for (int j = 0; j < segmentCount; j++)
             {
-                nint segment = NativeApi.FPDFPath_GetPathSegment(obj, j);
+                nint segment = NativeApi.FPDFPath_GetPathSegment(pageObject, j);
                 if (segment == IntPtr.Zero)
                 {
                     continue;
