@@ -117,15 +117,6 @@ internal sealed class AnnotationInfo
     public PdfAnnotationColor? TextColor { get; }
     public IReadOnlyList<FloatExtent>? Vertices { get; }
 
-    // The viewer's files read the same values under these names too.
-    public int Id => AnnotationIndex;
-    public int SourceIndex => AnnotationIndex;
-    public int Index => AnnotationIndex;
-    public OperationCode Kind => AnnotationType;
-    public IReadOnlyList<FloatQuad>? QuadPoints => Paths;
-    public double StampScale => Rotation;
-    public string? StampCaption => StampDetail;
-
     /// <summary>The annotation's origin, the left and top of its bounds (x in Width, y in Height).</summary>
     public FloatExtent Size => new() { Width = Bounds.Left, Height = Bounds.Top };
 }

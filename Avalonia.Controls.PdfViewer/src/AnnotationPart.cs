@@ -21,9 +21,6 @@ internal sealed class AnnotationPart(int annotationIndex, int fieldType, string 
 
     public IReadOnlyList<int> SelectedOptions { get; } = selectedOptions;
 
-    // The viewer's files read the type and the checked state under these names too.
-    public int SegmentType => FieldType;
-
     public bool ValueEquals(AnnotationPart other) =>
         Value == other.Value && IsSelected == other.IsSelected && SelectedOptions.SequenceEqual(other.SelectedOptions);
 }

@@ -105,14 +105,10 @@ internal sealed class AnnotationStore : IDisposable
 
     internal bool KillFocus() => NativeApi.FORM_ForceToKillFocus(FormHandle);
 
-    internal bool KillControlFocus() => KillFocus();
-
     /// <summary>The selected text of the focused field, empty when nothing is selected.</summary>
     internal string GetText(nint page) => ReadString((b, n) => NativeApi.FORM_GetSelectedText(FormHandle, page, b, n));
 
     internal void ReplaceSelection(nint page, string text) => NativeApi.FORM_ReplaceSelection(FormHandle, page, text);
-
-    internal void ReplaceFocusedFieldText(nint page, string text) => ReplaceSelection(page, text);
 
     internal bool SelectAllText(nint page) => NativeApi.FORM_SelectAllText(FormHandle, page);
 
@@ -135,8 +131,6 @@ internal sealed class AnnotationStore : IDisposable
         try { return NativeApi.FPDFPage_GetAnnotIndex(page, annot); }
         finally { NativeApi.FPDFPage_CloseAnnot(annot); }
     }
-
-    internal int HitTestFormField(nint page, double x, double y) => GetFieldIndexAt(page, x, y);
 
     /// <summary>Focuses the first field widget of the page, or the last one when going backward.</summary>
     internal bool TryGetFirstControlIndex(nint page, bool backward)

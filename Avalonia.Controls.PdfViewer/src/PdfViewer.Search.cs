@@ -35,9 +35,6 @@ internal sealed class PdfSearchState {
 
 	public int Count => _results.Count;
 
-	// The viewer's files use SetResults under this name too.
-	public void SetSearchResults(IReadOnlyList<PdfSearchResult>? results) => SetResults(results);
-
 	/// <summary>Replaces the results and selects the first one, if any.</summary>
 	public void SetResults(IReadOnlyList<PdfSearchResult>? results) {
 		_results = results ?? Array.Empty<PdfSearchResult>();

@@ -35,21 +35,6 @@ internal sealed class TextSelection {
 		}
 	}
 
-	// The viewer's files read the same state under these names too.
-	public bool HasText => HasSelection;
-	public int PageIndex => AnchorPage;
-	public int StartCharIndex => FirstIndex;
-	public int CharCount => SpanLength;
-	public bool IsActive => IsRegion;
-	public double StartX => AnchorX;
-	public double StartY => AnchorY;
-	public double EndX => CurrentX;
-	public double EndY => CurrentY;
-	public double RegionX1 => AnchorX;
-	public double RegionY1 => AnchorY;
-	public double RegionX2 => CurrentX;
-	public double RegionY2 => CurrentY;
-
 	/// <summary>Clears all selection state to "no selection".</summary>
 	public void Reset() {
 		AnchorPage = -1;
@@ -103,12 +88,6 @@ internal sealed class TextSelection {
 		this.CurrentX = x;
 		this.CurrentY = y;
 	}
-
-	/// <summary>Starts a region selection from a long press; the viewer calls BeginRegion under this name.</summary>
-	public void CommitEscapedSelection(int pageIndex, int charIndex, double x, double y) => BeginRegion(pageIndex, charIndex, x, y);
-
-	/// <summary>Raises the selection-updated event once the selection is set.</summary>
-	public void FinishTextSelection() => OnSelectionChanged();
 
 	public event EventHandler? SelectionUpdated;
 

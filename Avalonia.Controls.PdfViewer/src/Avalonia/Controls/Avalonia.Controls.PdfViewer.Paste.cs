@@ -144,7 +144,7 @@ private async Task PasteIntoFormFieldAsync(global::PdfiumPage page, global::Anno
 
             // Form fields take a single line; anything after the first line break is dropped.
             var lineBreak = text.IndexOfAny(new[] { '\r', '\n' });
-            formHandler.ReplaceFocusedFieldText(page.PageHandle, lineBreak >= 0 ? text.Substring(0, lineBreak) : text);
+            formHandler.ReplaceSelection(page.PageHandle, lineBreak >= 0 ? text.Substring(0, lineBreak) : text);
             UpdateHoverAnnotation(page);
             // Faults from the reload are observed and not awaited, so the paste returns without
             // waiting.

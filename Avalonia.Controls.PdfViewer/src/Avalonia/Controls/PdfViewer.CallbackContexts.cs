@@ -210,7 +210,7 @@ public partial class PdfViewer : TemplatedControl
             if (!(Owner.SearchQuery != query) && !ct.IsCancellationRequested)
             {
                 Owner.SearchResults = partial;
-                Owner.pageCache.SetSearchResults(partial);
+                Owner.pageCache.SetResults(partial);
                 Owner.UpdateSearchUi();
             }
         }

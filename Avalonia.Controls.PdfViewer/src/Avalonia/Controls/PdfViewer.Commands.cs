@@ -99,7 +99,7 @@ public partial class PdfViewer : TemplatedControl
                 strokeColor ?? DefaultStampColorFor(stampName),
                 annotation.Rotation,
                 annotation.StampStyle,
-                annotation.StampCaption);
+                annotation.StampDetail);
         }
 
         // The box is inset by the stroke width before drawing rectangles, ellipses and paths, so

@@ -495,12 +495,12 @@ namespace Avalonia.Controls
             /// </summary>
             internal bool IsPendingSegmentPredicate(global::AnnotationPart s)
             {
-                return s.SegmentType != 3 || !s.IsSelected;
+                return s.FieldType != 3 || !s.IsSelected;
             }
 
             internal bool IsSelectedSegmentPredicate(global::AnnotationPart s)
             {
-                return s.SegmentType == 3 && s.IsSelected;
+                return s.FieldType == 3 && s.IsSelected;
             }
         }
 

@@ -23,9 +23,6 @@ public partial class PdfViewer
 {
     private TextBox? customZoomInput;
 
-    // The zoom dialog's text box, which the template binds as customZoomInput.
-    private TextBox? _customZoomTextBox => customZoomInput;
-
     #region Document lifecycle
 
     /// <summary>Gets or sets the active interaction tool.</summary>

@@ -204,7 +204,7 @@ public partial class PdfViewer : TemplatedControl
     {
         // Control focus is dropped before the pending edit is committed and the state reloaded, so
         // the reload sees the final value.
-        handler.KillControlFocus();
+        handler.KillFocus();
         CommitPendingEdit();
         IsFormFocused = false;
         currentPage2 = null;

@@ -86,8 +86,8 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
         // Annotation state is reset before the selection is committed, so editing state and the
         // new text selection do not coexist.
         ResetAnnotationState();
-        page.Selection.CommitEscapedSelection(page.Page.Index, hold.Item2, hold.Item3, hold.Item4);
-        page.Selection.FinishTextSelection();
+        page.Selection.BeginRegion(page.Page.Index, hold.Item2, hold.Item3, hold.Item4);
+        page.Selection.OnSelectionChanged();
         holdActive = true;
         editingPage = page;
         return true;

@@ -128,7 +128,7 @@ public partial class PdfViewer
 
         // Annotations are loaded through the PdfiumAdapter gate, and the one wanted is matched by
         // its SourceIndex rather than by its list position.
-        var annotation = PdfiumAdapter.RunGated(() => page.LoadAnnotations().FirstOrDefault(x => x.SourceIndex == annotationIndex));
+        var annotation = PdfiumAdapter.RunGated(() => page.LoadAnnotations().FirstOrDefault(x => x.AnnotationIndex == annotationIndex));
         if (annotation == null)
             return false;
 

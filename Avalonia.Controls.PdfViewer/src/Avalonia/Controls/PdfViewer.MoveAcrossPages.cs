@@ -25,7 +25,7 @@ public partial class PdfViewer : TemplatedControl
 {
     private async Task RefreshOverlaysAsync()
     {
-        if (!selection.HasText)
+        if (!selection.HasSelection)
         {
             return;
         }

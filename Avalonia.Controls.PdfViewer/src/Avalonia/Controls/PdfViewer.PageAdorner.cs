@@ -54,7 +54,7 @@ public partial class PdfViewer
     {
         foreach (var annotation in page.LoadAnnotations())
         {
-            if (annotation.Id == id)
+            if (annotation.AnnotationIndex == id)
             {
                 return annotation;
             }

@@ -253,7 +253,7 @@ public partial class PdfViewer : TemplatedControl
             var formStore = CanEditForms ? (document2 as PdfDocumentAdapter)?.FormHandler : null;
             if (formStore is not null)
             {
-                var fieldIndex = formStore.HitTestFormField(selectionPage.Page.PageHandle, pdfX, pdfY);
+                var fieldIndex = formStore.GetFieldIndexAt(selectionPage.Page.PageHandle, pdfX, pdfY);
                 // While a form already has focus, each press is sent to it as a down and up pair.
                 // Focus is dropped only when the press hits no field and the form did not handle
                 // it.

@@ -260,18 +260,18 @@ public partial class PdfViewer : TemplatedControl
         // request is ignored.
         if (passwordOverlay is null) return;
 
-        if (_customZoomTextBox is not null)
+        if (customZoomInput is not null)
         {
             // The field is prefilled with the current zoom as a whole percentage, so a level of
             // 1.25 shows as "125".
-            _customZoomTextBox.Text = $"{ZoomLevel * 100:F0}";
-            _customZoomTextBox.SelectAll();
+            customZoomInput.Text = $"{ZoomLevel * 100:F0}";
+            customZoomInput.SelectAll();
         }
 
         passwordOverlay.IsVisible = true;
         Dispatcher.UIThread.Post(() =>
         {
-            _customZoomTextBox?.Focus();
+            customZoomInput?.Focus();
         }, DispatcherPriority.Input);
     }
 
@@ -313,11 +313,11 @@ public partial class PdfViewer : TemplatedControl
 
     private void CommitCustomZoom()
     {
-        if (_customZoomTextBox is null) return;
+        if (customZoomInput is null) return;
         // Whitespace and one or more trailing percent signs are removed. The number is parsed in
         // the current culture, so "150%" becomes 150, and a comma may act as the decimal
         // separator.
-        var text = _customZoomTextBox.Text?.Trim().TrimEnd('%') ?? "";
+        var text = customZoomInput.Text?.Trim().TrimEnd('%') ?? "";
         if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var pct))
         {
             var minPct = MinZoom * 100.0;
@@ -335,7 +335,7 @@ public partial class PdfViewer : TemplatedControl
             return;
         }
         // Invalid entry — keep overlay open and re-select text so the user can retype
-        _customZoomTextBox.SelectAll();
+        customZoomInput.SelectAll();
     }
 
     // --- Password overlay ---

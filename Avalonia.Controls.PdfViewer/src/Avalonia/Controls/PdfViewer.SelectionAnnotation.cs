@@ -23,11 +23,11 @@ public partial class PdfViewer : TemplatedControl
         if (adapter is null || !selection.HasSelection)
             return -1;
 
-        int firstPage = selection.PageIndex;
+        int firstPage = selection.AnchorPage;
         // These two selection fields feed the character-index paths below as the start index and
         // count, despite the local names.
-        int lastPage = selection.StartCharIndex;
-        int pageCount = selection.CharCount;
+        int lastPage = selection.FirstIndex;
+        int pageCount = selection.SpanLength;
 
         try
         {
@@ -38,7 +38,7 @@ public partial class PdfViewer : TemplatedControl
             if (subtype == OperationCode.Code28)
             {
                 RedactionResult pageResult;
-                if (selection.IsActive && page is PdfiumPage redactionPage)
+                if (selection.IsRegion && page is PdfiumPage redactionPage)
                 {
                     IReadOnlyList<FloatQuad> quads;
                     // Native text and quad queries on the page must run under NativeGate; the
@@ -47,10 +47,10 @@ public partial class PdfViewer : TemplatedControl
                     try
                     {
                         var charRanges = redactionPage.GetCharRangesInRect(
-                            selection.StartX,
-                            selection.StartY,
-                            selection.EndX,
-                            selection.EndY);
+                            selection.AnchorX,
+                            selection.AnchorY,
+                            selection.CurrentX,
+                            selection.CurrentY);
 
                         // A rectangle that covers no characters leaves nothing to redact, so the
                         // method returns -1 before anything changes.
@@ -108,16 +108,16 @@ public partial class PdfViewer : TemplatedControl
             }
 
             int annotationId;
-            if (selection.IsActive && page is PdfiumPage markupPage)
+            if (selection.IsRegion && page is PdfiumPage markupPage)
             {
                 await PdfiumAdapter.NativeGate.LockAsync();
                 try
                 {
                     var charRanges = markupPage.GetCharRangesInRect(
-                        selection.StartX,
-                        selection.StartY,
-                        selection.EndX,
-                        selection.EndY);
+                        selection.AnchorX,
+                        selection.AnchorY,
+                        selection.CurrentX,
+                        selection.CurrentY);
 
                     // An empty character range or quad set returns -1 with no annotation added,
                     // inside the try, so the gate is still released.

@@ -46,7 +46,7 @@ public partial class PdfViewer
                 model.Contents ?? stampText,
                 stampText,
                 model.Color ?? new PdfAnnotationColor(200, 30, 30, 255),
-                model.StampScale,
+                model.Rotation,
                 model.StampStyle,
                 model.StampDetail);
         }
@@ -111,8 +111,8 @@ public partial class PdfViewer
             // highest first so each removal leaves the lower indices still to be removed
             // unchanged.
             var indices = page.LoadAnnotations()
-                .Where(a => a.Kind == subtype && a.QuadPoints is { Count: > 0 })
-                .Select(a => a.Index)
+                .Where(a => a.AnnotationType == subtype && a.Paths is { Count: > 0 })
+                .Select(a => a.AnnotationIndex)
                 .OrderByDescending(i => i)
                 .ToList();
             foreach (int index in indices)

@@ -123,10 +123,10 @@ public partial class PdfViewer : TemplatedControl
             if (Viewer.selection.IsRegion)
             {
                 List<(int, int)> ranges = pdfiumPage.GetCharRangesInRect(
-                    Viewer.selection.RegionX1,
-                    Viewer.selection.RegionY1,
-                    Viewer.selection.RegionX2,
-                    Viewer.selection.RegionY2);
+                    Viewer.selection.AnchorX,
+                    Viewer.selection.AnchorY,
+                    Viewer.selection.CurrentX,
+                    Viewer.selection.CurrentY);
                 // A region that covers no characters falls back to the start/end index selection
                 // rather than returning empty text.
                 if (ranges.Count > 0)
