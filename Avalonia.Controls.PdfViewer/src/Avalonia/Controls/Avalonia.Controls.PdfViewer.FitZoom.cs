@@ -47,59 +47,59 @@ namespace Avalonia.Controls
         /// </summary>
         internal void CommitPendingEdit()
         {
-            var _pend = activeAnnotationGroup;
+            var pendingGroup = activeAnnotationGroup;
             activeAnnotationGroup = null;
-            if (_pend == null || IsUndoSuspended)
+            if (pendingGroup == null || IsUndoSuspended)
                 return;
-            var _fh3 = (document2 as PdfDocumentAdapter)?.FormHandler;
-            if (_fh3 == null)
+            var formHandler = (document2 as PdfDocumentAdapter)?.FormHandler;
+            if (formHandler == null)
                 return;
-            var _page = FindPageByIndex(_pend.PageIndex)?.Page;
-            if (_page == null)
+            var page = FindPageByIndex(pendingGroup.PageIndex)?.Page;
+            if (page == null)
                 return;
 
             // Re-snapshot all previously-cached fields on this page and match by id.
-            var _snapshots = _pend.Before
-                .Select(s => _fh3.GetFieldSnapshot(_page.PageHandle, s.AnnotationIndex))
+            var snapshots = pendingGroup.Before
+                .Select(s => formHandler.GetFieldSnapshot(page.PageHandle, s.AnnotationIndex))
                 .ToList();
             // If any field can no longer be snapshotted, nothing is recorded. A partial After list
             // would not line up with Before in FieldsEqual or on undo.
-            if (_snapshots.Any(s => s == null)) return;
-            var _after = _snapshots
+            if (snapshots.Any(s => s == null)) return;
+            var after = snapshots
                 .Select(s => s!)
                 .ToList();
 
             // A press that changed no value records no undo step.
-            if (!FieldsEqual(_pend.Before, _after))
-                QueueFieldEdit(_pend.PageIndex, _pend.Before, _after);
+            if (!FieldsEqual(pendingGroup.Before, after))
+                QueueFieldEdit(pendingGroup.PageIndex, pendingGroup.Before, after);
         }
 
         /// <summary>
         /// Returns the clicked field followed by every other field on the page that
         /// shares its name. Used to expand a click on a radio button into the whole group.
         /// </summary>
-        private static List<AnnotationPart> CollectRelatedFields(AnnotationStore fh, PdfiumPage page, int clickedIndex)
+        private static List<AnnotationPart> CollectRelatedFields(AnnotationStore formHandler, PdfiumPage page, int clickedIndex)
         {
-            var _result = new List<AnnotationPart>();
-            var _clicked = fh.GetFieldSnapshot(page.PageHandle, clickedIndex);
-            if (_clicked == null)
-                return _result;
+            var relatedFields = new List<AnnotationPart>();
+            var clicked = formHandler.GetFieldSnapshot(page.PageHandle, clickedIndex);
+            if (clicked == null)
+                return relatedFields;
             // Put the clicked widget first so the undo binding is keyed to it.
-            _result.Add(_clicked);
+            relatedFields.Add(clicked);
             // Only type 3 fields are widened to every field with the same name. An empty name is
             // skipped so unnamed fields are not grouped together.
-            if (_clicked.FieldType == 3 && _clicked.FieldName.Length > 0)
+            if (clicked.FieldType == 3 && clicked.FieldName.Length > 0)
             {
-                foreach (var _m in fh.FindFieldIndicesByName(page.PageHandle, _clicked.FieldName))
+                foreach (var fieldIndex in formHandler.FindFieldIndicesByName(page.PageHandle, clicked.FieldName))
                 {
-                    if (_m == clickedIndex)
+                    if (fieldIndex == clickedIndex)
                         continue;  // already added
-                    var _member = fh.GetFieldSnapshot(page.PageHandle, _m);
-                    if (_member != null)
-                        _result.Add(_member);
+                    var member = formHandler.GetFieldSnapshot(page.PageHandle, fieldIndex);
+                    if (member != null)
+                        relatedFields.Add(member);
                 }
             }
-            return _result;
+            return relatedFields;
         }
 
         private static bool FieldsEqual(IReadOnlyList<AnnotationPart> before, IReadOnlyList<AnnotationPart> after)
@@ -130,11 +130,11 @@ namespace Avalonia.Controls
                 return;
             // The values are copied into locals so the undo and redo closures capture them, not
             // the whole result object.
-            byte[] _original = result.OriginalBytes;
-            IReadOnlyList<FloatQuad> _areas = result.Areas;
+            byte[] originalBytes = result.OriginalBytes;
+            IReadOnlyList<FloatQuad> areas = result.Areas;
             RecordUndoEntry(new UndoableAction("Redact",
-                () => RestoreRedactionAsync(pageIndex, _original),
-                () => ApplyRedactionAsync(pageIndex, _areas, color),
+                () => RestoreRedactionAsync(pageIndex, originalBytes),
+                () => ApplyRedactionAsync(pageIndex, areas, color),
                 true));
         }
 

@@ -44,24 +44,24 @@ public partial class PdfViewer : TemplatedControl
         }
         int pageIdx = activeAnnotationIndex;
         int annotationIdx = CurrentPageIndex;
-        OperationCode pc = annotationMode;
+        OperationCode mode = annotationMode;
         Rect screenRect = e.Bounds;
-        PdfAnnotationColor? avb = strokeColor2;
-        PdfAnnotationColor? avd = fillColor3;
-        float avf = strokeWidth;
+        PdfAnnotationColor? strokeColor = strokeColor2;
+        PdfAnnotationColor? fillColor = fillColor3;
+        float lineWidth = strokeWidth;
         double zoom = overlayX > 0d
             ? overlayX
             : ZoomLevel;
         double left, top, right, bottom;
-        using (IPdfPage did = document2.GetPage(pageIdx))
+        using (IPdfPage annotationPage = document2.GetPage(pageIdx))
         {
-            if (did is not PdfiumPage page0)
+            if (annotationPage is not PdfiumPage pdfiumPage)
             {
                 RemoveEditorControls();
                 return;
             }
-            (left, top) = page0.DeviceToPagePoint(screenRect.Left, screenRect.Top, zoom);
-            (right, bottom) = page0.DeviceToPagePoint(screenRect.Right, screenRect.Bottom, zoom);
+            (left, top) = pdfiumPage.DeviceToPagePoint(screenRect.Left, screenRect.Top, zoom);
+            (right, bottom) = pdfiumPage.DeviceToPagePoint(screenRect.Right, screenRect.Bottom, zoom);
         }
         // Min and Max normalise the corners, since the page space from the conversion can flip the
         // vertical axis. For example, page tops of 700 and 650 become Top 650 and Bottom 700.
@@ -72,7 +72,7 @@ public partial class PdfViewer : TemplatedControl
             Right = (float)Math.Max(left, right),
             Bottom = (float)Math.Max(top, bottom)
         };
-        FloatRect insetRect = InsetRect(resizedRect, avf);
+        FloatRect insetRect = InsetRect(resizedRect, lineWidth);
         try
         {
             using IPdfPage page = await LoadPageAsync(pageIdx, default);
@@ -93,7 +93,7 @@ public partial class PdfViewer : TemplatedControl
                 // name after the annotation is deleted and recreated.
                 previous = BuildAnnotationEntry(pdfPage, pageIdx, annotationIdx);
                 AnnotationInfo info = previous?.Model ?? FindPageById(pdfPage, annotationIdx);
-                bool recreate = IsKindEnabled(pc);
+                bool recreate = IsKindEnabled(mode);
                 if (recreate)
                 {
                     // Recreated kinds are deleted and added again rather than resized. The
@@ -110,23 +110,23 @@ public partial class PdfViewer : TemplatedControl
                     annotationRect = resizedRect;
                 }
                 int newIndex;
-                switch (recreate ? pc : OperationCode.Code0)
+                switch (recreate ? mode : OperationCode.Code0)
                 {
                     case OperationCode.Code5:
-                        newIndex = pdfPage.AddRectangleAnnotation(insetRect, avb, avd, avf, cornerRadius, e.Rotation);
+                        newIndex = pdfPage.AddRectangleAnnotation(insetRect, strokeColor, fillColor, lineWidth, cornerRadius, e.Rotation);
                         break;
                     case OperationCode.Code6:
-                        newIndex = pdfPage.AddEllipseAnnotation(insetRect, avb, avd, avf, e.Rotation);
+                        newIndex = pdfPage.AddEllipseAnnotation(insetRect, strokeColor, fillColor, lineWidth, e.Rotation);
                         break;
                     case OperationCode.Code7:
-                        newIndex = pdfPage.AddPathAnnotation(insetRect, avb, avd, avf, isTextSelecting ? defaultPenWidth : highlightThickness, cornerRadius, isTextSelecting, defaultPenWidth, dashFraction, e.Rotation);
+                        newIndex = pdfPage.AddPathAnnotation(insetRect, strokeColor, fillColor, lineWidth, isTextSelecting ? defaultPenWidth : highlightThickness, cornerRadius, isTextSelecting, defaultPenWidth, dashFraction, e.Rotation);
                         break;
                     case OperationCode.Code3:
                     {
                         // The padding counts only when a stroke colour is set. The margin is 5
                         // plus the padding on each side, so a stroke of 2 gives a margin of 7 and
                         // leaves 14 less width for text.
-                        float padding = !avb.HasValue ? 0f : avf;
+                        float padding = !strokeColor.HasValue ? 0f : lineWidth;
                         double margin = 5d + padding;
                         float width = resizedRect.Right - resizedRect.Left;
                         double textHeight = MeasureTextHeight(annotationText, editorFontFamily, fontSizeOverride, fontAttributesOverride, width - 2d * margin);
@@ -140,11 +140,11 @@ public partial class PdfViewer : TemplatedControl
                             Bottom = resizedRect.Bottom,
                             Top = resizedRect.Bottom - height
                         };
-                        newIndex = PdfAnnotationHelper.CreateFreeTextAnnotation(pdfPage.PageHandle, pageIdx, resizedRect, annotationText, editorFontFamily, fontSizeOverride, fontAttributesOverride, textColor, avb, avd, avf, textAlignment, e.Rotation);
+                        newIndex = PdfAnnotationHelper.CreateFreeTextAnnotation(pdfPage.PageHandle, pageIdx, resizedRect, annotationText, editorFontFamily, fontSizeOverride, fontAttributesOverride, textColor, strokeColor, fillColor, lineWidth, textAlignment, e.Rotation);
                         // A negative index means creation failed, so no wrapped text is added.
                         if (newIndex >= 0)
                         {
-                            AddWrappedTextAnnotation(pdfPage, newIndex, resizedRect, annotationText, editorFontFamily, fontSizeOverride, fontAttributesOverride, textAlignment, textColor, avb, avd, avf);
+                            AddWrappedTextAnnotation(pdfPage, newIndex, resizedRect, annotationText, editorFontFamily, fontSizeOverride, fontAttributesOverride, textAlignment, textColor, strokeColor, fillColor, lineWidth);
                         }
                         break;
                     }
@@ -157,13 +157,13 @@ public partial class PdfViewer : TemplatedControl
                         // works on unrotated points; rotations of 0.001 or less are treated as
                         // none.
                         IReadOnlyList<IReadOnlyList<FloatExtent>> remapped = RemapPoints(Math.Abs(previousRotation) > 0.001 ? RotatePoints(pathPoints, centerX, centerY, -previousRotation) : pathPoints, annotationRect, resizedRect);
-                        FloatRect inkBounds = ComputeBounds(remapped, avf);
+                        FloatRect inkBounds = ComputeBounds(remapped, lineWidth);
                         float inkCenterX = (inkBounds.Left + inkBounds.Right) / 2f;
                         float inkCenterY = (inkBounds.Top + inkBounds.Bottom) / 2f;
                         // The rescaled strokes are rotated again about the centre of their own new
                         // bounds, so a 90-degree ink shape keeps its angle after resizing.
                         IReadOnlyList<IReadOnlyList<FloatExtent>> strokes = Math.Abs(e.Rotation) > 0.001 ? RotatePoints(remapped, inkCenterX, inkCenterY, e.Rotation) : remapped;
-                        newIndex = pdfPage.AddInkAnnotation(strokes, avb ?? new PdfAnnotationColor(0, 0, 0, byte.MaxValue), avf, hasArrowHead, e.Rotation, inkBounds);
+                        newIndex = pdfPage.AddInkAnnotation(strokes, strokeColor ?? new PdfAnnotationColor(0, 0, 0, byte.MaxValue), lineWidth, hasArrowHead, e.Rotation, inkBounds);
                         pathPoints = strokes;
                         annotationRect = inkBounds;
                         break;
@@ -177,7 +177,7 @@ public partial class PdfViewer : TemplatedControl
                             newIndex = annotationIdx;
                             break;
                         }
-                        newIndex = PdfAnnotationHelper.CreateStampAnnotation(pdfPage, resizedRect, 0d, 0d, annotationText ?? stampKind, stampKind, avb ?? DefaultStampColorFor(stampKind), e.Rotation, stampStyle, stampDate);
+                        newIndex = PdfAnnotationHelper.CreateStampAnnotation(pdfPage, resizedRect, 0d, 0d, annotationText ?? stampKind, stampKind, strokeColor ?? DefaultStampColorFor(stampKind), e.Rotation, stampStyle, stampDate);
                         break;
                     }
                     default:
@@ -193,11 +193,11 @@ public partial class PdfViewer : TemplatedControl
                 }
                 // Ink is skipped here because its points were already rotated and its rotation
                 // passed when it was created.
-                if (Math.Abs(e.Rotation) > 0.001 && newIndex >= 0 && pc != OperationCode.Code15)
+                if (Math.Abs(e.Rotation) > 0.001 && newIndex >= 0 && mode != OperationCode.Code15)
                 {
                     PdfAnnotationHelper.SetRotation(pdfPage, newIndex, e.Rotation);
                 }
-                if (pc != OperationCode.Code3)
+                if (mode != OperationCode.Code3)
                 {
                     ApplyTextToPage(pdfPage, newIndex);
                 }
@@ -220,8 +220,8 @@ public partial class PdfViewer : TemplatedControl
             // Undo entries are recorded only after the native lock is released.
             if (previousText.HasValue)
             {
-                (string avr, FloatRect avs) = previousText.GetValueOrDefault();
-                ResizeAnnotation(pageIdx, avr, avs, resizedRect);
+                (string annotationName, FloatRect previousBounds) = previousText.GetValueOrDefault();
+                ResizeAnnotation(pageIdx, annotationName, previousBounds, resizedRect);
             }
             else
             {
@@ -231,16 +231,16 @@ public partial class PdfViewer : TemplatedControl
             RemoveEditorControls();
             // The editor is removed before the annotation is added again, so only one set of
             // editor controls exists at a time.
-            await AddAnnotationAsync(pageIdx, pc, avb, avd, avf);
+            await AddAnnotationAsync(pageIdx, mode, strokeColor, fillColor, lineWidth);
             if (AutoSave)
             {
                 await SaveIfAutoSaveAsync();
             }
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
             RemoveEditorControls();
-            RaiseAnnotationError(PdfAnnotationOperation.Modify, string.Format(Strings.FailedToResizeTheAnnotationFormat, ex2.Message), ex2);
+            RaiseAnnotationError(PdfAnnotationOperation.Modify, string.Format(Strings.FailedToResizeTheAnnotationFormat, ex.Message), ex);
         }
         finally
         {
