@@ -57,10 +57,10 @@ internal sealed class CrossReferenceTable
             }
 
             if (!isXrefStreamSection
-                && trailerOfThisSection.Get("XRefStm") is PdfInteger s0
-                && visitedOffset.Add((int)s0.Value))
+                && trailerOfThisSection.Get("XRefStm") is PdfInteger xrefStreamOffset
+                && visitedOffset.Add((int)xrefStreamOffset.Value))
             {
-                ParseXrefStreamSection(pdf, (int)s0.Value, offsetByObject, objectStreamRef);
+                ParseXrefStreamSection(pdf, (int)xrefStreamOffset.Value, offsetByObject, objectStreamRef);
             }
 
             if (trailerOfThisSection.Get("Prev") is not PdfInteger prev)

@@ -264,15 +264,15 @@ internal static class AnnotationHitTester
     {
         var dx = endX - startX;
         var dy = endY - startY;
-        var l2 = dx * dx + dy * dy;
+        var lengthSquared = dx * dx + dy * dy;
         // A near-zero-length segment is treated as a single point.
-        if (l2 < 0.001)
+        if (lengthSquared < 0.001)
         {
             return Math.Sqrt((x - startX) * (x - startX) + (y - startY) * (y - startY));
         }
         // t is the projection of the point onto the segment, clamped so the nearest point stays
         // between the endpoints.
-        var t = Math.Clamp(((x - startX) * dx + (y - startY) * dy) / l2, 0, 1);
+        var t = Math.Clamp(((x - startX) * dx + (y - startY) * dy) / lengthSquared, 0, 1);
         var px = startX + t * dx;
         var py = startY + t * dy;
         return Math.Sqrt((x - px) * (x - px) + (y - py) * (y - py));

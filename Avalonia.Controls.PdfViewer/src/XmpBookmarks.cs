@@ -204,13 +204,13 @@ internal static class XmpBookmarks
         bk.Append("</rdf:Seq>\n</apple-preview:Bookmarks>\n</rdf:Description>\n");
         string injected = bk.ToString();
 
-        int inj = baseXml.LastIndexOf("</rdf:RDF>", StringComparison.Ordinal);
-        if (inj < 0)
+        int insertAt = baseXml.LastIndexOf("</rdf:RDF>", StringComparison.Ordinal);
+        if (insertAt < 0)
         {
             return baseXml + injected;
         }
 
-        return baseXml.Insert(inj, injected);
+        return baseXml.Insert(insertAt, injected);
     }
 
     private static string XmpAppleCleanXmpDisk()

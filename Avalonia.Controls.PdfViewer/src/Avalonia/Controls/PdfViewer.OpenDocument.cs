@@ -83,7 +83,7 @@ public partial class PdfViewer : TemplatedControl
 
         try
         {
-            using (IPdfPage page2 = await LoadPageAsync(pageIndex, CancellationToken.None))
+            using (IPdfPage page = await LoadPageAsync(pageIndex, CancellationToken.None))
             {
                 // If a move for this same note is already pending, no new before-snapshot is
                 // taken.
@@ -101,7 +101,7 @@ public partial class PdfViewer : TemplatedControl
                     Right = (float)pdfX + 12f,
                     Bottom = (float)pdfY + 12f,
                 };
-                await editor.RemoveAnnotationAsync(page2, annotIndex, rect, CancellationToken.None);
+                await editor.RemoveAnnotationAsync(page, annotIndex, rect, CancellationToken.None);
 
                 // The after-snapshot is taken only once the move is done, so the before and after
                 // states are recorded together.

@@ -152,9 +152,9 @@ public partial class PdfViewer : TemplatedControl
         // The flyout is reached through the old moreOptionsButton while that field still holds the
         // previous template's part. Moving this after the lookup would detach from the new flyout
         // instead and leave the old one subscribed.
-        if (moreOptionsButton?.Flyout is PopupFlyoutBase popupFlyoutBase)
+        if (moreOptionsButton?.Flyout is PopupFlyoutBase oldMoreOptionsFlyout)
         {
-            popupFlyoutBase.Opening -= OnVisibilityPropertiesChanged;
+            oldMoreOptionsFlyout.Opening -= OnVisibilityPropertiesChanged;
         }
 
         if (pageNumberTextBox != null)
@@ -390,9 +390,9 @@ public partial class PdfViewer : TemplatedControl
 
         // Pattern matching skips this step when there is no dropdown or when its flyout is not a
         // PopupFlyoutBase.
-        if (moreOptionsButton?.Flyout is PopupFlyoutBase popupFlyoutBase2)
+        if (moreOptionsButton?.Flyout is PopupFlyoutBase moreOptionsFlyout)
         {
-            popupFlyoutBase2.Opening += OnVisibilityPropertiesChanged;
+            moreOptionsFlyout.Opening += OnVisibilityPropertiesChanged;
         }
 
         // UpdateCommandVisibility runs after both the file and the print/share parts are looked
@@ -800,18 +800,18 @@ public partial class PdfViewer : TemplatedControl
         }
 
         // Opening is subscribed here for the format flyout.
-        if (ExtraDropDown?.Flyout is PopupFlyoutBase popupFlyoutBase3)
+        if (ExtraDropDown?.Flyout is PopupFlyoutBase formatFlyout)
         {
-            popupFlyoutBase3.Opening += SelectFirstCarouselItem;
+            formatFlyout.Opening += SelectFirstCarouselItem;
         }
 
         RebuildColorSwatches();
         SyncTextFormatControls();
         // The color picker is detached through the current fields just before they are replaced.
         // This is the same detach-then-lookup order used at the top, kept local to this group.
-        if (AnnotationDropDown?.Flyout is PopupFlyoutBase popupFlyoutBase4)
+        if (AnnotationDropDown?.Flyout is PopupFlyoutBase oldAnnotationFlyout)
         {
-            popupFlyoutBase4.Opening -= OnRebuildRequested;
+            oldAnnotationFlyout.Opening -= OnRebuildRequested;
         }
 
         if (saveButton != null)
@@ -873,9 +873,9 @@ public partial class PdfViewer : TemplatedControl
             hexColorInput2.KeyDown += OnHexInputKeyDown;
         }
 
-        if (AnnotationDropDown?.Flyout is PopupFlyoutBase popupFlyoutBase5)
+        if (AnnotationDropDown?.Flyout is PopupFlyoutBase annotationFlyout)
         {
-            popupFlyoutBase5.Opening += OnRebuildRequested;
+            annotationFlyout.Opening += OnRebuildRequested;
         }
 
         // RebuildAnnotationPanel and UpdateOverflowHost run last so they see every part found
