@@ -35,14 +35,14 @@ public partial class PdfViewer
         customZoomHandler?.RaiseCanExecuteChanged();
     }
 
-    private void OnSurfacePointerPressed(object a, PointerPressedEventArgs b)
+    private void OnSurfacePointerPressed(object sender, PointerPressedEventArgs e)
     {
         Border card = flyoutCard;
         if (card == null)
             return;
 
         // Only the card's own rect counts, so a click just outside the visible box doesn't pass.
-        Point position = b.GetPosition(card);
+        Point position = e.GetPosition(card);
         if (!new Rect(card.Bounds.Size).Contains(position))
             return;
 
@@ -51,7 +51,7 @@ public partial class PdfViewer
         flyoutSerial++;
 
         // Capture only Button presses.
-        if (contextFlyout == null || !b.GetCurrentPoint(card).Properties.IsLeftButtonPressed)
+        if (contextFlyout == null || !e.GetCurrentPoint(card).Properties.IsLeftButtonPressed)
             return;
         Visual hit = card.InputHitTest(position) as Visual;
         Button button = hit?.FindAncestorOfType<Button>(includeSelf: true);
@@ -63,13 +63,13 @@ public partial class PdfViewer
         dismissButton = button;
         // Capturing to the card routes the matching release to this card even if the pointer moves
         // off the button, so OnSurfacePointerReleased can decide whether to click.
-        b.Pointer.Capture(card);
+        e.Pointer.Capture(card);
         // Marking the press handled stops the popup from treating it as an outside press and
         // closing before the release arrives.
-        b.Handled = true;   // block Popup self-close
+        e.Handled = true;   // block Popup self-close
     }
 
-    private void OnSurfacePointerReleased(object a, PointerReleasedEventArgs b)
+    private void OnSurfacePointerReleased(object sender, PointerReleasedEventArgs e)
     {
         isPointerDown = false;
 
@@ -80,7 +80,7 @@ public partial class PdfViewer
         if (pressed == null || flyoutCard is not { } box)
             return;
 
-        Visual hit = box.InputHitTest(b.GetPosition(box)) as Visual;
+        Visual hit = box.InputHitTest(e.GetPosition(box)) as Visual;
         // A release counts when it lands on the pressed button itself or on any visual inside it,
         // such as its icon or label.
         bool releasedOnButton = hit != null && (hit == pressed || pressed.IsVisualAncestorOf(hit));
@@ -96,7 +96,7 @@ public partial class PdfViewer
         if (releasedOnButton)
             pressed.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
-        b.Handled = true;
+        e.Handled = true;
     }
 
     private void CloseContextPopup()
@@ -111,24 +111,24 @@ public partial class PdfViewer
         flyoutCard = null;
     }
 
-    private bool HandleContextRequest(SelectionHighlightCanvas a, double b, double c)
+    private bool HandleContextRequest(SelectionHighlightCanvas pageView, double pdfX, double pdfY)
     {
-        if (a.Page == null)
+        if (pageView.Page == null)
             return false;
 
         // The checks run in priority order: a link under the point wins, then a selected
         // annotation, then selected text under the point, then paste. The first match shows its
         // menu and returns true.
-        if (HitTestLink(a, b, c) is { } link)
+        if (HitTestLink(pageView, pdfX, pdfY) is { } link)
         {
             ResetAllAnnotationTools();
-            this.ShowLinkContextMenu(a, link.Item1, link.Item2, link.Item3);
+            this.ShowLinkContextMenu(pageView, link.Item1, link.Item2, link.Item3);
             return true;
         }
 
         // The edit hit test is attempted only when CurrentPageIndex is negative.
         if (CurrentPageIndex < 0)
-            this.TryHitTestEdit(a, b, c);
+            this.TryHitTestEdit(pageView, pdfX, pdfY);
 
         if (HasSelectedAnnotation && annotationMode != OperationCode.Code2)
         {
@@ -136,7 +136,7 @@ public partial class PdfViewer
             return true;
         }
 
-        if (selection.HasSelection && a.HitTest(b, c))
+        if (selection.HasSelection && pageView.HitTest(pdfX, pdfY))
         {
             this.ShowSelectedTextContextMenu();
             return true;
@@ -164,10 +164,10 @@ public partial class PdfViewer
         return BoxShadows.Parse("0 0 0 1 #14000000, 0 4 12 -2 #29000000");
     }
 
-    private Control BuildFormatMenu(IList<ContextMenuItem> a)
+    private Control BuildFormatMenu(IList<ContextMenuItem> items)
     {
         StackPanel panel = new() { Orientation = Orientation.Vertical, MinWidth = 160 };
-        foreach (ContextMenuItem item in a)
+        foreach (ContextMenuItem item in items)
         {
             // Checked items render as a 1 px horizontal divider instead of a button, and their
             // command is never wired.
@@ -211,10 +211,10 @@ public partial class PdfViewer
         return panel;
     }
 
-    private Control BuildToolbarItems(IList<ContextMenuItem> a)
+    private Control BuildToolbarItems(IList<ContextMenuItem> items)
     {
         StackPanel panel = new() { Orientation = Orientation.Horizontal, Spacing = 2 };
-        foreach (ContextMenuItem item in a)
+        foreach (ContextMenuItem item in items)
         {
             // Checked items become a 1 px vertical divider in the toolbar.
             if (item.IsChecked)

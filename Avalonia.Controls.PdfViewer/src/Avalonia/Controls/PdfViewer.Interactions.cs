@@ -81,12 +81,12 @@ public partial class PdfViewer
             isBusy = false;
     }
 
-    private void OnPointerPressedOutside(object a, PointerPressedEventArgs b)
+    private void OnPointerPressedOutside(object sender, PointerPressedEventArgs e)
     {
         if (!HasSelectedAnnotation)
             return;
 
-        if (b.Source is not Visual pressed)
+        if (e.Source is not Visual pressed)
             return;
 
         // Presses on the viewer itself or anything inside it, in either the visual or the logical
@@ -159,9 +159,9 @@ public partial class PdfViewer
         }
     }
 
-    private void OnDrawToggleChanged(object a, RoutedEventArgs b)
+    private void OnDrawToggleChanged(object sender, RoutedEventArgs e)
     {
-        if (a is not ToggleButton button)
+        if (sender is not ToggleButton button)
             return;
 
         if (button.IsChecked == true)
