@@ -115,7 +115,7 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
     /// Delimiters, '#' itself, and bytes outside 33..126 are hex-escaped. For example, a space
     /// becomes #20.
     /// </summary>
-    private static bool UseEscape(byte a) => a switch
+    private static bool UseEscape(byte value) => value switch
     {
         (byte)'#' or (byte)'%' or (byte)'(' or (byte)')' or (byte)'/' or (byte)'<' or (byte)'>' or (byte)'[' or (byte)']' or (byte)'{' or (byte)'}' => true,
         < 33 or > 126 => true,
@@ -127,14 +127,14 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
     private void WriteString(byte[] bytes)
     {
         _stream.Write("("u8);
-        foreach (byte a in bytes)
+        foreach (byte value in bytes)
         {
-            switch (a)
+            switch (value)
             {
                 // Parentheses and backslash are escaped so the literal string stays balanced.
                 case (byte)'(' or (byte)')' or (byte)'\\':
                     _stream.WriteByte((byte)'\\');
-                    _stream.WriteByte(a);
+                    _stream.WriteByte(value);
                     break;
                 case (byte)'\n':
                     _stream.Write("\\n"u8);
@@ -146,7 +146,7 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
                     _stream.Write("\\t"u8);
                     break;
                 default:
-                    _stream.WriteByte(a);
+                    _stream.WriteByte(value);
                     break;
             }
         }
@@ -172,14 +172,14 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
     /// <summary>
     /// A value is only echoed byte-for-byte if its recorded offsets point at valid source bytes.
     /// </summary>
-    private bool IsEligibleOriginalRange(PdfObject a)
+    private bool IsEligibleOriginalRange(PdfObject value)
     {
         // An empty or inverted range has no source bytes to echo.
-        if (a.End <= a.Start)
+        if (value.End <= value.Start)
             return false;
-        if (a.Start < 0)
+        if (value.Start < 0)
             return false;
-        if (a.End > _original.Length)
+        if (value.End > _original.Length)
             return false;
         return true;
     }

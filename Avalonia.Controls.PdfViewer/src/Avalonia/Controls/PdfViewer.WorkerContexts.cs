@@ -198,9 +198,9 @@ public partial class PdfViewer : TemplatedControl
                 .FirstOrDefault(AnnotationPredicate ??= new Func<AnnotationInfo, bool>(MatchesAnnotationIndex));
         }
 
-        internal bool MatchesAnnotationIndex(AnnotationInfo a)
+        internal bool MatchesAnnotationIndex(AnnotationInfo annotation)
         {
-            return a.AnnotationIndex == annotationIndex;
+            return annotation.AnnotationIndex == annotationIndex;
         }
     }
 
