@@ -7,22 +7,22 @@ internal static class StreamDecoder
 {
     private const int ChunkSize = 65536;
 
-    public static byte[] DecodeStream(ReadOnlyMemory<byte> d, PdfStream s)
+    public static byte[] DecodeStream(ReadOnlyMemory<byte> data, PdfStream stream)
     {
         // The raw content is copied so decoding never modifies the source buffer.
-        var r = d[s.ContentStart..s.StreamEnd].ToArray();   // copy only the raw content
-        var c = GetNames(s.Dict.Get("Filter"));
-        var p = s.Dict.Get("DecodeParms");
-        var firstParms = p switch
-        { PdfArray x => x.Items.Count > 0 ? x.Items[0] as PdfDictionary : null, PdfDictionary x2 => x2, _ => null };
-        foreach (var filter in c)
+        var content = data[stream.ContentStart..stream.StreamEnd].ToArray();   // copy only the raw content
+        var filters = GetNames(stream.Dict.Get("Filter"));
+        var decodeParms = stream.Dict.Get("DecodeParms");
+        var firstParms = decodeParms switch
+        { PdfArray parmsArray => parmsArray.Items.Count > 0 ? parmsArray.Items[0] as PdfDictionary : null, PdfDictionary parmsDictionary => parmsDictionary, _ => null };
+        foreach (var filter in filters)
         {
             if (filter is "FlateDecode" or "Fl")
-            { r = Flate(r, firstParms); }
+            { content = Flate(content, firstParms); }
             else
             { throw new PdfException2("Stream filter /" + filter + " is not supported here"); }
         }
-        return r;
+        return content;
     }
 
     private static List<string> GetNames(PdfObject o)
@@ -40,70 +40,70 @@ internal static class StreamDecoder
         return names;
     }
 
-    private static byte[] Flate(byte[] d, PdfDictionary f)
+    private static byte[] Flate(byte[] data, PdfDictionary decodeParms)
     {
-        using var i = new MemoryStream(d);
-        using var z = new ZLibStream(i, CompressionMode.Decompress);
-        using var o = new MemoryStream();
-        var b = new byte[ChunkSize];
-        int r;
-        while ((r = z.Read(b, 0, b.Length)) > 0)
+        using var input = new MemoryStream(data);
+        using var zlib = new ZLibStream(input, CompressionMode.Decompress);
+        using var output = new MemoryStream();
+        var buffer = new byte[ChunkSize];
+        int count;
+        while ((count = zlib.Read(buffer, 0, buffer.Length)) > 0)
         {
             // Decoded output is capped at 64 MiB to bound memory for highly compressed input.
-            if (o.Length + r > 64L * 1024 * 1024) throw new PdfException2("Stream too large to decode");
-            o.Write(b, 0, r);
+            if (output.Length + count > 64L * 1024 * 1024) throw new PdfException2("Stream too large to decode");
+            output.Write(buffer, 0, count);
         }
-        return Predictor(o.ToArray(), f);
+        return Predictor(output.ToArray(), decodeParms);
     }
 
-    private static byte[] Predictor(byte[] d, PdfDictionary p)
+    private static byte[] Predictor(byte[] data, PdfDictionary decodeParms)
     {
-        int pred = (int)((p?.Get("Predictor") as PdfInteger)?.Value ?? 1);
-        if (pred <= 1) return d;
-        long colorsValue = Math.Max(1L, (p?.Get("Colors") as PdfInteger)?.Value ?? 1);
-        int bpc = (int)((p?.Get("BitsPerComponent") as PdfInteger)?.Value ?? 8);
-        long columnsValue = (p?.Get("Columns") as PdfInteger)?.Value ?? 1;
+        int pred = (int)((decodeParms?.Get("Predictor") as PdfInteger)?.Value ?? 1);
+        if (pred <= 1) return data;
+        long colorsValue = Math.Max(1L, (decodeParms?.Get("Colors") as PdfInteger)?.Value ?? 1);
+        int bpc = (int)((decodeParms?.Get("BitsPerComponent") as PdfInteger)?.Value ?? 8);
+        long columnsValue = (decodeParms?.Get("Columns") as PdfInteger)?.Value ?? 1;
         if (bpc != 8) throw new PdfException2($"Predictor with {bpc} bits per component is not supported here");
         if (columnsValue < 1) throw new PdfException2($"Invalid predictor /Columns value {columnsValue}");
         // Data shorter than one row returns the bytes unchanged for TIFF and an empty result for
         // PNG.
-        if (colorsValue > d.Length || columnsValue > d.Length || colorsValue * columnsValue > d.Length)
-            return pred == 2 ? d : Array.Empty<byte>(); // not even one complete row
+        if (colorsValue > data.Length || columnsValue > data.Length || colorsValue * columnsValue > data.Length)
+            return pred == 2 ? data : Array.Empty<byte>(); // not even one complete row
         int bpp = (int)colorsValue;            // bytes per pixel
         int rowBytes = (int)columnsValue * bpp;
         if (pred == 2)              // TIFF sub-row predictor
         {
             // TIFF prediction adds each byte to the one a pixel to its left; a trailing partial
             // row is left as is.
-            for (int r = 0; r + rowBytes <= d.Length; r += rowBytes)
+            for (int row = 0; row + rowBytes <= data.Length; row += rowBytes)
                 for (int i = bpp; i < rowBytes; i++)
-                    d[r + i] = (byte)(d[r + i] + d[r + i - bpp]);
-            return d;
+                    data[row + i] = (byte)(data[row + i] + data[row + i - bpp]);
+            return data;
         }
         // Each PNG row carries one filter-type byte; a trailing partial row is dropped, e.g. 25
         // bytes with 4-byte rows gives 5 rows.
-        int rows = d.Length / (rowBytes + 1);
+        int rows = data.Length / (rowBytes + 1);
         var outB = new byte[rows * rowBytes];
         var prev = new byte[rowBytes];
-        for (int r = 0; r < rows; r++)
+        for (int row = 0; row < rows; row++)
         {
-            int off = r * (rowBytes + 1);
-            byte pos = d[off];
-            int outOff = r * rowBytes;
+            int off = row * (rowBytes + 1);
+            byte filterType = data[off];
+            int outOff = row * rowBytes;
             for (int k = 0; k < rowBytes; k++)
             {
                 int x = outOff + k;
-                byte a = k >= bpp ? outB[x - bpp] : (byte)0;
+                byte left = k >= bpp ? outB[x - bpp] : (byte)0;
                 // Before the first pixel, the left and upper-left neighbours count as zero.
-                byte c = k >= bpp ? prev[k - bpp] : (byte)0;
-                byte cur = (byte)(pos switch
+                byte upperLeft = k >= bpp ? prev[k - bpp] : (byte)0;
+                byte cur = (byte)(filterType switch
                 {
-                    0 => d[off + 1 + k],
-                    1 => d[off + 1 + k] + a,
-                    2 => d[off + 1 + k] + prev[k],
-                    3 => d[off + 1 + k] + (a + prev[k]) / 2,
-                    4 => PaethPredictor(a, prev[k], c) + d[off + 1 + k],
-                    _ => throw new PdfException2($"Unknown PNG predictor row type {pos}"),
+                    0 => data[off + 1 + k],
+                    1 => data[off + 1 + k] + left,
+                    2 => data[off + 1 + k] + prev[k],
+                    3 => data[off + 1 + k] + (left + prev[k]) / 2,
+                    4 => PaethPredictor(left, prev[k], upperLeft) + data[off + 1 + k],
+                    _ => throw new PdfException2($"Unknown PNG predictor row type {filterType}"),
                 });
                 outB[x] = cur;
             }
