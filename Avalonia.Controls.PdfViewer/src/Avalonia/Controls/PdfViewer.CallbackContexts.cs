@@ -59,21 +59,21 @@ public partial class PdfViewer : TemplatedControl
         internal async Task<(IPdfPage page, Bitmap bitmap, IReadOnlyList<global::AnnotationInfo> annotations)> RenderPageBitmapAsync()
         {
             global::PdfDocumentAdapter documentAdapter = doc as global::PdfDocumentAdapter;
-            IPdfPage p = documentAdapter != null ? (await documentAdapter.GetPageAsync(pageIndex, this.ct)) : doc.GetPage(pageIndex);
+            IPdfPage page = documentAdapter != null ? (await documentAdapter.GetPageAsync(pageIndex, this.ct)) : doc.GetPage(pageIndex);
             try
             {
                 global::PdfiumAdapter pdfiumAdapter = bitmapAdapter as global::PdfiumAdapter;
                 if (pdfiumAdapter != null)
                 {
-                    var (renderedBitmap, annotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(p, scale, dpiScale, this.ct);
-                    return (p, renderedBitmap, annotations);
+                    var (renderedBitmap, annotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(page, scale, dpiScale, this.ct);
+                    return (page, renderedBitmap, annotations);
                 }
-                Bitmap pageBitmap = await bitmapAdapter.RenderPageAsync(p, scale, dpiScale, this.ct);
-                return (p, pageBitmap, Array.Empty<global::AnnotationInfo>());
+                Bitmap pageBitmap = await bitmapAdapter.RenderPageAsync(page, scale, dpiScale, this.ct);
+                return (page, pageBitmap, Array.Empty<global::AnnotationInfo>());
             }
             catch
             {
-                p.Dispose();
+                page.Dispose();
                 throw;
             }
         }

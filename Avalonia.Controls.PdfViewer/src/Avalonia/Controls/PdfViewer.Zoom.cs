@@ -23,16 +23,16 @@ public partial class PdfViewer
 
     private void UpdateZoomMenuSelection()
     {
-        double z = ZoomLevel;
+        double zoom = ZoomLevel;
 
         SetMenuItemSelected(fitPageItem, zoomMode == PdfZoomMode.FitPage);
         SetMenuItemSelected(fitWidthItem, zoomMode == PdfZoomMode.FitWidth);
         // The 0.001 tolerance lets computed zoom values match the fixed entries despite
         // floating-point error; fit modes never mark a percentage entry.
-        SetMenuItemSelected(zoom100Item, zoomMode == PdfZoomMode.Manual && Math.Abs(z - 1.00) < 0.001);
-        SetMenuItemSelected(zoom75Item, zoomMode == PdfZoomMode.Manual && Math.Abs(z - 0.75) < 0.001);
-        SetMenuItemSelected(zoom50Item, zoomMode == PdfZoomMode.Manual && Math.Abs(z - 0.50) < 0.001);
-        SetMenuItemSelected(zoom25Item, zoomMode == PdfZoomMode.Manual && Math.Abs(z - 0.25) < 0.001);
+        SetMenuItemSelected(zoom100Item, zoomMode == PdfZoomMode.Manual && Math.Abs(zoom - 1.00) < 0.001);
+        SetMenuItemSelected(zoom75Item, zoomMode == PdfZoomMode.Manual && Math.Abs(zoom - 0.75) < 0.001);
+        SetMenuItemSelected(zoom50Item, zoomMode == PdfZoomMode.Manual && Math.Abs(zoom - 0.50) < 0.001);
+        SetMenuItemSelected(zoom25Item, zoomMode == PdfZoomMode.Manual && Math.Abs(zoom - 0.25) < 0.001);
     }
 
     private static void SetMenuItemSelected(MenuItem? item, bool selected)
