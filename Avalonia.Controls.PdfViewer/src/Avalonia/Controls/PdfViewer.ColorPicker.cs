@@ -96,7 +96,7 @@ namespace Avalonia.Controls
         }
         private void UpdateHexText()
         {
-            if (hexColorInput2 == null) return;
+            if (hexColorInput == null) return;
             PdfAnnotationColor? color;
             // In Jpeg mode a single current colour is edited. In the other modes the fill/stroke
             // toggle decides which colour the field shows.
@@ -114,7 +114,7 @@ namespace Avalonia.Controls
             }
             // The alpha pair is shown only when the colour is not fully opaque, so opaque colours
             // round-trip as 6 digits. An empty string means the current target has no colour.
-            hexColorInput2.Text = color.HasValue
+            hexColorInput.Text = color.HasValue
                 ? (color.Value.A < 255 ? $"{color.Value.R:X2}{color.Value.G:X2}{color.Value.B:X2}{color.Value.A:X2}" : $"{color.Value.R:X2}{color.Value.G:X2}{color.Value.B:X2}")
                 : "";
         }
@@ -136,11 +136,11 @@ namespace Avalonia.Controls
             btn.Click += OnSwatchClick;
             // The swatch panel must already exist when this is called. There is no null guard
             // here, unlike RefreshSwatchSelection.
-            colorSwatchPanel2!.Children.Add(btn);
+            colorSwatchPanel!.Children.Add(btn);
         }
         private void RefreshSwatchSelection()
         {
-            if (colorSwatchPanel2 == null) return;
+            if (colorSwatchPanel == null) return;
             var selectedTool = GetPanelMode();
             Avalonia.Media.Color? selectedColor = null;
             if (selectedTool == ImageFormat.Jpeg)
@@ -153,7 +153,7 @@ namespace Avalonia.Controls
                 var tc = isSecondaryMode ? GetFillColor() : GetStrokeColor();
                 if (tc != null) { var c = tc.Value; selectedColor = Avalonia.Media.Color.FromRgb(c.R, c.G, c.B); }
             }
-            foreach (var child in colorSwatchPanel2.Children)
+            foreach (var child in colorSwatchPanel.Children)
             {
                 if (child is Button btn && btn.Tag is Avalonia.Media.Color swatchColor)
                 {
@@ -182,20 +182,20 @@ namespace Avalonia.Controls
                     }
                 }
             }
-            if (noColorButton2 != null)
+            if (noColorButton != null)
             {
                 // The no-colour button is marked only when no colour resolves and the mode is not
                 // Png. In Jpeg mode a colour always resolves, so only a cleared Tiff fill or
                 // stroke reaches this branch.
                 if (!selectedColor.HasValue && selectedTool != ImageFormat.Png)
                 {
-                    noColorButton2.Classes.Add("color-swatch-selected");
-                    noColorButton2.BorderBrush = SwatchSelectedBorderBrush;
+                    noColorButton.Classes.Add("color-swatch-selected");
+                    noColorButton.BorderBrush = SwatchSelectedBorderBrush;
                 }
                 else
                 {
-                    noColorButton2.Classes.Remove("color-swatch-selected");
-                    noColorButton2.BorderBrush = new SolidColorBrush(Avalonia.Media.Color.FromRgb(0xD0, 0xD0, 0xD0));
+                    noColorButton.Classes.Remove("color-swatch-selected");
+                    noColorButton.BorderBrush = new SolidColorBrush(Avalonia.Media.Color.FromRgb(0xD0, 0xD0, 0xD0));
                 }
             }
         }
@@ -274,8 +274,8 @@ namespace Avalonia.Controls
         private void OnHexInputKeyDown(object? sender, KeyEventArgs e)
         {
             // Input is committed only on Enter. Other keys leave the field free for editing.
-            if (e.Key != Key.Enter || hexColorInput2 == null) return;
-            var text = hexColorInput2.Text?.Trim() ?? "";
+            if (e.Key != Key.Enter || hexColorInput == null) return;
+            var text = hexColorInput.Text?.Trim() ?? "";
             // A leading '#' is optional. Inner whitespace is not stripped, so "FF 800" fails the
             // length check and is ignored.
             text = text.TrimStart('#').Trim();
@@ -338,7 +338,7 @@ namespace Avalonia.Controls
                 // The text is rewritten in the canonical form: uppercase, no '#', alpha appended
                 // only when below 255. For example, "#ff8000" becomes "FF8000" and "ff800080"
                 // becomes "FF800080".
-                hexColorInput2.Text = a < 255 ? $"{r:X2}{g:X2}{b:X2}{a:X2}" : $"{r:X2}{g:X2}{b:X2}";
+                hexColorInput.Text = a < 255 ? $"{r:X2}{g:X2}{b:X2}{a:X2}" : $"{r:X2}{g:X2}{b:X2}";
                 RefreshSwatchSelection();
             }
         }

@@ -498,7 +498,7 @@ public partial class PdfViewer : TemplatedControl
         }
 
         bool hasResults = pageCache.Count > 0;
-        bool isSearchFocused = searchBox2?.IsKeyboardFocusWithin == true;
+        bool isSearchFocused = searchCluster?.IsKeyboardFocusWithin == true;
         // Option toggles stay visible while the box is focused so they can be set before typing.
         bool expandSearch = hasResults || !string.IsNullOrEmpty(SearchQuery) || isSearchFocused;
 

@@ -168,8 +168,8 @@ public partial class PdfViewer
         if (fileSection != null)
             fileSection.IsVisible = showFileSection;
 
-        if (fileSection2 != null)
-            fileSection2.IsVisible = showFileSection;
+        if (fileSeparator != null)
+            fileSeparator.IsVisible = showFileSection;
 
         // Print and share show only when the host handles the request event or the platform
         // service reports support, so a visible button always has something to call.
@@ -187,8 +187,8 @@ public partial class PdfViewer
         if (printShareSection != null)
             printShareSection.IsVisible = showPrint || showShare;
 
-        if (printShareSection2 != null)
-            printShareSection2.IsVisible = showPrint || showShare;
+        if (printShareSeparator != null)
+            printShareSeparator.IsVisible = showPrint || showShare;
     }
 
     /// <summary>

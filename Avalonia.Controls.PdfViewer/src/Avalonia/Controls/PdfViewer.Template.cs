@@ -92,10 +92,10 @@ public partial class PdfViewer : TemplatedControl
 
         // The focus handler is attached to both GotFocus and LostFocus, so removing only one of
         // them would leave a duplicate after the next template change.
-        if (searchBox2 != null)
+        if (searchCluster != null)
         {
-            searchBox2.GotFocus -= OnInitialized;
-            searchBox2.LostFocus -= OnInitialized;
+            searchCluster.GotFocus -= OnInitialized;
+            searchCluster.LostFocus -= OnInitialized;
         }
 
         if (searchToggleButton != null)
@@ -285,13 +285,13 @@ public partial class PdfViewer : TemplatedControl
         matchCaseToggle = e.NameScope.Find<ToggleButton>("PART_SearchMatchCaseToggle");
         searchWholeWordToggle = e.NameScope.Find<ToggleButton>("PART_SearchWholeWordToggle");
         searchPrevButton = e.NameScope.Find<Button>("PART_SearchNextButton");
-        searchBox2 = e.NameScope.Find<Control>("PART_SearchCluster");
+        searchCluster = e.NameScope.Find<Control>("PART_SearchCluster");
         searchToggleButton = e.NameScope.Find<Button>("PART_SearchToggleButton");
         searchCloseButton = e.NameScope.Find<Button>("PART_SearchCloseButton");
-        if (searchBox2 != null)
+        if (searchCluster != null)
         {
-            searchBox2.GotFocus += OnInitialized;
-            searchBox2.LostFocus += OnInitialized;
+            searchCluster.GotFocus += OnInitialized;
+            searchCluster.LostFocus += OnInitialized;
         }
 
         if (searchToggleButton != null)
@@ -350,7 +350,7 @@ public partial class PdfViewer : TemplatedControl
         saveMenuItem = e.NameScope.Find<Button>("PART_SaveMenuItem");
         saveAsMenuItem = e.NameScope.Find<Button>("PART_SaveAsMenuItem");
         fileSection = e.NameScope.Find<Control>("PART_FileSection");
-        fileSection2 = e.NameScope.Find<Control>("PART_FileSeparator");
+        fileSeparator = e.NameScope.Find<Control>("PART_FileSeparator");
         if (openMenuItem != null)
         {
             // Commands are reassigned on every template application, because a new template brings
@@ -375,7 +375,7 @@ public partial class PdfViewer : TemplatedControl
         printButton = e.NameScope.Find<Button>("PART_PrintMenuItem");
         shareButton = e.NameScope.Find<Button>("PART_ShareMenuItem");
         printShareSection = e.NameScope.Find<Control>("PART_PrintShareSection");
-        printShareSection2 = e.NameScope.Find<Control>("PART_PrintShareSeparator");
+        printShareSeparator = e.NameScope.Find<Control>("PART_PrintShareSeparator");
         if (printButton != null)
         {
             printButton.Command = PrintCommand;
@@ -706,9 +706,9 @@ public partial class PdfViewer : TemplatedControl
             alignRightToggle.IsCheckedChanged -= OnTextAlignClicked;
         }
 
-        if (noColorButton != null)
+        if (textColorButton != null)
         {
-            noColorButton.Click -= SelectSecondCarouselItem;
+            textColorButton.Click -= SelectSecondCarouselItem;
         }
 
         if (colorBackButton != null)
@@ -716,9 +716,9 @@ public partial class PdfViewer : TemplatedControl
             colorBackButton.Click -= SelectFirstCarouselItemOnClick;
         }
 
-        if (hexColorInput != null)
+        if (textColorHexInput != null)
         {
-            hexColorInput.KeyDown -= OnHexColorInputKeyDown;
+            textColorHexInput.KeyDown -= OnHexColorInputKeyDown;
         }
 
         if (ExtraDropDown?.Flyout is PopupFlyoutBase oldFormatFlyout)
@@ -736,12 +736,12 @@ public partial class PdfViewer : TemplatedControl
         alignCenterToggle = e.NameScope.Find<ToggleButton>("PART_TextAlignCenterButton");
         alignRightToggle = e.NameScope.Find<ToggleButton>("PART_TextAlignRightButton");
         colorIndicator = e.NameScope.Find<Border>("PART_TextColorIndicator");
-        noColorButton = e.NameScope.Find<Button>("PART_TextColorButton");
+        textColorButton = e.NameScope.Find<Button>("PART_TextColorButton");
         fillIndicator = e.NameScope.Find<Border>("PART_TextFormatColorBar");
         formatCarousel = e.NameScope.Find<Carousel>("PART_TextFormatCarousel");
         colorBackButton = e.NameScope.Find<Button>("PART_TextColorBackButton");
-        colorSwatchPanel = e.NameScope.Find<WrapPanel>("PART_TextColorSwatchPanel");
-        hexColorInput = e.NameScope.Find<TextBox>("PART_TextColorHexInput");
+        textColorSwatchPanel = e.NameScope.Find<WrapPanel>("PART_TextColorSwatchPanel");
+        textColorHexInput = e.NameScope.Find<TextBox>("PART_TextColorHexInput");
         // The text-format handlers are attached here; the old parts were detached before the
         // lookups above.
         if (fontComboBox != null)
@@ -784,9 +784,9 @@ public partial class PdfViewer : TemplatedControl
             alignRightToggle.IsCheckedChanged += OnTextAlignClicked;
         }
 
-        if (noColorButton != null)
+        if (textColorButton != null)
         {
-            noColorButton.Click += SelectSecondCarouselItem;
+            textColorButton.Click += SelectSecondCarouselItem;
         }
 
         if (colorBackButton != null)
@@ -794,9 +794,9 @@ public partial class PdfViewer : TemplatedControl
             colorBackButton.Click += SelectFirstCarouselItemOnClick;
         }
 
-        if (hexColorInput != null)
+        if (textColorHexInput != null)
         {
-            hexColorInput.KeyDown += OnHexColorInputKeyDown;
+            textColorHexInput.KeyDown += OnHexColorInputKeyDown;
         }
 
         // Opening is subscribed here for the format flyout.
@@ -824,14 +824,14 @@ public partial class PdfViewer : TemplatedControl
             saveAsButton.Click -= OnPrimaryTargetSelected;
         }
 
-        if (noColorButton2 != null)
+        if (noColorButton != null)
         {
-            noColorButton2.Click -= OnClearColorClicked;
+            noColorButton.Click -= OnClearColorClicked;
         }
 
-        if (hexColorInput2 != null)
+        if (hexColorInput != null)
         {
-            hexColorInput2.KeyDown -= OnHexInputKeyDown;
+            hexColorInput.KeyDown -= OnHexInputKeyDown;
         }
 
         AnnotationDropDown = e.NameScope.Find<DropDownButton>("PART_ColorPickerDropDown");
@@ -842,14 +842,14 @@ public partial class PdfViewer : TemplatedControl
         // OnPrimaryTargetSelected.
         saveButton = e.NameScope.Find<Button>("PART_FillTabButton");
         saveAsButton = e.NameScope.Find<Button>("PART_StrokeTabButton");
-        noColorButton2 = e.NameScope.Find<Button>("PART_NoColorButton");
+        noColorButton = e.NameScope.Find<Button>("PART_NoColorButton");
         primaryColorPreview = e.NameScope.Find<Border>("PART_FillModeIndicator");
         fillNoColorLine = e.NameScope.Find<Avalonia.Controls.Shapes.Line>("PART_FillNoColorLine");
         secondaryColorPreview = e.NameScope.Find<Border>("PART_StrokeModeIndicator");
         colorIndicatorLine = e.NameScope.Find<Avalonia.Controls.Shapes.Line>("PART_StrokeNoColorLine");
-        colorSwatchPanel2 = e.NameScope.Find<WrapPanel>("PART_ColorSwatchPanel");
+        colorSwatchPanel = e.NameScope.Find<WrapPanel>("PART_ColorSwatchPanel");
         hexSeparator = e.NameScope.Find<Border>("PART_ColorSwatchSeparator");
-        hexColorInput2 = e.NameScope.Find<TextBox>("PART_HexColorInput");
+        hexColorInput = e.NameScope.Find<TextBox>("PART_HexColorInput");
         // passwordBackdrop holds the hex separator part.
         passwordBackdrop = e.NameScope.Find<Border>("PART_HexSeparator");
         footerGrid = e.NameScope.Find<Grid>("PART_ColorFooterRow");
@@ -863,14 +863,14 @@ public partial class PdfViewer : TemplatedControl
             saveAsButton.Click += OnPrimaryTargetSelected;
         }
 
-        if (noColorButton2 != null)
+        if (noColorButton != null)
         {
-            noColorButton2.Click += OnClearColorClicked;
+            noColorButton.Click += OnClearColorClicked;
         }
 
-        if (hexColorInput2 != null)
+        if (hexColorInput != null)
         {
-            hexColorInput2.KeyDown += OnHexInputKeyDown;
+            hexColorInput.KeyDown += OnHexInputKeyDown;
         }
 
         if (AnnotationDropDown?.Flyout is PopupFlyoutBase annotationFlyout)

@@ -178,11 +178,11 @@ public partial class PdfViewer : TemplatedControl
         // The active tool is refreshed before the null check, so tool state stays current even
         // when the swatch panel is not templated.
         UpdateActiveTool();
-        if (colorSwatchPanel2 is null) return;
+        if (colorSwatchPanel is null) return;
 
         // Swatches are cleared before every branch, including the hidden one, so no stale swatches
         // remain from an earlier mode.
-        colorSwatchPanel2.Children.Clear();
+        colorSwatchPanel.Children.Clear();
 
         // Mode decides the layout: Png hides the panel, Jpeg shows a single color with swatches
         // only, and any other value (Tiff) shows the full panel with tabs and previews.
@@ -259,9 +259,9 @@ public partial class PdfViewer : TemplatedControl
     {
         if (passwordBackdrop is not null) passwordBackdrop.IsVisible = visible;
         if (footerGrid is not null) footerGrid.IsVisible = visible;
-        if (noColorButton2 is not null) noColorButton2.IsVisible = visible && showNoColor;
+        if (noColorButton is not null) noColorButton.IsVisible = visible && showNoColor;
         // The parent is hidden along with the button, so its layout slot collapses too.
-        if (noColorButton2?.Parent is Control noColorHost) noColorHost.IsVisible = visible && showNoColor;
+        if (noColorButton?.Parent is Control noColorHost) noColorHost.IsVisible = visible && showNoColor;
     }
 
     private void UpdateColorModeTabs()

@@ -42,22 +42,22 @@ public partial class PdfViewer
 
     private void RebuildColorSwatches()
     {
-        if (colorSwatchPanel is null) return;
-        colorSwatchPanel.Children.Clear();
+        if (textColorSwatchPanel is null) return;
+        textColorSwatchPanel.Children.Clear();
 
         // Swatch order is the single colours, then every first colour of the pairs, then every
         // second colour.
         foreach (var color in colorSwatches)
-            AddColorSwatch2(color);
+            AddTextColorSwatch(color);
         foreach (var pair in colorPairSwatches)
-            AddColorSwatch2(pair.Item1);
+            AddTextColorSwatch(pair.Item1);
         foreach (var pair in colorPairSwatches)
-            AddColorSwatch2(pair.Item2);
+            AddTextColorSwatch(pair.Item2);
 
         UpdateSwatchSelection();
     }
 
-    private void AddColorSwatch2(Avalonia.Media.Color color)
+    private void AddTextColorSwatch(Avalonia.Media.Color color)
     {
         var swatch = new Button
         {
@@ -69,8 +69,8 @@ public partial class PdfViewer
         if (color == Avalonia.Media.Colors.White)
             swatch.BorderBrush = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.FromRgb(224, 224, 224));
         swatch.Click += OnColorSwatchClicked;
-        // Callers must have checked colorSwatchPanel for null first, as RebuildColorSwatches does.
-        colorSwatchPanel!.Children.Add(swatch);
+        // Callers must have checked textColorSwatchPanel for null first, as RebuildColorSwatches does.
+        textColorSwatchPanel!.Children.Add(swatch);
     }
 
     private void OnColorSwatchClicked(object? sender, RoutedEventArgs e)
@@ -89,9 +89,9 @@ public partial class PdfViewer
 
     private void UpdateSwatchSelection()
     {
-        if (colorSwatchPanel is null) return;
+        if (textColorSwatchPanel is null) return;
         var current = TextAnnotationTextColor;
-        foreach (var child in colorSwatchPanel.Children)
+        foreach (var child in textColorSwatchPanel.Children)
         {
             if (child is not Button btn) continue;
             if (btn.Tag is not Avalonia.Media.Color c) continue;
@@ -108,12 +108,12 @@ public partial class PdfViewer
 
     private void RefreshHexColorText()
     {
-        if (hexColorInput is null) return;
+        if (textColorHexInput is null) return;
         var c = TextAnnotationTextColor;
         // Alpha is written as a fourth hex pair only when the colour is not fully opaque, so an
         // opaque colour shows six digits, e.g. 255,0,0,255 becomes FF0000 and 255,0,0,128 becomes
         // FF000080.
-        hexColorInput.Text = c.A < 255
+        textColorHexInput.Text = c.A < 255
             ? $"{c.R:X2}{c.G:X2}{c.B:X2}{c.A:X2}"
             : $"{c.R:X2}{c.G:X2}{c.B:X2}";
     }
@@ -121,9 +121,9 @@ public partial class PdfViewer
     private void OnHexColorInputKeyDown(object? sender, KeyEventArgs e)
     {
         if (e.Key != Avalonia.Input.Key.Enter) return;
-        if (hexColorInput is null) return;
+        if (textColorHexInput is null) return;
 
-        if (TryParseHexColor(hexColorInput.Text, out var parsed))
+        if (TryParseHexColor(textColorHexInput.Text, out var parsed))
         {
             TextAnnotationTextColor = parsed;
             RefreshAsync();

@@ -235,12 +235,12 @@ namespace Avalonia.Controls
         private ToggleButton? alignCenterToggle;
         private ToggleButton? alignRightToggle;
         private Border? colorIndicator;
-        private Button? noColorButton;
+        private Button? textColorButton;
         private Border? fillIndicator;
         private Carousel? formatCarousel;
         private Button? colorBackButton;
-        private WrapPanel? colorSwatchPanel;
-        private TextBox? hexColorInput;
+        private WrapPanel? textColorSwatchPanel;
+        private TextBox? textColorHexInput;
         private FontAttributes selectedFontAttributes;
         private TextAnnotationAlignment selectedAlignment;
         private FontAttributes pendingFontAttributes;
@@ -257,14 +257,14 @@ namespace Avalonia.Controls
         private Line? dualColorNoColorLine;
         private Button? saveButton;
         private Button? saveAsButton;
-        private Button? noColorButton2;
+        private Button? noColorButton;
         private Border? primaryColorPreview;
         private Line? fillNoColorLine;
         private Border? secondaryColorPreview;
         private Line? colorIndicatorLine;
-        private WrapPanel? colorSwatchPanel2;
+        private WrapPanel? colorSwatchPanel;
         private Border? hexSeparator;
-        private TextBox? hexColorInput2;
+        private TextBox? hexColorInput;
         private Border? passwordBackdrop;
         private Grid? footerGrid;
         // Being a const, this value is compiled into every call site that uses it, so a change
@@ -400,11 +400,11 @@ namespace Avalonia.Controls
         private Button? saveMenuItem;
         private Button? saveAsMenuItem;
         private Control? fileSection;
-        private Control? fileSection2;
+        private Control? fileSeparator;
         private Button? printButton;
         private Button? shareButton;
         private Control? printShareSection;
-        private Control? printShareSection2;
+        private Control? printShareSeparator;
         private ToggleButton? continuousModeButton;
         private ToggleButton? singlePageModeButton;
         private ToggleButton? continuousToggle;
@@ -458,7 +458,7 @@ namespace Avalonia.Controls
         private TextBox? searchBox;
         private ToggleButton? matchCaseToggle;
         private ToggleButton? searchWholeWordToggle;
-        private Control? searchBox2;
+        private Control? searchCluster;
         private Button? searchToggleButton;
         private Button? searchCloseButton;
         private StackPanel? rightCluster;
