@@ -179,7 +179,7 @@ namespace Avalonia.Controls
 
         private void ReapplyFitMode()
         {
-            if (isDetached || document2 == null || isBusy2)
+            if (isDetached || document2 == null || isPageTransitionActive)
                 return;
             switch (zoomMode)
             {

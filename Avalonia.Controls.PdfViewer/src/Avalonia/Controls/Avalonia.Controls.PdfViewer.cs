@@ -142,7 +142,7 @@ public partial class PdfViewer
             return true;
         }
 
-        if (HasSelectedAnnotation2 && CanEditAnnotations)
+        if (HasCopiedAnnotation && CanEditAnnotations)
         {
             List<ContextMenuItem> items = new()
             {

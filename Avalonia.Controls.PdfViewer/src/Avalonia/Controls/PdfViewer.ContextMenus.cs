@@ -117,7 +117,7 @@ public partial class PdfViewer : TemplatedControl
             });
         }
         // Paste appears only when an annotation is selected and editing is allowed.
-        if (HasSelectedAnnotation2 && CanEditAnnotations)
+        if (HasCopiedAnnotation && CanEditAnnotations)
         {
             items.Add(new ContextMenuItem
             {

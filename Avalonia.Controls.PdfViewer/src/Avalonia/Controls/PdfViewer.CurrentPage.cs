@@ -194,7 +194,7 @@ public partial class PdfViewer : TemplatedControl
             return;
 
         // While the viewer is busy, no render starts; the request is dropped rather than queued.
-        if (isBusy2)
+        if (isPageTransitionActive)
             return;
 
         // The render scale is taken before any await, so it reflects the state at the time the

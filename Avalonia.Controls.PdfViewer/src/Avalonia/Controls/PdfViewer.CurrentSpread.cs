@@ -12,7 +12,7 @@ namespace Avalonia.Controls
         /// <summary>
         /// Renders the spread for CurrentPage away from the interface thread, then hands pages,
         /// bitmaps and overlays to the interface thread through the context. Returns early without
-        /// rendering when detached, there is no document, the left page is out of range or isBusy2
+        /// rendering when detached, there is no document, the left page is out of range or isPageTransitionActive
         /// is set.
         /// </summary>
         private async Task RenderCurrentSpreadAsync(IPdfAdapterWithBitmapRendering bitmapAdapter, int animationDirection, CancellationToken ct)
@@ -33,7 +33,7 @@ namespace Avalonia.Controls
             context.rightIndex = rightPageNumber > 0 ? rightPageNumber - 1 : -1;
             if (context.leftIndex < 0 || context.leftIndex >= document.PageCount)
                 return;
-            if (isBusy2)
+            if (isPageTransitionActive)
                 return;
 
             double renderScale = ComputeRenderScale();

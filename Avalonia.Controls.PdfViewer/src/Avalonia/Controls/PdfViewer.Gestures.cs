@@ -358,7 +358,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
     /// <summary>
     /// Navigation is blocked while there is no document or while the viewer is busy.
     /// </summary>
-    private bool CanNavigate() => document2 != null && !isBusy2;
+    private bool CanNavigate() => document2 != null && !isPageTransitionActive;
 
     private bool IsInScrollableChild(Visual visual)
     {

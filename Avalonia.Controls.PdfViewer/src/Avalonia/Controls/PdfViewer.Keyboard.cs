@@ -214,7 +214,7 @@ public partial class PdfViewer : TemplatedControl
                 return;
             }
         }
-        else if (onlyAccent && e.Key == Key.V && HasSelectedAnnotation2 && CanEditAnnotations)
+        else if (onlyAccent && e.Key == Key.V && HasCopiedAnnotation && CanEditAnnotations)
         {
             TaskExtensions.ObserveTaskFaults(PasteAnnotationAsync(), "OnKeyDown");
             e.Handled = true;

@@ -378,5 +378,5 @@ public partial class PdfViewer : TemplatedControl
 
     internal bool IsActiveOwner => HasSelectedAnnotation && (PermanentKinds.Contains(annotationMode) || blockingMessage != null);
 
-    internal bool HasSelectedAnnotation2 => copiedAnnotation != null;
+    internal bool HasCopiedAnnotation => copiedAnnotation != null;
 }

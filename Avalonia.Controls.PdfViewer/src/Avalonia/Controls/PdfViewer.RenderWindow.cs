@@ -129,7 +129,7 @@ namespace Avalonia.Controls
 
             if (animate)
             {
-                isBusy2 = true;
+                isPageTransitionActive = true;
                 try
                 {
                     var animCurrent = thumbnailContainer.Children.Count > 0
@@ -183,7 +183,7 @@ namespace Avalonia.Controls
                     if (scrollViewer is not null)
                         scrollViewer.ClipToBounds = true;
 
-                    isBusy2 = false;
+                    isPageTransitionActive = false;
                 }
 
                 // This restore runs on the animated path; the one at the end of the method

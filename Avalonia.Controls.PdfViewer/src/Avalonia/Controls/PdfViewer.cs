@@ -445,7 +445,7 @@ namespace Avalonia.Controls
         private Panel? thumbnailContainer;
         private PdfiumPage? currentPageImage;
         private PdfiumPage? previousPageImage;
-        private bool isBusy2;
+        private bool isPageTransitionActive;
         private SelectionHighlightCanvas? activePage;
         private AnnotationOverlay? focusedPage;
         private AnnotationCanvas? selectedAnnotationItem;

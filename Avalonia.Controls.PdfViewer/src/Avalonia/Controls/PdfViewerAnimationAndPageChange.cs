@@ -72,7 +72,7 @@ public partial class PdfViewer
             {
                 // Marks a transition in flight until the finally block clears it, even when the
                 // slide throws.
-                owner.isBusy2 = true;
+                owner.isPageTransitionActive = true;
                 try
                 {
                     // The outgoing image is kept as a separate child so it can slide out while the
@@ -151,7 +151,7 @@ public partial class PdfViewer
                     if (owner.pagesContainer != null) owner.pagesContainer.ClipToBounds = true;
                     if (owner.scrollViewer != null) owner.scrollViewer.ClipToBounds = true;
 
-                    owner.isBusy2 = false;
+                    owner.isPageTransitionActive = false;
                 }
 
                 // Scroll position is restored once the new content is in place, on both paths.
