@@ -11,7 +11,7 @@ public partial class PdfViewer : TemplatedControl
 	/// <summary>
 	/// Only a PdfiumAdapter can load from bytes; any other adapter makes this a silent no-op.
 	/// </summary>
-	private async Task LoadDocumentAsync2(byte[] bytes)
+	private async Task ReplaceDocumentAsync(byte[] bytes)
 	{
 		if (!(pdfAdapter is PdfiumAdapter adapter))
 		{
@@ -49,7 +49,7 @@ public partial class PdfViewer : TemplatedControl
 		}
 		// Returns without action when no document is open.
 		await RenderPageAsync(pageIndex);
-		await LoadDocumentAsync2(original);
+		await ReplaceDocumentAsync(original);
 		await ScrollAndRenderAsync(0);
 		if (AutoSave)
 		{

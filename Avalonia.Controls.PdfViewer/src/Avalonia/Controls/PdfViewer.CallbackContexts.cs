@@ -174,7 +174,7 @@ public partial class PdfViewer : TemplatedControl
                 container.Children.Add(searchCanvas);
                 Owner.pageLinks.Add(searchCanvas);
             }
-            global::SelectionHighlightCanvas selectionCanvas = Owner.CreatePageView2(pdfiumPage, bitmap, scale);
+            global::SelectionHighlightCanvas selectionCanvas = Owner.CreateSelectionCanvas(pdfiumPage, bitmap, scale);
             if (selectionCanvas != null)
             {
                 container.Children.Add(selectionCanvas);

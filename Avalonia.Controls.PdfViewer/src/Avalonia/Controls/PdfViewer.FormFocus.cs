@@ -310,10 +310,10 @@ public partial class PdfViewer : TemplatedControl
     private Task RenderFocusedPageAsync()
     {
         // Without form focus this falls back to the current page and preview image.
-        return RenderPageToImageAsync2(currentPage2 ?? currentPageImage, focusedImage ?? previewImage);
+        return RenderPageIntoImageAsync(currentPage2 ?? currentPageImage, focusedImage ?? previewImage);
     }
 
-    private async Task RenderPageToImageAsync2(PdfiumPage? page, Image? targetImage)
+    private async Task RenderPageIntoImageAsync(PdfiumPage? page, Image? targetImage)
     {
         if (page is null || targetImage is null)
             return;

@@ -400,7 +400,7 @@ public partial class PdfViewer
     /// <summary>
     /// Returns null when there is no page; the canvas size is the page size times the scale.
     /// </summary>
-    private SelectionHighlightCanvas? CreatePageView2(PdfiumPage? page, Bitmap bitmap, double scale)
+    private SelectionHighlightCanvas? CreateSelectionCanvas(PdfiumPage? page, Bitmap bitmap, double scale)
     {
         if (page is null) return null;
 
@@ -433,7 +433,7 @@ public partial class PdfViewer
 
         if (mobileToolbarScroll is not null)
         {
-            mobileToolbarScroll.ScrollChanged -= OnScrollChanged2;
+            mobileToolbarScroll.ScrollChanged -= OnMobileToolbarScrollChanged;
         }
 
         centerToolbar = e.NameScope.Find<OverflowToolbarPanel>("PART_CenterToolbar");
@@ -449,7 +449,7 @@ public partial class PdfViewer
 
         if (mobileToolbarScroll is not null)
         {
-            mobileToolbarScroll.ScrollChanged += OnScrollChanged2;
+            mobileToolbarScroll.ScrollChanged += OnMobileToolbarScrollChanged;
         }
 
         // The overflow button is made visible every time the template is applied.

@@ -114,7 +114,7 @@ namespace Avalonia.Controls
                 // untouched.
                 if (result != null)
                 {
-                    await LoadDocumentAsync2(result.DocumentBytes);
+                    await ReplaceDocumentAsync(result.DocumentBytes);
                     // The redacted document is loaded fresh, so the view goes back to page 0
                     // before any autosave.
                     await ScrollAndRenderAsync(0);

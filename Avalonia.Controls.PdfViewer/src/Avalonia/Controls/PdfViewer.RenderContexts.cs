@@ -153,7 +153,7 @@ namespace Avalonia.Controls
                 }
 
                 var searchLayer = Viewer.CreatePageView(pdfiumPage, newBitmap, scale);
-                var textLayer = Viewer.CreatePageView2(pdfiumPage, newBitmap, scale);
+                var textLayer = Viewer.CreateSelectionCanvas(pdfiumPage, newBitmap, scale);
                 var annotationLayer = Viewer.CreatePageItem(pdfiumPage, newBitmap, scale, overlayAnnotations);
 
                 // Each layer that is created is both added to the visual tree and recorded in the

@@ -73,7 +73,7 @@ namespace Avalonia.Controls
             oldImage.Source = bitmap1;
             SizeImageToPage(oldImage, page1, scale);
             var searchCanvas = CreatePageView(pdfiumPage1, bitmap1, scale);
-            var selectionCanvas = CreatePageView2(pdfiumPage1, bitmap1, scale);
+            var selectionCanvas = CreateSelectionCanvas(pdfiumPage1, bitmap1, scale);
             var annotationOverlay = CreatePageItem(pdfiumPage1, bitmap1, scale, overlayAnnotations1);
             var annotationCanvas = CreateAnnotationItem(pdfiumPage1, bitmap1, scale, overlayAnnotations1);
             // Old bookmark indicators are removed before new ones are added, so indicators from
@@ -108,7 +108,7 @@ namespace Avalonia.Controls
                 if (pdfiumPage2 is not null)
                     SizeImageToPage(newImage, pdfiumPage2, scale);
                 searchCanvas2 = CreatePageView(pdfiumPage2, bitmap2, scale);
-                selectionCanvas2 = CreatePageView2(pdfiumPage2, bitmap2, scale);
+                selectionCanvas2 = CreateSelectionCanvas(pdfiumPage2, bitmap2, scale);
                 annotationOverlay2 = CreatePageItem(pdfiumPage2, bitmap2, scale, overlayAnnotations2);
                 annotationCanvas2 = CreateAnnotationItem(pdfiumPage2, bitmap2, scale, overlayAnnotations2);
 

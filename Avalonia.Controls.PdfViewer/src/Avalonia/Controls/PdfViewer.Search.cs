@@ -114,19 +114,19 @@ public partial class PdfViewer
                 // link; otherwise the trimmed text is used.
                 PromptForLinkUrl(null, async url =>
                 {
-                    ClearSelection2();
+                    RemoveSelectionRect();
                     if (!string.IsNullOrWhiteSpace(url))
                         await AddLinkAsync(pageIndex, rect, url.Trim());
                 });
             }
             else
             {
-                ClearSelection2();
+                RemoveSelectionRect();
             }
         }
         else
         {
-            ClearSelection2();
+            RemoveSelectionRect();
         }
 
         dragPage2 = null;
@@ -343,7 +343,7 @@ public partial class PdfViewer
 
     private void BeginSelection(SelectionHighlightCanvas pageView)
     {
-        ClearSelection2();
+        RemoveSelectionRect();
         if (pageView.Parent is not Grid host)
             return;
 
@@ -365,7 +365,7 @@ public partial class PdfViewer
         leftDragHandle.HoverBounds = new Rect(left, top, Math.Abs(end.X - start.X), Math.Abs(end.Y - start.Y));
     }
 
-    private void ClearSelection2()
+    private void RemoveSelectionRect()
     {
         if (leftDragHandle != null && leftDragGrid != null)
             leftDragGrid.Children.Remove(leftDragHandle);

@@ -521,7 +521,7 @@ public partial class PdfViewer : TemplatedControl
         UpdateSearchUi();
     }
 
-    private void OnKeyDown2(object? sender, KeyEventArgs e)
+    private void OnSearchBoxKeyDown(object? sender, KeyEventArgs e)
     {
         if (e.Key == Key.Enter)
         {

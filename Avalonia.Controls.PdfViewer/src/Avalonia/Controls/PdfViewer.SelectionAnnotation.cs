@@ -83,7 +83,7 @@ public partial class PdfViewer : TemplatedControl
 
                 // Redaction returns new document bytes, so the whole document is reloaded before
                 // undo is queued and the view re-rendered.
-                await LoadDocumentAsync2(pageResult.DocumentBytes);
+                await ReplaceDocumentAsync(pageResult.DocumentBytes);
                 QueueRedactionUndo(firstPage, pageResult, color);
                 SetToggleChecked(subtype, true);
                 await ScrollAndRenderAsync(0);

@@ -60,7 +60,7 @@ public partial class PdfViewer
 
         // The image is rendered again after every snapshot is back, so it shows the restored
         // annotations.
-        await RenderPageToImageAsync2(page, image);
+        await RenderPageIntoImageAsync(page, image);
 
         // Mark as modified and auto-save if enabled
         if (AutoSave)

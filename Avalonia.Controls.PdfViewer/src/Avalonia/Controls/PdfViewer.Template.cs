@@ -87,7 +87,7 @@ public partial class PdfViewer : TemplatedControl
         UnsubscribeToolbarEvents();
         if (searchBox != null)
         {
-            searchBox.KeyDown -= OnKeyDown2;
+            searchBox.KeyDown -= OnSearchBoxKeyDown;
         }
 
         // The focus handler is attached to both GotFocus and LostFocus, so removing only one of
@@ -306,7 +306,7 @@ public partial class PdfViewer : TemplatedControl
 
         if (searchBox != null)
         {
-            searchBox.KeyDown += OnKeyDown2;
+            searchBox.KeyDown += OnSearchBoxKeyDown;
         }
 
         if (searchClearButton != null)

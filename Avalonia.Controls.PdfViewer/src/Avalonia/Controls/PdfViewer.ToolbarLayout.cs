@@ -206,7 +206,7 @@ namespace Avalonia.Controls
         /// <summary>
         /// Refreshes the left/right hints of the mobile toolbar when it scrolls.
         /// </summary>
-        private void OnScrollChanged2(object? sender, ScrollChangedEventArgs e)
+        private void OnMobileToolbarScrollChanged(object? sender, ScrollChangedEventArgs e)
         {
             UpdateScrollHints();
         }

@@ -43,7 +43,7 @@ public partial class PdfViewer
                 // The page index is zero-based while CurrentPage is one-based.
                 owner.RaisePageRendered(owner.CurrentPage - 1);
                 var searchHighlightOverlay = owner.CreatePageView(pdfiumPage, bitmap, scale);
-                owner.activePage = owner.CreatePageView2(pdfiumPage, bitmap, scale);
+                owner.activePage = owner.CreateSelectionCanvas(pdfiumPage, bitmap, scale);
                 owner.focusedPage = owner.CreatePageItem(pdfiumPage, bitmap, scale, overlayAnnotations);
                 owner.selectedAnnotationItem = owner.CreateAnnotationItem(pdfiumPage, bitmap, scale, overlayAnnotations);
                 owner.currentPageImage = pdfiumPage;
@@ -89,7 +89,7 @@ public partial class PdfViewer
                     var searchHighlightOverlay = owner.CreatePageView(pdfiumPage, bitmap, scale);
                     // Overlays are held in locals rather than owner fields until the slide ends,
                     // so the old page's overlays stay in place while both pages are visible.
-                    var textSelectionOverlay = owner.CreatePageView2(pdfiumPage, bitmap, scale);
+                    var textSelectionOverlay = owner.CreateSelectionCanvas(pdfiumPage, bitmap, scale);
                     var annotationOverlay = owner.CreatePageItem(pdfiumPage, bitmap, scale, overlayAnnotations);
                     var annotationCanvas = owner.CreateAnnotationItem(pdfiumPage, bitmap, scale, overlayAnnotations);
                     owner.ClearBookmarkIndicators();
