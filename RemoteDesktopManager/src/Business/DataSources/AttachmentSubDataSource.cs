@@ -139,13 +139,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources;
           string attachmentPath, out long size)
         {
             size = 0L;
-            var array = Array.Empty<byte>();
+            var data = Array.Empty<byte>();
             if (System.IO.File.Exists(attachmentPath))
-                array = FileUtils.ReadAllBytes(attachmentPath);
+                data = FileUtils.ReadAllBytes(attachmentPath);
             attachmentItem.Filename = FileManager.ReduceFileNameToSizeX(attachmentPath, 150);
-            size = array.Length;
+            size = data.Length;
             attachmentItem.AttachmentData = Array.Empty<byte>();
-            SaveAttachment(attachmentItem, array);
+            SaveAttachment(attachmentItem, data);
         }
 
         public virtual void SaveAttachment(AttachmentItem attachmentItem, 

@@ -175,9 +175,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return Array.Empty<Connection>();
             }
 
-            var array = (Connection[])SerializationManager.LoadObjectFromString(content, typeof(Connection[]), false);
+            var connections = (Connection[])SerializationManager.LoadObjectFromString(content, typeof(Connection[]), false);
             Loaded = true;
-            return array;
+            return connections;
         }
 
         /// <summary>

@@ -876,17 +876,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 foreach (var item in saver.Overrides)
                 {
-                    var obj = item.ToConnectionOverride();
+                    var connectionOverride = item.ToConnectionOverride();
 
-                    if (obj == null)
+                    if (connectionOverride == null)
                         continue;
 
-                    Connection con = this.DataSource.Engine.FindConnection(obj.ConnectionID);
+                    Connection con = this.DataSource.Engine.FindConnection(connectionOverride.ConnectionID);
 
                     if (con != null)
                         LogManager.LogConnectionEditedUserSpecificSettings(con);
                     else
-                        LogManager.LogConnectionEditedUserSpecificSettings(obj.ConnectionID);
+                        LogManager.LogConnectionEditedUserSpecificSettings(connectionOverride.ConnectionID);
                 }
 
                 value = ConnectionOverrideSaver.ToStringEncrypted(connectionUserOverrides, userId, DataSource.Context.SecurityProvider.User, DataSource, legacyHash);

@@ -58,10 +58,10 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
         {
             // Each read may go to the server unless a cached answer under 5 s old exists. True
             // when database users or local users are supported.
-            ServerUserType[] array = SupportedServerUserTypes();
-            if (!array.Contains(ServerUserType.DatabaseUser))
+            ServerUserType[] supportedTypes = SupportedServerUserTypes();
+            if (!supportedTypes.Contains(ServerUserType.DatabaseUser))
             {
-                return array.Contains(ServerUserType.LocalUser);
+                return supportedTypes.Contains(ServerUserType.LocalUser);
             }
             return true;
         }
@@ -255,21 +255,21 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
 
     public override RoleEntity[] GetRolesSummaries()
     {
-        RoleBaseReference[] array = DataSource.Client.GetRoleSummaries();
+        RoleBaseReference[] summaries = DataSource.Client.GetRoleSummaries();
         // A null answer is treated as no roles. The role description is stored in
         // UserAccount.FullName.
-        if (array == null)
+        if (summaries == null)
         {
-            array = Array.Empty<RoleBaseReference>();
+            summaries = Array.Empty<RoleBaseReference>();
         }
-        return array.Select(delegate (RoleBaseReference basicRef)
+        return summaries.Select(delegate (RoleBaseReference basicRef)
         {
-            RoleEntity obj = RoleEntity.Create();
-            obj.UserSecurity.ID = basicRef.Id;
-            obj.UserSecurity.Name = basicRef.Name;
-            obj.UserSecurity.IsAdministrator = basicRef.IsAdministrator;
-            obj.UserAccount.FullName = basicRef.Description;
-            return obj;
+            RoleEntity role = RoleEntity.Create();
+            role.UserSecurity.ID = basicRef.Id;
+            role.UserSecurity.Name = basicRef.Name;
+            role.UserSecurity.IsAdministrator = basicRef.IsAdministrator;
+            role.UserAccount.FullName = basicRef.Description;
+            return role;
         }).ToArray();
     }
 
@@ -345,20 +345,20 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
         {
             return null;
         }
-        string text = rDMSConnectionDataSource.Server;
-        if (string.IsNullOrEmpty(text))
+        string url = rDMSConnectionDataSource.Server;
+        if (string.IsNullOrEmpty(url))
         {
             return null;
         }
-        text += (text.EndsWith('/') ? string.Empty : "/");
-        text += "administration/";
+        url += (url.EndsWith('/') ? string.Empty : "/");
+        url += "administration/";
         return mode switch
         {
-            SecurityManagementOpenMode.User => text + "vaults", 
-            SecurityManagementOpenMode.Security => text + "users", 
-            SecurityManagementOpenMode.Role => text + (IsUserGroupsURLSupported ? "user-groups" : "roles"), 
-            SecurityManagementOpenMode.License => text + "licenses", 
-            SecurityManagementOpenMode.ServerSetting => text + "server-settings/general-settings", 
+            SecurityManagementOpenMode.User => url + "vaults", 
+            SecurityManagementOpenMode.Security => url + "users", 
+            SecurityManagementOpenMode.Role => url + (IsUserGroupsURLSupported ? "user-groups" : "roles"), 
+            SecurityManagementOpenMode.License => url + "licenses", 
+            SecurityManagementOpenMode.ServerSetting => url + "server-settings/general-settings", 
             _ => null, 
         };
     }
@@ -379,12 +379,12 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
         }
         // Must be read before saving: afterwards the repository always exists, and Updated could
         // no longer be told apart from Added.
-        bool num = ConnectionManager.DataSource.Context.RepositoryExists(repository.IDString);
+        bool existedBefore = ConnectionManager.DataSource.Context.RepositoryExists(repository.IDString);
         if (DataSource.Client.SaveRepository(repository).Result != SaveResult.Success)
         {
             return SaveDataRowResult.Failed;
         }
-        if (!num)
+        if (!existedBefore)
         {
             return SaveDataRowResult.Added;
         }
