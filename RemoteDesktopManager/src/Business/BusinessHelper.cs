@@ -990,7 +990,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// A PowerShell PSObject is unwrapped, and its base object is passed as its string form. A
         /// null base stays null. Returns true whenever the write does not throw.
         /// </summary>
-        private static bool SetPropertyValue(object obj, string propertyName, object value, bool allowNull = true)
+        private static bool SetPropertyValue(object container, string propertyName, object value, bool allowNull = true)
         {
             if (value is PSObject psObject)
             {
@@ -999,7 +999,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     value = value.ToString();
             }
 
-            obj.SetPropertyValue(propertyName, value, allowNull);
+            container.SetPropertyValue(propertyName, value, allowNull);
             return true;
         }
 

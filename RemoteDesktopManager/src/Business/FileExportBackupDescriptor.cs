@@ -135,11 +135,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var path = Path.Combine(directoryName, file);
 
-            int num = 1;
+            int copyNumber = 1;
 
             while (File.Exists(path))
             {
-                file = GetFileName($"{fileName} ({num++})", resolve);
+                file = GetFileName($"{fileName} ({copyNumber++})", resolve);
                 path = Path.Combine(directoryName, file);
             }
 
@@ -227,7 +227,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         private FileBackupHistory[] GetBackupHistoryLegacy()
         {
             string destination = Destination;
-            var list = new List<FileBackupHistory>();
+            var histories = new List<FileBackupHistory>();
 
             if (!Directory.Exists(destination))
             {
@@ -237,10 +237,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             var backupHistories = from backupHistory in Directory.GetFiles(destination, GetFileName(DataSource.BackupFileName, true), SearchOption.TopDirectoryOnly).Select(GetBackupHistoryFromFile)
                                   where backupHistory != null
                                   select backupHistory;
-            list.AddRange(backupHistories);
+            histories.AddRange(backupHistories);
 
 
-            return list.ToArray();
+            return histories.ToArray();
         }
 
         public override bool CanDoBackup()

@@ -343,12 +343,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
         /// </summary>
         public static void FixInstanceState(ref Instance instance)
         {
-            int num = (int)instance.State.Code;
+            int stateCode = (int)instance.State.Code;
             // EC2 state codes keep the state in the low 8 bits. Masking with 255 drops everything
             // above them, so a raw code of 272 becomes 272 & 255 = 16, which is
             // MyInstanceState.Running. Code that compares State.Code with MyInstanceState depends
             // on this mask having been applied first.
-            instance.State.Code = num & (int)byte.MaxValue;
+            instance.State.Code = stateCode & (int)byte.MaxValue;
         }
 
         /// <summary>

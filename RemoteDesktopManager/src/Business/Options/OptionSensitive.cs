@@ -54,9 +54,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
                     return;
                 }
 
-                foreach (string val in value)
+                foreach (string certificate in value)
                 {
-                    this.applicationKnownCertificates.Add(val);
+                    this.applicationKnownCertificates.Add(certificate);
                 }
             }
         }
@@ -658,9 +658,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
                     return;
                 }
 
-                foreach (string val in value)
+                foreach (string refreshToken in value)
                 {
-                    this.lucidRefreshTokens.Add(val);
+                    this.lucidRefreshTokens.Add(refreshToken);
                 }
             }
         }

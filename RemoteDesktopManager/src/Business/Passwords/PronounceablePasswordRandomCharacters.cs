@@ -49,28 +49,28 @@ namespace Daldevel.RemoteDesktopManager.Business.Passwords
 		/// </summary>
 		public static string Generate(int min, int max, char[] charset)
 		{
-			int num = min;
-			bool flag = min < max;
-			if (flag)
+			int length = min;
+			bool hasLengthRange = min < max;
+			if (hasLengthRange)
 			{
 				// The upper bound is exclusive in NextInt, hence max + 1.
-				num = PronounceablePasswordRandomCharacters.NextInt(min, max + 1);
+				length = PronounceablePasswordRandomCharacters.NextInt(min, max + 1);
 			}
 			else
 			{
-				bool flag2 = min > max;
-				if (flag2)
+				bool isRangeInverted = min > max;
+				if (isRangeInverted)
 				{
 					throw new ArgumentException(A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(287810));
 				}
 			}
-			string text = string.Empty;
-			for (int i = 0; i < num; i++)
+			string password = string.Empty;
+			for (int i = 0; i < length; i++)
 			{
 				// An empty charset throws here as soon as the length is above zero.
-				text += charset[PronounceablePasswordRandomCharacters.NextInt(0, charset.Length)].ToString();
+				password += charset[PronounceablePasswordRandomCharacters.NextInt(0, charset.Length)].ToString();
 			}
-			return text;
+			return password;
 		}
 
 		private static int NextInt(int minValue, int maxValue)
