@@ -111,9 +111,9 @@ namespace Daldevel.RemoteDesktopManager
             // typed fields, then the raw text is copied over as well, so callers get both forms. A
             // null result from parsing would make the ToRDMO call below return null and the
             // Settings assignment throw.
-            var obj = SerializationManager.LoadObjectFromString<DataSourceSettings>(source.Settings, false).ToRDMO();
-            obj.Settings = source.Settings;
-            return obj;
+            var settings = SerializationManager.LoadObjectFromString<DataSourceSettings>(source.Settings, false).ToRDMO();
+            settings.Settings = source.Settings;
+            return settings;
         }
 
         /// <summary>
@@ -290,23 +290,23 @@ namespace Daldevel.RemoteDesktopManager
         /// Escapes text for embedding in a quoted string: each \ becomes \\ and each " becomes \".
         /// Example: C:\a"b becomes C:\\a\"b, growing from 6 to 8 characters.
         /// </summary>
-        private static string ToRDMO(string c)
+        private static string ToRDMO(string value)
         {
-            string s = string.Empty;
+            string escaped = string.Empty;
             // Null and empty input both come back as an empty string, so MetaDataString on the
             // service object is never null even when the record's is.
-            if (string.IsNullOrEmpty(c))
+            if (string.IsNullOrEmpty(value))
             {
-                return s;
+                return escaped;
             }
 
             // Backslashes are doubled before quotes are escaped; the other order would double the
             // backslash just added in front of each quote, so a"b would become a\\"b instead of
             // a\"b.
-            s = c.Replace(@"\", @"\\");
-            s = s.Replace("\"", "\\\"");
+            escaped = value.Replace(@"\", @"\\");
+            escaped = escaped.Replace("\"", "\\\"");
 
-            return s;
+            return escaped;
         }
     }
 }

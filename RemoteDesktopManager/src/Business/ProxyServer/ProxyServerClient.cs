@@ -60,15 +60,15 @@ namespace Daldevel.RemoteDesktopManager.Business.ProxyServer
 			// A five-minute timeout, given in milliseconds: 300000.
 			httpWebRequest.Timeout = (int)TimeSpan.FromMinutes(5.0).TotalMilliseconds;
 			// Without cliInfo, the application headers are simply left out.
-			bool flag2 = this.cliInfo != null;
-			if (flag2)
+			bool hasClientInfo = this.cliInfo != null;
+			if (hasClientInfo)
 			{
 				httpWebRequest.Headers.Add(ProxyServerConsts.HttpHeaders.ApplicationVersion, this.cliInfo.Version);
 				httpWebRequest.Headers.Add(ProxyServerConsts.HttpHeaders.ApplicationName, this.cliInfo.ApplicationName);
 				httpWebRequest.Headers.Add(ProxyServerConsts.HttpHeaders.Platform, this.cliInfo.PlatformName);
 			}
-			bool flag3 = content != null;
-			if (flag3)
+			bool hasContent = content != null;
+			if (hasContent)
 			{
 				using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
 				{
@@ -85,18 +85,18 @@ namespace Daldevel.RemoteDesktopManager.Business.ProxyServer
 		{
 			// The trailing slash is trimmed, and the prefix is added when apiUrl does not already
 			// start with it. The prefix check runs on the untrimmed value.
-			string text = apiUrl.TrimEnd(new char[]
+			string path = apiUrl.TrimEnd(new char[]
 			{
 				'/'
 			});
-			bool flag = !apiUrl.StartsWith(A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(2469));
-			if (flag)
+			bool needsPrefix = !apiUrl.StartsWith(A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(2469));
+			if (needsPrefix)
 			{
-				text = A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(2469) + text;
+				path = A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(2469) + path;
 			}
 			// The path is joined to Uri.ToString() by plain concatenation, so the base must not
 			// end in a way that doubles or drops a separator.
-			return this.Uri + text;
+			return this.Uri + path;
 		}
 
 		/// <summary>
@@ -108,8 +108,8 @@ namespace Daldevel.RemoteDesktopManager.Business.ProxyServer
 			using (HttpWebResponse httpWebResponse = (HttpWebResponse)request.GetResponse())
 			{
 				Stream responseStream = httpWebResponse.GetResponseStream();
-				bool flag = responseStream != null && httpWebResponse.StatusCode == HttpStatusCode.OK;
-				if (!flag)
+				bool isOkWithStream = responseStream != null && httpWebResponse.StatusCode == HttpStatusCode.OK;
+				if (!isOkWithStream)
 				{
 					Kernel.LogService.LogSilentError(A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(290173) + httpWebResponse.StatusCode);
 					return default(T);
@@ -125,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business.ProxyServer
 				catch (Exception exception)
 				{
 					result = default(T);
-					bool flag2 = Kernel.LogService.LogSilentError(exception);
+					bool logged = Kernel.LogService.LogSilentError(exception);
 				}
 				return result;
 			}

@@ -66,9 +66,9 @@ namespace Daldevel.RemoteDesktopManager.Business.ProxyServer
 		/// </summary>
 		public static string GetServiceEndpoint(Type type)
 		{
-			bool flag = type != null && ProxyServerConsts.serviceEndpoints.ContainsKey(type);
+			bool isRegistered = type != null && ProxyServerConsts.serviceEndpoints.ContainsKey(type);
 			string result;
-			if (flag)
+			if (isRegistered)
 			{
 				result = ProxyServerConsts.serviceEndpoints[type];
 			}
