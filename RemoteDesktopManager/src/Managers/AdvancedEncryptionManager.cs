@@ -301,17 +301,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
 
             byte[] salt;
-            byte[] buffer2;
+            byte[] subkey;
             using (var bytes = new Rfc2898DeriveBytes(password, 16, HashPasswordIterations))
             {
                 salt = bytes.Salt;
-                buffer2 = bytes.GetBytes(KeyLength);
+                subkey = bytes.GetBytes(KeyLength);
             }
 
-            var array = new byte[49];
-            Buffer.BlockCopy(salt, 0, array, 1, 16);
-            Buffer.BlockCopy(buffer2, 0, array, 17, KeyLength);
-            return Convert.ToBase64String(array);
+            var hashBytes = new byte[49];
+            Buffer.BlockCopy(salt, 0, hashBytes, 1, 16);
+            Buffer.BlockCopy(subkey, 0, hashBytes, 17, KeyLength);
+            return Convert.ToBase64String(hashBytes);
         }
 
         public static string LocalDecryptWithPassword(string data, string password)
@@ -382,23 +382,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (password == null)
                 return false;
 
-            var array = Convert.FromBase64String(hashedPassword);
+            var hashBytes = Convert.FromBase64String(hashedPassword);
 
-            if (array.Length != 49 || array[0] != 0)
+            if (hashBytes.Length != 49 || hashBytes[0] != 0)
                 return false;
 
             var salt = new byte[16];
-            Buffer.BlockCopy(array, 1, salt, 0, 16);
-            var buffer2 = new byte[KeyLength];
-            Buffer.BlockCopy(array, 17, buffer2, 0, KeyLength);
+            Buffer.BlockCopy(hashBytes, 1, salt, 0, 16);
+            var storedSubkey = new byte[KeyLength];
+            Buffer.BlockCopy(hashBytes, 17, storedSubkey, 0, KeyLength);
 
             byte[] bytes;
-            using (var bytes2 = new Rfc2898DeriveBytes(password, salt, HashPasswordIterations))
+            using (var deriveBytes = new Rfc2898DeriveBytes(password, salt, HashPasswordIterations))
             {
-                bytes = bytes2.GetBytes(KeyLength);
+                bytes = deriveBytes.GetBytes(KeyLength);
             }
 
-            return AreEqual(buffer2, bytes);
+            return AreEqual(storedSubkey, bytes);
         }
         #endregion
 

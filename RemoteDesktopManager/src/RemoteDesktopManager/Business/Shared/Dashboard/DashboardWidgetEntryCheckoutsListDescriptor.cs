@@ -31,9 +31,9 @@ namespace RemoteDesktopManager.Business.Shared.Dashboard
                 return null;
             }
 
-            var array = connections.Where(c => ConnectionStateManager.IsCheckedOut(c, true, true, data.Engine)).ToArray();
+            var checkedOut = connections.Where(c => ConnectionStateManager.IsCheckedOut(c, true, true, data.Engine)).ToArray();
 
-            if (!CanShowWidget(array.Length))
+            if (!CanShowWidget(checkedOut.Length))
             {
                 return null;
             }
@@ -42,7 +42,7 @@ namespace RemoteDesktopManager.Business.Shared.Dashboard
             {
                 DashboardWidgetID = ID,
                 Title = Definition.Title,
-                Items = array.Select(x =>
+                Items = checkedOut.Select(x =>
                 {
                     // With no checkout state or no expiration date, the access duration stays
                     // shown as unlimited.

@@ -33,10 +33,10 @@ namespace RemoteDesktopManager.Business.Shared.Dashboard
 
             // Only entries that have at least one history item count; the age read is that of the
             // item at index zero.
-            var array = data.Engine.Connections.ToArray()
+            var passwordAges = data.Engine.Connections.ToArray()
                             .Where(c => c.MetaInformation?.PasswordHistory?.Length > 0)
                             .Select(c => c.MetaInformation.PasswordHistory[0].PasswordAge).ToArray();
-            var count = array.Length;
+            var count = passwordAges.Length;
 
             // performance improvement in caseof 0, avoid to calculate when u know on division
             if (count == 0)
@@ -53,10 +53,10 @@ namespace RemoteDesktopManager.Business.Shared.Dashboard
 
             // Age buckets are 31–90, 91–180, 181–365 and over 365; ages are compared in the same
             // units as these bounds.
-            var integer30 = ((array.Count(i => i > 30 && i <= 90)) * 100) / count;
-            var integer90 = ((array.Count(i => i > 90 && i <= 180)) * 100) / count;
-            var integer180 = ((array.Count(i => i > 180 && i <= 365)) * 100) / count;
-            var integer365 = ((array.Count(i => i > 365)) * 100) / count;
+            var integer30 = ((passwordAges.Count(i => i > 30 && i <= 90)) * 100) / count;
+            var integer90 = ((passwordAges.Count(i => i > 90 && i <= 180)) * 100) / count;
+            var integer180 = ((passwordAges.Count(i => i > 180 && i <= 365)) * 100) / count;
+            var integer365 = ((passwordAges.Count(i => i > 365)) * 100) / count;
             // The youngest bucket takes the remainder after truncation, so the sectors always
             // total 100. Example: 10 passwords with 3 in 31–90 and 1 over 365 give 30, 0, 0, 10
             // and 60 for the remainder.
