@@ -31,7 +31,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         get
         {
-            return NativeLogBinder.hz(NativeHandle);
+            return NativeLogBinder.MediaGetDuration(NativeHandle);
         }
     }
 
@@ -39,7 +39,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         get
         {
-            return NativeLogBinder.hq(NativeHandle);
+            return NativeLogBinder.MediaGetMrl(NativeHandle);
         }
     }
 
@@ -53,13 +53,13 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
                 return MediaState.NothingSpecial;
             }
 
-            NativeState state = NativeLogBinder.hv(NativeHandle);
+            NativeState state = NativeLogBinder.MediaGetState(NativeHandle);
 
             // On this state the native error text is captured into LastError. It stays there until
             // the next such state overwrites it.
             if (state == NativeState.Error)
             {
-                LastError = NativeLogBinder.b();
+                LastError = NativeLogBinder.ErrorMessage();
             }
 
             return (MediaState)state;
@@ -87,9 +87,9 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         get
         {
             // The field is pinned so native code can write the statistics straight into it.
-            fixed (NativeStatistics* ptr = &_statistics.a)
+            fixed (NativeStatistics* ptr = &_statistics.Native)
             {
-                if (NativeLogBinder.hw(NativeHandle, ptr))
+                if (NativeLogBinder.MediaGetStats(NativeHandle, ptr))
                 {
                     return _statistics;
                 }
@@ -104,11 +104,11 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         get
         {
-            return new IntPtr(NativeLogBinder.ie(NativeHandle));
+            return new IntPtr(NativeLogBinder.MediaGetUserData(NativeHandle));
         }
         set
         {
-            NativeLogBinder.id(NativeHandle, value.ToPointer());
+            NativeLogBinder.MediaSetUserData(NativeHandle, value.ToPointer());
         }
     }
 
@@ -117,7 +117,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         get
         {
-            return NativeLogBinder.ic(NativeHandle) == Level.LevelD;
+            return NativeLogBinder.MediaGetParsedStatus(NativeHandle) == Level.LevelD;
         }
     }
 
@@ -125,7 +125,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         get
         {
-            return (Priority)NativeLogBinder.ic(NativeHandle);
+            return (Priority)NativeLogBinder.MediaGetParsedStatus(NativeHandle);
         }
     }
 
@@ -133,7 +133,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         get
         {
-            return new IntPtr(NativeLogBinder.hx(NativeHandle));
+            return new IntPtr(NativeLogBinder.MediaSubitems(NativeHandle));
         }
     }
 
@@ -164,7 +164,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         _owner = owner.Owner;
         NativeHandle = handle;
         MediaRegistry.Register(this);
-        Resource = new MediaEventManager(this, NativeLogBinder.hy(NativeHandle));
+        Resource = new MediaEventManager(this, NativeLogBinder.MediaEventManager(NativeHandle));
         SubscribeEvents();
     }
 
@@ -191,7 +191,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
         // Native creation comes before setting the owner and registering, so a failed create
         // throws without touching the registry.
-        var ptr = NativeLogBinder.hk(library.Handle, _openCallback, _readCallback, _seekCallback, _closeCallback, null);
+        var ptr = NativeLogBinder.MediaNewCallbacks(library.Handle, _openCallback, _readCallback, _seekCallback, _closeCallback, null);
         if (ptr == null)
         {
             FreeHandles();
@@ -203,20 +203,20 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         _owner = library.Owner;
         NativeHandle = ptr;
         MediaRegistry.Register(this);
-        Resource = new MediaEventManager(this, NativeLogBinder.hy(NativeHandle));
+        Resource = new MediaEventManager(this, NativeLogBinder.MediaEventManager(NativeHandle));
         SubscribeEvents();
     }
 
     private void SubscribeEvents()
     {
-        Resource.a(KeyCode.KeyA);
-        Resource.a(KeyCode.KeyB);
-        Resource.a(KeyCode.KeyC);
-        Resource.a(KeyCode.KeyD);
-        Resource.a(KeyCode.KeyE);
-        Resource.a(KeyCode.KeyF);
-        Resource.a(KeyCode.KeyG);
-        Resource.bih = OnEvent;
+        Resource.Attach(KeyCode.KeyA);
+        Resource.Attach(KeyCode.KeyB);
+        Resource.Attach(KeyCode.KeyC);
+        Resource.Attach(KeyCode.KeyD);
+        Resource.Attach(KeyCode.KeyE);
+        Resource.Attach(KeyCode.KeyF);
+        Resource.Attach(KeyCode.KeyG);
+        Resource.Handler = OnEvent;
     }
 
     private int OnSeek(void* opaque, ulong offset)
@@ -413,7 +413,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public static Media2 FromLocation(MediaLibrary library, string location)
     {
-        var ptr = NativeLogBinder.hl(library.Handle, location);
+        var ptr = NativeLogBinder.MediaNewLocation(library.Handle, location);
 
         if (ptr == null)
         {
@@ -425,7 +425,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public static Media2 FromPath(MediaLibrary library, string path)
     {
-        var ptr = NativeLogBinder.hh(library.Handle, path);
+        var ptr = NativeLogBinder.MediaNewPath(library.Handle, path);
 
         if (ptr == null)
         {
@@ -442,7 +442,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public static Media2 AsNode(MediaLibrary library, string name)
     {
-        var ptr = NativeLogBinder.hi(library.Handle, name);
+        var ptr = NativeLogBinder.MediaNewAsNode(library.Handle, name);
 
         if (ptr == null)
         {
@@ -459,37 +459,37 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         foreach (string option in options)
         {
-            NativeLogBinder.hm(NativeHandle, option);
+            NativeLogBinder.MediaAddOption(NativeHandle, option);
         }
     }
 
     public void AddOptionFlag(string option, uint flags)
     {
-        NativeLogBinder.hn(NativeHandle, option, flags);
+        NativeLogBinder.MediaAddOptionFlag(NativeHandle, option, flags);
     }
 
     public Media2 Duplicate()
     {
         // Passes this as the owner, so the copy shares this media's library. The copy has no
         // stream or callbacks of its own.
-        return new Media2(this, NativeLogBinder.hr(NativeHandle));
+        return new Media2(this, NativeLogBinder.MediaDuplicate(NativeHandle));
     }
 
     public static string GetCodecDescription(Direction type, uint codec)
     {
-        return NativeLogBinder.ih((Offset2)type, codec);
+        return NativeLogBinder.MediaGetCodecDescription((Offset2)type, codec);
     }
 
     public string? GetMeta(MetaType type)
     {
-        return NativeLogBinder.hs(NativeHandle, (NativeMetaType)type);
+        return NativeLogBinder.MediaGetMeta(NativeHandle, (NativeMetaType)type);
     }
 
     public Track[] GetTracks()
     {
         // The enumerator is disposed after ToArray has copied the tracks, so the returned array
         // does not depend on native track memory.
-        uint count = NativeLogBinder.ig(NativeHandle, out var tracks);
+        uint count = NativeLogBinder.MediaTracksGet(NativeHandle, out var tracks);
         using TrackEnumerator enumerator = new TrackEnumerator(tracks, count);
         return enumerator.ToArray();
     }
@@ -499,7 +499,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     /// </summary>
     public void Parse(Permissions options, int timeout = 0)
     {
-        if (NativeLogBinder.ia(NativeHandle, (Options)options, timeout) != 0)
+        if (NativeLogBinder.MediaParseWithOptions(NativeHandle, (Options)options, timeout) != 0)
         {
             throw new MediaException("Fail to parse media");
         }
@@ -507,22 +507,22 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public void StopParse()
     {
-        NativeLogBinder.ib(NativeHandle);
+        NativeLogBinder.MediaParseStop(NativeHandle);
     }
 
     public bool SaveMeta()
     {
-        return NativeLogBinder.hu(NativeHandle);
+        return NativeLogBinder.MediaSaveMeta(NativeHandle);
     }
 
     public void SetMeta(MetaType type, string value)
     {
-        NativeLogBinder.ht(NativeHandle, (NativeMetaType)type, value);
+        NativeLogBinder.MediaSetMeta(NativeHandle, (NativeMetaType)type, value);
     }
 
     public MediaListView GetSubItems()
     {
-        return MediaListView.e(this);
+        return MediaListView.FromMedia(this);
     }
 
     /// <summary>
@@ -536,7 +536,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         {
             // The callback is detached before disposing, so no events reach this object while it
             // is being torn down.
-            Resource.bih = null;
+            Resource.Handler = null;
             Resource.Dispose();
         }
         FreeHandles();
@@ -547,7 +547,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         }
         if (NativeHandle != null)
         {
-            NativeLogBinder.hp(NativeHandle);
+            NativeLogBinder.MediaRelease(NativeHandle);
         }
         NativeHandle = null;
     }

@@ -4,7 +4,7 @@ using Avalonia.Logging;
 using Avalonia.Media;
 
 /// <summary>
-/// Receives the events of one libvlc event manager. a attaches an event type, bih receives each
+/// Receives the events of one libvlc event manager. Attach attaches an event type, Handler receives each
 /// event on libvlc's thread, and Dispose detaches every attached type.
 /// </summary>
 internal unsafe class MediaEventManager : IDisposable
@@ -23,12 +23,12 @@ internal unsafe class MediaEventManager : IDisposable
         _callback = OnNativeEvent;
     }
 
-    public EventDispatch? bih { get; set; }
+    public EventDispatch? Handler { get; set; }
 
-    public void a(KeyCode type)
+    public void Attach(KeyCode type)
     {
         if (NativeLogBinder.AttachEvent(_manager, type, _callback, null) != 0)
-            throw new NativeException(NativeLogBinder.b());
+            throw new NativeException(NativeLogBinder.ErrorMessage());
 
         _attached.Add(type);
     }
@@ -40,7 +40,7 @@ internal unsafe class MediaEventManager : IDisposable
     {
         try
         {
-            bih?.Invoke((KeyCode)message->Kind, message);
+            Handler?.Invoke((KeyCode)message->Kind, message);
         }
         catch (Exception ex)
         {

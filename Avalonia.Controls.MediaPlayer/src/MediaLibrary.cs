@@ -17,15 +17,15 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
         if (arguments == null) {
             arguments = Array.Empty<string>();
         }
-        Handle = NativeLogBinder.f(arguments.Length, arguments);
+        Handle = NativeLogBinder.New(arguments.Length, arguments);
         // A zero handle means construction failed; throwing here leaves nothing registered and no
         // callback set.
         if ((nuint)Handle == 0u) {
-            throw new NativeException(NativeLogBinder.b());
+            throw new NativeException(NativeLogBinder.ErrorMessage());
         }
         // Held in a field so the delegate stays reachable for as long as this object does.
         _exitCallback = new IFinalizeCallback(OnExitCallback);
-        NativeLogBinder.j(Handle, _exitCallback, null);
+        NativeLogBinder.SetExitHandler(Handle, _exitCallback, null);
         // Registered only after the handle is known to be non-zero, since the registry is keyed by
         // it.
         MediaRegistry.Register(this);
@@ -55,7 +55,7 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
         // the current pointer.
         if (!_disposed) {
             MediaRegistry.Unregister(this);
-            NativeLogBinder.g(Handle);
+            NativeLogBinder.Release(Handle);
             Handle = null;
             _disposed = true;
         }
@@ -63,28 +63,28 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
 
     public bool Exists(string key)
     {
-        return NativeLogBinder.i(Handle, key) == 0;
+        return NativeLogBinder.AddInterface(Handle, key) == 0;
     }
 
     public void Configure(string arg, string val)
     {
-        NativeLogBinder.k(Handle, arg, val);
+        NativeLogBinder.SetUserAgent(Handle, arg, val);
     }
 
     public void ConfigureWith(string arg, string data0, string data1)
     {
-        NativeLogBinder.l(Handle, arg, data0, data1);
+        NativeLogBinder.SetAppId(Handle, arg, data0, data1);
     }
 
     public NativeEntry[] GetEntries()
     {
-        using NativeEnumerator entries = new NativeEnumerator(NativeLogBinder.z(Handle));
+        using NativeEnumerator entries = new NativeEnumerator(NativeLogBinder.AudioFilterListGet(Handle));
         return entries.ToArray();
     }
 
     public NativeEntry[] GetRecords()
     {
-        using NativeEnumerator records = new NativeEnumerator(NativeLogBinder.aa(Handle));
+        using NativeEnumerator records = new NativeEnumerator(NativeLogBinder.VideoFilterListGet(Handle));
         return records.ToArray();
     }
 
@@ -110,7 +110,7 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
 
     public MediaListView CreateSession()
     {
-        return MediaListView.d(this);
+        return MediaListView.Create(this);
     }
 
     public event EventHandler<EventArgs>? Exited;

@@ -13,7 +13,7 @@ internal unsafe class MediaListView
     private MediaListView(MediaLibrary owner, NativePlayer* handle)
     {
         if (handle == null)
-            throw new NativeException(NativeLogBinder.b());
+            throw new NativeException(NativeLogBinder.ErrorMessage());
 
         Owner = owner;
         _handle = handle;
@@ -24,19 +24,19 @@ internal unsafe class MediaListView
                      KeyCode.Code262, KeyCode.Code265, KeyCode.Code266, KeyCode.Code267, KeyCode.Code268,
                      KeyCode.Code269, KeyCode.Code273
                  })
-            _events.a(type);
-        _events.bih = OnEvent;
+            _events.Attach(type);
+        _events.Handler = OnEvent;
     }
 
     /// <summary>
     /// Creates an empty player of the library.
     /// </summary>
-    public static MediaListView d(MediaLibrary library) => new(library, NativeLogBinder.PlayerNew(library.Handle));
+    public static MediaListView Create(MediaLibrary library) => new(library, NativeLogBinder.PlayerNew(library.Handle));
 
     /// <summary>
     /// Creates a player that already holds the media.
     /// </summary>
-    public static MediaListView e(Media2 media) => new(media.Owner, NativeLogBinder.PlayerNewFromMedia(media.NativeHandle)) { _media = media };
+    public static MediaListView FromMedia(Media2 media) => new(media.Owner, NativeLogBinder.PlayerNewFromMedia(media.NativeHandle)) { _media = media };
 
     public MediaLibrary Owner { get; }
 
@@ -64,7 +64,7 @@ internal unsafe class MediaListView
     public void Play()
     {
         if (NativeLogBinder.PlayerPlay(_handle) != 0)
-            throw new NativeException(NativeLogBinder.b());
+            throw new NativeException(NativeLogBinder.ErrorMessage());
     }
 
     public void Pause() => NativeLogBinder.PlayerSetPause(_handle, 1);

@@ -6,23 +6,23 @@ using Avalonia.Media;
 /// </summary>
 internal class MediaStatistics2 : MediaStatistics
 {
-    internal NativeStatistics a;
+    internal NativeStatistics Native;
 
-    public override int ReadBytes => a.ReadBytes;
-    public override float InputBitRate => a.InputBitRate;
-    public override int DemuxReadBytes => a.DemuxReadBytes;
-    public override float DemuxBitRate => a.DemuxBitRate;
-    public override int DemuxCorrupted => a.DemuxCorrupted;
-    public override int DemuxDiscontinuity => a.DemuxDiscontinuity;
-    public override int DecodedVideo => a.DecodedVideo;
-    public override int DecodedAudio => a.DecodedAudio;
-    public override int DisplayedPictures => a.DisplayedPictures;
-    public override int LostPictures => a.LostPictures;
-    public override int PlayedAudioBuffers => a.PlayedAudioBuffers;
-    public override int LostAudioBuffers => a.LostAudioBuffers;
-    public override int SentPackets => a.SentPackets;
-    public override int SentBytes => a.SentBytes;
-    public override float SendBitRate => a.SendBitRate;
+    public override int ReadBytes => Native.ReadBytes;
+    public override float InputBitRate => Native.InputBitRate;
+    public override int DemuxReadBytes => Native.DemuxReadBytes;
+    public override float DemuxBitRate => Native.DemuxBitRate;
+    public override int DemuxCorrupted => Native.DemuxCorrupted;
+    public override int DemuxDiscontinuity => Native.DemuxDiscontinuity;
+    public override int DecodedVideo => Native.DecodedVideo;
+    public override int DecodedAudio => Native.DecodedAudio;
+    public override int DisplayedPictures => Native.DisplayedPictures;
+    public override int LostPictures => Native.LostPictures;
+    public override int PlayedAudioBuffers => Native.PlayedAudioBuffers;
+    public override int LostAudioBuffers => Native.LostAudioBuffers;
+    public override int SentPackets => Native.SentPackets;
+    public override int SentBytes => Native.SentBytes;
+    public override float SendBitRate => Native.SendBitRate;
     public override float? FramesPerSecond => null;
 }
 

@@ -3,8 +3,8 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// Entry points of the native libvlc library (3.x). The short names are the ones the wrappers call;
-/// each maps to the libvlc function named in its EntryPoint. Strings that libvlc allocates are
+/// Entry points of the native libvlc library (3.x). Each name follows the libvlc function named in
+/// its EntryPoint (or, for a wrapper, in the import it calls). Strings that libvlc allocates are
 /// copied and freed here, so callers get managed strings.
 /// </summary>
 internal static unsafe class NativeLogBinder
@@ -54,33 +54,33 @@ internal static unsafe class NativeLogBinder
     #region Library
 
     [DllImport(Library, EntryPoint = "libvlc_new")]
-    public static extern NativeContext* f(int argc, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPStr)] string[] argv);
+    public static extern NativeContext* New(int argc, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPStr)] string[] argv);
 
-    public static string? b() => Marshal.PtrToStringUTF8((nint)libvlc_errmsg());
+    public static string? ErrorMessage() => Marshal.PtrToStringUTF8((nint)libvlc_errmsg());
 
     [DllImport(Library)]
     private static extern byte* libvlc_errmsg();
 
     [DllImport(Library, EntryPoint = "libvlc_release")]
-    public static extern void g(NativeContext* instance);
+    public static extern void Release(NativeContext* instance);
 
     [DllImport(Library, EntryPoint = "libvlc_add_intf")]
-    public static extern int i(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string name);
+    public static extern int AddInterface(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string name);
 
     [DllImport(Library, EntryPoint = "libvlc_set_exit_handler")]
-    public static extern void j(NativeContext* instance, IFinalizeCallback callback, void* data);
+    public static extern void SetExitHandler(NativeContext* instance, IFinalizeCallback callback, void* data);
 
     [DllImport(Library, EntryPoint = "libvlc_set_user_agent")]
-    public static extern void k(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string http);
+    public static extern void SetUserAgent(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string http);
 
     [DllImport(Library, EntryPoint = "libvlc_set_app_id")]
-    public static extern void l(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string id, [MarshalAs(UnmanagedType.LPUTF8Str)] string version, [MarshalAs(UnmanagedType.LPUTF8Str)] string icon);
+    public static extern void SetAppId(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string id, [MarshalAs(UnmanagedType.LPUTF8Str)] string version, [MarshalAs(UnmanagedType.LPUTF8Str)] string icon);
 
     [DllImport(Library, EntryPoint = "libvlc_audio_filter_list_get")]
-    public static extern Cursor* z(NativeContext* instance);
+    public static extern Cursor* AudioFilterListGet(NativeContext* instance);
 
     [DllImport(Library, EntryPoint = "libvlc_video_filter_list_get")]
-    public static extern Cursor* aa(NativeContext* instance);
+    public static extern Cursor* VideoFilterListGet(NativeContext* instance);
 
     [DllImport(Library, EntryPoint = "libvlc_module_description_list_release")]
     public static extern void ReleaseEntries(Cursor* list);
@@ -96,86 +96,86 @@ internal static unsafe class NativeLogBinder
     #region Media
 
     [DllImport(Library, EntryPoint = "libvlc_media_new_path")]
-    public static extern NativeMedia* hh(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string path);
+    public static extern NativeMedia* MediaNewPath(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string path);
 
     [DllImport(Library, EntryPoint = "libvlc_media_new_as_node")]
-    public static extern NativeMedia* hi(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string name);
+    public static extern NativeMedia* MediaNewAsNode(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string name);
 
     [DllImport(Library, EntryPoint = "libvlc_media_new_callbacks")]
-    public static extern NativeMedia* hk(NativeContext* instance, IEnumerateCallback open, IReadCallback read, IWriteCallback? seek, IQueryCallback close, void* opaque);
+    public static extern NativeMedia* MediaNewCallbacks(NativeContext* instance, IEnumerateCallback open, IReadCallback read, IWriteCallback? seek, IQueryCallback close, void* opaque);
 
     [DllImport(Library, EntryPoint = "libvlc_media_new_location")]
-    public static extern NativeMedia* hl(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string location);
+    public static extern NativeMedia* MediaNewLocation(NativeContext* instance, [MarshalAs(UnmanagedType.LPUTF8Str)] string location);
 
     [DllImport(Library, EntryPoint = "libvlc_media_add_option")]
-    public static extern void hm(NativeMedia* media, [MarshalAs(UnmanagedType.LPUTF8Str)] string option);
+    public static extern void MediaAddOption(NativeMedia* media, [MarshalAs(UnmanagedType.LPUTF8Str)] string option);
 
     [DllImport(Library, EntryPoint = "libvlc_media_add_option_flag")]
-    public static extern void hn(NativeMedia* media, [MarshalAs(UnmanagedType.LPUTF8Str)] string option, uint flags);
+    public static extern void MediaAddOptionFlag(NativeMedia* media, [MarshalAs(UnmanagedType.LPUTF8Str)] string option, uint flags);
 
     [DllImport(Library, EntryPoint = "libvlc_media_release")]
-    public static extern void hp(NativeMedia* media);
+    public static extern void MediaRelease(NativeMedia* media);
 
-    public static string? hq(NativeMedia* media) => TakeString(libvlc_media_get_mrl(media));
+    public static string? MediaGetMrl(NativeMedia* media) => TakeString(libvlc_media_get_mrl(media));
 
     [DllImport(Library)]
     private static extern byte* libvlc_media_get_mrl(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_duplicate")]
-    public static extern NativeMedia* hr(NativeMedia* media);
+    public static extern NativeMedia* MediaDuplicate(NativeMedia* media);
 
-    public static string? hs(NativeMedia* media, NativeMetaType type) => TakeString(libvlc_media_get_meta(media, type));
+    public static string? MediaGetMeta(NativeMedia* media, NativeMetaType type) => TakeString(libvlc_media_get_meta(media, type));
 
     [DllImport(Library)]
     private static extern byte* libvlc_media_get_meta(NativeMedia* media, NativeMetaType type);
 
     [DllImport(Library, EntryPoint = "libvlc_media_set_meta")]
-    public static extern void ht(NativeMedia* media, NativeMetaType type, [MarshalAs(UnmanagedType.LPUTF8Str)] string value);
+    public static extern void MediaSetMeta(NativeMedia* media, NativeMetaType type, [MarshalAs(UnmanagedType.LPUTF8Str)] string value);
 
-    public static bool hu(NativeMedia* media) => libvlc_media_save_meta(media) != 0;
+    public static bool MediaSaveMeta(NativeMedia* media) => libvlc_media_save_meta(media) != 0;
 
     [DllImport(Library)]
     private static extern int libvlc_media_save_meta(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_get_state")]
-    public static extern NativeState hv(NativeMedia* media);
+    public static extern NativeState MediaGetState(NativeMedia* media);
 
-    public static bool hw(NativeMedia* media, NativeStatistics* statistics) => libvlc_media_get_stats(media, statistics) != 0;
+    public static bool MediaGetStats(NativeMedia* media, NativeStatistics* statistics) => libvlc_media_get_stats(media, statistics) != 0;
 
     [DllImport(Library)]
     private static extern int libvlc_media_get_stats(NativeMedia* media, NativeStatistics* statistics);
 
     [DllImport(Library, EntryPoint = "libvlc_media_subitems")]
-    public static extern void* hx(NativeMedia* media);
+    public static extern void* MediaSubitems(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_event_manager")]
-    public static extern void* hy(NativeMedia* media);
+    public static extern void* MediaEventManager(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_get_duration")]
-    public static extern long hz(NativeMedia* media);
+    public static extern long MediaGetDuration(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_parse_with_options")]
-    public static extern int ia(NativeMedia* media, Options options, int timeout);
+    public static extern int MediaParseWithOptions(NativeMedia* media, Options options, int timeout);
 
     [DllImport(Library, EntryPoint = "libvlc_media_parse_stop")]
-    public static extern void ib(NativeMedia* media);
+    public static extern void MediaParseStop(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_get_parsed_status")]
-    public static extern Level ic(NativeMedia* media);
+    public static extern Level MediaGetParsedStatus(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_set_user_data")]
-    public static extern void id(NativeMedia* media, void* data);
+    public static extern void MediaSetUserData(NativeMedia* media, void* data);
 
     [DllImport(Library, EntryPoint = "libvlc_media_get_user_data")]
-    public static extern void* ie(NativeMedia* media);
+    public static extern void* MediaGetUserData(NativeMedia* media);
 
     [DllImport(Library, EntryPoint = "libvlc_media_tracks_get")]
-    public static extern uint ig(NativeMedia* media, out Frame** tracks);
+    public static extern uint MediaTracksGet(NativeMedia* media, out Frame** tracks);
 
     [DllImport(Library, EntryPoint = "libvlc_media_tracks_release")]
     public static extern void ReleaseTracks(Frame** tracks, uint count);
 
-    public static string? ih(Offset2 type, uint codec) => Marshal.PtrToStringUTF8((nint)libvlc_media_get_codec_description(type, codec));
+    public static string? MediaGetCodecDescription(Offset2 type, uint codec) => Marshal.PtrToStringUTF8((nint)libvlc_media_get_codec_description(type, codec));
 
     [DllImport(Library)]
     private static extern byte* libvlc_media_get_codec_description(Offset2 type, uint codec);
