@@ -172,8 +172,8 @@ internal class BitmapMediaRenderer : MediaRenderer
 
             // The source rect is the consumer's rect, and the bitmap is stretched to fill the
             // whole bounds starting at the origin.
-            var size2 = bounds.Size;
-            var tagetRect = new Rect(size2);
+            var boundsSize = bounds.Size;
+            var tagetRect = new Rect(boundsSize);
             context.DrawBitmap(bitmap, _consumerRect.Value, tagetRect);
         }
     }

@@ -32,7 +32,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
 
         public CancellationToken Token { get { return token; } }
 
-        public ICustomMediaBackendSession? session2;
+        public ICustomMediaBackendSession? session;
         public CustomMediaBackendFrameSinkFactory? frameSinkFactory;
 
         // Removes the session's state handler; cleared before the session is disposed.
@@ -69,11 +69,11 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
             SessionSlot? slot = Volatile.Read(ref currentSlot);
             // Seeks are ignored while the media is not seekable, no session is attached, or the
             // player is not in a ready, playing or paused state.
-            if (!GetState().IsSeekable || slot?.session2 is null || State is not (PlayerState.Ready or PlayerState.Playing or PlayerState.Paused)) return;
+            if (!GetState().IsSeekable || slot?.session is null || State is not (PlayerState.Ready or PlayerState.Playing or PlayerState.Paused)) return;
 
             EnqueueFireAndForget(() => RunCommandAsync(
                 slot,
-                (SessionSlot current, CancellationToken token) => current.session2!.SeekAsync(value, token),
+                (SessionSlot current, CancellationToken token) => current.session!.SeekAsync(value, token),
                 "seek"));
         }
     }
@@ -196,7 +196,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         await RunOperationAsync(
             async () =>
             {
-                ICustomMediaBackendSession? session = slot.session2;
+                ICustomMediaBackendSession? session = slot.session;
                 if (session is null)
                 {
                     // Prepared marks the opening phase; CanRelease allows releasing from it, so a
@@ -248,7 +248,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
     {
         return RunCommandAsync(
             Volatile.Read(ref currentSlot),
-            (SessionSlot slot, CancellationToken token) => slot.session2!.StartAsync(slot.frameSinkFactory!, token),
+            (SessionSlot slot, CancellationToken token) => slot.session!.StartAsync(slot.frameSinkFactory!, token),
             "start playback",
             true);
     }
@@ -257,7 +257,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
     {
         return RunCommandAsync(
             Volatile.Read(ref currentSlot),
-            (SessionSlot slot, CancellationToken token) => slot.session2!.PauseAsync(token),
+            (SessionSlot slot, CancellationToken token) => slot.session!.PauseAsync(token),
             "pause playback");
     }
 
@@ -265,7 +265,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
     {
         return RunCommandAsync(
             Volatile.Read(ref currentSlot),
-            (SessionSlot slot, CancellationToken token) => slot.session2!.StopAsync(token),
+            (SessionSlot slot, CancellationToken token) => slot.session!.StopAsync(token),
             "stop playback");
     }
 
@@ -337,7 +337,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
 
         // The session is stored before subscribing so that a state notification raised during
         // subscription finds it attached.
-        slot.session2 = session;
+        slot.session = session;
         slot.frameSinkFactory = sink;
         try
         {
@@ -347,7 +347,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         {
             // On a failed subscription the slot is left without a session and the session is
             // disposed, then the original exception is rethrown with its stack trace.
-            slot.session2 = null;
+            slot.session = null;
             slot.frameSinkFactory = null;
             await InvokeSafelyAsync(session.DisposeAsync, "Session disposal failed.");
             ExceptionDispatchInfo.Capture(exception).Throw();
@@ -376,7 +376,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         // The handler is removed before disposal, so disposal-time events are not forwarded.
         InvokeSafely(() => slot.subscription?.Dispose(), "Session event cleanup failed.");
 
-        if (slot.session2 is { } session)
+        if (slot.session is { } session)
         {
             await InvokeSafelyAsync(session.DisposeAsync, "Session disposal failed.");
         }
@@ -385,11 +385,11 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
     private void RunSessionCommand(Func<ICustomMediaBackendSession, CancellationToken, ValueTask> command, String operation)
     {
         SessionSlot? slot = Volatile.Read(ref currentSlot);
-        if (slot?.session2 is null) return;
+        if (slot?.session is null) return;
 
         EnqueueFireAndForget(() => RunCommandAsync(
             slot,
-            (SessionSlot current, CancellationToken token) => command(current.session2!, token),
+            (SessionSlot current, CancellationToken token) => command(current.session!, token),
             operation));
     }
 
@@ -443,16 +443,16 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
             {
                 // Restart is a seek to zero followed by start; a session still reporting Ended
                 // afterwards is treated as a failure rather than looping forever.
-                await slot.session2!.SeekAsync(TimeSpan.Zero, token);
+                await slot.session!.SeekAsync(TimeSpan.Zero, token);
 
                 if (!IsCurrent(slot)) return;
-                await slot.session2!.StartAsync(slot.frameSinkFactory!, token);
+                await slot.session!.StartAsync(slot.frameSinkFactory!, token);
 
                 if (!IsCurrent(slot)) return;
 
                 // The restarted state is read back and applied as a new update, so its sequence is
                 // above the Ended update already recorded.
-                var state = slot.session2!.State;
+                var state = slot.session!.State;
                 if (state.PlaybackState == CustomMediaBackendPlaybackState.PlaybackCompleted) throw new InvalidOperationException("The session did not publish its restarted state.");
                 await ApplyUpdateAsync(slot, slot.NextUpdate(state));
             },
@@ -464,7 +464,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
     {
         // Commands need an attached session and frame sink on the current slot; otherwise they are
         // dropped without error.
-        if (slot?.session2 is null || slot.frameSinkFactory is null || !IsCurrent(slot)) return;
+        if (slot?.session is null || slot.frameSinkFactory is null || !IsCurrent(slot)) return;
         var token = slot.Token;
 
         await RunOperationAsync(
@@ -472,7 +472,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
             {
                 await command(slot, token);
                 if (!IsCurrent(slot)) return;
-                await ApplyUpdateAsync(slot, slot.NextUpdate(slot.session2!.State), acceptCompletion);
+                await ApplyUpdateAsync(slot, slot.NextUpdate(slot.session!.State), acceptCompletion);
             },
             "The custom media backend could not " + operation + ".",
             slot);

@@ -101,13 +101,13 @@ internal abstract partial class FramePool<T0, T1> : IFrameChain
             lock (_parent._lock)
             {
                 // Prefer a published slot that the consumer does not hold
-                FrameSlot? pf = _parent._frames.Find(f => f is { IsPublished: true, IsHeldByConsumer: false });
+                FrameSlot? freeSlot = _parent._frames.Find(f => f is { IsPublished: true, IsHeldByConsumer: false });
                 // Falls back to any slot the consumer does not hold. This can overwrite a frame
                 // the consumer has not taken yet.
-                pf ??= _parent._frames.Find(f => f is { IsHeldByConsumer: false }) 
+                freeSlot ??= _parent._frames.Find(f => f is { IsHeldByConsumer: false }) 
                        ?? throw new InvalidOperationException();
                        
-                nextFrame = pf;
+                nextFrame = freeSlot;
                 nextFrame.IsReserved = true;
             }
 

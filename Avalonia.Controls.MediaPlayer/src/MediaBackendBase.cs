@@ -415,9 +415,9 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
         Func<PlayerState, bool> guard,
         Action? cleanup)
     {
-        Func<PlayerState, bool> guard1 = guard;
-        Func<Task> work1 = work;
-        Action? cleanup1 = cleanup;
+        Func<PlayerState, bool> capturedGuard = guard;
+        Func<Task> capturedWork = work;
+        Action? capturedCleanup = cleanup;
 
         return EnqueueAsync(async () =>
         {
@@ -425,16 +425,16 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
             {
                 // A rejected request completes quietly with true. Callers cannot tell it from one
                 // that ran.
-                if (!guard1(State))
+                if (!capturedGuard(State))
                 {
                     return;
                 }
 
-                await work1();
+                await capturedWork();
             }
             finally
             {
-                cleanup1?.Invoke();
+                capturedCleanup?.Invoke();
             }
         });
     }
@@ -597,11 +597,11 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
 
     protected void EnqueueAction(Action action)
     {
-        Action action1 = action;
+        Action capturedAction = action;
 
         EnqueueAsync(() =>
         {
-            action1();
+            capturedAction();
             return Task.CompletedTask;
         });
     }

@@ -58,17 +58,17 @@ class MediaPlayerRenderer : MediaRenderer
 
     public override void OnMessage(object message)
     {
-        PlayerCommand e;
+        PlayerCommand command;
         if (message is PlayerCommand)
-            e = (PlayerCommand)message;
+            command = (PlayerCommand)message;
         else
             return;
 
-        switch (e.Command)
+        switch (command.Command)
         {
             case HandlerCommand.Update:
                 // The parameter is read and ignored; an update message changes no playback state.
-                _ = e.Parameter1;
+                _ = command.Parameter1;
                 // do nothing
                 break;
             case HandlerCommand.Start:

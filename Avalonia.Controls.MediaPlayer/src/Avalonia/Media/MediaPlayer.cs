@@ -304,11 +304,11 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
 
     private void RaiseErrorOccurred(string message)
     {
-        var m = message ?? string.Empty;
+        var text = message ?? string.Empty;
         // The message is stored before the event fires, so handlers can read LastErrorMessage.
-        LastErrorMessage = m;
-        Log(LogEventLevel.Error, m);
-        ErrorOccurred?.Invoke(this, new MediaPlayerErrorEventArgs(m));
+        LastErrorMessage = text;
+        Log(LogEventLevel.Error, text);
+        ErrorOccurred?.Invoke(this, new MediaPlayerErrorEventArgs(text));
     }
 
     /// <summary>
