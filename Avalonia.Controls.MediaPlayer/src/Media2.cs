@@ -100,7 +100,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         }
     }
 
-    public IntPtr Time
+    public IntPtr UserData
     {
         get
         {
@@ -129,7 +129,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         }
     }
 
-    public IntPtr Handle
+    public IntPtr SubItems
     {
         get
         {

@@ -61,28 +61,28 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
         }
     }
 
-    public bool Exists(string key)
+    public bool AddInterface(string name)
     {
-        return NativeLogBinder.AddInterface(Handle, key) == 0;
+        return NativeLogBinder.AddInterface(Handle, name) == 0;
     }
 
-    public void Configure(string arg, string val)
+    public void SetUserAgent(string name, string http)
     {
-        NativeLogBinder.SetUserAgent(Handle, arg, val);
+        NativeLogBinder.SetUserAgent(Handle, name, http);
     }
 
-    public void ConfigureWith(string arg, string data0, string data1)
+    public void SetAppId(string id, string version, string icon)
     {
-        NativeLogBinder.SetAppId(Handle, arg, data0, data1);
+        NativeLogBinder.SetAppId(Handle, id, version, icon);
     }
 
-    public NativeEntry[] GetEntries()
+    public NativeEntry[] GetAudioFilters()
     {
         using NativeEnumerator entries = new NativeEnumerator(NativeLogBinder.AudioFilterListGet(Handle));
         return entries.ToArray();
     }
 
-    public NativeEntry[] GetRecords()
+    public NativeEntry[] GetVideoFilters()
     {
         using NativeEnumerator records = new NativeEnumerator(NativeLogBinder.VideoFilterListGet(Handle));
         return records.ToArray();
@@ -98,9 +98,9 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
         return Media2.FromPath(this, path);
     }
 
-    public Media2 LoadText(string path)
+    public Media2 LoadAsNode(string name)
     {
-        return Media2.AsNode(this, path);
+        return Media2.AsNode(this, name);
     }
 
     public Media2 LoadStream(Stream Stream)
