@@ -209,13 +209,13 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     private void SubscribeEvents()
     {
-        Resource.Attach(KeyCode.KeyA);
-        Resource.Attach(KeyCode.KeyB);
-        Resource.Attach(KeyCode.KeyC);
-        Resource.Attach(KeyCode.KeyD);
-        Resource.Attach(KeyCode.KeyE);
-        Resource.Attach(KeyCode.KeyF);
-        Resource.Attach(KeyCode.KeyG);
+        Resource.Attach(KeyCode.MediaMetaChanged);
+        Resource.Attach(KeyCode.MediaSubItemAdded);
+        Resource.Attach(KeyCode.MediaDurationChanged);
+        Resource.Attach(KeyCode.MediaParsedChanged);
+        Resource.Attach(KeyCode.MediaFreed);
+        Resource.Attach(KeyCode.MediaStateChanged);
+        Resource.Attach(KeyCode.MediaSubItemTreeAdded);
         Resource.Handler = OnEvent;
     }
 
@@ -348,7 +348,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         switch (type)
         {
-            case KeyCode.KeyA:
+            case KeyCode.MediaMetaChanged:
                 {
                     // The handler is copied to a local so an unsubscribe between the check and the
                     // call cannot cause a null invoke.
@@ -356,37 +356,37 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
                     metaChanged?.Invoke(this, new MetaChangedEventArgs((MetaType)message->Data.AsRender.Item));
                     break;
                 }
-            case KeyCode.KeyB:
+            case KeyCode.MediaSubItemAdded:
                 {
                     EventHandler<SubItemEventArgs>? itemAdded = SubItemAdded;
                     itemAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsPointer.Target));
                     break;
                 }
-            case KeyCode.KeyC:
+            case KeyCode.MediaDurationChanged:
                 {
                     EventHandler<DurationChangedEventArgs>? durationChanged = DurationChanged;
                     durationChanged?.Invoke(this, new DurationChangedEventArgs(DurationConverter.FromMilliseconds(message->Data.AsKey.Value)));
                     break;
                 }
-            case KeyCode.KeyD:
+            case KeyCode.MediaParsedChanged:
                 {
                     EventHandler<ParseEventArgs>? parsedChanged = ParsedChanged;
                     parsedChanged?.Invoke(this, new ParseEventArgs((Priority)message->Data.AsScroll.Value));
                     break;
                 }
-            case KeyCode.KeyE:
+            case KeyCode.MediaFreed:
                 {
                     EventHandler<FreedEventArgs>? freed = Freed;
                     freed?.Invoke(this, new FreedEventArgs(message->Data.AsResize.Target));
                     break;
                 }
-            case KeyCode.KeyF:
+            case KeyCode.MediaStateChanged:
                 {
                     EventHandler<MediaEventArgs>? stateChanged = StateChanged;
                     stateChanged?.Invoke(this, new MediaEventArgs((MediaState)message->Data.AsFocus.Value));
                     break;
                 }
-            case KeyCode.KeyG:
+            case KeyCode.MediaSubItemTreeAdded:
                 {
                     EventHandler<SubItemEventArgs>? subItemTreeAdded = SubItemTreeAdded;
                     subItemTreeAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsText.Target));

@@ -20,9 +20,9 @@ internal unsafe class MediaListView
         _events = new MediaEventManager(owner, NativeLogBinder.PlayerEventManager(handle));
         foreach (var type in new[]
                  {
-                     KeyCode.Code257, KeyCode.Code258, KeyCode.Code259, KeyCode.Code260, KeyCode.Code261,
-                     KeyCode.Code262, KeyCode.Code265, KeyCode.Code266, KeyCode.Code267, KeyCode.Code268,
-                     KeyCode.Code269, KeyCode.Code273
+                     KeyCode.MediaPlayerNothingSpecial, KeyCode.MediaPlayerOpening, KeyCode.MediaPlayerBuffering, KeyCode.MediaPlayerPlaying, KeyCode.MediaPlayerPaused,
+                     KeyCode.MediaPlayerStopped, KeyCode.MediaPlayerEndReached, KeyCode.MediaPlayerEncounteredError, KeyCode.MediaPlayerTimeChanged, KeyCode.MediaPlayerPositionChanged,
+                     KeyCode.MediaPlayerSeekableChanged, KeyCode.MediaPlayerLengthChanged
                  })
             _events.Attach(type);
         _events.Handler = OnEvent;
@@ -101,20 +101,20 @@ internal unsafe class MediaListView
     {
         switch (type)
         {
-            case KeyCode.Code259:
+            case KeyCode.MediaPlayerBuffering:
                 Buffering?.Invoke(this, new ProgressEventArgs(message->Data.AsTimer.Value));
                 break;
-            case KeyCode.Code267:
+            case KeyCode.MediaPlayerTimeChanged:
                 TimeChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsGesture.Value)));
                 StatisticsUpdated?.Invoke(this, EventArgs.Empty);
                 break;
-            case KeyCode.Code268:
+            case KeyCode.MediaPlayerPositionChanged:
                 PositionChanged?.Invoke(this, new ValueEventArgs<float>(message->Data.AsTouch.Value));
                 break;
-            case KeyCode.Code269:
+            case KeyCode.MediaPlayerSeekableChanged:
                 SeekableChanged?.Invoke(this, new ValueEventArgs<bool>(message->Data.AsMenu.Value != 0));
                 break;
-            case KeyCode.Code273:
+            case KeyCode.MediaPlayerLengthChanged:
                 LengthChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsStyle.Value)));
                 break;
             default:
