@@ -18,43 +18,43 @@ internal struct EventMessage
     public struct EventPayload
     {
         [FieldOffset(0)]
-        public RenderPayload AsRender;
+        public RenderPayload AsMediaMetaChanged;
 
         [FieldOffset(0)]
-        public ObjectPointer AsPointer;
+        public ObjectPointer AsMediaSubItemAdded;
 
         [FieldOffset(0)]
-        public LongValue AsKey;
+        public LongValue AsMediaDurationChanged;
 
         [FieldOffset(0)]
-        public IntValueD AsScroll;
+        public IntValueD AsMediaParsedChanged;
 
         [FieldOffset(0)]
-        public ObjectPointerE AsResize;
+        public ObjectPointerE AsMediaFreed;
 
         [FieldOffset(0)]
-        public IntValueF AsFocus;
+        public IntValueF AsMediaStateChanged;
 
         [FieldOffset(0)]
-        public ObjectPointerG AsText;
+        public ObjectPointerG AsMediaSubItemTreeAdded;
 
         [FieldOffset(0)]
-        public FloatValueH AsTimer;
+        public FloatValueH AsPlayerBuffering;
 
         [FieldOffset(0)]
         public IntValueI AsDrop;
 
         [FieldOffset(0)]
-        public FloatValueJ AsTouch;
+        public FloatValueJ AsPlayerPositionChanged;
 
         [FieldOffset(0)]
-        public LongValueK AsGesture;
+        public LongValueK AsPlayerTimeChanged;
 
         [FieldOffset(0)]
         public IntValueL AsWindow;
 
         [FieldOffset(0)]
-        public IntValueM AsMenu;
+        public IntValueM AsPlayerSeekableChanged;
 
         [FieldOffset(0)]
         public IntValueN AsDialog;
@@ -84,7 +84,7 @@ internal struct EventMessage
         public TextPointerV AsLayout;
 
         [FieldOffset(0)]
-        public LongValueW AsStyle;
+        public LongValueW AsPlayerLengthChanged;
 
         [FieldOffset(0)]
         public TextPair AsResource;

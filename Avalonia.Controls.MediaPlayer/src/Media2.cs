@@ -353,43 +353,43 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
                     // The handler is copied to a local so an unsubscribe between the check and the
                     // call cannot cause a null invoke.
                     EventHandler<MetaChangedEventArgs>? metaChanged = MetaChanged;
-                    metaChanged?.Invoke(this, new MetaChangedEventArgs((MetaType)message->Data.AsRender.Item));
+                    metaChanged?.Invoke(this, new MetaChangedEventArgs((MetaType)message->Data.AsMediaMetaChanged.Item));
                     break;
                 }
             case KeyCode.MediaSubItemAdded:
                 {
                     EventHandler<SubItemEventArgs>? itemAdded = SubItemAdded;
-                    itemAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsPointer.Target));
+                    itemAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsMediaSubItemAdded.Target));
                     break;
                 }
             case KeyCode.MediaDurationChanged:
                 {
                     EventHandler<DurationChangedEventArgs>? durationChanged = DurationChanged;
-                    durationChanged?.Invoke(this, new DurationChangedEventArgs(DurationConverter.FromMilliseconds(message->Data.AsKey.Value)));
+                    durationChanged?.Invoke(this, new DurationChangedEventArgs(DurationConverter.FromMilliseconds(message->Data.AsMediaDurationChanged.Value)));
                     break;
                 }
             case KeyCode.MediaParsedChanged:
                 {
                     EventHandler<ParseEventArgs>? parsedChanged = ParsedChanged;
-                    parsedChanged?.Invoke(this, new ParseEventArgs((Priority)message->Data.AsScroll.Value));
+                    parsedChanged?.Invoke(this, new ParseEventArgs((Priority)message->Data.AsMediaParsedChanged.Value));
                     break;
                 }
             case KeyCode.MediaFreed:
                 {
                     EventHandler<FreedEventArgs>? freed = Freed;
-                    freed?.Invoke(this, new FreedEventArgs(message->Data.AsResize.Target));
+                    freed?.Invoke(this, new FreedEventArgs(message->Data.AsMediaFreed.Target));
                     break;
                 }
             case KeyCode.MediaStateChanged:
                 {
                     EventHandler<MediaEventArgs>? stateChanged = StateChanged;
-                    stateChanged?.Invoke(this, new MediaEventArgs((MediaState)message->Data.AsFocus.Value));
+                    stateChanged?.Invoke(this, new MediaEventArgs((MediaState)message->Data.AsMediaStateChanged.Value));
                     break;
                 }
             case KeyCode.MediaSubItemTreeAdded:
                 {
                     EventHandler<SubItemEventArgs>? subItemTreeAdded = SubItemTreeAdded;
-                    subItemTreeAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsText.Target));
+                    subItemTreeAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsMediaSubItemTreeAdded.Target));
                     break;
                 }
             default:

@@ -102,20 +102,20 @@ internal unsafe class MediaListView
         switch (type)
         {
             case KeyCode.MediaPlayerBuffering:
-                Buffering?.Invoke(this, new ProgressEventArgs(message->Data.AsTimer.Value));
+                Buffering?.Invoke(this, new ProgressEventArgs(message->Data.AsPlayerBuffering.Value));
                 break;
             case KeyCode.MediaPlayerTimeChanged:
-                TimeChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsGesture.Value)));
+                TimeChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsPlayerTimeChanged.Value)));
                 StatisticsUpdated?.Invoke(this, EventArgs.Empty);
                 break;
             case KeyCode.MediaPlayerPositionChanged:
-                PositionChanged?.Invoke(this, new ValueEventArgs<float>(message->Data.AsTouch.Value));
+                PositionChanged?.Invoke(this, new ValueEventArgs<float>(message->Data.AsPlayerPositionChanged.Value));
                 break;
             case KeyCode.MediaPlayerSeekableChanged:
-                SeekableChanged?.Invoke(this, new ValueEventArgs<bool>(message->Data.AsMenu.Value != 0));
+                SeekableChanged?.Invoke(this, new ValueEventArgs<bool>(message->Data.AsPlayerSeekableChanged.Value != 0));
                 break;
             case KeyCode.MediaPlayerLengthChanged:
-                LengthChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsStyle.Value)));
+                LengthChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsPlayerLengthChanged.Value)));
                 break;
             default:
                 StateChanged?.Invoke(this, new MediaEventArgs(State));
