@@ -230,7 +230,7 @@ public class BeeswarmPlotChart : ChartBase
         if (ItemsSource is null)
             return;
 
-        var plotBounds = ChartLayoutHelper.a(GetPlotBoundsWithTitle(bounds));
+        var plotBounds = ChartLayoutHelper.SnapToPixels(GetPlotBoundsWithTitle(bounds));
 
         // A resize changes plot bounds, so pixel positions are recomputed even when the data is
         // unchanged.
@@ -253,7 +253,7 @@ public class BeeswarmPlotChart : ChartBase
             // The groups are set in the same recompute that produced a non-null series.
             var allValues = _beeCachedGroups!.SelectMany(g => g.Value.Select(v => v.Value)).ToList();
             if (allValues.Count > 0)
-                ChartLayoutHelper.b(context, plotBounds, allValues.Min(), allValues.Max(), textColor, typeface);
+                ChartLayoutHelper.DrawYAxis(context, plotBounds, allValues.Min(), allValues.Max(), textColor, typeface);
         }
 
         var strokeBrush = Stroke ?? Brushes.White;

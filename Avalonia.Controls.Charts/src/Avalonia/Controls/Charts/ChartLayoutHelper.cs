@@ -18,8 +18,6 @@ internal static class ChartLayoutHelper
         return new Rect(left, top, Math.Max(0, Math.Round(rect.Right) - left), Math.Max(0, Math.Round(rect.Bottom) - top));
     }
 
-    public static Rect a(Rect rect) => SnapToPixels(rect);
-
     /// <summary>
     /// Draws a value axis along the plot's left edge: the axis line and five labelled ticks from
     /// minimum at the bottom to maximum at the top.
@@ -41,7 +39,4 @@ internal static class ChartLayoutHelper
             context.DrawText(text, new Point(plot.Left + 6, y - text.Height / 2));
         }
     }
-
-    public static void b(DrawingContext context, Rect plot, double minimum, double maximum, IBrush foreground, Typeface typeface) =>
-        DrawYAxis(context, plot, minimum, maximum, foreground, typeface);
 }
