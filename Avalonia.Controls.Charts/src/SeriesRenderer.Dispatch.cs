@@ -102,7 +102,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -126,9 +126,9 @@ internal static partial class SeriesRenderer
     /// animation values, point brushes, highlight or selection) is needed, and there are more
     /// than 1000 categories. Pointer interactions are allowed only when asked for.
     /// </summary>
-    private static bool av(in SeriesRenderContext context, CartesianSeries series, bool allowInteractions)
+    private static bool CanUseDenseDataPath(in SeriesRenderContext context, CartesianSeries series, bool allowInteractions)
     {
-        if (context.Chart.dl(series) ||
+        if (context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             series.AnimationProgress < 1.0 ||
             series.ShowMarkers ||
@@ -145,6 +145,6 @@ internal static partial class SeriesRenderer
     }
 
     /// <summary>Maps values to pixel Y in the context's plot area.</summary>
-    private static AxisNormalizer ba(in SeriesRenderContext context) =>
+    private static AxisNormalizer CreateAxisNormalizer(in SeriesRenderContext context) =>
         new AxisNormalizer(context.Chart, context.AxisMin, context.AxisMax, context.PlotArea.Bottom, context.PlotArea.Height);
 }

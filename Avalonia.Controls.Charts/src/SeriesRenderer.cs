@@ -32,7 +32,7 @@ internal static partial class SeriesRenderer
             range = axisMax - axisMin;
             this.origin = origin;
             this.span = span;
-            isLinear = chart.q();
+            isLinear = chart.IsLinearScale();
         }
 
         public double Normalize(double value)
@@ -69,7 +69,7 @@ internal static partial class SeriesRenderer
         {
             // Too few points to draw a line still counts as handled, so the caller does not fall
             // back to slow drawing.
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -90,7 +90,7 @@ internal static partial class SeriesRenderer
         if (!CanUseFastLinePath(in context, series) ||
             plotArea.Width <= 0.0 ||
             plotArea.Height <= 0.0 ||
-            context.Chart.dl(series) ||
+            context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             !string.IsNullOrEmpty(series.PointBrushPath) ||
             items.Count < 2)
@@ -138,7 +138,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -163,7 +163,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -188,7 +188,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -214,7 +214,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -296,7 +296,7 @@ internal static partial class SeriesRenderer
     public static bool DrawScatterSeries(in SeriesRenderContext context, ScatterSeries series)
     {
         if (!series.ShowMarkers ||
-            context.Chart.dl(series) ||
+            context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             series.ShowLabels ||
             series.IsHighlightEnabled ||
@@ -320,14 +320,14 @@ internal static partial class SeriesRenderer
 
         if (points.Count == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
         DashStyle dashStyle = series.StrokeDashStyle;
         IBrush fill = series.Fill ?? context.FillBrush;
         IBrush stroke = series.Stroke ?? context.FillBrush;
-        double clipPadding = context.Chart.bv(series);
+        double clipPadding = context.Chart.GetSeriesMarkerPadding(series);
 
         using (ChartBase.PushAnimatedClip(context.DrawingContext, context.PlotArea, series.AnimationProgress, true, clipPadding))
         {
@@ -347,7 +347,7 @@ internal static partial class SeriesRenderer
     public static bool BrushFactory(in SeriesRenderContext context, BubbleSeries series)
     {
         if (!string.IsNullOrEmpty(series.SizePath) ||
-            context.Chart.dl(series) ||
+            context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             !series.ShowMarkers ||
             series.ShowLabels ||
@@ -377,7 +377,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -393,7 +393,7 @@ internal static partial class SeriesRenderer
         }
 
         DashStyle dashStyle = series.StrokeDashStyle;
-        double clipPadding = context.Chart.bv(series);
+        double clipPadding = context.Chart.GetSeriesMarkerPadding(series);
 
         using (ChartBase.PushAnimatedClip(context.DrawingContext, context.PlotArea, series.AnimationProgress, true, clipPadding))
         {
@@ -412,7 +412,7 @@ internal static partial class SeriesRenderer
 
     public static bool DrawDotPlotSeries(in SeriesRenderContext context, DotPlotSeries series)
     {
-        if (context.Chart.dl(series) ||
+        if (context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             !series.ShowMarkers ||
             series.ShowConnectorLines ||
@@ -441,7 +441,7 @@ internal static partial class SeriesRenderer
 
         if (points.Count == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -461,7 +461,7 @@ internal static partial class SeriesRenderer
     public static bool DrawLollipopSeries(in SeriesRenderContext context, LollipopSeries series)
     {
         if (series.Orientation != Avalonia.Layout.Orientation.Vertical ||
-            context.Chart.dl(series) ||
+            context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             series.ShowLabels ||
             series.IsHighlightEnabled ||
@@ -529,7 +529,7 @@ internal static partial class SeriesRenderer
     public static bool DrawVarianceSeries(in SeriesRenderContext context, VarianceSeries series)
     {
         // Only a fully animated, non-interactive variance series with numeric items is reduced.
-        if (!context.Chart.dl(series) &&
+        if (!context.Chart.HasHoveredOrSelectedPoint(series) &&
             !series.HasCachedPoints &&
             !(series.AnimationProgress < 1.0) &&
             !series.ShowMarkers &&
@@ -638,7 +638,7 @@ internal static partial class SeriesRenderer
 
             if (firstIndex > lastIndex)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -732,7 +732,7 @@ internal static partial class SeriesRenderer
                     // the first group has none.
                     if (connectorContext != null && groupCount > 0 && AreFinite(lastX, lastY, left, startY))
                     {
-                        CartesianChart.dd(connectorContext, new Point(lastX, lastY), new Point(left, startY));
+                        CartesianChart.AppendLineFigure(connectorContext, new Point(lastX, lastY), new Point(left, startY));
                         connectorCount++;
                     }
 
@@ -744,7 +744,7 @@ internal static partial class SeriesRenderer
 
             if (groupCount == 0)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -830,7 +830,7 @@ internal static partial class SeriesRenderer
 
             if (firstIndex > lastIndex)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -903,7 +903,7 @@ internal static partial class SeriesRenderer
 
             if (rects.Count == 0)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -1003,7 +1003,7 @@ internal static partial class SeriesRenderer
 
             if (firstIndex > lastIndex)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -1084,7 +1084,7 @@ internal static partial class SeriesRenderer
 
             if (firstIndex > lastIndex)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -1169,7 +1169,7 @@ internal static partial class SeriesRenderer
 
             if (rects.Count == 0)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -1314,7 +1314,7 @@ internal static partial class SeriesRenderer
 
             if (upperPoints.Count < 2)
             {
-                context.Chart.ct();
+                context.Chart.CountRenderedPrimitive();
                 return true;
             }
 
@@ -1373,7 +1373,7 @@ internal static partial class SeriesRenderer
             }
 
             // Points whose category is not in the map are ignored.
-            int categoryIndex = CartesianChart.en(category, context.CategoryMap, out int foundIndex) ? foundIndex : -1;
+            int categoryIndex = CartesianChart.TryGetCategoryIndex(category, context.CategoryMap, out int foundIndex) ? foundIndex : -1;
             if (categoryIndex >= 0)
             {
                 double below = baselines.GetValueOrDefault(categoryIndex, 0);
@@ -1452,7 +1452,7 @@ internal static partial class SeriesRenderer
 
         if (upperPoints.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -1509,7 +1509,7 @@ internal static partial class SeriesRenderer
         ResetBuckets(buckets, bucketCount);
         int renderedCount = 0;
         bool usedIndexedItems = false;
-        var normalizer = ba(in context);
+        var normalizer = CreateAxisNormalizer(in context);
 
         if (useIndexedItems &&
             TryGetIndexedItems(in context, series, true, out var items, out int firstIndex, out int lastIndex, out itemCount))
@@ -1583,7 +1583,7 @@ internal static partial class SeriesRenderer
                     continue;
                 }
 
-                int categoryIndex = CartesianChart.en(category, context.CategoryMap, out int foundIndex) ? foundIndex : -1;
+                int categoryIndex = CartesianChart.TryGetCategoryIndex(category, context.CategoryMap, out int foundIndex) ? foundIndex : -1;
                 if (categoryIndex < 0 ||
                     context.MaxX > context.MinX && (categoryIndex < context.MinX - 1 || categoryIndex > context.MaxX + 1))
                 {
@@ -1630,7 +1630,7 @@ internal static partial class SeriesRenderer
 
         if (renderedCount == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -1654,7 +1654,7 @@ internal static partial class SeriesRenderer
 
         if (rects.Count == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -1704,7 +1704,7 @@ internal static partial class SeriesRenderer
         double lastX = double.NegativeInfinity;
         int renderedCount = 0;
         bool usedIndexedItems = false;
-        var normalizer = ba(in context);
+        var normalizer = CreateAxisNormalizer(in context);
 
         if (useIndexedItems
             && TryGetIndexedItems(in context, series, false, out var items, out int firstIndex, out int lastIndex, out itemCount))
@@ -1791,7 +1791,7 @@ internal static partial class SeriesRenderer
                     return false;
                 }
 
-                if (!context.Chart.el(plotArea, category, context.CategoryMap, context.MinX, context.MaxX, isCategoryAxis, out double x, true))
+                if (!context.Chart.TryGetScreenX(plotArea, category, context.CategoryMap, context.MinX, context.MaxX, !isCategoryAxis, out double x, true))
                 {
                     continue;
                 }
@@ -1850,7 +1850,7 @@ internal static partial class SeriesRenderer
 
         if (upperPoints.Count < 2)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -1907,7 +1907,7 @@ internal static partial class SeriesRenderer
         int sourceCount = 0;
         int renderedCount = 0;
         bool usedIndexedItems = false;
-        var normalizer = ba(in context);
+        var normalizer = CreateAxisNormalizer(in context);
 
         // The indexed path is only tried off a category axis; on a category axis the data-point
         // pass below is used.
@@ -2006,7 +2006,7 @@ internal static partial class SeriesRenderer
                 if (!double.IsFinite(point.Value) ||
                     !double.IsFinite(point.LowError) ||
                     !double.IsFinite(point.HighError) ||
-                    !context.Chart.el(plotArea, point.Category, context.CategoryMap, context.MinX, context.MaxX, isCategoryAxis, out double x, true))
+                    !context.Chart.TryGetScreenX(plotArea, point.Category, context.CategoryMap, context.MinX, context.MaxX, !isCategoryAxis, out double x, true))
                 {
                     continue;
                 }
@@ -2088,16 +2088,16 @@ internal static partial class SeriesRenderer
                     continue;
                 }
 
-                CartesianChart.dd(geometryContext, new Point(bucket.b, bucket.c), new Point(bucket.b, bucket.d));
-                CartesianChart.dd(geometryContext, new Point(bucket.b - halfCap, bucket.c), new Point(bucket.b + halfCap, bucket.c));
-                CartesianChart.dd(geometryContext, new Point(bucket.b - halfCap, bucket.d), new Point(bucket.b + halfCap, bucket.d));
+                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.b, bucket.c), new Point(bucket.b, bucket.d));
+                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.b - halfCap, bucket.c), new Point(bucket.b + halfCap, bucket.c));
+                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.b - halfCap, bucket.d), new Point(bucket.b + halfCap, bucket.d));
                 barCount++;
             }
         }
 
         if (barCount == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -2138,7 +2138,7 @@ internal static partial class SeriesRenderer
         ResetBuckets(buckets, bucketCount);
         int renderedCount = 0;
         bool usedIndexedItems = false;
-        var normalizer = ba(in context);
+        var normalizer = CreateAxisNormalizer(in context);
 
         if (TryGetIndexedItems(in context, series, false, out var items, out int firstIndex, out int lastIndex, out int itemCount))
         {
@@ -2228,7 +2228,7 @@ internal static partial class SeriesRenderer
                     continue;
                 }
 
-                int categoryIndex = CartesianChart.en(box.Category, context.CategoryMap, out int foundIndex) ? foundIndex : -1;
+                int categoryIndex = CartesianChart.TryGetCategoryIndex(box.Category, context.CategoryMap, out int foundIndex) ? foundIndex : -1;
                 if (categoryIndex < 0 ||
                     context.MaxX > context.MinX && (categoryIndex < context.MinX || categoryIndex > context.MaxX))
                 {
@@ -2290,7 +2290,7 @@ internal static partial class SeriesRenderer
 
         if (renderedCount == 0)
         {
-            context.Chart.ct();
+            context.Chart.CountRenderedPrimitive();
             return true;
         }
 
@@ -2315,11 +2315,11 @@ internal static partial class SeriesRenderer
                         continue;
                     }
 
-                    CartesianChart.dd(whiskerContext, new Point(bucket.b, bucket.c), new Point(bucket.b, bucket.d));
-                    CartesianChart.dd(whiskerContext, new Point(bucket.b - halfCap, bucket.c), new Point(bucket.b + halfCap, bucket.c));
-                    CartesianChart.dd(whiskerContext, new Point(bucket.b - halfCap, bucket.d), new Point(bucket.b + halfCap, bucket.d));
+                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.b, bucket.c), new Point(bucket.b, bucket.d));
+                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.b - halfCap, bucket.c), new Point(bucket.b + halfCap, bucket.c));
+                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.b - halfCap, bucket.d), new Point(bucket.b + halfCap, bucket.d));
                     boxes.Add(new Rect(bucket.b - drawnWidth / 2, bucket.e, drawnWidth, Math.Max(1.0, bucket.f - bucket.e)));
-                    CartesianChart.dd(medianContext, new Point(bucket.b - drawnWidth / 2, bucket.g), new Point(bucket.b + drawnWidth / 2, bucket.g));
+                    CartesianChart.AppendLineFigure(medianContext, new Point(bucket.b - drawnWidth / 2, bucket.g), new Point(bucket.b + drawnWidth / 2, bucket.g));
                     boxCount++;
                 }
             }
@@ -2403,7 +2403,7 @@ internal static partial class SeriesRenderer
         // here.
         if (plotArea.Width <= 0 ||
             plotArea.Height <= 0 ||
-            context.Chart.dl(series) ||
+            context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             !string.IsNullOrEmpty(series.PointBrushPath) ||
             series.ItemsSource is not IList items ||
@@ -2452,7 +2452,7 @@ internal static partial class SeriesRenderer
 
     private static bool CanUseFastBarPath(in SeriesRenderContext context, BarSeries series)
     {
-        if (context.Chart.dl(series) ||
+        if (context.Chart.HasHoveredOrSelectedPoint(series) ||
             series.HasCachedPoints ||
             series.AnimationProgress < 1.0 ||
             series.ShowMarkers ||
@@ -2471,7 +2471,7 @@ internal static partial class SeriesRenderer
 
     private static bool CanUseFastPath(in SeriesRenderContext context, CartesianSeries series)
     {
-        return av(in context, series, true);
+        return CanUseDenseDataPath(in context, series, true);
     }
 
     private static bool CanUseFastAreaRangePath(in SeriesRenderContext context, AreaRangeSeries series, int itemCount)
@@ -2480,7 +2480,7 @@ internal static partial class SeriesRenderer
         // categories.
         bool allowInteractions = context.Chart.HasSeriesPointerInteractions(series) &&
             context.GetEffectiveCategoryCount(itemCount) <= 1000.0;
-        return av(in context, series, allowInteractions);
+        return CanUseDenseDataPath(in context, series, allowInteractions);
     }
 
     private static int FindCategoryIndex(in SeriesRenderContext context, string category)
@@ -2564,14 +2564,14 @@ internal static partial class SeriesRenderer
 
     private static double NormalizeValue(in SeriesRenderContext context, double value)
     {
-        return ba(in context).Normalize(value);
+        return CreateAxisNormalizer(in context).Normalize(value);
     }
 
     private static Func<double, double>? CreateValueNormalizer(CartesianChart chart, double axisMin, double axisMax)
     {
         // A null normalizer tells the point builders to use their own linear mapping; only
         // non-linear axes get the chart's mapping.
-        return !chart.q()
+        return !chart.IsLinearScale()
             ? value => chart.ValueToNormalizedPosition(value, axisMin, axisMax)
             : null;
     }
@@ -2814,7 +2814,7 @@ internal static partial class SeriesRenderer
         Point topRight = new(rect.Right, rect.Top);
         Point bottomRight = new(rect.Right, rect.Bottom);
         Point bottomLeft = new(rect.Left, rect.Bottom);
-        CartesianChart.cw(context, topLeft, topRight, bottomRight, bottomLeft);
+        CartesianChart.AppendQuadFigure(context, topLeft, topRight, bottomRight, bottomLeft);
     }
 
     private static StreamGeometry CreateArea(IReadOnlyList<Point> points, double baselineY)
@@ -2863,8 +2863,8 @@ internal static partial class SeriesRenderer
         // upperPoints.
         for (int i = 1; i < upperPoints.Count; i++)
         {
-            CartesianChart.dd(context, upperPoints[i - 1], upperPoints[i]);
-            CartesianChart.dd(context, lowerPoints[i - 1], lowerPoints[i]);
+            CartesianChart.AppendLineFigure(context, upperPoints[i - 1], upperPoints[i]);
+            CartesianChart.AppendLineFigure(context, lowerPoints[i - 1], lowerPoints[i]);
         }
 
         return geometry;

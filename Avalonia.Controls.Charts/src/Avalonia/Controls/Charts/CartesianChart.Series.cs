@@ -78,12 +78,6 @@ public partial class CartesianChart
         public double CachedHorizontalMaximum { get; }
         public int VisibleStartIndex { get; }
         public int VisibleEndIndex { get; }
-
-        public List<object> ajx => Categories;
-        public double b => Minimum;
-        public double c => Maximum;
-        public double d => CachedHorizontalMinimum;
-        public double e => CachedHorizontalMaximum;
     }
 
     #region Reusable buffers
@@ -216,8 +210,6 @@ public partial class CartesianChart
 
     internal bool UsesDateTimeHorizontalAxis() => IsHorizontalContinuous();
 
-    internal bool dm() => IsHorizontalContinuous();
-
     internal bool TryGetContinuousPosition(object? category, Dictionary<object, int>? categoryMap, double minX, double maxX, bool continuous, out double value) =>
         TryGetPlotValue(category, categoryMap, minX, maxX, continuous, out value, false);
 
@@ -239,30 +231,16 @@ public partial class CartesianChart
     internal bool TryGetCategoryCenterPosition(Rect plotArea, object? category, Dictionary<object, int>? categoryMap, double minX, double maxX, bool continuous, out double x, bool rejectXOutOfRange) =>
         TryGetScreenX(plotArea, category, categoryMap, minX, maxX, continuous, out x, rejectXOutOfRange);
 
-    /// <summary>The screen X of a category on a category axis, or of its value on a continuous one.</summary>
-    internal bool el(Rect plotArea, object? category, Dictionary<object, int>? categoryMap, double minX, double maxX, bool isCategoryAxis, out double x, bool rejectXOutOfRange) =>
-        TryGetScreenX(plotArea, category, categoryMap, minX, maxX, !isCategoryAxis, out x, rejectXOutOfRange);
-
-    internal bool dn(object? category, out double value) => TryConvertHorizontalValue(category, out value);
-
-    internal static bool en(object? category, Dictionary<object, int>? categoryMap, out int index) => TryGetCategoryIndex(category, categoryMap, out index);
-
     internal static bool try_get_category_index(object? category, Dictionary<object, int>? categoryMap, out int index) => TryGetCategoryIndex(category, categoryMap, out index);
-
-    internal static bool eo(object? value, out int index) => TryConvertToIndex(value, out index);
 
     internal Dictionary<object, int> CreateCategoryIndexMap(List<object> categories) => GetCategoryMap(categories);
 
     /// <summary>The number of categories up to the given maximum position.</summary>
-    internal static int di(IReadOnlyList<object> categories, double maximum) => GetPointCount(categories, maximum);
-
     internal static int GetCategoryIndex(IReadOnlyList<object> categories, double maximum) => GetPointCount(categories, maximum);
 
     internal static double GetCategorySpan(IReadOnlyList<object> categories, double maximum) => GetPointCount(categories, maximum);
 
     internal static double GetUpperVisibleCategoryIndex(IReadOnlyList<object> categories, double maximum) => GetClampedMaxValue(categories, maximum);
-
-    internal string aq(object? category, double horizontalSpacing) => GetFormattedCategory(category, horizontalSpacing);
 
     internal string GetFormattedCategory(object? category, double horizontalSpacing) =>
         category == null ? string.Empty : FormatLabelText(category, horizontalSpacing);
@@ -281,8 +259,6 @@ public partial class CartesianChart
 
     #region Ranges and zoom
 
-    internal ChartRenderState dy() => ResolveCachedSeriesDataWindow();
-
     internal ChartRenderState ResolveCachedSeriesDataWindow()
     {
         var bounds = ComputeDataBounds();
@@ -291,16 +267,6 @@ public partial class CartesianChart
         var end = MaxXOverride is double max ? Math.Clamp((int)Math.Ceiling(max), 0, last) : last;
         return new ChartRenderState(bounds, start, end);
     }
-
-    internal (double min, double max, double step) k(double dataMin, double dataMax) => GetVerticalRange(dataMin, dataMax);
-
-    internal (double min, double max) m(double dataMin, double dataMax)
-    {
-        var (min, max, _) = GetHorizontalRange(dataMin, dataMax);
-        return (min, max);
-    }
-
-    internal (double min, double max, double step) o() => GetSecondaryNiceRange();
 
     internal (double min, double max, double step) GetSecondaryVisibleValueRange() => GetSecondaryNiceRange();
 
@@ -339,26 +305,12 @@ public partial class CartesianChart
 
     internal double? GetVerticalMaximumOverride() => MaxYOverride;
 
-    internal double? fd() => MinYOverride;
-
-    internal double? fe() => MaxYOverride;
-
     internal double? HorizontalMinimumOverride => MinXOverride;
 
     internal double? HorizontalMaximumOverride => MaxXOverride;
 
-    internal double? e_ => MinXOverride;
-
-    internal double? f_ => MaxXOverride;
-
     /// <summary>The plot area of the last layout.</summary>
-    internal Rect ga() => LastPlotBounds;
-
-    internal bool gb(object? source) => IsRangeSelectorPart(source);
-
-    internal bool q() => IsLinearScale();
-
-    internal double r(ChartAxis? axis, double value, double axisMin, double axisMax) => ValueToAxisPosition(axis, value, axisMin, axisMax);
+    internal Rect GetLastPlotBounds() => LastPlotBounds;
 
     internal double NormalizeValueToUnitRange(ChartAxis? axis, double value, double axisMin, double axisMax) => ValueToAxisPosition(axis, value, axisMin, axisMax);
 
@@ -379,8 +331,6 @@ public partial class CartesianChart
 
     internal double GetSeriesAnimationScale(CartesianSeries series) => GetSeriesMarkerPadding(series);
 
-    internal double bv(CartesianSeries series) => GetSeriesMarkerPadding(series);
-
     internal IBrush ResolveItemBrush(object? item, string? path, IBrush fallback) => GetPointBrush(item, path, fallback) ?? fallback;
 
     internal IBrush GetSegmentPointBrush(object? item, string? path, IBrush fallback) => GetPointBrush(item, path, fallback) ?? fallback;
@@ -392,7 +342,7 @@ public partial class CartesianChart
     /// <summary>
     /// Whether the series needs its points drawn one by one: a point of it is hovered or selected.
     /// </summary>
-    internal bool dl(CartesianSeries series) => HasHoveredPoint(series) || series.SelectedIndexes.Count > 0;
+    internal bool HasHoveredOrSelectedPoint(CartesianSeries series) => HasHoveredPoint(series) || series.SelectedIndexes.Count > 0;
 
     internal bool IsUsingGpuAcceleration(CartesianSeries series) => false;
 
@@ -430,15 +380,10 @@ public partial class CartesianChart
 
     internal static void AddLineSegment(StreamGeometryContext context, Point start, Point end) => AppendLineFigure(context, start, end);
 
-    internal static void dd(StreamGeometryContext context, Point start, Point end) => AppendLineFigure(context, start, end);
-
     internal static void AppendQuad(StreamGeometryContext context, Point topLeft, Point topRight, Point bottomRight, Point bottomLeft) =>
         AppendQuadFigure(context, topLeft, topRight, bottomRight, bottomLeft);
 
     internal static void AddQuadrilateral(StreamGeometryContext context, Point topLeft, Point topRight, Point bottomRight, Point bottomLeft) =>
-        AppendQuadFigure(context, topLeft, topRight, bottomRight, bottomLeft);
-
-    internal static void cw(StreamGeometryContext context, Point topLeft, Point topRight, Point bottomRight, Point bottomLeft) =>
         AppendQuadFigure(context, topLeft, topRight, bottomRight, bottomLeft);
 
     /// <summary>A closed band whose top and bottom edges ease between their end heights.</summary>
@@ -509,8 +454,6 @@ public partial class CartesianChart
 
     /// <summary>A series drew a single primitive, or too few points for more.</summary>
     internal void CountRenderedPrimitive() => RecordRenderGeometry(1);
-
-    internal void ct() => CountRenderedPrimitive();
 
     internal void IncrementSkippedSeriesRenderCounter() => ResetRenderDiagnostics();
 

@@ -153,7 +153,7 @@ public abstract class CartesianSeries : ChartSeries
 
         var category = GetCategory(item);
         return category is int or long or short or byte or double or float or decimal
-            && CartesianChart.eo(category, out index);
+            && CartesianChart.TryConvertToIndex(category, out index);
     }
 
     private Dictionary<object, int> GetPositions()

@@ -61,14 +61,14 @@ namespace Avalonia.Controls.Charts
             {
                 return;
             }
-            if (chart.gb(e.Source))
+            if (chart.IsRangeSelectorPart(e.Source))
             {
                 pointerPosition = null;
                 chart.RequestUpdate();
                 return;
             }
             Point localPos = e.GetPosition(chart);
-            if (chart.ga().Contains(localPos))
+            if (chart.GetLastPlotBounds().Contains(localPos))
             {
                 pointerPosition = localPos;
             }
@@ -88,18 +88,18 @@ namespace Avalonia.Controls.Charts
         public void Render(DrawingContext context, Rect plotArea)
         {
             // The pointer position is null whenever the pointer is off the plot area or over a
-            // child that chart.gb accepts, so nothing is drawn in those cases.
+            // child that chart.IsRangeSelectorPart accepts, so nothing is drawn in those cases.
             if (chart.TrackballMode == TrackballMode.None || pointerPosition == null) return;
 
             Point pointerPos = pointerPosition.Value;
-            CartesianChart.ChartRenderState ctx = chart.dy();
+            CartesianChart.ChartRenderState ctx = chart.ResolveCachedSeriesDataWindow();
 
-            List<object> categories = ctx.ajx;
+            List<object> categories = ctx.Categories;
 
-            double range = ctx.b;
-            double baseline = ctx.c;
-            bool usesNumericAxis = chart.dm();
-            int snapshotVisibleCount = CartesianChart.di(categories, ctx.e);
+            double range = ctx.Minimum;
+            double baseline = ctx.Maximum;
+            bool usesNumericAxis = chart.IsHorizontalContinuous();
+            int snapshotVisibleCount = CartesianChart.GetPointCount(categories, ctx.CachedHorizontalMaximum);
             // Category mode needs at least one visible category and numeric mode needs at least
             // one category; with none, there is nothing to snap to.
             if (!usesNumericAxis && snapshotVisibleCount == 0) return;
@@ -112,7 +112,7 @@ namespace Avalonia.Controls.Charts
             Pen crosshairPen = global::PenCache.GetPen(lineBrush, chart.TrackballLineStrokeThickness, null, PenLineCap.Flat, PenLineJoin.Miter);
             Pen innerDotPen = global::PenCache.GetPen(Brushes.White, 2, null, PenLineCap.Flat, PenLineJoin.Miter);
 
-            (double axisMin, double axisMax, _) = chart.k(range, baseline);
+            (double axisMin, double axisMax, _) = chart.GetVerticalRange(range, baseline);
             double defaultViewportMin, defaultViewportMax, viewportMin, viewportMax;
             if (!usesNumericAxis)
             {
@@ -122,17 +122,17 @@ namespace Avalonia.Controls.Charts
             }
             else
             {
-                (viewportMin, viewportMax) = chart.m(ctx.d, ctx.e);
+                (viewportMin, viewportMax, _) = chart.GetHorizontalRange(ctx.CachedHorizontalMinimum, ctx.CachedHorizontalMaximum);
                 defaultViewportMin = viewportMin;
                 defaultViewportMax = viewportMax;
             }
 
-            double visibleMin = chart.fd() ?? axisMin;
-            double visibleMax = chart.fe() ?? axisMax;
-            double slMin = chart.e_ ?? (usesNumericAxis ? defaultViewportMin : 0.0);
+            double visibleMin = chart.GetVerticalMinimumOverride() ?? axisMin;
+            double visibleMax = chart.GetVerticalMaximumOverride() ?? axisMax;
+            double slMin = chart.HorizontalMinimumOverride ?? (usesNumericAxis ? defaultViewportMin : 0.0);
             // Without an explicit slice, category mode spans index 0 to visibleCount - 1. With 5
             // visible categories the range is 0..4.
-            double slMax = chart.f_ ?? (usesNumericAxis ? defaultViewportMax : Math.Max(0, snapshotVisibleCount - 1));
+            double slMax = chart.HorizontalMaximumOverride ?? (usesNumericAxis ? defaultViewportMax : Math.Max(0, snapshotVisibleCount - 1));
 
             if (chart.TrackballMode == TrackballMode.Vertical)
             {
@@ -218,14 +218,14 @@ namespace Avalonia.Controls.Charts
 
         private static int GetVisibleCategoryCount(IReadOnlyList<object> categories, double value)
         {
-            return CartesianChart.di(categories, value);
+            return CartesianChart.GetPointCount(categories, value);
         }
 
         private static bool AreCategoriesSequentialIndices(IReadOnlyList<object> categories)
         {
             for (int i = 0; i < categories.Count; i++)
             {
-                if (!CartesianChart.eo(categories[i], out int rounded) || rounded != i)
+                if (!CartesianChart.TryConvertToIndex(categories[i], out int rounded) || rounded != i)
                 {
                     return false;
                 }
@@ -240,7 +240,7 @@ namespace Avalonia.Controls.Charts
             // Otherwise -1 tells the caller to stop.
             if (categories.Count == 0)
             {
-                return CartesianChart.eo(target, out int rounded) ? rounded : -1;
+                return CartesianChart.TryConvertToIndex(target, out int rounded) ? rounded : -1;
             }
 
             for (int i = 0; i < categories.Count; i++)
@@ -253,7 +253,7 @@ namespace Avalonia.Controls.Charts
 
             // Falls back to the numeric value only when categories are exactly their own indices,
             // so a value with no match is never turned into an index.
-            return AreCategoriesSequentialIndices(categories) && CartesianChart.eo(target, out int targetNumeric)
+            return AreCategoriesSequentialIndices(categories) && CartesianChart.TryConvertToIndex(target, out int targetNumeric)
                 ? targetNumeric
                 : -1;
         }
@@ -315,14 +315,14 @@ namespace Avalonia.Controls.Charts
                     // numeric lookup skip such samples.
                     double axisValue = double.NaN;
 
-                    if (CartesianChart.en(normalizedCategory, categoryIndexMap, out int numericIndex))
+                    if (CartesianChart.TryGetCategoryIndex(normalizedCategory, categoryIndexMap, out int numericIndex))
                     {
                         index = numericIndex;
                     }
 
                     if (usesNumericAxis)
                     {
-                        chart.dn(normalizedCategory, out axisValue);
+                        chart.TryConvertHorizontalValue(normalizedCategory, out axisValue);
                     }
                     else if (index >= 0)
                     {
@@ -356,7 +356,7 @@ namespace Avalonia.Controls.Charts
 
         internal void RefreshCache(List<object> categories)
         {
-            EnsureCache(categories, chart.dm());
+            EnsureCache(categories, chart.IsHorizontalContinuous());
         }
 
         internal bool HasCachedCategories
@@ -379,7 +379,7 @@ namespace Avalonia.Controls.Charts
 
         internal bool TryGetNearestCategory(List<object> categories, Rect plotArea, double slMin, double slMax, Point pointerPos, out object? closestCategory, out double xFromIndex)
         {
-            return TrySnapToCategory(categories, plotArea, slMin, slMax, pointerPos, chart.dm(), out closestCategory, out _, out xFromIndex);
+            return TrySnapToCategory(categories, plotArea, slMin, slMax, pointerPos, chart.IsHorizontalContinuous(), out closestCategory, out _, out xFromIndex);
         }
 
         // Index mode: values keyed by category
@@ -533,8 +533,8 @@ namespace Avalonia.Controls.Charts
         {
             if (series.YAxisPosition == YAxisPosition.Secondary)
             {
-                (double secondaryMin, double secondaryMax, double _) = chart.o();
-                double normalized = chart.r(chart.SecondaryVerticalAxis, value, secondaryMin, secondaryMax);
+                (double secondaryMin, double secondaryMax, double _) = chart.GetSecondaryNiceRange();
+                double normalized = chart.ValueToAxisPosition(chart.SecondaryVerticalAxis, value, secondaryMin, secondaryMax);
                 // The value is flipped because screen Y grows downward while normalized axis
                 // values grow upward. Secondary-axis series use their own range rather than
                 // visibleMin/visibleMax.
@@ -553,9 +553,9 @@ namespace Avalonia.Controls.Charts
 
         internal bool TryFindHorizontalMarker(List<object> categories, Rect plotArea, double axisMin, double axisMax, double visibleMin, double visibleMax, Point pointerPos)
         {
-            EnsureCache(categories, chart.dm());
-            CartesianChart.ChartRenderState ctx = chart.dy();
-            bool usesNumericAxis = chart.dm();
+            EnsureCache(categories, chart.IsHorizontalContinuous());
+            CartesianChart.ChartRenderState ctx = chart.ResolveCachedSeriesDataWindow();
+            bool usesNumericAxis = chart.IsHorizontalContinuous();
             double defaultViewportMin, defaultViewportMax, viewportMin, viewportMax;
             if (!usesNumericAxis)
             {
@@ -565,13 +565,13 @@ namespace Avalonia.Controls.Charts
             }
             else
             {
-                (viewportMin, viewportMax) = chart.m(ctx.d, ctx.e);
+                (viewportMin, viewportMax, _) = chart.GetHorizontalRange(ctx.CachedHorizontalMinimum, ctx.CachedHorizontalMaximum);
                 defaultViewportMin = viewportMin;
                 defaultViewportMax = viewportMax;
             }
-            double resolvedSlMin = chart.e_ ?? (usesNumericAxis ? defaultViewportMin : 0.0);
-            int snapshotVisibleCount = ChartTrackball.GetVisibleCategoryCount(categories, ctx.e);
-            double resolvedSlMax = chart.f_ ?? (usesNumericAxis ? defaultViewportMax : Math.Max(0, snapshotVisibleCount - 1));
+            double resolvedSlMin = chart.HorizontalMinimumOverride ?? (usesNumericAxis ? defaultViewportMin : 0.0);
+            int snapshotVisibleCount = ChartTrackball.GetVisibleCategoryCount(categories, ctx.CachedHorizontalMaximum);
+            double resolvedSlMax = chart.HorizontalMaximumOverride ?? (usesNumericAxis ? defaultViewportMax : Math.Max(0, snapshotVisibleCount - 1));
             return TryFindClosestHorizontalPoint(plotArea, axisMin, axisMax, visibleMin, visibleMax, pointerPos, usesNumericAxis, resolvedSlMin, resolvedSlMax,
                 out _);
         }
@@ -830,7 +830,7 @@ namespace Avalonia.Controls.Charts
             Typeface typeface = GetTypeface();
 
             // Create formatted text
-            string seriesName = $"{series.Title ?? "Series"}\n{chart.aq(category, double.NaN)}: {value:N2}";
+            string seriesName = $"{series.Title ?? "Series"}\n{chart.GetFormattedCategory(category, double.NaN)}: {value:N2}";
             FormattedText formattedText = global::FormattedTextCache.GetFormattedText(seriesName, 10, textBrush, typeface);
 
             Rect tooltipRect = ComputeLabelRect(pointerPos, formattedText, occupied, bounds);
@@ -847,7 +847,7 @@ namespace Avalonia.Controls.Charts
             Typeface typeface = GetTypeface();
 
             // Build combined text
-            List<string> lines = new List<string> { chart.aq(category, double.NaN) };
+            List<string> lines = new List<string> { chart.GetFormattedCategory(category, double.NaN) };
             foreach ((CartesianSeries series, double value, _) in seriesPoints)
             {
                 lines.Add($"{series.Title ?? "Series"}: {value:N2}");
