@@ -107,7 +107,7 @@ internal static partial class SeriesRenderer
         double categoryWidth = plotArea.Width / categoryCount;
         // The chart's shared point list is reused to avoid allocating one each frame; its contents
         // are overwritten here.
-        List<Point> points = context.Chart.agw;
+        List<Point> points = context.Chart.seriesPoints;
         points.Clear();
         List<Point>? built = ChartPointMath.BuildMinMaxLinePoints(items, points, plotArea.Width, plotArea.Left, plotArea.Bottom, plotArea.Height, categoryWidth, context.MinX, context.AxisMin, context.AxisMax, 1.0, CreateValueNormalizer(context.Chart, context.AxisMin, context.AxisMax));
         if (built == null ||
@@ -222,7 +222,7 @@ internal static partial class SeriesRenderer
         Pen? pen = series.StrokeThickness > 0.0 ? PenCache.GetPen(context.StrokeBrush, series.StrokeThickness, series.StrokeDashStyle, series.StrokeLineCap, series.StrokeLineJoin) : null;
         // Points that share a pixel column are merged first so the stream outline has one X per
         // column.
-        IReadOnlyList<Point> collapsed = CollapseDuplicateX(points, context.Chart.agx);
+        IReadOnlyList<Point> collapsed = CollapseDuplicateX(points, context.Chart.secondaryPoints);
 
         using (ChartBase.PushAnimatedClip(context.DrawingContext, context.PlotArea, series.AnimationProgress, context.Chart.IsZoomed, 0.0))
         {
@@ -251,7 +251,7 @@ internal static partial class SeriesRenderer
 
         double categoryWidth = plotArea.Width / categoryCount;
         // Bars of several series share each category; a count of zero is treated as one.
-        int barCount = context.Chart.aff > 0 ? context.Chart.aff : 1;
+        int barCount = context.Chart.VisibleRowCount > 0 ? context.Chart.VisibleRowCount : 1;
         double barWidth = categoryWidth * series.BarWidth / barCount;
         double drawnWidth = BarSeries.NormalizeBarWidth(barWidth);
         double barShift = seriesIndex * barWidth;
@@ -261,8 +261,8 @@ internal static partial class SeriesRenderer
         var chart = context.Chart;
         double axisMin = context.AxisMin;
         double axisMax = context.AxisMax;
-        List<Rect> positiveRects = context.Chart.agy;
-        List<Rect> negativeRects = context.Chart.agz;
+        List<Rect> positiveRects = context.Chart.segmentBounds;
+        List<Rect> negativeRects = context.Chart.columnBounds;
         double baselineValue = Math.Max(axisMin, Math.Min(axisMax, 0.0));
         double baselineY = plotArea.Bottom - chart.ValueToNormalizedPosition(baselineValue, axisMin, axisMax) * plotArea.Height;
         if (!ChartPointMath.TryBuildRangeRects(items, positiveRects, negativeRects, plotArea.Width, plotArea.Left, plotArea.Bottom, plotArea.Height, categoryWidth, context.MinX, axisMin, axisMax, baselineValue, baselineY, barOffset, drawnWidth, 1.0, CreateValueNormalizer(chart, axisMin, axisMax)))
@@ -487,7 +487,7 @@ internal static partial class SeriesRenderer
         // a pixel.
         double stemWidth = Math.Max(1.0, series.StemThickness);
         double stemOffset = (categoryWidth - stemWidth) / 2.0;
-        List<Rect> stems = context.Chart.agy;
+        List<Rect> stems = context.Chart.segmentBounds;
         CartesianChart chart = context.Chart;
         double axisMin = context.AxisMin;
         double axisMax = context.AxisMax;
@@ -556,8 +556,8 @@ internal static partial class SeriesRenderer
                 // The baseline is placed through the chart's normalization, so it sits at the true
                 // Baseline value on any axis.
                 double baselineY = plotArea.Bottom - chart.ValueToNormalizedPosition(baselineValue, axisMin, axisMax) * plotArea.Height;
-                List<Rect> positiveRects = context.Chart.agy;
-                List<Rect> negativeRects = context.Chart.agz;
+                List<Rect> positiveRects = context.Chart.segmentBounds;
+                List<Rect> negativeRects = context.Chart.columnBounds;
 
                 if (!ChartPointMath.TryBuildRangeRects(items, positiveRects, negativeRects, plotArea.Width, plotArea.Left, plotArea.Bottom, plotArea.Height, categoryWidth, context.MinX, axisMin, axisMax, baselineValue, baselineY, barOffset, drawnWidth, 1.0, CreateValueNormalizer(chart, axisMin, axisMax)))
                 {
@@ -655,8 +655,8 @@ internal static partial class SeriesRenderer
                 runningTotal += value;
             }
 
-            List<Rect> increaseRects = context.Chart.agy;
-            List<Rect> decreaseRects = context.Chart.agz;
+            List<Rect> increaseRects = context.Chart.segmentBounds;
+            List<Rect> decreaseRects = context.Chart.columnBounds;
             increaseRects.Clear();
             decreaseRects.Clear();
 
@@ -834,7 +834,7 @@ internal static partial class SeriesRenderer
                 return true;
             }
 
-            List<Rect> rects = context.Chart.agy;
+            List<Rect> rects = context.Chart.segmentBounds;
             rects.Clear();
 
             for (int groupStart = firstIndex; groupStart <= lastIndex; groupStart += step)
@@ -934,8 +934,8 @@ internal static partial class SeriesRenderer
         double axisMax = context.AxisMax;
         CartesianChart chart = context.Chart;
         double baselineY = plotArea.Bottom - chart.ValueToNormalizedPosition(baselineValue, axisMin, axisMax) * plotArea.Height;
-        List<Rect> positiveRects = chart.agy;
-        List<Rect> negativeRects = chart.agz;
+        List<Rect> positiveRects = chart.segmentBounds;
+        List<Rect> negativeRects = chart.columnBounds;
 
         if (!ChartPointMath.TryBuildRangeRects(items, positiveRects, negativeRects, plotArea.Width, plotArea.Left, plotArea.Bottom, plotArea.Height, categoryWidth, context.MinX, axisMin, axisMax, baselineValue, baselineY, barOffset, drawnWidth, 1.0, CreateValueNormalizer(chart, axisMin, axisMax)))
         {
@@ -1088,7 +1088,7 @@ internal static partial class SeriesRenderer
                 return true;
             }
 
-            List<Rect> rects = context.Chart.agy;
+            List<Rect> rects = context.Chart.segmentBounds;
             rects.Clear();
 
             for (int groupStart = firstIndex; groupStart <= lastIndex; groupStart += step)
@@ -1227,7 +1227,7 @@ internal static partial class SeriesRenderer
             }
 
             double categoryWidth = plotArea.Width / categoryCount;
-            List<Bucket> buckets = context.Chart.ahb;
+            List<Bucket> buckets = context.Chart.pointGroups;
             ResetBuckets(buckets, bucketCount);
             int renderedCount = 0;
             GetVisibleIndexRange(items.Count, context.MinX, context.MaxX, false, out int firstIndex, out int lastIndex);
@@ -1298,8 +1298,8 @@ internal static partial class SeriesRenderer
                 }
             }
 
-            List<Point> upperPoints = context.Chart.agw;
-            var lowerPoints = context.Chart.agx;
+            List<Point> upperPoints = context.Chart.seriesPoints;
+            var lowerPoints = context.Chart.secondaryPoints;
             upperPoints.Clear();
             lowerPoints.Clear();
             for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
@@ -1357,7 +1357,7 @@ internal static partial class SeriesRenderer
         }
 
         double categoryWidth = plotArea.Width / categoryCount;
-        List<Bucket> buckets = context.Chart.ahb;
+        List<Bucket> buckets = context.Chart.pointGroups;
         ResetBuckets(buckets, bucketCount);
         int renderedCount = 0;
         double lastX = double.NegativeInfinity;
@@ -1436,8 +1436,8 @@ internal static partial class SeriesRenderer
             }
         }
 
-        List<Point> upperPoints = context.Chart.agw;
-        List<Point> lowerPoints = context.Chart.agx;
+        List<Point> upperPoints = context.Chart.seriesPoints;
+        List<Point> lowerPoints = context.Chart.secondaryPoints;
         upperPoints.Clear();
         lowerPoints.Clear();
         for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
@@ -1505,7 +1505,7 @@ internal static partial class SeriesRenderer
             return false;
         }
 
-        List<Bucket> buckets = context.Chart.ahb;
+        List<Bucket> buckets = context.Chart.pointGroups;
         ResetBuckets(buckets, bucketCount);
         int renderedCount = 0;
         bool usedIndexedItems = false;
@@ -1634,7 +1634,7 @@ internal static partial class SeriesRenderer
             return true;
         }
 
-        List<Rect> rects = context.Chart.agy;
+        List<Rect> rects = context.Chart.segmentBounds;
         rects.Clear();
         // The drawn bar is at least one pixel wide but never wider than a bucket, so neighbouring
         // buckets do not overlap.
@@ -1699,7 +1699,7 @@ internal static partial class SeriesRenderer
             return false;
         }
 
-        List<Bucket> buckets = context.Chart.ahb;
+        List<Bucket> buckets = context.Chart.pointGroups;
         ResetBuckets(buckets, bucketCount);
         double lastX = double.NegativeInfinity;
         int renderedCount = 0;
@@ -1834,8 +1834,8 @@ internal static partial class SeriesRenderer
             }
         }
 
-        List<Point> upperPoints = context.Chart.agw;
-        var lowerPoints = context.Chart.agx;
+        List<Point> upperPoints = context.Chart.seriesPoints;
+        var lowerPoints = context.Chart.secondaryPoints;
         upperPoints.Clear();
         lowerPoints.Clear();
         for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
@@ -1902,7 +1902,7 @@ internal static partial class SeriesRenderer
             return false;
         }
 
-        List<Bucket> buckets = context.Chart.ahb;
+        List<Bucket> buckets = context.Chart.pointGroups;
         ResetBuckets(buckets, bucketCount);
         int sourceCount = 0;
         int renderedCount = 0;
@@ -2134,7 +2134,7 @@ internal static partial class SeriesRenderer
             return false;
         }
 
-        List<Bucket> buckets = context.Chart.ahb;
+        List<Bucket> buckets = context.Chart.pointGroups;
         ResetBuckets(buckets, bucketCount);
         int renderedCount = 0;
         bool usedIndexedItems = false;
@@ -2295,7 +2295,7 @@ internal static partial class SeriesRenderer
         }
 
         var whiskers = new StreamGeometry();
-        List<Rect> boxes = context.Chart.agy;
+        List<Rect> boxes = context.Chart.segmentBounds;
         boxes.Clear();
         var medians = new StreamGeometry();
         // Boxes use the same one-pixel-to-one-bucket width limit as range bars; caps are 30
@@ -2340,14 +2340,14 @@ internal static partial class SeriesRenderer
 
     private static bool TryGroupMarkerPoints(in SeriesRenderContext context, CartesianSeries series, double markerSize, out List<PointInfo> points)
     {
-        points = context.Chart.ahc;
+        points = context.Chart.renderItems;
         if (series.ItemsSource is not IList items || !ChartPointMath.HasNumericFirstItem(items))
         {
             points.Clear();
             return false;
         }
 
-        return ChartPointMath.TryGroupIndexedPoints(items, points, context.Chart.ahd, context.PlotArea, context.AxisMin, context.AxisMax, context.MinX, context.MaxX, markerSize, 0.5, CreateValueNormalizer(context.Chart, context.AxisMin, context.AxisMax));
+        return ChartPointMath.TryGroupIndexedPoints(items, points, context.Chart.cellIndices, context.PlotArea, context.AxisMin, context.AxisMax, context.MinX, context.MaxX, markerSize, 0.5, CreateValueNormalizer(context.Chart, context.AxisMin, context.AxisMax));
     }
 
     private static bool TryDrawSimpleMarkers(in SeriesRenderContext context, CartesianSeries series, IReadOnlyList<PointInfo> points, IBrush fill, IBrush stroke, double size, IDashStyle dashStyle, MarkerShape shape)
@@ -2394,7 +2394,7 @@ internal static partial class SeriesRenderer
 
     private static bool TryBuildSeriesLinePoints(in SeriesRenderContext context, CartesianSeries series, out List<Point> points, out int sourceCount)
     {
-        points = context.Chart.agw;
+        points = context.Chart.seriesPoints;
         points.Clear();
         sourceCount = 0;
 

@@ -82,13 +82,6 @@ public partial class CartesianChart
 
     #region Reusable buffers
 
-    internal List<Point> agw => seriesPoints;
-    internal List<Point> agx => secondaryPoints;
-    internal List<Rect> agy => segmentBounds;
-    internal List<Rect> agz => columnBounds;
-    internal List<Bucket> ahb => pointGroups;
-    internal List<PointInfo> ahc => renderItems;
-    internal Dictionary<(int X, int Y), int> ahd => cellIndices;
     internal List<Point> PointsBuffer => seriesPoints;
     internal List<Point> BottomPointsBuffer => secondaryPoints;
     internal List<Rect> workingDenseRectBuffer => segmentBounds;
@@ -98,8 +91,6 @@ public partial class CartesianChart
     internal Dictionary<string, object> series_cache => RenderCache;
 
     /// <summary>Gets the number of bar series that share each category.</summary>
-    internal int aff => VisibleRowCount;
-
     internal int GroupedSeriesCount => VisibleRowCount;
 
     #endregion
