@@ -6,20 +6,19 @@ using Avalonia.Controls.Charts;
 using Avalonia.Media;
 
 /// <summary>
-/// One pixel column of a dense series: whether it holds data (a), its centre X (b), the top and
-/// bottom Y of its values (c, d), of its boxes (e, f), and the running mean of its medians (g)
-/// over h boxes.
+/// One pixel column of a dense series: whether it holds data, its centre X, the top and bottom Y
+/// of its values and of its boxes, and the running mean of its medians over its box count.
 /// </summary>
 internal struct Bucket
 {
-    public bool a;
-    public double b;
-    public double c;
-    public double d;
-    public double e;
-    public double f;
-    public double g;
-    public int h;
+    public bool HasData;
+    public double CenterX;
+    public double ValueTopY;
+    public double ValueBottomY;
+    public double BoxTopY;
+    public double BoxBottomY;
+    public double MedianY;
+    public int BoxCount;
 }
 
 internal static partial class SeriesRenderer

@@ -1280,17 +1280,17 @@ internal static partial class SeriesRenderer
                     }
 
                     Bucket bucket = buckets[bucketIndex];
-                    if (!bucket.a)
+                    if (!bucket.HasData)
                     {
-                        bucket.a = true;
-                        bucket.b = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
-                        bucket.c = topY;
-                        bucket.d = bottomY;
+                        bucket.HasData = true;
+                        bucket.CenterX = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
+                        bucket.ValueTopY = topY;
+                        bucket.ValueBottomY = bottomY;
                     }
                     else
                     {
-                        bucket.c = Math.Min(bucket.c, topY);
-                        bucket.d = Math.Max(bucket.d, bottomY);
+                        bucket.ValueTopY = Math.Min(bucket.ValueTopY, topY);
+                        bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, bottomY);
                     }
 
                     buckets[bucketIndex] = bucket;
@@ -1305,10 +1305,10 @@ internal static partial class SeriesRenderer
             for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
             {
                 Bucket bucket = buckets[bucketIndex];
-                if (bucket.a)
+                if (bucket.HasData)
                 {
-                    upperPoints.Add(new Point(bucket.b, bucket.c));
-                    lowerPoints.Add(new Point(bucket.b, bucket.d));
+                    upperPoints.Add(new Point(bucket.CenterX, bucket.ValueTopY));
+                    lowerPoints.Add(new Point(bucket.CenterX, bucket.ValueBottomY));
                 }
             }
 
@@ -1418,17 +1418,17 @@ internal static partial class SeriesRenderer
                 }
 
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
-                    bucket.a = true;
-                    bucket.b = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
-                    bucket.c = topY;
-                    bucket.d = bottomY;
+                    bucket.HasData = true;
+                    bucket.CenterX = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
+                    bucket.ValueTopY = topY;
+                    bucket.ValueBottomY = bottomY;
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, topY);
-                    bucket.d = Math.Max(bucket.d, bottomY);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, topY);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, bottomY);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -1443,10 +1443,10 @@ internal static partial class SeriesRenderer
         for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
         {
             Bucket bucket = buckets[bucketIndex];
-            if (bucket.a)
+            if (bucket.HasData)
             {
-                upperPoints.Add(new Point(bucket.b, bucket.c));
-                lowerPoints.Add(new Point(bucket.b, bucket.d));
+                upperPoints.Add(new Point(bucket.CenterX, bucket.ValueTopY));
+                lowerPoints.Add(new Point(bucket.CenterX, bucket.ValueBottomY));
             }
         }
 
@@ -1547,20 +1547,20 @@ internal static partial class SeriesRenderer
                 double top = Math.Min(minY, maxY);
                 double bottom = Math.Max(minY, maxY);
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     bucket = new Bucket
                     {
-                        a = true,
-                        b = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
-                        c = top,
-                        d = bottom
+                        HasData = true,
+                        CenterX = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
+                        ValueTopY = top,
+                        ValueBottomY = bottom
                     };
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, top);
-                    bucket.d = Math.Max(bucket.d, bottom);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, top);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, bottom);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -1607,20 +1607,20 @@ internal static partial class SeriesRenderer
                 double top = Math.Min(minY, maxY);
                 double bottom = Math.Max(minY, maxY);
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     bucket = new Bucket
                     {
-                        a = true,
-                        b = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
-                        c = top,
-                        d = bottom
+                        HasData = true,
+                        CenterX = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
+                        ValueTopY = top,
+                        ValueBottomY = bottom
                     };
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, top);
-                    bucket.d = Math.Max(bucket.d, bottom);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, top);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, bottom);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -1642,13 +1642,13 @@ internal static partial class SeriesRenderer
         for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
         {
             Bucket bucket = buckets[bucketIndex];
-            if (bucket.a)
+            if (bucket.HasData)
             {
                 rects.Add(new Rect(
-                    bucket.b - drawnWidth / 2,
-                    bucket.c,
+                    bucket.CenterX - drawnWidth / 2,
+                    bucket.ValueTopY,
                     drawnWidth,
-                    Math.Max(1.0, bucket.d - bucket.c)));
+                    Math.Max(1.0, bucket.ValueBottomY - bucket.ValueTopY)));
             }
         }
 
@@ -1754,17 +1754,17 @@ internal static partial class SeriesRenderer
                 }
 
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
-                    bucket.a = true;
-                    bucket.b = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
-                    bucket.c = upperY;
-                    bucket.d = lowerY;
+                    bucket.HasData = true;
+                    bucket.CenterX = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
+                    bucket.ValueTopY = upperY;
+                    bucket.ValueBottomY = lowerY;
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, upperY);
-                    bucket.d = Math.Max(bucket.d, lowerY);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, upperY);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, lowerY);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -1816,17 +1816,17 @@ internal static partial class SeriesRenderer
                 }
 
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
-                    bucket.a = true;
-                    bucket.b = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
-                    bucket.c = upperY;
-                    bucket.d = lowerY;
+                    bucket.HasData = true;
+                    bucket.CenterX = plotArea.Left + (bucketIndex + 0.5) * bucketWidth;
+                    bucket.ValueTopY = upperY;
+                    bucket.ValueBottomY = lowerY;
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, upperY);
-                    bucket.d = Math.Max(bucket.d, lowerY);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, upperY);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, lowerY);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -1841,10 +1841,10 @@ internal static partial class SeriesRenderer
         for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
         {
             Bucket bucket = buckets[bucketIndex];
-            if (bucket.a)
+            if (bucket.HasData)
             {
-                upperPoints.Add(new Point(bucket.b, bucket.c));
-                lowerPoints.Add(new Point(bucket.b, bucket.d));
+                upperPoints.Add(new Point(bucket.CenterX, bucket.ValueTopY));
+                lowerPoints.Add(new Point(bucket.CenterX, bucket.ValueBottomY));
             }
         }
 
@@ -1974,20 +1974,20 @@ internal static partial class SeriesRenderer
                 }
 
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     bucket = new Bucket
                     {
-                        a = true,
-                        b = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
-                        c = top,
-                        d = bottom
+                        HasData = true,
+                        CenterX = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
+                        ValueTopY = top,
+                        ValueBottomY = bottom
                     };
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, top);
-                    bucket.d = Math.Max(bucket.d, bottom);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, top);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, bottom);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -2055,20 +2055,20 @@ internal static partial class SeriesRenderer
                 }
 
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     bucket = new Bucket
                     {
-                        a = true,
-                        b = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
-                        c = top,
-                        d = bottom
+                        HasData = true,
+                        CenterX = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
+                        ValueTopY = top,
+                        ValueBottomY = bottom
                     };
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, top);
-                    bucket.d = Math.Max(bucket.d, bottom);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, top);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, bottom);
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -2083,14 +2083,14 @@ internal static partial class SeriesRenderer
             for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
             {
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     continue;
                 }
 
-                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.b, bucket.c), new Point(bucket.b, bucket.d));
-                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.b - halfCap, bucket.c), new Point(bucket.b + halfCap, bucket.c));
-                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.b - halfCap, bucket.d), new Point(bucket.b + halfCap, bucket.d));
+                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.CenterX, bucket.ValueTopY), new Point(bucket.CenterX, bucket.ValueBottomY));
+                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.CenterX - halfCap, bucket.ValueTopY), new Point(bucket.CenterX + halfCap, bucket.ValueTopY));
+                CartesianChart.AppendLineFigure(geometryContext, new Point(bucket.CenterX - halfCap, bucket.ValueBottomY), new Point(bucket.CenterX + halfCap, bucket.ValueBottomY));
                 barCount++;
             }
         }
@@ -2185,31 +2185,31 @@ internal static partial class SeriesRenderer
                 double boxTop = Math.Min(q1Y, q3Y);
                 double boxBottom = Math.Max(q1Y, q3Y);
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     bucket = new Bucket
                     {
-                        a = true,
-                        b = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
-                        c = whiskerTop,
-                        d = whiskerBottom,
-                        e = boxTop,
-                        f = boxBottom,
-                        g = medianY,
-                        h = 1
+                        HasData = true,
+                        CenterX = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
+                        ValueTopY = whiskerTop,
+                        ValueBottomY = whiskerBottom,
+                        BoxTopY = boxTop,
+                        BoxBottomY = boxBottom,
+                        MedianY = medianY,
+                        BoxCount = 1
                     };
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, whiskerTop);
-                    bucket.d = Math.Max(bucket.d, whiskerBottom);
-                    bucket.e = Math.Min(bucket.e, boxTop);
-                    bucket.f = Math.Max(bucket.f, boxBottom);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, whiskerTop);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, whiskerBottom);
+                    bucket.BoxTopY = Math.Min(bucket.BoxTopY, boxTop);
+                    bucket.BoxBottomY = Math.Max(bucket.BoxBottomY, boxBottom);
                     // Running mean of bucket medians: with h items averaged so far, the new median
                     // is weighted once. Example: g 100 over 3 items plus 120 gives (300 + 120) / 4
                     // = 105.
-                    bucket.g = ((bucket.g * bucket.h) + medianY) / (bucket.h + 1);
-                    bucket.h++;
+                    bucket.MedianY = ((bucket.MedianY * bucket.BoxCount) + medianY) / (bucket.BoxCount + 1);
+                    bucket.BoxCount++;
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -2257,30 +2257,30 @@ internal static partial class SeriesRenderer
                 double boxTop = Math.Min(q1Y, q3Y);
                 double boxBottom = Math.Max(q1Y, q3Y);
                 Bucket bucket = buckets[bucketIndex];
-                if (!bucket.a)
+                if (!bucket.HasData)
                 {
                     bucket = new Bucket
                     {
-                        a = true,
-                        b = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
-                        c = whiskerTop,
-                        d = whiskerBottom,
-                        e = boxTop,
-                        f = boxBottom,
-                        g = medianY,
-                        h = 1
+                        HasData = true,
+                        CenterX = plotArea.Left + bucketIndex * bucketWidth + bucketWidth / 2,
+                        ValueTopY = whiskerTop,
+                        ValueBottomY = whiskerBottom,
+                        BoxTopY = boxTop,
+                        BoxBottomY = boxBottom,
+                        MedianY = medianY,
+                        BoxCount = 1
                     };
                 }
                 else
                 {
-                    bucket.c = Math.Min(bucket.c, whiskerTop);
-                    bucket.d = Math.Max(bucket.d, whiskerBottom);
-                    bucket.e = Math.Min(bucket.e, boxTop);
-                    bucket.f = Math.Max(bucket.f, boxBottom);
+                    bucket.ValueTopY = Math.Min(bucket.ValueTopY, whiskerTop);
+                    bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, whiskerBottom);
+                    bucket.BoxTopY = Math.Min(bucket.BoxTopY, boxTop);
+                    bucket.BoxBottomY = Math.Max(bucket.BoxBottomY, boxBottom);
                     // Same running mean as the indexed branch; h must be incremented after the
                     // average is taken, or the weight would be off by one.
-                    bucket.g = ((bucket.g * bucket.h) + medianY) / (bucket.h + 1);
-                    bucket.h++;
+                    bucket.MedianY = ((bucket.MedianY * bucket.BoxCount) + medianY) / (bucket.BoxCount + 1);
+                    bucket.BoxCount++;
                 }
 
                 buckets[bucketIndex] = bucket;
@@ -2310,16 +2310,16 @@ internal static partial class SeriesRenderer
                 for (int bucketIndex = 0; bucketIndex < buckets.Count; bucketIndex++)
                 {
                     Bucket bucket = buckets[bucketIndex];
-                    if (!bucket.a)
+                    if (!bucket.HasData)
                     {
                         continue;
                     }
 
-                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.b, bucket.c), new Point(bucket.b, bucket.d));
-                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.b - halfCap, bucket.c), new Point(bucket.b + halfCap, bucket.c));
-                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.b - halfCap, bucket.d), new Point(bucket.b + halfCap, bucket.d));
-                    boxes.Add(new Rect(bucket.b - drawnWidth / 2, bucket.e, drawnWidth, Math.Max(1.0, bucket.f - bucket.e)));
-                    CartesianChart.AppendLineFigure(medianContext, new Point(bucket.b - drawnWidth / 2, bucket.g), new Point(bucket.b + drawnWidth / 2, bucket.g));
+                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.CenterX, bucket.ValueTopY), new Point(bucket.CenterX, bucket.ValueBottomY));
+                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.CenterX - halfCap, bucket.ValueTopY), new Point(bucket.CenterX + halfCap, bucket.ValueTopY));
+                    CartesianChart.AppendLineFigure(whiskerContext, new Point(bucket.CenterX - halfCap, bucket.ValueBottomY), new Point(bucket.CenterX + halfCap, bucket.ValueBottomY));
+                    boxes.Add(new Rect(bucket.CenterX - drawnWidth / 2, bucket.BoxTopY, drawnWidth, Math.Max(1.0, bucket.BoxBottomY - bucket.BoxTopY)));
+                    CartesianChart.AppendLineFigure(medianContext, new Point(bucket.CenterX - drawnWidth / 2, bucket.MedianY), new Point(bucket.CenterX + drawnWidth / 2, bucket.MedianY));
                     boxCount++;
                 }
             }
