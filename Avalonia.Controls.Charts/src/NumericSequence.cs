@@ -12,14 +12,14 @@ internal readonly struct NumericSequence
 
     // Typed views of the list. Exactly one is non-null when the runtime type is one we recognize; all are
     // null for everything else, and the indexer falls back to _list.
-    private readonly List<double>? _d;
-    private readonly double[]? _a;
-    private readonly List<float>? _f;
-    private readonly float[]? _fa;
-    private readonly List<int>? _i;
-    private readonly int[]? _ia;
-    private readonly List<decimal>? _de;
-    private readonly decimal[]? _daa;
+    private readonly List<double>? _doubleList;
+    private readonly double[]? _doubleArray;
+    private readonly List<float>? _floatList;
+    private readonly float[]? _floatArray;
+    private readonly List<int>? _intList;
+    private readonly int[]? _intArray;
+    private readonly List<decimal>? _decimalList;
+    private readonly decimal[]? _decimalArray;
 
     /// <summary>
     /// The casts are done once here so the indexer only needs null checks. At most one typed view
@@ -28,14 +28,14 @@ internal readonly struct NumericSequence
     public NumericSequence(IList list)
     {
         _list = list;
-        _d = list as List<double>;
-        _a = list as double[];
-        _f = list as List<float>;
-        _fa = list as float[];
-        _i = list as List<int>;
-        _ia = list as int[];
-        _de = list as List<decimal>;
-        _daa = list as decimal[];
+        _doubleList = list as List<double>;
+        _doubleArray = list as double[];
+        _floatList = list as List<float>;
+        _floatArray = list as float[];
+        _intList = list as List<int>;
+        _intArray = list as int[];
+        _decimalList = list as List<decimal>;
+        _decimalArray = list as decimal[];
     }
 
     /// <summary>Number of items in the underlying list.</summary>
@@ -46,16 +46,16 @@ internal readonly struct NumericSequence
     {
         get
         {
-            if (_d != null) return _d[index];
-            if (_a != null) return _a[index];
-            if (_f != null) return _f[index];
-            if (_fa != null) return _fa[index];
-            if (_i != null) return _i[index];
-            if (_ia != null) return _ia[index];
+            if (_doubleList != null) return _doubleList[index];
+            if (_doubleArray != null) return _doubleArray[index];
+            if (_floatList != null) return _floatList[index];
+            if (_floatArray != null) return _floatArray[index];
+            if (_intList != null) return _intList[index];
+            if (_intArray != null) return _intArray[index];
             // The conversion from decimal to double can lose precision at large scales, but it
             // never throws.
-            if (_de != null) return (double)_de[index];
-            if (_daa != null) return (double)_daa[index];
+            if (_decimalList != null) return (double)_decimalList[index];
+            if (_decimalArray != null) return (double)_decimalArray[index];
 
             // Unrecognized concrete type: boxed numeric values are converted to double, anything else is NaN.
             return _list[index] switch
