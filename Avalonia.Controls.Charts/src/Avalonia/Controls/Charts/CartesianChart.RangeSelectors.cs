@@ -115,11 +115,11 @@ public partial class CartesianChart : AxisGridPlotAreaChartBase
             if (!double.IsFinite(start) || !double.IsFinite(end) || start <= 0 || end <= 0)
                 return GetHorizontalRange(bounds.Spacing, bounds.Padding);
         }
-        else if (HorizontalAxis is NumericalAxis num)
+        else if (HorizontalAxis is NumericalAxis numericAxis)
         {
-            start = num.Minimum ?? bounds.Spacing;
-            end = num.Maximum ?? bounds.Padding;
-            step = num.MajorStep ?? NumericalAxis.CalculateNiceStep(Math.Abs(end - start), 5);
+            start = numericAxis.Minimum ?? bounds.Spacing;
+            end = numericAxis.Maximum ?? bounds.Padding;
+            step = numericAxis.MajorStep ?? NumericalAxis.CalculateNiceStep(Math.Abs(end - start), 5);
         }
 
         if (!double.IsFinite(start) || !double.IsFinite(end))

@@ -220,17 +220,17 @@ namespace Avalonia.Controls.Charts
             if (IsVisible)
             {
                 // Centre of the ellipse in pixels.
-                double num = renderContext.DataXToPixel(X);
-                double num2 = renderContext.DataYToPixel(Y);
+                double centerX = renderContext.DataXToPixel(X);
+                double centerY = renderContext.DataYToPixel(Y);
                 // The pixel radius is half the mapped distance between the two data edges. With X
                 // = 0 mapping to 100 px and 1 to 200 px, RadiusX 0.25 gives |125 - 75| / 2 = 25
                 // px. Math.Abs keeps it positive on an inverted axis.
-                double num3 = Math.Abs(renderContext.DataXToPixel(X + RadiusX) - renderContext.DataXToPixel(X - RadiusX)) / 2.0;
-                double num4 = Math.Abs(renderContext.DataYToPixel(Y + RadiusY) - renderContext.DataYToPixel(Y - RadiusY)) / 2.0;
+                double radiusX = Math.Abs(renderContext.DataXToPixel(X + RadiusX) - renderContext.DataXToPixel(X - RadiusX)) / 2.0;
+                double radiusY = Math.Abs(renderContext.DataYToPixel(Y + RadiusY) - renderContext.DataYToPixel(Y - RadiusY)) / 2.0;
                 // A non-positive thickness gives a null pen, so only Fill is drawn. With Fill also
                 // null, only the label can appear.
                 Pen pen = ((StrokeThickness > 0.0) ? PenCache.GetPen(Stroke, StrokeThickness, null, PenLineCap.Flat, PenLineJoin.Miter) : null);
-                EllipseGeometry geometry = new EllipseGeometry(new Rect(num - num3, num2 - num4, num3 * 2.0, num4 * 2.0));
+                EllipseGeometry geometry = new EllipseGeometry(new Rect(centerX - radiusX, centerY - radiusY, radiusX * 2.0, radiusY * 2.0));
                 context.DrawGeometry(Fill, pen, geometry);
                 if (!string.IsNullOrEmpty(Label))
                 {
@@ -244,7 +244,7 @@ namespace Avalonia.Controls.Charts
 
                     FormattedText formattedText = FormattedTextCache.GetFormattedText(label, fontSize, brush, ChartAnnotation.DefaultTypeface);
                     // The label is centred on the ellipse centre.
-                    context.DrawText(formattedText, new Point(num - formattedText.Width / 2.0, num2 - formattedText.Height / 2.0));
+                    context.DrawText(formattedText, new Point(centerX - formattedText.Width / 2.0, centerY - formattedText.Height / 2.0));
                 }
             }
         }
@@ -321,13 +321,13 @@ namespace Avalonia.Controls.Charts
                 Rect chartArea = renderContext.ChartArea;
                 if (Orientation == Avalonia.Layout.Orientation.Horizontal)
                 {
-                    double num = renderContext.DataYToPixel(Value);
+                    double lineY = renderContext.DataYToPixel(Value);
                     // The line and its label are drawn only when the mapped position lies within
                     // the chart area, edges included. Values outside the visible range draw
                     // nothing.
-                    if (num >= chartArea.Top && num <= chartArea.Bottom)
+                    if (lineY >= chartArea.Top && lineY <= chartArea.Bottom)
                     {
-                        context.DrawLine(pen, new Point(chartArea.Left, num), new Point(chartArea.Right, num));
+                        context.DrawLine(pen, new Point(chartArea.Left, lineY), new Point(chartArea.Right, lineY));
                         if (!string.IsNullOrEmpty(Label))
                         {
                             string label = Label;
@@ -341,16 +341,16 @@ namespace Avalonia.Controls.Charts
                             FormattedText formattedText = FormattedTextCache.GetFormattedText(label, fontSize, brush, ChartAnnotation.DefaultTypeface);
                             // The label sits right-aligned 4 px inside the right edge, with its
                             // bottom 2 px above the line.
-                            context.DrawText(formattedText, new Point(chartArea.Right - formattedText.Width - 4.0, num - formattedText.Height - 2.0));
+                            context.DrawText(formattedText, new Point(chartArea.Right - formattedText.Width - 4.0, lineY - formattedText.Height - 2.0));
                         }
                     }
                 }
                 else
                 {
-                    double num2 = renderContext.DataXToPixel(Value);
-                    if (num2 >= chartArea.Left && num2 <= chartArea.Right)
+                    double lineX = renderContext.DataXToPixel(Value);
+                    if (lineX >= chartArea.Left && lineX <= chartArea.Right)
                     {
-                        context.DrawLine(pen, new Point(num2, chartArea.Top), new Point(num2, chartArea.Bottom));
+                        context.DrawLine(pen, new Point(lineX, chartArea.Top), new Point(lineX, chartArea.Bottom));
                         if (!string.IsNullOrEmpty(Label))
                         {
                             string label2 = Label;
@@ -364,7 +364,7 @@ namespace Avalonia.Controls.Charts
                             FormattedText formattedText2 = FormattedTextCache.GetFormattedText(label2, fontSize2, brush2, ChartAnnotation.DefaultTypeface);
                             // The label sits 4 px right of the line and 2 px below the top of the
                             // chart area.
-                            context.DrawText(formattedText2, new Point(num2 + 4.0, chartArea.Top + 2.0));
+                            context.DrawText(formattedText2, new Point(lineX + 4.0, chartArea.Top + 2.0));
                         }
                     }
                 }
@@ -480,13 +480,13 @@ namespace Avalonia.Controls.Charts
         {
             if (IsVisible)
             {
-                double num = renderContext.DataXToPixel(X);
-                double num2 = renderContext.DataXToPixel(X + Width);
-                double num3 = renderContext.DataYToPixel(Y);
-                double num4 = renderContext.DataYToPixel(Y + Height);
+                double startX = renderContext.DataXToPixel(X);
+                double endX = renderContext.DataXToPixel(X + Width);
+                double startY = renderContext.DataYToPixel(Y);
+                double endY = renderContext.DataYToPixel(Y + Height);
                 // Min and max normalise the corners, so negative sizes or inverted axes still give
                 // a valid rect. X = 1 with Width = -0.5 spans data 0.5 to 1.
-                Rect rect = new Rect(new Point(Math.Min(num, num2), Math.Min(num3, num4)), new Point(Math.Max(num, num2), Math.Max(num3, num4)));
+                Rect rect = new Rect(new Point(Math.Min(startX, endX), Math.Min(startY, endY)), new Point(Math.Max(startX, endX), Math.Max(startY, endY)));
                 Pen pen = ((StrokeThickness > 0.0) ? new Pen(Stroke, StrokeThickness, null, PenLineCap.Flat, PenLineJoin.Miter) : null);
                 // CornerRadius applies in pixels, because the rect has already been mapped.
                 context.DrawRectangle(Fill, pen, new RoundedRect(rect, CornerRadius));
