@@ -84,11 +84,8 @@ public partial class CartesianChart
 
     internal List<Point> PointsBuffer => seriesPoints;
     internal List<Point> BottomPointsBuffer => secondaryPoints;
-    internal List<Rect> workingDenseRectBuffer => segmentBounds;
-    internal List<Rect> workingDenseSecondaryRectBuffer => columnBounds;
     internal List<CartesianDataPointWithItem> HitDataBuffer => dataPointsWithItems;
     internal Dictionary<int, double> StackLowerSumsBuffer => columnWidths;
-    internal Dictionary<string, object> series_cache => RenderCache;
 
     /// <summary>Gets the number of bar series that share each category.</summary>
     internal int GroupedSeriesCount => VisibleRowCount;
@@ -221,8 +218,6 @@ public partial class CartesianChart
 
     internal bool TryGetCategoryCenterPosition(Rect plotArea, object? category, Dictionary<object, int>? categoryMap, double minX, double maxX, bool continuous, out double x, bool rejectXOutOfRange) =>
         TryGetScreenX(plotArea, category, categoryMap, minX, maxX, continuous, out x, rejectXOutOfRange);
-
-    internal static bool try_get_category_index(object? category, Dictionary<object, int>? categoryMap, out int index) => TryGetCategoryIndex(category, categoryMap, out index);
 
     internal Dictionary<object, int> CreateCategoryIndexMap(List<object> categories) => GetCategoryMap(categories);
 

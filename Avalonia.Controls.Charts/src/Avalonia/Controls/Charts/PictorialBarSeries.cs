@@ -115,8 +115,8 @@ public class PictorialBarSeries : CartesianSeries
         double categoryOffset = (categoryWidth - barWidth * groupCount) / 2.0 + groupOffset;
         // These are buffers owned by the chart and reused between renders, so their contents hold
         // only until the next dense build.
-        List<Rect> positiveRects = context.Chart.workingDenseRectBuffer;
-        List<Rect> negativeRects = context.Chart.workingDenseSecondaryRectBuffer;
+        List<Rect> positiveRects = context.Chart.segmentBounds;
+        List<Rect> negativeRects = context.Chart.columnBounds;
         CartesianChart chart = context.Chart;
         double axisMin = context.AxisMin;
         double axisMax = context.AxisMax;

@@ -53,7 +53,7 @@ public class StackedAreaSeries : CartesianSeries
         List<StackedAreaSeries> sAreaGroup;
         // The group list is cached per group name on the chart, so it is built once and every
         // series in the group sees the same order.
-        if (chart.series_cache.TryGetValue(sAreaGroupCacheKey, out object? saGroupObj))
+        if (chart.RenderCache.TryGetValue(sAreaGroupCacheKey, out object? saGroupObj))
             sAreaGroup = (List<StackedAreaSeries>)saGroupObj;
         else
         {
@@ -63,7 +63,7 @@ public class StackedAreaSeries : CartesianSeries
             foreach (var s in chart.Series)
                 if (s is StackedAreaSeries sa && (sa.StackGroup ?? "default") == stackGroupName && sa.IsVisible)
                     sAreaGroup.Add(sa);
-            chart.series_cache[sAreaGroupCacheKey] = sAreaGroup;
+            chart.RenderCache[sAreaGroupCacheKey] = sAreaGroup;
         }
         int myIdx = sAreaGroup.IndexOf(this);
         // A series missing from the cached list, such as a hidden one, draws nothing.
@@ -87,7 +87,7 @@ public class StackedAreaSeries : CartesianSeries
         {
             foreach (var (catObj, val) in sAreaGroup[i].GetDataPoints())
             {
-                int catIndex = CartesianChart.try_get_category_index(catObj, catMap, out int tmp_idx) ? tmp_idx : -1;
+                int catIndex = CartesianChart.TryGetCategoryIndex(catObj, catMap, out int tmp_idx) ? tmp_idx : -1;
                 // Points whose category is not in the map are skipped.
                 if (catIndex < 0) continue;
                 if (!categoryLowerSums.ContainsKey(catIndex))
@@ -112,7 +112,7 @@ public class StackedAreaSeries : CartesianSeries
 
         foreach (var (catObj, val, item) in rolledPoints)
         {
-            int catIndex = CartesianChart.try_get_category_index(catObj, catMap, out int tmp_idx) ? tmp_idx : -1;
+            int catIndex = CartesianChart.TryGetCategoryIndex(catObj, catMap, out int tmp_idx) ? tmp_idx : -1;
             if (catIndex < 0) continue;
             // The X window filters only when it is non-empty; if maxX <= minX, all categories are
             // kept.
