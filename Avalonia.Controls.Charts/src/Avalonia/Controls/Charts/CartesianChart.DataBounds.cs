@@ -529,11 +529,11 @@ namespace Avalonia.Controls.Charts
                     // Bounds count as explicit only when both are set, finite and Maximum is
                     // greater than Minimum. Equal or inverted values are ignored, and so are other
                     // axis types.
-                    if (numerical.Minimum is double value1 && numerical.Maximum is double value2
-                        && double.IsFinite(value1) && double.IsFinite(value2) && value2 > value1)
+                    if (numerical.Minimum is double axisMinimum && numerical.Maximum is double axisMaximum
+                        && double.IsFinite(axisMinimum) && double.IsFinite(axisMaximum) && axisMaximum > axisMinimum)
                     {
-                        minimum = value1;
-                        maximum = value2;
+                        minimum = axisMinimum;
+                        maximum = axisMaximum;
                         return true;
                     }
                     break;

@@ -353,18 +353,18 @@ namespace Avalonia.Controls.Charts
                         context.DrawLine(pen, new Point(lineX, chartArea.Top), new Point(lineX, chartArea.Bottom));
                         if (!string.IsNullOrEmpty(Label))
                         {
-                            string label2 = Label;
-                            double fontSize2 = FontSize;
-                            IBrush brush2;
-                            if ((brush2 = Foreground) == null)
+                            string label = Label;
+                            double fontSize = FontSize;
+                            IBrush brush;
+                            if ((brush = Foreground) == null)
                             {
-                                brush2 = Stroke ?? Brushes.Gray;
+                                brush = Stroke ?? Brushes.Gray;
                             }
 
-                            FormattedText formattedText2 = FormattedTextCache.GetFormattedText(label2, fontSize2, brush2, ChartAnnotation.DefaultTypeface);
+                            FormattedText formattedText = FormattedTextCache.GetFormattedText(label, fontSize, brush, ChartAnnotation.DefaultTypeface);
                             // The label sits 4 px right of the line and 2 px below the top of the
                             // chart area.
-                            context.DrawText(formattedText2, new Point(lineX + 4.0, chartArea.Top + 2.0));
+                            context.DrawText(formattedText, new Point(lineX + 4.0, chartArea.Top + 2.0));
                         }
                     }
                 }
