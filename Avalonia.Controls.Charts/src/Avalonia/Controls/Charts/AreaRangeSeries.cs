@@ -118,14 +118,14 @@ public class AreaRangeSeries : CartesianSeries
             return;
 
         var band = new StreamGeometry();
-        using (var band_context = band.Open())
+        using (var bandContext = band.Open())
         {
-            band_context.BeginFigure(upper[0], true);
+            bandContext.BeginFigure(upper[0], true);
             for (var i = 1; i < upper.Count; i++)
-                band_context.LineTo(upper[i]);
+                bandContext.LineTo(upper[i]);
             for (var i = lower.Count - 1; i >= 0; i--)
-                band_context.LineTo(lower[i]);
-            band_context.EndFigure(true);
+                bandContext.LineTo(lower[i]);
+            bandContext.EndFigure(true);
         }
 
         var dc = context.DrawingContext;

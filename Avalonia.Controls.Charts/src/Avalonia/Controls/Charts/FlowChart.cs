@@ -828,15 +828,15 @@ public class FlowChart : GridLineChartBase
                 var groupBounds = group.Bounds;
                 if (groupBounds == default && group.NodeIds != null)
                 {
-                    bool first_group = true;
+                    bool isFirstGroup = true;
                     foreach (var nodeId in group.NodeIds)
                     {
                         if (nodeMap.TryGetValue(nodeId, out var node))
                         {
                             var p = GetLayoutPosition(node, layoutPositions);
                             var nodeRect = new Rect(p.X, p.Y, node.Width, node.Height);
-                            groupBounds = first_group ? nodeRect : groupBounds.Union(nodeRect);
-                            first_group = false;
+                            groupBounds = isFirstGroup ? nodeRect : groupBounds.Union(nodeRect);
+                            isFirstGroup = false;
                         }
                     }
                     if (groupBounds != default)

@@ -87,7 +87,7 @@ public class StackedAreaSeries : CartesianSeries
         {
             foreach (var (catObj, val) in sAreaGroup[i].GetDataPoints())
             {
-                int catIndex = CartesianChart.TryGetCategoryIndex(catObj, catMap, out int tmp_idx) ? tmp_idx : -1;
+                int catIndex = CartesianChart.TryGetCategoryIndex(catObj, catMap, out int foundIndex) ? foundIndex : -1;
                 // Points whose category is not in the map are skipped.
                 if (catIndex < 0) continue;
                 if (!categoryLowerSums.ContainsKey(catIndex))
@@ -112,7 +112,7 @@ public class StackedAreaSeries : CartesianSeries
 
         foreach (var (catObj, val, item) in rolledPoints)
         {
-            int catIndex = CartesianChart.TryGetCategoryIndex(catObj, catMap, out int tmp_idx) ? tmp_idx : -1;
+            int catIndex = CartesianChart.TryGetCategoryIndex(catObj, catMap, out int foundIndex) ? foundIndex : -1;
             if (catIndex < 0) continue;
             // The X window filters only when it is non-empty; if maxX <= minX, all categories are
             // kept.
