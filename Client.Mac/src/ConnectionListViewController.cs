@@ -304,11 +304,11 @@ namespace Daldevel.RemoteDesktopManager
                         {
                             return new NSObject[0];
                         }
-                        var obj = node.RepresentedObject;
+                        var representedObject = node.RepresentedObject;
 
                         // If any of the selected objects are connection groups, we want to exclude them from the final list
-                        if (obj != null && !(obj is ListGroup))
-                            return new [] { obj };
+                        if (representedObject != null && !(representedObject is ListGroup))
+                            return new [] { representedObject };
 
                         return new NSObject[0];
                     }
@@ -856,9 +856,9 @@ namespace Daldevel.RemoteDesktopManager
                 NSTreeNode node = (NSTreeNode)ItemAtRow(row);
                 if (node != null)
                 {
-                    var obj = node.RepresentedObject;
+                    var representedObject = node.RepresentedObject;
                     // Groups and rows without an object get no context menu.
-                    if (obj == null || obj is ListGroup)
+                    if (representedObject == null || representedObject is ListGroup)
                         return null;
                 }
 

@@ -59,9 +59,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Index path length 1 means a top-level node; here those get the "CredentialNode"
                 // cell and every deeper node gets the "GroupNode" cell with an icon.
-                bool flag = ((NSTreeNode)(object)item).IndexPath.Length == 1;
+                bool isTopLevel = ((NSTreeNode)(object)item).IndexPath.Length == 1;
                 string id;
-                if (!flag)
+                if (!isTopLevel)
                 {
                     id = ("GroupNode");
                 }
@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager
                 nSTableCellView.TextField.Bind(("value"), item, "Name", ObjectHelper.NSDictionaryEmpty);
                 // Only non-top-level cells bind an image; the transformer maps the node's
                 // IconIndex into the small image list.
-                if (!flag)
+                if (!isTopLevel)
                 {
                     ((NSObject)nSTableCellView.ImageView).Bind(("value"), item, "IconIndex", NSDictionary.FromObjectAndKey(imageTransformer, (NSObject)AppkitConstants.NSValueTransformerBindingOption));
                 }

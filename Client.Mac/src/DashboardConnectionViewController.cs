@@ -201,14 +201,14 @@ namespace Daldevel.RemoteDesktopManager
 
             _sessionToolsPanel.Clear();
 
-            var array = MainMenuManager.EditMenuManager.MnuToolsGroup.DropDownItems.ToArray();
-            for (var index = 0; index < array.Length; index++)
+            var toolItems = MainMenuManager.EditMenuManager.MnuToolsGroup.DropDownItems.ToArray();
+            for (var index = 0; index < toolItems.Length; index++)
             {
-                var insertSeparator = index < array.Length - 1 ? !(array[index + 1] is IToolStripSeparator) : false;
+                var insertSeparator = index < toolItems.Length - 1 ? !(toolItems[index + 1] is IToolStripSeparator) : false;
 
-                if (!(array[index] is IToolStripSeparator))
+                if (!(toolItems[index] is IToolStripSeparator))
                 {
-                    _sessionToolsPanel.Add(array[index], null);
+                    _sessionToolsPanel.Add(toolItems[index], null);
                 }
             }
 

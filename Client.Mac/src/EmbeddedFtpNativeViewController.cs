@@ -683,11 +683,11 @@ namespace Daldevel.RemoteDesktopManager
 			if (data == null)
 				return false;
 
-			var array = NSKeyedUnarchiver.UnarchiveObject(data) as NSArray;
-			if (array == null)
+			var pathArray = NSKeyedUnarchiver.UnarchiveObject(data) as NSArray;
+			if (pathArray == null)
 				return false;
 
-			var paths = array.ToManagedArray<NSString>().Select(x => x.ToString()).ToArray();
+			var paths = pathArray.ToManagedArray<NSString>().Select(x => x.ToString()).ToArray();
 			UploadWithPaths(node, paths);
 			return true;
 		}

@@ -734,9 +734,9 @@ using Daldevel.Images;
                 if (EmbeddedViewManager.CurrentEmbeddedView is BaseEmbeddedViewController embeddedViewController)
                 {
                     var enumerable = embeddedViewController.ContextualActions;
-                    var array = enumerable?.ToArray();
+                    var contextualActions = enumerable?.ToArray();
 
-                    if (!ArrayUtils.IsNullOrEmpty(array))
+                    if (!ArrayUtils.IsNullOrEmpty(contextualActions))
                     {
                         // A separator is added only when the clipboard item is already there, so
                         // the menu never starts with a separator.
@@ -745,7 +745,7 @@ using Daldevel.Images;
                             menu.AddItem(NSMenuItem.SeparatorItem);
                         }
 
-                        foreach (var item in array)
+                        foreach (var item in contextualActions)
                         {
                             // Null entries in the contextual actions are skipped.
                             if (item != null)

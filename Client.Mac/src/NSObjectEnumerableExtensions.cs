@@ -10,13 +10,13 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		public static NSMutableArray ToNSMutableArray<T>(this IEnumerable<T> items) where T : NSObject
 		{
-			var array = new NSMutableArray();
+			var result = new NSMutableArray();
 			foreach (var item in items)
 			{
-				array.Add(item);
+				result.Add(item);
 			}
 
-			return array;
+			return result;
 		}
 	}
 }

@@ -235,9 +235,9 @@ namespace Daldevel.RemoteDesktopManager
                         // the click landed elsewhere.
                         if (tvListGlobal.ClickedRow > -1 && acListGlobal.SelectedObjects.Length < 2)
                         {
-                            var obj = (ConnectionLogEntityModel)acListGlobal.ArrangedObjects()[(int)tvListGlobal.ClickedRow];
-                            if (obj != null)
-                                return new[] { obj.ConnectionLogEntity };
+                            var logModel = (ConnectionLogEntityModel)acListGlobal.ArrangedObjects()[(int)tvListGlobal.ClickedRow];
+                            if (logModel != null)
+                                return new[] { logModel.ConnectionLogEntity };
                         }
 
                         var sel = acListGlobal.SelectionIndexes;
@@ -267,9 +267,9 @@ namespace Daldevel.RemoteDesktopManager
                         // clicked index is taken straight into the ListModel rows.
                         if (tvList.ClickedRow > -1 && acList.SelectedObjects.Length < 2)
                         {
-                            var obj = ListModel.RowsReadOnly.ToArray()[(int)tvList.ClickedRow];
-                            if (obj != null)
-                                return new[] { obj };
+                            var row = ListModel.RowsReadOnly.ToArray()[(int)tvList.ClickedRow];
+                            if (row != null)
+                                return new[] { row };
                         }
 
                         var sel = ListModel.SelectionIndexes;
@@ -805,9 +805,9 @@ namespace Daldevel.RemoteDesktopManager
             // from SelectedObjects. The reload at the end then rebuilds the hidden list.
             if (hiddenArrayController.SelectedObjects != null)
             {
-                foreach (var obj in hiddenArrayController.SelectedObjects)
+                foreach (var selectedObject in hiddenArrayController.SelectedObjects)
                 {
-                    var page = ((OpenedConnectionModel)obj).OpenedConnection as OpenedConnectionEmbedded;
+                    var page = ((OpenedConnectionModel)selectedObject).OpenedConnection as OpenedConnectionEmbedded;
 
                     if (page?.EmbeddedContainer is BaseViewController embeddedController)
                     {

@@ -157,11 +157,11 @@ namespace Daldevel.RemoteDesktopManager
 
 			cvTypes.Images = TypeImages;
 
-			var array = items.ToArray();
+			var sortedItems = items.ToArray();
 			// Orders the entries by name; the comparison result is cast to int for Array.Sort.
-			Array.Sort(array, (x, y) => (int)string.CompareOrdinal(x.Text, y.Text));
+			Array.Sort(sortedItems, (x, y) => (int)string.CompareOrdinal(x.Text, y.Text));
 
-			TypesModel.InsertObjects(array);
+			TypesModel.InsertObjects(sortedItems);
 		}
 	}
 }

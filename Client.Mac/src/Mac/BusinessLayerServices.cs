@@ -269,16 +269,16 @@ namespace Daldevel.RemoteDesktopManager.Mac
 			get
 			{
 				UserEntity[] allUsers = UserManager.GetAllUsers(true);
-				int num = 0;
+				int adminCount = 0;
 				UserEntity[] array = allUsers;
 				for (int i = 0; i < array.Length; i++)
 				{
 					if (array[i].UserSecurity.IsAdministrator)
 					{
-						num++;
+						adminCount++;
 					}
 				}
-				return num;
+				return adminCount;
 			}
 		}
 
@@ -298,16 +298,16 @@ namespace Daldevel.RemoteDesktopManager.Mac
 			get
 			{
 				UserEntity[] allUsers = UserManager.GetAllUsers(true);
-				int num = 0;
+				int emailCount = 0;
 				UserEntity[] array = allUsers;
 				for (int i = 0; i < array.Length; i++)
 				{
 					if (!string.IsNullOrEmpty(array[i].UserAccount.Email))
 					{
-						num++;
+						emailCount++;
 					}
 				}
-				return num;
+				return emailCount;
 			}
 		}
 
