@@ -21,7 +21,7 @@ namespace Client.Scaffolds
 	}
 
 	/// <summary>
-	/// Marks the classes of VMwareConnectionModel.2.cs: subclasses that expose an entry's settings types under
+	/// Marks the classes of MetaDataConnectionTypes.cs: subclasses that expose an entry's settings types under
 	/// Client.Scaffolds.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
