@@ -351,6 +351,6 @@ public partial class PdfViewer : TemplatedControl
         dragOverlay = target;
         // The pointer position is recorded relative to the target page so a drop there can be
         // placed in that page's coordinates.
-        dragStartPoint2 = e.GetPosition(target);
+        dragDropPoint = e.GetPosition(target);
     }
 }

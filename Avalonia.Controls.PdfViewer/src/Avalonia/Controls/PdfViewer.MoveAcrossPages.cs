@@ -45,7 +45,7 @@ public partial class PdfViewer : TemplatedControl
         // The drag state is copied into locals first, because the adorner and editor cleanup below
         // runs before the move.
         SelectionHighlightCanvas? sourceCanvas = dragOverlay;
-        Point dropPoint = dragStartPoint2;
+        Point dropPoint = dragDropPoint;
         SelectionHighlightCanvas? targetCanvas = currentPage;
         int savedPageIndex = CurrentPageIndex;
         RemovePageAdorner();

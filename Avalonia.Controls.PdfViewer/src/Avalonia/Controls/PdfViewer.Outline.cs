@@ -273,12 +273,12 @@ public partial class PdfViewer : TemplatedControl
     {
         // This attaches at most once; a later call does nothing while a viewer is held, which
         // avoids subscribing ScrollChanged twice.
-        if (scrollViewer2 != null || rightCluster == null)
+        if (thumbnailScrollViewer != null || rightCluster == null)
             return;
 
-        scrollViewer2 = rightCluster.GetVisualAncestors().OfType<ScrollViewer>().FirstOrDefault();
-        if (scrollViewer2 != null)
-            scrollViewer2.ScrollChanged += OnThumbnailScrollChanged;
+        thumbnailScrollViewer = rightCluster.GetVisualAncestors().OfType<ScrollViewer>().FirstOrDefault();
+        if (thumbnailScrollViewer != null)
+            thumbnailScrollViewer.ScrollChanged += OnThumbnailScrollChanged;
     }
 
     private void OnThumbnailScrollChanged(object sender, ScrollChangedEventArgs e)
@@ -314,7 +314,7 @@ public partial class PdfViewer : TemplatedControl
 
         int first = -1;
         int last = -1;
-        var viewer = scrollViewer2;
+        var viewer = thumbnailScrollViewer;
         if (viewer != null && viewer.Viewport.Height > 0)
         {
             double top = viewer.Offset.Y;

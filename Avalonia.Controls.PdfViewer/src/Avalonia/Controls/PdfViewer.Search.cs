@@ -50,10 +50,10 @@ public partial class PdfViewer
         // Any hover highlight is removed first so it does not overlap the selection outline.
         ClearLinkHighlight();
 
-        dragPage2 = pageView;
+        selectionDragPage = pageView;
         var localPt = e.GetPosition(pageView);
         var (px, py) = pageView.Page!.DeviceToPagePoint(localPt.X, localPt.Y, pageView.Scale);
-        dragStartPoint3 = new FloatExtent { Width = (float)px, Height = (float)py };
+        selectionDragStart = new FloatExtent { Width = (float)px, Height = (float)py };
         dragStartPointer = localPt;
 
         BeginSelection(pageView);
@@ -73,10 +73,10 @@ public partial class PdfViewer
     /// </summary>
     private void HandlePointerMoved2(PointerEventArgs e)
     {
-        if (!isAutoSaving || dragPage2 == null) return;
+        if (!isAutoSaving || selectionDragPage == null) return;
         try
         {
-            var currentPt = e.GetPosition(dragPage2);
+            var currentPt = e.GetPosition(selectionDragPage);
             UpdateSelectionRect(dragStartPointer, currentPt);
             e.Handled = true;
         }
@@ -93,23 +93,23 @@ public partial class PdfViewer
         isAutoSaving = false;
         e.Pointer.Capture(null);
 
-        if (dragPage2?.Page != null)
+        if (selectionDragPage?.Page != null)
         {
-            var endPt = e.GetPosition(dragPage2);
-            var (endPx, endPy) = dragPage2.Page.DeviceToPagePoint(endPt.X, endPt.Y, dragPage2.Scale);
+            var endPt = e.GetPosition(selectionDragPage);
+            var (endPx, endPy) = selectionDragPage.Page.DeviceToPagePoint(endPt.X, endPt.Y, selectionDragPage.Scale);
             var endPdf = new FloatExtent { Width = (float)endPx, Height = (float)endPy };
 
             // The size is measured in page units, so the threshold does not depend on zoom. A drag
             // of 1 unit or less in either direction is treated as a click and creates nothing.
-            var width = Math.Abs(endPdf.Width - dragStartPoint3.Width);
-            var height = Math.Abs(endPdf.Height - dragStartPoint3.Height);
+            var width = Math.Abs(endPdf.Width - selectionDragStart.Width);
+            var height = Math.Abs(endPdf.Height - selectionDragStart.Height);
 
             if (width > 1f && height > 1f)
             {
-                var pageIndex = dragPage2.Page.Index;
-                var rect = MakeBounds(dragStartPoint3, endPdf);
+                var pageIndex = selectionDragPage.Page.Index;
+                var rect = MakeBounds(selectionDragStart, endPdf);
 
-                // Page index and bounds are captured now because dragPage2 is cleared below,
+                // Page index and bounds are captured now because selectionDragPage is cleared below,
                 // before the prompt completes. An empty, blank or cancelled (null) entry adds no
                 // link; otherwise the trimmed text is used.
                 PromptForLinkUrl(null, async url =>
@@ -129,7 +129,7 @@ public partial class PdfViewer
             RemoveSelectionRect();
         }
 
-        dragPage2 = null;
+        selectionDragPage = null;
         e.Handled = true;
     }
 

@@ -59,11 +59,11 @@ namespace Avalonia.Controls
             // The preview must sit in the same Grid as the page overlay it follows. When the
             // pointer moves to another page's grid, the old preview is removed and a new one is
             // created there.
-            if (stampOverlay == null || overlayHost2 != parent)
+            if (stampOverlay == null || stampPreviewHost != parent)
             {
                 RemoveStampPreview();
                 stampOverlay = new ShapeAnnotation(ShapeType.Rectangle) { Opacity = 0.55, IsHitTestVisible = false };
-                overlayHost2 = parent;
+                stampPreviewHost = parent;
                 parent.Children.Add(stampOverlay);
             }
 
@@ -82,9 +82,9 @@ namespace Avalonia.Controls
         private void RemoveStampPreview()
         {
             if (stampOverlay != null)
-                ((Panel)overlayHost2!)?.Children.Remove(stampOverlay);
+                ((Panel)stampPreviewHost!)?.Children.Remove(stampOverlay);
             stampOverlay = null;
-            overlayHost2 = null;
+            stampPreviewHost = null;
         }
 
         private static IBrush InkBrush =>

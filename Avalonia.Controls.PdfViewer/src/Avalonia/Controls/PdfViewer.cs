@@ -317,7 +317,7 @@ namespace Avalonia.Controls
         private const double DefaultSidebarInset = 30.0;
         private Vector dragOffset;
         private SelectionHighlightCanvas? dragOverlay;
-        private Point dragStartPoint2;
+        private Point dragDropPoint;
         private Border? pageAdorner;
         private const double minPageWidth = 100.0;
         // Keep this above minSidebarWidth so the two constants still describe a non-empty width
@@ -385,8 +385,8 @@ namespace Avalonia.Controls
         private TopLevel? closeWatchedTopLevel;
         private string? documentPassword;
         private bool isAutoSaving;
-        private SelectionHighlightCanvas? dragPage2;
-        private FloatExtent dragStartPoint3;
+        private SelectionHighlightCanvas? selectionDragPage;
+        private FloatExtent selectionDragStart;
         private Point dragStartPointer;
         private LinkHoverAdorner? leftDragHandle;
         private Grid? leftDragGrid;
@@ -481,7 +481,7 @@ namespace Avalonia.Controls
         private bool isResizingSidebar;
         private double resizeStartX;
         private double resizeStartWidth;
-        private ScrollViewer? scrollViewer2;
+        private ScrollViewer? thumbnailScrollViewer;
         private DispatcherTimer? scrollDebounceTimer;
         private const int stampColumnCount = 4;
         private const int stampLabelLimit = 12;
@@ -495,7 +495,7 @@ namespace Avalonia.Controls
         // parsing it into a Geometry fails.
         private const string bookmarkIconPath = "M5 1.5A1.5 1.5 0 0 1 8 1.5V5H9.5A1.5 1.5 0 0 1 11 6.5V8H2V6.5A1.5 1.5 0 0 1 3.5 5H5V1.5ZM6.4 2.9V6.4H3.5A0.1 0.1 0 0 0 3.4 6.5V6.6H9.6V6.5A0.1 0.1 0 0 0 9.5 6.4H6.6V2.9H6.4ZM1 9.5H12V11H1V9.5ZM2 11.7H11V13H2V11.7Z";
         private ShapeAnnotation? stampOverlay;
-        private Grid? overlayHost2;
+        private Grid? stampPreviewHost;
         private DropDownButton? stampDropDown;
         private StackPanel? stampListPanel;
         private CheckBox? includeDateToggle;
