@@ -25,8 +25,8 @@ public partial class PdfViewer : TemplatedControl
 			renderCancellation2?.Cancel();
 			searchCancellation?.Cancel();
 			await ResetViewAsync();
-			IPdfDocument previous = document2;
-			document2 = document;
+			IPdfDocument previous = loadedDocument;
+			loadedDocument = document;
 			// The previous document is released only under the native gate, so its disposal cannot
 			// overlap other native calls.
 			PdfiumAdapter.NativeGate.Acquire();
@@ -43,7 +43,7 @@ public partial class PdfViewer : TemplatedControl
 
 	private async Task RestoreRedactionAsync(int pageIndex, byte[] original)
 	{
-		if (document2 == null)
+		if (loadedDocument == null)
 		{
 			return;
 		}
@@ -59,7 +59,7 @@ public partial class PdfViewer : TemplatedControl
 
 	private async Task<IReadOnlyList<PdfSearchResult>> SearchInternalAsync(string query, SearchOptions options, IProgress<IReadOnlyList<PdfSearchResult>> progress, CancellationToken cancellationToken)
 	{
-		if (document2 == null || !(pdfAdapter is IPdfAdapterWithTextExtraction pdfAdapterWithTextExtraction))
+		if (loadedDocument == null || !(pdfAdapter is IPdfAdapterWithTextExtraction pdfAdapterWithTextExtraction))
 		{
 			return Array.Empty<PdfSearchResult>();
 		}
@@ -67,8 +67,8 @@ public partial class PdfViewer : TemplatedControl
 		{
 			// Only the PdfiumAdapter path reports progress; other adapters ignore the progress
 			// argument.
-			return await pdfiumAdapter.SearchInternalAsync(document2, query, options, progress, cancellationToken);
+			return await pdfiumAdapter.SearchInternalAsync(loadedDocument, query, options, progress, cancellationToken);
 		}
-		return await pdfAdapterWithTextExtraction.SearchAsync(document2, query, options, cancellationToken);
+		return await pdfAdapterWithTextExtraction.SearchAsync(loadedDocument, query, options, cancellationToken);
 	}
 }

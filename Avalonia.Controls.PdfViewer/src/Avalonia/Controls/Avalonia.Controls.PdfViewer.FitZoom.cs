@@ -17,7 +17,7 @@ namespace Avalonia.Controls
         {
             if (IsUndoSuspended)
                 return;
-            var formHandler = (document2 as PdfDocumentAdapter)?.FormHandler;
+            var formHandler = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
             if (formHandler == null)
                 return;
             var fieldIndex = formHandler.GetFieldIndexAt(page.PageHandle, pdfX, pdfY);
@@ -51,7 +51,7 @@ namespace Avalonia.Controls
             activeAnnotationGroup = null;
             if (pendingGroup == null || IsUndoSuspended)
                 return;
-            var formHandler = (document2 as PdfDocumentAdapter)?.FormHandler;
+            var formHandler = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
             if (formHandler == null)
                 return;
             var page = FindPageByIndex(pendingGroup.PageIndex)?.Page;
@@ -140,7 +140,7 @@ namespace Avalonia.Controls
 
         private void OnViewportSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            if (isDetached || document2 == null)
+            if (isDetached || loadedDocument == null)
                 return;
             if (zoomMode is not (PdfZoomMode.FitPage or PdfZoomMode.FitWidth or PdfZoomMode.FitHeight))
                 return;
@@ -179,7 +179,7 @@ namespace Avalonia.Controls
 
         private void ReapplyFitMode()
         {
-            if (isDetached || document2 == null || isPageTransitionActive)
+            if (isDetached || loadedDocument == null || isPageTransitionActive)
                 return;
             switch (zoomMode)
             {
@@ -262,7 +262,7 @@ namespace Avalonia.Controls
 
         private void ApplyFitWidth(bool focus)
         {
-            IPdfDocument doc = document2;
+            IPdfDocument doc = loadedDocument;
             if (doc == null || scrollViewer == null)
                 return;
             zoomMode = PdfZoomMode.FitWidth;
@@ -292,7 +292,7 @@ namespace Avalonia.Controls
 
         private void ApplyFitHeight(bool focus)
         {
-            IPdfDocument doc = document2;
+            IPdfDocument doc = loadedDocument;
             if (doc == null || scrollViewer == null)
                 return;
             zoomMode = PdfZoomMode.FitHeight;
@@ -318,7 +318,7 @@ namespace Avalonia.Controls
 
         private void ApplyFitPage(bool focus)
         {
-            IPdfDocument doc = document2;
+            IPdfDocument doc = loadedDocument;
             if (doc == null || scrollViewer == null)
                 return;
             zoomMode = PdfZoomMode.FitPage;
@@ -383,7 +383,7 @@ namespace Avalonia.Controls
             SyncZoomModeValue();
             DisposeHandlers();
 
-            IPdfDocument doc = document2;
+            IPdfDocument doc = loadedDocument;
             // Scaling in place needs an image for every page. Otherwise the view falls back to a
             // full ScrollAndRenderAsync.
             bool rescaleInPlace = ViewMode == PdfViewMode.Continuous && scrollViewer != null && doc != null &&

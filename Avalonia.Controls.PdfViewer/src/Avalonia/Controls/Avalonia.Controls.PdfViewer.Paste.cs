@@ -65,11 +65,11 @@ private async Task ApplyInitialViewAsync()
 private async Task PasteAnnotationAsync()
         {
             var source = copiedAnnotation;
-            if (source == null || document2 == null || !CanEditAnnotations)
+            if (source == null || loadedDocument == null || !CanEditAnnotations)
                 return;
 
             var pageIndex = CurrentPage - 1;
-            if (pageIndex < 0 || pageIndex >= document2.PageCount)
+            if (pageIndex < 0 || pageIndex >= loadedDocument.PageCount)
                 return;
 
             try
@@ -139,7 +139,7 @@ private async Task PasteIntoFormFieldAsync(global::PdfiumPage page, global::Anno
 
             // The clipboard await may outlast focus or the page, so state is checked after reading
             // it.
-            if (string.IsNullOrEmpty(text) || !IsFormFocused || page.IsDisposed || currentPage2 != page)
+            if (string.IsNullOrEmpty(text) || !IsFormFocused || page.IsDisposed || focusedFormPage != page)
                 return;
 
             // Form fields take a single line; anything after the first line break is dropped.

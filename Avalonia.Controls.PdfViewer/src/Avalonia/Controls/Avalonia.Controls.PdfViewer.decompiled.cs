@@ -53,7 +53,7 @@ public partial class PdfViewer : TemplatedControl
 		{
 			return;
 		}
-		builder.doc = document2;
+		builder.doc = loadedDocument;
 		if (builder.doc == null)
 		{
 			return;

@@ -50,7 +50,7 @@ namespace Avalonia.Controls
         private async Task<HashSet<OperationCode>> CollectMarkupSubtypesInSelectionRectAsync()
         {
             var result = new HashSet<OperationCode>();
-            if (document2 is null || !selection.HasSelection)
+            if (loadedDocument is null || !selection.HasSelection)
             {
                 return result;
             }
@@ -129,18 +129,18 @@ namespace Avalonia.Controls
         /// </summary>
         private async Task LoadBookmarkTextsAsync(List<(int, TextBlock)> pending)
         {
-            if (document2 is not null && pdfAdapter is PdfiumAdapter adapter)
+            if (loadedDocument is not null && pdfAdapter is PdfiumAdapter adapter)
             {
                 foreach (var (pageIndex, target) in pending)
                 {
-                    if (isDetached || document2 is null)
+                    if (isDetached || loadedDocument is null)
                     {
                         break;
                     }
                     string previewText;
                     try
                     {
-                        var extracted = await adapter.ExtractPageTextAsync(document2, pageIndex, default);
+                        var extracted = await adapter.ExtractPageTextAsync(loadedDocument, pageIndex, default);
                         previewText = TruncateText(extracted);
                     }
                     catch

@@ -49,7 +49,7 @@ namespace Avalonia.Controls
         private async Task AddLinkAsync(int pageIndex, FloatRect rect, string url)
         {
             // Links are only added when a document is open and the adapter is a PdfiumAdapter.
-            if (this.document2 == null || !(this.pdfAdapter is PdfiumAdapter adapter))
+            if (this.loadedDocument == null || !(this.pdfAdapter is PdfiumAdapter adapter))
             {
                 return;
             }

@@ -28,7 +28,7 @@ namespace Avalonia.Controls
             // Only a blank or whitespace label throws; a missing document or read-only viewer
             // returns -1 instead.
             ArgumentException.ThrowIfNullOrWhiteSpace(label);
-            if (document2 == null || !CanEditAnnotations)
+            if (loadedDocument == null || !CanEditAnnotations)
                 return -1;
 
             // A per-call colour wins over the StampColor property, and only when both are null is

@@ -276,7 +276,7 @@ namespace Avalonia.Controls;
             if (grid == null) { return; }
 
             double strokePx;
-            if (strokeColor2.HasValue)
+            if (editStrokeColor.HasValue)
             {
                 strokePx = strokeWidth * currentPage.Scale;
             }
@@ -286,15 +286,15 @@ namespace Avalonia.Controls;
             // Half the scaled stroke width is kept so later arranging can center the stroke on the
             // bounds.
             halfStrokeWidth = strokePx / 2.0;
-            annotationHost3 = grid;
+            previewHost = grid;
 
             // While the editor is busy only the outline's pen is refreshed; no new preview is
             // built.
             if (isEditorBusy && activeOutline != null)
             {
-                if (strokeColor2.HasValue)
+                if (editStrokeColor.HasValue)
                 {
-                    PdfAnnotationColor color = strokeColor2.GetValueOrDefault();
+                    PdfAnnotationColor color = editStrokeColor.GetValueOrDefault();
                     var pen = new Pen(
                         new SolidColorBrush(Color.FromArgb(color.A, color.R, color.G, color.B), 1d),
                         strokePx, null, PenLineCap.Flat, PenLineJoin.Miter, 10d);
@@ -317,7 +317,7 @@ namespace Avalonia.Controls;
                 }
 
                 var ink = new InkAnnotationControl(display, currentPage.Page, currentPage.Scale, activeFrame.ShapeBounds);
-                ink.SetPen(strokeColor2, strokePx);
+                ink.SetPen(editStrokeColor, strokePx);
                 currentMarkup = ink;
                 preview = ink;
             }
@@ -327,7 +327,7 @@ namespace Avalonia.Controls;
                 if (shapeType == ShapeType.None) { return; }
 
                 annotationMenu = new ShapeAnnotation(shapeType);
-                annotationMenu.SetStrokeAndFill(strokeColor2, fillColor3, strokePx);
+                annotationMenu.SetStrokeAndFill(editStrokeColor, editFillColor, strokePx);
 
                 // If a stamp is selected, apply its appearance to the preview
                 string? stampName = blockingMessage;
@@ -335,7 +335,7 @@ namespace Avalonia.Controls;
                 {
                     // Without an explicit stroke color the stamp uses a default color for its
                     // name, and without text the stamp name is shown.
-                    annotationMenu.SetStamp(stampStyle, strokeColor2 ?? DefaultStampColorFor(stampName), annotationText ?? stampName, stampDate);
+                    annotationMenu.SetStamp(stampStyle, editStrokeColor ?? DefaultStampColorFor(stampName), annotationText ?? stampName, stampDate);
                 }
 
                 if (shapeType == ShapeType.Polygon)

@@ -19,15 +19,15 @@ namespace Avalonia.Controls
 			}
 			dashFraction = e.InnerRatio;
 			cornerRadius = e.CornerRadiusRatio;
-			if (document2 == null || CurrentPageIndex < 0 || currentPage?.Page == null || !UsesFillColor(annotationMode))
+			if (loadedDocument == null || CurrentPageIndex < 0 || currentPage?.Page == null || !UsesFillColor(annotationMode))
 			{
 				return;
 			}
 			int pageIndex = activeAnnotationIndex;
 			int annotationIndex = CurrentPageIndex;
 			OperationCode rebuildMode = annotationMode;
-			PdfAnnotationColor? strokeColor = strokeColor2;
-			PdfAnnotationColor? fillColor = fillColor3;
+			PdfAnnotationColor? strokeColor = editStrokeColor;
+			PdfAnnotationColor? fillColor = editFillColor;
 			float width = strokeWidth;
 			// A positive overlay value takes precedence over the current zoom when mapping device
 			// points to page points.
@@ -39,7 +39,7 @@ namespace Avalonia.Controls
 				double top;
 				double right;
 				double bottom;
-				using (IPdfPage pdfPage = document2!.GetPage(pageIndex))
+				using (IPdfPage pdfPage = loadedDocument!.GetPage(pageIndex))
 				{
 					if (!(pdfPage is PdfiumPage probePage))
 					{

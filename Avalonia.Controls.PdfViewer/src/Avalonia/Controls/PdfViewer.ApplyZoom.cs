@@ -18,7 +18,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private async Task CreateAnnotationAsync(OperationCode subtype)
     {
-        if (document2 == null || !selection.HasSelection)
+        if (loadedDocument == null || !selection.HasSelection)
             return;
 
         int currentPage = selection.AnchorPage;
@@ -134,7 +134,7 @@ public partial class PdfViewer : TemplatedControl
         var zoomApplier = new ZoomApplier();
         zoomApplier.viewer = this;
 
-        IPdfDocument? document = document2;
+        IPdfDocument? document = loadedDocument;
         if (isDetached || document == null)
             return;
 

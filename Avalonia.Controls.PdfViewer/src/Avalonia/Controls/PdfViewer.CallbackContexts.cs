@@ -113,7 +113,7 @@ public partial class PdfViewer : TemplatedControl
             }
             Bitmap previousBitmap = pageImage.Source as Bitmap;
             global::PdfiumPage pageToClose = null;
-            // Before the old bitmap is replaced, its overlays and the pageImages2 entry for this
+            // Before the old bitmap is replaced, its overlays and the renderedPdfiumPages entry for this
             // page are detached. Otherwise the new layers below would be stacked on top of stale
             // ones.
             if (previousBitmap != null)
@@ -125,12 +125,12 @@ public partial class PdfViewer : TemplatedControl
                     Owner.ResetAnnotationState();
                 }
                 Owner.RemovePageElements(pageIndex);
-                for (int i = Owner.pageImages2.Count - 1; i >= 0; i--)
+                for (int i = Owner.renderedPdfiumPages.Count - 1; i >= 0; i--)
                 {
-                    if (Owner.pageImages2[i].Index == pageIndex)
+                    if (Owner.renderedPdfiumPages[i].Index == pageIndex)
                     {
-                        pageToClose = Owner.pageImages2[i];
-                        Owner.pageImages2.RemoveAt(i);
+                        pageToClose = Owner.renderedPdfiumPages[i];
+                        Owner.renderedPdfiumPages.RemoveAt(i);
                         break;
                     }
                 }
@@ -158,11 +158,11 @@ public partial class PdfViewer : TemplatedControl
             {
                 Owner.IsLoading = false;
             }
-            // The new pdfiumPage is kept in pageImages2 so a later render of this page can find
+            // The new pdfiumPage is kept in renderedPdfiumPages so a later render of this page can find
             // and close it.
             if (pdfiumPage != null)
             {
-                Owner.pageImages2.Add(pdfiumPage);
+                Owner.renderedPdfiumPages.Add(pdfiumPage);
             }
             // Each layer is added to the container only when its factory returns non-null. The
             // order of the Add calls sets the z-order: search, then selection, then annotation

@@ -64,7 +64,7 @@ namespace Avalonia.Controls
 
             if (!textChanged && !sizeChanged)
                 return;
-            if (document2 == null || CurrentPageIndex < 0)
+            if (loadedDocument == null || CurrentPageIndex < 0)
                 return;
 
             // Empty text is stored as null rather than an empty string.
@@ -91,8 +91,8 @@ namespace Avalonia.Controls
             TextAnnotationAlignment textAlign = textAlignment;
             PdfAnnotationColor? annotationTextColor = textColor;
             OperationCode tool = annotationMode;
-            PdfAnnotationColor? borderColor = strokeColor2;
-            PdfAnnotationColor? fillColor = fillColor3;
+            PdfAnnotationColor? borderColor = editStrokeColor;
+            PdfAnnotationColor? fillColor = editFillColor;
             float borderWidth = strokeWidth;
 
             try
@@ -160,7 +160,7 @@ namespace Avalonia.Controls
                     // The annotation state is refreshed with the current field values, not the
                     // snapshot taken earlier.
                     if (CurrentPageIndex >= 0)
-                        await AddAnnotationAsync(pageIndex, tool, strokeColor2, fillColor3, strokeWidth);
+                        await AddAnnotationAsync(pageIndex, tool, editStrokeColor, editFillColor, strokeWidth);
 
                     if (AutoSave)
                         await SaveIfAutoSaveAsync();

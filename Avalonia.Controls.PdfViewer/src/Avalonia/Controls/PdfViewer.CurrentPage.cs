@@ -182,7 +182,7 @@ public partial class PdfViewer : TemplatedControl
 
         // The document field is read once into a local so that the checks and the page load below
         // all use the same instance even if the field is swapped while this method awaits.
-        var document = document2;
+        var document = loadedDocument;
         if (isDetached || document == null)
             return;
 

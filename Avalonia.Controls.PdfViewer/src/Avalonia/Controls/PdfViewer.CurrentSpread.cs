@@ -22,7 +22,7 @@ namespace Avalonia.Controls
             context.owner = this;
             context.animationDirection = animationDirection;
 
-            IPdfDocument document = document2;
+            IPdfDocument document = loadedDocument;
             if (isDetached || document == null)
                 return;
 

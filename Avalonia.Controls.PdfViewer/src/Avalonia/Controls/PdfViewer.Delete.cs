@@ -46,7 +46,7 @@ public partial class PdfViewer : TemplatedControl
 
     async Task DeleteSelectedLinkAsync(int annotIndex)
     {
-        if (document2 == null || activeAnnotationIndex < 0)
+        if (loadedDocument == null || activeAnnotationIndex < 0)
             return;
 
         // The index is copied before ResetAnnotationState so the later steps use the value read on
@@ -96,7 +96,7 @@ public partial class PdfViewer : TemplatedControl
 
     async Task DeleteSelectedAnnotationAsync()
     {
-        if (document2 == null || CurrentPageIndex < 0 || activeAnnotationIndex < 0)
+        if (loadedDocument == null || CurrentPageIndex < 0 || activeAnnotationIndex < 0)
             return;
 
         int pageIndex = activeAnnotationIndex;

@@ -388,7 +388,7 @@ namespace Avalonia.Controls
                 isPageAdjusting = false;
             }
 
-            (document2 as PdfDocumentAdapter)?.SetCurrentPage(CurrentPage - 1);
+            (loadedDocument as PdfDocumentAdapter)?.SetCurrentPage(CurrentPage - 1);
             // The adapter takes a zero-based index, while CurrentPage counts from 1.
             UpdatePageNumberText();
 
@@ -406,7 +406,7 @@ namespace Avalonia.Controls
                 ClearSelection();
             }
 
-            if (oldValue != CurrentPage && HasSelectedAnnotation && !isDragging2)
+            if (oldValue != CurrentPage && HasSelectedAnnotation && !isDraggingAdorner)
             {
                 if (IsAnnotating)
                 {

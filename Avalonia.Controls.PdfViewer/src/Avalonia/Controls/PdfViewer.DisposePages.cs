@@ -11,7 +11,7 @@ namespace Avalonia.Controls
     {
         async Task RemoveAnnotationAtAsync(int pageIndex, int annotIndex)
         {
-            if (document2 is null) return;
+            if (loadedDocument is null) return;
             StickyNoteEditor? editor = documentSession;
             if (editor is not null && editor.Matches(pageIndex, annotIndex)) editor.Hide();
             try
@@ -80,7 +80,7 @@ namespace Avalonia.Controls
 
         async Task RefreshVisiblePagesAsync()
         {
-            if (isDetached || document2 == null || ViewMode != PdfViewMode.Continuous) return;
+            if (isDetached || loadedDocument == null || ViewMode != PdfViewMode.Continuous) return;
 
             // Cancels the previous refresh before starting a new one, so only the newest request
             // keeps rendering.

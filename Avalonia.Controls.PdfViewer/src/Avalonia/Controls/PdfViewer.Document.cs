@@ -82,7 +82,7 @@ public partial class PdfViewer
         var path = Source;
         if (string.IsNullOrEmpty(path))
         {
-            if (document2 != null)
+            if (loadedDocument != null)
                 CloseDocument();
             return;
         }
@@ -104,7 +104,7 @@ public partial class PdfViewer
     /// <summary>Lays the open document out again for the current view mode and renders it.</summary>
     private async Task ReloadAsync()
     {
-        if (document2 == null)
+        if (loadedDocument == null)
             return;
         await ResetViewAsync();
         if (ViewMode == PdfViewMode.Continuous)
@@ -139,8 +139,8 @@ public partial class PdfViewer
         thumbnailContainer?.Children.Clear();
         if (pagesContainer != null)
             pagesContainer.ItemsSource = null;
-        document2?.Dispose();
-        document2 = null;
+        loadedDocument?.Dispose();
+        loadedDocument = null;
         documentPassword = null;
         HasDocument = false;
         PageCount = 0;
@@ -263,7 +263,7 @@ public partial class PdfViewer
 
     private async Task RenderThumbnailsAsync(CancellationToken ct)
     {
-        if (isDetached || document2 == null || !isSidebarLoaded)
+        if (isDetached || loadedDocument == null || !isSidebarLoaded)
             return;
         var dpiScale = Math.Min(1.5, TopLevel.GetTopLevel(this)?.RenderScaling ?? 1.0);
         try { await StartPageRenderAsync(dpiScale, SidebarWidth - 32d, ct, false); }

@@ -14,7 +14,7 @@ public partial class PdfViewer
     {
         // Without a loaded document and the Pdfium adapter no shape can be stored, so the preview
         // is dropped rather than left on screen.
-        if (document2 is null || pdfAdapter is not PdfiumAdapter inkAdapter)
+        if (loadedDocument is null || pdfAdapter is not PdfiumAdapter inkAdapter)
         {
             RemovePreviewShape();
             return;
@@ -79,8 +79,8 @@ public partial class PdfViewer
                     fontAttributesOverride = TextAnnotationFontAttributes;
                     textAlignment = TextAnnotationTextAlign;
                     textColor = annotationTextColor;
-                    strokeColor2 = strokeColor;
-                    fillColor3 = fillColor;
+                    editStrokeColor = strokeColor;
+                    editFillColor = fillColor;
                     this.strokeWidth = strokeWidth;
                     break;
                 }

@@ -76,21 +76,21 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private void RemoveEditorControls()
     {
-        if (annotationMenu != null && annotationHost3 != null)
+        if (annotationMenu != null && previewHost != null)
         {
-            annotationHost3.Children.Remove(annotationMenu);
+            previewHost.Children.Remove(annotationMenu);
         }
 
-        if (currentMarkup != null && annotationHost3 != null)
+        if (currentMarkup != null && previewHost != null)
         {
-            annotationHost3.Children.Remove(currentMarkup);
+            previewHost.Children.Remove(currentMarkup);
         }
 
         // These fields are cleared even when the host was missing, so no removal is attempted
         // twice.
         annotationMenu = null;
         currentMarkup = null;
-        annotationHost3 = null;
+        previewHost = null;
 
         // activeOutline is still set at this point, because ResetAnnotationState clears it only
         // after calling this method.
@@ -180,7 +180,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private bool TryHitTestEdit(SelectionHighlightCanvas pageCanvas, double pageX, double pageY)
     {
-        if (document2 == null || pageCanvas.Page == null || !CanEditAnnotations)
+        if (loadedDocument == null || pageCanvas.Page == null || !CanEditAnnotations)
         {
             return false;
         }
@@ -306,8 +306,8 @@ public partial class PdfViewer : TemplatedControl
         activeAnnotationIndex = annotation.PageIndex;
         annotationMode = annotation.AnnotationType;
         currentPage = pageCanvas;
-        strokeColor2 = annotation.Color;
-        fillColor3 = annotation.InteriorColor;
+        editStrokeColor = annotation.Color;
+        editFillColor = annotation.InteriorColor;
         // When no border width is stored, Code3 annotations fall back to the toolbar's text stroke
         // width and every other kind falls back to 2.
         strokeWidth = annotation.BorderWidth ?? (annotation.AnnotationType == OperationCode.Code3 ? TextAnnotationStrokeWidth : 2f);
@@ -348,8 +348,8 @@ public partial class PdfViewer : TemplatedControl
         }
 
         // Sync the annotation's values into the toolbar preview properties
-        ShapeStrokeColor = strokeColor2;
-        ShapeFillColor = fillColor3;
+        ShapeStrokeColor = editStrokeColor;
+        ShapeFillColor = editFillColor;
         ShapeStrokeWidth = strokeWidth;
         RebuildAnnotationPanel();
 
@@ -369,7 +369,7 @@ public partial class PdfViewer : TemplatedControl
         }
 
         SyncTextFormatControls();
-        annotationHost2 = host;
+        adornerHost = host;
 
         // Lines and arrows get endpoint handles instead of a resize frame.
         if (isEditorBusy)
@@ -464,18 +464,18 @@ public partial class PdfViewer : TemplatedControl
         {
             activeFrame.Resized -= OnOverlayChangedAsync;
             activeFrame.ParametersChanged -= HandleSurfaceEventAsync;
-            if (annotationHost2 != null)
+            if (adornerHost != null)
             {
-                annotationHost2.Children.Remove(activeFrame);
+                adornerHost.Children.Remove(activeFrame);
             }
         }
 
         if (activeOutline != null)
         {
             activeOutline.LineEndpointsChanged2 -= HandleDocumentEventAsync;
-            if (annotationHost2 != null)
+            if (adornerHost != null)
             {
-                annotationHost2.Children.Remove(activeOutline);
+                adornerHost.Children.Remove(activeOutline);
             }
         }
 
@@ -484,14 +484,14 @@ public partial class PdfViewer : TemplatedControl
         RemoveEditorControls();
         activeFrame = null;
         activeOutline = null;
-        annotationHost2 = null;
+        adornerHost = null;
         currentPage = null;
         CurrentPageIndex = -1;
         activeAnnotationIndex = -1;
-        isDragging2 = false;
+        isDraggingAdorner = false;
         isDrawing = false;
-        strokeColor2 = null;
-        fillColor3 = null;
+        editStrokeColor = null;
+        editFillColor = null;
         strokeWidth = 0f;
         hasArrowHead = false;
         isEditorBusy = false;

@@ -67,7 +67,7 @@ public partial class PdfViewer : TemplatedControl
     /// Initial and maximum count of one: at most one holder of the render lock at a time.
     /// </summary>
     private readonly SemaphoreSlim renderLock = new SemaphoreSlim(1, 1);
-    private readonly List<PdfiumPage> pageImages2 = new List<PdfiumPage>();
+    private readonly List<PdfiumPage> renderedPdfiumPages = new List<PdfiumPage>();
     private readonly List<SelectionHighlightCanvas> pageImageSources = new List<SelectionHighlightCanvas>();
     private readonly List<SearchHighlightCanvas> pageLinks = new List<SearchHighlightCanvas>();
     private readonly List<AnnotationOverlay> outlineNodes = new List<AnnotationOverlay>();

@@ -43,7 +43,7 @@ namespace Avalonia.Controls
         /// </remarks>
         public async Task ShareAsync(ShareOptions? options = null, CancellationToken cancellationToken = default)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (document is null)
                 return;
 
@@ -102,7 +102,7 @@ namespace Avalonia.Controls
         /// </summary>
         private string GetDefaultTitle()
         {
-            var title = document2?.Metadata.Title;
+            var title = loadedDocument?.Metadata.Title;
             if (!string.IsNullOrWhiteSpace(title))
                 return title;
 
@@ -144,7 +144,7 @@ namespace Avalonia.Controls
             // This returns quietly, not with an exception, when saving is disabled or no document
             // is open. Only the missing-Source case throws, and it throws synchronously before any
             // task exists.
-            if (!IsSavingAllowed || document2 is null)
+            if (!IsSavingAllowed || loadedDocument is null)
                 return Task.CompletedTask;
             if (string.IsNullOrEmpty(Source))
                 throw new InvalidOperationException(
@@ -259,7 +259,7 @@ namespace Avalonia.Controls
         /// </remarks>
         public async Task SaveAsAsync(CancellationToken cancellationToken = default)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (document is null)
                 return;
             // Form focus is left before exporting for the same reason as in ShareAsync, so the

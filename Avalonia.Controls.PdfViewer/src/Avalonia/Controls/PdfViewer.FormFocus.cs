@@ -32,7 +32,7 @@ public partial class PdfViewer : TemplatedControl
     internal bool TryEnterFormFocus(bool backward)
     {
         AnnotationStore? handler;
-        if (!CanEditForms || document2 is not PdfDocumentAdapter adapter || (handler = adapter.FormHandler) is null)
+        if (!CanEditForms || loadedDocument is not PdfDocumentAdapter adapter || (handler = adapter.FormHandler) is null)
             return false;
 
         // CurrentPage is 1-based while page indices are 0-based.
@@ -51,7 +51,7 @@ public partial class PdfViewer : TemplatedControl
         }
 
         IsFormFocused = true;
-        currentPage2 = renderedPage.Page;
+        focusedFormPage = renderedPage.Page;
         // The image sharing the page's grid is the render target for later refreshes of the
         // focused field.
         focusedImage = (renderedPage.Parent as Grid)?.Children.OfType<Image>().FirstOrDefault();
@@ -64,7 +64,7 @@ public partial class PdfViewer : TemplatedControl
     {
         AnnotationStore? handler;
         if (!IsFormFocused) return;
-        if (document2 is not PdfDocumentAdapter adapter || (handler = adapter.FormHandler) is null) return;
+        if (loadedDocument is not PdfDocumentAdapter adapter || (handler = adapter.FormHandler) is null) return;
 
         LeaveFormFocus(handler);
     }
@@ -72,13 +72,13 @@ public partial class PdfViewer : TemplatedControl
     private void HandleFocusedPageChanged(PdfiumPage page)
     {
         // Only a change to the page that holds form focus matters here.
-        if (currentPage2 != page) return;
+        if (focusedFormPage != page) return;
 
         // A page that is still alive gets a full leave so its edit is committed; a disposed page
         // cannot be called, so only local state is reset.
         if (!page.IsDisposed)
         {
-            if ((document2 as PdfDocumentAdapter)?.FormHandler is { } handler)
+            if ((loadedDocument as PdfDocumentAdapter)?.FormHandler is { } handler)
             {
                 LeaveFormFocus(handler);
                 return;
@@ -86,7 +86,7 @@ public partial class PdfViewer : TemplatedControl
         }
 
         IsFormFocused = false;
-        currentPage2 = null;
+        focusedFormPage = null;
         focusedImage = null;
         RemoveSelectionBorder();
     }
@@ -207,7 +207,7 @@ public partial class PdfViewer : TemplatedControl
         handler.KillFocus();
         CommitPendingEdit();
         IsFormFocused = false;
-        currentPage2 = null;
+        focusedFormPage = null;
         focusedImage = null;
         RemoveSelectionBorder();
         TaskExtensions.ObserveTaskFaults(ReloadFormStateAsync(), "LeaveFormFocus");
@@ -215,11 +215,11 @@ public partial class PdfViewer : TemplatedControl
 
     private void UpdateSelectionBorder()
     {
-        var handler = (document2 as PdfDocumentAdapter)?.FormHandler;
-        var canvas = currentPage2 != null ? FindPageByIndex(currentPage2.Index) : null;
-        // Any missing piece, or a focused control on another page than currentPage2, removes the
+        var handler = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
+        var canvas = focusedFormPage != null ? FindPageByIndex(focusedFormPage.Index) : null;
+        // Any missing piece, or a focused control on another page than focusedFormPage, removes the
         // border rather than drawing it at a stale place.
-        if (!IsFormFocused || currentPage2 is not { IsDisposed: false } page || handler is null
+        if (!IsFormFocused || focusedFormPage is not { IsDisposed: false } page || handler is null
             || canvas?.Parent is not Grid host
             || !handler.TryGetCurrentControlRect(out var pageIndex, out var rect)
             || pageIndex != page.Index)
@@ -273,13 +273,13 @@ public partial class PdfViewer : TemplatedControl
 
     private void HandleTextInput(object? sender, TextInputEventArgs e)
     {
-        if (!IsFormFocused || currentPage2 is not { IsDisposed: false })
+        if (!IsFormFocused || focusedFormPage is not { IsDisposed: false })
             return;
 
         if (string.IsNullOrEmpty(e.Text))
             return;
 
-        if ((document2 as PdfDocumentAdapter)?.FormHandler is not { } handler)
+        if ((loadedDocument as PdfDocumentAdapter)?.FormHandler is not { } handler)
             return;
 
         var text = e.Text;
@@ -288,10 +288,10 @@ public partial class PdfViewer : TemplatedControl
         for (var i = 0; i < text.Length; i++)
         {
             var c = text[i];
-            handler.HandleChar(currentPage2.PageHandle, c, 0);
+            handler.HandleChar(focusedFormPage.PageHandle, c, 0);
         }
 
-        UpdateHoverAnnotation(currentPage2);
+        UpdateHoverAnnotation(focusedFormPage);
         MarkDirty();
         TaskExtensions.ObserveTaskFaults(ReloadFormStateAsync(), "OnFormTextInput");
         e.Handled = true;
@@ -310,7 +310,7 @@ public partial class PdfViewer : TemplatedControl
     private Task RenderFocusedPageAsync()
     {
         // Without form focus this falls back to the current page and preview image.
-        return RenderPageIntoImageAsync(currentPage2 ?? currentPageImage, focusedImage ?? previewImage);
+        return RenderPageIntoImageAsync(focusedFormPage ?? currentPageImage, focusedImage ?? previewImage);
     }
 
     private async Task RenderPageIntoImageAsync(PdfiumPage? page, Image? targetImage)
@@ -373,7 +373,7 @@ public partial class PdfViewer : TemplatedControl
 
     private void SubscribeDocumentEvent()
     {
-        if (document2 is PdfDocumentAdapter adapter && adapter.FormHandler is { } handler)
+        if (loadedDocument is PdfDocumentAdapter adapter && adapter.FormHandler is { } handler)
         {
             handler.onControlFocused += OnDocumentUpdated;
         }
@@ -381,12 +381,12 @@ public partial class PdfViewer : TemplatedControl
 
     private void UnsubscribeDocumentEvent()
     {
-        if (document2 is PdfDocumentAdapter adapter && adapter.FormHandler is { } handler)
+        if (loadedDocument is PdfDocumentAdapter adapter && adapter.FormHandler is { } handler)
         {
             handler.onControlFocused -= OnDocumentUpdated;
         }
         IsFormFocused = false;
-        currentPage2 = null;
+        focusedFormPage = null;
         focusedImage = null;
         activeAnnotationGroup = null;
         RemoveSelectionBorder();

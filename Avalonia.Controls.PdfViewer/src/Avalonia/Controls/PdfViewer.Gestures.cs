@@ -39,7 +39,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
 
     private void OnHolding(object? sender, global::Avalonia.Input.HoldingRoutedEventArgs e)
     {
-        if (document2 == null) return;
+        if (loadedDocument == null) return;
         if (e.HoldingState != HoldingState.Started) return;
 
         SelectionHighlightCanvas? page = HitTestPage(e.Position);
@@ -128,7 +128,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
 
     private void OnScrollGesture(object? sender, ScrollGestureEventArgs e)
     {
-        if (gestureController == null || document2 == null) return;
+        if (gestureController == null || loadedDocument == null) return;
 
         if (scrollViewer != null)
         {
@@ -159,7 +159,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
 
     private void OnPinch(object? sender, PinchEventArgs e)
     {
-        if (gestureController == null || document2 == null) return;
+        if (gestureController == null || loadedDocument == null) return;
         gestureController.HandlePinch(e);
         e.Handled = true;
     }
@@ -172,7 +172,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
 
     private void OnPointerWheel(object? sender, PointerWheelEventArgs e)
     {
-        if (document2 == null || scrollViewer == null) return;
+        if (loadedDocument == null || scrollViewer == null) return;
         // Wheel page turns are limited to the page-by-page view modes.
         if (ViewMode != PdfViewMode.SinglePage && ViewMode != PdfViewMode.TwoPages)
         {
@@ -358,7 +358,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
     /// <summary>
     /// Navigation is blocked while there is no document or while the viewer is busy.
     /// </summary>
-    private bool CanNavigate() => document2 != null && !isPageTransitionActive;
+    private bool CanNavigate() => loadedDocument != null && !isPageTransitionActive;
 
     private bool IsInScrollableChild(Visual visual)
     {

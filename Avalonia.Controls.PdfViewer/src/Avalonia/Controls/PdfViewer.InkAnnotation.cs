@@ -182,7 +182,7 @@ namespace Avalonia.Controls
             {
                 // With no document open there is nothing to write into, so the stroke is dropped
                 // silently and no error is raised.
-                if (document2 == null)
+                if (loadedDocument == null)
                 {
                     DetachInkOverlay();
                     return;

@@ -17,10 +17,10 @@ public partial class PdfViewer
     /// </summary>
     private void HandlePointerMoved(object? sender, PointerEventArgs e)
     {
-        if (document2 is null) return;
+        if (loadedDocument is null) return;
 
         // Dragging an active shape frame or line outline
-        if (isDragging2 && currentPage is not null)
+        if (isDraggingAdorner && currentPage is not null)
         {
             var dragPos = e.GetPosition(currentPage);
 
@@ -64,7 +64,7 @@ public partial class PdfViewer
                     // Editor text is saved before the drag begins so the in-progress text is kept
                     // when the shape is re-rendered.
                     SaveEditorText();
-                    isDragging2 = true;
+                    isDraggingAdorner = true;
                     BeginDrag(drawStartPoint);
                     RenderAnnotation();
 
@@ -144,10 +144,10 @@ public partial class PdfViewer
         // A focused form field receives pointer movement directly
         if (IsFormFocused)
         {
-            var formPage = currentPage2;
+            var formPage = focusedFormPage;
             if (formPage is not null && !formPage.IsDisposed)
             {
-                var store = (document2 as PdfDocumentAdapter)?.FormHandler;
+                var store = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
                 if (store is not null)
                 {
                     try
@@ -241,7 +241,7 @@ public partial class PdfViewer
             }
             else
             {
-                var store = (document2 as PdfDocumentAdapter)?.FormHandler;
+                var store = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
                 // -1 stands for "no store" as well as "nothing under the pointer"; only
                 // non-negative kinds forward the move to the store.
                 var cursorKind = store?.GetCursorKind(pageView.Page.PageHandle, pdfX, pdfY) ?? -1;
@@ -283,9 +283,9 @@ public partial class PdfViewer
             return;
         }
 
-        if (isDragging2 && (activeFrame is not null || activeOutline is not null))
+        if (isDraggingAdorner && (activeFrame is not null || activeOutline is not null))
         {
-            isDragging2 = false;
+            isDraggingAdorner = false;
             e.Handled = true;
 
             if (HasSelectedPage)
@@ -391,7 +391,7 @@ public partial class PdfViewer
         }
 
         isDrawing = false;
-        isDragging2 = false;
+        isDraggingAdorner = false;
         isAutoSaving = false;
 
         RemovePageAdorner();

@@ -25,7 +25,7 @@ public partial class PdfViewer
     {
         // Nudging is refused while a drag, a commit or text editing is in progress, so two moves
         // never race on the same annotation.
-        if (isDragging2 || isBusy || IsAnnotating) return;
+        if (isDraggingAdorner || isBusy || IsAnnotating) return;
 
         var canvas = currentPage;
         var page = canvas?.Page;
@@ -102,7 +102,7 @@ public partial class PdfViewer
     {
         // Leaving mid-drag is ignored, so an outside press can't cancel a drag that is still in
         // progress.
-        if (isDragging2)
+        if (isDraggingAdorner)
             return;
 
         // The edit commit is started without being awaited, and the state is reset straight after,
@@ -117,7 +117,7 @@ public partial class PdfViewer
 
     internal int PageCount2 => activeAnnotationIndex;
 
-    internal IPdfDocument Document => document2;
+    internal IPdfDocument Document => loadedDocument;
 
     internal bool TrySelectAnnotation(int pageIndex, int annotationIndex)
     {

@@ -55,7 +55,7 @@ public partial class PdfViewer : TemplatedControl
 
             // The store exists only when the document is a PdfDocumentAdapter; otherwise there is
             // no form focus to leave.
-            var store = (document2 as PdfDocumentAdapter)?.FormHandler;
+            var store = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
             if (store != null)
             {
                 LeaveFormFocus(store);
@@ -85,10 +85,10 @@ public partial class PdfViewer : TemplatedControl
         // ========================================================================
         if (IsFormFocused)
         {
-            var page = currentPage2;
+            var page = focusedFormPage;
             if (page != null && !page.IsDisposed)
             {
-                var store = (document2 as PdfDocumentAdapter)?.FormHandler;
+                var store = (loadedDocument as PdfDocumentAdapter)?.FormHandler;
                 if (store != null)
                 {
                     if (e.Key == Key.Escape)
@@ -102,9 +102,9 @@ public partial class PdfViewer : TemplatedControl
                         // Tab moves between form fields, and Shift reverses the direction. When no
                         // further field exists, form focus is released and the event stays
                         // unhandled, so normal focus traversal can move on.
-                        if (store.FocusNextField(currentPage2.PageHandle, e.KeyModifiers.HasFlag(KeyModifiers.Shift)))
+                        if (store.FocusNextField(focusedFormPage.PageHandle, e.KeyModifiers.HasFlag(KeyModifiers.Shift)))
                         {
-                            UpdateHoverAnnotation(currentPage2);
+                            UpdateHoverAnnotation(focusedFormPage);
                             TaskExtensions.ObserveTaskFaults(ReloadFormStateAsync(), "OnKeyDown");
                             e.Handled = true;
                             return;
@@ -112,7 +112,7 @@ public partial class PdfViewer : TemplatedControl
                         LeaveFormFocus(store);
                         return;
                     }
-                    else if (ProcessFormKeyShortcut(e, store, currentPage2))
+                    else if (ProcessFormKeyShortcut(e, store, focusedFormPage))
                     {
                         return;
                     }
@@ -122,14 +122,14 @@ public partial class PdfViewer : TemplatedControl
                     if (charCode != 0)
                     {
                         var mods = MapModifiersToFlags(e.KeyModifiers);
-                        store.SendKeyDown(currentPage2.PageHandle, charCode, mods);
+                        store.SendKeyDown(focusedFormPage.PageHandle, charCode, mods);
                         // Codes 8 and 13 get a char event after the key-down; no other mapped code
                         // gets one here.
                         if (charCode == 8 || charCode == 13)
                         {
-                            store.SendChar(currentPage2.PageHandle, charCode, mods);
+                            store.SendChar(focusedFormPage.PageHandle, charCode, mods);
                         }
-                        UpdateHoverAnnotation(currentPage2);
+                        UpdateHoverAnnotation(focusedFormPage);
                         TaskExtensions.ObserveTaskFaults(ReloadFormStateAsync(), "OnKeyDown");
                         e.Handled = true;
                         return;
@@ -276,7 +276,7 @@ public partial class PdfViewer : TemplatedControl
             e.Handled = true;
         }
         else if ((e.Key == Key.Back || e.Key == Key.Delete) && e.KeyModifiers == KeyModifiers.None
-                 && HasSelectedAnnotation && CanEditAnnotations && !isDragging2)
+                 && HasSelectedAnnotation && CanEditAnnotations && !isDraggingAdorner)
         {
             TaskExtensions.ObserveTaskFaults(DeleteSelectedAnnotationAsync(), "OnKeyDown");
             e.Handled = true;
@@ -288,7 +288,7 @@ public partial class PdfViewer : TemplatedControl
             MoveSelectionByKey(e.Key, e.KeyModifiers == KeyModifiers.Shift ? MaxPageRenderBuffer : 1);
             e.Handled = true;
         }
-        else if (e.KeyModifiers == KeyModifiers.None && document2 != null)
+        else if (e.KeyModifiers == KeyModifiers.None && loadedDocument != null)
         {
             HandlePageNavigationKey(e);
         }

@@ -11,7 +11,7 @@ public partial class PdfViewer
     /// </summary>
     private async void HandleDocumentEventAsync(object? sender, LineEndpointsEventArgs e)
     {
-        if (document2 == null || pdfAdapter is not PdfiumAdapter || CurrentPageIndex < 0)
+        if (loadedDocument == null || pdfAdapter is not PdfiumAdapter || CurrentPageIndex < 0)
             return;
 
         var canvas = currentPage;
@@ -20,7 +20,7 @@ public partial class PdfViewer
 
         int pageIndex = activeAnnotationIndex;
         int annotationIndex = CurrentPageIndex;
-        PdfAnnotationColor? color = strokeColor2;
+        PdfAnnotationColor? color = editStrokeColor;
         float width = strokeWidth;
 
         try

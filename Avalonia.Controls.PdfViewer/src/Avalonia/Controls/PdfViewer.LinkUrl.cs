@@ -175,7 +175,7 @@ public partial class PdfViewer : TemplatedControl
     private async Task UpdateLinkUrlAsync(int annotIndex, string newUrl)
     {
         // With no document loaded there is no page to load, so the call does nothing.
-        if (document2 == null)
+        if (loadedDocument == null)
             return;
 
         // A negative active index means no page is selected for the update, and the method returns

@@ -55,7 +55,7 @@ public partial class PdfViewer : TemplatedControl
         {
             PdfiumPage? sourcePage = null;
             PdfiumPage? targetPage = null;
-            if (document2 != null)
+            if (loadedDocument != null)
             {
                 sourcePage = sourceCanvas?.Page;
                 if (sourcePage != null)

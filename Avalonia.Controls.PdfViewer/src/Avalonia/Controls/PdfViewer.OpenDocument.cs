@@ -26,7 +26,7 @@ public partial class PdfViewer : TemplatedControl
             IsLoading = true;
             ErrorMessage = null;
 
-            document2 = await open(loadCancellation.Token);
+            loadedDocument = await open(loadCancellation.Token);
             HasDocument = true;
 
             // The password is cleared once the document opens, so the bound field does not keep
@@ -37,7 +37,7 @@ public partial class PdfViewer : TemplatedControl
                 documentPassword = pw;
                 SetCurrentValue(PasswordProperty, null);
             }
-            await ActivateDocumentAsync(document2);
+            await ActivateDocumentAsync(loadedDocument);
         }
         catch (OperationCanceledException)
         {
@@ -78,7 +78,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private async Task MoveStickyNoteAsync(int pageIndex, int annotIndex, double pdfX, double pdfY)
     {
-        if (document2 == null || pdfAdapter is not PdfiumAdapter editor)
+        if (loadedDocument == null || pdfAdapter is not PdfiumAdapter editor)
             return;
 
         try

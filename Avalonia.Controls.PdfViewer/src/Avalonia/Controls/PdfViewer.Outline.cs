@@ -78,7 +78,7 @@ public partial class PdfViewer : TemplatedControl
 
     private void RefreshOutline()
     {
-        if (document2 == null)
+        if (loadedDocument == null)
         {
             HasOutline = false;
             if (outlineTree != null)
@@ -86,7 +86,7 @@ public partial class PdfViewer : TemplatedControl
             return;
         }
 
-        var outline = document2.GetOutline();
+        var outline = loadedDocument.GetOutline();
         // An empty outline clears ItemsSource instead of binding an empty list.
         HasOutline = outline.Count > 0;
         if (outlineTree != null)

@@ -37,7 +37,7 @@ public partial class PdfViewer : TemplatedControl
         lastZoomValue = e.Rotation;
         // Without a document, the native adapter, a current index or edit rights, the editor is
         // closed and nothing is changed.
-        if (document2 == null || pdfAdapter is not PdfiumAdapter || CurrentPageIndex < 0 || !CanEditAnnotations)
+        if (loadedDocument == null || pdfAdapter is not PdfiumAdapter || CurrentPageIndex < 0 || !CanEditAnnotations)
         {
             RemoveEditorControls();
             return;
@@ -46,14 +46,14 @@ public partial class PdfViewer : TemplatedControl
         int annotationIdx = CurrentPageIndex;
         OperationCode mode = annotationMode;
         Rect screenRect = e.Bounds;
-        PdfAnnotationColor? strokeColor = strokeColor2;
-        PdfAnnotationColor? fillColor = fillColor3;
+        PdfAnnotationColor? strokeColor = editStrokeColor;
+        PdfAnnotationColor? fillColor = editFillColor;
         float lineWidth = strokeWidth;
         double zoom = overlayX > 0d
             ? overlayX
             : ZoomLevel;
         double left, top, right, bottom;
-        using (IPdfPage annotationPage = document2.GetPage(pageIdx))
+        using (IPdfPage annotationPage = loadedDocument.GetPage(pageIdx))
         {
             if (annotationPage is not PdfiumPage pdfiumPage)
             {

@@ -12,7 +12,7 @@ public partial class PdfViewer
     /// </summary>
     private async Task RenderPageWithNativeAsync(Image? targetImage, PdfiumPage? page)
     {
-        if (isDetached || document2 == null) return;
+        if (isDetached || loadedDocument == null) return;
 
         if (pdfAdapter is not IPdfAdapterWithBitmapRendering nativeAdapter) return;
 

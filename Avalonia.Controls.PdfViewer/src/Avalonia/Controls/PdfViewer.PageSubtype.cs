@@ -46,7 +46,7 @@ public partial class PdfViewer
     /// </summary>
     private async void SyncAnnotationTogglesToSelection()
     {
-        if (document2 == null || !selection.HasSelection)
+        if (loadedDocument == null || !selection.HasSelection)
         {
             SyncToggleStates();
             return;

@@ -25,7 +25,7 @@ public partial class PdfViewer : TemplatedControl
 {
     public async Task<string> GetPageTextAsync(int pageIndex, CancellationToken cancellationToken = default)
     {
-        if (document2 is not { } document || pdfAdapter is not IPdfAdapterWithTextExtraction textAdapter)
+        if (loadedDocument is not { } document || pdfAdapter is not IPdfAdapterWithTextExtraction textAdapter)
             return string.Empty;
 
         if (pageIndex < 0 || pageIndex >= document.PageCount)
@@ -48,12 +48,12 @@ public partial class PdfViewer : TemplatedControl
     }
     public async Task<IReadOnlyList<string>> GetTextAsync(CancellationToken cancellationToken = default)
     {
-        if (document2 is null)
+        if (loadedDocument is null)
             return Array.Empty<string>();
 
         // One entry per page, in page order; pages return an empty string when the adapter cannot
         // extract text.
-        var pages = new string[document2.PageCount];
+        var pages = new string[loadedDocument.PageCount];
         for (var i = 0; i < pages.Length; i++)
         {
             // Cancellation is checked between pages as well as inside each page's extraction.
@@ -67,7 +67,7 @@ public partial class PdfViewer : TemplatedControl
     /// Throws when no document is loaded; public callers check for a document first and return an
     /// empty result instead.
     /// </summary>
-    private Task<IPdfPage> LoadPageAsync(int pageIndex, CancellationToken cancellationToken = default) { return LoadPageFromDocumentAsync(document2 ?? throw new InvalidOperationException("No document is loaded."), pageIndex, cancellationToken); }
+    private Task<IPdfPage> LoadPageAsync(int pageIndex, CancellationToken cancellationToken = default) { return LoadPageFromDocumentAsync(loadedDocument ?? throw new InvalidOperationException("No document is loaded."), pageIndex, cancellationToken); }
     /// <summary>
     /// Documents of type PdfDocumentAdapter load pages asynchronously; any other document loads
     /// synchronously and is wrapped in a completed task.
@@ -75,7 +75,7 @@ public partial class PdfViewer : TemplatedControl
     private static Task<IPdfPage> LoadPageFromDocumentAsync(IPdfDocument document, int pageIndex, CancellationToken cancellationToken = default) { return document is PdfDocumentAdapter adapter ? adapter.GetPageAsync(pageIndex, cancellationToken) : Task.FromResult(document.GetPage(pageIndex)); }
     public async Task<Bitmap?> RenderPageToImageAsync(int pageIndex, double scale = 1.0, CancellationToken cancellationToken = default)
     {
-        if (document2 is not { } document || pdfAdapter is not IPdfAdapterWithBitmapRendering bitmapAdapter)
+        if (loadedDocument is not { } document || pdfAdapter is not IPdfAdapterWithBitmapRendering bitmapAdapter)
             return null;
 
         // A scale of zero or less returns null, as do a missing adapter and an out-of-range page.
@@ -99,10 +99,10 @@ public partial class PdfViewer : TemplatedControl
     {
         // Annotations are listed only through a PdfiumAdapter; any other adapter gives an empty
         // list.
-        if (pdfAdapter is not PdfiumAdapter pdfiumAdapter || document2 is null)
+        if (pdfAdapter is not PdfiumAdapter pdfiumAdapter || loadedDocument is null)
             return Array.Empty<PdfAnnotationInfo>();
 
-        if (pageIndex < 0 || pageIndex >= document2.PageCount)
+        if (pageIndex < 0 || pageIndex >= loadedDocument.PageCount)
             return Array.Empty<PdfAnnotationInfo>();
 
         Dispatcher.UIThread.VerifyAccess();
@@ -166,7 +166,7 @@ public partial class PdfViewer : TemplatedControl
     {
         // Page labels come only from PdfDocumentAdapter; pageNumber is one-based, so page 1 reads
         // the label at index 0.
-        if (document2 is not PdfDocumentAdapter adapter || pageNumber < 1 || pageNumber > adapter.PageCount)
+        if (loadedDocument is not PdfDocumentAdapter adapter || pageNumber < 1 || pageNumber > adapter.PageCount)
             return null;
 
         return adapter.GetPageLabel(pageNumber - 1);
@@ -199,7 +199,7 @@ public partial class PdfViewer : TemplatedControl
 
     public bool AddBookmark(int pageNumber)
     {
-        if (document2 is null || pageNumber < 1 || pageNumber > PageCount)
+        if (loadedDocument is null || pageNumber < 1 || pageNumber > PageCount)
             return false;
 
         var pageIndex = pageNumber - 1;
@@ -255,7 +255,7 @@ public partial class PdfViewer : TemplatedControl
 
     public void ToggleBookmarkCurrentPage()
     {
-        if (document2 is not null)
+        if (loadedDocument is not null)
             ToggleBookmark(CurrentPage);
     }
 
@@ -268,8 +268,8 @@ public partial class PdfViewer : TemplatedControl
         userBookmarks.Clear();
         bookmarkTextCache.Clear();
 
-        if (document2 is not null)
-            userBookmarks.AddRange(document2.GetUserBookmarks());
+        if (loadedDocument is not null)
+            userBookmarks.AddRange(loadedDocument.GetUserBookmarks());
 
         HasBookmarks = userBookmarks.Count > 0;
         PopulateUserBookmarks();
@@ -305,7 +305,7 @@ public partial class PdfViewer : TemplatedControl
 
     private void SyncBookmarksToDocument()
     {
-        if (document2 is PdfDocumentAdapter pdfWorkspace)
+        if (loadedDocument is PdfDocumentAdapter pdfWorkspace)
             pdfWorkspace.UserBookmarks = userBookmarks.ToArray();
     }
 

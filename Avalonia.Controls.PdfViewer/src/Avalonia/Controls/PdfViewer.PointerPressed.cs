@@ -16,7 +16,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private void HandlePointerPressed(object? sender, PointerPressedEventArgs e)
     {
-        if (document2 is null)
+        if (loadedDocument is null)
             return;
 
         // A press outside the page content never starts an edit; it only leaves annotation mode
@@ -85,7 +85,7 @@ public partial class PdfViewer : TemplatedControl
                 // Pending editor text is saved before the drag begins so that moving the shape
                 // does not drop typed text.
                 SaveEditorText();
-                isDragging2 = true;
+                isDraggingAdorner = true;
                 BeginDrag(framePoint);
                 RenderAnnotation();
                 if (activeFrame is not null)
@@ -250,7 +250,7 @@ public partial class PdfViewer : TemplatedControl
             var (pdfX, pdfY) = selectionPage.Page.DeviceToPagePoint(selectionControlPoint.X, selectionControlPoint.Y, selectionPage.Scale);
             // Form fields are considered only when form editing is allowed and the document is a
             // PdfDocumentAdapter.
-            var formStore = CanEditForms ? (document2 as PdfDocumentAdapter)?.FormHandler : null;
+            var formStore = CanEditForms ? (loadedDocument as PdfDocumentAdapter)?.FormHandler : null;
             if (formStore is not null)
             {
                 var fieldIndex = formStore.GetFieldIndexAt(selectionPage.Page.PageHandle, pdfX, pdfY);
@@ -266,7 +266,7 @@ public partial class PdfViewer : TemplatedControl
                     MarkDirty();
                     if (fieldIndex >= 0)
                     {
-                        currentPage2 = selectionPage.Page;
+                        focusedFormPage = selectionPage.Page;
                         // The first Image in the page's parent Grid is kept as the focused
                         // surface; it is null when the parent is not a Grid or holds no Image.
                         focusedImage = (selectionPage.Parent as Grid)?.Children.OfType<Image>().FirstOrDefault();
@@ -275,7 +275,7 @@ public partial class PdfViewer : TemplatedControl
                     {
                         formStore.KillFocus();
                         IsFormFocused = false;
-                        currentPage2 = null;
+                        focusedFormPage = null;
                         focusedImage = null;
                     }
                     UpdateHoverAnnotation(selectionPage.Page);
@@ -294,7 +294,7 @@ public partial class PdfViewer : TemplatedControl
                     formStore.PointerUp(selectionPage.Page.PageHandle, flags, pdfX, pdfY);
                     MarkDirty();
                     IsFormFocused = true;
-                    currentPage2 = selectionPage.Page;
+                    focusedFormPage = selectionPage.Page;
                     focusedImage = (selectionPage.Parent as Grid)?.Children.OfType<Image>().FirstOrDefault();
                     // Keyboard focus moves to the viewer so typed keys reach the newly focused
                     // field.

@@ -48,7 +48,7 @@ namespace Avalonia.Controls
             switch (source)
             {
                 case null:
-                    if (document2 != null)
+                    if (loadedDocument != null)
                         CloseDocument();
                     break;
                 // A blank or whitespace string matches no case above or below except the default,
@@ -196,10 +196,10 @@ namespace Avalonia.Controls
         }
 
         /// <summary>Gets the document metadata, or null when no document is loaded.</summary>
-        public PdfMetadata? Metadata => document2?.Metadata;
+        public PdfMetadata? Metadata => loadedDocument?.Metadata;
 
         /// <summary>Gets a typed view of the document's permission flags, or null when no document is loaded.</summary>
-        public PdfPermissions? Permissions => document2 is { } doc ? new PdfPermissions(doc.Permissions) : null;
+        public PdfPermissions? Permissions => loadedDocument is { } doc ? new PdfPermissions(doc.Permissions) : null;
 
         #endregion
 

@@ -28,7 +28,7 @@ namespace Avalonia.Controls
         private async Task AddAnnotationAsync(Int32 pageIndex, global::OperationCode annotSubtype, Avalonia.Controls.Pdf.Core.PdfAnnotationColor? strokeColor, Avalonia.Controls.Pdf.Core.PdfAnnotationColor? fillColor, Single borderWidth)
         {
             var document = FindPageByIndex(pageIndex);
-            if (document == null || CurrentPageIndex < 0 || document2 == null)
+            if (document == null || CurrentPageIndex < 0 || loadedDocument == null)
                 return;
 
             global::AnnotationInfo? updated = null;
@@ -98,9 +98,9 @@ namespace Avalonia.Controls
         /// </summary>
         private async Task ApplyRedactionAsync(Int32 pageIndex, IReadOnlyList<global::FloatQuad> areas, PdfAnnotationColor color)
         {
-            if (document2 == null)
+            if (loadedDocument == null)
                 return;
-            if (pdfAdapter is global::PdfiumAdapter anctxadapter && pageIndex >= 0 && pageIndex < document2.PageCount)
+            if (pdfAdapter is global::PdfiumAdapter anctxadapter && pageIndex >= 0 && pageIndex < loadedDocument.PageCount)
             {
                 // The page is reloaded before the quads are redacted.
                 await RenderPageAsync(pageIndex);
@@ -108,7 +108,7 @@ namespace Avalonia.Controls
                 global::RedactionResult result;
                 using (var page = await LoadPageAsync(pageIndex))
                 {
-                    result = await adapter.RedactQuadsAsync(document2, page, areas, color, CancellationToken.None, RedactionRemovesHiddenInformation);
+                    result = await adapter.RedactQuadsAsync(loadedDocument, page, areas, color, CancellationToken.None, RedactionRemovesHiddenInformation);
                 }
                 // A null result leaves the current document, scroll position and saved state
                 // untouched.

@@ -36,7 +36,7 @@ public partial class PdfViewer : Avalonia.Controls.Primitives.TemplatedControl
         ApplyTextAnnotationStyle();
 
         // A blank text leaves the placed annotation as it stands.
-        if (string.IsNullOrEmpty(annotationText) || document2 is null)
+        if (string.IsNullOrEmpty(annotationText) || loadedDocument is null)
         {
             return;
         }
@@ -83,7 +83,7 @@ public partial class PdfViewer : Avalonia.Controls.Primitives.TemplatedControl
 
                 // The page is redrawn with the new appearance before the annotation is re-added.
                 await RenderPageAsync(pageNumber2);
-                await AddAnnotationAsync(pageNumber2, annotationMode, strokeColor2, fillColor3, strokeWidth);
+                await AddAnnotationAsync(pageNumber2, annotationMode, editStrokeColor, editFillColor, strokeWidth);
             }
             finally
             {

@@ -102,15 +102,15 @@ namespace Avalonia.Controls
                             Viewer.annotationItems.RemoveAt(i);
                         }
                     }
-                    for (int i = Viewer.pageImages2.Count - 1; i >= 0; i--)
+                    for (int i = Viewer.renderedPdfiumPages.Count - 1; i >= 0; i--)
                     {
-                        if (Viewer.pageImages2[i].Index == pageIndex)
+                        if (Viewer.renderedPdfiumPages[i].Index == pageIndex)
                         {
                             // The viewer is notified before Dispose, so the handler still sees a
                             // live page. Only the first match is removed; the loop stops there.
-                            Viewer.HandleFocusedPageChanged(Viewer.pageImages2[i]);
-                            Viewer.pageImages2[i].Dispose();
-                            Viewer.pageImages2.RemoveAt(i);
+                            Viewer.HandleFocusedPageChanged(Viewer.renderedPdfiumPages[i]);
+                            Viewer.renderedPdfiumPages[i].Dispose();
+                            Viewer.renderedPdfiumPages.RemoveAt(i);
                             break;
                         }
                     }
@@ -118,7 +118,7 @@ namespace Avalonia.Controls
                     // and may return null.
                     if (pdfiumPage != null)
                     {
-                        Viewer.pageImages2.Add(pdfiumPage);
+                        Viewer.renderedPdfiumPages.Add(pdfiumPage);
                     }
                 }
                 else

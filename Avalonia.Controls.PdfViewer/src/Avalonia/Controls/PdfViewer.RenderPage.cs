@@ -176,7 +176,7 @@ public partial class PdfViewer : TemplatedControl
             pageIndex = pageIndex
         };
         // Nothing to refresh once the control is detached or no document is open.
-        if (isDetached || document2 == null)
+        if (isDetached || loadedDocument == null)
         {
             return;
         }
@@ -188,7 +188,7 @@ public partial class PdfViewer : TemplatedControl
         }
         // Out-of-range indices are ignored rather than reported, so a stale index after a page
         // deletion is harmless.
-        if (context.pageIndex < 0 || context.pageIndex >= document2.PageCount)
+        if (context.pageIndex < 0 || context.pageIndex >= loadedDocument.PageCount)
         {
             return;
         }
@@ -244,7 +244,7 @@ public partial class PdfViewer : TemplatedControl
             // The zoom is read after the lock is taken, so a zoom change made during the wait is
             // used.
             context.scale = ZoomLevel;
-            IPdfPage pdfPage = await LoadPageFromDocumentAsync(document2, context.pageIndex, cancellationToken);
+            IPdfPage pdfPage = await LoadPageFromDocumentAsync(loadedDocument, context.pageIndex, cancellationToken);
             context.pdfiumPage = pdfPage as PdfiumPage;
             try
             {

@@ -18,7 +18,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private void RebuildPages(double scale)
     {
-        var document = document2;
+        var document = loadedDocument;
         if (document == null) return;
 
         // Sources are detached before the bitmaps are cleared so no Image keeps showing a bitmap
@@ -89,7 +89,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private void ApplyScale(double scale)
     {
-        var document = document2;
+        var document = loadedDocument;
         if (document == null) return;
 
         try
@@ -242,12 +242,12 @@ public partial class PdfViewer : TemplatedControl
             pageHeights.Remove(i);
             bitmap.Dispose();
 
-            for (int j = pageImages2.Count - 1; j >= 0; j--)
+            for (int j = renderedPdfiumPages.Count - 1; j >= 0; j--)
             {
-                if (pageImages2[j].Index == i)
+                if (renderedPdfiumPages[j].Index == i)
                 {
-                    unloadedPages.Add(pageImages2[j]);
-                    pageImages2.RemoveAt(j);
+                    unloadedPages.Add(renderedPdfiumPages[j]);
+                    renderedPdfiumPages.RemoveAt(j);
                     // Only the first matching page entry is taken per index.
                     break;
                 }
@@ -264,9 +264,9 @@ public partial class PdfViewer : TemplatedControl
         var pages = new HashSet<int> { Math.Max(0, CurrentPage - 1) };
         if (IsFormFocused)
         {
-            var focusedPage = currentPage2;
+            var focusedPage = focusedFormPage;
             if (focusedPage != null && !focusedPage.IsDisposed)
-                pages.Add(currentPage2.Index);
+                pages.Add(focusedFormPage.Index);
         }
 
         return pages;

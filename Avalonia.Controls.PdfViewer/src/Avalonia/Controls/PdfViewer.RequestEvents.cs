@@ -58,7 +58,7 @@ public partial class PdfViewer : TemplatedControl
 
     /// <summary>Returns the document outline (table of contents).</summary>
     public IReadOnlyList<PdfBookmark> GetOutline()
-        => document2?.GetOutline() ?? Array.Empty<PdfBookmark>();
+        => loadedDocument?.GetOutline() ?? Array.Empty<PdfBookmark>();
 
     /// <summary>
     /// Assigns keyboard focus to the viewer after an embedding application has finished
@@ -124,7 +124,7 @@ public partial class PdfViewer : TemplatedControl
 
     internal string GetDocumentDescription()
     {
-        var document = document2;
+        var document = loadedDocument;
         if (document is null)
         {
             return "PDF viewer, no document loaded";

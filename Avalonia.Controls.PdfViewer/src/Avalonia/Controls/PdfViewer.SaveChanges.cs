@@ -13,7 +13,7 @@ namespace Avalonia.Controls
             if (!IsSavingAllowed) return;
             ExitFormFocusIfActive();
             var source = Source;
-            if (string.IsNullOrEmpty(source) || document2 is null) return;
+            if (string.IsNullOrEmpty(source) || loadedDocument is null) return;
             if (pdfAdapter is not PdfiumAdapter adapter) return;
 
             // The temporary name adds the process id in hex and a fresh GUID beside the target, so
@@ -23,8 +23,8 @@ namespace Avalonia.Controls
             try
             {
                 using (var outStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write))
-                    await adapter.SaveToStreamAsync(document2, outStream, default);
-                (document2 as PdfDocumentAdapter)?.NotifyStreamRewritten();
+                    await adapter.SaveToStreamAsync(loadedDocument, outStream, default);
+                (loadedDocument as PdfDocumentAdapter)?.NotifyStreamRewritten();
                 // The original is replaced only after the full document has been written and the
                 // stream closed; a failed write leaves the source file untouched.
                 File.Move(tempPath, source, overwrite: true);

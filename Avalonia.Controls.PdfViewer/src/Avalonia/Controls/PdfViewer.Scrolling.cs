@@ -10,7 +10,7 @@ public partial class PdfViewer
     /// </summary>
     private void CaptureScrollAnchor()
     {
-        var doc = document2;
+        var doc = loadedDocument;
         if (scrollViewer == null || doc == null) return;
 
         double currentY = scrollViewer.Offset.Y;
@@ -50,7 +50,7 @@ public partial class PdfViewer
 
     private void RestoreScrollAnchor()
     {
-        var doc = document2;
+        var doc = loadedDocument;
         // isNarrowLayout is cleared on every exit path, including early returns.
         if (scrollViewer == null || doc == null || anchorPageIndex < 0)
         {

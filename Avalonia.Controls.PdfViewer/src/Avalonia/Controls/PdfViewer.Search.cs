@@ -321,7 +321,7 @@ public partial class PdfViewer
 
         var screenRect = ToScreenRect(pageView.Page, bounds, pageView.Scale);
         currentPage = pageView;
-        annotationHost2 = host;
+        adornerHost = host;
         activeFrame = new ShapeAdorner
         {
             ShapeBounds = screenRect,

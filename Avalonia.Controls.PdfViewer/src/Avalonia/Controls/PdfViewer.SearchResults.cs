@@ -215,10 +215,10 @@ public partial class PdfViewer : TemplatedControl
 
         // Page objects are disposed before the lists are cleared; clearing first would lose the
         // only references to them.
-        foreach (var page in pageImages2)
+        foreach (var page in renderedPdfiumPages)
             page.Dispose();
 
-        pageImages2.Clear();
+        renderedPdfiumPages.Clear();
         pageImageSources.Clear();
         pageLinks.Clear();
     }
@@ -304,7 +304,7 @@ public partial class PdfViewer : TemplatedControl
     {
         // An empty query or no document also clears the result cursor so navigation and counts
         // show nothing.
-        if (document2 == null || string.IsNullOrEmpty(query))
+        if (loadedDocument == null || string.IsNullOrEmpty(query))
         {
             pageCache.Clear();
             return Array.Empty<PdfSearchResult>();
@@ -425,7 +425,7 @@ public partial class PdfViewer : TemplatedControl
     /// </summary>
     private void ScrollToResult(PdfSearchResult result)
     {
-        var document = document2;
+        var document = loadedDocument;
         if (document == null)
             return;
 

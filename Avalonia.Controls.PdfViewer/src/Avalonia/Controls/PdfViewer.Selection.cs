@@ -197,11 +197,11 @@ public partial class PdfViewer
     /// </summary>
     public string? GetSelectedText()
     {
-        if (document2 == null || !selection.HasSelection)
+        if (loadedDocument == null || !selection.HasSelection)
             return null;
         try
         {
-            using var page = document2.GetPage(selection.AnchorPage);
+            using var page = loadedDocument.GetPage(selection.AnchorPage);
             if (page is not PdfiumPage pdfiumPage)
                 return null;
 
@@ -261,17 +261,17 @@ public partial class PdfViewer
     /// </summary>
     public void SelectAll()
     {
-        if (document2 == null)
+        if (loadedDocument == null)
             return;
         // CurrentPage is 1-based; page 3 gives index 2, and values outside the page count do
         // nothing.
         var pageIndex = CurrentPage - 1;
-        if (pageIndex < 0 || pageIndex >= document2.PageCount)
+        if (pageIndex < 0 || pageIndex >= loadedDocument.PageCount)
             return;
 
         try
         {
-            using var page = document2.GetPage(pageIndex);
+            using var page = loadedDocument.GetPage(pageIndex);
             if (page is PdfiumPage pdfiumPage)
             {
                 var charCount = PdfiumAdapter.RunGated(() => pdfiumPage.CountChars());

@@ -16,7 +16,7 @@ public partial class PdfViewer : TemplatedControl
         OperationCode subtype,
         PdfAnnotationColor color)
     {
-        if (document2 is null)
+        if (loadedDocument is null)
             return -1;
 
         var adapter = pdfAdapter as PdfiumAdapter;
@@ -70,12 +70,12 @@ public partial class PdfViewer : TemplatedControl
                         return -1;
 
                     pageResult = await adapter.RedactQuadsAsync(
-                        document2, page, quads, color, CancellationToken.None, RedactionRemovesHiddenInformation);
+                        loadedDocument, page, quads, color, CancellationToken.None, RedactionRemovesHiddenInformation);
                 }
                 else
                 {
                     pageResult = await adapter.RedactAsync(
-                        document2, page, lastPage, pageCount, color, CancellationToken.None, RedactionRemovesHiddenInformation);
+                        loadedDocument, page, lastPage, pageCount, color, CancellationToken.None, RedactionRemovesHiddenInformation);
                 }
 
                 if (pageResult is null)

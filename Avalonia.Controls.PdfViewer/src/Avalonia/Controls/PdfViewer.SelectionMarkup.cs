@@ -93,7 +93,7 @@ namespace Avalonia.Controls
         public async Task<int> AddStickyNoteAsync(int pageIndex, double pdfX, double pdfY, string text, PdfAnnotationColor? color = null)
         {
             // With no document loaded, this returns -1 without raising an error event.
-            if (document2 == null || pdfAdapter is not PdfiumAdapter pdfiumAdapter)
+            if (loadedDocument == null || pdfAdapter is not PdfiumAdapter pdfiumAdapter)
             {
                 return -1;
             }
@@ -161,7 +161,7 @@ namespace Avalonia.Controls
         /// </summary>
         public async Task UpdateStickyNoteAsync(int pageIndex, int annotIndex, string text, PdfAnnotationColor? color)
         {
-            if (document2 == null || pdfAdapter is not PdfiumAdapter pdfiumAdapter)
+            if (loadedDocument == null || pdfAdapter is not PdfiumAdapter pdfiumAdapter)
             {
                 return;
             }
@@ -214,7 +214,7 @@ namespace Avalonia.Controls
         /// <param name="filePath">The target file path.</param>
         public async Task SaveDocumentAsync(string filePath)
         {
-            if (document2 == null || pdfAdapter is not PdfiumAdapter)
+            if (loadedDocument == null || pdfAdapter is not PdfiumAdapter)
             {
                 throw new InvalidOperationException("No document is loaded.");
             }
@@ -233,14 +233,14 @@ namespace Avalonia.Controls
         {
             // Unlike the annotation methods, saving with no document loaded throws instead of
             // returning quietly.
-            if (document2 == null || pdfAdapter is not PdfiumAdapter adapter)
+            if (loadedDocument == null || pdfAdapter is not PdfiumAdapter adapter)
             {
                 throw new InvalidOperationException("No document is loaded.");
             }
 
             // Form focus is ended before the document is written.
             ExitFormFocusIfActive();
-            await adapter.SaveToStreamAsync(document2, stream, default);
+            await adapter.SaveToStreamAsync(loadedDocument, stream, default);
             // IsDirty is cleared only after the write completes, so a failed save leaves it set.
             IsDirty = false;
         }

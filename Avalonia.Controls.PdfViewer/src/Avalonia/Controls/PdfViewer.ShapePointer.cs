@@ -238,7 +238,7 @@ public partial class PdfViewer
     /// </summary>
     private void CreateTextEditor()
     {
-        if (activeFrame == null || annotationHost2 == null || currentPage?.Page == null)
+        if (activeFrame == null || adornerHost == null || currentPage?.Page == null)
         {
             return;
         }
@@ -348,7 +348,7 @@ public partial class PdfViewer
             textEditor.PropertyChanged += OnEditorBoundsChanged;
         }
 
-        annotationLayer = annotationHost2;
+        annotationLayer = adornerHost;
         annotationLayer.Children.Add(textEditor);
         IsAnnotating = true;
         SetPageHighlight(CurrentPageIndex);

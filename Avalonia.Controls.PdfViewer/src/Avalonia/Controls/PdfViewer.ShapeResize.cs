@@ -26,7 +26,7 @@ public partial class PdfViewer
     {
         // Without a document, a page, or link-editing mode, the handles are simply dropped and
         // nothing is written.
-        if (document2 == null || CurrentPageIndex < 0 || annotationMode != OperationCode.Code2)
+        if (loadedDocument == null || CurrentPageIndex < 0 || annotationMode != OperationCode.Code2)
         {
             RemoveEditorControls();
             return;
@@ -39,7 +39,7 @@ public partial class PdfViewer
         var zoom = overlayX > 0 ? overlayX : ZoomLevel;
 
         double left, top, right, bottom;
-        using (var page = document2.GetPage(pageIndex))
+        using (var page = loadedDocument.GetPage(pageIndex))
         {
             if (page is not PdfiumPage pdfPage)
             {

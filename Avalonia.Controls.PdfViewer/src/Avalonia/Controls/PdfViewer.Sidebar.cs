@@ -148,7 +148,7 @@ namespace Avalonia.Controls
             UpdateSidebarTabStates();
             // Thumbnails load lazily, only the first time that mode is shown while a document is
             // open.
-            if (SidebarMode == SidebarMode.Thumbnails && !isSidebarLoaded && document2 is not null)
+            if (SidebarMode == SidebarMode.Thumbnails && !isSidebarLoaded && loadedDocument is not null)
             {
                 saveTask = LoadThumbnailsAsync();
             }
@@ -470,7 +470,7 @@ namespace Avalonia.Controls
         /// </summary>
         private void ResizeThumbnails()
         {
-            IPdfDocument? doc = document2;
+            IPdfDocument? doc = loadedDocument;
             if (doc is null || pageBorders.Count == 0)
                 return;
 

@@ -25,7 +25,7 @@ public partial class PdfViewer : TemplatedControl
         job.scale = scale;
         job.dpiScale = dpiScale;
         job.Owner = this;
-        job.doc = document2;
+        job.doc = loadedDocument;
 
         if (isDetached || job.doc == null)
         {
@@ -64,7 +64,7 @@ public partial class PdfViewer : TemplatedControl
             return;
         }
 
-        if (document2 == null || pdfAdapter is not IPdfAdapterWithBitmapRendering bitmapAdapter)
+        if (loadedDocument == null || pdfAdapter is not IPdfAdapterWithBitmapRendering bitmapAdapter)
         {
             return;
         }

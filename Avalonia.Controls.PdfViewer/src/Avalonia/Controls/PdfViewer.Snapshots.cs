@@ -23,7 +23,7 @@ public partial class PdfViewer
     {
         // Returns quietly when there is no adapter, no annotation store, or the index is outside
         // 0..PageCount-1, so a stale index never reaches the native page.
-        if (!(this.document2 is global::PdfDocumentAdapter adapter) || adapter.FormHandler is not global::AnnotationStore store || pageIndex < 0 || pageIndex >= adapter.PageCount) return;
+        if (!(this.loadedDocument is global::PdfDocumentAdapter adapter) || adapter.FormHandler is not global::AnnotationStore store || pageIndex < 0 || pageIndex >= adapter.PageCount) return;
 
         activeAnnotationGroup = null; // Clear any previous selection
         if (IsFormFocused) LeaveFormFocus(store);
@@ -75,7 +75,7 @@ public partial class PdfViewer
     /// </summary>
     private async Task MutatePageAsync(int pageIndex, Func<global::PdfiumPage, bool> mutate)
     {
-        if (document2 == null || pageIndex < 0 || pageIndex >= document2.PageCount) return;
+        if (loadedDocument == null || pageIndex < 0 || pageIndex >= loadedDocument.PageCount) return;
 
         ResetAnnotationState();
 

@@ -178,7 +178,7 @@ namespace Avalonia.Controls
             var keepRange = new KeepRangeContext();
             keepRange.Viewer = this;
             keepRange.ct = ct;
-            if (document2 == null)
+            if (loadedDocument == null)
                 return;
             // Thumbnails need an adapter that can render bitmaps; with any other adapter the pass
             // does nothing.
@@ -275,7 +275,7 @@ namespace Avalonia.Controls
         {
             // Nothing is rendered for a detached control, with no document, or before the sidebar
             // has loaded.
-            if (isDetached || document2 == null || !isSidebarLoaded)
+            if (isDetached || loadedDocument == null || !isSidebarLoaded)
                 return;
 
             var pending = saveTask;

@@ -336,7 +336,7 @@ public partial class PdfViewer
         if (annotationMode == OperationCode.Code3)
         {
             // No stroke colour means no border is drawn, so it takes no space in the layout.
-            return strokeColor2 == null ? 0f : strokeWidth;
+            return editStrokeColor == null ? 0f : strokeWidth;
         }
 
         return TextAnnotationStrokeColor == null ? 0f : TextAnnotationStrokeWidth;

@@ -159,7 +159,7 @@ namespace Avalonia.Controls
         {
             // Only a PdfDocumentAdapter carries the subtype mode; any other document type keeps
             // its own behaviour and this does nothing.
-            if (document2 is PdfDocumentAdapter adapter)
+            if (loadedDocument is PdfDocumentAdapter adapter)
                 adapter.ShapeSubtypeMode = ShapeSubtypeMode;
         }
 
@@ -177,7 +177,7 @@ namespace Avalonia.Controls
         {
             get
             {
-                if (RespectDocumentPermissions && document2 is { } document)
+                if (RespectDocumentPermissions && loadedDocument is { } document)
                     return new PdfPermissions(document.Permissions);
                 return null;
             }
@@ -268,7 +268,7 @@ namespace Avalonia.Controls
         {
             // The document is read into a local once so the print request and the export callback
             // use the same instance even if the source changes during the await.
-            var document = document2;
+            var document = loadedDocument;
             if (document == null)
                 return;
 

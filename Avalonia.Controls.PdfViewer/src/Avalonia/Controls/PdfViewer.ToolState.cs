@@ -81,7 +81,7 @@ public partial class PdfViewer : TemplatedControl
         if (IsStrikeoutActive) return StrikeoutColor;
         if (AnnotationMode == AnnotationMode.Draw) return DrawStrokeColor;
         if (UsesShapeStroke) return ShapeStrokeColor ?? new PdfAnnotationColor(0, 0, 0, 255);
-        if (HasStampSelection) return strokeColor2 ?? DefaultStampColorFor(blockingMessage);
+        if (HasStampSelection) return editStrokeColor ?? DefaultStampColorFor(blockingMessage);
         return new PdfAnnotationColor(0, 0, 0, 255);
     }
 
@@ -96,13 +96,13 @@ public partial class PdfViewer : TemplatedControl
         if (IsSquigglyActive) { SquigglyColor = color; return; }
         if (IsStrikeoutActive) { StrikeoutColor = color; return; }
         if (AnnotationMode == AnnotationMode.Draw) { DrawStrokeColor = color; return; }
-        if (HasStampSelection) { strokeColor2 = color; RefreshLayoutAsync(); return; }
+        if (HasStampSelection) { editStrokeColor = color; RefreshLayoutAsync(); return; }
         if (UsesShapeStroke)
         {
             ShapeStrokeColor = color;
             // With an annotation selected, the color is written both to the tool default and to
             // the selection's stroke, and the layout is refreshed.
-            if (HasSelectedAnnotation) { strokeColor2 = color; RefreshLayoutAsync(); }
+            if (HasSelectedAnnotation) { editStrokeColor = color; RefreshLayoutAsync(); }
         }
     }
 
@@ -119,7 +119,7 @@ public partial class PdfViewer : TemplatedControl
             ShapeFillColor = color;
         // The tool default always changes. The selected annotation's fill also changes when there
         // is a selection, and a null color passes through as well.
-        if (HasSelectedAnnotation) { fillColor3 = color; RefreshLayoutAsync(); }
+        if (HasSelectedAnnotation) { editFillColor = color; RefreshLayoutAsync(); }
     }
 
     private PdfAnnotationColor? GetStrokeColor()
@@ -131,7 +131,7 @@ public partial class PdfViewer : TemplatedControl
             TextAnnotationStrokeColor = color;
         else
             ShapeStrokeColor = color;
-        if (HasSelectedAnnotation) { strokeColor2 = color; RefreshLayoutAsync(); }
+        if (HasSelectedAnnotation) { editStrokeColor = color; RefreshLayoutAsync(); }
     }
 
     private float GetStrokeWidth()

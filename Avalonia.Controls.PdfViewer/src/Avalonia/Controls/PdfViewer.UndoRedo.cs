@@ -314,7 +314,7 @@ public partial class PdfViewer
     {
         // While a form field has focus, leaving the focus takes the place of committing the
         // pending edit, and the method returns early.
-        if (IsFormFocused && (document2 as PdfDocumentAdapter)?.FormHandler is { } store)
+        if (IsFormFocused && (loadedDocument as PdfDocumentAdapter)?.FormHandler is { } store)
         {
             LeaveFormFocus(store);
             return;
@@ -379,7 +379,7 @@ public partial class PdfViewer
     internal void UpdateHoverAnnotation(PdfiumPage page)
     {
         // Hover tracking is skipped during replay and when the document has no annotation store.
-        if (IsUndoSuspended || (document2 as PdfDocumentAdapter)?.FormHandler is not { } store)
+        if (IsUndoSuspended || (loadedDocument as PdfDocumentAdapter)?.FormHandler is not { } store)
         {
             return;
         }

@@ -26,7 +26,7 @@ namespace Avalonia.Controls
                     return;
                 }
             }
-            else if (document2 is global::PdfDocumentAdapter pdfAdapter && pdfAdapter.IsOpen)
+            else if (loadedDocument is global::PdfDocumentAdapter pdfAdapter && pdfAdapter.IsOpen)
             {
                 var name = pageNumberTextBox.Text?.Trim();
                 if (name is not null)
@@ -129,7 +129,7 @@ namespace Avalonia.Controls
 
         private void ScrollToPageOffset(int pageIndex, double? viewportHeight, double? anchorY)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (scrollViewer is null || document is null || anchorY is null) return;
             if (ViewMode != PdfViewMode.Continuous) return;
             // The offset is only applied in continuous mode and for a valid zero-based index.
@@ -165,7 +165,7 @@ namespace Avalonia.Controls
 
         private void ScrollToPageNumber(int pageNumber)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (scrollViewer is null || document is null) return;
             // pageNumber is one-based. Out-of-range values leave the scroll position unchanged.
             if (pageNumber < 1 || pageNumber > document.PageCount) return;
@@ -194,7 +194,7 @@ namespace Avalonia.Controls
 
         private void OnScrollChanged(object? sender, ScrollChangedEventArgs e)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (ViewMode != PdfViewMode.Continuous || document is null || scrollViewer is null) return;
             // Page tracking is skipped on mobile and narrow layouts.
             if (isMobileLayout || isNarrowLayout) return;
@@ -244,7 +244,7 @@ namespace Avalonia.Controls
 
         private (int first, int last) GetRenderPageRange(int extraPages)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (document is null)
             {
                 // (0, -1) is an empty range, so a loop from first to last runs zero times.
@@ -276,7 +276,7 @@ namespace Avalonia.Controls
 
         private (int first, int last) GetVisiblePageRange(double viewportTop, double viewportHeight)
         {
-            var document = document2;
+            var document = loadedDocument;
             if (document is null)
             {
                 return (0, -1);
@@ -439,7 +439,7 @@ namespace Avalonia.Controls
 
         private void OnTopLevelScalingChanged(object? sender, EventArgs e)
         {
-            if (document2 is null)
+            if (loadedDocument is null)
             {
                 return;
             }

@@ -41,9 +41,9 @@ public partial class PdfViewer : TemplatedControl
             // The setter raises the change through a direct property, so only this class can set
             // the count, while bindings and styles still see every change.
             SetAndRaise(PageCountProperty, ref lastVisiblePage, value);
-            // Document presence is derived from document2 being non-null, not from the count, so a
+            // Document presence is derived from loadedDocument being non-null, not from the count, so a
             // loaded document with zero pages still reports HasDocument as true.
-            HasDocument = document2 != null;
+            HasDocument = loadedDocument != null;
             // This runs even when the count is unchanged, so pseudo-classes are resynced on every
             // assignment.
             UpdatePseudoClasses();

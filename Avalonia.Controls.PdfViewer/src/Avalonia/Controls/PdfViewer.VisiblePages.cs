@@ -18,8 +18,8 @@ public partial class PdfViewer : TemplatedControl
     {
         var layout = new LayoutInfo();
         layout.viewer = this;
-        var document = document2;
-        // The document is captured once so the whole pass works on one instance even if document2
+        var document = loadedDocument;
+        // The document is captured once so the whole pass works on one instance even if loadedDocument
         // is replaced meanwhile; a detached viewer or no document means nothing to render.
         if (isDetached || document == null)
         {

@@ -176,14 +176,14 @@ namespace Avalonia.Controls
         private Grid? annotationHost;
         private ShapeAdorner? activeFrame;
         private LineAdornerControl? activeOutline;
-        private Grid? annotationHost2;
+        private Grid? adornerHost;
         private SelectionHighlightCanvas? currentPage;
         private OperationCode annotationMode;
-        private bool isDragging2;
+        private bool isDraggingAdorner;
         private bool isDrawing;
         private Point drawStartPoint;
-        private PdfAnnotationColor? strokeColor2;
-        private PdfAnnotationColor? fillColor3;
+        private PdfAnnotationColor? editStrokeColor;
+        private PdfAnnotationColor? editFillColor;
         private float strokeWidth;
         private bool hasArrowHead;
         private double lastZoomValue;
@@ -203,7 +203,7 @@ namespace Avalonia.Controls
         private bool isAnnotating;
         private ShapeAnnotation? annotationMenu;
         private InkAnnotationControl? currentMarkup;
-        private Grid? annotationHost3;
+        private Grid? previewHost;
         private double overlayX;
         private double halfStrokeWidth;
         private ToggleButton? highlightButton;
@@ -335,7 +335,7 @@ namespace Avalonia.Controls
         // MaxPageRenderBuffer.
         public const int MaxPageRetentionBuffer = 20;
         private IPdfAdapter? pdfAdapter;
-        private IPdfDocument? document2;
+        private IPdfDocument? loadedDocument;
         private CancellationTokenSource? loadCancellation;
         private Task? lastRenderTask;
         private Task? saveTask;
@@ -370,7 +370,7 @@ namespace Avalonia.Controls
         // memory block, so check HasValue rather than only Length.
         private ReadOnlyMemory<byte>? documentData;
         private bool formFocused;
-        private PdfiumPage? currentPage2;
+        private PdfiumPage? focusedFormPage;
         private Image? focusedImage;
         private bool isImageDirty;
         private Border? selectionBorder;
