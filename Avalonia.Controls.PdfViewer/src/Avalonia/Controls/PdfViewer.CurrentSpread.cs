@@ -39,55 +39,55 @@ namespace Avalonia.Controls
             double renderScale = ComputeRenderScale();
 
             // The left page is loaded before the try block, so a cancellation thrown here leaves
-            // nothing to free. Any failure after this point must dispose page1.
-            context.page1 = await LoadPageFromDocumentAsync(document, context.leftIndex, context.cancellationToken);
-            context.pdfiumPage1 = context.page1 as PdfiumPage;
+            // nothing to free. Any failure after this point must dispose leftPdfPage.
+            context.leftPdfPage = await LoadPageFromDocumentAsync(document, context.leftIndex, context.cancellationToken);
+            context.leftPdfiumPage = context.leftPdfPage as PdfiumPage;
             try
             {
                 context.cancellationToken.ThrowIfCancellationRequested();
                 if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
                 {
-                    var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken);
-                    context.bitmap1 = bitmap;
-                    context.overlayAnnotations1 = overlayAnnotations;
+                    var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(context.leftPdfPage, ZoomLevel, renderScale, context.cancellationToken);
+                    context.leftBitmap = bitmap;
+                    context.leftOverlayAnnotations = overlayAnnotations;
                 }
                 else
                 {
-                    context.bitmap1 = await bitmapAdapter.RenderPageAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken);
-                    context.overlayAnnotations1 = Array.Empty<AnnotationInfo>();
+                    context.leftBitmap = await bitmapAdapter.RenderPageAsync(context.leftPdfPage, ZoomLevel, renderScale, context.cancellationToken);
+                    context.leftOverlayAnnotations = Array.Empty<AnnotationInfo>();
                 }
                 context.cancellationToken.ThrowIfCancellationRequested();
             }
             catch
             {
-                context.bitmap1?.Dispose();
-                context.page1.Dispose();
+                context.leftBitmap?.Dispose();
+                context.leftPdfPage.Dispose();
                 throw;
             }
 
             // These are reset so the detach cleanup and the interface-thread step see a
             // single-page spread when no valid right page exists.
-            context.pdfiumPage2 = null;
-            context.bitmap2 = null;
-            context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
+            context.rightPdfiumPage = null;
+            context.rightBitmap = null;
+            context.rightOverlayAnnotations = Array.Empty<AnnotationInfo>();
             IPdfPage rightPage = null;
             if (context.rightIndex >= 0 && context.rightIndex < document.PageCount)
             {
                 rightPage = await LoadPageFromDocumentAsync(document, context.rightIndex, context.cancellationToken);
-                context.pdfiumPage2 = rightPage as PdfiumPage;
+                context.rightPdfiumPage = rightPage as PdfiumPage;
                 try
                 {
                     context.cancellationToken.ThrowIfCancellationRequested();
                     if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
                     {
                         var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken);
-                        context.bitmap2 = bitmap;
-                        context.overlayAnnotations2 = overlayAnnotations;
+                        context.rightBitmap = bitmap;
+                        context.rightOverlayAnnotations = overlayAnnotations;
                     }
                     else
                     {
-                        context.bitmap2 = await bitmapAdapter.RenderPageAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken);
-                        context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
+                        context.rightBitmap = await bitmapAdapter.RenderPageAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken);
+                        context.rightOverlayAnnotations = Array.Empty<AnnotationInfo>();
                     }
                     context.cancellationToken.ThrowIfCancellationRequested();
                 }
@@ -96,8 +96,8 @@ namespace Avalonia.Controls
                     rightPage.Dispose();
                     // A failure on the right page also frees the left page and its bitmap, so
                     // nothing leaks when the exception propagates.
-                    context.bitmap1.Dispose();
-                    context.page1.Dispose();
+                    context.leftBitmap.Dispose();
+                    context.leftPdfPage.Dispose();
                     throw;
                 }
             }
@@ -106,9 +106,9 @@ namespace Avalonia.Controls
             // instead of being posted to the interface thread.
             if (isDetached)
             {
-                context.bitmap1.Dispose();
-                context.page1.Dispose();
-                context.bitmap2?.Dispose();
+                context.leftBitmap.Dispose();
+                context.leftPdfPage.Dispose();
+                context.rightBitmap?.Dispose();
                 rightPage?.Dispose();
                 return;
             }

@@ -115,7 +115,7 @@ public partial class PdfViewer
 
     internal int PageIndex => CurrentPageIndex;
 
-    internal int PageCount2 => activeAnnotationIndex;
+    internal int SelectedAnnotationPageIndex => activeAnnotationIndex;
 
     internal IPdfDocument Document => loadedDocument;
 

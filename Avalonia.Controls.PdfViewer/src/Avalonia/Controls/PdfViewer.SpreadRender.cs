@@ -33,10 +33,10 @@ namespace Avalonia.Controls
                 {
                     // The second bitmap and page may be null, hence the conditional disposal; the
                     // first pair is always disposed.
-                    bitmap1.Dispose();
-                    page1.Dispose();
-                    bitmap2?.Dispose();
-                    pdfiumPage2?.Dispose();
+                    leftBitmap.Dispose();
+                    leftPdfPage.Dispose();
+                    rightBitmap?.Dispose();
+                    rightPdfiumPage?.Dispose();
                     return;
                 }
 
@@ -49,14 +49,14 @@ namespace Avalonia.Controls
                     // the state is checked again before rendering.
                     if (this.cancellationToken.IsCancellationRequested || this.owner.isDetached)
                     {
-                        bitmap1.Dispose();
-                        page1.Dispose();
-                        bitmap2?.Dispose();
-                        pdfiumPage2?.Dispose();
+                        leftBitmap.Dispose();
+                        leftPdfPage.Dispose();
+                        rightBitmap?.Dispose();
+                        rightPdfiumPage?.Dispose();
                         return;
                     }
 
-                    await owner.AnimateContentChangeAsync(animationDirection, page1, scale, bitmap1, pdfiumPage1, overlayAnnotations1, leftIndex, bitmap2, pdfiumPage2, overlayAnnotations2, rightIndex);
+                    await owner.AnimateContentChangeAsync(animationDirection, leftPdfPage, scale, leftBitmap, leftPdfiumPage, leftOverlayAnnotations, leftIndex, rightBitmap, rightPdfiumPage, rightOverlayAnnotations, rightIndex);
                 }
                 finally
                 {

@@ -164,16 +164,16 @@ public partial class PdfViewer
     {
         public CancellationToken cancellationToken;
         public PdfViewer owner = null!;
-        public Bitmap? bitmap1;
-        public IPdfPage? page1;
-        public Bitmap? bitmap2;
-        public global::PdfiumPage? pdfiumPage2;
+        public Bitmap? leftBitmap;
+        public IPdfPage? leftPdfPage;
+        public Bitmap? rightBitmap;
+        public global::PdfiumPage? rightPdfiumPage;
         public int animationDirection;
         public double scale;
-        public global::PdfiumPage? pdfiumPage1;
-        public IReadOnlyList<global::AnnotationInfo>? overlayAnnotations1;
+        public global::PdfiumPage? leftPdfiumPage;
+        public IReadOnlyList<global::AnnotationInfo>? leftOverlayAnnotations;
         public int leftIndex;
-        public IReadOnlyList<global::AnnotationInfo>? overlayAnnotations2;
+        public IReadOnlyList<global::AnnotationInfo>? rightOverlayAnnotations;
         public int rightIndex;
     }
 }
