@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+using System.Security.Cryptography.X509Certificates;
 using Client.Enums;
 using Client.Windows;
 using Core;
@@ -490,7 +492,12 @@ public class ARDControl : EventBox
 
     private int VerifyCertificate(nint data, int size, nint hostname, ushort port, uint flags)
     {
-        return 0;
+        // A certificate this machine doesn't trust connects only when the user goes on at the prompt.
+        var rawData = new byte[size];
+        Marshal.Copy(data, rawData, 0, size);
+        var accepted = false;
+        ThreadManager.Invoke(() => { accepted = CertificateManager.ValidateCertificate(X509CertificateLoader.LoadCertificate(rawData), AuthentificationLevel.WarnMe); }, false);
+        return accepted ? 0 : -1;
     }
 
     public void SetSessionVisibility(bool visible)
