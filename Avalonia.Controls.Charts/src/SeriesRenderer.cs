@@ -2205,9 +2205,9 @@ internal static partial class SeriesRenderer
                     bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, whiskerBottom);
                     bucket.BoxTopY = Math.Min(bucket.BoxTopY, boxTop);
                     bucket.BoxBottomY = Math.Max(bucket.BoxBottomY, boxBottom);
-                    // Running mean of bucket medians: with h items averaged so far, the new median
-                    // is weighted once. Example: g 100 over 3 items plus 120 gives (300 + 120) / 4
-                    // = 105.
+                    // Running mean of bucket medians: with BoxCount items averaged so far, the new
+                    // median is weighted once. Example: MedianY 100 over 3 items plus 120 gives
+                    // (300 + 120) / 4 = 105.
                     bucket.MedianY = ((bucket.MedianY * bucket.BoxCount) + medianY) / (bucket.BoxCount + 1);
                     bucket.BoxCount++;
                 }
@@ -2277,8 +2277,8 @@ internal static partial class SeriesRenderer
                     bucket.ValueBottomY = Math.Max(bucket.ValueBottomY, whiskerBottom);
                     bucket.BoxTopY = Math.Min(bucket.BoxTopY, boxTop);
                     bucket.BoxBottomY = Math.Max(bucket.BoxBottomY, boxBottom);
-                    // Same running mean as the indexed branch; h must be incremented after the
-                    // average is taken, or the weight would be off by one.
+                    // Same running mean as the indexed branch; BoxCount must be incremented after
+                    // the average is taken, or the weight would be off by one.
                     bucket.MedianY = ((bucket.MedianY * bucket.BoxCount) + medianY) / (bucket.BoxCount + 1);
                     bucket.BoxCount++;
                 }

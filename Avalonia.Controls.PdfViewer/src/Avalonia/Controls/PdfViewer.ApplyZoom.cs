@@ -23,8 +23,8 @@ public partial class PdfViewer : TemplatedControl
 
         int currentPage = selection.AnchorPage;
         int firstVisiblePage = selection.FirstIndex;
-        // Inclusive end of the selection. For example, selection.k = 10 and selection.m = 5 give
-        // the range 10..14.
+        // Inclusive end of the selection. For example, FirstIndex 10 and SpanLength 5 give the
+        // range 10..14.
         int lastVisiblePage = firstVisiblePage + selection.SpanLength - 1;
 
         try

@@ -54,7 +54,7 @@ public partial class PdfViewer
 
         int selectionPageIndex = selection.AnchorPage;
         int firstPageIndex = selection.FirstIndex;
-        // Inclusive range. For example, k = 3 and m = 2 gives pages 3 to 4.
+        // Inclusive range. For example, FirstIndex 3 and SpanLength 2 gives pages 3 to 4.
         int lastPageIndex = firstPageIndex + selection.SpanLength - 1;
         try
         {

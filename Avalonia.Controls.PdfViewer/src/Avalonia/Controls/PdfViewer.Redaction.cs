@@ -44,8 +44,8 @@ namespace Avalonia.Controls
                     {
                         foreach (var ann in pdfiumPage.LoadAnnotations())
                         {
-                            // The match is made on field g against CurrentPageIndex, and only the
-                            // first match is used.
+                            // The match is made on AnnotationIndex against CurrentPageIndex, and only
+                            // the first match is used.
                             if (ann.AnnotationIndex == CurrentPageIndex)
                             {
                                 updated = ann;
