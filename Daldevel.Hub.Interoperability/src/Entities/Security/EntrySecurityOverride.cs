@@ -50,9 +50,9 @@ namespace Daldevel.Hub.Interoperability.Entities.Security
             // keeps users from being duplicated and drops rights the role no longer grants.
             foreach (Permission permission in Permissions)
             {
-                // Removal uses reference equality for HubUser, so only the same object is removed,
-                // not another user object with the same ID.
-                permission.Users.Remove(user);
+                // Removal matches by ID, so the wrapped copy that Permission made of a server
+                // user is removed too.
+                permission.Users.RemoveAll(x => x.ID == user.ID);
                 if (user.SecurityRights.EntryRights.Contains(permission.SecurityRightKey))
                 {
                     permission.Users.Add(user);
@@ -70,7 +70,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Security
             {
                 foreach (HubUser user in users)
                 {
-                    permission.Users.Remove(user);
+                    permission.Users.RemoveAll(x => x.ID == user.ID);
                     if (user.SecurityRights.EntryRights.Contains(permission.SecurityRightKey))
                     {
                         permission.Users.Add(user);

@@ -22,8 +22,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Security
         }
 
         /// <summary>
-        /// The users are wrapped as new HubUser objects, so later removals by reference will not
-        /// match user objects created elsewhere.
+        /// The users are wrapped as new HubUser objects, so later removals match them by ID, not
+        /// by reference.
         /// </summary>
         public Permission(AssetPermission assetPermission)
         {

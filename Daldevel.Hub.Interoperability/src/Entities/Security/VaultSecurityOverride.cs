@@ -41,7 +41,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Security
             {
                 // Each user is removed and then re-added only if the role's vault rights include
                 // the key, so a repeat call never duplicates the user.
-                permission.Users.Remove(user);
+                permission.Users.RemoveAll(x => x.ID == user.ID);
                 if (user.SecurityRights.VaultRights.Contains(permission.SecurityRightKey))
                 {
                     permission.Users.Add(user);
@@ -57,7 +57,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Security
                 {
                     // The same remove-then-add rule is applied to each user, which keeps
                     // membership in line with the current VaultRights.
-                    permission.Users.Remove(user);
+                    permission.Users.RemoveAll(x => x.ID == user.ID);
                     if (user.SecurityRights.VaultRights.Contains(permission.SecurityRightKey))
                     {
                         permission.Users.Add(user);
