@@ -179,7 +179,7 @@ namespace Daldevel.Protocols
             return CompletionCode.SUCCESS;
         }
 
-        public CompletionCode MakePkcs8Text(SecretString? newPassword, SshPkcs8Encryption encryptionType = SshPkcs8Encryption.MD5_DES, int rounds = 2048)
+        public CompletionCode MakePkcs8Text(SecretString? newPassword, SshPkcs8Encryption encryptionType = SshPkcs8Encryption.SHA1_3DES, int rounds = 2048)
         {
             if (key is null)
             {

@@ -513,9 +513,9 @@ class TlsConnection : Connection
         // from the endpoint actually connected to.
         options.TargetHost = upper.String(2);
         options.RemoteCertificateValidationCallback = RemoteCertificateValidationCallback;
-        // Platform revocation checking is turned off; CheckRevocation in the callback handles
-        // revocation instead.
-        options.CertificateRevocationCheckMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+        // The platform checks revocation online, so the chain carries the revoked or unknown
+        // status that CheckRevocation reads in the callback.
+        options.CertificateRevocationCheckMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.Online;
         // Resumption is disabled so every connection runs the full handshake and the validation
         // callback.
         options.AllowTlsResume = false;

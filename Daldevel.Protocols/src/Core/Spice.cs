@@ -266,8 +266,10 @@ internal class Spice
         {
             var tlsParams = new Upper(_ =>
             {
+                // No one is asked here: a certificate that neither the chain nor the known-hosts
+                // list trusts is refused.
                 if (_ is CallbackSslCertificateVerify verifyArgs)
-                    verifyArgs.Response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ONE_TIME;
+                    verifyArgs.Response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
                 _.SetCompleted();
             });
             tlsParams.SetString(ParameterId.PARAMETER_UPPER_SERVER_NAME, host);

@@ -322,8 +322,8 @@ internal class SpiceWebDavServer
         var rootWithSeparator = rootPath.EndsWith(Path.DirectorySeparatorChar)
             ? rootPath
             : rootPath + Path.DirectorySeparatorChar;
-        if (!combined.Equals(rootPath, StringComparison.OrdinalIgnoreCase) &&
-            !combined.StartsWith(rootWithSeparator, StringComparison.OrdinalIgnoreCase))
+        if (!combined.Equals(rootPath, StringComparison.Ordinal) &&
+            !combined.StartsWith(rootWithSeparator, StringComparison.Ordinal))
             return null;
 
         return combined;
