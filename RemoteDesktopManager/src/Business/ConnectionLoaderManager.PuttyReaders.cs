@@ -414,8 +414,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
         /// <summary>
-        /// Loads 16-bit numeric properties. Convert.ToInt16(string) parses with the current
-        /// culture, unlike the Int32 loader above, which uses the invariant culture.
+        /// Loads the short numeric properties, and the ports as Int32. Convert parses them with the
+        /// current culture, unlike the Int32 loader above, which uses the invariant culture.
         /// </summary>
         private static void LoadPuttyConnectionShort(PuttyConnection connection, XmlReader reader)
         {
@@ -444,15 +444,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(60925))
             {
-                // Port numbers stored above 32767, such as 50000, overflow Int16 and throw during
-                // load. The same limit applies to every port field in this method.
-                connection.Port = Convert.ToInt16(value);
+                // Ports are read as Int32, so a port above 32767, such as 50000, loads too. The
+                // same holds for every port field in this method.
+                connection.Port = Convert.ToInt32(value);
                 return;
             }
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(115940))
             {
-                connection.ProxyPort = Convert.ToInt16(value);
+                connection.ProxyPort = Convert.ToInt32(value);
                 return;
             }
 
@@ -464,13 +464,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(153569))
             {
-                connection.SessionPort = Convert.ToInt16(value);
+                connection.SessionPort = Convert.ToInt32(value);
                 return;
             }
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(153592))
             {
-                connection.SockPort = Convert.ToInt16(value);
+                connection.SockPort = Convert.ToInt32(value);
                 return;
             }
 
@@ -482,19 +482,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(153620))
             {
-                connection.SSHGatewayPort = Convert.ToInt16(value);
+                connection.SSHGatewayPort = Convert.ToInt32(value);
                 return;
             }
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(153649))
             {
-                connection.SshLocalPort = Convert.ToInt16(value);
+                connection.SshLocalPort = Convert.ToInt32(value);
                 return;
             }
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(153674))
             {
-                connection.SshRemotePort = Convert.ToInt16(value);
+                connection.SshRemotePort = Convert.ToInt32(value);
                 return;
             }
 

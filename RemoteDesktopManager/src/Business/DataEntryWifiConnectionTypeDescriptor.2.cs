@@ -144,24 +144,26 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// All three password fields are written alongside the other fields, with no permission
-        /// check here or in the CSV values.
+        /// The three password nodes are left out, and their CSV values are empty, when revealing
+        /// is disabled or not allowed, as on the overview.
         /// </summary>
         public override string ExportToXml(Connection connection)
         {
+            ConnectionEngine engine = EngineCurrencyManager.EngineOrDefault(connection);
+            bool canViewPasswords = !engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection);
             StringBuilder xml = new StringBuilder();
             xml.AppendLine("<Wifi>");
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiBaseStationName", connection.DataEntry.WifiBaseStationName));
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiBaseStationUsername", connection.DataEntry.WifiBaseStationUsername));
-            xml.AppendLine(ExportXmlManager.GetXmlNode("WifiBaseStationPassword", connection.DataEntry.WifiBaseStationPassword));
+            if (canViewPasswords) xml.AppendLine(ExportXmlManager.GetXmlNode("WifiBaseStationPassword", connection.DataEntry.WifiBaseStationPassword));
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiServerIpAddress", connection.DataEntry.WifiServerIpAddress));
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiAirPortId", connection.DataEntry.WifiAirPortId));
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiNetworkName", connection.DataEntry.WifiNetworkName));
             // The security setting is written as the text from GetEnumText rather than the enum
             // value, and CSV does the same.
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiWirelessSecurity", LocalizationManager.GetEnumText(connection.DataEntry.WifiWirelessSecurity)));
-            xml.AppendLine(ExportXmlManager.GetXmlNode("WifiWirelessNetworkPassword", connection.DataEntry.WifiWirelessNetworkPassword));
-            xml.AppendLine(ExportXmlManager.GetXmlNode("WifiAttachedStoragePassword", connection.DataEntry.WifiAttachedStoragePassword));
+            if (canViewPasswords) xml.AppendLine(ExportXmlManager.GetXmlNode("WifiWirelessNetworkPassword", connection.DataEntry.WifiWirelessNetworkPassword));
+            if (canViewPasswords) xml.AppendLine(ExportXmlManager.GetXmlNode("WifiAttachedStoragePassword", connection.DataEntry.WifiAttachedStoragePassword));
             xml.AppendLine(ExportXmlManager.GetXmlNode("WifiSupportPhoneNumber", connection.DataEntry.WifiSupportPhoneNumber));
             xml.AppendLine("</Wifi>");
             return xml.ToString();
@@ -191,16 +193,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public override string[] GetCsvValues(Connection connection, int rowIndex)
         {
+            ConnectionEngine engine = EngineCurrencyManager.EngineOrDefault(connection);
+            bool canViewPasswords = !engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection);
             return new[] {
                 connection.DataEntry.WifiBaseStationName,
                 connection.DataEntry.WifiBaseStationUsername,
-                connection.DataEntry.WifiBaseStationPassword,
+                canViewPasswords ? connection.DataEntry.WifiBaseStationPassword : string.Empty,
                 connection.DataEntry.WifiServerIpAddress,
                 connection.DataEntry.WifiAirPortId,
                 connection.DataEntry.WifiNetworkName,
                 LocalizationManager.GetEnumText(connection.DataEntry.WifiWirelessSecurity),
-                connection.DataEntry.WifiWirelessNetworkPassword,
-                connection.DataEntry.WifiAttachedStoragePassword,
+                canViewPasswords ? connection.DataEntry.WifiWirelessNetworkPassword : string.Empty,
+                canViewPasswords ? connection.DataEntry.WifiAttachedStoragePassword : string.Empty,
                 connection.DataEntry.WifiSupportPhoneNumber
             };
         }
