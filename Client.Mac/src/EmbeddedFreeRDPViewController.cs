@@ -865,9 +865,10 @@ namespace Daldevel.RemoteDesktopManager
         {
             WaitForFullscreen();
 
-            // A host accepted once is trusted for the rest of this controller's life, reconnects
-            // included, without asking again.
-            if (_trustedServers.Contains(e.SessionHost))
+            // A host accepted once with a certificate is trusted with that certificate for the rest
+            // of this controller's life, reconnects included; another certificate asks again.
+            string trustedCertificate = e.SessionHost + " " + System.Convert.ToBase64String(e.CertificateTrust[0].DerData.ToArray());
+            if (_trustedServers.Contains(trustedCertificate))
             {
                 e.IsValid = true;
                 return;
@@ -888,7 +889,7 @@ namespace Daldevel.RemoteDesktopManager
                 else
                 {
                     e.IsValid = true;
-                    _trustedServers.Add(e.SessionHost);
+                    _trustedServers.Add(trustedCertificate);
                 }
             }, false, false);
         }

@@ -67,8 +67,9 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (!string.IsNullOrEmpty(privateKey.PrivateKeyData))
                     {
-                        // Inline key data is written to a temp file so ssh can read it with -i.
-                        string tempFile = Path.GetTempFileName() + ".key";
+                        // Inline key data is written to a temp file so ssh can read it with -i. The
+                        // file GetTempFileName creates is the owner's alone from the start.
+                        string tempFile = Path.GetTempFileName();
                         using (StreamWriter writer = new StreamWriter(tempFile))
                         {
                             writer.Write(privateKey.PrivateKeyData);

@@ -590,7 +590,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var username = credInfo.UserName;
 
-            var password = credInfo.Password;
+            // A password the user may not copy is left out, and only the user name is copied.
+            var password = CanCopyPassword(connectionIn) ? credInfo.Password : null;
 
             bool textCopied;
 

@@ -75,9 +75,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             catch (Exception err)
             {
                 LogManager.LogInfo(err.ToString());
-                // The message shows the tool's path and arguments together, including any quoted
-                // password.
-                MessageBox.Show(String.Format(MsgResources.UnableToExecuteTeamViewerX, tvPath + " " + cmd));                
+                // The message shows the tool's path and arguments together, up to the password,
+                // which is left out.
+                MessageBox.Show(String.Format(MsgResources.UnableToExecuteTeamViewerX, tvPath + " " + cmd.Split(" -p ")[0]));                
                 return null;
             }
         }

@@ -1006,12 +1006,15 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// The user is asked once per session host. After an approval, later validations for that
-        /// host are accepted without prompting, for the life of this controller. A rejection is not
+        /// The user is asked once per session host and certificate. After an approval, later
+        /// validations for that host with the same certificate are accepted without prompting, for
+        /// the life of this controller; another certificate prompts again. A rejection is not
         /// remembered, so the next connection prompts again.
         /// </summary>
         private void RDPClient_OnX509CertificateValidate(object sender, OnX509CertificateValidateEventArgs e)
         {
+            string approvedCertificate = e.SessionHost + " " + System.Convert.ToBase64String(e.CertificateTrust[0].DerData.ToArray());
+
             void Validate()
             {
                 var val = CertificateTrustPanel.SharedCertificateTrustPanel;
@@ -1025,12 +1028,12 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 e.IsValid = true;
-                ApprovedCertificateHostList.Add(e.SessionHost);
+                ApprovedCertificateHostList.Add(approvedCertificate);
             }
 
             WaitForFullScreen();
 
-            if (ApprovedCertificateHostList.Contains(e.SessionHost))
+            if (ApprovedCertificateHostList.Contains(approvedCertificate))
             {
                 e.IsValid = true;
                 return;

@@ -1174,12 +1174,8 @@ namespace Client.Views.Embedded
 
                 if (dataPrivateKey.PrivateKeyType == PrivateKeyType.PrivateKeyText)
                 {
-                    // Key text is written to a temp file under a GUID name, because the client
-                    // takes a key path.
-                    var tempFile = FileManager.TempDirectory + "\\" + Guid.NewGuid();
-                    System.IO.File.WriteAllText(tempFile, dataPrivateKey.PrivateKeyData);
-
-                    client.SshKeyPath = tempFile;
+                    // Key text is handed to the client as it is, so it is never written to disk.
+                    client.SshKeyData = dataPrivateKey.PrivateKeyData;
                     client.SshKeyPassword = SecretStringUtils.FromString(passPhrase);
                 }
                 else if (dataPrivateKey.PrivateKeyType == PrivateKeyType.PrivateKeyFile)

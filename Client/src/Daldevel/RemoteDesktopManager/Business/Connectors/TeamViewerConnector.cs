@@ -85,9 +85,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             catch (Exception ex)
             {
                 LogManager.LogInfo(ex.ToString());
-                // The message shows the looked-up path and the arguments, not the "open" command
-                // that actually ran.
-                var result = UIManager.ShowErrorMessage(string.Format(MsgResources.UnableToExecuteTeamViewerX, (teamViewerExecutablePath + " " + args)));
+                // The message shows the looked-up path and the arguments up to the password, which
+                // is left out, not the "open" command that actually ran.
+                var result = UIManager.ShowErrorMessage(string.Format(MsgResources.UnableToExecuteTeamViewerX, (teamViewerExecutablePath + " " + args.Split(" --Password ")[0])));
                 return null;
             }
         }
