@@ -174,6 +174,15 @@ public class KeyTests(Servers servers)
         using RSA pub = RSA.Create();
         pub.ImportFromPem(converter.GetKeyText());
         Assert.Equal(rsa.ExportParameters(false).Modulus, pub.ExportParameters(false).Modulus);
+
+        // With a password and no cipher chosen, the key is sealed with SHA1 3DES (its PKCS#12 OID), not single DES.
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePkcs8Text(new SecretString("pkcs8-pass")));
+        string sealedKey = converter.GetKeyText();
+        using RSA opened = RSA.Create();
+        opened.ImportFromEncryptedPem(sealedKey, "pkcs8-pass");
+        Assert.Equal(rsa.ExportParameters(false).Modulus, opened.ExportParameters(false).Modulus);
+        byte[] der = Convert.FromBase64String(string.Concat(sealedKey.Split('\n').Where(l => !l.StartsWith("-----"))));
+        Assert.True(der.AsSpan().IndexOf(new byte[] { 0x06, 0x0A, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x0C, 0x01, 0x03 }) > 0);
     }
 
     [Fact]
