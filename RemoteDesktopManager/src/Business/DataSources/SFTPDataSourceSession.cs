@@ -99,15 +99,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			SftpClientBuilder builder = new(ftpCon);
 			this.client = builder.ProtocolConnection((SftpClient)this.client);
 
+			// Cleared before connecting, so an earlier Set cannot release the wait below while a
+			// Connected or Disconnected raised during Connect still does.
+			this.connectionWaitHandle.Reset();
 			var connectStatus = this.client.Connect();
 			// RDM_CONNECTING is accepted because the outcome arrives later through the Connected
 			// or Disconnected event.
 			if (connectStatus != CompletionCode.RDM_OK && connectStatus != CompletionCode.RDM_CONNECTING)
 				return connectStatus;
 
-			// Cleared before waiting so an earlier Set cannot release this wait before the current
-			// attempt finishes.
-			this.connectionWaitHandle.Reset();
 			// Wait for OnConnected and OnDisconnected events
 			this.connectionWaitHandle.WaitOne();
 
