@@ -418,14 +418,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
         public override PasswordHistory[] GetForPasswordList(Connection connection, String passwordListItemId)
         {
-            // The Select is lazy and assigns p.Password. Resolution happens when AddRange
-            // enumerates, and it overwrites the password on the connection's own history objects.
+            // The resolved password goes on a copy, so the connection's own history objects keep
+            // their stored values.
             var entriesPasswordHistory = connection.MetaInformation.PasswordHistory
                 .Where(p => p.ItemID == passwordListItemId)
-                .Select(p =>
+                .Select(p => new PasswordHistory
                 {
-                    p.Password = DaldevelHubPersonalLegacyDataSourceManager.ResolvePassword(DataSource.ID, p.Password);
-                    return p;
+                    IsRevealed = p.IsRevealed,
+                    ItemID = p.ItemID,
+                    LoggedModifiedBy = p.LoggedModifiedBy,
+                    ModifiedBy = p.ModifiedBy,
+                    ModifiedDateTimeString = p.ModifiedDateTimeString,
+                    PasswordAgeDateTimeString = p.PasswordAgeDateTimeString,
+                    Password = DaldevelHubPersonalLegacyDataSourceManager.ResolvePassword(DataSource.ID, p.Password)
                 });
 
             var temporaryEntryPasswordHistory = new List<PasswordHistory>();
