@@ -96,9 +96,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// Copies key material onto the entry before it connects. Unless an external credential
-        /// resolves to nothing, the Terminal's key fields are replaced when a source is found, and
-        /// user name and password are replaced only by non-empty values from that source.
+        /// Copies key material onto the entry before it connects. The Terminal's key fields are
+        /// replaced when a source is found (for an external credential, by the key it resolves, if
+        /// any), and user name and password are replaced only by non-empty values from that source.
         /// </summary>
         public override void PreparePrivateKey(Connection connection)
         {
@@ -153,6 +153,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // password and nothing else is changed.
                         return;
                     }
+
+                    // A key the credential resolved (a retrieved vault key) replaces the
+                    // Terminal's key fields; without one they stay.
+                    connection.Terminal.SetPrivateKey(credentials.DataPrivateKey);
 
                     if (!string.IsNullOrEmpty(credentials.UserName))
                     {
