@@ -20,6 +20,8 @@ public class QuickConnectExternalSshTests : IClassFixture<StartedProgram>
     {
         Assert.False(((Daldevel.RemoteDesktopManager.Business.Options.Option)Kernel.OptionService.Options).DefaultOpenEmbedded);
         var connection = ConnectionManager.CreateConnectionInstance(ConnectionType.SSHShell, true);
+        // The entry kind offers the outside mode that this connector serves.
+        Assert.True(Kernel.ConnectionTypeService.SupportExternal(connection));
         var mode = OpenConnectionMode.NewTab;
         Assert.False(StartedProgram.OnMain(() => Kernel.QuickConnectService.QuickConnect(new QuickConnectParameter
         {

@@ -32,8 +32,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportSessionRecording = true;
             SupportPAMCredential = true;
             SupportHostRepository = HostTypeManager.IsRepositorySupported;
-            // Shell sessions never open in an outside application; they run embedded only.
-            SupportExternal = false;
+            // Shell sessions open embedded or in an outside terminal (the front end's external connector).
+            SupportExternal = true;
         }
 
         #endregion

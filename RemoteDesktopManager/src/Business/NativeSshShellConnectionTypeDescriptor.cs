@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // Read once when the descriptor is built, so later changes to repository support do
             // not reach an existing instance.
             SupportHostRepository = HostTypeManager.IsRepositorySupported;
-            SupportExternal = false;
+            SupportExternal = true;
         }
 
         /// <summary>
