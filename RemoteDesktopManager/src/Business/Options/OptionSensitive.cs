@@ -313,8 +313,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
             // not contain '|' or later fields shift.
             string value = $"{id}|{Cryptography.Utils.EncodeToBase64String(mixKey)}|{friendlyName}|{DateTime.Now}|{DateTime.Now}";
 
-            // Always appends, so adding an id that already exists leaves two entries and GetDwlKey
-            // returns the first one found.
+            // An entry already stored under the id is replaced, so GetDwlKey returns the new key.
+            this.RemoveDwlKey(id);
             this.dwlKeys.Add(value);
 
             return true;
