@@ -114,7 +114,7 @@ public partial class PdfViewer : TemplatedControl
                 // The field is read once into a local, so the check and the reposition act on the
                 // same session.
                 var session = documentSession;
-                if (session != null && session.Matches(pageIndex, annotIndex))
+                if (session != null && session.Matches(annotIndex, pageIndex))
                 {
                     var note = FindStickyNote(pageIndex, annotIndex);
                     if (note != null)

@@ -163,7 +163,7 @@ namespace Avalonia.Controls
 
         private void HandleStickyNoteMove(StickyNote n, double pdfX, double pdfY)
         {
-            global::TaskExtensions.ObserveTaskFaults(MoveStickyNoteAsync(n.AnnotationIndex, n.PageIndex, pdfX, pdfY), "OnStickyNoteMoveRequested");
+            global::TaskExtensions.ObserveTaskFaults(MoveStickyNoteAsync(n.PageIndex, n.AnnotationIndex, pdfX, pdfY), "OnStickyNoteMoveRequested");
         }
 
         private void HandleStickyNoteOpen(StickyNote n)
@@ -183,7 +183,7 @@ namespace Avalonia.Controls
                 if (canvas.CurrentTransform?.Index != pageIndex) continue;
                 foreach (var child in canvas.Children)
                 {
-                    if (child is StickyNote n && n.PageIndex == annotIndex)
+                    if (child is StickyNote n && n.AnnotationIndex == annotIndex)
                         return n;
                 }
             }
