@@ -237,7 +237,7 @@ public partial class PdfViewer : TemplatedControl
             Label = Strings.DeleteNote,
             Icon = deleteIcon,
             IsEnabled = true,
-            Command = () => RemoveAnnotationAtAsync(note.AnnotationIndex, note.PageIndex),
+            Command = () => RemoveAnnotationAtAsync(note.PageIndex, note.AnnotationIndex),
         });
         ShowContextMenu(items, true);
     }

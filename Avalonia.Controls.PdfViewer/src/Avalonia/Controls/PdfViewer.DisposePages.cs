@@ -13,7 +13,7 @@ namespace Avalonia.Controls
         {
             if (loadedDocument is null) return;
             StickyNoteEditor? editor = documentSession;
-            if (editor is not null && editor.Matches(pageIndex, annotIndex)) editor.Hide();
+            if (editor is not null && editor.Matches(annotIndex, pageIndex)) editor.Hide();
             try
             {
                 IPdfPage? item = await LoadPageAsync(pageIndex, default);

@@ -154,7 +154,7 @@ namespace Avalonia.Controls
             return false;
         }
 
-        private void HandleStickyNoteSave(int pageIndex, int annotIndex, string newText, PdfAnnotationColor? newColor)
+        private void HandleStickyNoteSave(int annotIndex, int pageIndex, string newText, PdfAnnotationColor? newColor)
         {
             // This is a fire-and-forget call from a synchronous callback, and any fault is
             // observed instead of being left unobserved.
