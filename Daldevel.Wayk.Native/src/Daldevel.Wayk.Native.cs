@@ -179,13 +179,14 @@ namespace Daldevel.Wayk.Native
 
     /// <summary>
     /// count says how many of the 256 inline slots hold real entries. Slots past count are present
-    /// in memory but carry no meaning, so count above 256 cannot be represented.
+    /// in memory but carry no meaning, so count above 256 cannot be represented. items holds the
+    /// 256 NowClipboardFormatDef slots (264 bytes each) as raw words, so the struct holds no object
+    /// reference and can share the NowClipboardMsg union; read a slot with Marshal.PtrToStructure.
     /// </summary>
-    public struct NowClipboardFormatList
+    public unsafe struct NowClipboardFormatList
     {
         public ushort count;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
-        public NowClipboardFormatDef[] items;
+        public fixed uint items[256 * 264 / 4];
     }
 
     public struct NowClipboardFormatListReqMsg

@@ -54,6 +54,45 @@ public class MarshallingTests
     }
 
     [Fact]
+    public void ClipboardMessageUnionLoadsWithEachVariantAtItsNativeOffsets()
+    {
+        Assert.Equal(67592, Marshal.SizeOf<NowClipboardMsg>());
+        Assert.Equal(67592, Marshal.SizeOf<NowClipboardFormatListReqMsg>());
+        Assert.Equal(4, (int)Marshal.OffsetOf<NowClipboardFormatList>("items"));
+
+        var msg = new NowClipboardMsg();
+        msg.formatDataRsp = new NowClipboardFormatDataRspMsg { subtype = 4, flags = 1, sequenceId = 9, formatId = 13, formatSize = 5, formatData = (IntPtr)0x1234 };
+        Assert.Equal(4, msg.header.subtype);
+        Assert.Equal(9, msg.formatDataReq.sequenceId);
+
+        var size = Marshal.SizeOf<NowClipboardMsg>();
+        var block = Marshal.AllocHGlobal(size);
+        var copy = Marshal.AllocHGlobal(size);
+        try
+        {
+            msg.formatListReq.subtype = 1;
+            msg.formatListReq.formats.count = 1;
+            Marshal.StructureToPtr(msg, block, false);
+            var def = new NowClipboardFormatDef { id = 7, name = new NowString256 { len = 4, str = new byte[256] } };
+            "Text"u8.CopyTo(def.name.str);
+            Marshal.StructureToPtr(def, block + 8, false);
+
+            Marshal.StructureToPtr(Marshal.PtrToStructure<NowClipboardMsg>(block), copy, false);
+            var list = Marshal.PtrToStructure<NowClipboardFormatListReqMsg>(copy);
+            Assert.Equal(1, list.subtype);
+            Assert.Equal(1, list.formats.count);
+            var first = Marshal.PtrToStructure<NowClipboardFormatDef>(copy + 8);
+            Assert.Equal(7u, first.id);
+            Assert.Equal("Text", (string)first.name);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(block);
+            Marshal.FreeHGlobal(copy);
+        }
+    }
+
+    [Fact]
     public void TypedParametersArePackedBackToBack()
     {
         var parameters = new NowMultiTypedParameter(new NowTypedParameter[] { 7, "hé", (IntPtr)0x1234, 0xFFFFFFFFu });
