@@ -63,6 +63,24 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void AnEntryUnderTheCredentialsOrToolsRootTakesItsRootsType()
+    {
+        var list = new TreeList();
+        foreach (var tag in new[] { ConnectionTreeViewModel.SESSION_ROOT_TAG, ConnectionTreeViewModel.CREDENTIAL_ROOT_TAG, ConnectionTreeViewModel.TOOL_ROOT_TAG })
+        {
+            var root = list.Add(new object[] { "Root " + tag });
+            root.Tag = tag;
+            root.Nodes.Add(new object[] { "Folder" }).Nodes.Add(new object[] { "Entry" }).Tag = new Connection();
+        }
+        var roots = new AppKit.NSTreeController { ChildrenKeyPath = "children", Content = list.TreeNodes }.ArrangedObjects.Children;
+
+        Assert.Equal(ConnectionRootType.None, ConnectionTreeViewModel.GetConnectionRootType(roots[0].Children[0].Children[0]));
+        Assert.Equal(ConnectionRootType.Credential, ConnectionTreeViewModel.GetConnectionRootType(roots[1].Children[0].Children[0]));
+        Assert.Equal(ConnectionRootType.SessionTool, ConnectionTreeViewModel.GetConnectionRootType(roots[2].Children[0]));
+        Assert.Equal(ConnectionRootType.SessionTool, ConnectionTreeViewModel.GetConnectionRootType(roots[2]));
+    }
+
+    [Fact]
     public void DeletingAnEntryRemovesItForGood()
     {
         var saved = Saved("Server to delete");

@@ -88,19 +88,20 @@ namespace Client
 
 
         /// <summary>
-        /// Maps a root tag to its root type. The session root tag, other tags and non-tree-list
-        /// nodes all give None.
+        /// Maps the tag of the node's root (its topmost ancestor that holds a tree-list node; the
+        /// tree controller's own top node holds none) to its root type. The session root tag,
+        /// other tags and non-tree-list nodes all give None.
         /// </summary>
         public static Daldevel.RemoteDesktopManager.ConnectionRootType GetConnectionRootType(NSTreeNode node)
         {
             var rootNSTreeNode = node;
 
-            while (rootNSTreeNode.ParentNode != null)
+            while (rootNSTreeNode.ParentNode?.RepresentedObject is TreeListNode)
             {
                 rootNSTreeNode = rootNSTreeNode.ParentNode;
             }
 
-            var treeListNode = node.RepresentedObject as TreeListNode;
+            var treeListNode = rootNSTreeNode.RepresentedObject as TreeListNode;
             if (treeListNode == null)
             {
                 return Daldevel.RemoteDesktopManager.ConnectionRootType.None;
