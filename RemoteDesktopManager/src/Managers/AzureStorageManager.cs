@@ -48,16 +48,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return CopyDirectory(accountInfo, sourceContainer, sourceFileName, destinationContainer, destinationFileName);
             }
 
-            // StartCopyFromUri only starts a server-side copy; true means the copy was started,
-            // not that it has completed.
-            destBlob.StartCopyFromUri(srcBlob.Uri);
+            // StartCopyFromUri only starts a server-side copy; it is waited for, and true means
+            // the copy has completed successfully.
+            destBlob.StartCopyFromUri(srcBlob.Uri).WaitForCompletion();
 
-            return true;
+            return destBlob.GetProperties().Value.CopyStatus == CopyStatus.Success;
         }
 
         public static bool CopyDirectory(AccountInfo accountInfo, string sourceContainer, string sourceDir, string destinationContainer, string destinationDir)
         {
             List<BlobItem> items = ListAll(accountInfo, sourceContainer, sourceDir);
+            bool completed = true;
             foreach (var item in items)
             {
                 Uri uri = GetUri(accountInfo, sourceContainer, item.Name);
@@ -72,12 +73,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 fileName = destinationDir + "/" + fileName;
 
                 // fileOnly is true so that a listed entry with no blob behind it is not taken as a
-                // folder and copied recursively. Each result is ignored, so the method returns
-                // true even when some copies fail.
-                bool completed = Copy(accountInfo, sourceContainer, item.Name, destinationContainer, fileName, true);
+                // folder and copied recursively. The method returns false when any copy fails.
+                completed &= Copy(accountInfo, sourceContainer, item.Name, destinationContainer, fileName, true);
             }
 
-            return true;
+            return completed;
         }
 
         public static void CreateContainer(AccountInfo accountInfo, string container, Azure.Storage.Blobs.Models.PublicAccessType publicAccessType = Azure.Storage.Blobs.Models.PublicAccessType.None)
