@@ -117,9 +117,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
 
             // An empty or null directory matches every blob, which empties the whole container.
-            // The prefix test ignores case and has no slash boundary, so "dir" also matches
-            // "dir2/x".
-            var filteredBlobs = blobs.Where(x => string.IsNullOrEmpty(directory) || x.Name.StartsWith(directory, StringComparison.OrdinalIgnoreCase));
+            // The prefix test is case-sensitive, like blob names, and ends at a slash (or at the
+            // backslash CreateDirectory puts before its marker), so "dir" does not match "dir2/x".
+            var filteredBlobs = blobs.Where(x => string.IsNullOrEmpty(directory) || x.Name.StartsWith(StringUtils.EnsureTraillingString(directory, "/"), StringComparison.Ordinal) || x.Name.StartsWith(StringUtils.EnsureTraillingSlash(directory), StringComparison.Ordinal));
 
             foreach (var blob in filteredBlobs)
             {
