@@ -242,8 +242,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						? ResolveVariables(data, headers, accountCategoryMap)
 						: string.Empty;
 
-					// These compare the resolved type text against resource strings and are set
-					// only in Generic mode.
+					// These compare the resolved type text against resource strings; Note mode
+					// sets them from its parsed type.
 					isPasswordListType = connectionType == BusinessResources.CredentialResolverConnectionType_PasswordList;
 					isAlarmType = connectionType == BusinessResources.DataEntryConnectionType_Alarm;
 					isOtherDataEntryType = connectionType == BusinessResources.DataEntryConnectionType_Custom;
@@ -294,6 +294,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 					// Note mode matches the type name ignoring case and falls back to Web.
 					var succeed = Enum.TryParse<DataEntryConnectionType>(noteConnectionType, true, out var outNoteCty);
+					isAlarmType = succeed && outNoteCty == DataEntryConnectionType.Alarm;
+					isOtherDataEntryType = succeed && outNoteCty == DataEntryConnectionType.Other;
+					isDoorCodeDataEntryType = succeed && outNoteCty == DataEntryConnectionType.DoorEntryCode;
 
 					newConnection = ConnectionManager.CreateConnectionInstance(ConnectionType.DataEntry, false, true);
 					newConnection.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(succeed ? outNoteCty : DataEntryConnectionType.Web, string.Empty));
