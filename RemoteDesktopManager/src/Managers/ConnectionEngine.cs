@@ -527,9 +527,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			dataSource.CustomImage.Delete(connection);
 
-			// When a global vault is supported, the image cache is dropped so it reloads.
-			// Otherwise the deleted entry is removed from the cached array.
-			if (dataSource.IsGlobalVaultSupported)
+			// When a global vault is supported, or the cache isn't loaded, the image cache is
+			// dropped so it reloads. Otherwise the deleted entry is removed from the cached array.
+			if (dataSource.IsGlobalVaultSupported || globalCustomImages == null)
 			{
 				globalCustomImages = null;
 				return;
