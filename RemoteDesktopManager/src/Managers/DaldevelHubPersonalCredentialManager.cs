@@ -25,8 +25,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return (false, string.Empty);
             }
 
-            // Entries are never replaced, so connecting twice adds a duplicate, and lookups take
-            // the first one.
+            // A previous entry for the same server and username is replaced, so lookups get the
+            // new client and key.
+            HubPersonalClients.RemoveAll(h => h.server.TrimStart("http://").TrimStart("https://") == server.TrimStart("http://").TrimStart("https://") && h.username == username);
             HubPersonalClients.Add((connectResult.PrivateKey, server, username, connectResult.HubPersonalClient));
 
             return (true, username);

@@ -99,8 +99,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            // Sessions are only ever appended here, so calling this again for the same server and
-            // user adds a second entry.
+            // A previous session for the same server and user is replaced, so lookups get the new
+            // client and key.
+            HubPersonalClients.RemoveAll(h => StringUtils.TrimStart(StringUtils.TrimStart(h.Server, "http://"), "https://") == StringUtils.TrimStart(StringUtils.TrimStart(server, "http://"), "https://") && h.Username == username);
             HubPersonalClients.Add((userPrivateKey, server, username, client));
 
             return true;
@@ -119,6 +120,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return (false, string.Empty);
             }
 
+            HubPersonalClients.RemoveAll(h => StringUtils.TrimStart(StringUtils.TrimStart(h.Server, "http://"), "https://") == StringUtils.TrimStart(StringUtils.TrimStart(server, "http://"), "https://") && h.Username == username);
             HubPersonalClients.Add((connection.Item3, server, username, connection.Item2));
 
             return (true, username);
@@ -210,8 +212,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static (byte[] PrivateKey, string Server, string Username, HubPersonalClient Client) GetHubAuthInformation(string server, string username)
         {
             server = StringUtils.TrimStart(StringUtils.TrimStart(server, "http://"), "https://");
-            // If the same server and user were added more than once, the first session added wins.
-            // A later Add does not replace it.
+            // Each server and user has at most one session; a later connect replaces it.
             return HubPersonalClients.FirstOrDefault(h => StringUtils.TrimStart(StringUtils.TrimStart(h.Server, "http://"), "https://") == server && h.Username == username);
         }
 
