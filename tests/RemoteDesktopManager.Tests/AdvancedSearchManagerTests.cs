@@ -29,4 +29,12 @@ public class AdvancedSearchManagerTests
 
         Assert.False(new SearchNameDescriptor().IsIncluded(data, new Connection { Name = "web01" }));
     }
+
+    [Fact]
+    public void AnExactSearchIgnoringCaseFindsANameThatDiffersOnlyInCase()
+    {
+        var data = new SearchItemData { SearchItemType = SearchItemType.Name, ExpressionOption = SearchItemText.Exact, CaseSensitive = false, Value = "WEB01" };
+
+        Assert.True(new SearchNameDescriptor().IsIncluded(data, new Connection { Name = "web01" }));
+    }
 }

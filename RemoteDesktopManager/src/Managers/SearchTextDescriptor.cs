@@ -135,12 +135,12 @@ public class SearchTextDescriptor : SearchDescriptor
                 }
             default:
                 // Two blank strings count as equal even when their whitespace differs. Otherwise
-                // the check is ordinal and case-sensitive, whatever comparison rule is set.
+                // the check follows the comparison rule set.
                 if (string.IsNullOrWhiteSpace(text) && string.IsNullOrWhiteSpace(filter))
                 {
                     return true;
                 }
-                return text == filter;
+                return string.Equals(text, filter, stringComparision);
         }
     }
 }
