@@ -15,18 +15,17 @@ namespace RemoteDesktopManager.AddOn
     public class SplashtopManager
     {
         /// <summary>
-        /// All requests go to this base address; the region value formatted into the paths below
-        /// never changes the host.
+        /// The default region's address; the request templates below carry the host themselves,
+        /// with the region's top-level domain.
         /// </summary>
         private const string BASE_ADDRESS = "https://webapi.splashtop.com";
 
         /// <summary>
-        /// Takes the team ID as {0}; a second format argument is ignored because the template has
-        /// no {1}.
+        /// Takes the team ID as {0} and the region's top-level domain ("com" or "eu") as {1}.
         /// </summary>
-        private const string GET_COMPUTERS_API = "/api/open/v1/teams/{0}/computers/";
+        private const string GET_COMPUTERS_API = "https://webapi.splashtop.{1}/api/open/v1/teams/{0}/computers/";
 
-        private const string GET_USER_INFO_API = "/api/open/v1/users/basic_info";
+        private const string GET_USER_INFO_API = "https://webapi.splashtop.{0}/api/open/v1/users/basic_info";
 
         /// <summary>
         /// Takes the account as {0} and the computer UUID as {1}, so account=bob gives
@@ -129,7 +128,7 @@ namespace RemoteDesktopManager.AddOn
 
             HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", apiKey);
             string regionUrl = region == SplashtopRegion.Europe ? "eu" : "com";
-            // Blocks on .Result; the path has no placeholder, so the region string is unused here.
+            // Blocks on .Result; the region string picks the host.
             var requestUserInfo = HttpClient.GetAsync(String.Format(GET_USER_INFO_API, regionUrl)).Result;
             if (requestUserInfo.StatusCode != System.Net.HttpStatusCode.OK)
             {
