@@ -34,10 +34,11 @@ namespace Client.CustomComponents
         #region Constructors
 
         /// <summary>
-        /// This constructor skips InitView, so editText stays null and members that use it throw.
+        /// Inflates the layout without attributes, so a field built in code alone has its editText.
         /// </summary>
-        public DaldevelEditText(Context context) : base(context)
+        public DaldevelEditText(Context context) : base(context, null)
         {
+            InitView(context, null);
         }
 
         public DaldevelEditText(Context context, IAttributeSet attrs) : base(context, attrs)
