@@ -443,7 +443,7 @@ namespace Client.CustomComponents
                 {
                     // A null result means the dialog was cancelled, and the text is left as it
                     // was.
-                    if (newTime != null) butTime.Text = ConvertTimeToString(newTime);
+                    if (newTime != null) Time = newTime;
                 }, "TIME");
             }
 
