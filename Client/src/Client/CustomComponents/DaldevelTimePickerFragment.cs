@@ -208,9 +208,9 @@ namespace Client.CustomComponents
                 return model.Value;
             }
 
-            // Below -1 means the field was not set, so the current limit is kept. -1 is mapped to
-            // 0.
-            picker.MaxValue = model.Max < -1 ? picker.MaxValue : model.Max == -1 ? 0 : model.Max;
+            // Below -1 means the field was not set, so the current limit is kept. -1 restores the
+            // full range, as when the dialog is built: a maximum of 23 or 59 and a minimum of 0.
+            picker.MaxValue = model.Max < -1 ? picker.MaxValue : model.Max == -1 ? (model.ControlType == ControlType.Hour ? 23 : 59) : model.Max;
             picker.MinValue = model.Min < -1 ? picker.MinValue : model.Min == -1 ? 0 : model.Min;
             // The incoming value is clamped to the updated range. -1 or below leaves the wheel
             // where it is.
