@@ -47,8 +47,8 @@ public class SettingNumberSelectorView : BaseSettingView, SeekBar.IOnSeekBarChan
     }
 
     /// <summary>
-    /// Below API 26 the seek bar has no settable Min, so the bound is only stored in a field; the
-    /// widget's own limit is not changed there.
+    /// Below API 26 the seek bar has no settable Min, so that bound is only stored in a field; Max
+    /// is set on the seek bar on every version.
     /// </summary>
     public int Max
     {
@@ -64,7 +64,6 @@ public class SettingNumberSelectorView : BaseSettingView, SeekBar.IOnSeekBarChan
             if (Build.VERSION.SdkInt < BuildVersionCodes.O) //API 26
             {
                 max = value;
-                return;
             }
 
             seekBar.Max = value;
