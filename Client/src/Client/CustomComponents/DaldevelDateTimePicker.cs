@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -22,8 +23,8 @@ namespace Client.CustomComponents
         private const string BUNDLE_KEY_START_DATE = "START_DATE_VALUE";
 
         /// <summary>
-        /// 12-hour text with an AM/PM marker, e.g. 2024-03-05 3:07 PM; EndDate and StartDate parse
-        /// this text back with the current culture.
+        /// 12-hour text with an AM/PM marker, e.g. 2024-03-05 3:07 PM; it is written and parsed
+        /// back with the invariant culture, so the marker is kept whatever the device culture.
         /// </summary>
         private const string DateFormat = "yyyy-MM-dd h:mm tt";
         private const string END_DATE_FRAGMENT_TAG = "END_DATE";
@@ -61,14 +62,14 @@ namespace Client.CustomComponents
 
         #region Properties
         /// <summary>
-        /// Parses the button text, so the value has minute precision and follows the culture used
-        /// by Convert.
+        /// Parses the button text, so the value has minute precision; the invariant culture reads
+        /// the AM/PM marker back.
         /// </summary>
-        public DateTime? EndDate => Convert.ToDateTime(butEndDate.Text);
+        public DateTime? EndDate => Convert.ToDateTime(butEndDate.Text, CultureInfo.InvariantCulture);
 
         public string EndDateAsText => butEndDate.Text;
 
-        public DateTime? StartDate => Convert.ToDateTime(butStartDate.Text);
+        public DateTime? StartDate => Convert.ToDateTime(butStartDate.Text, CultureInfo.InvariantCulture);
 
         public string StartDateAsText => butStartDate.Text;
 
@@ -104,7 +105,7 @@ namespace Client.CustomComponents
         /// </summary>
         public DaldevelDateTimePicker SetEndDate(DateTime dateTime)
         {
-            butEndDate.Text = dateTime.ToString(DateFormat);
+            butEndDate.Text = dateTime.ToString(DateFormat, CultureInfo.InvariantCulture);
             return this;
         }
 
@@ -153,7 +154,7 @@ namespace Client.CustomComponents
 
         public DaldevelDateTimePicker SetStartDate(DateTime dateTime)
         {
-            butStartDate.Text = dateTime.ToString(DateFormat);
+            butStartDate.Text = dateTime.ToString(DateFormat, CultureInfo.InvariantCulture);
             return this;
         }
 
@@ -186,10 +187,10 @@ namespace Client.CustomComponents
         {
             if (state is Bundle bundle)
             {
-                // Text is round-tripped through DateTime and back to DateFormat; this relies on
-                // the saved text parsing under the same culture.
-                SetStartDate(Convert.ToDateTime(bundle.GetString(BUNDLE_KEY_START_DATE)));
-                SetEndDate(Convert.ToDateTime(bundle.GetString(BUNDLE_KEY_END_DATE)));
+                // Text is round-tripped through DateTime and back to DateFormat, both under the
+                // invariant culture.
+                SetStartDate(Convert.ToDateTime(bundle.GetString(BUNDLE_KEY_START_DATE), CultureInfo.InvariantCulture));
+                SetEndDate(Convert.ToDateTime(bundle.GetString(BUNDLE_KEY_END_DATE), CultureInfo.InvariantCulture));
  
                 var superState = bundle.GetParcelable(BUNDLE_KEY_SUPER_STATE) as IParcelable;
                 base.OnRestoreInstanceState(superState);
@@ -222,7 +223,7 @@ namespace Client.CustomComponents
             butStartDate = FindViewById<Button>(Resource.Id.butStartDate);
             // Start defaults to now and end to seven days later, e.g. 2024-03-05 3:07 PM and
             // 2024-03-12 3:07 PM.
-            butStartDate.Text = DateTime.Now.ToString(DateFormat);
+            butStartDate.Text = DateTime.Now.ToString(DateFormat, CultureInfo.InvariantCulture);
 
             void OnButStartDateClick(object sender, EventArgs e)
             {
@@ -232,7 +233,7 @@ namespace Client.CustomComponents
                     // change callback.
                     if (newStartDate >= minStartDate && newStartDate <= maxStartDate)
                     {
-                        butStartDate.Text = newStartDate.ToString(DateFormat);
+                        butStartDate.Text = newStartDate.ToString(DateFormat, CultureInfo.InvariantCulture);
                         
                         onStartDateChanged?.Invoke();
                     }
@@ -248,7 +249,7 @@ namespace Client.CustomComponents
             butStartDate.Click += OnButStartDateClick;
 
             butEndDate = FindViewById<Button>(Resource.Id.butEndDate);
-            butEndDate.Text = DateTime.Now.AddDays(7).ToString(DateFormat);
+            butEndDate.Text = DateTime.Now.AddDays(7).ToString(DateFormat, CultureInfo.InvariantCulture);
 
             void OnButEndDateClick(object sender, EventArgs e)
             {
@@ -256,7 +257,7 @@ namespace Client.CustomComponents
                 {
                     if (newEndTime >= minEndDate && newEndTime <= maxEndDate)
                     {
-                        butEndDate.Text = newEndTime.ToString(DateFormat);
+                        butEndDate.Text = newEndTime.ToString(DateFormat, CultureInfo.InvariantCulture);
                         
                         onEndDateChanged?.Invoke();
                     }
