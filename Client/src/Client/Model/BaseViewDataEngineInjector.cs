@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Android.OS;
 using Daldevel.Utils.Android;
 
@@ -40,10 +41,10 @@ namespace Client.Model
         }
 
         /// <summary>
-        /// nameof(property) is always the literal "property", so the key depends only on the
-        /// runtime class name, not on the value passed.
+        /// The key is the runtime class name followed by the caller's argument text, so each
+        /// property passed gets its own key.
         /// </summary>
-        protected string Key<T>(T property) => GetType().Name + nameof(property);
+        protected string Key<T>(T property, [CallerArgumentExpression(nameof(property))] string propertyName = null) => GetType().Name + propertyName;
 
         private Bundle SetBundle(Bundle bundle)
         {
