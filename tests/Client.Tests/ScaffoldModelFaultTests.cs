@@ -80,4 +80,16 @@ public class ScaffoldModelFaultTests
 
         Assert.Equal(new[] { "accessKeyId" }, observer.Keys);
     }
+
+    [Fact]
+    public void ARowsTextSetInCodeReachesTheViewBoundToTheTextKey()
+    {
+        var row = new CustomEnumValueModel(new EnumValueModel(new Daldevel.RemoteDesktopManager.Localizations.EnumValue(typeof(FileViewStyle), "Details", "Details")));
+        var observer = new Observer();
+        row.AddObserver(observer, "text", NSKeyValueObservingOptions.New, IntPtr.Zero);
+
+        row.Text = "List details";
+
+        Assert.Equal(new[] { "text" }, observer.Keys);
+    }
 }

@@ -54,9 +54,9 @@ namespace Client
 
             set
             {
-                WillChangeValue("Text");
+                WillChangeValue("text");
                 _text = value;
-                DidChangeValue("Text");
+                DidChangeValue("text");
             }
         }
     }
