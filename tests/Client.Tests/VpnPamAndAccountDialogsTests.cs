@@ -44,6 +44,25 @@ public class VpnPamAndAccountDialogsTests : IClassFixture<StartedProgram>
         Assert.Equal("access1", token);
     }
 
+    // A page of the sign-on that shows text and may have set window.token.
+    class SsoPage(string token) : WebKit.WKWebView
+    {
+        public override void EvaluateJavaScript(string javascript, Action<NSObject, NSError> completionHandler) =>
+            completionHandler(javascript.Contains("window.token") ? (token == null ? null : new NSString(token)) : new NSString("Sign in"), null);
+    }
+
+    [Fact]
+    public void TheKeeperSingleSignOnTakesTheTokenThePageSetsNotItsText()
+    {
+        var page = StartedProgram.OnMain(() => new KeeperSSOLoginViewController("https://127.0.0.1/sso"));
+
+        StartedProgram.OnMain(() => page.DidFinishNavigation(new SsoPage(null), null));
+        Assert.Null(page.Token);
+
+        StartedProgram.OnMain(() => page.DidFinishNavigation(new SsoPage("sso-token"), null));
+        Assert.Equal("sso-token", page.Token);
+    }
+
     [Fact]
     public void TheTailscalePageSavesTheParametersItLoaded()
     {

@@ -37,10 +37,10 @@ namespace Client
         [Export("webView:didFinishNavigation:")]
         public void DidFinishNavigation(WKWebView webView, WKNavigation navigation)
         {
-            // Every finished navigation, redirects included, reads the page's visible text; the
-            // first non-empty string result is taken as the token, so intermediate pages with text
-            // would also close the dialog.
-            webView.EvaluateJavaScript("document.body.innerText", (NSObject result, NSError error) => {
+            // Every finished navigation, redirects included, reads the token the page sets in
+            // window.token (an object token comes back as JSON text); the first non-empty string
+            // result is taken as the token, so pages that set none leave the dialog open.
+            webView.EvaluateJavaScript("if(window.token) { (typeof(window.token) === 'string' ? window.token : JSON.stringify(window.token)); }", (NSObject result, NSError error) => {
                 
                 if (result != null)
                 {
