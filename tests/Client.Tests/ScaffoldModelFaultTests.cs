@@ -92,4 +92,11 @@ public class ScaffoldModelFaultTests
 
         Assert.Equal(new[] { "text" }, observer.Keys);
     }
+
+    [Fact]
+    public void AnAccountModelWithNoAccountTakesWritesWithoutThrowing()
+    {
+        var model = new BeyondTrustPasswordSafeConsoleAccountModel(null) { Account = "admin", Port = 22 };
+        Assert.Equal(((string)null, 0), (model.Account, model.Port));
+    }
 }

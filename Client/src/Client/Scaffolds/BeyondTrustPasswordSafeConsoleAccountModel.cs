@@ -33,7 +33,7 @@ namespace Client.Scaffolds
         
         /// <summary>
         /// The given account becomes the backing object. Reads and writes go to it, and it may be
-        /// null.
+        /// null; writes are then dropped.
         /// </summary>
         public BeyondTrustPasswordSafeConsoleAccountModel(BeyondTrustPasswordSafeConsoleAccount beyondTrustPasswordSafeConsoleAccount)
         {
@@ -78,7 +78,7 @@ namespace Client.Scaffolds
                 // String != compares by value, so setting an equal value raises no notifications.
                 // The getter maps null to "", but this check uses the raw field, so writing ""
                 // over null still counts as a change.
-                if(beyondTrustPasswordSafeConsoleAccount.Account != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.Account != value)
                 {
                     // Will must come before the assignment and Did after it, so KVO observers can
                     // capture the old value and then read the new one.
@@ -106,7 +106,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.AccountID != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.AccountID != value)
                 {
                     WillChangeValue ("accountID");     
                     beyondTrustPasswordSafeConsoleAccount.AccountID = value;
@@ -130,7 +130,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.DefaultAccessType != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.DefaultAccessType != value)
                 {
                     WillChangeValue ("defaultAccessType");     
                     beyondTrustPasswordSafeConsoleAccount.DefaultAccessType = value;
@@ -153,7 +153,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.DefaultReleaseDuration != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.DefaultReleaseDuration != value)
                 {
                     WillChangeValue ("defaultReleaseDuration");     
                     beyondTrustPasswordSafeConsoleAccount.DefaultReleaseDuration = value;
@@ -177,7 +177,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.Domain != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.Domain != value)
                 {
                     WillChangeValue ("domain");     
                     beyondTrustPasswordSafeConsoleAccount.Domain = value;
@@ -200,7 +200,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.ISA != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.ISA != value)
                 {
                     WillChangeValue ("iSA");     
                     beyondTrustPasswordSafeConsoleAccount.ISA = value;
@@ -224,7 +224,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.Platform != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.Platform != value)
                 {
                     WillChangeValue ("platform");     
                     beyondTrustPasswordSafeConsoleAccount.Platform = value;
@@ -247,7 +247,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.Port != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.Port != value)
                 {
                     WillChangeValue ("port");     
                     beyondTrustPasswordSafeConsoleAccount.Port = value;
@@ -271,7 +271,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.RequestAccessType != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.RequestAccessType != value)
                 {
                     WillChangeValue ("requestAccessType");     
                     beyondTrustPasswordSafeConsoleAccount.RequestAccessType = value;
@@ -295,7 +295,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.RequestAccessTypeString != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.RequestAccessTypeString != value)
                 {
                     WillChangeValue ("requestAccessTypeString");     
                     beyondTrustPasswordSafeConsoleAccount.RequestAccessTypeString = value;
@@ -319,7 +319,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.RequestId != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.RequestId != value)
                 {
                     WillChangeValue ("requestId");     
                     beyondTrustPasswordSafeConsoleAccount.RequestId = value;
@@ -343,7 +343,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.RequestStatus != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.RequestStatus != value)
                 {
                     WillChangeValue ("requestStatus");     
                     beyondTrustPasswordSafeConsoleAccount.RequestStatus = value;
@@ -367,7 +367,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.SystemName != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.SystemName != value)
                 {
                     WillChangeValue ("system");     
                     beyondTrustPasswordSafeConsoleAccount.SystemName = value;
@@ -391,7 +391,7 @@ namespace Client.Scaffolds
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.SystemID != value)
+                if(beyondTrustPasswordSafeConsoleAccount != null && beyondTrustPasswordSafeConsoleAccount.SystemID != value)
                 {
                     WillChangeValue ("systemID");     
                     beyondTrustPasswordSafeConsoleAccount.SystemID = value;
