@@ -99,4 +99,16 @@ public class ScaffoldModelFaultTests
         var model = new BeyondTrustPasswordSafeConsoleAccountModel(null) { Account = "admin", Port = 22 };
         Assert.Equal(((string)null, 0), (model.Account, model.Port));
     }
+
+    [Fact]
+    public void AnOtpKeySetInCodeReachesTheViewBoundToItsKey()
+    {
+        var model = new CredentialsConnectionModel(new CredentialsConnection());
+        var observer = new Observer();
+        model.AddObserver(observer, "oTPKey", NSKeyValueObservingOptions.New, IntPtr.Zero);
+
+        model.OTPKey = "JBSWY3DPEHPK3PXP";
+
+        Assert.Equal(new[] { "oTPKey" }, observer.Keys);
+    }
 }

@@ -27,9 +27,9 @@ namespace Client.Scaffolds {
 				{
 					// WillChangeValue must come before the write and DidChangeValue after it, so
 					// observers can capture the old value before the new one is in place.
-					WillChangeValue("someKey");
+					WillChangeValue("matesoPasswordSafeUseMyAccountSettings");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeUseMyAccountSettings = value;
-					DidChangeValue("someKey");
+					DidChangeValue("matesoPasswordSafeUseMyAccountSettings");
 					// This runs last, after the entry already holds the new value, so handlers
 					// that read the property back see the updated value.
 					OnPropertyChanged("matesoPasswordSafeUseMyAccountSettings");
@@ -49,9 +49,9 @@ namespace Client.Scaffolds {
 				// string is written and announced.
 				if (cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeUsername != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("matesoPasswordSafeUsername");
 					cc23c438bf8fd003014b7bcac03830f33.MatesoPasswordSafeUsername = value;
-					DidChangeValue("someKey");
+					DidChangeValue("matesoPasswordSafeUsername");
 					OnPropertyChanged("matesoPasswordSafeUsername");
 				}
 			}
@@ -65,9 +65,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.MnemonicPassword != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("mnemonicPassword");
 					cc23c438bf8fd003014b7bcac03830f33.MnemonicPassword = value;
-					DidChangeValue("someKey");
+					DidChangeValue("mnemonicPassword");
 					OnPropertyChanged("mnemonicPassword");
 				}
 			}
@@ -81,9 +81,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordAccountId != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordAccountId");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordAccountId = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordAccountId");
 					OnPropertyChanged("onePasswordAccountId");
 				}
 			}
@@ -95,9 +95,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordAccountName != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordAccountName");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordAccountName = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordAccountName");
 					OnPropertyChanged("onePasswordAccountName");
 				}
 			}
@@ -110,9 +110,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordAlwaysPromptForPassword != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordAlwaysPromptForPassword");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordAlwaysPromptForPassword = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordAlwaysPromptForPassword");
 					OnPropertyChanged("onePasswordAlwaysPromptForPassword");
 				}
 			}
@@ -124,9 +124,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordDatabase != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordDatabase");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordDatabase = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordDatabase");
 					OnPropertyChanged("onePasswordDatabase");
 				}
 			}
@@ -138,9 +138,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordDatabasePassword != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordDatabasePassword");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordDatabasePassword = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordDatabasePassword");
 					OnPropertyChanged("onePasswordDatabasePassword");
 				}
 			}
@@ -152,9 +152,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordDatabaseSafePassword != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordDatabaseSafePassword");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordDatabaseSafePassword = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordDatabaseSafePassword");
 					OnPropertyChanged("onePasswordDatabaseSafePassword");
 				}
 			}
@@ -166,9 +166,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordName != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordName");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordName = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordName");
 					OnPropertyChanged("onePasswordName");
 				}
 			}
@@ -180,9 +180,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordSafeSecretKey != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordSafeSecretKey");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordSafeSecretKey = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordSafeSecretKey");
 					OnPropertyChanged("onePasswordSafeSecretKey");
 				}
 			}
@@ -194,9 +194,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordSecretKey != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordSecretKey");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordSecretKey = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordSecretKey");
 					OnPropertyChanged("onePasswordSecretKey");
 				}
 			}
@@ -210,9 +210,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordUseMyAccountSettings != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordUseMyAccountSettings");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordUseMyAccountSettings = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordUseMyAccountSettings");
 					OnPropertyChanged("onePasswordUseMyAccountSettings");
 				}
 			}
@@ -224,9 +224,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordUsername != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordUsername");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordUsername = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordUsername");
 					OnPropertyChanged("onePasswordUsername");
 				}
 			}
@@ -240,9 +240,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordUuid != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordUuid");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordUuid = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordUuid");
 					OnPropertyChanged("onePasswordUuid");
 				}
 			}
@@ -254,9 +254,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordVaultID != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordVaultID");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordVaultID = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordVaultID");
 					OnPropertyChanged("onePasswordVaultID");
 				}
 			}
@@ -268,9 +268,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordWebDomainField != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordWebDomainField");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordWebDomainField = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordWebDomainField");
 					OnPropertyChanged("onePasswordWebDomainField");
 				}
 			}
@@ -282,9 +282,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OnePasswordWebUrl != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("onePasswordWebUrl");
 					cc23c438bf8fd003014b7bcac03830f33.OnePasswordWebUrl = value;
-					DidChangeValue("someKey");
+					DidChangeValue("onePasswordWebUrl");
 					OnPropertyChanged("onePasswordWebUrl");
 				}
 			}
@@ -301,9 +301,9 @@ namespace Client.Scaffolds {
 				// already holds, for example 5 over 5, changes nothing and sends no notification.
 				if (cc23c438bf8fd003014b7bcac03830f33.OTPCounter != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("oTPCounter");
 					cc23c438bf8fd003014b7bcac03830f33.OTPCounter = value;
-					DidChangeValue("someKey");
+					DidChangeValue("oTPCounter");
 					OnPropertyChanged("oTPCounter");
 				}
 			}
@@ -317,9 +317,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OTPKey != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("oTPKey");
 					cc23c438bf8fd003014b7bcac03830f33.OTPKey = value;
-					DidChangeValue("someKey");
+					DidChangeValue("oTPKey");
 					OnPropertyChanged("oTPKey");
 				}
 			}
@@ -331,9 +331,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OTPQRCodeAccountName != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("oTPQRCodeAccountName");
 					cc23c438bf8fd003014b7bcac03830f33.OTPQRCodeAccountName = value;
-					DidChangeValue("someKey");
+					DidChangeValue("oTPQRCodeAccountName");
 					OnPropertyChanged("oTPQRCodeAccountName");
 				}
 			}
@@ -345,9 +345,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OTPQRCodeApplicationName != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("oTPQRCodeApplicationName");
 					cc23c438bf8fd003014b7bcac03830f33.OTPQRCodeApplicationName = value;
-					DidChangeValue("someKey");
+					DidChangeValue("oTPQRCodeApplicationName");
 					OnPropertyChanged("oTPQRCodeApplicationName");
 				}
 			}
@@ -361,9 +361,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.OTPTimeStep != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("oTPTimeStep");
 					cc23c438bf8fd003014b7bcac03830f33.OTPTimeStep = value;
-					DidChangeValue("someKey");
+					DidChangeValue("oTPTimeStep");
 					OnPropertyChanged("oTPTimeStep");
 				}
 			}
@@ -377,9 +377,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalEndPoint != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("passPortalEndPoint");
 					cc23c438bf8fd003014b7bcac03830f33.PassPortalEndPoint = value;
-					DidChangeValue("someKey");
+					DidChangeValue("passPortalEndPoint");
 					OnPropertyChanged("passPortalEndPoint");
 				}
 			}
@@ -393,9 +393,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalOrganizationPassphrase != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("passPortalOrganizationPassphrase");
 					cc23c438bf8fd003014b7bcac03830f33.PassPortalOrganizationPassphrase = value;
-					DidChangeValue("someKey");
+					DidChangeValue("passPortalOrganizationPassphrase");
 					OnPropertyChanged("passPortalOrganizationPassphrase");
 				}
 			}
@@ -407,9 +407,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPassword != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("passPortalPassword");
 					cc23c438bf8fd003014b7bcac03830f33.PassPortalPassword = value;
-					DidChangeValue("someKey");
+					DidChangeValue("passPortalPassword");
 					OnPropertyChanged("passPortalPassword");
 				}
 			}
@@ -423,9 +423,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID != (int.TryParse(value, out var clientID) ? clientID : -1))
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("passPortalPasswordClientID");
 					cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID = int.TryParse(value, out clientID) ? clientID : -1;
-					DidChangeValue("someKey");
+					DidChangeValue("passPortalPasswordClientID");
 					OnPropertyChanged("passPortalPasswordClientID");
 				}
 			}
@@ -437,9 +437,9 @@ namespace Client.Scaffolds {
 			set {
 				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientName != value)
 				{
-					WillChangeValue("someKey");
+					WillChangeValue("passPortalPasswordClientName");
 					cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientName = value;
-					DidChangeValue("someKey");
+					DidChangeValue("passPortalPasswordClientName");
 					OnPropertyChanged("passPortalPasswordClientName");
 				}
 			}
