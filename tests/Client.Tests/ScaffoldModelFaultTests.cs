@@ -1,6 +1,7 @@
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Foundation;
 
@@ -110,5 +111,12 @@ public class ScaffoldModelFaultTests
         model.OTPKey = "JBSWY3DPEHPK3PXP";
 
         Assert.Equal(new[] { "oTPKey" }, observer.Keys);
+    }
+
+    [Fact]
+    public void ADropboxModelWithNoDataSourceReadsItsFallbacks()
+    {
+        var model = new DropBoxConnectionDataSourceModel(null);
+        Assert.Equal(((NSObject)null, DropboxMode.Unknown, false), (model.ValueForKey(new NSString("id")), model.Mode, model.OfflineModeValue));
     }
 }

@@ -2871,7 +2871,7 @@ namespace Client.Scaffolds
 			get {
 				// The ID's text form is upper-cased before it is returned. For example, "ab12-cd"
 				// comes back as "AB12-CD".
-				return this.dropBoxConnectionDataSource.ID.ToString ().ToUpper ();
+				return this.dropBoxConnectionDataSource == null ? null : this.dropBoxConnectionDataSource.ID.ToString ().ToUpper ();
 			}
 		}
 
@@ -2882,6 +2882,10 @@ namespace Client.Scaffolds
 		[Export("mode")]
 		public Daldevel.RemoteDesktopManager.DropboxMode Mode {
 			get {
+				if (dropBoxConnectionDataSource == null) {
+					return Daldevel.RemoteDesktopManager.DropboxMode.Unknown;
+				}
+
 				return this.dropBoxConnectionDataSource.Mode;
 			}
 			set {
@@ -2898,6 +2902,10 @@ namespace Client.Scaffolds
 		[Export("offlineMode")]
 		public Boolean OfflineModeValue {
 			get {
+				if (dropBoxConnectionDataSource == null) {
+					return false;
+				}
+
 				return this.dropBoxConnectionDataSource.OfflineMode == Daldevel.RemoteDesktopManager.OfflineMode.Enabled;
 			}
 			set {
