@@ -27,4 +27,22 @@ public partial class StartTests
         CloseTheRegistrationWarning();
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => UIManager.ViewMode == ViewMode.AllConnection), TimeSpan.FromSeconds(30)));
     }
+
+    /// <summary>
+    /// The privileged-account tree with no row selected: its current entry, and its focused one, are none, with no error.
+    /// </summary>
+    [Fact]
+    public void ThePamTreeWithNoAccountSelectedHasNoCurrentEntry()
+    {
+        Start();
+        var current = gtk.Run(() =>
+        {
+            var view = new Client.Views.Navigation.NavigationPamConnectionTreeView();
+            var entries = (view.PamConnectionTree.CurrentConnection, view.PamConnectionTree.CurrentFocusedConnection);
+            view.Destroy();
+            return entries;
+        });
+
+        Assert.Equal((null, null), current);
+    }
 }

@@ -1253,9 +1253,10 @@ namespace Client.Views.Controls
         }
 
         /// <summary>
-        /// First requires at least one selected account row; folder rows are skipped.
+        /// The first selected account row; folder rows are skipped, and with no account row selected
+        /// both items are null.
         /// </summary>
-        public (ConnectionEngine, Connection) CurrentConnectionEx => CurrentConnectionsEx.First();
+        public (ConnectionEngine, Connection) CurrentConnectionEx => CurrentConnectionsEx.FirstOrDefault();
 
         public ConnectionCollection CurrentConnectionsEx
         {
