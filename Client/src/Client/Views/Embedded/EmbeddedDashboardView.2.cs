@@ -206,7 +206,7 @@ namespace Client.Views.Embedded
                     return;
                 }
 
-                if (IsSessionToolSelected(connection) && !source.IsConnectionRootSelected)
+                if (IsSessionToolSelected(connection) && !IsMacroSelected(connection) && !source.IsConnectionRootSelected)
                 {
                     this.SwitchToDashboard(this.sessionToolView);
                     return;
@@ -226,9 +226,8 @@ namespace Client.Views.Embedded
                     return;
                 }
 
-                // Macro and session tool both test the same session script tool type, so the
-                // earlier session tool check always wins and this branch is not reached for that
-                // type.
+                // A macro is a session tool too; the session tool check above leaves macros to
+                // this branch.
                 if (IsMacroSelected(connection))
                 {
                     this.SwitchToDashboard(this.macroView);
@@ -391,7 +390,7 @@ namespace Client.Views.Embedded
 
         private static bool IsMacroSelected(Connection connection)
         {
-            return ConnectionDefinitionManager.IsSessionScriptToolType(connection);
+            return ConnectionDefinitionManager.IsSessionScriptToolType(connection) && connection.Tools.ConnectionType == SessionToolConnectionType.Macro;
         }
 
         private static bool IsPamConnectionSelected(Connection connection)

@@ -208,7 +208,7 @@ public class EmbeddedDashboardView : BaseView
                 return;
             }
 
-            if (EmbeddedDashboardView.IsSessionToolSelected(connection) && !source.IsConnectionRootSelected)
+            if (EmbeddedDashboardView.IsSessionToolSelected(connection) && !EmbeddedDashboardView.IsMacroSelected(connection) && !source.IsConnectionRootSelected)
             {
                 this.SwitchToDashboard(this.sessionToolView);
                 return;
@@ -390,7 +390,7 @@ public class EmbeddedDashboardView : BaseView
 
     private static bool IsMacroSelected(Connection connection)
     {
-        return connection.IsSessionScriptToolType();
+        return connection.IsSessionScriptToolType() && connection.Tools.ConnectionType == SessionToolConnectionType.Macro;
     }
 
     private static bool IsPamConnectionSelected(Connection connection)
