@@ -1,5 +1,7 @@
+using System.Reflection;
 using Client.Interfaces;
 using Client.Tests;
+using Client.Views.Controls;
 using Client.Views.Embedded;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -45,5 +47,43 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed-sftp.txt"), TimeSpan.FromSeconds(30)), Listed(view));
 
         gtk.Run(() => EmbeddedViewManager.Close(view));
+    }
+
+    /// <summary>
+    /// A file opened for editing from the SSH view's SFTP tree (its editor: xdg-open, here a script on the PATH that stays
+    /// open until the test ends), saved while the UI thread is busy: the tree's pending commands are left alone until that
+    /// thread is free, and the save's upload is recorded then.
+    /// </summary>
+    [Fact]
+    public void AnSftpFileSavedInItsEditorIsRecordedOnTheUiThread()
+    {
+        Start();
+        string bin = Directory.CreateTempSubdirectory("xdg-").FullName, path = Environment.GetEnvironmentVariable("PATH");
+        File.WriteAllText(Path.Combine(bin, "xdg-open"), $"#!/bin/sh\nwhile [ ! -e {bin}/closed ]; do sleep 0.1; done\n");
+        Peers.Run("chmod", "755 " + Path.Combine(bin, "xdg-open"));
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        string name = "edited-" + Guid.NewGuid().ToString("N") + ".txt", local = Path.Combine(Kernel.FileService.TempDirectory, name);
+        File.WriteAllText(local, "before");
+        try
+        {
+            var tree = gtk.Run(() => new SFTPTreeView(new Daldevel.Protocols.SftpClient()));
+            var pending = Field<Dictionary<nint, string>>(tree, "currentTreeCommands");
+            gtk.Run(() => typeof(SFTPTreeView).GetMethod("OpenEdit", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(tree, [new EmbeddedFileExplorerGenericView.ItemData { Name = name, FullPath = "/home/" + name }, true]));
+            var whileBusy = gtk.Run(() =>
+            {
+                File.WriteAllText(local, "after, saved");
+                Thread.Sleep(2000);
+                return pending.Count;
+            });
+
+            Assert.Equal(0, whileBusy);
+            Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => pending.Count) == 1, TimeSpan.FromSeconds(30)));
+        }
+        finally
+        {
+            File.WriteAllText(Path.Combine(bin, "closed"), "");
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
     }
 }

@@ -602,27 +602,27 @@ namespace Client.Views.Controls
                                 originalFileSize = size;
                                 originalFileHash = hash;
 
-                                // Serializes the map update and the upload request across watcher
-                                // tasks, since several edited files can each run their own poll
-                                // loop.
+                                // Serializes the upload request across watcher tasks, since several
+                                // edited files can each run their own poll loop; the map is updated
+                                // on the UI thread, which reads and changes it everywhere else.
                                 lock (changeActionLock)
                                 {
                                     data.Size = size;
                                     var id = Client.Upload(tmpPath, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)),
                                         TransferMode.Overwrite);
 
-                                    // An upload id already present in the map would make Add
-                                    // throw, so any stale entry under that id is dropped first.
-                                    if (currentTreeCommands.ContainsKey(id))
-                                    {
-                                        currentTreeCommands.Remove(id);
-                                    }
-
-                                    // The upload result is keyed to the parent directory, so
-                                    // completion relists the folder holding the edited file.
-                                    currentTreeCommands.Add(id, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)));
                                     ThreadManager.Invoke(() =>
                                     {
+                                        // An upload id already present in the map would make Add
+                                        // throw, so any stale entry under that id is dropped first.
+                                        if (currentTreeCommands.ContainsKey(id))
+                                        {
+                                            currentTreeCommands.Remove(id);
+                                        }
+
+                                        // The upload result is keyed to the parent directory, so
+                                        // completion relists the folder holding the edited file.
+                                        currentTreeCommands.Add(id, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)));
                                         AddProgress?.Invoke(
                                             id,
                                             System.IO.Path.GetFileName(data.FullPath),
