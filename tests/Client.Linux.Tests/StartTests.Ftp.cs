@@ -1,3 +1,4 @@
+using System.Reflection;
 using Client.Interfaces;
 using Client.Tests;
 using Client.Views.Embedded;
@@ -78,6 +79,50 @@ public partial class StartTests
         {
             Kernel.OptionService.Options.DisconnectedTabBehavior = behavior;
         }
+    }
+
+    /// <summary>
+    /// A failed download (a file gone from the server) and a listing of another folder finish before the FTP view handles
+    /// them: the view still shows that folder's listing after the failure.
+    /// </summary>
+    [Fact]
+    public async Task AnFtpListingFinishedAfterAFailedDownloadIsStillShown()
+    {
+        Start();
+        Peers.User = "cltestlinux";
+        await using var peers = new Peers();
+        await peers.InitializeAsync();
+        string folder = Path.Combine(peers.Dir, "ftp-batch"), later = Path.Combine(folder, "later");
+        Directory.CreateDirectory(later);
+        File.WriteAllText(Path.Combine(later, "later.txt"), "later");
+        Peers.Run("chmod", "-R 755 " + folder);
+
+        var connection = new Connection { ConnectionType = ConnectionType.FtpNative, Name = "Batch FTP", OpenEmbedded = true };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.FtpPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = peers.Password;
+        connection.Ftp.Directory = folder;
+        var view = gtk.Run(() => (EmbeddedNativeFtpView)((IFormConnectionContainer)((EmbeddedConnectionResult)Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType)
+            .CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null)).EmbeddedContainer).EmbeddedView);
+        Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("later"), TimeSpan.FromSeconds(30)), Listed(view));
+
+        // The view's handler is held back until both have finished, so it gets them in one batch, the failure first.
+        var client = Field<Daldevel.Protocols.FtpClient>(view, "client");
+        var handler = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), view, "OnCompleted");
+        gtk.Run(() => client.Completed -= handler);
+        gtk.Run(() => client.Download(folder + "/missing.txt", peers.Dir));
+        Assert.True(SpinWait.SpinUntil(() => client.CompletedTransferCount == 1, TimeSpan.FromSeconds(30)));
+        gtk.Run(() => typeof(EmbeddedNativeFtpView).GetMethod("GetList", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(view, [later, false, true]));
+        Assert.True(SpinWait.SpinUntil(() => client.CompletedTransferCount == 2, TimeSpan.FromSeconds(30)));
+        gtk.Run(() =>
+        {
+            client.Completed += handler;
+            handler(client, EventArgs.Empty);
+        });
+
+        Assert.Contains("later.txt", Listed(view));
+        gtk.Run(() => EmbeddedViewManager.Close(view));
     }
 
     /// <summary>The names a file view's list shows.</summary>

@@ -86,4 +86,51 @@ public partial class StartTests
             Environment.SetEnvironmentVariable("PATH", path);
         }
     }
+
+    /// <summary>
+    /// A failed download (a file gone from the server) and a download of a file that is there finish before the SSH view's
+    /// SFTP tree handles them: the tree still passes the whole batch on to the view (which drops the failure's progress row
+    /// and refreshes the other's folder).
+    /// </summary>
+    [Fact]
+    public async Task AnSftpBatchWithAFailedDownloadIsStillPassedOn()
+    {
+        Start();
+        Peers.User = "cltestlinux";
+        await using var peers = new Peers();
+        await peers.InitializeAsync();
+        string folder = Path.Combine(peers.Dir, "sftp-batch"), local = Directory.CreateTempSubdirectory("sftp-batch").FullName;
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "present.txt"), "present");
+        Peers.Run("chmod", "-R 755 " + folder);
+        var client = new Daldevel.Protocols.SftpClient { Host = "127.0.0.1", Port = peers.SshPort, User = Peers.User, Password = Daldevel.Protocols.SecretStringUtils.FromString(peers.Password) };
+        var tree = gtk.Run(() => new SFTPTreeView(client) { RootDirectory = folder });
+        Daldevel.Protocols.SftpResult[] passed = null;
+        gtk.Run(() =>
+        {
+            tree.Completed += results => passed = results;
+            tree.Connect();
+        });
+        var question = NextMessage("lblTheFingerprintSentByTheRemoteHostIs");
+        gtk.Run(() => question.Respond((Gtk.ResponseType)0));
+        Assert.True(SpinWait.SpinUntil(() => passed != null, TimeSpan.FromSeconds(30)));
+
+        // The tree's handler is held back until both have finished, so it gets them in one batch, the failure first.
+        var handler = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), tree, "OnCompleted");
+        client.Completed -= handler;
+        passed = null;
+        client.Download(folder + "/missing.txt", local);
+        Assert.True(SpinWait.SpinUntil(() => client.CompletedTransferCount == 1, TimeSpan.FromSeconds(30)));
+        client.Download(folder + "/present.txt", local);
+        Assert.True(SpinWait.SpinUntil(() => client.CompletedTransferCount == 2, TimeSpan.FromSeconds(30)));
+        client.Completed += handler;
+        handler(client, EventArgs.Empty);
+
+        Assert.Equal(2, passed?.Length);
+        gtk.Run(() =>
+        {
+            tree.Disconnect();
+            tree.Destroy();
+        });
+    }
 }

@@ -512,10 +512,9 @@ namespace Client.Views.Controls
                                         currentTreeCommands.Remove(transfer.Id);
                                     }
 
-                                    // A failed download leaves the loop entirely, so later results
-                                    // in the same batch are not processed and Completed is not
-                                    // raised for this batch.
-                                    return;
+                                    // A failed download is only dropped; later results in the same
+                                    // batch are still processed and Completed is still raised.
+                                    break;
                                 }
 
                                 // A download can be registered in both maps; the open case runs
@@ -542,9 +541,9 @@ namespace Client.Views.Controls
                             case ResultType.Move:
                                 if (!currentTreeCommands.Remove(transfer.Id, out var listRemote2))
                                 {
-                                    // An unknown id for delete, copy or move also leaves the whole
-                                    // loop, skipping later results and the Completed event.
-                                    return;
+                                    // An unknown id for delete, copy or move is skipped like the
+                                    // others, so later results and the Completed event still follow.
+                                    break;
                                 }
 
                                 GetList(listRemote2);

@@ -420,12 +420,11 @@ namespace Client.Views.Embedded
                             // Drops the "." and ".." entries and orders directories before files,
                             // then by name. The parent link is added separately by FillList.
                             var items = item.List.Where(x => x.Name != "." && x.Name != "..").ToList().OrderBy(x => !x.IsDirectory).ThenBy(x => x.Name).ToArray();
-                            // A failed listing returns from the whole Invoke callback, not just
-                            // this case, so any later entries in CompletedTransfers are not
-                            // processed on this pass.
+                            // A failed listing is skipped; later entries in CompletedTransfers
+                            // are still processed on this pass.
                             if (item.Result != CompletionCode.Success)
                             {
-                                return;
+                                break;
                             }
 
                             // A single listing id can sit in both the tree and list maps when
@@ -449,7 +448,7 @@ namespace Client.Views.Embedded
                         case ResultType.NewDir:
                             if (item.Result != CompletionCode.Success || item.Details == null)
                             {
-                                return;
+                                break;
                             }
 
                             // Info results carry the affected entry in Details[0]. The parent
@@ -464,8 +463,8 @@ namespace Client.Views.Embedded
                         case ResultType.Download:
 
                             // On failure the progress row and any pending refresh entry are
-                            // dropped. As with listings, the return also skips the remaining
-                            // completed items.
+                            // dropped. As with listings, the remaining completed items are still
+                            // processed.
                             if (item.Result != CompletionCode.Success)
                             {
                                 RemoveProgress(item.Id);
@@ -474,7 +473,7 @@ namespace Client.Views.Embedded
                                     currentTransfers.Remove(item.Id);
                                 }
 
-                                return;
+                                break;
                             }
                             else
                             {
@@ -533,7 +532,7 @@ namespace Client.Views.Embedded
                             // CurrentListPath only matches when one item was deleted.
                             if (!currentTreeCommands.ContainsKey(item.Id))
                             {
-                                return;
+                                break;
                             }
 
                             var resultPath = currentTreeCommands[item.Id];
