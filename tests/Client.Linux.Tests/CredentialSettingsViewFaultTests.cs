@@ -99,4 +99,40 @@ public partial class StartTests
             return url;
         }));
     }
+
+    /// <summary>
+    /// Browsing for the account of a PAM credential entry asks the server typed on its page, not the current data source.
+    /// </summary>
+    [Fact]
+    public void ThePamCredentialPageBrowsesTheServerTypedOnIt()
+    {
+        Start();
+        var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        server.Start();
+        var asked = server.AcceptTcpClientAsync();
+        var page = gtk.Run(() => new BRAROVANPamCredentialSettingsView(EngineCurrencyManager.CurrentUIEngine,
+            CredentialEntry(CredentialResolverConnectionType.DaldevelPAM, _ => { }), ConnectionEditMode.Edit));
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(page, "txtServer").Text = "http://" + server.LocalEndpoint;
+            Field<Gtk.Entry>(page, "txtUsername").Text = "pam user";
+        });
+        Later(() => Field<Gtk.Button>(page, "butBrowseAccount").Click());
+
+        var reached = asked.Wait(TimeSpan.FromSeconds(10));
+        if (reached)
+        {
+            asked.Result.Close();
+        }
+        server.Stop();
+        // Nothing answers at the address, which the page reports; the user closes the message.
+        var refused = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() =>
+        {
+            refused.Respond(Gtk.ResponseType.Ok);
+            page.Destroy();
+        });
+
+        Assert.True(reached);
+    }
 }

@@ -183,7 +183,7 @@ namespace Client.Views.Connections.CredentialSettings
 
             try
             {
-                var (id, name, _) = PAMManager.SelectPAMCredentialFromPrompt(this.Engine, true);
+                var (id, name, _) = PAMManager.SelectPAMCredentialFromPrompt(dataSource, true);
                 // An empty ID means nothing was picked, and the previous selection is kept.
                 if (String.IsNullOrEmpty(id))
                     return;
