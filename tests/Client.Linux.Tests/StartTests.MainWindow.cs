@@ -101,4 +101,24 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => picked) != null, TimeSpan.FromSeconds(10)));
         Assert.True(picked.Canceled);
     }
+
+    /// <summary>
+    /// The tray menu's Open item holds a reference of its own to its native item, as the menu's other items do, so the
+    /// item outlives the builder it was loaded from.
+    /// </summary>
+    [Fact]
+    public void TheTrayMenusOpenItemHoldsItsOwnReference()
+    {
+        Start();
+        static int References(Gtk.Widget item) => System.Runtime.InteropServices.Marshal.ReadInt32(item.Handle, IntPtr.Size);
+        var (open, quit) = gtk.Run(() =>
+        {
+            var menu = new Client.Menus.TrayiconMenu();
+            var counts = (References(menu.MnuOpen), References(menu.Children.Last()));
+            menu.Destroy();
+            return counts;
+        });
+
+        Assert.Equal(quit, open);
+    }
 }

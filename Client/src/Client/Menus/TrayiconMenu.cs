@@ -43,9 +43,8 @@ namespace Client.Menus
 
             BuilderHelper.Translate(this);
 
-            // mnuOpen is fetched with GetRawObject while the other items use GetRawOwnedObject, so
-            // only those three are taken with ownership.
-            menuItems.Add(mnuOpen = new TrayiconButton(builder.GetRawObject("mnuOpen")));
+            // Each item is taken with a reference of its own, so it outlives the builder.
+            menuItems.Add(mnuOpen = new TrayiconButton(builder.GetRawOwnedObject("mnuOpen")));
             menuItems.Add(new TrayiconButton(builder.GetRawOwnedObject("mnuMaximize")));
             menuItems.Add(new TrayiconButton(builder.GetRawOwnedObject("mnuMinimize")));
             menuItems.Add(new TrayiconButton(builder.GetRawOwnedObject("mnuQuit")));
