@@ -1,9 +1,11 @@
 using Client.Utils;
 using Client.Views.Connections.ConnectionSettings;
 using Client.Views.Connections.ConnectionSettings.PortForward;
+using Client.Views.Connections.DocumentSettings;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Linux.Tests;
 
@@ -106,5 +108,19 @@ public partial class StartTests
         gtk.Run(() => editor.Respond(Gtk.ResponseType.Cancel));
 
         Assert.Equal(("staging", "eu-west"), (saved.Cmd.Parameter2DefaultValue, saved.Cmd.Parameter3DefaultValue));
+    }
+
+    /// <summary>A new document on a data source that keeps private attachments (the local one) starts in the Database mode.</summary>
+    [Fact]
+    public void ANewDocumentStartsInTheDatabaseMode()
+    {
+        Start();
+        Assert.Equal(DocumentDataMode.Database, gtk.Run(() =>
+        {
+            var page = new DefaultDocumentSettingsView(EngineCurrencyManager.CurrentUIEngine, new Connection { ConnectionType = ConnectionType.Document }, ConnectionEditMode.Add);
+            var mode = Field<Gtk.ComboBox>(page, "cbMode").GetSelectedValue<DocumentDataMode>();
+            page.Destroy();
+            return mode;
+        }));
     }
 }

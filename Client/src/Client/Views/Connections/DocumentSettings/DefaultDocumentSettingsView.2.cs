@@ -73,10 +73,12 @@ namespace Client.Views.Connections.DocumentSettings
         public DefaultDocumentSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
             : base(engine, connection, connectionEditMode)
         {
-            if (this.isNew && (this.Connection.IsPrivate && PrivateConnectionManager.PrivateDataSource.Attachment.IsPrivateAttachmentSupported || !this.Connection.IsPrivate && ConnectionManager.DataSource.Attachment.IsPrivateAttachmentSupported) || this.Connection.Document.DocumentDataMode == DocumentDataMode.Embedded)
+            if (string.IsNullOrEmpty(this.Connection.Document.Filename) && (this.Connection.IsPrivate && PrivateConnectionManager.PrivateDataSource.Attachment.IsPrivateAttachmentSupported || !this.Connection.IsPrivate && ConnectionManager.DataSource.Attachment.IsPrivateAttachmentSupported) || this.Connection.Document.DocumentDataMode == DocumentDataMode.Embedded)
             {
-                // A stored Embedded mode is shown and edited as Database. LoadConnection maps
-                // Embedded the same way when it picks the combo selection.
+                // A new document (no file name yet, as LoadConnection counts it) starts in Database
+                // where private attachments are kept, and a stored Embedded mode is shown and edited
+                // as Database. LoadConnection maps Embedded the same way when it picks the combo
+                // selection.
                 this.Connection.Document.DocumentDataMode = DocumentDataMode.Database;
             }
             this.LoadConnection();

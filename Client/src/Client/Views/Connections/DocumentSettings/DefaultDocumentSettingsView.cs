@@ -74,9 +74,10 @@ namespace Client.Views.Connections.DocumentSettings
         public DefaultDocumentSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
             : base(engine, connection, connectionEditMode)
         {
-            // Entries stored in the client working folder are handled as data-source cache
-            // entries, so the mode is rewritten before LoadConnection reads it.
-            if (isNew && (Connection.IsPrivate && Engine.UserEngine.DataSource.Attachment.IsPrivateAttachmentSupported ||
+            // A new document (no file name yet, as LoadConnection counts it) where private
+            // attachments are kept, and entries stored in the client working folder, are handled as
+            // data-source cache entries, so the mode is rewritten before LoadConnection reads it.
+            if (string.IsNullOrEmpty(Connection.Document.Filename) && (Connection.IsPrivate && Engine.UserEngine.DataSource.Attachment.IsPrivateAttachmentSupported ||
                           !Connection.IsPrivate && ConnectionManager.DataSource.Attachment.IsPrivateAttachmentSupported) ||
                 Connection.Document.DocumentDataMode == DocumentDataMode.DataInClientWorkingFolder)
                 Connection.Document.DocumentDataMode = DocumentDataMode.DataInDataSourceCache;
