@@ -76,4 +76,25 @@ public partial class StartTests
 
         Assert.Equal(("Hello", "Hello world"), (undone, redone));
     }
+
+    /// <summary>
+    /// A number entry for 1024 to 65535 takes 8080 typed one digit at a time, though 8, 80 and 808 are below its
+    /// minimum; a digit that takes the number past the maximum is still refused.
+    /// </summary>
+    [Fact]
+    public void ANumberEntryTakesAValueTypedDigitByDigitFromBelowItsMinimum()
+    {
+        Assert.Equal("8080", gtk.Run(() =>
+        {
+            var entry = new NumericEntry(1024, 65535) { Text = string.Empty };
+            foreach (var digit in new[] { "8", "0", "8", "0", "0" })
+            {
+                var position = entry.Text.Length;
+                entry.InsertText(digit, ref position);
+            }
+            var text = entry.Text;
+            entry.Destroy();
+            return text;
+        }));
+    }
 }

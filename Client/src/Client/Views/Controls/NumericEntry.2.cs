@@ -5,7 +5,7 @@ namespace Client.Views.Controls;
 
 /// <summary>
 /// Text entry that accepts only digit insertions whose resulting number falls between Minimum and
-/// Maximum.
+/// Maximum, or can still reach Minimum as more digits are typed.
 /// </summary>
 public class NumericEntry : Entry
 {
@@ -71,9 +71,11 @@ public class NumericEntry : Entry
             return;
         }
             
-        // Inserts that would push the value outside the range are rejected, leaving the text
-        // unchanged.
-        if (value < this.minimum || value > this.maximum)
+        // Inserts that would push the value past the maximum, or leave it below the minimum where
+        // no further digit can raise it (negative, or the next digit would pass the maximum), are
+        // rejected, leaving the text unchanged; a partial number such as 10 on the way to 1024 is
+        // kept.
+        if (value > this.maximum || value < this.minimum && (value < 0 || (long)value * 10 > this.maximum))
         {
             return;
         }

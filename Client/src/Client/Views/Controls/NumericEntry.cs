@@ -63,8 +63,9 @@ namespace Client.Views.Controls
 
         /// <summary>
         /// Only insertions are checked. The inserted piece must parse as an integer, and the
-        /// resulting text must stay within minimum..maximum. For example, with "0" shown, typing
-        /// "5" after it gives "05", which is 5.
+        /// resulting text must stay within minimum..maximum, or be a partial number that a further
+        /// digit can still raise to the minimum, as 10 on the way to 1024. For example, with "0"
+        /// shown, typing "5" after it gives "05", which is 5.
         /// </summary>
         protected override void OnTextInserted(string new_text, ref int position)
         {
@@ -78,7 +79,7 @@ namespace Client.Views.Controls
                 return;
             }
 
-            if(result < minimum || result > maximum)
+            if(result > maximum || result < minimum && (result < 0 || (long)result * 10 > maximum))
             {
                 return;
             }
