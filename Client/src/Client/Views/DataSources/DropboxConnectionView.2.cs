@@ -75,17 +75,15 @@ namespace Client.Views.DataSources
 			builder.Autoconnect(this);
 
 			ConnectionDataSource = dataSource;
-			// With no data source the view stays unpopulated and txtMasterKey is never created, so
-			// later handlers must not assume it exists.
+			// The master key entry is wrapped by hand because it has no [UI] attribute. It is made
+			// before the check below, as the check box handlers use it even with no data source.
+			txtMasterKey = new PasswordEntry(builder.GetRawOwnedObject("txtMasterKey"));
 			if (ConnectionDataSource == null) return;
 
 			this.Translate();
 
 			if (isReadOnly) this.SetReadOnly();
 
-			// The master key entry is wrapped by hand because it has no [UI] attribute, and it
-			// must exist before LoadDataSource assigns its Password.
-			txtMasterKey = new PasswordEntry(builder.GetRawOwnedObject("txtMasterKey"));
 			// Detected folders are loaded first so a stored LocalPath that matches one selects it
 			// instead of appending a duplicate.
 			LoadLocalPaths();

@@ -63,10 +63,15 @@ public class DropboxConnectionView : BgalvoTecSourceView
 
     /// <summary>
     /// If the base leaves ConnectionDataSource null, the view returns before translating and
-    /// loading, so no field is filled.
+    /// loading, so no field is filled; the master key entry is still made, as the check box
+    /// handlers use it.
     /// </summary>
     public DropboxConnectionView(BaseConnectionDataSource dataSource, bool isReadOnly) : base(dataSource)
     {
+        // The master key entry is wrapped from the builder object by name rather than bound by
+        // [UI]. It must exist before LoadDataSource sets its password.
+        this.txtMasterKey = new PasswordEntry(Builder.GetRawOwnedObject("txtMasterKey"));
+
         if (ConnectionDataSource == null)
         {
             return;
@@ -78,10 +83,6 @@ public class DropboxConnectionView : BgalvoTecSourceView
         {
             this.SetReadOnly();
         }
-
-        // The master key entry is wrapped from the builder object by name rather than bound by
-        // [UI]. It must exist before LoadDataSource sets its password.
-        this.txtMasterKey = new PasswordEntry(Builder.GetRawOwnedObject("txtMasterKey"));
 
         // Local paths are listed before the data source loads, so a stored path already in the
         // list is selected instead of appended.
